@@ -1,0 +1,28 @@
+using System.Text.Json.Serialization;
+using TelreRex.Exporter.Api.Requests;
+using TelreRex.Exporter.Api.Responses;
+using TelreRex.Exporter.Core;
+using TelreRex.Exporter.Models.Middleware;
+
+namespace TelreRex.Exporter;
+
+// Using source generation for JsonSerializerContext
+// You can read more about it here: https://learn.microsoft.com/en-us/dotnet/standard/serialization/system-text-json/source-generation?pivots=dotnet-8-0
+[JsonSerializable(typeof(CreateJobRequest))]
+[JsonSerializable(typeof(RunJobRequest))]
+[JsonSerializable(typeof(JobResponseV1))]
+[JsonSerializable(typeof(JobResponseV2))]
+[JsonSerializable(typeof(MiddlewareAuthRequest))]
+[JsonSerializable(typeof(MiddlewareAuthResponse))]
+[JsonSerializable(typeof(MiddlewareErrorResponse))]
+[JsonSerializable(typeof(MiddlewareVideoAuthRequest))]
+[JsonSerializable(typeof(MiddlewareVideoAuthResponse))]
+[JsonSerializable(typeof(System.Net.ServerSentEvents.SseItem<JobResponseV1>))]
+[JsonSerializable(typeof(System.Net.ServerSentEvents.SseItem<JobResponseV2>))]
+[JsonSerializable(typeof(UploadSessionParameters))]
+[JsonSerializable(typeof(List<JobError>))]
+[JsonSerializable(typeof(UploadObjectsResponse))]
+[JsonSourceGenerationOptions(WriteIndented = true)]
+internal partial class AppJsonSerializerContext : JsonSerializerContext
+{
+}

@@ -1,0 +1,39 @@
+using System;
+using System.Globalization;
+using MahApps.Metro.Controls;
+
+namespace TelreRex.Client.Controls {
+	/// <summary>
+	/// The text box shows only the long date. The full date and time are kept aside so that editing
+	/// the text does not drop the time.
+	/// </summary>
+	public class CustomDateTimePicker : DateTimePicker
+	{
+		string _fullDateTime;
+
+		protected override string GetValueForTextBox()
+		{
+			_fullDateTime = SelectedDateTime?.ToString();
+			return SelectedDateTime?.ToString("D", CultureInfo.CurrentCulture);
+		}
+
+		protected override void SetSelectedDateTime()
+		{
+			if (textBox is null)
+				return;
+
+			// If parsing fails, the selection is cleared and the text box is rewritten.
+			if (DateTime.TryParse(_fullDateTime, SpecificCultureInfo, DateTimeStyles.None, out var valueResult))
+			{
+				SetCurrentValue(SelectedDateTimeProperty, valueResult);
+				SetCurrentValue(DisplayDateProperty, valueResult);
+			}
+			else
+			{
+				SetCurrentValue(SelectedDateTimeProperty, null);
+				if (!SelectedDateTime.HasValue)
+					WriteValueToTextBox();
+			}
+		}
+	}
+}

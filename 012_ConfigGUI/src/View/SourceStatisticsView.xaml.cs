@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace ConfigGUI.View;
+
+public partial class SourceStatisticsView : UserControl
+{
+    /// <summary>
+    /// The code-behind only loads the markup and sets up nothing else.
+    /// </summary>
+    public SourceStatisticsView()
+    {
+        InitializeComponent();
+    }
+}

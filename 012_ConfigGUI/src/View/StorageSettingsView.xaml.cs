@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace ConfigGUI.View;
+
+public partial class StorageSettingsView : UserControl
+{
+    /// <summary>
+    /// The code-behind only loads the markup and sets up nothing else.
+    /// </summary>
+    public StorageSettingsView() => InitializeComponent();
+}

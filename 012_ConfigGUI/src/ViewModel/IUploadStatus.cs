@@ -1,0 +1,6 @@
+namespace ConfigGUI.ViewModel;
+
+public interface IUploadStatus
+{
+    string Message { get; set; }
+}

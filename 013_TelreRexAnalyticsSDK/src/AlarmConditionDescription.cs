@@ -1,0 +1,24 @@
+using System;
+
+namespace TelreRex.Analytics.SDK
+{
+	/// <summary>
+	/// Base for alarm conditions; only the name must be non-empty.
+	/// </summary>
+	public class AlarmConditionDescription
+	{
+		public string Id { get; }
+		public string Name { get; }
+		public string Description { get; }
+
+		public AlarmConditionDescription(string id, string name, string description)
+		{
+			if (string.IsNullOrEmpty(name))
+				throw new ArgumentException("Value cannot be null or empty.", nameof(name));
+			Id = id;
+			Name = name;
+			Description = description;
+		}
+
+	}
+}

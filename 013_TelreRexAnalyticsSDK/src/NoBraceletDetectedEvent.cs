@@ -1,0 +1,10 @@
+namespace TelreRex.Analytics.SDK
+{
+    public class NoBraceletDetectedEvent : NoProtectiveEquipmentEvent
+    {
+        /// <summary>
+        /// Sets the Event name that identifies a missing bracelet.
+        /// </summary>
+        public NoBraceletDetectedEvent() => Event = "NoBraceletDetected";
+    }
+}

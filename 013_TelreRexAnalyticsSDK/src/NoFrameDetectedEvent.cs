@@ -1,0 +1,10 @@
+namespace TelreRex.Analytics.SDK
+{
+    public class NoFrameDetectedEvent : NoProtectiveEquipmentEvent
+    {
+        /// <summary>
+        /// Sets the Event name that identifies a missing frame.
+        /// </summary>
+        public NoFrameDetectedEvent() => Event = "NoFrameDetected";
+    }
+}

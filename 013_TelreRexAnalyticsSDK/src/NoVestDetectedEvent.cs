@@ -1,0 +1,10 @@
+namespace TelreRex.Analytics.SDK
+{
+    public class NoVestDetectedEvent : NoProtectiveEquipmentEvent
+    {
+        /// <summary>
+        /// Sets the Event name that identifies a missing vest.
+        /// </summary>
+        public NoVestDetectedEvent() => Event = "NoVestDetected";
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace TelreRex.Analytics.SDK.Types
+{
+    /// <summary>
+    /// Describes one analytics channel as the server lists it. Index is the channel's number on the
+    /// server.
+    /// </summary>
+    public class ChannelInfo
+    {
+        /// <summary>
+        /// Номер в сервере
+        /// </summary>
+        public int Index { get; set; }
+
+        public string Name { get; set; }
+
+        public bool IsEnabled { get; set; }
+
+        public string Source { get; set; }
+    }
+}

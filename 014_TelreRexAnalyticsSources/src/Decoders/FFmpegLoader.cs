@@ -1,0 +1,241 @@
+using FFmpeg.AutoGen;
+using System.Runtime.InteropServices;
+
+
+namespace TelreRex.Analytics.Sources.Decoders;
+
+/// <summary>
+/// Locates and loads the FFmpeg native libraries once per process; the root path can be set only
+/// before that load.
+/// </summary>
+public static class FFmpegLoader
+{
+    private static bool _isPathSet;
+
+    public static string FFmpegVersion { get; private set; } = string.Empty;
+    public static string FFmpegLicense { get; private set; } = string.Empty;
+
+    private static bool _isFFmpegLoaded;
+
+    /// <summary>
+    /// Lazy&lt;T&gt; with its default thread-safety mode runs LoadFFmpeg at most once, even when
+    /// several decoders are built at the same time.
+    /// </summary>
+    private static readonly Lazy<object?> LazyLoader = new(() =>
+    {
+        LoadFFmpeg();
+        return new object();
+    });
+
+    private static string FFmpegPath
+    {
+        get => ffmpeg.RootPath ?? string.Empty;
+        set
+        {
+            // FFmpeg.AutoGen resolves libraries from RootPath at first use, so changing it after
+            // loading would have no effect.
+            if (_isFFmpegLoaded)
+                throw new InvalidOperationException("FFmpeg libraries were already loaded!");
+
+            if (!Directory.Exists(value))
+                throw new DirectoryNotFoundException("The specified FFmpeg directory does not exist!");
+
+            ffmpeg.RootPath = value;
+            _isPathSet = true;
+        }
+    }
+
+    public static void SafeThreadLoad() => _ = LazyLoader.Value; // Thread Safe Singleton invoke is enough
+
+    /// <summary>
+    /// This method should be called before using any of the FFmpeg libraries!
+    /// ffmpeg libraries are very fragile, and if they can't find specified library on a specified path, they might cause issues.
+    /// </summary>
+    private static void LoadFFmpeg()
+    {
+        if (_isFFmpegLoaded)
+            return;
+        // When no directory was set, it is searched for here; an empty result makes the setter
+        // throw DirectoryNotFoundException.
+        if (!_isPathSet)
+            FFmpegPath = GetFFmpegDirectory();
+
+        // These calls are the first into the native libraries, so a missing or mismatched library
+        // surfaces here as an exception.
+        try
+        {
+            ffmpeg.av_log_set_level(ffmpeg.AV_LOG_INFO);
+            FFmpegVersion = ffmpeg.av_version_info();
+            FFmpegLicense = ffmpeg.avcodec_license();
+
+        }
+        catch (DllNotFoundException dllException)
+        {
+            HandleLibraryLoadError(dllException);
+        }
+        catch (NotSupportedException notSupportedException)
+        {
+            HandleLibraryLoadError(notSupportedException);
+        }
+
+        // Reached only when no exception escaped, so a failed load leaves the flag false.
+        _isFFmpegLoaded = true;
+    }
+
+
+    /// <summary>
+    /// Looks first next to the application, then in the system library paths; postproc is not
+    /// required for a directory to count as complete.
+    /// </summary>
+    private static string GetFFmpegDirectory()
+    {
+        string currentDir = AppContext.BaseDirectory;
+        // Every required library starts as not found; the search methods mark entries as they find
+        // files.
+        var foundLibraries = FunctionResolverBase.LibraryDependenciesMap
+            .Where(x => x.Key != "postproc")
+            .ToDictionary(k => k.Key, k => false);
+
+        string internalPath=FindForInternalPath(currentDir, foundLibraries);
+        if(string.IsNullOrEmpty(internalPath))
+            return FindLinuxPath(foundLibraries);
+
+        return internalPath;
+    }
+    /// <summary>
+    /// Walks the directories listed in the ld.so configuration plus /lib and /lib64, returning the
+    /// last directory where a library matched once all required ones have been seen.
+    /// </summary>
+    private static string FindLinuxPath(Dictionary<string, bool> foundLibraries)
+    {
+        string currentDir = string.Empty;
+
+        var searchDirs = new List<string>();
+
+        if (File.Exists("/etc/ld.so.conf"))
+        {
+            searchDirs.AddRange(ParseLdSoConf("/etc/ld.so.conf"));
+        }
+
+        if (Directory.Exists("/etc/ld.so.conf.d/"))
+        {
+            foreach (var confFile in Directory.GetFiles("/etc/ld.so.conf.d/"))
+            {
+                searchDirs.AddRange(ParseLdSoConf(confFile));
+            }
+        }
+
+        // Добавляем стандартные системные каталоги
+        searchDirs.AddRange(new[] { "/lib", "/lib64" });
+
+        foreach (var dir in searchDirs)
+        {
+            if (string.IsNullOrEmpty(dir)) continue;
+
+
+            foreach (var item in FunctionResolverBase.LibraryDependenciesMap)
+            {
+                var libraryName = item.Key;
+                // Versioned names such as libavcodec.so.61 must match the exact major version the
+                // bindings expect.
+                var libraryVersion = ffmpeg.LibraryVersionMap[libraryName];
+
+                var lib = $"lib{libraryName}.so.{libraryVersion}";
+                if (string.IsNullOrEmpty(lib)) return string.Empty;
+
+                if (File.Exists(Path.Combine(dir, lib)))
+                {
+                    foundLibraries[item.Key] = true;
+                    currentDir = dir;
+                }
+            }
+
+            // Found flags carry over between directories, so the libraries may be spread across
+            // several of them while only the last matching directory is returned.
+            if (foundLibraries.All(k => k.Value)) 
+                return currentDir;
+        }
+        return string.Empty;
+    }
+    /// <summary>
+    /// Checks the application folder first, then the NuGet-style
+    /// runtimes/&lt;os&gt;-&lt;arch&gt;/native folder, per library.
+    /// </summary>
+    private static string FindForInternalPath(
+        string currentDir,
+        Dictionary<string, bool> foundLibraries)
+    {
+        string targetDir = string.Empty;
+        foreach (var item in FunctionResolverBase.LibraryDependenciesMap)
+        {
+            var libraryName = item.Key;
+            var libraryVersion = ffmpeg.LibraryVersionMap[libraryName];
+
+            var lib = string.Empty;
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+                lib = GetNativeLibraryNameWindows(libraryName, libraryVersion);
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
+                lib = GetNativeLibraryNameLinux(libraryName, libraryVersion);
+
+            // Neither Windows nor Linux, so there is no naming scheme and the search gives up.
+            if (string.IsNullOrEmpty(lib)) return string.Empty;
+
+            if (File.Exists(Path.Combine(currentDir, lib)))
+            {
+                foundLibraries[item.Key] = true;
+                targetDir = currentDir;
+                continue;
+            }
+
+            // Produces paths such as runtimes/linux-arm64/native.
+            string platform = RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? "win" : "linux";
+            var path = Path.Combine(
+                    currentDir,
+                    "runtimes",
+                    $"{platform}-{RuntimeInformation.OSArchitecture.ToString().ToLower()}",
+                    "native");
+
+        
+
+            if (File.Exists(Path.Combine(path, lib)))
+            {
+                foundLibraries[item.Key] = true;
+                targetDir = path;
+            }
+        }
+
+        // The returned directory is the one where the last library was found, even if earlier ones
+        // were found elsewhere.
+        if (foundLibraries.All(k => k.Value)) return targetDir;
+        return string.Empty;
+    }
+
+    private static string? GetNativeLibraryNameLinux(string libraryName, int version) => $"lib{libraryName}.so.{version}";
+
+
+    private static string? GetNativeLibraryNameWindows(string libraryName, int version) => $"{libraryName}-{version}.dll";
+
+    private static void HandleLibraryLoadError(Exception exception) =>
+        throw new DllNotFoundException("Cannot load FFmpeg libraries from " + FFmpegPath + " directory.", exception);
+
+    /// <summary>
+    /// Returns directory lines only; comments, blank lines and include directives are skipped, so
+    /// included files are not followed here.
+    /// </summary>
+    internal static IEnumerable<string> ParseLdSoConf(string pathFile)
+    {
+        IList<string> dirs = new List<string>();
+        using var textReader = new StringReader(File.ReadAllText(pathFile));
+        string? line;
+        while ((line = textReader.ReadLine()) != null)
+        {
+            line = line.TrimStart();
+            if (line.Length == 0 || line.StartsWith("#") || line.StartsWith("include"))
+            {
+                continue;
+            }
+            dirs.Add(line);
+        }
+        return dirs;
+    }
+}

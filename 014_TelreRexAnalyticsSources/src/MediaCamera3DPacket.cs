@@ -1,0 +1,17 @@
+using System;
+using TelreRex.Analytics.Core;
+using TelreRex.Analytics.Core.Types.RasterImage;
+
+namespace TelreRex.Analytics.Sources;
+
+/// <summary>
+/// Record equality compares RawData by array, offset and count, not bytes.
+/// </summary>
+public record MediaCamera3DPacket(
+    DateTime Timestamp,
+    RasterImage Color,
+    RasterImage Depth,
+    bool IsKeyFrame,
+    int KeyFrameID,
+    ImageCodecType CodecType,
+    ArraySegment<byte> RawData);

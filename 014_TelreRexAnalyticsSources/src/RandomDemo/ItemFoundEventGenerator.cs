@@ -1,0 +1,118 @@
+using TelreRex.Analytics.Core;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace TelreRex.Analytics.Sources.RandomDemo
+{
+	/// <summary>
+	/// Makes an item-found event for one item type enabled in the settings, placed in a region from
+	/// RandomRect03.
+	/// </summary>
+	public class ItemFoundEventGenerator : IRandomEventGenerator
+	{
+		private readonly RandomThings _random;
+		private readonly ItemsDetectorSettings _settings;
+
+		public ItemFoundEventGenerator(ItemsDetectorSettings settings)
+		{
+			_random = new RandomThings();
+			_settings = settings ?? throw new ArgumentNullException(nameof(settings));
+		}
+
+		public TimeSpan TimeForEvent { get; set; }
+
+		/// <summary>
+		/// GenerateEv returns null when Items is None, so setting EventTime on it would throw.
+		/// </summary>
+		public AnalyticsEvent Create(DateTime timestamp)
+		{
+
+			var ev = GenerateEv(_settings.Items);
+			ev.EventTime = timestamp;
+			ev.Region = _random.RandomRect03();
+			ev.ID = Guid.NewGuid();
+
+			ev.ObjectID = _random.RandomID();
+			return ev;
+		}
+
+		private ItemFoundEvent GenerateEv(Item item)
+		{
+			var _itemVariant = new List<Item>();
+			// None is kept so the pick has something to choose. No branch below maps it, so the
+			// result is null.
+			if (item == Item.None) _itemVariant.Add(Item.None);
+			if ((item & Item.Knife) == Item.Knife) _itemVariant.Add(Item.Knife);
+
+			if ((item & Item.Backpack) == Item.Backpack) _itemVariant.Add(Item.Backpack);
+
+			if ((item & Item.Gun) == Item.Gun) _itemVariant.Add(Item.Gun);
+
+			if ((item & Item.Phone) == Item.Phone) _itemVariant.Add(Item.Phone);
+
+			if ((item & Item.Shocker) == Item.Shocker) _itemVariant.Add(Item.Shocker);
+
+			if ((item & Item.Spray) == Item.Spray) _itemVariant.Add(Item.Spray);
+
+			if ((item & Item.Stick) == Item.Stick) _itemVariant.Add(Item.Stick);
+
+			// Index into the variant list, with an exclusive upper bound. With Knife and Gun set,
+			// it is 0 or 1.
+			var pose = _random.RandomPercent(0, _itemVariant.Count);
+			// Stays null unless one of the item branches below matches the picked variant.
+			ItemFoundEvent ev = null;
+			if (_itemVariant[pose] == Item.Knife)
+			{
+				// Every branch sets ItemConfidence to a value from 0.00 to 1.00 in steps of 0.01.
+				ev = new KnifeFoundEvent
+				{
+					ItemConfidence = _random.RandomPercent(0, 101) / 100f
+				};
+			}
+			if (_itemVariant[pose] == Item.Backpack)
+			{
+				ev = new BackpackFoundEvent
+				{
+					ItemConfidence = _random.RandomPercent(0, 101) / 100f
+				};
+			}
+			if (_itemVariant[pose] == Item.Gun)
+			{
+				ev = new GunFoundEvent
+				{
+					ItemConfidence = _random.RandomPercent(0, 101) / 100f
+				};
+			}
+			if (_itemVariant[pose] == Item.Phone)
+			{
+				ev = new PhoneFoundEvent
+				{
+					ItemConfidence = _random.RandomPercent(0, 101) / 100f
+				};
+			}
+			if (_itemVariant[pose] == Item.Shocker)
+			{
+				ev = new ShockerFoundEvent
+				{
+					ItemConfidence = _random.RandomPercent(0, 101) / 100f
+				};
+			}
+			if (_itemVariant[pose] == Item.Spray)
+			{
+				ev = new SprayFoundEvent
+				{
+					ItemConfidence = _random.RandomPercent(0, 101) / 100f
+				};
+			}
+			if (_itemVariant[pose] == Item.Stick)
+			{
+				ev = new StickFoundEvent
+				{
+					ItemConfidence = _random.RandomPercent(0, 101) / 100f
+				};
+			}
+			return ev;
+		}
+	}
+}

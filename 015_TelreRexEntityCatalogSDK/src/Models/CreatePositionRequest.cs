@@ -1,0 +1,9 @@
+namespace TelreRex.EntityCatalog.SDK.Models;
+
+/// <summary>
+/// Create position request.
+/// </summary>
+/// <param name="Name">
+/// Position name. Required.
+/// </param>
+public sealed record CreatePositionRequest( string Name );

@@ -1,0 +1,6 @@
+namespace TelreRex.Guardant.Domain;
+
+/// <summary>
+/// Лицензии аналитики
+/// </summary>
+public record AnalyticsLicenses(uint LicenseCount, IReadOnlyList<AnalyticsModule> AnalyticsModules);

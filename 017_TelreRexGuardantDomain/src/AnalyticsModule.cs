@@ -1,0 +1,3 @@
+namespace TelreRex.Guardant.Domain;
+
+public record AnalyticsModule(byte ModuleNumber, byte ModuleCount);

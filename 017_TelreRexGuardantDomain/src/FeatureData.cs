@@ -1,0 +1,3 @@
+namespace TelreRex.Guardant.Domain;
+
+public record FeatureData(ushort Key, ushort Value);

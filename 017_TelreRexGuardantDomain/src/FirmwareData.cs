@@ -1,0 +1,5 @@
+namespace TelreRex.Guardant.Domain;
+
+public record FirmwareData(
+    ProgramNumber ProgramNumber,
+    IReadOnlyList<FeatureData> Licenses);

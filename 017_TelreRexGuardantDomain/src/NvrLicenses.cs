@@ -1,0 +1,3 @@
+namespace TelreRex.Guardant.Domain;
+
+public record NvrLicenses(uint LicenseCount);

@@ -1,0 +1,7 @@
+namespace LicenseServer.Domain;
+
+/// <summary>
+/// Compared by Name and Count, which license list equality relies on.
+/// </summary>
+public record ModulesLicense( string Name,
+                              uint Count );

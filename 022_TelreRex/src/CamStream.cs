@@ -1,0 +1,12 @@
+namespace TelreRex {
+	/// <summary>
+	/// The values follow from declaration order starting at 0, so inserting a member renumbers all
+	/// the later ones.
+	/// </summary>
+	public enum CamStream {
+		PrimaryVideo = 0,
+		SecondaryVideo,
+		Audio,
+		Detector
+	}
+}

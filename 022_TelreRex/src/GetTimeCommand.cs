@@ -1,0 +1,12 @@
+namespace TelreRex
+{
+	/// <summary>
+	/// Requests the recorder time through the setting named "time".
+	/// </summary>
+	public class GetTimeCommand : GetCommand
+	{
+		public GetTimeCommand() : base("time")
+		{
+		}
+	}
+}

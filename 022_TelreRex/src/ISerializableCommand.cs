@@ -1,0 +1,7 @@
+namespace TelreRex
+{
+    public interface ISerializableCommand
+    {
+        byte[] Serialize();
+    }
+}

@@ -1,0 +1,27 @@
+namespace TelreRex.Messaging
+{
+    /// <summary>
+    /// Every field is sent in double quotes. Nulls are not checked and end up as empty quotes.
+    /// </summary>
+    internal sealed class ConfigureNetSettingsCommand : StringCommand
+    {
+        public ConfigureNetSettingsCommand(string login, string password, string serverInn, string ip, string mask)
+        {
+            Login = login;
+            Password = password;
+            ServerInn = serverInn;
+            IP = ip;
+            Mask = mask;
+        }
+
+        internal override StringCommands Command { get; } = StringCommands.NETIPCFG;
+
+        public string Login { get; }
+        public string Password { get; }
+        public string ServerInn { get; }
+        public string IP { get; }
+        public string Mask { get; }
+
+        protected override string GetText(int protocolVersion) => $"\"{Login}\" \"{Password}\" \"{ServerInn}\" \"{IP}\" \"{Mask}\"";
+    }
+}

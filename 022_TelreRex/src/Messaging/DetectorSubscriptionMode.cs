@@ -1,0 +1,12 @@
+namespace TelreRex.Messaging
+{
+	/// <summary>
+	/// Chooses which image, if any, comes with a detector notification.
+	/// </summary>
+	public enum DetectorSubscriptionMode
+	{
+		WithoutImage,
+		WithSubstreamImage,
+		WithMainstreamImage
+	}
+}

@@ -1,0 +1,268 @@
+using System;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using TelreRex.Utils;
+
+namespace TelreRex
+{
+    /// <summary>
+    /// Keeps the current user's rights in step with the server: watches the connection state and
+    /// the user list, and subscribes to the current user's deny flags and the server access
+    /// settings.
+    /// </summary>
+    class SecurityObserver:IDisposable
+    {
+        readonly DirectConnectedServer _server;
+        private DisposableToken<TelreRexUser> _userSubscription;
+        private DisposableToken<TelreRexAccess> _accessSubscription;
+
+
+        /// <summary>
+        /// Subscribes to the server and user list at once, but user and access handlers are only
+        /// attached once Resubscribe runs, which needs a connection change or a user list change
+        /// other than Add.
+        /// </summary>
+        public SecurityObserver(DirectConnectedServer server)
+        {
+            this._server = server;
+            server.PropertyChanged += ServerOnPropertyChanged;
+            server.Security.Users.CollectionChanged += UsersOnCollectionChanged;
+        }
+
+        public void Dispose()
+        {
+            // Unsubscribes in the reverse order of the constructor, then drops the per-user and
+            // access subscriptions so no handler outlives this observer.
+            _server.Security.Users.CollectionChanged -= UsersOnCollectionChanged;
+            _server.PropertyChanged -= ServerOnPropertyChanged;
+            _userSubscription?.Dispose();
+            _accessSubscription?.Dispose();
+        }
+
+        private void ServerOnPropertyChanged(object sender, PropertyChangedEventArgs args)
+        {
+            // Each change of IsConnected rebuilds the subscriptions; on disconnect Resubscribe
+            // only drops the old ones.
+            if (args.PropertyName == nameof(TelreRexServer.IsConnected))
+                Resubscribe();
+        }
+
+        void UsersOnCollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
+        {
+            // Adding users cannot change who the current user is, so only removals, replacements,
+            // moves and resets trigger a rebuild.
+            if (args.Action != NotifyCollectionChangedAction.Add)
+                Resubscribe();
+        }
+
+        void Resubscribe()
+        {
+            // Old subscriptions are always dropped first so a user or access object is never
+            // subscribed twice after repeated connection or list events.
+            _userSubscription?.Dispose();
+            _accessSubscription?.Dispose();
+
+            if (_server.IsConnected)
+            {
+                var user = _server.GetCurrentUser();
+                // With no current user nothing is subscribed and UpdateSecurity is not called, so
+                // rights keep their previous computed values.
+                if (user == null)
+                    return;
+
+                user.PropertyChanged += UserOnPropertyChanged;
+                user.Deny.Camera.PropertyChanged += DenyCameraOnPropertyChanged;
+                user.Deny.Sound.PropertyChanged += DenySoundOnPropertyChanged;
+                user.Deny.Misc.PropertyChanged += DenyMiscOnPropertyChanged;
+
+                // The token holds the user it was built for, so the unsubscribe runs against that
+                // same object even if the current user changes later.
+                _userSubscription = new DisposableToken<TelreRexUser>(user, u =>
+                {
+                    u.PropertyChanged -= UserOnPropertyChanged;
+                    u.Deny.Camera.PropertyChanged -= DenyCameraOnPropertyChanged;
+                    u.Deny.Sound.PropertyChanged -= DenySoundOnPropertyChanged;
+                    u.Deny.Misc.PropertyChanged -= DenyMiscOnPropertyChanged;
+                });
+
+                var access = _server.Settings.Access;
+                access.PropertyChanged += AccessOnPropertyChanged;
+
+                _accessSubscription = new DisposableToken<TelreRexAccess>(access, a => a.PropertyChanged -= AccessOnPropertyChanged);
+
+                // Called after subscribing so rights are computed from the state present once
+                // handlers are in place.
+                _server.UpdateSecurity();
+            }
+        }
+
+        void UserOnPropertyChanged(object sender, PropertyChangedEventArgs args)
+        {
+            switch (args.PropertyName)
+            {
+                // An access level change can affect every right, so the server, every channel and
+                // every audio source are recomputed.
+                case nameof(TelreRexUser.AccessLevel):
+                    _server.UpdateSecurity();
+                    foreach (var channel in _server.Channels)
+                        channel.UpdateSecurity();
+                    foreach (var audio in _server.Audio)
+                        audio.UpdateSecurity();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Each access flag maps to exactly one server capability update; other property names are
+        /// ignored.
+        /// </summary>
+        void AccessOnPropertyChanged(object sender, PropertyChangedEventArgs args)
+        {
+            switch (args.PropertyName)
+            {
+                case nameof(TelreRexAccess.Read):
+                    _server.UpdateCanConnect();
+                    break;
+                case nameof(TelreRexAccess.Write):
+                    _server.UpdateCanSetup();
+                    break;
+                case nameof(TelreRexAccess.Play):
+                    _server.UpdateCanPlay();
+                    break;
+                case nameof(TelreRexAccess.PTZ):
+                    _server.UpdateCanControl();
+                    break;
+            }
+        }
+
+        void DenyMiscOnPropertyChanged(object sender, PropertyChangedEventArgs args)
+        {
+            // The cast assumes the Misc deny object always raises
+            // DetailedPropertyChangedEventArgs<int>; plain PropertyChangedEventArgs would throw
+            // InvalidCastException here.
+            var detailedArgs = (DetailedPropertyChangedEventArgs<int>)args;
+            // XOR leaves only the bits that flipped, for example old 0x18 and new 0x08 give 0x10,
+            // so only the record bit counts as changed.
+            var changedBits = detailedArgs.OldValue ^ detailedArgs.NewValue;
+            var changedRecordBit = (changedBits & 0x10) != 0;
+            var changedLogBit = (changedBits & 0x8) != 0;
+            // When both the 0x10 and 0x8 bits flip in one change, only the 0x10 branch runs.
+            if (changedRecordBit)
+            {
+                switch (args.PropertyName)
+                {
+                    case nameof(TelreRexUser.DenyArchiveExportAction.Read):
+                        _server.UpdateCanConnect();
+                        break;
+                    case nameof(TelreRexUser.DenyArchiveExportAction.Write):
+                        _server.UpdateCanSetup();
+                        break;
+                    case nameof(TelreRexUser.DenyArchiveExportAction.Play):
+                        _server.UpdateCanPlay();
+                        break;
+                    case nameof(TelreRexUser.DenyArchiveExportAction.PTZ):
+                        _server.UpdateCanControl();
+                        break;
+                }
+            }
+            else if(changedLogBit)
+            {
+                switch (args.PropertyName)
+                {
+                    // Read and Write both affect the single log reading capability.
+                    case nameof(TelreRexUser.DenyLogAction.Read):
+                    case nameof(TelreRexUser.DenyLogAction.Write):
+                        _server.UpdateCanReadLog();
+                        break;
+                    case nameof(TelreRexUser.DenyLogAction.Play):
+                        _server.UpdateCanPlayLog();
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Every audio source is notified because the sound deny flags, numbered or not, are not
+        /// tied to one source here.
+        /// </summary>
+        void DenySoundOnPropertyChanged(object sender, PropertyChangedEventArgs args)
+        {
+            foreach (var sound in _server.Audio)
+            {
+                switch (args.PropertyName)
+                {
+                    case nameof(TelreRexDenySoundActions.Read):
+                    case nameof(TelreRexDenySoundActions.Read0):
+                    case nameof(TelreRexDenySoundActions.Read1):
+                    case nameof(TelreRexDenySoundActions.Read2):
+                    case nameof(TelreRexDenySoundActions.Read3):
+                        sound.CurrentUserAccessReadChanged();
+                        break;
+                    case nameof(TelreRexDenySoundActions.Write):
+                    case nameof(TelreRexDenySoundActions.Write0):
+                    case nameof(TelreRexDenySoundActions.Write1):
+                    case nameof(TelreRexDenySoundActions.Write2):
+                    case nameof(TelreRexDenySoundActions.Write3):
+                        sound.CurrentUserAccessWriteChanged();
+                        break;
+                    case nameof(TelreRexDenySoundActions.PTZ0):
+                    case nameof(TelreRexDenySoundActions.PTZ1):
+                    case nameof(TelreRexDenySoundActions.PTZ2):
+                    case nameof(TelreRexDenySoundActions.PTZ3):
+                    case nameof(TelreRexDenySoundActions.PTZ):
+                        sound.CurrentUserAccessPtzChanged();
+                        break;
+                    case nameof(TelreRexDenySoundActions.Play):
+                    case nameof(TelreRexDenySoundActions.Play0):
+                    case nameof(TelreRexDenySoundActions.Play1):
+                    case nameof(TelreRexDenySoundActions.Play2):
+                    case nameof(TelreRexDenySoundActions.Play3):
+                        sound.CurrentUserAccessPlayerChanged();
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Every channel is notified for any camera deny flag; the numbered and unnumbered variants
+        /// of one action share a notification.
+        /// </summary>
+        void DenyCameraOnPropertyChanged(object sender, PropertyChangedEventArgs args)
+        {
+            foreach (var channel in _server.Channels)
+            {
+                switch (args.PropertyName)
+                {
+                    case nameof(TelreRexDenyCameraActions.Read):
+                    case nameof(TelreRexDenyCameraActions.Read0):
+                    case nameof(TelreRexDenyCameraActions.Read1):
+                    case nameof(TelreRexDenyCameraActions.Read2):
+                    case nameof(TelreRexDenyCameraActions.Read3):
+                        channel.CurrentUserAccessReadChanged();
+                        break;
+                    case nameof(TelreRexDenyCameraActions.Write):
+                    case nameof(TelreRexDenyCameraActions.Write0):
+                    case nameof(TelreRexDenyCameraActions.Write1):
+                    case nameof(TelreRexDenyCameraActions.Write2):
+                    case nameof(TelreRexDenyCameraActions.Write3):
+                        channel.CurrentUserAccessWriteChanged();
+                        break;
+                    case nameof(TelreRexDenyCameraActions.PTZ0):
+                    case nameof(TelreRexDenyCameraActions.PTZ1):
+                    case nameof(TelreRexDenyCameraActions.PTZ2):
+                    case nameof(TelreRexDenyCameraActions.PTZ3):
+                    case nameof(TelreRexDenyCameraActions.PTZ):
+                        channel.CurrentUserAccessPtzChanged();
+                        break;
+                    case nameof(TelreRexDenyCameraActions.Play):
+                    case nameof(TelreRexDenyCameraActions.Play0):
+                    case nameof(TelreRexDenyCameraActions.Play1):
+                    case nameof(TelreRexDenyCameraActions.Play2):
+                    case nameof(TelreRexDenyCameraActions.Play3):
+                        channel.CurrentUserAccessPlayerChanged();
+                        break;
+                }
+            }
+        }
+    }
+}

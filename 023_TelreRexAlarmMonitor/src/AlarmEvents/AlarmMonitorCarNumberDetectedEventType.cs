@@ -1,0 +1,13 @@
+namespace TelreRex.AlarmMonitor.AlarmEvents
+{
+    using TelreRex.Client.SDK;
+    using System.Runtime.Serialization;
+
+    /// <summary>
+    /// Rule for CarDetectedEvent. It adds no filter of its own, so the base class decides matching.
+    /// </summary>
+    [DataContract(Namespace = "")]
+    class AlarmMonitorCarNumberDetectedEventType : AlarmMonitorAnalyticsEventType<CarDetectedEvent>
+    {
+    }
+}

@@ -1,0 +1,15 @@
+namespace TelreRex.AlarmMonitor.AlarmEvents
+{
+    using TelreRex.Client.SDK;
+    using System.Runtime.Serialization;
+
+    /// <summary>
+    /// Rule for NoRespiratorDetectedEvent. It adds no filter of its own, so the base class decides
+    /// matching.
+    /// </summary>
+    [DataContract(Namespace = "")]
+    class AlarmMonitorNoRespiratorDetectedEventType : AlarmMonitorAnalyticsEventType<NoRespiratorDetectedEvent>
+    {
+
+    }
+}

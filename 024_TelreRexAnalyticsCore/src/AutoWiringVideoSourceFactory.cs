@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace TelreRex.Analytics.Core
+{
+	public class AutoWiringVideoSourceFactory : AutoWiringFactory, IVideoSourceFactory
+	{
+		public AutoWiringVideoSourceFactory(Func<Type, object> resolve) : base(resolve)
+		{
+		}
+
+		protected override IEnumerable<KeyValuePair<string, Type>> GetTypesFromAssembly(Assembly assembly)
+		{
+			// Only IVideoSource types that carry UriVideoSourceAttribute are registered, keyed by
+			// that attribute's URI scheme.
+			return assembly.GetTypes()
+				.Where(type => typeof(IVideoSource).IsAssignableFrom(type))
+				.Select(type => new { type, attribute = type.GetCustomAttribute<UriVideoSourceAttribute>() })
+				.Where(a => a.attribute != null)
+				.Select(a => new KeyValuePair<string, Type>(a.attribute.SupportedUriScheme, a.type));
+		}
+
+		public IVideoSource CreateVideoSource(Uri uri)
+		{
+			var scheme = uri.Scheme;
+			if (!TryGetType(scheme, out var type))
+				throw new Exception("Unknown URI scheme: " + scheme + "!");
+
+			// The found type needs a public constructor taking a single Uri, or Activator throws.
+			return (IVideoSource)Activator.CreateInstance(type, uri);
+		}
+	}
+}

@@ -1,0 +1,50 @@
+using System.Drawing;
+
+namespace TelreRex.Analytics.Core
+{
+    /// <summary>
+    /// Sizes and Threshold are checked against 0–1; Classifier is not.
+    /// </summary>
+    public class CodeDetectorSettings : DetectorSettings
+    {
+        private SizeF _minSize;
+        public SizeF MinSize
+        {
+            get => _minSize;
+            set => _minSize = CheckMinMaxSizeFFitting(value);
+        }
+        private SizeF _maxSize;
+        public SizeF MaxSize
+        {
+            get => _maxSize;
+            set => _maxSize = CheckMinMaxSizeFFitting(value);
+        }
+        public int Classifier { get; set; }
+        private float _threshold;
+        public float Threshold
+        {
+            get => _threshold;
+            set => _threshold = CheckMinMaxFloatFitting(value);
+        }
+
+        public CodeDetectorSettings()
+        {
+            MinSize = new SizeF(0.05f, 0.05f);
+            MaxSize = new SizeF(0.1f, 0.1f);
+            Classifier = 0;
+            // This is set through the setter, so the 0.5 default is validated too.
+            Threshold = 0.5f;
+        }
+    }
+
+    /// <summary>
+    /// Adds nothing and inherits all code-detector defaults. The explicit base() is what C# would
+    /// call anyway.
+    /// </summary>
+    public class QRDetectorSettings : CodeDetectorSettings
+    {
+        public QRDetectorSettings() : base()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TelreRex.Analytics.Core
+{
+    /// <summary>
+    /// Fires on every counter-in event, whatever the counter.
+    /// </summary>
+    public class CounterInTrigger : AnalyticsEventTrigger<CounterInEvent>
+    {
+}
+}

@@ -1,0 +1,19 @@
+namespace TelreRex.Analytics.Core
+{
+    public class GeneralSettings
+    {
+        public byte[,] ProcessMask
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// A null mask is the default.
+        /// </summary>
+        public GeneralSettings()
+        {
+            ProcessMask = null;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+using JetBrains.Annotations;
+
+namespace TelreRex.Analytics.Core
+{
+	/// <summary>
+	/// Fetches QR alarms by id; WithImages says whether images are loaded too.
+	/// </summary>
+	public class GetQrVerificationAlarmEventsRequest : AuthorizedRequest
+	{
+		public IReadOnlyList<Guid> Events { get; }
+	    public bool WithImages { get; }
+
+        public GetQrVerificationAlarmEventsRequest([NotNull] AuthorizedUser user, IReadOnlyList<Guid> events, bool withImages)
+            : base(user)
+        {
+            // A null id list is stored as an empty array.
+            Events = events ?? Array.Empty<Guid>();
+	        WithImages = withImages;
+        }
+	}
+}

@@ -1,0 +1,11 @@
+using TelreRex.Analytics.Core.Configuration;
+
+namespace TelreRex.Analytics.Core.Helpers;
+
+public static class ChannelExtension
+{
+    public static bool IsExternalSourceChannel(this Channel channel)
+    {
+        return channel.ExternalSourceSettings != null && channel.ExternalSourceSettings.SourceType != VideoSourceType.NotExternal;
+    }
+}

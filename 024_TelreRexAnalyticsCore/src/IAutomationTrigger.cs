@@ -1,0 +1,7 @@
+namespace TelreRex.Analytics.Core
+{
+    public interface IAutomationTrigger
+    {
+        bool Matches(FrameResult result);
+    }
+}

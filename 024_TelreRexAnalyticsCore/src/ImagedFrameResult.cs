@@ -1,0 +1,29 @@
+using JetBrains.Annotations;
+
+namespace TelreRex.Analytics.Core;
+
+public class ImagedFrameResult : FrameResult
+{
+    [NotNull]
+    private VideoFrame VideoFrame { get; }
+
+    public FrameImageCollection Images { get; } = new FrameImageCollection();
+
+    public ImagedFrameResult(VideoFrame frame,
+        bool wasProcessed,
+        [NotNull] [ItemNotNull] IReadOnlyList<AnalyticsObject> objects,
+        [NotNull] [ItemNotNull] IReadOnlyList<AnalyticsEvent> events) : base(wasProcessed, objects, events,
+        frame.VideoFrameInfo)
+    {
+        VideoFrame = frame ?? throw new ArgumentNullException(nameof(frame));
+    }
+
+    /// <summary>
+    /// Frees the frame and its images; ImagedBusMessage calls this when its use count reaches zero.
+    /// </summary>
+    public override void Dispose()
+    {
+        VideoFrame.Dispose();
+        Images.Dispose();
+    }
+}

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+
+namespace TelreRex.Analytics.Core
+{
+    /// <summary>
+    /// Fires when something enters the area with this AreaID.
+    /// </summary>
+    public class IntrusionEnteredTrigger : AnalyticsEventTrigger<IntrusionEnteredEvent>
+    {
+        public int AreaID { get; set; }
+
+        /// <summary>
+        /// AreaID has no wildcard; zero matches only events whose area is zero.
+        /// </summary>
+        protected override bool Matches(IntrusionEnteredEvent ev, IReadOnlyList<AnalyticsObject> objects)
+        {
+            return AreaID == ev.AreaID;
+        }
+    }
+}

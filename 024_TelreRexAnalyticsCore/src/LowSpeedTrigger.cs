@@ -1,0 +1,9 @@
+namespace TelreRex.Analytics.Core
+{
+    /// <summary>
+    /// Fires on every low-speed event, with no threshold here.
+    /// </summary>
+    public class LowSpeedTrigger : AnalyticsEventTrigger<LowSpeedEvent>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TelreRex.Analytics.Core.Protection;
+
+public sealed class LicenseWatcherOptions
+{
+    public string? LicenseFilePath { get; set; }
+}

@@ -1,0 +1,71 @@
+using System.Drawing;
+using TelreRex.Enterprise.Analytics.Domain;
+
+namespace TelreRex.Analytics.Core;
+
+public class RcIntrusionDetectorSettings : DetectorSettings, IRockChipDetectorSettings
+{
+  #region Fields
+
+  private SizeF _minSize;
+
+  private SizeF _maxSize;
+  
+  #endregion
+
+  #region Properties
+
+  /// <summary>
+  /// Init-only, and defaults to an empty array, not null.
+  /// </summary>
+  public IReadOnlyList<Polygon> Areas { get; init; }
+
+  public CrossType Cross { get; init; }
+
+  public TrespassType Trespass { get; init; }
+
+  public TimeSpan StayTime { get; init; }
+
+  public ObjectClassType Classes { get; init; }
+  
+  public ProcessMask Roi { get; set; }
+  
+  /// <summary>
+  /// Every assignment, including the constructor's, goes through CheckMinMaxSizeFFitting with
+  /// bounds 0 and 1.
+  /// </summary>
+  public SizeF MinSize
+  {
+    get => _minSize;
+    set => _minSize = CheckMinMaxSizeFFitting(value, 0f, 1f);
+  }
+
+  /// <summary>
+  /// Checked on its own. Nothing here makes MinSize smaller than MaxSize.
+  /// </summary>
+  public SizeF MaxSize
+  {
+    get => _maxSize;
+    set => _maxSize = CheckMinMaxSizeFFitting(value, 0f, 1f);
+  }
+  
+  #endregion
+  
+  #region Lifecycle
+
+  public RcIntrusionDetectorSettings()
+  {
+    // Init-only values set here can still be replaced by an object initializer, which runs after
+    // the constructor.
+    Areas = Array.Empty<Polygon>();
+    MinSize = new SizeF(0.05f, 0.05f);
+    MaxSize = new SizeF(0.5f, 0.5f);
+    Cross = CrossType.Default;
+    Trespass = TrespassType.Default;
+    StayTime = TimeSpan.Zero;
+    // Roi gets no value here and keeps its type's default.
+    Classes = ObjectClassType.Unclassified;
+  }
+
+  #endregion
+}

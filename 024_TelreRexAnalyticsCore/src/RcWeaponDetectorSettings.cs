@@ -1,0 +1,53 @@
+using System.Drawing;
+
+namespace TelreRex.Analytics.Core;
+
+/// <summary>
+/// IRepeatedSettings is met by IsEventRepeat and EventRepeatSec.
+/// </summary>
+public class RcWeaponDetectorSettings : DetectorSettings, IRepeatedSettings, IRockChipDetectorSettings
+{
+  #region Fields
+
+  private SizeF _minSize;
+
+  private SizeF _maxSize;
+
+  #endregion
+
+  #region Properties
+
+  public bool IsEventRepeat { get; set; }
+  
+  public int EventRepeatSec { get; set; }
+  
+  public ProcessMask Roi { get; set; }
+  
+  /// <summary>
+  /// Each assignment passes through CheckMinMaxSizeFFitting with bounds 0 and 1.
+  /// </summary>
+  public SizeF MinSize
+  {
+    get => _minSize;
+    set => _minSize = CheckMinMaxSizeFFitting(value, 0f, 1f);
+  }
+
+  public SizeF MaxSize
+  {
+    get => _maxSize;
+    set => _maxSize = CheckMinMaxSizeFFitting(value, 0f, 1f);
+  }
+  
+  #endregion
+
+  #region Lifecycle
+
+  public RcWeaponDetectorSettings()
+  {
+    // IsEventRepeat stays false. Defaults match the fire and smoke settings.
+    EventRepeatSec = 1;
+    MinSize = new SizeF(0.05f, 0.05f);
+    MaxSize = new SizeF(0.15f, 0.15f);
+  }
+  #endregion
+}

@@ -1,0 +1,5 @@
+namespace TelreRex.Analytics.Core;
+
+public abstract class ReportOptionSettings;
+
+public class UniqueReportOption : ReportOptionSettings;

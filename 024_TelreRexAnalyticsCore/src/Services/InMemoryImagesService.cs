@@ -1,0 +1,101 @@
+using Microsoft.Extensions.Caching.Memory;
+
+namespace TelreRex.Analytics.Core.Services;
+
+/// <summary>
+/// Keeps images in process memory for an hour, keyed by image ID, and releases them when the cache
+/// drops them.
+/// </summary>
+public class InMemoryImagesService : IImagesService
+{
+    private readonly MemoryCache _globalCache = new(new MemoryCacheOptions());
+    /// <summary>
+    /// Never updated by this class.
+    /// </summary>
+    public int CountOfRemovedFromCache { get; set; }
+
+    public int CountInGlobalCache => _globalCache.Count;
+
+    public Task<ImageData> GetImageAsync(string id, CancellationToken cancellationToken)
+    {
+        // Guid.Parse throws on an ID that is not a GUID.
+        return GetImageAsync(Guid.Parse(id), cancellationToken);
+    }
+
+    public Task<IReadOnlyDictionary<Guid, ImageData>> GetImagesAsync(IReadOnlyList<Guid> imageIds,
+        CancellationToken cancellationToken)
+    {
+        Dictionary<Guid, ImageData> temp = new();
+        
+        foreach (var id in imageIds)
+        {
+            // Missing IDs are left out of the result, so it can hold fewer entries than were
+            // requested.
+            if (!_globalCache.TryGetValue(id, out AnalyticsImageData analyticsImageData) || analyticsImageData == null)
+            {
+                continue;
+            }
+            
+            var data = analyticsImageData.Image.Image.Value.GetJpeg();
+            // The JPEG is encoded again on every read.
+            temp[id] = new ImageData(data , 1, DateTime.Now);
+        }
+        
+        IReadOnlyDictionary<Guid, ImageData> imagesData = temp;
+        return Task.FromResult(imagesData);
+    }
+
+    public Task<ImageData> GetImageAsync(Guid id, CancellationToken cancellationToken)
+    {
+        if (_globalCache.TryGetValue(id, out AnalyticsImageData analyticsImageData) && analyticsImageData != null)
+        {
+            var data = analyticsImageData.Image.Image.Value.GetJpeg();
+            ImageData imageData = new(data, 1, DateTime.Now);
+            return Task.FromResult(imageData);
+        }
+
+        // Returns null for a missing ID.
+        return Task.FromResult<ImageData>(null);
+    }
+
+    public void SaveImage(AnalyticsImageData imageData)
+    {
+        MemoryCacheEntryOptions options = new()
+            { AbsoluteExpirationRelativeToNow = TimeSpan.FromMinutes(60) };
+        options.RegisterPostEvictionCallback(Callback);
+        // Saving an existing ID replaces the entry; the replaced image is not released by the
+        // callback.
+        _globalCache.Set(imageData.Image.Id, imageData, options);
+    }
+
+    private static void ReleaseImageData(AnalyticsImageData imageData)
+    {
+        imageData.ReleaseAction.Invoke();
+    }
+
+    private void Callback(object key, object value, EvictionReason reason, object state)
+    {
+        switch (reason)
+        {
+            // Only expiry and capacity evictions release the image; explicit removal and
+            // replacement leave release to the caller.
+            case EvictionReason.Expired:
+            case EvictionReason.TokenExpired:
+            case EvictionReason.Capacity:
+                {
+                    if (key is Guid guid && value is AnalyticsImageData analyticsImageData)
+                    {
+                        ReleaseImageData(analyticsImageData);
+                    }
+                    break;
+                }
+            
+            case EvictionReason.Removed:
+            case EvictionReason.Replaced:
+                break;
+            
+            case EvictionReason.None:
+                break;
+        }
+    }
+}

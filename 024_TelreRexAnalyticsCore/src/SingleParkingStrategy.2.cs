@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace TelreRex.Analytics.Core
+{
+    /// <summary>
+    /// Shared state for one add or remove pass. Every dependency is required except the
+    /// cancellation token, which is passed to every database call.
+    /// </summary>
+    public abstract class SingleParkingStrategy : IParkingEditStrategy
+    {
+        protected CarTraceModification Modification { get; }
+        protected IParkingDatabase Database { get; }
+        protected AuthorizedUser User { get; }
+        protected IReadOnlyDictionary<int, ParkingSettings> Channels { get; }
+        protected IChannelMarkerService MarkerService { get; }
+        protected CancellationToken CancellationToken { get; }
+
+        protected SingleParkingStrategy(CarTraceModification modification, IParkingDatabase database,
+            AuthorizedUser user,
+            IReadOnlyDictionary<int, ParkingSettings> channels,
+            IChannelMarkerService markerService,
+            CancellationToken cancellationToken)
+        {
+            Modification = modification ?? throw new ArgumentNullException(nameof(modification));
+            Database = database ?? throw new ArgumentNullException(nameof(database));
+
+            User = user ?? throw new ArgumentNullException(nameof(user));
+            Channels = channels ?? throw new ArgumentNullException(nameof(channels));
+            MarkerService = markerService ?? throw new ArgumentNullException(nameof(markerService));
+            CancellationToken = cancellationToken;
+        }
+
+        public abstract Task<IReadOnlyList<ParkingEvent>> ExecuteAsync();
+    }
+}

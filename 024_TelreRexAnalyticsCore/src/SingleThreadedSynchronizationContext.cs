@@ -1,0 +1,75 @@
+using System.Threading.Channels;
+
+namespace TelreRex.Analytics.Core;
+
+/// <summary>
+/// Обеспечивает работу всех вызовов в одном потоке
+/// </summary>
+public sealed class SingleThreadedSynchronizationContext : IDisposable {
+    private readonly CancellationTokenSource _lifetime = new();
+    private readonly Channel<Action> _queue = Channel.CreateBounded<Action>(4);
+    private readonly Task _task;
+    private readonly ManualResetEventSlim _newActionEvent = new();
+
+    public SingleThreadedSynchronizationContext() =>
+        _task = Task.Factory.StartNew(RunContext, TaskCreationOptions.LongRunning);
+
+    public void Dispose() {
+        _queue.Writer.TryComplete();
+        _lifetime.Cancel();
+        _task.Wait();
+        _lifetime.Dispose();
+        _newActionEvent.Dispose();
+    }
+
+    public TResult? Invoke<TResult, TArg>(Func<TArg, TResult> func, TArg arg = default) {
+        var tcs = new TaskCompletionSource<TResult?>();
+        var value = _queue.Writer.WriteAsync(() => {
+            try {
+                var res = func.Invoke(arg);
+                tcs.TrySetResult(res);
+            }
+            catch (Exception ex) {
+                tcs.TrySetException(ex);
+            }
+        }, _lifetime.Token);
+        _newActionEvent.Set();
+        value.AsTask().Wait(_lifetime.Token);
+        tcs.Task.Wait(_lifetime.Token);
+        return tcs.Task.Result;
+    }
+
+    public TResult? InvokeAsync<TResult, TArg>(Func<TArg, Task<TResult?>> func, TArg arg = default) {
+        var tcs = new TaskCompletionSource<TResult?>();
+        var value = _queue.Writer.WriteAsync(async () => {
+            try {
+                var result = await func(arg);
+                tcs.TrySetResult(result);
+            }
+            catch (Exception ex) {
+                tcs.TrySetException(ex);
+            }
+        }, _lifetime.Token);
+        _newActionEvent.Set();
+        value.AsTask().Wait(_lifetime.Token);
+        tcs.Task.Wait(_lifetime.Token);
+        return tcs.Task.Result;
+    }
+
+    private void RunContext() {
+        Action? action;
+        while (!_lifetime.IsCancellationRequested) {
+            try {
+                _newActionEvent.Wait(1000, _lifetime.Token);
+            }
+            catch (OperationCanceledException) {
+                return;
+            }
+
+            _newActionEvent.Reset();
+            while (!_lifetime.IsCancellationRequested && _queue.Reader.TryRead(out action)) {
+                action();
+            }
+        }
+    }
+}

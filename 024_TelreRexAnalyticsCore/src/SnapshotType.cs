@@ -1,0 +1,33 @@
+using System;
+
+namespace TelreRex.Analytics.Core;
+
+/// <summary>
+/// Underwater is set to 4, skipping 3 after Water.
+/// </summary>
+public enum SceneType : int
+{
+    Indoor,
+    Outdoor,
+    Water,
+    Underwater = 4
+}
+
+/// <summary>
+/// Bit 0 is unused: Human starts at 2, and Unclassified (0) carries no bits at all.
+/// </summary>
+[Flags]
+public enum ObjectClassType
+{
+    Unclassified = 0,
+    Human        = 0b0000_0010,
+    Vehicle      = 0b0000_0100,
+    Motobike     = 0b0000_1000,
+    Bicycle      = 0b0001_0000,
+    Bus          = 0b0010_0000,
+    Train        = 0b0100_0000,
+    Pet          = 0b1000_0000,
+    Bird      = 0b0001_0000_0000,
+    Stock     = 0b0010_0000_0000,
+    Airplane  = 0b0100_0000_0000,
+}

@@ -1,0 +1,37 @@
+namespace TelreRex.Analytics.Core
+{
+    using System;
+
+    public static class UriExtensions
+    {
+        public static string GetUsername(this Uri uri)
+        {
+            var (login, _) = uri.GetUsernamePassword();
+            return login;
+        }
+
+        public static string GetPassword(this Uri uri)
+        {
+            var (_, password) = uri.GetUsernamePassword();
+            return password;
+        }
+
+        /// <summary>
+        /// Never returns null: a null URI or empty user info gives two empty strings.
+        /// </summary>
+        public static (string, string) GetUsernamePassword(this Uri uri)
+        {
+            if (uri == null || string.IsNullOrWhiteSpace(uri.UserInfo))
+            {
+                return (string.Empty, string.Empty);
+            }
+
+            // Only the first two colon-separated parts are read. A login without a colon gives an
+            // empty password.
+            var parts = uri.GetComponents(UriComponents.UserInfo, UriFormat.SafeUnescaped).Split(':');
+            var login = parts.Length > 0 ? Uri.UnescapeDataString(parts[0]) : string.Empty;
+            var password = parts.Length > 1 ? Uri.UnescapeDataString(parts[1]) : string.Empty;
+            return (login, password);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace TelreRex.Analytics.Core
+{
+    /// <summary>
+    /// Settings for reading wagon numbers; adds nothing to the base number recognition settings.
+    /// </summary>
+    public class WagonRecognitionDetectorSettings : NumberRecognitionDetectorSettings
+    {
+        public WagonRecognitionDetectorSettings()
+        {
+        }
+    }
+}

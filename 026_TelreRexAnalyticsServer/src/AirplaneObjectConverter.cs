@@ -1,0 +1,14 @@
+using System;
+using TelreRex.Analytics.SDK;
+using TelreRex.Client.SDK.Events;
+
+namespace TelreRex.AnalyticsServer;
+internal class AirplaneObjectConverter : ObjectConverter<AirplaneObjectType>
+{
+    public override ObjectClassType ObjectType { get; } = ObjectClassType.Airplane;
+
+    public override AirplaneObjectType Convert(ObjectClassType source, AirplaneObjectType ev)
+    {
+        return new AirplaneObjectType();
+    }
+}

@@ -1,0 +1,28 @@
+using CommonAnalyticsEvent = TelreRex.Analytics.SDK.ArmUnsafeEvent;
+using ClientAnalyticsEvent = TelreRex.Client.SDK.ArmUnsafeEvent;
+
+
+namespace TelreRex.AnalyticsServer;
+
+
+/// <summary>
+/// Protective-gear events carry a class confidence rather than an item confidence, so keep the two
+/// field names apart when adding gear types.
+/// </summary>
+internal class ArmUnsafeEventConverter
+    : EventConverter<CommonAnalyticsEvent, ClientAnalyticsEvent>
+{
+    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.ArmUnsafe;
+    public override EventFilterType FilterType { get; } = EventFilterType.Both;
+
+
+    public override ClientAnalyticsEvent Convert(Marker source, Marker originalSource,
+        CommonAnalyticsEvent ev)
+    {
+        ClientAnalyticsEvent clientEvent = new(source, originalSource)
+        {
+            ClassConfidence = (int)ev.ClassConfidence.GetValueOrDefault(),
+        };
+        return clientEvent;
+    }
+}

@@ -1,0 +1,23 @@
+using CommonAnalyticsEvent = TelreRex.Analytics.SDK.BusAppearedEvent;
+using ClientAnalyticsEvent = TelreRex.Client.SDK.BusAppearedEvent;
+
+namespace TelreRex.AnalyticsServer;
+
+
+/// <summary>
+/// File and class say Detected while the event types say BusAppeared; only the markers are passed
+/// on, event fields are ignored.
+/// </summary>
+internal class BusDetectedEventConverter
+    : EventConverter<CommonAnalyticsEvent, ClientAnalyticsEvent>
+{
+    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.BusAppeared;
+    public override EventFilterType FilterType { get; } = EventFilterType.Both;
+
+
+    public override ClientAnalyticsEvent Convert(Marker source, Marker originalSource,
+        CommonAnalyticsEvent ev)
+    {
+        return new ClientAnalyticsEvent(source, originalSource);
+    }
+}

@@ -1,0 +1,28 @@
+using CommonAnalyticsEvent = TelreRex.Analytics.SDK.LegUnsafeEvent;
+using ClientAnalyticsEvent = TelreRex.Client.SDK.LegUnsafeEvent;
+
+
+namespace TelreRex.AnalyticsServer;
+
+
+/// <summary>
+/// Protective-gear event for legs; it copies the class confidence, not an item confidence, besides
+/// the marker pair.
+/// </summary>
+internal class LegUnsafeEventConverter
+    : EventConverter<CommonAnalyticsEvent, ClientAnalyticsEvent>
+{
+    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.LegUnsafe;
+    public override EventFilterType FilterType { get; } = EventFilterType.Both;
+
+
+    public override ClientAnalyticsEvent Convert(Marker source, Marker originalSource,
+        CommonAnalyticsEvent ev)
+    {
+        ClientAnalyticsEvent clientEvent = new(source, originalSource)
+        {
+            ClassConfidence = (int)ev.ClassConfidence.GetValueOrDefault(),
+        };
+        return clientEvent;
+    }
+}

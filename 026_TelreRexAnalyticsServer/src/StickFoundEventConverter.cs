@@ -1,0 +1,27 @@
+using CommonAnalyticsEvent = TelreRex.Analytics.SDK.StickFoundEvent;
+using ClientAnalyticsEvent = TelreRex.Client.SDK.StickFoundEvent;
+
+
+namespace TelreRex.AnalyticsServer;
+
+
+/// <summary>
+/// Converts a found-stick detection into the client event and keeps only the item confidence
+/// besides the marker pair.
+/// </summary>
+internal class StickFoundEventConverter
+    : EventConverter<CommonAnalyticsEvent, ClientAnalyticsEvent>
+{
+    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.StickFound;
+    public override EventFilterType FilterType { get; } = EventFilterType.Both;
+
+    public override ClientAnalyticsEvent Convert(Marker source, Marker originalSource,
+        CommonAnalyticsEvent ev)
+    {
+        ClientAnalyticsEvent clientEvent = new(source, originalSource)
+        {
+            ItemConfidence = (int)ev.ItemConfidence.GetValueOrDefault()
+        };
+        return clientEvent;
+    }
+}

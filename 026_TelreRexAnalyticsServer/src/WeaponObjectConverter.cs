@@ -1,0 +1,16 @@
+using System;
+using TelreRex.Analytics.SDK;
+using TelreRex.Client.SDK.Events;
+
+namespace TelreRex.AnalyticsServer;
+internal class WeaponObjectConverter : ObjectConverter<WeaponObjectType>
+{
+    public override ObjectClassType ObjectType { get; } = ObjectClassType.Weapon;
+    /// <summary>
+    /// Ignores both arguments and always returns a fresh instance with default values.
+    /// </summary>
+    public override WeaponObjectType Convert(ObjectClassType source, WeaponObjectType ev)
+    {
+        return new WeaponObjectType();
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+
+namespace TelreRex.Client.Commands;
+
+/// <summary>
+/// Splits a command line on double quotes: even-indexed pieces are split on spaces, odd ones are
+/// kept whole. For example, a "b c" d gives a, b c, d.
+/// </summary>
+internal static class CommandLineParser
+{
+	private const char CommaSeparator = '"';
+	public static IReadOnlyList<string> ParseArguments(string commandLine)
+	{
+		string[] strArrays = commandLine.Split(CommaSeparator);
+		List<string> nums = new();
+		for (int i = 0; i < strArrays.Length; i++)
+		{
+			string str = strArrays[i];
+			if (i % 2 == 0)
+			{
+				var simpleString = str.Trim();
+				if (!string.IsNullOrWhiteSpace(simpleString))
+				{
+					var split = simpleString.Split(' ');
+					foreach (var s in split)
+					{
+						var trim = s.Trim();
+						if (!string.IsNullOrWhiteSpace(trim))
+							nums.Add(trim);
+					}
+				}
+			}
+			else
+			{
+				// A quoted piece is kept exactly, including an empty "" and any surrounding
+				// spaces.
+				nums.Add(str);
+			}
+		}
+		return nums;
+	}
+}

@@ -1,0 +1,14 @@
+using Catel.Windows.Controls;
+
+namespace TelreRex.Client.Views;
+
+public partial class AppEventsSetupView : UserControl
+{
+    /// <summary>
+    /// Loads the markup layout; the named controls it declares are null until this runs.
+    /// </summary>
+    public AppEventsSetupView()
+    {
+        InitializeComponent();
+    }
+}

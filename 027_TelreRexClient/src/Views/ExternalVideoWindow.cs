@@ -1,0 +1,14 @@
+using TelreRex.UICommon;
+
+namespace TelreRex.Client.Views;
+
+public partial class ExternalVideoWindow : MahAppsWindow
+{
+    /// <summary>
+    /// Loads the window markup before any of its content is accessed or shown.
+    /// </summary>
+    public ExternalVideoWindow()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Client.SDK;
+
+/// <summary>
+/// Marker type for condition managers on a server.
+/// </summary>
+public interface IServerConditions
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Client.SDK;
+
+/// <summary>
+/// Adds a marker that is unique, beside the possibly shared one from IMarked.
+/// </summary>
+public interface IUniqueMarked : IMarked {
+    Marker UniqueMarker { get; }
+}

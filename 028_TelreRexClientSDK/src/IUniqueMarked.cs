@@ -1,0 +1,8 @@
+namespace TelreRex.Client.SDK;
+
+/// <summary>
+/// Marker interface for objects whose Marker is unique among their kind.
+/// </summary>
+public interface IUniqueMarked : IMarked
+{
+}

@@ -1,0 +1,16 @@
+using System.ComponentModel;
+
+namespace TelreRex.Client.SDK;
+
+/// <summary>
+/// Descriptions hold the display text; new values go at the end so stored numbers keep their
+/// meaning.
+/// </summary>
+public enum ReasonsAbsence : int {
+    [Description("Нет")]
+    None,
+    [Description("Уважительная")]
+    Respectful,
+    [Description("Неуважительная")]
+    Disrespectful,
+}

@@ -1,0 +1,6 @@
+namespace TelreRex.Client.SDK;
+
+[Flags]
+public enum SystemEventsFlags {
+    SystemEvents = 1
+}

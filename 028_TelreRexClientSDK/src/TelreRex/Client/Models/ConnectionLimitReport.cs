@@ -1,0 +1,11 @@
+using TelreRex.Client.SDK;
+
+namespace TelreRex.Client.Models
+{
+    /// <summary>
+    /// Failure when the connection limit is reached; inherits IsErrorPermanent false.
+    /// </summary>
+    internal class ConnectionLimitReport : FailureReport
+    {
+    }
+}

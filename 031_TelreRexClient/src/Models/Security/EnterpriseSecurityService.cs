@@ -1,0 +1,36 @@
+using System.ComponentModel;
+using TelreRex.Client.SDK;
+
+namespace TelreRex.Client.Models.Security;
+
+/// <summary>
+/// Takes its security settings from the enterprise client and re-evaluates rights on any change.
+/// </summary>
+public class EnterpriseSecurityService : SecurityService
+{
+    public EnterpriseSecurityService(IAuthenticationService authenticationService,
+        IEnterpriseClientService enterpriseClientService) : base(authenticationService)
+    {
+        SecurityModel = enterpriseClientService.SecurityModel;
+        // Three sources are watched; Dispose must unsubscribe from the same three to release this
+        // service.
+        SecurityModel.PropertyChanged += PropertyChanged;
+        CurrentUser.PropertyChanged += PropertyChanged;
+        SecurityModel.CommonSecuritySettings.PropertyChanged += PropertyChanged;
+    }
+
+    private void PropertyChanged(object? sender, PropertyChangedEventArgs e)
+    {
+        ActualizeSettings();
+    }
+
+    protected override Task<SecurityModel> GetSettingsAsync() => Task.FromResult(SecurityModel);
+
+    public override void Dispose()
+    {
+        CurrentUser.PropertyChanged -= PropertyChanged;
+        SecurityModel.CommonSecuritySettings.PropertyChanged -= PropertyChanged;
+        SecurityModel.PropertyChanged -= PropertyChanged;
+        base.Dispose();
+    }
+}

@@ -1,0 +1,24 @@
+namespace TelreRex.Codec.Interop;
+
+/// <summary>
+/// Cast to int as the CodecException code; 0 means success.
+/// </summary>
+public enum ExportError
+{
+    Success = 0,
+
+    ExportTypeNotSet = 1,
+    ExportOpenError = 2,
+
+    MustOpenBeforeError = 3,
+
+    WriteHeadersError = 4,
+    WriteDataError = 5,
+
+    NoSpaceLeftError = 6,
+
+    PermissionDeniedError = 7,
+    FinalizeError = 8,
+    BadFileNameError = 9,
+    Unknown = 10
+}

@@ -1,0 +1,21 @@
+using System;
+
+using TelreRex.Codec.Interop;
+
+namespace TelreRex.Codec.Muxing
+{
+    /// <summary>
+    /// Carries the numeric MuxerError value as the CodecException code.
+    /// </summary>
+    public class MuxingException : CodecException
+    {
+        public MuxingException(MuxerError muxerError)
+            : base((int)muxerError) { }
+
+        public MuxingException(MuxerError muxerError, string message)
+            : base((int)muxerError, message) { }
+
+        public MuxingException(MuxerError muxerError, string message, Exception inner)
+            : base((int)muxerError, message, inner) { }
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Runtime.InteropServices;
+using TelreRex.Codec.LibYuvSharp;
+
+namespace TelreRex.Codec
+{
+	/// <summary>
+	/// Scales the source with the 4:4:4 scaler into three full-size planes, then converts them with
+	/// the 4:2:2 full-range routine.
+	/// </summary>
+	internal class Yuvj422Conversion : YuvConversion
+	{
+		public override bool ConvertToBgra(NativeMethods.AVFrame currentFrame, DecodedFrame frame, GrabOptions options)
+		{
+			var width = frame.Width;
+			var height = frame.Height;
+			var i420UTempWidth = RoundUp(width, 16);
+
+			// All three planes are full width and height at a 16-aligned pitch, so the block size
+			// is pitch times height times 3.
+			var i420Temp = Marshal.AllocHGlobal(i420UTempWidth * height * 3);
+			var i420YTemp = i420Temp;
+			var i420VTemp = i420YTemp + i420UTempWidth * height;
+			var i420UTemp = i420VTemp + i420UTempWidth * height;
+
+			var filterMode = (options & GrabOptions.PerformanceHint) != 0 
+				? FilterMode.None : FilterMode.Bilinear;
+
+			unsafe
+			{
+				var retValue = LibYuv.I444Scale(
+					(nint) currentFrame.data[0], currentFrame.linesize[0],
+					(nint) currentFrame.data[1], currentFrame.linesize[1],
+					(nint) currentFrame.data[2], currentFrame.linesize[2],
+					currentFrame.width, currentFrame.height,
+					i420YTemp, i420UTempWidth,
+					i420VTemp, i420UTempWidth,
+					i420UTemp, i420UTempWidth,
+					width, height,
+					filterMode);
+
+				// A failed scale returns false before any pixel is written to the destination.
+				if (retValue != 0)
+				{
+					Marshal.FreeHGlobal(i420Temp);
+					return false;
+				}
+
+				retValue = LibYuv.J422ToARGB(
+					i420YTemp, i420UTempWidth,
+					i420VTemp, i420UTempWidth,
+					i420UTemp, i420UTempWidth,
+					frame.Data0, frame.Stride0,
+					frame.Width, frame.Height);
+
+				Marshal.FreeHGlobal(i420Temp);
+			}
+
+			return retValue == 0;
+		}
+	}
+}

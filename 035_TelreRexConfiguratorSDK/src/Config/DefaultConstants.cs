@@ -1,0 +1,6 @@
+namespace TelreRex.Configurator.SDK.Config;
+
+public static class DefaultConstants
+{
+    public const string DefaultPassword = "";
+}

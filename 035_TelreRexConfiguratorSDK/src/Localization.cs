@@ -1,0 +1,483 @@
+using System;
+using System.Runtime.CompilerServices;
+using Catel.Services;
+
+namespace TelreRex.Configurator.SDK
+{
+    /// <summary>
+    /// Shared, static access to user-interface texts. Each property is a key into the language
+    /// service, and only MainWindowTitle is built from other texts.
+    /// </summary>
+    public static class Localization
+    {
+        /// <summary>
+        /// Null until Initialize is called. Nothing is cached, so every property asks the service
+        /// on each read and reflects the service set at that moment.
+        /// </summary>
+        static ILanguageService _languageService;
+
+        public static string BrandName => GetString();
+        /// <summary>
+        /// This has no key of its own. It joins two looked-up texts with a space, so it follows
+        /// whatever those two return. Before Initialize it reads "#BrandName# #ConfiguratorName#".
+        /// </summary>
+        public static string MainWindowTitle => BrandName + " " + ConfiguratorName;
+        public static string ConfiguratorName => GetString();
+        public static string VideoServersName => GetString();
+        public static string AnalyseServersName => GetString();
+        public static string LoginToSessionTitle => GetString();
+        public static string EnteringToSessionHeader => GetString();
+        public static string EnteringToSession => GetString();
+        public static string SelectElementForEditing => GetString();
+        public static string Password => GetString();
+        public static string PasswordForConnection => GetString();
+        public static string ByDefault => GetString();
+        public static string Host => GetString();
+        public static string Port => GetString();
+        public static string HostNotSpecified => GetString();
+        public static string WrongHostText => GetString();
+        public static string AddressNotSpecified => GetString();
+        public static string PortNotSpecified => GetString();
+        public static string WrongPortText => GetString();
+        public static string AddText => GetString();
+        public static string CancelText => GetString();
+        public static string AddServer => GetString();
+        public static string VideoServer => GetString();
+        public static string AnalyseServer => GetString();
+        public static string RemoveServer => GetString();
+        public static string DiscoverServers => GetString();
+        public static string DiscoveredServers => GetString();
+        public static string AddSelected => GetString();
+        public static string ConfigureViaUDPTitle => GetString();
+        public static string InvalidUri => GetString();
+        public static string ValueIsNotString => GetString();
+        public static string SymbolIsNotSupported => GetString();
+        public static string NetworkAdapter => GetString();
+        public static string NetworkAdapter2_Cams => GetString();
+        public static string NetworkAdapter3_Cams => GetString();
+        public static string Cameras => GetString();
+        public static string Clients => GetString();
+        public static string EthernetAdapterLowSpeedMessageTemplate => GetString();
+        public static string EthernetAdapterNotConnectedMessageTemplate => GetString();
+        public static string CameraDefaultName => GetString();
+        public static string ChannelDefaultName => GetString();
+        public static string CameraInPinDefaultName => GetString();
+        public static string CameraOutPinDefaultName => GetString();
+        public static string DefaultMessageOn => GetString();
+        public static string DefaultMessageOff => GetString();
+        public static string ServerDefaultName => GetString();
+        public static string Title => GetString();
+        public static string Login => GetString();
+        public static string ConfirmPassword => GetString();
+        public static string LoginNotSpecified => GetString();
+        public static string PasswordNotSpecified => GetString();
+        public static string PasswordConfirmationWrong => GetString();
+        public static string PasswordContainsQuotesError => GetString();
+        public static string NameContainsQuotesError => GetString();
+        public static string NameContainsNumeroSignError => GetString();
+        public static string PasswordContainsNumeroSignError => GetString();
+        public static string StringContainsQuotesError => GetString();
+        public static string UseNetworkAdapter2 => GetString();
+        public static string UseNetworkAdapter3 => GetString();
+        public static string UseNetworkAdapter4 => GetString();
+        public static string AddServerDialogTitle => GetString();
+        public static string SetCredentialsDialogTitle => GetString();
+        public static string Ok => GetString();
+        public static string Clear => GetString();
+        public static string ClearEvents => GetString();
+        public static string SetPasswordDialogTitle => GetString();
+        public static string AskNameDialogTitle => GetString();
+        public static string Address => GetString();
+        public static string IpAddress => GetString();
+        public static string Mask => GetString();
+        public static string Statistic => GetString();
+        public static string NetworkCapacity => GetString();
+        public static string InTraffic => GetString();
+        public static string OutTraffic => GetString();
+        public static string KBitsPerSecondsUnits => GetString();
+        public static string MBitsPerSecondsUnits => GetString();
+        public static string Gateway => GetString();
+        public static string GatewayIpAddress => GetString();
+        public static string UseProxy => GetString();
+        public static string Proxy => GetString();
+        public static string Credentials => GetString();
+        public static string Change => GetString();
+        public static string UseSnmp => GetString();
+        public static string Snmp => GetString();
+        public static string NoConnection => GetString();
+        public static string Reconnect => GetString();
+        public static string AccessDenied => GetString();
+        public static string ConnectWithAnotherPassword => GetString();
+        public static string Connecting => GetString();
+        public static string Connected => GetString();
+        public static string InvalidValueMessage => GetString();
+        public static string ValueIsEmptyErrorMessage => GetString();
+        public static string ValueIsNotIn1To10Range => GetString();
+        public static string StringFieldCanNotBeEmpty => GetString();
+        public static string StringFieldContainsNonLatinOrNonNumberOrNonSpaceSymbols => GetString();
+        public static string ServerAlreadyConnectedTemplate => GetString();
+        public static string DefaultPasswordWarning => GetString();
+        public static string NetworkSettingsCanBeChangedOnlyLocally => GetString();
+        public static string Path => GetString();
+        public static string Result => GetString();
+        public static string FullUrl => GetString();
+        public static string RequestPath => GetString();
+        public static string CopySerialNumber => GetString();
+        public static string CopyVersion => GetString();
+        public static string UserNameNotSpecified => GetString();
+        public static string UserWithThisNameAlreadyExist => GetString();
+        public static string NetworkAdaptersRestrictionNone => GetString();
+        public static string NetworkAdaptersRestrictionOnlyPrimary => GetString();
+        public static string NetworkAdaptersRestrictionOnlySecondary => GetString();
+        public static string CamStream_Audio => GetString();
+        public static string CamStream_Detector => GetString();
+        public static string CamStream_PrimaryVideo => GetString();
+        public static string CamStream_SecondaryVideo => GetString();
+        public static string AdapterIsDisabled => GetString();
+        public static string BothAdaptersAreDisabled => GetString();
+        public static string BothAdaptersHaveTheSameAddress => GetString();
+        public static string AdaptersHaveDifferentMask => GetString();
+        public static string MaskShouldBeTheSame => GetString();
+        public static string IPAddressParseErrorMessage => GetString();
+        public static string IPAddressIsEmptyErrorMessage => GetString();
+        public static string IPAddressOrDomainParseErrorMessage => GetString();
+        public static string SubnetParseErrorMessage => GetString();
+        public static string IPAddressOrDomainIsEmptyErrorMessage => GetString();
+        public static string InvalidPortValueErrorMessage => GetString();
+        public static string MaskNotSpecified => GetString();
+        public static string IPMaskParseErrorMessage => GetString();
+        public static string ForbiddenIpMaskErrorMessage => GetString();
+        public static string Adapter2ShouldBeEnabledToEnableAdapter3 => GetString();
+        public static string AddressIsBusy => GetString();
+        public static string ServerTimeoutError => GetString();
+        public static string CheckNetworkInterfacesError => GetString();
+        public static string OnvifCamerasDiscoveryError => GetString();
+        public static string GetDiscoveredCamerasError => GetString();
+        public static string CamerasResolveConflictsError => GetString();
+        public static string CamerasCreateConflictsError => GetString();
+        public static string OnvifCamerasAutoSetupMasterStartingError => GetString();
+        public static string OnvifCamerasAutoConnectError => GetString();
+        public static string InnParseErrorMessage => GetString();
+        public static string SortServersByName => GetString();
+        public static string SortServersByHost => GetString();
+        public static string ExpandChannelList => GetString();
+        public static string CollapseChannelList => GetString();
+        public static string IPCamErrorMessage => GetString();
+        public static string IPCamError_Timeout => GetString();
+        public static string IPCamError_Timeout_Secs => GetString();
+        public static string IPCamError_IFrameTimeout_Secs => GetString();
+        public static string IPCamError_BufferOverflow => GetString();
+        public static string IPCamError_HtmlResponse => GetString();
+        public static string IPCamError_RtspResponse => GetString();
+        public static string IPCamError_PtzHtmlResponse => GetString();
+        public static string IPCamError_Unknown => GetString();
+        public static string IPCamError_Ptz => GetString();
+        public static string IPCamError_SocketCreation => GetString();
+        public static string IPCamError_ConnectionFailed => GetString();
+        public static string IPCamError_HdrOverflow => GetString();
+        public static string IPCamError_FindBoundary_OutOfRange => GetString();
+        public static string IPCamError_FindBoundary_NotFound => GetString();
+        public static string IPCamError_ReadContentLenght_OutOfRange => GetString();
+        public static string IPCamError_MediaTypeUnknown => GetString();
+        public static string OnvifAnswerTimeoutError => GetString();
+        /// <summary>
+        /// The Html_ and Rtsp_ names carry a status number, so the resources need one key per
+        /// number listed, such as "Html_404". A number without a property here has no text through
+        /// this class.
+        /// </summary>
+        public static string Html_200 => GetString();
+        public static string Html_201 => GetString();
+        public static string Html_202 => GetString();
+        public static string Html_203 => GetString();
+        public static string Html_204 => GetString();
+        public static string Html_205 => GetString();
+        public static string Html_206 => GetString();
+        public static string Html_300 => GetString();
+        public static string Html_301 => GetString();
+        public static string Html_302 => GetString();
+        public static string Html_303 => GetString();
+        public static string Html_304 => GetString();
+        public static string Html_305 => GetString();
+        public static string Html_307 => GetString();
+        public static string Html_400 => GetString();
+        public static string Html_401 => GetString();
+        public static string Html_402 => GetString();
+        public static string Html_403 => GetString();
+        public static string Html_404 => GetString();
+        public static string Html_405 => GetString();
+        public static string Html_406 => GetString();
+        public static string Html_407 => GetString();
+        public static string Html_408 => GetString();
+        public static string Html_409 => GetString();
+        public static string Html_410 => GetString();
+        public static string Html_411 => GetString();
+        public static string Html_412 => GetString();
+        public static string Html_413 => GetString();
+        public static string Html_414 => GetString();
+        public static string Html_415 => GetString();
+        public static string Html_500 => GetString();
+        public static string Html_501 => GetString();
+        public static string Html_502 => GetString();
+        public static string Html_503 => GetString();
+        public static string Html_504 => GetString();
+        public static string Html_505 => GetString();
+        public static string Rtsp_401 => GetString();
+        public static string GetSettingError => GetString();
+        public static string SetSettingError => GetString();
+        public static string ConfigCameraForBidirectionalAudioError => GetString();
+        public static string SeverCommandExecutionError => GetString();
+        public static string DetectAssemblyDirectoryError => GetString();
+        public static string FileNotFoundError => GetString();
+        public static string FileReadError => GetString();
+        public static string IPCamsDescCheckVersionError => GetString();
+        public static string FindModelError => GetString();
+        public static string TranslationRuleParseError => GetString();
+        public static string ProcessDescriptionError => GetString();
+        public static string MediaTypeParseError => GetString();
+        public static string UnknownBrand => GetString();
+        public static string UnknownCamera => GetString();
+        public static string ScanFreeAddressesError => GetString();
+        public static string OnvifCameraAnswer => GetString();
+        public static string OnvifCameraError => GetString();
+        public static string OnvifCameraNotSupportedPTZ => GetString();
+        public static string CameraDoesNotSupportToursUseOnvif => GetString();
+        public static string GetCameraOnfivSettingError => GetString();
+        public static string GetOnvifPtzProfileError => GetString();
+        public static string AutomationEventDescription => GetString();
+        public static string AutomationEventUndefinedTypeError => GetString();
+        public static string AutomationEventSettingsCreationError => GetString();
+        public static string SettingIsAvailableOnlyForDisabledChannel => GetString();
+        public static string PropertiesAreDifferent => GetString();
+        public static string OpenFullscreen => GetString();
+        public static string CloseFullscreen => GetString();
+        public static string Yes => GetString();
+        public static string No => GetString();
+        public static string On => GetString();
+        public static string Off => GetString();
+        public static string RemoveUserQuestion => GetString();
+        public static string Recording_AllFrames => GetString();
+        public static string Recording_KeysFrames => GetString();
+        public static string Recording_TenFramesPerMinute => GetString();
+        public static string Recording_OneFramePerMinute => GetString();
+        public static string Recording_Disabled => GetString();
+        public static string ProgressState_NotStarted => GetString();
+        public static string ProgressState_InProgress => GetString();
+        public static string ProgressState_Done => GetString();
+        public static string ProgressState_Unknown => GetString();
+        public static string CamsWithErrorsGroupName => GetString();
+        public static string AlreadyConnectedCamsGroupName => GetString();
+        public static string AvailableToConnectedCamsGroupName => GetString();
+        public static string ServerCfgHasBeenSaved => GetString();
+        public static string ServerCfgHasBeenLoaded => GetString();
+        public static string EnterNewIpTip => GetString();
+        public static string GoToSettings  => GetString();
+        public static string DoesNotConnected  => GetString();
+        public static string ConnectedToLowSpeedSwitch => GetString();
+        public static string SetOnvifSettingsOnCamera => GetString();
+        public static string SetOnvifSettingsOnServerChannel => GetString();
+        public static string InvalidVersion => GetString();
+        public static string InvalidVersionMessage => GetString();
+        public static string InvalidConfig => GetString();
+        public static string InvalidConfigMessage => GetString();
+        public static string InvalidConfigDetailsCaption => GetString();
+        public static string EnterJunkSettingCaption => GetString();
+        public static string ConnectionsLimitReached => GetString();
+        public static string EthernetLowSpeedBannerMessage => GetString();
+        public static string EthernetDisconnectedBannerMessage => GetString();
+        public static string EthernetDisconnectedOrDHCPProblemBannerMessage => GetString();
+        public static string ReceivingAddressFromDHCPBannerMessage => GetString();
+        public static string DiskIsDisableWarningMessage => GetString();
+        public static string DiskIsOverflowWarningMessage => GetString();
+        public static string NoDisksWarningMessage => GetString();
+        public static string RootPasswordIsDefaultMessage => GetString();
+        public static string Byte => GetString();
+        public static string KByte => GetString();
+        public static string MByte => GetString();
+        public static string GByte => GetString();
+        public static string NoData => GetString();
+        public static string InvalidPassword => GetString();
+        public static string ShowPassword => GetString();
+        public static string NewPasswordToSystemEnterTitle => GetString();
+        public static string KBytesPerSecondsUnits => GetString();
+        public static string MBytesPerSecondsUnits => GetString();
+        public static string Archive => GetString();
+        public static string NotificationIsSubscribed => GetString();
+        public static string EachDay => GetString();
+        public static string Sunday => GetString();
+        public static string Monday => GetString();
+        public static string Tuesday => GetString();
+        public static string Wednesday => GetString();
+        public static string Thursday => GetString();
+        public static string Friday => GetString();
+        public static string Saturday => GetString();
+        public static string EventBehavior_Reset => GetString();
+        public static string EventBehavior_Drop => GetString();
+        public static string EventBehavior_Queue => GetString();
+        public static string CameraEvent_Analitics => GetString();
+        public static string CameraEvent_Alarm => GetString();
+        public static string CameraEvent_SignalResstore => GetString();
+        public static string CameraEvent_SignalLost => GetString();
+        public static string CameraAnalyticsEvent_Unknown => GetString();
+        public static string CameraAnalyticsEvent_CrossLine => GetString();
+        public static string CameraAnalyticsEvent_EnterArea => GetString();
+        public static string CameraAnalyticsEvent_ExitArea => GetString();
+        public static string CameraAnalyticsEvent_Intrusion => GetString();
+        public static string CameraAnalyticsEvent_ObjectLeftOrTake => GetString();
+        public static string CameraAnalyticsEvent_ObjectLeft => GetString();
+        public static string CameraAnalyticsEvent_ObjectTakenaway => GetString();
+        public static string CameraAnalyticsEvent_Face => GetString();
+        public static string CameraAnalyticsEvent_EnterOrExit => GetString();
+        public static string CameraAnalyticsEvent_AudioException => GetString();
+        public static string CameraAnalyticsEvent_SceneChange => GetString();
+        public static string CameraAnalyticsEvent_Defocus => GetString();
+        public static string CameraAnalyticsEvent_Loiter => GetString();
+        public static string CameraAnalyticsEvent_CrossLineAB => GetString();
+        public static string CameraAnalyticsEvent_CrossLineBA => GetString();
+        public static string CameraAnalyticsEvent_PeopleCounter => GetString();
+        public static string CameraAnalyticsEvent_FireDetected => GetString();
+        public static string CameraAnalyticsEvent_SmokeDetected => GetString();
+        public static string CameraAnalyticsEvent_LowSpeed => GetString();
+        public static string CameraAnalyticsEvent_HighSpeed => GetString();
+        public static string CameraAnalyticsEvent_WrongDirection => GetString();
+        public static string CameraAnalyticsEvent_VisitorEntered => GetString();
+        public static string CameraAnalyticsEvent_VisitorExited => GetString();
+        public static string CameraAnalyticsEvent_DorderixFever => GetString();
+        public static string CameraAnalyticsEvent_IsStart => GetString();
+        public static string CameraAnalyticsEvent_IsEnd => GetString();
+        public static string CameraAnalyticsEvent_IsStartForDorderixFever => GetString();
+        public static string CameraAnalyticsEvent_IsEndForDorderixFever => GetString();
+        public static string CameraAnalyticsEvent_HumanDetected => GetString();
+        public static string CameraAnalyticsEvent_CarDetected => GetString();
+        public static string CameraAnalyticsEvent_MotorcycleDetected => GetString();
+        public static string CameraAnalyticsEvent_BicycleDetected => GetString();
+        public static string CameraAnalyticsEvent_BusDetected => GetString();
+        public static string CameraAnalyticsEvent_TrainDetected => GetString();
+        public static string CameraAnalyticsEvent_AnimalDetected => GetString();
+        public static string CameraAnalyticsEvent_BirdDetected => GetString();
+        public static string CameraAnalyticsEvent_LiveStockDetected => GetString();
+        public static string CameraAnalyticsEvent_PlaneDetected => GetString();
+        public static string CameraAnalyticsEvent_TextCodeRecognized => GetString();
+        public static string CameraAnalyticsEvent_TextCodeNotRecognized => GetString();
+        public static string CameraAnalyticsEvent_Overexposure => GetString();
+        public static string CameraAnalyticsEvent_Underexposure => GetString();
+        public static string CameraAnalyticsEvent_SmokerDetected => GetString();
+        public static string CameraAnalyticsEvent_CarNumberRecognized => GetString();
+        public static string CameraAnalyticsEvent_CarNumberNotRecognized => GetString();
+        public static string CameraAnalyticsEvent_TrainNumberRecognized => GetString();
+        public static string CameraAnalyticsEvent_TrainNumberNotRecognized => GetString();
+        public static string CameraAnalyticsEvent_PersonRecognized => GetString();
+        public static string CameraAnalyticsEvent_PersonNotRecognized => GetString();
+        public static string CameraAnalyticsEvent_HumanInDangerZone => GetString();
+        public static string CameraAnalyticsEvent_FaceHidden => GetString();
+        public static string CameraAnalyticsEvent_HumanWithoutMask => GetString();
+        public static string CameraAnalyticsEvent_HumanWithoutHelmet => GetString();
+        public static string CameraAnalyticsEvent_EquipmentLaunch => GetString();
+        public static string CameraAnalyticsEvent_EquipmentShutdown => GetString();
+        public static string CameraAnalyticsEvent_ObstacleDetected => GetString();
+        public static string CameraAnalyticsEvent_ObstacleDisappeared => GetString();
+        public static string CameraAnalyticsEvent_WeaponDetected => GetString();
+        public static string CameraPinEventIsShorted => GetString();
+        public static string CameraPinEventIsOpen => GetString();
+        public static string GetMacroError => GetString();
+        public static string SaveMacroError => GetString();
+        public static string RemoveMacroQuestion => GetString();
+        public static string RemoveMacroError => GetString();
+        public static string MacroDefaultName => GetString();
+        public static string GetOnvifPtzPositionsError => GetString();
+        public static string ModeTitle_Alarm => GetString();
+        public static string ModeTitle_Permanent => GetString();
+        public static string Manual => GetString();
+        public static string Auto => GetString();
+        public static string Extended => GetString();
+        public static string Priority_FrameRate => GetString();
+        public static string Priority_LowNoise => GetString();
+        public static string EthernetAdapter_Disabled => GetString();
+        public static string EthernetAdapter_DHCP => GetString();
+        public static string EthernetAdapter_Manual => GetString();
+        public static string ConnectonPointChangedMessage => GetString();
+        public static string ConnectonPointChangingRequest => GetString();
+        public static string UndoServerRemoveMessage => GetString();
+        public static string UndoServersRemoveMessage => GetString();
+        public static string UndoServerRemoveActionTitle => GetString();
+        public static string EmptySoapResponseExceptionMessage => GetString();
+        public static string CantDeserializeOnvifResponseExceptionMessage => GetString();
+        public static string OnvifCameraHttpStatusExceptionMessage => GetString();
+        public static string OnvifAuthorizeExceptionMessage => GetString();
+        public static string OnvifCameraNotSupportedExceptionMessage => GetString();
+        public static string OnvifCameraProtocolExceptionMessage => GetString();
+        public static string ShortcutNodeDuplicateTypeException => GetString();
+        public static string Export => GetString();
+        public static string Export_Params => GetString();
+        public static string Export_OpenFileTitle => GetString();
+        public static string Export_Names => GetString();
+        public static string Export_Network => GetString();
+        public static string Export_MacrossAndEvetns => GetString();
+        public static string Export_Automation => GetString();
+        public static string Export_Server => GetString();
+        public static string Export_Complete => GetString();
+        public static string Export_Error => GetString();
+        public static string Import => GetString();
+        public static string Import_Params => GetString();
+        public static string Import_OpenFileTitle => GetString();
+        public static string Import_Complete => GetString();
+        public static string Import_Error => GetString();
+        public static string Import_LoadXmlError => GetString();
+        public static string Import_FatalFormatError => GetString();
+        public static string Import_SkipUnexpectedNode => GetString();
+        public static string Import_SkipNodeWithoutAttribute => GetString();
+        public static string Import_SkipMacrosAndEvents => GetString();
+        public static string LoadUserCfgConfirmationQuestion => GetString();
+        public static string AudioDecodeError => GetString();
+        public static string NoAudioDevice => GetString();
+        public static string AudioErrorMessage => GetString();
+        public static string ErrorCopySettingsClipboard => GetString();
+        public static string ErrorPasteSettingsClipboard => GetString();
+        public static string ConfigureChannelSecurityPolicy => GetString();
+        public static string CentralManagementServer => GetString();
+        public static string AuthServer => GetString();
+        public static string AuthServerAddress => GetString();
+        public static string AuthServerPort => GetString();
+        public static string ConnectToEnterprise => GetString();
+        public static string EnterpriseConnectionSetup => GetString();
+        public static string EnterpriseError_ErrorReadAuthToken => GetString();
+        public static string EnterpriseError_ErrorGetAuthToken => GetString();
+        public static string EnterpriseError_CannotCreateJwtToken => GetString();
+        public static string EnterpriseError_BadConnectionData => GetString();
+        public static string EnterpriseMethodError => GetString();
+        public static string RedirectToSafeRegion => GetString();
+        public static string ChannelIsDisabled => GetString();
+        public static string NoVideo => GetString();
+        public static string InvalidInput => GetString();
+        public static string GetChannelPasswordError => GetString();
+        public static string AuthType_Digest => GetString();
+        public static string AuthType_Basic => GetString();
+        public static string AuthType_NoAuth => GetString();
+        public static string IntegrationPortValueShouldBe_Template => GetString();
+        public static string IntegrationPortValueInUse => GetString();
+        public static string RtspPortValueShouldBeError => GetString();
+
+        /// <summary>
+        /// Must run before any text is read, or callers get marked keys. A text already read and
+        /// stored elsewhere keeps its marked form after this runs.
+        /// </summary>
+        public static void Initialize(ILanguageService languageService)
+        {
+            // A null service is refused, so once set the field cannot go back to null through this
+            // method. A later call replaces the service for all following reads.
+            _languageService = languageService ?? throw new ArgumentNullException(nameof(languageService));
+        }
+
+        /// <summary>
+        /// The key is the name of the calling member, filled in by CallerMemberName, so each
+        /// property looks up the key spelled exactly like itself. Renaming a property silently
+        /// changes its key, and the resources must be renamed with it or the marked key appears.
+        /// Passing a key explicitly would override this.
+        /// </summary>
+        static string GetString([CallerMemberName] string key = "")
+        {
+            // A null service, or a null text from it, gives the key wrapped in hashes, so a
+            // missing text shows as "#Password#" on screen instead of failing or showing blank.
+            return _languageService?.GetString(key) ?? $"#{key}#";
+        }
+    }
+}

@@ -1,0 +1,111 @@
+using TelreRex.Play;
+using TelreRex.Play.Video;
+using System;
+using System.IO;
+using DecodingAudioCodecType = TelreRex.Play.Decoding.AudioCodecType;
+
+namespace TelreRex.Configurator.SDK.Models.Channels
+{
+	/// <summary>
+	/// One audio packet; DataBytes and Offset point into the received buffer, and Data holds the
+	/// decodable payload.
+	/// </summary>
+	public sealed class AudioMessage : IAudioMessage
+	{
+		public int SubChannelID { get; set; }
+
+		public DecodingAudioCodecType AudioCodecType { get; set; }
+
+		public int SampleRate { get; set; }
+
+        public byte[] DataBytes { get; set; }
+
+
+		public int Offset { get; set; }
+
+		public void SetDataFromBytes(byte[] bytes, int offset = 0)
+		{
+            Data = FrameDataFactory.FromBytes(bytes, offset, bytes.Length - offset);
+        }
+
+		/// <summary>
+		/// Reads a 4-byte AAC header at index s and takes the frame length from bytes 2 and 3; for
+		/// example 0x01 and 0x40 give 1*32 + 64/8 = 40 bytes. The frame is copied into Data, and
+		/// its length is returned so the caller can move to the next frame.
+		/// </summary>
+		public int GetAACMessageSize(int s)
+		{
+			if (DataBytes == null)
+				throw new InvalidOperationException("Audio data is not set.");
+			// s + 3 must be a valid index, so s can be at most Length - 4.
+			if (s < 0 || s > DataBytes.Length - 4)
+				throw new ArgumentOutOfRangeException(nameof(s), s, null);
+			int msgSize = DataBytes[s + 2] * 32 + DataBytes[s + 3] / 8;
+			// Rejects a frame that would run past the end of the buffer before anything is copied.
+			if (msgSize > DataBytes.Length - (s + 4))
+				throw new InvalidDataException("AAC frame size exceeds the available audio data.");
+			byte[] buff = new byte[msgSize];
+			Array.Copy(DataBytes, s + 4, buff, 0, msgSize);
+			SetDataFromBytes(buff, 0);
+			return msgSize;
+		}
+
+		public DateTime Timestamp { get; set; }
+
+		public IFrameData Data { get; set; }
+
+		public static AudioMessage CreateFrom(TelreRexAudio audio)
+		{
+			return new AudioMessage
+				   {
+					   Timestamp = audio.Timestamp,
+					   SubChannelID = audio.SubChannelID,
+					   AudioCodecType = ToCodecType(audio.AudioCodecType),
+					   SampleRate = audio.SampleRate,
+					   DataBytes = audio.Data.Array,
+					   Offset = audio.Data.Offset
+				   };
+		}
+		/// <summary>
+		/// Maps the transport codec enum to the decoder enum; names that don't match are kept
+		/// exactly as they stand. Any value not listed throws.
+		/// </summary>
+		private static DecodingAudioCodecType ToCodecType(AudioCodecType codec)
+		{
+			switch (codec)
+			{
+				case AudioCodecType.None:
+					return DecodingAudioCodecType.Unknown;
+				case AudioCodecType.PCMA8:
+					return DecodingAudioCodecType.G711a;
+				case AudioCodecType.PCMA16:
+					return DecodingAudioCodecType.Unknown;
+				case AudioCodecType.PCMU8:
+					return DecodingAudioCodecType.G711u;
+				case AudioCodecType.PCMU16:
+					return DecodingAudioCodecType.G722;
+				case AudioCodecType.PCMS16:
+					return DecodingAudioCodecType.G726_16;
+				case AudioCodecType.PCMS8:
+					return DecodingAudioCodecType.G726_32;
+				case AudioCodecType.IMAADPCM:
+					return DecodingAudioCodecType.G726_24;
+				case AudioCodecType.MSADPCM:
+					return DecodingAudioCodecType.G726_40;
+				case AudioCodecType.YAMAHA:
+					return DecodingAudioCodecType.G726_48;
+				case AudioCodecType.IMA3:
+					return DecodingAudioCodecType.Unknown;
+				case AudioCodecType.AAC:
+					return DecodingAudioCodecType.AAC;
+				case AudioCodecType.G7221:
+					return DecodingAudioCodecType.G729;
+                case AudioCodecType.G7231:
+                    return DecodingAudioCodecType.G728;
+				default:
+					throw new ArgumentOutOfRangeException(nameof(codec), codec, null);
+			}
+		}
+
+    }
+}

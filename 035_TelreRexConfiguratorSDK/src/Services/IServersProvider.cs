@@ -1,0 +1,12 @@
+using TelreRex.Configurator.SDK.Models.Servers;
+using System.Collections.Generic;
+
+namespace TelreRex.Configurator.SDK.Services;
+
+public interface IServersProvider
+    {
+        /// <summary>
+        /// Every known server, of any kind.
+        /// </summary>
+        IEnumerable<IServer> Servers { get; }
+    }

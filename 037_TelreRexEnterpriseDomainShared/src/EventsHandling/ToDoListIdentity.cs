@@ -1,0 +1,5 @@
+namespace TelreRex.Enterprise.Domain.Shared.EventsHandling;
+
+public sealed record ToDoListIdentity(
+    ToDoListId Id,
+    string Name);

@@ -1,0 +1,14 @@
+using Catel.Windows.Controls;
+
+namespace TelreRex.EventFeed.Views;
+
+public partial class FindWagonNumberView : UserControl
+{
+    /// <summary>
+    /// Derives from Catel's UserControl; this code only loads the markup.
+    /// </summary>
+    public FindWagonNumberView()
+    {
+        InitializeComponent();
+    }
+}

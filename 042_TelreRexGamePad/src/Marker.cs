@@ -1,0 +1,33 @@
+using TelreRex.Client.SDK.GamePad;
+
+namespace TelreRex.GamePad;
+
+/// <summary>
+/// Identity is the device instance GUID only; two markers with different names but the same Id are
+/// equal.
+/// </summary>
+internal class Marker : IGamePadMarker, IEquatable<IGamePadMarker>
+{
+    #region Implementation of IGamePadMarker
+    public Guid Id { get; }
+    public string Name { get; }
+    #endregion
+
+    public Marker(Guid id, string name)
+    {
+        Id = id;
+        // A null name becomes empty, so Name is never null.
+        Name = name ?? string.Empty;
+    }
+
+    #region Implementation of IEquatable<IGamePadMarker>
+    /// <summary>
+    /// Equals is overridden without GetHashCode, so hash-based collections still use reference
+    /// identity.
+    /// </summary>
+    public bool Equals(IGamePadMarker? other)
+    {
+        return other is not null && other.Id == Id;
+    }
+    #endregion
+}

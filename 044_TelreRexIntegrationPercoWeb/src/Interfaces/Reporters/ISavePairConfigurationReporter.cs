@@ -1,0 +1,9 @@
+namespace TelreRex.Integration.PercoWeb.Interfaces.Reporters;
+
+/// <summary>
+/// Saving a pair needs both the server and the point pairing to be found.
+/// </summary>
+public interface ISavePairConfigurationReporter : ISaveConfigurationReporter, IUnknowExceptionReporter, ISearchAnalyticsServerReporter
+{
+    void PairNotFound(string host, uint pointId);
+}

@@ -1,0 +1,8 @@
+using TelreRex.Analytics.SDK;
+
+namespace TelreRex.Integration.PercoWeb.Models;
+
+/// <summary>
+/// A server address with its ServerId and storage connection settings.
+/// </summary>
+public record AnalyticsServerInfo(Uri Uri, string ServerId, StorageConnectionSettings StorageConnectionSettings);

@@ -1,0 +1,7 @@
+namespace TelreRex.Integration.PercoWeb.Models.Perco;
+
+/// <summary>
+/// Модель результата авторизации
+/// </summary>
+/// <param name="Token">JWT токен</param>
+public record AuthResult(string Token);

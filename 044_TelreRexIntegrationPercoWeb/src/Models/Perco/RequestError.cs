@@ -1,0 +1,7 @@
+namespace TelreRex.Integration.PercoWeb.Models.Perco;
+
+/// <summary>
+/// Ошибка запроса извне
+/// </summary>
+/// <param name="Error">Сообщение об ошибке</param>
+public record RequestError(string Error);

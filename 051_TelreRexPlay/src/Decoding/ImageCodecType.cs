@@ -1,0 +1,21 @@
+namespace TelreRex.Play.Decoding;
+
+/// <summary>
+/// Values are explicit and contiguous from 0 to 12.
+/// </summary>
+public enum ImageCodecType : byte
+{
+    TelreRexPicture = 0,
+    Jpeg = 1,
+    Hikvision = 2,
+    Mpeg4 = 3,
+    H264 = 4,
+    H265 = 5,
+    Heatmap = 6,
+    TelreRexDepthPicture = 7,
+    Huffyuv = 8,
+    FfvHuff = 9,
+    Ffv1 = 10,
+    VP8 = 11,
+    VP9 = 12,
+}

@@ -1,0 +1,13 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace TelreRex.Reports.HeatMaps.Views;
+
+public partial class HeatMapChannelReportPNGExport : UserControl
+{
+    public HeatMapChannelReportPNGExport()
+    {
+        // Builds the XAML content; named elements stay null until this runs.
+        this.InitializeComponent();
+    }
+}

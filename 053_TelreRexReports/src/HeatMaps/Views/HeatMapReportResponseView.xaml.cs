@@ -1,0 +1,13 @@
+using System.Windows;
+using Catel.Windows.Controls;
+
+namespace TelreRex.Reports.HeatMaps.Views;
+
+public partial class HeatMapReportResponseView : UserControl
+{
+    public HeatMapReportResponseView()
+    {
+        // Builds the XAML content; named elements stay null until this runs.
+        this.InitializeComponent();
+    }
+}

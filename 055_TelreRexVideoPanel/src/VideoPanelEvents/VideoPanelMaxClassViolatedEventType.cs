@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+using TelreRex.Client.SDK;
+using TelreRex.Client.SDK.Events;
+
+namespace TelreRex.VideoPanel.VideoPanelEvents;
+
+/// <summary>
+/// Matches any maximum-class violation event; no settings.
+/// </summary>
+[DataContract(Namespace = "")]
+internal class VideoPanelMaxClassViolatedEventType : VideoPanelAnalyticsEventType<MaxClassViolatedEvent>
+{
+}

@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+using TelreRex.Client.SDK;
+using TelreRex.Client.SDK.Events;
+
+namespace TelreRex.VideoPanel.VideoPanelEvents;
+
+/// <summary>
+/// Matches any phone-found event; it holds no settings.
+/// </summary>
+[DataContract(Namespace = "")]
+internal class VideoPanelPhoneFoundEventType : VideoPanelAnalyticsEventType<PhoneFoundEvent>
+{
+}
