@@ -17,16 +17,7 @@ public class VideoOptions
     public required string Password { get; init; }
 }
 
-
-public interface IHttpVideoClient
-{
-    Task<DeviceInfo> GetDeviceInfoAsync(CancellationToken cancellationToken = default);
-    Task<Cameras> GetCamerasAsync(CancellationToken cancellationToken = default);
-    Task<RtspUrl> GetArchiveUrlAsync(int cameraId, DateTime startTime, DateTime? endTime = default, CancellationToken cancellationToken = default);
-    Task<RtspUrl> GetLiveUrlAsync(int cameraId, CancellationToken cancellationToken = default);
-    Task DownloadArchiveAsync(int cameraId, DateTime startTime, DateTime endTime, string outDirectory, CancellationToken cancellationToken = default);
-    Task<DateRange[]> GetArchiveRangesAsync(int cameraId, CancellationToken cancellationToken = default);
-}
+// IHttpVideoClient stands in IHttpVideoClient.cs, the fuller copy (it is also IDisposable).
 
 /// <summary>
 /// Owns one HttpClient for its whole lifetime and releases it in Dispose, so reuse one instance

@@ -21,42 +21,7 @@ public static class DefaultSerializeOptions
     }
 }
 
-public class NonUtfStringConverter: JsonConverter<string>
-{
-    /// <summary>
-    /// Strings are decoded as code page 1251 instead of UTF-8, and UTF-16 is used if the provider
-    /// returns null.
-    /// </summary>
-    private readonly Encoding _characterEncoding = CodePagesEncodingProvider.Instance.GetEncoding(1251) ?? Encoding.Unicode;
-
-    public override string? Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
-    {
-        // Raw token bytes are decoded directly, so JSON escape sequences in the text stay as
-        // written.
-        if (reader.HasValueSequence)
-        {
-            ReadOnlySequence<byte> sequenceByte = reader.ValueSequence;
-            foreach (var mem in sequenceByte)
-            {
-                ReadOnlyMemory<byte> bytes = mem;
-                return _characterEncoding.GetString(bytes.Span);
-            }
-        }
-        if (!reader.HasValueSequence)
-        {
-            return _characterEncoding.GetString(reader.ValueSpan);
-        }
-        return null;
-    }
-
-    /// <summary>
-    /// Only reading is supported, and serializing a string with these options throws.
-    /// </summary>
-    public override void Write(Utf8JsonWriter writer, string value, JsonSerializerOptions options)
-    {
-        throw new NotSupportedException();
-    }
-}
+// NonUtfStringConverter stands in NonUtfStringConverter.2.cs: UTF-8 first, then code page 1251.
 
 /// <summary>
 /// Maps JSON text to enum members by an exact, case-sensitive key lookup.

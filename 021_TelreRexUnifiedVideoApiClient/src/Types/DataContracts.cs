@@ -3,12 +3,7 @@ using System.Text.Json.Serialization;
 
 namespace TelreRex.UnifiedVideoApiClient.Types;
 
-
-public enum CameraStatus
-{
-    Working,
-    SignalLost
-}
+// CameraStatus stands in CameraStatus.cs.
 
 public struct DateRange
 {
