@@ -96,7 +96,7 @@ public class Device(string login, string password) : IAsyncDisposable
                 to = new DateTimeOffset(range.To).ToUnixTimeSeconds(),
             }),
         })));
-        _app.MapGet("/downloadarchivefile", (HttpResponse response, int cameraid, string fromdatetime, string todatetime, CancellationToken cancellationToken) =>
+        _app.MapGet("/downloadarchivefile", (int cameraid, string fromdatetime, string todatetime, CancellationToken cancellationToken) =>
             WithCamera(cameraid, camera => Results.Stream(body => PlayAsync(camera, ParseTime(fromdatetime), ParseTime(todatetime), body, cancellationToken), "video/mp4")));
         await _app.StartAsync();
         string address = _app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
