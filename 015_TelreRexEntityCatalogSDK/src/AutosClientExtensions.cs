@@ -140,4 +140,18 @@ public static class AutosClientExtensions
         return client.SendAsync(new SearchAutosApiRequest(request), cancellationToken);
     }
 
+    public static Task<IReadOnlyCollection<AutoModelResponse>> ListAutoModelsAsync(
+        this IEntityCatalogClient client, CancellationToken cancellationToken = default)
+    {
+        ArgumentNullException.ThrowIfNull(client);
+        return client.SendAsync(new ListAutoModelsApiRequest(), cancellationToken);
+    }
+
+    public static Task<IReadOnlyCollection<AutoColorResponse>> ListAutoColorsAsync(
+        this IEntityCatalogClient client, CancellationToken cancellationToken = default)
+    {
+        ArgumentNullException.ThrowIfNull(client);
+        return client.SendAsync(new ListAutoColorsApiRequest(), cancellationToken);
+    }
+
 }

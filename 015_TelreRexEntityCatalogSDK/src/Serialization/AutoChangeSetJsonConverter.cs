@@ -12,7 +12,7 @@ public sealed class AutoChangeSetJsonConverter : JsonConverter<AutoChangeSet>
 {
     public override AutoChangeSet Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
     {
-        using var document = TelreRex.ParseValue(ref reader);
+        using var document = JsonDocument.ParseValue(ref reader);
         var root = document.RootElement;
 
         // Presence of the key, not its value, sets ModelChanged, so an explicit null still counts
@@ -30,15 +30,15 @@ public sealed class AutoChangeSetJsonConverter : JsonConverter<AutoChangeSet>
         // Every other field treats absent and null alike as unchanged, so those fields cannot be
         // cleared through this record.
         return new AutoChangeSet(
-            number: Read<string?>(root, "number", options),
-            country: Read<CountryResponse?>(root, "country", options),
-            model: model,
-            color: color,
-            owner: Read<AutoPersonResponse?>(root, "owner", options),
-            photoContentType: Read<string?>(root, "photo_content_type", options),
-            photoSizeInBytes: Read<int?>(root, "photo_size_in_bytes", options),
-            photoDownloadUrl: Read<string?>(root, "photo_download_url", options),
-            groupIds: Read<IReadOnlyCollection<Guid>?>(root, "group_ids", options))
+            Number: Read<string?>(root, "number", options),
+            Country: Read<CountryResponse?>(root, "country", options),
+            Model: model,
+            Color: color,
+            Owner: Read<AutoPersonResponse?>(root, "owner", options),
+            PhotoContentType: Read<string?>(root, "photo_content_type", options),
+            PhotoSizeInBytes: Read<int?>(root, "photo_size_in_bytes", options),
+            PhotoDownloadUrl: Read<string?>(root, "photo_download_url", options),
+            GroupIds: Read<IReadOnlyCollection<Guid>?>(root, "group_ids", options))
         {
             ModelChanged = modelChanged,
             ColorChanged = colorChanged

@@ -12,7 +12,7 @@ public sealed class DivisionChangeSetJsonConverter : JsonConverter<DivisionChang
 {
     public override DivisionChangeSet Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
     {
-        using var document = TelreRex.ParseValue(ref reader);
+        using var document = JsonDocument.ParseValue(ref reader);
         var root = document.RootElement;
 
         var typeChanged = root.TryGetProperty("type", out var typeElement);
@@ -28,9 +28,9 @@ public sealed class DivisionChangeSetJsonConverter : JsonConverter<DivisionChang
             : null;
 
         return new DivisionChangeSet(
-            name: Read<string?>(root, "name", options),
-            type: type,
-            parentId: parentId)
+            Name: Read<string?>(root, "name", options),
+            Type: type,
+            ParentId: parentId)
         {
             TypeChanged = typeChanged,
             ParentChanged = parentChanged

@@ -12,7 +12,7 @@ public sealed class PersonChangeSetJsonConverter : JsonConverter<PersonChangeSet
 {
     public override PersonChangeSet Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
     {
-        using var document = TelreRex.ParseValue(ref reader);
+        using var document = JsonDocument.ParseValue(ref reader);
         var root = document.RootElement;
 
         // An explicit null position sets PositionChanged with a null Position, meaning the
@@ -30,20 +30,20 @@ public sealed class PersonChangeSetJsonConverter : JsonConverter<PersonChangeSet
         // Photo and group fields are read like names, so a null for them on the wire is
         // indistinguishable from the key being left out.
         return new PersonChangeSet(
-            lastName: Read<string?>(root, "last_name", options),
-            firstName: Read<string?>(root, "first_name", options),
-            patronymic: Read<string?>(root, "patronymic", options),
-            gender: Read<PersonGender?>(root, "gender", options),
-            originalPhotoContentType: Read<string?>(root, "original_photo_content_type", options),
-            originalPhotoSizeInBytes: Read<int?>(root, "original_photo_size_in_bytes", options),
-            originalPhotoDownloadUrl: Read<string?>(root, "original_photo_download_url", options),
-            displayPhotoContentType: Read<string?>(root, "display_photo_content_type", options),
-            displayPhotoSizeInBytes: Read<int?>(root, "display_photo_size_in_bytes", options),
-            displayPhotoDownloadUrl: Read<string?>(root, "display_photo_download_url", options),
-            birthDate: Read<DateOnly?>(root, "birth_date", options),
-            groupIds: Read<IReadOnlyCollection<Guid>?>(root, "group_ids", options),
-            position: position,
-            division: division)
+            LastName: Read<string?>(root, "last_name", options),
+            FirstName: Read<string?>(root, "first_name", options),
+            Patronymic: Read<string?>(root, "patronymic", options),
+            Gender: Read<PersonGender?>(root, "gender", options),
+            OriginalPhotoContentType: Read<string?>(root, "original_photo_content_type", options),
+            OriginalPhotoSizeInBytes: Read<int?>(root, "original_photo_size_in_bytes", options),
+            OriginalPhotoDownloadUrl: Read<string?>(root, "original_photo_download_url", options),
+            DisplayPhotoContentType: Read<string?>(root, "display_photo_content_type", options),
+            DisplayPhotoSizeInBytes: Read<int?>(root, "display_photo_size_in_bytes", options),
+            DisplayPhotoDownloadUrl: Read<string?>(root, "display_photo_download_url", options),
+            BirthDate: Read<DateOnly?>(root, "birth_date", options),
+            GroupIds: Read<IReadOnlyCollection<Guid>?>(root, "group_ids", options),
+            Position: position,
+            Division: division)
         {
             PositionChanged = positionChanged,
             DivisionChanged = divisionChanged
