@@ -88,15 +88,7 @@ public static class AutosEndpoints
             return Results.Ok(updated);
         });
 
-        api.MapDelete("/auto/{id:guid}", async (CatalogStore store, Guid id) =>
-        {
-            CatalogStore.Find(store.Autos, id, "Auto");
-            store.Autos.Remove(id);
-            store.Photos.Remove(id);
-            store.RemoveMetadata(EntityCatalogMetadataKinds.Auto, id);
-            await store.NotifyAsync(CatalogStore.Change(Auto, Deleted, id));
-            return Results.NoContent();
-        });
+        CatalogStore.MapDeleteOf(api, "auto", Auto, EntityCatalogMetadataKinds.Auto, store => store.Autos);
 
         api.MapGet("/auto/models", (CatalogStore store) => store.AutoModels.Values.ToList());
         api.MapGet("/auto/models/{id:guid}", (CatalogStore store, Guid id) => CatalogStore.Find(store.AutoModels, id, "AutoModel"));
@@ -116,14 +108,7 @@ public static class AutosEndpoints
             await store.NotifyAsync(CatalogStore.Change(AutoModel, Updated, id) with { AutoModelChanges = new AutoModelChangeSet(request.Name) });
             return model;
         });
-        api.MapDelete("/auto/models/{id:guid}", async (CatalogStore store, Guid id) =>
-        {
-            CatalogStore.Find(store.AutoModels, id, "AutoModel");
-            store.AutoModels.Remove(id);
-            store.RemoveMetadata(EntityCatalogMetadataKinds.AutoModel, id);
-            await store.NotifyAsync(CatalogStore.Change(AutoModel, Deleted, id));
-            return Results.NoContent();
-        });
+        CatalogStore.MapDeleteOf(api, "auto/models", AutoModel, EntityCatalogMetadataKinds.AutoModel, store => store.AutoModels);
 
         api.MapGet("/auto/colors", (CatalogStore store) => store.AutoColors.Values.ToList());
         api.MapGet("/auto/colors/{id:guid}", (CatalogStore store, Guid id) => CatalogStore.Find(store.AutoColors, id, "AutoColor"));
@@ -146,14 +131,7 @@ public static class AutosEndpoints
             });
             return color;
         });
-        api.MapDelete("/auto/colors/{id:guid}", async (CatalogStore store, Guid id) =>
-        {
-            CatalogStore.Find(store.AutoColors, id, "AutoColor");
-            store.AutoColors.Remove(id);
-            store.RemoveMetadata(EntityCatalogMetadataKinds.AutoColor, id);
-            await store.NotifyAsync(CatalogStore.Change(AutoColor, Deleted, id));
-            return Results.NoContent();
-        });
+        CatalogStore.MapDeleteOf(api, "auto/colors", AutoColor, EntityCatalogMetadataKinds.AutoColor, store => store.AutoColors);
     }
 
     public static string Required(string? value, string name) =>

@@ -121,6 +121,24 @@ public sealed class CatalogStore(IHubContext<NotificationsHub> hub)
 
     public static string Url(HttpRequest request, string path) => $"{request.Scheme}://{request.Host}{request.PathBase}/api/v1/{path}";
 
+    /// <summary>
+    /// The delete route of one kind of entity (<paramref name="what" /> is also its metadata kind): the
+    /// entity goes with its photo and metadata, and the listeners are told.
+    /// </summary>
+    public static void MapDeleteOf<T>(IEndpointRouteBuilder api, string route, string type, string what, Func<CatalogStore, Dictionary<Guid, T>> set) =>
+        api.MapDelete($"/{route}/{{id:guid}}", async (CatalogStore store, Guid id) =>
+        {
+            if (!set(store).Remove(id))
+            {
+                throw CatalogException.NotFound(what, id);
+            }
+
+            store.Photos.Remove(id);
+            store.RemoveMetadata(what, id);
+            await store.NotifyAsync(Change(type, EntityCatalogChangeEventTypes.Deleted, id));
+            return Results.NoContent();
+        });
+
     public static EntityCatalogChangeNotification Change(string type, string @event, Guid id) => new(type, @event, id, DateTimeOffset.UtcNow);
 
     /// <summary>

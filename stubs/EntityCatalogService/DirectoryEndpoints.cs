@@ -27,13 +27,7 @@ public static class DirectoryEndpoints
             await store.NotifyAsync(CatalogStore.Change(Group, Updated, id) with { GroupChanges = new GroupChangeSet(request.Name, request.Color) });
             return group;
         });
-        api.MapDelete("/groups/{id:guid}", async (CatalogStore store, Guid id) =>
-        {
-            CatalogStore.Find(store.Groups, id, "Group");
-            store.Groups.Remove(id);
-            await store.NotifyAsync(CatalogStore.Change(Group, Deleted, id));
-            return Results.NoContent();
-        });
+        CatalogStore.MapDeleteOf(api, "groups", Group, "Group", store => store.Groups);
 
         api.MapGet("/positions", (CatalogStore store) => store.Positions.Values.ToList());
         api.MapGet("/positions/{id:guid}", (CatalogStore store, Guid id) => CatalogStore.Find(store.Positions, id, "Position"));
@@ -53,14 +47,7 @@ public static class DirectoryEndpoints
             await store.NotifyAsync(CatalogStore.Change(Position, Updated, id) with { PositionChanges = new PositionChangeSet(request.Name) });
             return position;
         });
-        api.MapDelete("/positions/{id:guid}", async (CatalogStore store, Guid id) =>
-        {
-            CatalogStore.Find(store.Positions, id, "Position");
-            store.Positions.Remove(id);
-            store.RemoveMetadata(EntityCatalogMetadataKinds.Position, id);
-            await store.NotifyAsync(CatalogStore.Change(Position, Deleted, id));
-            return Results.NoContent();
-        });
+        CatalogStore.MapDeleteOf(api, "positions", Position, EntityCatalogMetadataKinds.Position, store => store.Positions);
 
         api.MapGet("/division_types", (CatalogStore store) => store.DivisionTypes.Values.ToList());
         api.MapGet("/divisions", (CatalogStore store) => store.Divisions.Values.ToList());
@@ -88,14 +75,7 @@ public static class DirectoryEndpoints
             await store.NotifyAsync(CatalogStore.Change(Division, Updated, id) with { DivisionChanges = changes });
             return division;
         });
-        api.MapDelete("/divisions/{id:guid}", async (CatalogStore store, Guid id) =>
-        {
-            CatalogStore.Find(store.Divisions, id, "Division");
-            store.Divisions.Remove(id);
-            store.RemoveMetadata(EntityCatalogMetadataKinds.Division, id);
-            await store.NotifyAsync(CatalogStore.Change(Division, Deleted, id));
-            return Results.NoContent();
-        });
+        CatalogStore.MapDeleteOf(api, "divisions", Division, EntityCatalogMetadataKinds.Division, store => store.Divisions);
 
         api.MapGet("/countries", (CatalogStore store) => store.Countries.Values.ToList());
         api.MapGet("/countries/{code}", (CatalogStore store, string code) =>

@@ -87,15 +87,7 @@ public static class PersonsEndpoints
             return Results.Ok(updated);
         });
 
-        api.MapDelete("/persons/{id:guid}", async (CatalogStore store, Guid id) =>
-        {
-            CatalogStore.Find(store.Persons, id, "Person");
-            store.Persons.Remove(id);
-            store.Photos.Remove(id);
-            store.RemoveMetadata(EntityCatalogMetadataKinds.Person, id);
-            await store.NotifyAsync(CatalogStore.Change(Person, Deleted, id));
-            return Results.NoContent();
-        });
+        CatalogStore.MapDeleteOf(api, "persons", Person, EntityCatalogMetadataKinds.Person, store => store.Persons);
     }
 
     private static IComparable? OrderKey(PersonResponse person, string orderBy) => orderBy switch

@@ -78,7 +78,7 @@ public class EntityCatalogClientTests
 
         var group = await client.CreateGroupAsync(new CreateGroupRequest("Visitors", "#FF0000"));
         await client.UpdateGroupAsync(group.Id, new UpdateGroupRequest(Color: "#FF8800"));
-        Assert.Equal(("Visitors", "#FF8800"), ((await client.GetGroupAsync(group.Id)).Name, (await client.GetGroupAsync(group.Id)).Color));
+        Assert.Equal(group with { Color = "#FF8800" }, await client.GetGroupAsync(group.Id));
         await client.DeleteGroupAsync(group.Id);
         Assert.Empty(await client.ListGroupsAsync());
 
