@@ -8,6 +8,7 @@ namespace LicenseServer.Domain;
 /// item.
 /// </summary>
 public record AnalyticsServerLicense( uint MaxChannels,
+                                      uint MaxExternalChannels,
                                       IReadOnlyList<ModulesLicense> Modules,
                                       IReadOnlyList<ModulesOptionLicense> Options,
                                       IReadOnlyList<OperationLicense> Operations ) 
@@ -23,6 +24,7 @@ public record AnalyticsServerLicense( uint MaxChannels,
 
         // Order counts: the same items in a different order make licenses unequal.
         return MaxChannels == other.MaxChannels &&
+               MaxExternalChannels == other.MaxExternalChannels &&
                Modules.SequenceEqual( other.Modules ) &&
                Options.SequenceEqual( other.Options ) &&
                Operations.SequenceEqual( other.Operations );

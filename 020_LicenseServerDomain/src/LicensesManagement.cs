@@ -2,6 +2,7 @@ namespace LicenseServer.Domain;
 
 using System;
 using TelreRex.Enterprise.Domain.Shared;
+using TelreRex.Guardant.Domain;
 
 public record RequestsListItem(
     AnalyticsServerId ServerId,

@@ -1,0 +1,8 @@
+// Stand-in for the dongle vendor's .NET API: the result code of its calls.
+namespace Guardant;
+
+public enum GrdE
+{
+	OK = 0,
+	DongleNotFound = 1,
+}
