@@ -6,7 +6,7 @@ namespace TelreRex.Guardant.Domain.Tests;
 
 public class UniversalLicenseSerializerTests
 {
-	private sealed class Reporter : ILicenseSerializerReporter
+	internal sealed class Reporter : ILicenseSerializerReporter
 	{
 		public readonly List<string> Reports = new();
 		public void LicenseBytesTooShort(DongleId dongleId, int licenseBytesLength, int expectedLength) => Reports.Add("short");
