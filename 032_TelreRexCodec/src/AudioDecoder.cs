@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using TelreRex.Codec.Interop;
 
 namespace TelreRex.Codec
 {

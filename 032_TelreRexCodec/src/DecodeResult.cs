@@ -2,6 +2,7 @@ using Microsoft.Win32.SafeHandles;
 using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
+using TelreRex.Codec.Interop;
 
 namespace TelreRex.Codec
 {

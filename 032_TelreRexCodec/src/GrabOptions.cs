@@ -9,5 +9,7 @@ public enum GrabOptions
     None = 0,
     PerformanceHint = 1,
     WideRange = 2,
-    InvertedColors = 4
+    InvertedColors = 4,
+
+    Default = None
 }

@@ -18,5 +18,14 @@ public enum PixelFormat
     NV12 = 23,
     NV21 = 24,
     GRAY16BE = 29,
-    GRAY16LE = 30
+    GRAY16LE = 30,
+    Gray8 = 8,
+
+    FORMAT_UNKNOWN = None,
+    Yuvj420P = YUVJ420P,
+    Bgra = BGRA,
+    Rgb24 = RGB24,
+    Bgr24 = BGR24,
+    Nv12 = NV12,
+    Nv21 = NV21
 }

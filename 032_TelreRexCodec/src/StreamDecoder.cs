@@ -1,4 +1,5 @@
 using System;
+using TelreRex.Codec.Interop;
 
 namespace TelreRex.Codec
 {

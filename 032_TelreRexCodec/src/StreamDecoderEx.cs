@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading;
+using TelreRex.Codec.Interop;
 
 namespace TelreRex.Codec
 {
@@ -18,7 +19,7 @@ namespace TelreRex.Codec
             PixelFormat.NV21
         };
 
-        public static DecodedFrame GrabSource(this StreamDecoder decoder, CreateFrameDelegate<DecodedFrame> createFrame, GrabOptions options)
+        public static DecodedFrame GrabSource(this StreamDecoder decoder, CreateFrameDelegate<DecodedFrame> createFrame, GrabOptions options = GrabOptions.None)
         {
             var currentFrame = decoder.Context.GetCurrentFrame();
 
@@ -46,7 +47,7 @@ namespace TelreRex.Codec
             return frame;
         }
 
-        public static DecodedFrame GrabSource(this VideoFilePlayer player, CreateFrameDelegate<DecodedFrame> createFrame, GrabOptions options)
+        public static DecodedFrame GrabSource(this VideoFilePlayer player, CreateFrameDelegate<DecodedFrame> createFrame, GrabOptions options = GrabOptions.None)
         {
             var currentFrame = player.VideoDecoder.GetCurrentFrame();
             var frame = createFrame.Invoke(currentFrame.width, currentFrame.height, currentFrame.format);
@@ -119,6 +120,20 @@ namespace TelreRex.Codec
             srcFrame.PixelFormat = currentFrame.format;
             return srcFrame;
         }
+
+        public static DecodedFrame GrabSource(this StreamDecoder decoder, Func<int, int, DecodedFrame> createFrame, GrabOptions options)
+            => decoder.GrabSource((width, height, _) => createFrame(width, height), options);
+
+        public static DecodedFrame GrabSource(this StreamDepthDecoder decoder, Func<int, int, DecodedFrame> createFrame)
+            => decoder.GrabSource((width, height, _) => createFrame(width, height));
+
+        /// <summary>
+        /// Pushes one packet and takes one frame; false when either step fails.
+        /// </summary>
+        public static bool Decode(this StreamDecoder decoder, IntPtr data, int count)
+            => decoder.Context.Push(data, count) && decoder.Context.Pop();
+
+        public static PixelFormat GetCurrentFormat(this AVFrameHandle avFrame) => avFrame.GetFrame().format;
 
         public static (int Width, int Height) GetCurrentFrameSize(this AVFrameHandle avFrame)
         {

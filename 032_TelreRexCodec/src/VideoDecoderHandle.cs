@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Text;
 using Microsoft.Win32.SafeHandles;
+using TelreRex.Codec.Interop;
 
 namespace TelreRex.Codec
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using TelreRex.Codec.LibYuvSharp;
+using TelreRex.Codec.Interop;
 
 namespace TelreRex.Codec
 {

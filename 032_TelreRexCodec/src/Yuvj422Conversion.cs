@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using TelreRex.Codec.LibYuvSharp;
+using TelreRex.Codec.Interop;
 
 namespace TelreRex.Codec
 {
@@ -54,9 +55,9 @@ namespace TelreRex.Codec
 					frame.Width, frame.Height);
 
 				Marshal.FreeHGlobal(i420Temp);
-			}
 
-			return retValue == 0;
+				return retValue == 0;
+			}
 		}
 	}
 }

@@ -20,7 +20,10 @@ public enum ExportType
     Mpegts = 1,
     MpegtsMuted = 2,
     MKV = 3,
-    AVI = 4
+    AVI = 4,
+
+    ExportToMKV = MKV,
+    ExportToAvi = AVI
 }
 
 [StructLayout(LayoutKind.Sequential)]
@@ -31,8 +34,7 @@ public struct WatermarkInfo
 }
 
 /// <summary>
-/// Marshaled in field order; with LPWStr, FileName goes across as a pointer to a null-terminated
-/// UTF-16 string.
+/// Marshaled in field order; FileName goes across as a pointer to a null-terminated UTF-8 string.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
 public struct ExportParameters
@@ -40,7 +42,7 @@ public struct ExportParameters
     public CodecType InputCodecType;
     public ExportType ExportType;
 
-    [MarshalAs(UnmanagedType.LPWStr)] public string FileName;
+    [MarshalAs(UnmanagedType.LPUTF8Str)] public string FileName;
 
     public float ExportQuality;
 

@@ -11,8 +11,11 @@ public class FrameParams
 
     public int FrameHeight { get; }
 
-    public FrameParams(double frameRate, int frameWidth, int frameHeight)
+    public PixelFormat FrameFormat { get; }
+
+    public FrameParams(double frameRate, int frameWidth, int frameHeight, PixelFormat frameFormat = PixelFormat.None)
     {
+        FrameFormat = frameFormat;
         FrameRate = frameRate;
         FrameWidth = frameWidth;
         FrameHeight = frameHeight;

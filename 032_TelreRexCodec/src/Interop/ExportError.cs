@@ -20,5 +20,8 @@ public enum ExportError
     PermissionDeniedError = 7,
     FinalizeError = 8,
     BadFileNameError = 9,
-    Unknown = 10
+    Unknown = 10,
+
+    ExportFail = Unknown,
+    ExportFailed = Unknown
 }

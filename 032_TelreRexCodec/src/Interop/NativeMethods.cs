@@ -9,10 +9,11 @@ namespace TelreRex.Codec.Interop
     internal static partial class NativeMethods
     {
         /// <summary>
-        /// Every import below binds to this library; a missing file or export shows up only when
-        /// the first call reaches it.
+        /// Every import below binds to this library (TelreRex.Native.dll on Windows,
+        /// libTelreRex.Native.so on Linux); a missing file or export shows up only when the first
+        /// call reaches it.
         /// </summary>
-        private const string DllName = "TelreRex.Native.dll";
+        private const string DllName = "TelreRex.Native";
 
         #region Decoder methods
         /// <summary>

@@ -10,7 +10,7 @@ namespace TelreRex.Codec.Muxing
     public class MuxingException : CodecException
     {
         public MuxingException(MuxerError muxerError)
-            : base((int)muxerError) { }
+            : base((int)muxerError, muxerError.ToString()) { }
 
         public MuxingException(MuxerError muxerError, string message)
             : base((int)muxerError, message) { }

@@ -1,5 +1,6 @@
 using System.Runtime.InteropServices;
 using Microsoft.Win32.SafeHandles;
+using TelreRex.Codec.Interop;
 
 namespace TelreRex.Codec.Utils;
 
