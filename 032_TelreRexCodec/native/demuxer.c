@@ -75,6 +75,19 @@ EXPORT int64_t Demuxer_GetFrameCount(Demuxer *demuxer)
     return seconds > 0 ? (int64_t)(seconds * Demuxer_GetFps(demuxer) + 0.5) : 0;
 }
 
+static void ToMilliseconds(Demuxer *demuxer, int64_t time, int64_t length, int64_t *pts, int64_t *duration)
+{
+    AVRational timeBase = demuxer->ic->streams[demuxer->stream]->time_base;
+    *pts = time != AV_NOPTS_VALUE ? av_rescale_q(time, timeBase, (AVRational){ 1, 1000 }) : 0;
+    *duration = av_rescale_q(length, timeBase, (AVRational){ 1, 1000 });
+}
+
+/* The time of a frame decoded from this stream's packets, in ms. */
+EXPORT void Demuxer_GetFrameTime(Demuxer *demuxer, const AVFrame *frame, int64_t *pts, int64_t *duration)
+{
+    ToMilliseconds(demuxer, frame->best_effort_timestamp, frame->pkt_duration, pts, duration);
+}
+
 /* The next packet of the video stream, owned by the demuxer until the next read; times in ms. */
 EXPORT int Demuxer_ReadPacket(Demuxer *demuxer, AVPacket **packet, int64_t *pts, int64_t *duration)
 {
@@ -89,10 +102,7 @@ EXPORT int Demuxer_ReadPacket(Demuxer *demuxer, AVPacket **packet, int64_t *pts,
         if (next->stream_index == demuxer->stream)
             break;
     }
-    AVRational timeBase = demuxer->ic->streams[demuxer->stream]->time_base;
-    int64_t time = next->pts != AV_NOPTS_VALUE ? next->pts : next->dts;
-    *pts = time != AV_NOPTS_VALUE ? av_rescale_q(time, timeBase, (AVRational){ 1, 1000 }) : 0;
-    *duration = av_rescale_q(next->duration, timeBase, (AVRational){ 1, 1000 });
+    ToMilliseconds(demuxer, next->pts != AV_NOPTS_VALUE ? next->pts : next->dts, next->duration, pts, duration);
     *packet = next;
     return FE_OK;
 }

@@ -303,9 +303,8 @@ static void RotatePlane(const uint8_t *src, int srcStride, int width, int height
         }
 }
 
-/* The watermark tile is repeated over the picture and blended half way; the timestamp goes opaque
- * into the top left corner. */
-static void DrawWatermarks(Export *context, AVFrame *frame, const uint8_t *stamp, const WatermarkInfo *info)
+/* The watermark tile is repeated over the picture and blended half way. */
+static void DrawWatermark(Export *context, AVFrame *frame)
 {
     if (context->watermark)
         for (int y = 0; y < frame->height; y++) {
@@ -317,6 +316,11 @@ static void DrawWatermarks(Export *context, AVFrame *frame, const uint8_t *stamp
                     row[x] = (uint8_t)((row[x] + b) / 2);
             }
         }
+}
+
+/* The timestamp goes opaque into the top left corner. */
+static void DrawTimestamp(AVFrame *frame, const uint8_t *stamp, const WatermarkInfo *info)
+{
     if (stamp && info && info->linesize > 0) {
         int width = FFMIN(info->linesize, frame->width);
         int height = FFMIN(info->size / info->linesize, frame->height);
@@ -362,7 +366,7 @@ static int Transcode(Export *context, const uint8_t *data, int size, int64_t tim
             return EE_WRITE;
         sws_scale(context->sws, (const uint8_t *const *)frame->data, frame->linesize, 0, frame->height,
                   scaled->data, scaled->linesize);
-        DrawWatermarks(context, scaled, NULL, NULL);
+        DrawWatermark(context, scaled);
         AVFrame *output = scaled;
         if (context->rotated) {
             output = context->rotated;
@@ -374,7 +378,7 @@ static int Transcode(Export *context, const uint8_t *data, int size, int64_t tim
                             plane ? (scaled->height + 1) / 2 : scaled->height,
                             output->data[plane], output->linesize[plane], context->rotation);
         }
-        DrawWatermarks(context, output, stamp, info);
+        DrawTimestamp(output, stamp, info);
         int64_t pts = av_rescale_q(timestamp, Ticks, context->encoder->time_base);
         if (context->lastVideo != AV_NOPTS_VALUE && pts <= context->lastVideo)
             pts = context->lastVideo + 1;

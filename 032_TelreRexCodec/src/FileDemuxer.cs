@@ -33,6 +33,12 @@ internal sealed class FileDemuxer : SafeHandleZeroOrMinusOneIsInvalid
     public VideoPlayerException.FileCodeError ReadPacket(out IntPtr packet, out long pts, out long duration)
         => NativeMethods.Demuxer_ReadPacket(handle, out packet, out pts, out duration);
 
+    /// <summary>
+    /// The time of a frame decoded from this stream, in milliseconds.
+    /// </summary>
+    public void GetFrameTime(IntPtr frame, out long pts, out long duration)
+        => NativeMethods.Demuxer_GetFrameTime(handle, frame, out pts, out duration);
+
     public bool Seek(double seconds) => NativeMethods.Demuxer_Seek(handle, seconds) >= 0;
 
     protected override bool ReleaseHandle()

@@ -35,7 +35,7 @@ public sealed class VideoFilePlayer : IDisposable
     public long GetFrameCount() => _demuxer.FrameCount;
 
     /// <summary>
-    /// Times are in milliseconds: the presentation time and the duration of the last packet read.
+    /// Times are in milliseconds: the presentation time and the duration of the frame decoded.
     /// Packets the decoder refuses are skipped; at the end the decoder gives out what it still
     /// holds.
     /// </summary>
@@ -43,20 +43,22 @@ public sealed class VideoFilePlayer : IDisposable
     {
         while (true)
         {
-            var error = _demuxer.ReadPacket(out var packet, out pts, out duration);
+            var error = _demuxer.ReadPacket(out var packet, out _, out _);
             if (error == VideoPlayerException.FileCodeError.EndFile)
             {
                 VideoDecoder.PushPacket(IntPtr.Zero);
                 if (VideoDecoder.PopPacket() == 0)
-                    return;
+                    break;
             }
 
             if (error != VideoPlayerException.FileCodeError.NoErrors)
                 throw new VideoPlayerException(error);
 
             if (VideoDecoder.PushPacket(packet) >= 0 && VideoDecoder.PopPacket() == 0)
-                return;
+                break;
         }
+
+        _demuxer.GetFrameTime(NativeMethods.GetCurrentFrame(VideoDecoder.DangerousGetHandle()), out pts, out duration);
     }
 
     public bool Seek(double seconds)

@@ -90,6 +90,9 @@ namespace TelreRex.Codec.Interop
         public static extern VideoPlayerException.FileCodeError Demuxer_ReadPacket(IntPtr demuxer, out IntPtr packet, out long pts, out long duration);
 
         [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
+        public static extern void Demuxer_GetFrameTime(IntPtr demuxer, IntPtr frame, out long pts, out long duration);
+
+        [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
         public static extern int Demuxer_Seek(IntPtr demuxer, double seconds);
     }
 }
