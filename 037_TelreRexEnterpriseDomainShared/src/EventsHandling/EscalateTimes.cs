@@ -1,4 +1,5 @@
 using System.Text.Json.Serialization;
+using TelreRex.Client.ViewModels;
 
 namespace TelreRex.Enterprise.Domain.Shared.EventsHandling;
 
@@ -9,7 +10,7 @@ public record EscalateTimes(TimeSpan Low,TimeSpan Medium ,TimeSpan High ,TimeSpa
         {
             HandlingEventSeverity.Low => Low,
             HandlingEventSeverity.Medium => Medium,
-            HandlingEventSeverity.High => High,
+            HandlingEventSeverity.Hi => High,
             HandlingEventSeverity.Critical => Critical,
             _ => throw new ArgumentOutOfRangeException(nameof(severity), severity, null)
         };

@@ -1,0 +1,5 @@
+// The namespace TelreRex.Licenses is imported by EventsHandling/LicensePlateRecognitionEventArgs.cs,
+// which uses none of its members; this declaration only makes the namespace exist.
+namespace TelreRex.Licenses
+{
+}

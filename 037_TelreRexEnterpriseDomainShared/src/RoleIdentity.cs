@@ -1,0 +1,3 @@
+namespace TelreRex.Enterprise.Domain.Shared;
+
+public sealed record RoleIdentity(RoleId Id, string Name);

@@ -1,0 +1,9 @@
+namespace TelreRex.Enterprise.Domain.Shared;
+
+/// <summary>
+///     Sensor unique identifier
+/// </summary>
+public readonly record struct SensorId(Guid InternalId)
+{
+    public override string ToString() => InternalId.ToString();
+}
