@@ -146,6 +146,11 @@ namespace TelreRex.Enterprise.SDK
         public EventsHandlingConfigApi EventsHandlingConfigApi { get; }
 
         /// <summary>
+        /// API для чтения журнала действий пользователей
+        /// </summary>
+        public UserActionsApi UserActionsApi { get; }
+
+        /// <summary>
         /// Пробует получить текущий токен
         /// </summary>
         /// <param name="token">Текущий токен</param>
@@ -186,6 +191,7 @@ namespace TelreRex.Enterprise.SDK
             VersionInfoApi = new VersionInfoApi(_httpClientInternal, address);
             EventsHandlingHistoryApi = new EventsHandlingHistoryApi(_httpClientInternal, address);
             EventsHandlingConfigApi = new EventsHandlingConfigApi(_httpClientInternal, address);
+            UserActionsApi = new UserActionsApi(_httpClientInternal, address);
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using TelreRex.Enterprise.SDK.API.Base;
 
 namespace TelreRex.Client.SDK;
 

@@ -4,7 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using TelreRex.Enterprise.Domain.Shared;
 using TelreRex.Enterprise.Domain.Shared.Security;
-using TelreRex.Enterprise.SDK.API.UsersApi;
+using static TelreRex.Enterprise.SDK.API.UsersApi;
 
 namespace TelreRex.Client.SDK;
 

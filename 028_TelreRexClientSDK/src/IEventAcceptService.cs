@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using TelreRex.Enterprise.Domain.Shared.EventsHandling;
-using TelreRex.Enterprise.SDK.API.EventsHandlingHub;
+using static TelreRex.Enterprise.SDK.API.EventsHandlingHub;
 using TelreRex.Enterprise.SDK.Core;
 
 namespace TelreRex.Client.SDK;

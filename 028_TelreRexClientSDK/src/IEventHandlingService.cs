@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using TelreRex.Enterprise.Domain.Shared.EventsHandling;
-using TelreRex.Enterprise.SDK.API.EventsHandlingHistoryApi;
+using static TelreRex.Enterprise.SDK.API.EventsHandlingHistoryApi;
 
 /// <summary>
 /// Event handling entry points; errors go to onError instead of being thrown.

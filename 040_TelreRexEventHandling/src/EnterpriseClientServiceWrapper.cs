@@ -3,7 +3,7 @@ using TelreRex.Client.SDK;
 namespace TelreRex.EventHandling;
 
 using TelreRex.Enterprise.Domain.Shared.EventsHandling;
-using TelreRex.Enterprise.SDK.API.EventsHandlingHistoryApi;
+using static TelreRex.Enterprise.SDK.API.EventsHandlingHistoryApi;
 
 using IEventHandlingService = Client.SDK.IEventHandlingService;
 

@@ -8,7 +8,7 @@ using TelreRex.Client.Models;
 using TelreRex.Client.ViewModels;
 using TelreRex.Enterprise.Domain.Shared;
 using TelreRex.Play.Decoding;
-using TelreRex.Enterprise.SDK.API.EventsHandlingHub;
+using static TelreRex.Enterprise.SDK.API.EventsHandlingHub;
 using IMarked = TelreRex.Client.SDK.IMarked;
 using IServerProvider = Client.SDK.IServerProvider;
 using TelreRex.Client.Models.Analytics;

@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using TelreRex.Enterprise.SDK.Core;
-using TelreRex.Enterprise.SDK.Models.LocalSecurityApi;
+using static TelreRex.Enterprise.SDK.Models.LocalSecurityApi;
 
 namespace TelreRex.Enterprise.SDK.API;
 

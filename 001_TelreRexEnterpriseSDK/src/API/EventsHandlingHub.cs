@@ -8,7 +8,8 @@ using Microsoft.Extensions.DependencyInjection;
 using TelreRex.Enterprise.Domain.Shared;
 using TelreRex.Enterprise.Domain.Shared.EventsHandling;
 using TelreRex.Enterprise.SDK.Core;
-using UsersApi;
+using static TelreRex.Enterprise.SDK.API.UsersApi;
+using TelreRex.Client.ViewModels;
 
 namespace TelreRex.Enterprise.SDK.API;
 

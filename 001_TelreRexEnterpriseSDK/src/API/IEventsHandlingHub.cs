@@ -1,5 +1,4 @@
 using TelreRex.Enterprise.Domain.Shared.EventsHandling;
-using TelreRex.Enterprise.Domain.Shared.Notifications;
 using TelreRex.Enterprise.SDK.Core;
 
 namespace TelreRex.Enterprise.SDK.API;

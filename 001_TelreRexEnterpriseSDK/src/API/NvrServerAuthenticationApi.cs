@@ -25,7 +25,7 @@ public class NvrServerAuthenticationApi : BaseApi
     {
         // The id goes into the query through its string form, so that form must be what the server
         // expects.
-        var uri = GetUri(q: $"serverId={serverId}");
+        var uri = GetUri(query: $"serverId={serverId}");
         // The "Required" call returns a result wrapper for the server's reply, not a bare
         // AcquireAccessResult.
         return _httpClientInternal.PostRequiredAsync<AcquireAccessResult>(uri, cancellationToken);

@@ -47,7 +47,7 @@ public class UserGroupsApi : BaseApi
 	/// <summary>
 	/// Serialized with the fixed kind "Group", which separates groups from other user tree items.
 	/// </summary>
-	public record UsersGroup(Guid Id, string Name) : UsersTreeItem("Group", Id, Name);
+	public record UsersGroup(Guid Id, string Name) : UsersTreeItem("Group", Id, Name, null, null);
 
 	public record FilteredUsersGroup(Guid Id, string Name, string ProfileName, IReadOnlyList<FilteredUsersTreeItem> Children) : FilteredUsersTreeItem("Group", Id, Name, ProfileName, Children);
 }

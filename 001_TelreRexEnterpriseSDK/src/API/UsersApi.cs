@@ -1,7 +1,7 @@
 using TelreRex.Enterprise.Domain.Shared;
 using TelreRex.Enterprise.SDK.Core;
-using TelreRex.Enterprise.SDK.Models.LocalSecurityApi;
-using TelreRex.Enterprise.SDK.Models.PermissionsApi;
+using static TelreRex.Enterprise.SDK.Models.LocalSecurityApi;
+using static TelreRex.Enterprise.SDK.Models.PermissionsApi;
 using System.Text.Json.Serialization;
 
 namespace TelreRex.Enterprise.SDK.API;

@@ -2,7 +2,7 @@ using TelreRex.Enterprise.Domain.Shared;
 using TelreRex.Enterprise.Domain.Shared.Security;
 using TelreRex.Enterprise.SDK.Core;
 using System.Collections.Generic;
-using TelreRex.Enterprise.SDK.Models.PermissionsApi;
+using static TelreRex.Enterprise.SDK.Models.PermissionsApi;
 
 namespace TelreRex.Enterprise.SDK.API;
 

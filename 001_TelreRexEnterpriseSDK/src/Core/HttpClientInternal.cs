@@ -8,7 +8,7 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using Microsoft.Extensions.Logging;
 using TelreRex.Enterprise.SDK.API;
-using TelreRex.Enterprise.SDK.API.AuthenticationApi;
+using static TelreRex.Enterprise.SDK.API.AuthenticationApi;
 using TelreRex.Enterprise.SDK.Properties.PublishProfiles;
 
 namespace TelreRex.Enterprise.SDK.Core;

@@ -9,12 +9,12 @@ using TelreRex.Enterprise.Domain.Shared.EventsHandling;
 using TelreRex.Enterprise.Domain.Shared.Security;
 using TelreRex.Enterprise.SDK;
 using TelreRex.Enterprise.SDK.API;
-using TelreRex.Enterprise.SDK.API.AcquireApproveApi;
-using TelreRex.Enterprise.SDK.API.EventsHandlingConfigApi;
-using TelreRex.Enterprise.SDK.API.EventsHandlingHistoryApi;
-using TelreRex.Enterprise.SDK.API.UsersApi;
+using static TelreRex.Enterprise.SDK.API.AcquireApproveApi;
+using static TelreRex.Enterprise.SDK.API.EventsHandlingConfigApi;
+using static TelreRex.Enterprise.SDK.API.EventsHandlingHistoryApi;
+using static TelreRex.Enterprise.SDK.API.UsersApi;
 using TelreRex.Enterprise.SDK.Models;
-using TelreRex.Enterprise.SDK.Models.LocalSecurityApi;
+using static TelreRex.Enterprise.SDK.Models.LocalSecurityApi;
 
 namespace TelreRex.Client.Services;
 

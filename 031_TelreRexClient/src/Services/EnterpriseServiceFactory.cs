@@ -5,7 +5,7 @@ using TelreRex.Client.SDK;
 using TelreRex.Enterprise.Domain.Shared;
 using TelreRex.Enterprise.SDK;
 using TelreRex.Enterprise.SDK.API;
-using TelreRex.Enterprise.SDK.API.UsersApi;
+using static TelreRex.Enterprise.SDK.API.UsersApi;
 using TelreRex.Enterprise.SDK.Core;
 
 namespace TelreRex.Client.Services;

@@ -1,6 +1,6 @@
 using TelreRex;
 using TelreRex.Client.ViewModels;
-using TelreRex.Enterprise.SDK.API.EventsHandlingHub;
+using static TelreRex.Enterprise.SDK.API.EventsHandlingHub;
 using JetBrains.Annotations;
 namespace TelreRex.Client.ViewModels
 {

@@ -1,7 +1,7 @@
 using Microsoft.Extensions.Logging;
 using TelreRex.Enterprise.Domain.Shared;
 using TelreRex.Enterprise.SDK;
-using TelreRex.Enterprise.SDK.API.AuthenticationApi;
+using static TelreRex.Enterprise.SDK.API.AuthenticationApi;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -12,7 +12,7 @@ using TelreRex.Client.Models.Analytics;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Services.BackgroundTaskService;
 using TelreRex.Client.ViewModels;
-using TelreRex.Enterprise.SDK.API.EventsHandlingHub;
+using static TelreRex.Enterprise.SDK.API.EventsHandlingHub;
 using TelreRex.UICommon;
 using TelreRex.UICommon.Collections;
 

@@ -2,7 +2,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
-using TelreRex.Enterprise.SDK.API.EventsHandlingHub;
+using static TelreRex.Enterprise.SDK.API.EventsHandlingHub;
 
 namespace TelreRex.Client.Models.Analytics
 {

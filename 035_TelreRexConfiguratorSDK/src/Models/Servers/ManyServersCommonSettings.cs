@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using TelreRex.Enterprise.Domain.Shared.Common;
-using TelreRex.Enterprise.SDK.Devices;
 
 namespace TelreRex.Configurator.SDK.Models.Servers;
 

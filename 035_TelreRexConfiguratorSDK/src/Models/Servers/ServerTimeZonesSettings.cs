@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using Catel.Data;
 using TelreRex.Configurator.SDK.Helpers;
-using TelreRex.Enterprise.SDK.Builders;
 using TelreRex.Settings;
 
 namespace TelreRex.Configurator.SDK.Models.Servers;

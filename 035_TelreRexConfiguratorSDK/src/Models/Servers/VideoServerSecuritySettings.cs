@@ -4,7 +4,6 @@ using Catel.Logging;
 using Microsoft.Extensions.Logging;
 using TelreRex.Configurator.SDK.Helpers;
 using TelreRex.Enterprise.Domain.Shared.Security;
-using TelreRex.Enterprise.SDK.Builders;
 using TelreRex.Settings.Security;
 
 namespace TelreRex.Configurator.SDK.Models.Servers;
