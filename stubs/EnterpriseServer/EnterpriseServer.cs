@@ -47,6 +47,7 @@ public sealed class EnterpriseServer : IAsyncDisposable
         var store = new Store();
         builder.Services.AddSingleton(tokens);
         builder.Services.AddSingleton(store);
+        builder.Services.AddSingleton<Notifications>();
         builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.Converters.Add(new JsonStringEnumConverter()));
         builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme).AddJwtBearer(o =>
         {
@@ -77,7 +78,7 @@ public sealed class EnterpriseServer : IAsyncDisposable
         app.MapHub<EventsHandlingHubServer>(TelreRex.Enterprise.SDK.API.EventsHandlingHub.UriPath);
         app.MapHub<NotificationsHubServer>(TelreRex.Enterprise.SDK.API.NotificationsHub.UriPath);
 
-        store.Notify = (userId, name, payload) => Notifications.Publish(app.Services, userId, name, payload);
+        store.Notify = app.Services.GetRequiredService<Notifications>().Publish;
         await app.StartAsync();
         var bound = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
         return new EnterpriseServer(app, store, new Uri(bound + "/"));

@@ -16,13 +16,13 @@ namespace EnterpriseServer;
 [Microsoft.AspNetCore.Authorization.Authorize]
 public sealed class NotificationsHubServer : Hub;
 
-public static class Notifications
+public sealed class Notifications(IServiceProvider services)
 {
     private sealed record Subscriber(string? UserId, Channel<(string Name, string Data)> Queue);
 
-    private static readonly ConcurrentDictionary<Subscriber, byte> Subscribers = new();
+    private readonly ConcurrentDictionary<Subscriber, byte> _subscribers = new();
 
-    public static void Publish(IServiceProvider services, UserId? userId, string name, object payload)
+    public void Publish(UserId? userId, string name, object payload)
     {
         var hub = services.GetRequiredService<IHubContext<NotificationsHubServer>>();
         var clients = userId is null ? hub.Clients.All : hub.Clients.User(userId.Value.ToString());
@@ -30,7 +30,7 @@ public static class Notifications
 
         var options = services.GetRequiredService<IOptions<JsonOptions>>().Value.SerializerOptions;
         var data = JsonSerializer.Serialize(payload, payload.GetType(), options);
-        foreach (var subscriber in Subscribers.Keys.Where(s => userId is null || s.UserId == userId.Value.ToString()))
+        foreach (var subscriber in _subscribers.Keys.Where(s => userId is null || s.UserId == userId.Value.ToString()))
             subscriber.Queue.Writer.TryWrite((name, data));
     }
 
@@ -38,10 +38,10 @@ public static class Notifications
     /// GET api/EventsSubscription/client: the notifications of the signed-in user as
     /// server-sent events, with a comment line every keepAliveInterval seconds.
     /// </summary>
-    public static async Task StreamAsync(HttpContext context, int keepAliveInterval)
+    public async Task StreamAsync(HttpContext context, int keepAliveInterval)
     {
         var subscriber = new Subscriber(context.User.FindFirstValue(Tokens.SubjectClaim), Channel.CreateUnbounded<(string, string)>());
-        Subscribers.TryAdd(subscriber, 0);
+        _subscribers.TryAdd(subscriber, 0);
         try
         {
             context.Response.ContentType = "text/event-stream";
@@ -73,7 +73,7 @@ public static class Notifications
         }
         finally
         {
-            Subscribers.TryRemove(subscriber, out _);
+            _subscribers.TryRemove(subscriber, out _);
         }
     }
 }

@@ -314,6 +314,7 @@ public static class RestRoutes
                 && (r.Filters.Count == 0 || r.Filters.Any(f => f.GetType().Name == a.GetType().Name + "Filter")))
             .ToList()));
 
-        user.MapGet("/EventsSubscription/client", (HttpContext c, int keepAliveInterval) => Notifications.StreamAsync(c, keepAliveInterval));
+        user.MapGet("/EventsSubscription/client", (HttpContext c, int keepAliveInterval, Notifications notifications)
+            => notifications.StreamAsync(c, keepAliveInterval));
     }
 }
