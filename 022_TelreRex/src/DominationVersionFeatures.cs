@@ -161,7 +161,7 @@ namespace TelreRex
             return version.IsNewer(1, 6, 10, 0);
         }
 
-        public static bool PTZ(DominationVersion version)
+        public static bool PTZ(this DominationVersion version)
         {
             return version.IsNewer(1, 0, 1, 0);
         }
@@ -171,7 +171,7 @@ namespace TelreRex
             return version.IsNewer(1, 0, 6, 0);
         }
 
-        public static bool PTZ2(DominationVersion version)
+        public static bool PTZ2(this DominationVersion version)
         {
             return version.IsNewer(1, 1, 0, 0);
         }
@@ -436,7 +436,7 @@ namespace TelreRex
             return version.Is64Bit;
         }
 
-        public static bool IsIpPtzPresetsSupported(DominationVersion version)
+        public static bool IsIpPtzPresetsSupported(this DominationVersion version)
         {
             return version.IsNewer(2, 0, 1);
         }
@@ -489,7 +489,7 @@ namespace TelreRex
             return version.IsNewer(2, 0, 3, 2);
         }
 
-        public static bool IsOnvifPTZTourSupported(DominationVersion version)
+        public static bool IsOnvifPTZTourSupported(this DominationVersion version)
         {
             return version.IsNewer(2, 0, 3, 4);
         }
@@ -539,7 +539,7 @@ namespace TelreRex
             return version.IsNewer(2, 0, 4, 6);
         }
 
-        public static bool IsIpPtzRemoveCurrentPositionSupported(DominationVersion version)
+        public static bool IsIpPtzRemoveCurrentPositionSupported(this DominationVersion version)
         {
             return version.IsNewer(2, 0, 4, 6);
         }

@@ -154,7 +154,7 @@ namespace TelreRex.IPCamsDesc
         {
             get
             {
-                return AdamMediaTypesHelper.IsAdam((IPCamMediaType)MediaType);
+                return IPCamMediaTypeHelper.IsAdam((IPCamMediaType)MediaType);
             }
         }
 
@@ -162,7 +162,7 @@ namespace TelreRex.IPCamsDesc
         {
             get
             {
-                return AdamMediaTypesHelper.IsCubeFemto((IPCamMediaType)MediaType);
+                return IPCamMediaTypeHelper.IsCubeFemto((IPCamMediaType)MediaType);
             }
         }
 

@@ -197,5 +197,10 @@ namespace TelreRex.IPCamsDesc
         {
             return mediaType == IPCamMediaType.ADAM || mediaType == IPCamMediaType.MOXA;
         }
+
+        public static bool IsCubeFemto(this IPCamMediaType mediaType)
+        {
+            return mediaType == IPCamMediaType.CubeFemto;
+        }
     }
 }

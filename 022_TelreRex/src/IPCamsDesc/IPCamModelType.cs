@@ -61,6 +61,22 @@ namespace TelreRex.IPCamsDesc
 		/// <summary>
 		/// 15000 + 6070 = 21070.
 		/// </summary>
-		Beward_B_Intercom = 21070 // 15 000 + 6070
+		Beward_B_Intercom = 21070, // 15 000 + 6070
+		/// <summary>
+		/// Any camera whose model is not known; the JPEG fallback model.
+		/// </summary>
+		Unknow = Неизвестная_Jpeg,
+		/// <summary>
+		/// Recorders and encoders and their channels, at the indexes that IPCamDescriptionList
+		/// names (the XM recorder at its D1 index, the XM encoder at its AHD index).
+		/// </summary>
+		XM_Регистратор = 14772, // IPCamDescriptionList.XmRegD1Index
+		XM_Encoder = 15467, // IPCamDescriptionList.XmRegAHDIndex
+		XM_Регистратор_Channel = 15163, // IPCamDescriptionList.XmRegD1Channel
+		XM_Encoder_Channel = 16382, // IPCamDescriptionList.XmRegAHDChannel
+		DAHUA_REGISTRATOR = 16476, // IPCamDescriptionList.DAHUARegIndex
+		DAHUA_REGISTRATOR_CHANNEL = 16505, // IPCamDescriptionList.DAHUARegChannelIndex
+		DominationDahuaEncoder = 18719, // IPCamDescriptionList.DominationDahuaEncoderIndex
+		DominationDahuaEncoderChannel = 18720 // IPCamDescriptionList.DominationDahuaChannelIndex
 	}
 }

@@ -38,6 +38,11 @@ namespace TelreRex.ptz
 
 		public override bool IsRemoveCurrentPositionSupported => false;
 
+		/// <summary>
+		/// Analog protocols have no command to forget a preset, so nothing is sent.
+		/// </summary>
+		public Task RemoveCurrentPosition(int position) => TaskExt.CompletedTask;
+
 		public bool IsZoomSupported => !string.IsNullOrEmpty(_protocolImp.command_zoom(1, 1));
 
 		public bool IsHorizontalPanSupported

@@ -97,7 +97,7 @@ namespace TelreRex.PTZ
             Mask = mask;
         }
 
-        public Command(byte[] cmd, byte[] mask, int time, int tryCount, int repeatCount, double multiplier)
+        public Command(byte[] cmd, byte[] mask, int time, int tryCount, int repeatCount, double multiplier = 1)
             : this(cmd, mask, time, tryCount)
         {
             RepeatCount = repeatCount;

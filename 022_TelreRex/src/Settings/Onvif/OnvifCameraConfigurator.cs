@@ -19,6 +19,9 @@ using Device = Onvif.Services.Device;
 
 namespace TelreRex.Settings.Onvif
 {
+	// Inside the namespace, so that PTZ names the ONVIF service and not the namespace TelreRex.PTZ.
+	using PTZ = global::Onvif.Services.PTZ;
+
 	/// <summary>
 	/// Configures one ONVIF camera through a single dispatcher; the device's service list and
 	/// capabilities are fetched once per instance and reused by every later call.

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using JetBrains.Annotations;
 using Onvif.Services;
-using Onvif.Services.Constants;
 
 namespace TelreRex.Settings.Onvif;
 

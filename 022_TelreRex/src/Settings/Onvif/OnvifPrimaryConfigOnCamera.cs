@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JetBrains.Annotations;
-using Onvif.Services.Constants;
 using TelreRex.Enterprise.Domain.Shared;
 
 namespace TelreRex.Settings.Onvif

@@ -1,0 +1,22 @@
+namespace Onvif.Services {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="GetPresetTours", WrapperNamespace="http://www.onvif.org/ver20/ptz/wsdl", IsWrapped=true)]
+    public partial class GetPresetToursRequest {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.onvif.org/ver20/ptz/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("ProfileToken")]
+        public string ProfileToken;
+        
+        public GetPresetToursRequest() {
+        }
+        
+        public GetPresetToursRequest(string ProfileToken) {
+            this.ProfileToken = ProfileToken;
+        }
+    }
+}

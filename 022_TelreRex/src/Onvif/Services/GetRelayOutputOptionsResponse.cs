@@ -1,0 +1,22 @@
+namespace Onvif.Services {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="GetRelayOutputOptionsResponse", WrapperNamespace="http://www.onvif.org/ver10/deviceIO/wsdl", IsWrapped=true)]
+    public partial class GetRelayOutputOptionsResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.onvif.org/ver10/deviceIO/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("RelayOutputOptions")]
+        public RelayOutputOptions[] RelayOutputOptions;
+        
+        public GetRelayOutputOptionsResponse() {
+        }
+        
+        public GetRelayOutputOptionsResponse(RelayOutputOptions[] RelayOutputOptions) {
+            this.RelayOutputOptions = RelayOutputOptions;
+        }
+    }
+}

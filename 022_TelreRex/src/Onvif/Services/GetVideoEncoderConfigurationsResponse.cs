@@ -1,0 +1,22 @@
+namespace Onvif.Services {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Advanced)]
+    [System.ServiceModel.MessageContractAttribute(WrapperName="GetVideoEncoderConfigurationsResponse", WrapperNamespace="http://www.onvif.org/ver10/media/wsdl", IsWrapped=true)]
+    public partial class GetVideoEncoderConfigurationsResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="http://www.onvif.org/ver10/media/wsdl", Order=0)]
+        [System.Xml.Serialization.XmlElementAttribute("Configurations")]
+        public VideoEncoderConfiguration[] Configurations;
+        
+        public GetVideoEncoderConfigurationsResponse() {
+        }
+        
+        public GetVideoEncoderConfigurationsResponse(VideoEncoderConfiguration[] Configurations) {
+            this.Configurations = Configurations;
+        }
+    }
+}

@@ -1,0 +1,25 @@
+namespace Onvif.Services {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.7.3056.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public partial class NetworkInterfaceSetConfiguration {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Enabled")]
+        public bool Enabled { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public bool EnabledSpecified { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("IPv4")]
+        public IPv4NetworkInterfaceSetConfiguration IPv4 { get; set; }
+    }
+}

@@ -1,0 +1,20 @@
+namespace Onvif.Services {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.7.3056.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public enum NetworkProtocolType {
+        
+        /// <remarks/>
+        HTTP,
+        
+        /// <remarks/>
+        HTTPS,
+        
+        /// <remarks/>
+        RTSP,
+    }
+}

@@ -1,0 +1,23 @@
+namespace Onvif.Services {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.7.3056.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public enum PTZPresetTourState {
+        
+        /// <remarks/>
+        Idle,
+        
+        /// <remarks/>
+        Touring,
+        
+        /// <remarks/>
+        Paused,
+        
+        /// <remarks/>
+        Extended,
+    }
+}

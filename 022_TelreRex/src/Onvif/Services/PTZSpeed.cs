@@ -1,0 +1,28 @@
+namespace Onvif.Services {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.7.3056.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public partial class PTZSpeed {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("PanTilt")]
+        public Vector2D PanTilt { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Zoom")]
+        public Vector1D Zoom { get; set; }
+        
+        /// <summary>
+        /// A deep copy, made by writing the value to XML and reading it back.
+        /// </summary>
+        public PTZSpeed Clone() {
+            return global::Onvif.SoapSerializator.Clone(this);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace Onvif.Services {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.7.3056.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public enum StreamType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("RTP-Unicast")]
+        RTPUnicast,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("RTP-Multicast")]
+        RTPMulticast,
+    }
+}

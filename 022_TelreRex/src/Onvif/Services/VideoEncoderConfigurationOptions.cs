@@ -1,0 +1,33 @@
+namespace Onvif.Services {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.7.3056.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public partial class VideoEncoderConfigurationOptions {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("QualityRange")]
+        public IntRange QualityRange { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("JPEG")]
+        public JpegOptions JPEG { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("MPEG4")]
+        public Mpeg4Options MPEG4 { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("H264")]
+        public H264Options H264 { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Extension")]
+        public VideoEncoderOptionsExtension Extension { get; set; }
+    }
+}
