@@ -49,7 +49,7 @@ namespace Onvif.Services {
         }
         
         public override int GetHashCode() {
-            return global::Onvif.SoapSerializator.Serialize(this).GetHashCode();
+            return token?.GetHashCode() ?? 0;
         }
     }
 }
