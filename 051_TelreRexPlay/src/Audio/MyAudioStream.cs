@@ -59,6 +59,11 @@ public class MyAudioStream : IAudioStream
         return _buf.Read(buffer, offset, count);
     }
 
+    public int Read(Span<byte> buffer)
+    {
+        return _buf.Read(buffer);
+    }
+
     public void ClearBuffer()
     {
         _buf.ClearBuffer();

@@ -1,4 +1,5 @@
 using System;
+using System.Buffers;
 using NAudio.Utils;
 using NAudio.Wave;
 
@@ -84,6 +85,24 @@ public class MyBufferedWaveProvider : IWaveProvider
         // Звук буфферизируется и не отдается в драйвер
         Array.Clear(buffer, offset, count);
         return count;
+    }
+
+    /// <summary>
+    /// The form NAudio's output reads; it reads as the array form does.
+    /// </summary>
+    public int Read(Span<byte> buffer)
+    {
+        var bytes = ArrayPool<byte>.Shared.Rent(buffer.Length);
+        try
+        {
+            var read = Read(bytes, 0, buffer.Length);
+            bytes.AsSpan(0, read).CopyTo(buffer);
+            return read;
+        }
+        finally
+        {
+            ArrayPool<byte>.Shared.Return(bytes);
+        }
     }
 
     public void ClearBuffer()

@@ -150,7 +150,7 @@ public async Task ReDrawLastFrameAsync (IRenderTarget<TImage> renderTarget)
     {
         StreamedDecodedFrameWrapper<TDec> wrapper = lockedFrame.GetData ();
         // Only ordinary frames are redrawn; control messages carry no picture.
-        if ( wrapper != null && wrapper.RawFrame.MessageType == ChannelMessageType.Default )
+        if ( wrapper != null && wrapper.RawFrame.MessageType == ChannelMessageType.StreamData )
         {
             FrameRenderer.PrepareFrame (renderTarget, wrapper);
             await FrameRenderer.RenderOnTargetAsync (renderTarget, wrapper, LifeTimeToken).ConfigureAwait (false);
