@@ -11,6 +11,7 @@ using TelreRex.Client.SDK.Services.BackgroundTaskService;
 using TelreRex.Client.ViewModels;
 using TelreRex.ClientCore.Helpers;
 using TelreRex.ClientCore.Models;
+using TelreRex.Export;
 using TelreRex.UICommon;
 
 namespace TelreRex.Client

@@ -339,7 +339,7 @@ namespace TelreRex.Export
             var font = new Font("Arial", fontSize, FontStyle.Bold, GraphicsUnit.Pixel);
             var originalImage = WatermarkImageCreator.CreateWatermarkImage(watermarkWidth, watermarkHeight, 
                 watermarkText, font);
-            var watermark = WatermarkImageCreator.GetWatermarkBrightness(originalImage, brightness: 235);
+            var watermark = WatermarkImageCreator.GetWatermarkBrightness(originalImage, watermarkMaxBrightness: 235);
             return (watermark, watermarkWidth);
         }
 

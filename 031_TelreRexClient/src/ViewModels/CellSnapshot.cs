@@ -4,6 +4,7 @@ using TelreRex.Client.Localization;
 using TelreRex.Client.SDK.Services.BackgroundTaskService;
 using TelreRex.ClientCore.Helpers;
 using TelreRex.ClientCore.Models;
+using TelreRex.Export;
 using TelreRex.UICommon.Windows;
 
 namespace TelreRex.Client.ViewModels;

@@ -1,4 +1,3 @@
-using TelreRex.Editors;
 using System;
 using System.Buffers;
 using System.IO.MemoryMappedFiles;
