@@ -1,0 +1,96 @@
+using System.Globalization;
+using LazyCache;
+using TelreRex.Codec;
+using TelreRex.Codec.Tests;
+using Xunit;
+
+namespace TelreRex.Export.Tests;
+
+public class ExportTests
+{
+    private readonly string _folder = Media.NewFolder();
+    private readonly ExportTaskProvider _provider = new();
+
+    private ExportTaskInfo Info(double seconds, bool png = false) => new()
+    {
+        FilePath = _folder,
+        StartTime = ExportSource.Start,
+        EndTime = ExportSource.Start.AddSeconds(seconds),
+        ExportPngArchive = png,
+        NoLimitMjpegExport = true,
+    };
+
+    private async Task<ExportTaskResult> ExportAsync(ExportTaskInfo info, IEnumerable<IExportMessage> messages)
+    {
+        Assert.True(_provider.ValidateInfo(info, out var errors), string.Join(", ", errors));
+        using var task = _provider.CreateExportTask(new ExportSource(messages), info, new WatermarkInfo(false, null), new CachingService());
+        return await task.Start(new Progress<double>(), CancellationToken.None);
+    }
+
+    [Fact]
+    public async Task ClipIsExportedWithItsAudioAndTimestampSubtitles()
+    {
+        var video = ExportSource.Video(2);
+        // A second of 16-bit big-endian samples at 8 kHz in tenths, from the first frame on.
+        var audio = Enumerable.Range(0, 10).Select(i => new ExportAudioMessage
+        {
+            Data = ExportSource.Data(new byte[1600]),
+            Timestamp = ExportSource.Start.AddMilliseconds(100 * i + 10),
+            AudioCodecType = CodecType.PCM,
+            SampleRate = 8000,
+        });
+
+        var result = await ExportAsync(Info(2), video.Concat<IExportMessage>(audio).OrderBy(m => m.Timestamp));
+
+        var file = Assert.IsType<SuccessExportTaskResult>(result).File.FullName;
+        Assert.Equal(".mkv", Path.GetExtension(file));
+        Assert.Equal(["codec_name=h264", "codec_name=pcm_s16le", "codec_name=subrip"], Media.Probe(file, "stream=codec_name"));
+        var duration = double.Parse(Media.Probe(file, "format=duration")[0].Split('=')[1], CultureInfo.InvariantCulture);
+        Assert.InRange(duration, 1.9, 2.1);
+    }
+
+    [Fact]
+    public async Task PngExportWritesEachVideoFrameWithItsDepthFrame()
+    {
+        var video = ExportSource.Video(1);
+
+        var result = await ExportAsync(Info(1, png: true), video.SelectMany(v => new IExportMessage[] { v, ExportSource.Depth(v) }));
+
+        var folder = Assert.IsType<SuccessExportTaskResult>(result).File.FullName;
+        var files = Directory.GetFiles(folder).Select(Path.GetFileName).Order().ToArray();
+        Assert.Equal(2 * (video.Count - 1), files.Length);
+        Assert.Equal(["height=120", "width=160"], Media.Probe(Path.Combine(folder, files[0]), "stream=width,height"));
+        Assert.Equal(["height=4", "width=8"], Media.Probe(Path.Combine(folder, files[1]), "stream=width,height"));
+        Assert.StartsWith("000000_20240501_100000_", files[0]);
+        Assert.Equal(files[0].Replace(".png", "d.png"), files[1]);
+    }
+
+    [Fact]
+    public void InvalidTargetIsRefused()
+    {
+        var info = new ExportTaskInfo
+        {
+            FilePath = Path.Combine(_folder, "missing"),
+            StartTime = ExportSource.Start,
+            EndTime = ExportSource.Start,
+        };
+
+        Assert.False(_provider.ValidateInfo(info, out var errors));
+        Assert.Equal([ValidationError.ExportStartTimeMoreOrEqualEndTime, ValidationError.ExportFilePathSetWrong,
+            ValidationError.ExportCreateFileError], errors);
+        info.EndTime = null;
+        Assert.False(_provider.ValidateInfo(info, out errors));
+        Assert.Contains(ValidationError.ExportEndTimeSetIncorrectly, errors);
+        Assert.DoesNotContain(ValidationError.ExportStartTimeMoreOrEqualEndTime, errors);
+    }
+
+    [Fact]
+    public void UniqueFileNamesCountUpFromTheName()
+    {
+        File.WriteAllText(Path.Combine(_folder, "clip.mkv"), "");
+        File.WriteAllText(Path.Combine(_folder, "clip (1).mkv"), "");
+
+        Assert.Equal(Path.Combine(_folder, "clip (2).mkv"), ExportHelper.GetUniqueFileName(_folder, "clip", ".mkv"));
+        Assert.Equal(Path.Combine(_folder, "clip.avi"), ExportHelper.GetUniqueFileName(_folder, "clip", ".avi"));
+    }
+}
