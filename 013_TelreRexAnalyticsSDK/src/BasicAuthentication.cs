@@ -9,7 +9,7 @@ namespace TelreRex.Analytics.SDK;
 /// </summary>
 public static class BasicAuthentication
 {
-    private static string GetEncodedUserCredentials(this ServerUser user) {
+    public static string GetEncodedUserCredentials(this ServerUser user) {
         // The server splits user name and password at the first colon, so a user name containing a
         // colon does not round-trip. For example "a:b" becomes "YTpi".
         string userCredentials = user.UserName + ":" + user.UserPassword;

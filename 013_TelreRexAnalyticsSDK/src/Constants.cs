@@ -1,5 +1,4 @@
 using System;
-using TelreRex.Analytics.SDK.Common;
 
 namespace TelreRex.Analytics.SDK
 {

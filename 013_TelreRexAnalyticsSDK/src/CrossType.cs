@@ -8,6 +8,7 @@ namespace TelreRex.Analytics.SDK
     [Flags]
     public enum CrossType
     {
+        Default = 0,
         /// <summary>
         /// Both is 3, the OR of Inside and Outside.
         /// </summary>

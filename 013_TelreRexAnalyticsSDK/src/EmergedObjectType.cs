@@ -8,6 +8,7 @@ namespace TelreRex.Analytics.SDK
     [Flags]
     public enum EmergedObjectType
     {
+        Default = 0,
         /// <summary>
         /// All is 3, the OR of Left and Removed.
         /// </summary>

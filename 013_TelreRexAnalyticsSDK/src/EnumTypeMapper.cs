@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using TelreRex.Analytics.SDK;
-using TelreRex.Analytics.SDK.Common;
 
 namespace TelreRex.Analytics.SDK
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 
-using TelreRex.Analytics.SDK.Internal.Http;
-using TelreRex.Analytics.SDK.Internal.Http.Messages;
 
 namespace TelreRex.Analytics.SDK {
     public abstract class BaseServerSettingsResponse {

@@ -336,6 +336,8 @@ namespace TelreRex.Analytics.SDK
     [JsonConverter(typeof(TolerantEnumConverter))]
     public enum TrespassType
     {
+        Default = 0,
+
         Touch = 0x01,
 
         Cross = 0x02,

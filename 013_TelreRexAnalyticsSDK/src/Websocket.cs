@@ -7,7 +7,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using TelreRex.Analytics.SDK.Http;
-using TelreRex.Analytics.SDK.Internal.Http;
 using Newtonsoft.Json;
 
 namespace TelreRex.Analytics.SDK {

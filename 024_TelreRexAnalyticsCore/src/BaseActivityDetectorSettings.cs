@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Collections.Generic;
 
-namespace TelreRex.Analytics.Core
+namespace TelreRex.Analytics.SDK
 {
     /// <summary>
     /// Areas and the two alarm-time lists are separate properties, and nothing here keeps their

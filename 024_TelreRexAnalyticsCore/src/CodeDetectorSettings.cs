@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace TelreRex.Analytics.Core
+namespace TelreRex.Analytics.SDK
 {
     /// <summary>
     /// Sizes and Threshold are checked against 0–1; Classifier is not.

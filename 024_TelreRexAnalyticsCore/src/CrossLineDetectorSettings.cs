@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Collections.Generic;
 
-namespace TelreRex.Analytics.Core
+namespace TelreRex.Analytics.SDK
 {
     /// <summary>
     /// Line-crossing options. Lines defaults to an empty array, so callers can enumerate it without

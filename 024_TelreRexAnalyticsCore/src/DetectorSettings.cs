@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Drawing;
 
-namespace TelreRex.Analytics.Core
+namespace TelreRex.Analytics.SDK
 {
     /// <summary>
     /// Base for every detector's options. Sizes, rectangles and thresholds are fractions of the

@@ -1,4 +1,4 @@
-namespace TelreRex.Analytics.Core
+namespace TelreRex.Analytics.SDK
 {
     public class GeneralSettings
     {

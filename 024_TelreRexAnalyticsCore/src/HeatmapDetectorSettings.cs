@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace TelreRex.Analytics.Core
+namespace TelreRex.Analytics.SDK
 {
     /// <summary>
     /// Heatmap options. Only the two object sizes are range-checked.

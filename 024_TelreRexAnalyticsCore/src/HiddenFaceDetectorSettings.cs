@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace TelreRex.Analytics.Core
+namespace TelreRex.Analytics.SDK
 {
     /// <summary>
     /// Object sizes and face sizes are validated separately. Each side must lie in 0–1.

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Collections.Generic;
 
-namespace TelreRex.Analytics.Core
+namespace TelreRex.Analytics.SDK
 {
     /// <summary>
     /// Intrusion options. Areas defaults to an empty array rather than null.

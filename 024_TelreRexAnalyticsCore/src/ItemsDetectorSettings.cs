@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace TelreRex.Analytics.Core;
+namespace TelreRex.Analytics.SDK;
 
 /// <summary>
 /// Classifier is not set in the constructor and keeps the int default of 0.

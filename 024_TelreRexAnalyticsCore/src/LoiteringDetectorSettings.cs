@@ -1,7 +1,6 @@
 using System.Drawing;
-using TelreRex.Enterprise.Analytics.Domain;
 
-namespace TelreRex.Analytics.Core;
+namespace TelreRex.Analytics.SDK;
 
 /// <summary>
 /// Areas defaults to an empty array, not null.

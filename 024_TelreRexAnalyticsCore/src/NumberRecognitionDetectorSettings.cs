@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace TelreRex.Analytics.Core
+namespace TelreRex.Analytics.SDK
 {
     /// <summary>
     /// Base for number reading. Height, threshold and ROI setters route values through the

@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace TelreRex.Analytics.Core
+namespace TelreRex.Analytics.SDK
 {
     /// <summary>
     /// Unlike Sensitivity in the base, Threshold here is range-checked on every set.

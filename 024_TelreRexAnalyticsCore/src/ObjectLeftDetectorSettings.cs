@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace TelreRex.Analytics.Core
+namespace TelreRex.Analytics.SDK
 {
     /// <summary>
     /// Left-object options. Sizes are checked against 0–1; MinimumTime and ObjectType are not.

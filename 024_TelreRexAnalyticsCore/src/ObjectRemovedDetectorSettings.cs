@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace TelreRex.Analytics.Core
+namespace TelreRex.Analytics.SDK
 {
     /// <summary>
     /// Same as the left-object options without ObjectType. MinimumTime is not checked.

@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace TelreRex.Analytics.Core;
+namespace TelreRex.Analytics.SDK;
 /// <summary>
 /// Size and threshold properties have plain setters and stay mutable after construction; the rest
 /// are init-only. Each setter checks only its own value, so nothing keeps a Min size below its Max.

@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace TelreRex.Analytics.Core;
+namespace TelreRex.Analytics.SDK;
 
 /// <summary>
 /// Human size window and threshold match ItemsDetectorSettings. ReactionTime is longer.

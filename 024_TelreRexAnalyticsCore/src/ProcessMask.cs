@@ -1,6 +1,6 @@
 using System.IO.Compression;
 
-namespace TelreRex.Analytics.Core;
+namespace TelreRex.Analytics.SDK;
 
 public record ProcessMask(int Height, int Width, String Data)
 {

@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace TelreRex.Analytics.Core;
+namespace TelreRex.Analytics.SDK;
 
 public class RcCounterDetectorSettings : DetectorSettings, IRockChipDetectorSettings
 {

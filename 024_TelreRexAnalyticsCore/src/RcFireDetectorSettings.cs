@@ -1,6 +1,6 @@
 using System.Drawing;
 
-namespace TelreRex.Analytics.Core;
+namespace TelreRex.Analytics.SDK;
 
 /// <summary>
 /// IRepeatedSettings is met by IsEventRepeat and EventRepeatSec.

@@ -1,4 +1,4 @@
-namespace TelreRex.Analytics.Core;
+namespace TelreRex.Analytics.SDK;
 
 public record RepeatedPassageSettings(bool IsEnabled, int Count, TimeSpan Interval)
 {

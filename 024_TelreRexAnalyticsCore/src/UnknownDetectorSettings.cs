@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace TelreRex.Analytics.Core;
+namespace TelreRex.Analytics.SDK;
 
 /// <summary>
 /// Sealed. RealDetectorType starts as "Unknown" and Values starts empty, never null.

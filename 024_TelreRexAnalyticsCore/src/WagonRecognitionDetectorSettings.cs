@@ -1,4 +1,4 @@
-namespace TelreRex.Analytics.Core
+namespace TelreRex.Analytics.SDK
 {
     /// <summary>
     /// Settings for reading wagon numbers; adds nothing to the base number recognition settings.

@@ -2,7 +2,6 @@ using System;
 using System.IO.Compression;
 using System.Runtime.InteropServices;
 
-using TelreRex.Analytics.SDK.Internal.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

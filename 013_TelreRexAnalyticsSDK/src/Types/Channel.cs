@@ -1,8 +1,8 @@
 using System;
 
-namespace TelreRex.Analytics.SDK.Types
+namespace TelreRex.Analytics.SDK
 {
-    public class Channel
+    public partial class Channel
     {
         /// <summary>
         /// A null name is rejected at construction; the setter below does not check again, so null

@@ -1,6 +1,6 @@
 using System;
 
-namespace TelreRex.Analytics.SDK.Types
+namespace TelreRex.Analytics.SDK
 {
     /// <summary>
     /// Describes one analytics channel as the server lists it. Index is the channel's number on the
@@ -18,5 +18,7 @@ namespace TelreRex.Analytics.SDK.Types
         public bool IsEnabled { get; set; }
 
         public string Source { get; set; }
+
+        public WorkingStatusInfo Status { get; set; }
     }
 }

@@ -1,8 +1,8 @@
-using Microsoft.Runtime.CompilerServices;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using TelreRex.Analytics.SDK.HttpApi;
+using TelreRex.Analytics.SDK.Http;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

@@ -1,4 +1,4 @@
-namespace TelreRex.Analytics.Core.Configuration
+namespace TelreRex.Analytics.SDK
 {
     /// <summary>
     /// Конфигурация для подключения к License Server в Alpr.Core.

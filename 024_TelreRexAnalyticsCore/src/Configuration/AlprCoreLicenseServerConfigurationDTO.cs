@@ -1,4 +1,4 @@
-namespace TelreRex.Analytics.Core.Configuration
+namespace TelreRex.Analytics.SDK
 {
     /// <summary>
     /// DTO конфигурация для подключения к License Server (для deserial JSON)

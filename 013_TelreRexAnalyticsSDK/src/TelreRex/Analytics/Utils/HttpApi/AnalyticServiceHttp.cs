@@ -45,7 +45,7 @@ namespace TelreRex.Analytics.Utils.HttpApi
                 new SdkDetectorTypesReadConverter(),
                 new SdkDetectorTypesWriteConverter(),
                 new SquareByteArrayConverter(),
-                new SizeFConverter(), new PointFConverter(), new RectangleFConverter()
+                new SDK.JsonConverters.SizeFConverter(), new PointFConverter(), new RectangleFConverter()
             }
         };
 
@@ -288,7 +288,7 @@ namespace TelreRex.Analytics.Utils.HttpApi
                 DateTimeFrom = date,
                 DateTimeTo = date.AddDays(1),
                 Interval = TimeSpan.FromHours(1),
-                ChannelID = channelID
+                ChannelID = channelID.ToString()
             };
 
             var route = $"/api/events/report/counter/";

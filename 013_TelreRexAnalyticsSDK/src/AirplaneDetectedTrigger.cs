@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on airplane detected.
+/// </summary>
+public class AirplaneDetectedTrigger : AutomationTrigger
+{
+}

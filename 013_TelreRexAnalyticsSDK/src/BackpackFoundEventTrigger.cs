@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on backpack found.
+/// </summary>
+public class BackpackFoundEventTrigger : AutomationTrigger
+{
+}

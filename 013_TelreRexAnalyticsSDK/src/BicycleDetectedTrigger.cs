@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on bicycle detected.
+/// </summary>
+public class BicycleDetectedTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on code not found.
+/// </summary>
+public class CodeNotFoundTrigger : AutomationTrigger
+{
+}

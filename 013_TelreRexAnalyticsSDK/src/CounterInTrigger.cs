@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on counter in.
+/// </summary>
+public class CounterInTrigger : AutomationTrigger
+{
+}

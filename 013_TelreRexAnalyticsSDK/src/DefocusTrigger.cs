@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on defocus.
+/// </summary>
+public class DefocusTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on device activated.
+/// </summary>
+public class DeviceActivatedTrigger : AutomationTrigger
+{
+}

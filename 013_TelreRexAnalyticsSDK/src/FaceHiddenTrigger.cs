@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on face hidden.
+/// </summary>
+public class FaceHiddenTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on gesture reaction.
+/// </summary>
+public class GestureReactionEventTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on gun found.
+/// </summary>
+public class GunFoundEventTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on hardhat control.
+/// </summary>
+public class HardhatControlTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on head unsafe.
+/// </summary>
+public class HeadUnsafeEventTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on high speed.
+/// </summary>
+public class HighSpeedTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on human loitering.
+/// </summary>
+public class HumanLoiteringEventTrigger : AutomationTrigger
+{
+}

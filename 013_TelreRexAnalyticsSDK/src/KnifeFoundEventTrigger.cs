@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on knife found.
+/// </summary>
+public class KnifeFoundEventTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on leg unsafe.
+/// </summary>
+public class LegUnsafeEventTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on loud sound detected.
+/// </summary>
+public class LoudSoundDetectedTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on low speed.
+/// </summary>
+public class LowSpeedTrigger : AutomationTrigger
+{
+}

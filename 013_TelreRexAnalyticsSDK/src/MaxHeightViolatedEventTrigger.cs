@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on max height violated.
+/// </summary>
+public class MaxHeightViolatedEventTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on max total mass.
+/// </summary>
+public class MaxTotalMassTrigger : AutomationTrigger
+{
+}

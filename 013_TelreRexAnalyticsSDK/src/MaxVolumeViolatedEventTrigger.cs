@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on max volume violated.
+/// </summary>
+public class MaxVolumeViolatedEventTrigger : AutomationTrigger
+{
+}

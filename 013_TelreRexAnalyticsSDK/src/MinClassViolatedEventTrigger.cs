@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on min class violated.
+/// </summary>
+public class MinClassViolatedEventTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on min volume violated.
+/// </summary>
+public class MinVolumeViolatedEventTrigger : AutomationTrigger
+{
+}

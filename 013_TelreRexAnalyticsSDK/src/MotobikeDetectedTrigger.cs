@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on motobike detected.
+/// </summary>
+public class MotobikeDetectedTrigger : AutomationTrigger
+{
+}

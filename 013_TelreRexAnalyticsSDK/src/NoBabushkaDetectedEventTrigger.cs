@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on no babushka detected.
+/// </summary>
+public class NoBabushkaDetectedEventTrigger : AutomationTrigger
+{
+}

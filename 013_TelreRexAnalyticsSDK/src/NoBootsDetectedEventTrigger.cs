@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on no boots detected.
+/// </summary>
+public class NoBootsDetectedEventTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on no cap detected.
+/// </summary>
+public class NoCapDetectedEventTrigger : AutomationTrigger
+{
+}

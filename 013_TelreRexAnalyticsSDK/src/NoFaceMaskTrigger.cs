@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on no face mask.
+/// </summary>
+public class NoFaceMaskTrigger : AutomationTrigger
+{
+}

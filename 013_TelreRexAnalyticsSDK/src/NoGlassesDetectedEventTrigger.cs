@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on no glasses detected.
+/// </summary>
+public class NoGlassesDetectedEventTrigger : AutomationTrigger
+{
+}

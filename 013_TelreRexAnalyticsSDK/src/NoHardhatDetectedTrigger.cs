@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on no hardhat detected.
+/// </summary>
+public class NoHardhatDetectedTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on no helmet detected.
+/// </summary>
+public class NoHelmetDetectedEventTrigger : AutomationTrigger
+{
+}

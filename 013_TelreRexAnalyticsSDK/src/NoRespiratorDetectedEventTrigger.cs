@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on no respirator detected.
+/// </summary>
+public class NoRespiratorDetectedEventTrigger : AutomationTrigger
+{
+}

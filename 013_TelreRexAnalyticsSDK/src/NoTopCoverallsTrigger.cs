@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on no top coveralls.
+/// </summary>
+public class NoTopCoverallsTrigger : AutomationTrigger
+{
+}

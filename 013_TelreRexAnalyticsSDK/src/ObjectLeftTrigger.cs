@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on object left.
+/// </summary>
+public class ObjectLeftTrigger : AutomationTrigger
+{
+}

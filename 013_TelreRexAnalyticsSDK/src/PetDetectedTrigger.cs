@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on pet detected.
+/// </summary>
+public class PetDetectedTrigger : AutomationTrigger
+{
+}

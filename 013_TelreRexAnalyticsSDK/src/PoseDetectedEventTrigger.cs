@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on pose detected.
+/// </summary>
+public class PoseDetectedEventTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on sabotage detected.
+/// </summary>
+public class SabotageDetectedEventTrigger : AutomationTrigger
+{
+}

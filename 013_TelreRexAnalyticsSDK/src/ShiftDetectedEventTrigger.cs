@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on shift detected.
+/// </summary>
+public class ShiftDetectedEventTrigger : AutomationTrigger
+{
+}

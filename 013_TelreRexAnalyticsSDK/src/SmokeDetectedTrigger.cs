@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on smoke detected.
+/// </summary>
+public class SmokeDetectedTrigger : AutomationTrigger
+{
+}

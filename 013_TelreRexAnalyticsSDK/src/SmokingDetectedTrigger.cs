@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on smoking detected.
+/// </summary>
+public class SmokingDetectedTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on spray found.
+/// </summary>
+public class SprayFoundEventTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on stick found.
+/// </summary>
+public class StickFoundEventTrigger : AutomationTrigger
+{
+}

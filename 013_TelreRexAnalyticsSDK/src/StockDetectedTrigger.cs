@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on stock detected.
+/// </summary>
+public class StockDetectedTrigger : AutomationTrigger
+{
+}

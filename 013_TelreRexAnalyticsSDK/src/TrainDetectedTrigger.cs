@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on train detected.
+/// </summary>
+public class TrainDetectedTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on vehicle detected.
+/// </summary>
+public class VehicleDetectedTrigger : AutomationTrigger
+{
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on weapon detected.
+/// </summary>
+public class WeaponDetectedTrigger : AutomationTrigger
+{
+}

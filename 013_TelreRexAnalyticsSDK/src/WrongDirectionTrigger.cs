@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.SDK;
+
+/// <summary>
+/// Automation trigger on wrong direction.
+/// </summary>
+public class WrongDirectionTrigger : AutomationTrigger
+{
+}
