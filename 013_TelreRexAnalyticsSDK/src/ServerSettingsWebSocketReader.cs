@@ -55,7 +55,7 @@ namespace TelreRex.Analytics.SDK
       try
       {
         // The leading slash makes this path replace any path already on the host URI.
-        var uri = new Uri(_host, "/ws/server/settings");
+        var uri = new UriBuilder(new Uri(_host, "/ws/server/settings")) { Scheme = _host.Scheme is "https" or "wss" ? "wss" : "ws" }.Uri;
 
         await _webSocket.ConnectAsync(uri, cancellationToken)
           .ConfigureAwait(false);

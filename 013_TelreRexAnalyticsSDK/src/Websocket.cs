@@ -79,7 +79,7 @@ namespace TelreRex.Analytics.SDK {
             CancellationToken cancellationToken)
         {
             try {
-                var uri = new Uri(_host, "/ws/detectors/test");
+                var uri = new UriBuilder(new Uri(_host, "/ws/detectors/test")) { Scheme = _host.Scheme is "https" or "wss" ? "wss" : "ws" }.Uri;
                 await _webSocket.ConnectAsync(uri, cancellationToken).ConfigureAwait(false);
             
                 var request = new RequestWithUserData() {

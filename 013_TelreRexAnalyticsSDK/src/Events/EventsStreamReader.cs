@@ -292,8 +292,8 @@ namespace TelreRex.Analytics.SDK.Events
                     var paramPair = strHeader.Split(':');
                     if (paramPair.Length == 2)
                     {
-                        var key = paramPair[0];
-                        var value = paramPair[1];
+                        var key = paramPair[0].Trim();
+                        var value = paramPair[1].Trim();
                         if (!header.CustomHeaders.ContainsKey(key))
                             header.CustomHeaders.Add(key, value);
                     }

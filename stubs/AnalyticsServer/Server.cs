@@ -1,0 +1,619 @@
+// Stand-in for the analytics server that TelreRex.Analytics.SDK talks to, not the server itself: its
+// HTTP API on 127.0.0.1 with a free port, everything held in memory. Logins are checked against the
+// users of its access settings and answered with tokens; channels, storage, access, cars, persons and
+// parkings are stored as the client sends them; searches filter the events it was given by time and
+// count; its event stream, detector-test and settings websockets push what it is told to publish; it
+// serves UPnP descriptions for discovery. No analytics runs here.
+using System.Collections.Concurrent;
+using System.Net;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading.Channels;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace AnalyticsServer;
+
+public sealed class Server : IAsyncDisposable
+{
+    public const string Boundary = "telrerexboundary";
+
+    private readonly object _sync = new();
+    private readonly ConcurrentDictionary<string, string> _tokens = new();
+    private readonly SortedDictionary<int, JObject> _channels = new();
+    private readonly Dictionary<string, List<JObject>> _events = new();
+    private readonly Dictionary<string, JObject> _cars = new();
+    private readonly Dictionary<string, JObject> _persons = new();
+    private readonly List<JObject> _activeParkings = new();
+    private readonly List<Channel<byte[]>> _streams = new();
+    private readonly List<(int Channel, Channel<(string Json, byte[] Image)> Frames)> _detectorTests = new();
+    private readonly List<Channel<string>> _settingsSockets = new();
+    private readonly DateTime _started = DateTime.UtcNow;
+    private JObject _access;
+    private JObject _storage = new();
+    private WebApplication? _app;
+    private CancellationTokenSource _streamCuts = new();
+
+    public Server(string login, string password)
+    {
+        _access = JObject.FromObject(new { Admins = new Dictionary<string, string> { [login] = password }, OperatorsDb = new { }, Operators = new { }, Users = new { } });
+    }
+
+    public string Name { get; private set; } = "Stand-in analytics server";
+    public string ServerID { get; init; } = Guid.NewGuid().ToString();
+    public string ApiVersion { get; init; } = "2.13.0";
+    public int Restarts { get; private set; }
+    public List<int> MacrosRun { get; } = new();
+
+    /// <summary>
+    /// UPnP descriptions served under /discovery/, by file name: the model name each one reports.
+    /// </summary>
+    public ConcurrentDictionary<string, string> Descriptions { get; } = new();
+
+    public async Task<Uri> StartAsync()
+    {
+        WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
+        builder.Logging.ClearProviders();
+        builder.WebHost.UseKestrel(kestrel => kestrel.Listen(IPAddress.Loopback, 0));
+        _app = builder.Build();
+        _app.UseWebSockets();
+        _app.Use(async (context, next) =>
+        {
+            var path = context.Request.Path.Value ?? "";
+            bool open = !path.StartsWith("/api/") || path == "/api/auth" || path == "/api/server" && HttpMethods.IsGet(context.Request.Method);
+            if (open || UserOf(context.Request.Headers.Authorization.ToString()) != null)
+            {
+                await next(context);
+                return;
+            }
+            context.Response.StatusCode = StatusCodes.Status401Unauthorized;
+        });
+        MapAuth(_app);
+        MapServer(_app);
+        MapChannels(_app);
+        MapStores(_app);
+        MapAreas(_app);
+        MapStreams(_app);
+        _app.MapGet("/discovery/{file}", (string file) => Descriptions.TryGetValue(file, out var model)
+            ? Results.Text(Description(model), "text/xml")
+            : Results.NotFound());
+        await _app.StartAsync();
+        return new Uri(_app.Urls.First());
+    }
+
+    /// <summary>
+    /// Stores an event the server "detected" in one of its event stores: events, qr or wagons.
+    /// </summary>
+    public void AddEvent(string store, JObject ev)
+    {
+        lock (_sync)
+        {
+            if (!_events.TryGetValue(store, out var list))
+                _events[store] = list = new List<JObject>();
+            list.Add(ev);
+        }
+    }
+
+    /// <summary>
+    /// Sends one part to every open event stream: a JSON event with its x-event-type, or an image
+    /// with the ids of the event images it carries.
+    /// </summary>
+    public void Publish(string contentType, byte[] body, params (string Name, string Value)[] headers)
+    {
+        var head = new StringBuilder($"--{Boundary}\r\nContent-Type: {contentType}\r\nContent-Length: {body.Length}\r\n");
+        foreach (var (name, value) in headers)
+            head.Append($"{name}: {value}\r\n");
+        head.Append("\r\n");
+        byte[] tail = contentType == "application/json" ? "\r\n"u8.ToArray() : Array.Empty<byte>();
+        byte[] part = [.. Encoding.UTF8.GetBytes(head.ToString()), .. body, .. tail];
+        lock (_sync)
+            foreach (var stream in _streams)
+                stream.Writer.TryWrite(part);
+    }
+
+    public void PublishEvent(string eventType, JObject ev) =>
+        Publish("application/json", Encoding.UTF8.GetBytes(ev.ToString(Formatting.None)), ("x-event-type", eventType));
+
+    /// <summary>
+    /// Breaks every open event stream off, as a server that goes down does.
+    /// </summary>
+    public void CutStreams()
+    {
+        var cuts = Interlocked.Exchange(ref _streamCuts, new CancellationTokenSource());
+        cuts.Cancel();
+    }
+
+    /// <summary>
+    /// Sends a processed frame, its JSON and then its image, to the detector tests of its channel.
+    /// </summary>
+    public void PublishFrame(int channel, JObject frame, byte[] image)
+    {
+        lock (_sync)
+            foreach (var test in _detectorTests.Where(t => t.Channel == channel))
+                test.Frames.Writer.TryWrite((frame.ToString(Formatting.None), image));
+    }
+
+    public int OpenStreams { get { lock (_sync) return _streams.Count + _detectorTests.Count + _settingsSockets.Count; } }
+
+    private string? UserOf(string authorization)
+    {
+        var parts = authorization.Split(' ', 2);
+        if (parts.Length != 2)
+            return null;
+        if (parts[0] == "Bearer")
+            return _tokens.TryGetValue(parts[1], out var user) ? user : null;
+        if (parts[0] != "Basic")
+            return null;
+        string[] credentials;
+        try
+        {
+            credentials = Encoding.UTF8.GetString(Convert.FromBase64String(parts[1])).Split(':', 2);
+        }
+        catch (FormatException)
+        {
+            return null;
+        }
+        return credentials.Length == 2 && CheckPassword(credentials[0], credentials[1]) ? credentials[0] : null;
+    }
+
+    /// <summary>
+    /// A user of any group of the access settings, with that group's password.
+    /// </summary>
+    private bool CheckPassword(string? login, string? password)
+    {
+        lock (_sync)
+            return login != null && _access.Properties().Any(group => group.Value[login]?.Value<string>() == password);
+    }
+
+    private string IssueToken(string login)
+    {
+        var token = Convert.ToBase64String(Guid.NewGuid().ToByteArray());
+        _tokens[token] = login;
+        return token;
+    }
+
+    private void MapAuth(WebApplication app)
+    {
+        app.MapPost("/api/auth", async (HttpRequest request) =>
+        {
+            var body = await ReadAsync(request);
+            var login = body["UserName"]?.Value<string>();
+            return CheckPassword(login, body["UserPassword"]?.Value<string>())
+                ? Json(new JObject { ["token"] = IssueToken(login!) })
+                : Results.Unauthorized();
+        });
+        app.MapGet("/api/auth", (HttpRequest request) =>
+        {
+            var header = request.Headers.Authorization.ToString();
+            var login = header.StartsWith("Basic ") ? UserOf(header) : null;
+            return login == null ? Results.Unauthorized() : Results.Text(IssueToken(login));
+        });
+    }
+
+    private void MapServer(WebApplication app)
+    {
+        app.MapGet("/api/server", () => Json(JObject.FromObject(new
+        {
+            Name, ServerID, Version = ApiVersion, ApiVersion, IsArm = false, OsPlatform = "Linux", IsServiceMode = false
+        })));
+        app.MapPut("/api/server/update", async (HttpRequest request) =>
+        {
+            Name = (await ReadAsync(request))["Name"]?.Value<string>() ?? Name;
+            NotifySettings("ServerSettingsResponse");
+            return Results.Ok();
+        });
+        app.MapGet("/api/server/license", () =>
+        {
+            int channels;
+            lock (_sync)
+                channels = _channels.Count;
+            return Json(JObject.FromObject(new
+            {
+                IsDemo = false,
+                Type = "Software",
+                MaxChannelsCount = 16,
+                AvailableDetectors = new { Motion = 16, Intrusion = 16, CrossLine = 16 },
+                UseDetectors = new { Motion = channels }
+            }));
+        });
+        app.MapGet("/api/status", () =>
+        {
+            lock (_sync)
+                return Json(new JObject
+                {
+                    ["ServerStartTime"] = _started,
+                    ["Channels"] = new JArray(_channels.Select(c => new JObject
+                    {
+                        ["AnalyticsChannelID"] = c.Key,
+                        ["WorkingStatusInfo"] = WorkingStatus(c.Value)
+                    }))
+                });
+        });
+        app.MapPost("/api/commands/restart", () => Restart());
+        app.MapGet("/api/commands/restart", () => Restart());
+    }
+
+    private IResult Restart()
+    {
+        lock (_sync)
+            Restarts++;
+        return Results.Ok();
+    }
+
+    /// <summary>
+    /// An enabled channel works; a disabled one processes nothing.
+    /// </summary>
+    private static JObject WorkingStatus(JObject channel) => channel["IsEnabled"]?.Value<bool>() == true
+        ? new JObject { ["Status"] = "Success", ["Cause"] = "Works" }
+        : new JObject { ["Status"] = "Warning", ["Cause"] = "ZeroProcessingSpeed" };
+
+    private void MapChannels(WebApplication app)
+    {
+        app.MapGet("/api/channels/", () =>
+        {
+            lock (_sync)
+                return Json(new JArray(_channels.Select(c => new JObject
+                {
+                    ["Index"] = c.Key,
+                    ["Name"] = c.Value["Name"],
+                    ["IsEnabled"] = c.Value["IsEnabled"],
+                    ["Source"] = c.Value["Uri"],
+                    ["Status"] = WorkingStatus(c.Value)
+                })));
+        });
+        app.MapPost("/api/channels/", async (HttpRequest request) =>
+        {
+            var channel = await ReadAsync(request);
+            if (string.IsNullOrEmpty(channel["Name"]?.Value<string>()))
+                return Results.BadRequest();
+            lock (_sync)
+                _channels[_channels.Count == 0 ? 0 : _channels.Keys.Max() + 1] = channel;
+            NotifySettings("ChannelsServerSettingsResponse");
+            return Json(channel);
+        });
+        app.MapGet("/api/channels/{id:int}", (int id) =>
+        {
+            lock (_sync)
+                return _channels.TryGetValue(id, out var channel) ? Json(channel) : Results.NotFound();
+        });
+        app.MapPut("/api/channels/{id:int}", async (int id, HttpRequest request) =>
+        {
+            var channel = await ReadAsync(request);
+            lock (_sync)
+            {
+                if (!_channels.ContainsKey(id))
+                    return Results.NotFound();
+                _channels[id] = channel;
+            }
+            NotifySettings("ChannelsServerSettingsResponse");
+            return Results.Ok();
+        });
+        app.MapDelete("/api/channels/{id:int}", (int id) =>
+        {
+            bool removed;
+            lock (_sync)
+                removed = _channels.Remove(id);
+            NotifySettings("ChannelsServerSettingsResponse");
+            return removed ? Results.Ok() : Results.NotFound();
+        });
+        app.MapPost("/api/channels/enable/{id:int}", (int id) => Enable(id, true));
+        app.MapPost("/api/channels/{id:int}/disable", (int id) => Enable(id, false));
+    }
+
+    private IResult Enable(int id, bool enabled)
+    {
+        lock (_sync)
+        {
+            if (!_channels.TryGetValue(id, out var channel))
+                return Json(false);
+            channel["IsEnabled"] = enabled;
+        }
+        NotifySettings("ChannelsServerSettingsResponse");
+        return Json(true);
+    }
+
+    private void MapStores(WebApplication app)
+    {
+        app.MapGet("/api/storage", () => { lock (_sync) return Json(_storage); });
+        app.MapPut("/api/storage", async (HttpRequest request) =>
+        {
+            var storage = await ReadAsync(request);
+            lock (_sync)
+                _storage = storage;
+            NotifySettings("ServerSettingsResponse");
+            return Results.Ok();
+        });
+        app.MapGet("/api/access", () => { lock (_sync) return Json(_access); });
+        app.MapPut("/api/access", async (HttpRequest request) =>
+        {
+            var access = await ReadAsync(request);
+            if (access["Admins"] is not JObject { HasValues: true })
+                return Results.BadRequest();
+            lock (_sync)
+                _access = access;
+            NotifySettings("ServerSettingsResponse");
+            return Results.Ok();
+        });
+        app.MapPost("/api/access/key", () => Json(new JValue(Convert.ToBase64String(Guid.NewGuid().ToByteArray()))));
+
+        MapEventStore(app, "/api/events/", "events");
+        MapEventStore(app, "/api/qr/events", "qr");
+        MapEventStore(app, "/api/wagon", "wagons");
+    }
+
+    /// <summary>
+    /// A store's search answers the ids of its events within [start, end], in time order or
+    /// reversed, at most count of them; its read answers the events of the ids asked for, their
+    /// stored images only when asked.
+    /// </summary>
+    private void MapEventStore(WebApplication app, string route, string store)
+    {
+        app.MapPost(route.TrimEnd('/') + "/find", async (HttpRequest request) =>
+        {
+            var find = await ReadAsync(request);
+            var start = find["start"]?.Type == JTokenType.Date ? find["start"]!.Value<DateTime>() : DateTime.MinValue;
+            var end = find["end"]?.Type == JTokenType.Date ? find["end"]!.Value<DateTime>() : DateTime.MaxValue;
+            IEnumerable<JObject> found;
+            lock (_sync)
+                found = Events(store).Where(e => e["timestamp"]!.Value<DateTime>() is var t && t >= start && t <= end)
+                    .OrderBy(e => e["timestamp"]!.Value<DateTime>()).ToList();
+            if (find["descending"]?.Type == JTokenType.Boolean && find["descending"]!.Value<bool>())
+                found = found.Reverse();
+            if (find["count"]?.Type == JTokenType.Integer)
+                found = found.Take(find["count"]!.Value<int>());
+            return Json(new JObject { ["events"] = new JArray(found.Select(e => e["id"])) });
+        });
+        app.MapPost(route, async (HttpRequest request) =>
+        {
+            var get = await ReadAsync(request);
+            var ids = get["events"]?.Values<string>().ToHashSet() ?? new HashSet<string?>();
+            bool withImages = get["withImages"]?.Type == JTokenType.Boolean && get["withImages"]!.Value<bool>();
+            lock (_sync)
+                return Json(new JObject
+                {
+                    ["events"] = new JArray(Events(store).Where(e => ids.Contains(e["id"]?.Value<string>())).Select(e =>
+                    {
+                        var copy = (JObject)e.DeepClone();
+                        if (!withImages)
+                            copy.Remove("stored_image");
+                        return copy;
+                    }))
+                });
+        });
+    }
+
+    private List<JObject> Events(string store) => _events.TryGetValue(store, out var list) ? list : new List<JObject>();
+
+    private void MapAreas(WebApplication app)
+    {
+        app.MapPost("/api/parking/open", async (HttpRequest request) =>
+        {
+            var open = await ReadAsync(request);
+            lock (_sync)
+            {
+                if (_activeParkings.Any(p => JToken.DeepEquals(p["parking"], open["parking"]) && JToken.DeepEquals(p["number"], open["number"])))
+                    return Results.Json(new { code = "CarInParking", description = $"{open["number"]} is already in the parking" }, statusCode: 409);
+                var parking = new JObject
+                {
+                    ["event"] = "enter_parking", ["id"] = Guid.NewGuid().ToString(), ["timestamp"] = DateTime.UtcNow,
+                    ["parking"] = open["parking"], ["number"] = open["number"], ["country"] = open["country"], ["enter"] = open["enter"]
+                };
+                _activeParkings.Add(parking);
+                return Json(parking);
+            }
+        });
+        app.MapPost("/api/parking/close", async (HttpRequest request) =>
+        {
+            var close = await ReadAsync(request);
+            lock (_sync)
+            {
+                var parking = _activeParkings.FirstOrDefault(p => JToken.DeepEquals(p["id"], close["id"]));
+                if (parking == null)
+                    return Results.NotFound();
+                _activeParkings.Remove(parking);
+                var closed = (JObject)parking.DeepClone();
+                closed["event"] = "exit_parking";
+                closed["timestamp"] = DateTime.UtcNow;
+                closed["exit"] = close["exit"];
+                return Json(closed);
+            }
+        });
+        app.MapPost("/api/parking/active", async (HttpRequest request) =>
+        {
+            var parkings = (await ReadAsync(request))["parkings"]?.Values<string>().ToList();
+            lock (_sync)
+                return Json(new JArray(_activeParkings.Where(p => parkings == null || parkings.Count == 0 || parkings.Contains(p["parking"]?.Value<string>()))));
+        });
+        app.MapPost("/api/auto/cars/add", async (HttpRequest request) =>
+        {
+            var car = await ReadAsync(request);
+            car["id"] = Guid.NewGuid().ToString();
+            lock (_sync)
+                _cars[car["id"]!.Value<string>()!] = car;
+            return Json(car);
+        });
+        app.MapPost("/api/auto/cars/find", async (HttpRequest request) =>
+        {
+            var find = await ReadAsync(request);
+            lock (_sync)
+            {
+                var car = _cars.Values.FirstOrDefault(c => JToken.DeepEquals(c["number"], find["number"])
+                    && (find["country"] is null or { Type: JTokenType.Null } || JToken.DeepEquals(c["country"], find["country"])));
+                return car == null ? Results.NotFound() : Json(car);
+            }
+        });
+        app.MapPost("/api/face/addperson", async (HttpRequest request) =>
+        {
+            var person = await ReadAsync(request);
+            lock (_sync)
+            {
+                if (_persons.Values.Any(p => new[] { "lastname", "firstname", "middlename", "birthdate" }.All(k => JToken.DeepEquals(p[k], person[k]))))
+                    return Results.Json(new { code = "PersonAlreadyExist", description = "The person is already in the base" }, statusCode: 409);
+                person["id"] = Guid.NewGuid().ToString();
+                person["added"] = DateTime.UtcNow;
+                _persons[person["id"]!.Value<string>()!] = person;
+                return Json(person);
+            }
+        });
+        app.MapGet("/api/face/person/{id}", (string id) =>
+        {
+            lock (_sync)
+                return _persons.TryGetValue(id, out var person) ? Json(person) : Results.NotFound();
+        });
+        app.MapPost("/api/macros/{channel:int}", (int channel) =>
+        {
+            lock (_sync)
+            {
+                if (!_channels.ContainsKey(channel))
+                    return Json(false);
+                MacrosRun.Add(channel);
+                return Json(true);
+            }
+        });
+    }
+
+    private void MapStreams(WebApplication app)
+    {
+        app.MapPost("/api/events/stream", async (HttpContext context) =>
+        {
+            var parts = Channel.CreateUnbounded<byte[]>();
+            lock (_sync)
+                _streams.Add(parts);
+            var cut = _streamCuts.Token;
+            try
+            {
+                context.Response.ContentType = $"multipart/x-mixed-replace; boundary={Boundary}";
+                await context.Response.Body.FlushAsync();
+                using var both = CancellationTokenSource.CreateLinkedTokenSource(cut, context.RequestAborted);
+                await foreach (var part in parts.Reader.ReadAllAsync(both.Token))
+                {
+                    await context.Response.Body.WriteAsync(part, both.Token);
+                    await context.Response.Body.FlushAsync(both.Token);
+                }
+            }
+            catch (OperationCanceledException) when (cut.IsCancellationRequested)
+            {
+                context.Abort();
+            }
+            catch (OperationCanceledException)
+            {
+            }
+            finally
+            {
+                lock (_sync)
+                    _streams.Remove(parts);
+            }
+        });
+        app.Map("/ws/detectors/test", async (HttpContext context) =>
+        {
+            using var socket = await AcceptAsync(context);
+            var request = socket == null ? null : await ReceiveAuthorizedAsync(socket, context.RequestAborted);
+            if (request == null)
+                return;
+            var test = (request["ChannelID"]?.Value<int>() ?? -1, Channel.CreateUnbounded<(string Json, byte[] Image)>());
+            lock (_sync)
+                _detectorTests.Add(test);
+            try
+            {
+                await foreach (var (json, image) in test.Item2.Reader.ReadAllAsync(context.RequestAborted))
+                {
+                    await socket!.SendAsync(Encoding.UTF8.GetBytes(json), WebSocketMessageType.Text, true, context.RequestAborted);
+                    await socket.SendAsync(image, WebSocketMessageType.Binary, true, context.RequestAborted);
+                }
+            }
+            catch (Exception e) when (e is OperationCanceledException or WebSocketException)
+            {
+            }
+            finally
+            {
+                lock (_sync)
+                    _detectorTests.Remove(test);
+            }
+        });
+        app.Map("/ws/server/settings", async (HttpContext context) =>
+        {
+            using var socket = await AcceptAsync(context);
+            if (socket == null || await ReceiveAuthorizedAsync(socket, context.RequestAborted) == null)
+                return;
+            var messages = Channel.CreateUnbounded<string>();
+            lock (_sync)
+                _settingsSockets.Add(messages);
+            try
+            {
+                await foreach (var message in messages.Reader.ReadAllAsync(context.RequestAborted))
+                    await socket.SendAsync(Encoding.UTF8.GetBytes(message), WebSocketMessageType.Text, true, context.RequestAborted);
+            }
+            catch (Exception e) when (e is OperationCanceledException or WebSocketException)
+            {
+            }
+            finally
+            {
+                lock (_sync)
+                    _settingsSockets.Remove(messages);
+            }
+        });
+    }
+
+    private static async Task<WebSocket?> AcceptAsync(HttpContext context)
+    {
+        if (context.WebSockets.IsWebSocketRequest)
+            return await context.WebSockets.AcceptWebSocketAsync();
+        context.Response.StatusCode = StatusCodes.Status400BadRequest;
+        return null;
+    }
+
+    /// <summary>
+    /// The first message of a socket carries its authorization; a socket that is not authorized is
+    /// closed.
+    /// </summary>
+    private async Task<JObject?> ReceiveAuthorizedAsync(WebSocket socket, CancellationToken cancellationToken)
+    {
+        var buffer = new byte[64 * 1024];
+        using var message = new MemoryStream();
+        WebSocketReceiveResult result;
+        do
+        {
+            result = await socket.ReceiveAsync(buffer, cancellationToken);
+            message.Write(buffer, 0, result.Count);
+        } while (!result.EndOfMessage);
+        var request = JObject.Parse(Encoding.UTF8.GetString(message.ToArray()));
+        var authorization = request["Authorization"];
+        if (UserOf($"{authorization?["Scheme"]} {authorization?["Credentials"]}") != null)
+            return request;
+        await socket.CloseAsync(WebSocketCloseStatus.PolicyViolation, "Unauthorized", cancellationToken);
+        return null;
+    }
+
+    private void NotifySettings(string derivedType)
+    {
+        var message = new JObject { ["derivedType"] = derivedType, ["TimeStamp"] = DateTime.UtcNow }.ToString(Formatting.None);
+        lock (_sync)
+            foreach (var socket in _settingsSockets)
+                socket.Writer.TryWrite(message);
+    }
+
+    private static string Description(string modelName) =>
+        "<?xml version=\"1.0\"?><root xmlns=\"urn:schemas-upnp-org:device-1-0\"><specVersion><major>1</major><minor>0</minor></specVersion>" +
+        $"<device><deviceType>urn:schemas-upnp-org:device:Basic:1</deviceType><friendlyName>{modelName}</friendlyName><modelName>{modelName}</modelName></device></root>";
+
+    private static async Task<JObject> ReadAsync(HttpRequest request)
+    {
+        using var reader = new StreamReader(request.Body);
+        var text = await reader.ReadToEndAsync();
+        return string.IsNullOrWhiteSpace(text) ? new JObject() : JObject.Parse(text);
+    }
+
+    private static IResult Json(object value) =>
+        Results.Text(value is JToken token ? token.ToString(Formatting.None) : JsonConvert.SerializeObject(value), "application/json");
+
+    public async ValueTask DisposeAsync()
+    {
+        _streamCuts.Cancel();
+        if (_app != null)
+            await _app.DisposeAsync();
+    }
+}
