@@ -129,7 +129,7 @@ public class RestApiTests : ServerTests
     }
 
     [Fact]
-    public async Task AWrongPasswordOrAMissingLoginIsNotAuthorized()
+    public async Task AWrongPasswordOrAMissingLoginIsNotAuthorizedAndBothOtherLoginsAre()
     {
         var service = await AnalyticServiceHttp.CreateAsync(Parameters(), Timeout);
 
@@ -137,5 +137,8 @@ public class RestApiTests : ServerTests
         await Assert.ThrowsAsync<NotAuthException>(() => service.Channels.GetAnalyticsChannelsInfoAsync(Timeout));
         Assert.Null(service.GetBearer());
         Assert.Empty(await service.Channels.GetAnalyticsChannelsInfoAsync(Parameters(new ServerUser(Login, Password)), Timeout));
+        var token = await service.JwtAuthGetAsync(Parameters(new ServerUser(Login, Password)), Timeout);
+        Assert.Equal(token, service.GetBearer()!.Token);
+        Assert.Empty(await service.Channels.GetAnalyticsChannelsInfoAsync(Timeout));
     }
 }
