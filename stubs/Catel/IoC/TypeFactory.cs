@@ -1,0 +1,73 @@
+// Stands in for Catel's Catel.IoC.TypeFactory: constructor injection from a service locator.
+using System;
+using System.Linq;
+using System.Reflection;
+
+namespace Catel.IoC;
+
+public class TypeFactory : ITypeFactory
+{
+    private readonly ServiceLocator _serviceLocator;
+
+    internal TypeFactory(ServiceLocator serviceLocator) => _serviceLocator = serviceLocator;
+
+    public object CreateInstance(Type typeToConstruct) => CreateInstanceWithParametersAndAutoCompletion(typeToConstruct);
+
+    /// <summary>
+    /// Takes the public constructor with the most parameters whose first parameters accept the
+    /// given values and whose other parameters the locator can resolve.
+    /// </summary>
+    public object CreateInstanceWithParametersAndAutoCompletion(Type typeToConstruct, params object[] parameters)
+    {
+        parameters ??= Array.Empty<object>();
+        var constructors = typeToConstruct.GetConstructors().OrderByDescending(c => c.GetParameters().Length);
+        foreach (var constructor in constructors)
+        {
+            var arguments = TryGetArguments(constructor.GetParameters(), parameters);
+            if (arguments != null)
+            {
+                return constructor.Invoke(arguments);
+            }
+        }
+
+        throw new InvalidOperationException($"No constructor of '{typeToConstruct}' can be called with the given parameters and the registered services");
+    }
+
+    private object[] TryGetArguments(ParameterInfo[] constructorParameters, object[] parameters)
+    {
+        if (constructorParameters.Length < parameters.Length)
+        {
+            return null;
+        }
+
+        var arguments = new object[constructorParameters.Length];
+        for (var i = 0; i < constructorParameters.Length; i++)
+        {
+            var parameter = constructorParameters[i];
+            if (i < parameters.Length)
+            {
+                if (parameters[i] == null ? parameter.ParameterType.IsValueType && Nullable.GetUnderlyingType(parameter.ParameterType) == null
+                        : !parameter.ParameterType.IsInstanceOfType(parameters[i]))
+                {
+                    return null;
+                }
+
+                arguments[i] = parameters[i];
+            }
+            else if (_serviceLocator.IsTypeRegistered(parameter.ParameterType))
+            {
+                arguments[i] = _serviceLocator.ResolveType(parameter.ParameterType);
+            }
+            else if (parameter.HasDefaultValue)
+            {
+                arguments[i] = parameter.DefaultValue;
+            }
+            else
+            {
+                return null;
+            }
+        }
+
+        return arguments;
+    }
+}

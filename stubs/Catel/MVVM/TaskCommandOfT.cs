@@ -1,0 +1,14 @@
+// Stands in for Catel's Catel.MVVM.TaskCommand<TExecuteParameter>.
+using System;
+using System.Threading.Tasks;
+
+namespace Catel.MVVM;
+
+public class TaskCommand<TExecuteParameter> : TaskCommand
+{
+    public TaskCommand(Func<TExecuteParameter, Task> execute, Func<TExecuteParameter, bool> canExecute = null, object tag = null)
+        : base(p => execute(ToParameter<TExecuteParameter>(p)), canExecute == null ? null : p => canExecute(ToParameter<TExecuteParameter>(p)), tag)
+    {
+        ArgumentNullException.ThrowIfNull(execute);
+    }
+}

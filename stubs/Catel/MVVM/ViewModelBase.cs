@@ -1,0 +1,231 @@
+// Stands in for Catel's Catel.MVVM.ViewModelBase: the view-model life cycle (initialize, cancel, close)
+// and the mapping of [ViewModelToModel] properties to the properties of the [Model] properties.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Catel.Data;
+
+namespace Catel.MVVM;
+
+public abstract class ViewModelBase : ModelBase, IViewModel
+{
+    private static readonly ConcurrentDictionary<Type, Mapping[]> MappingsByType = new();
+    private static int _lastUniqueIdentifier;
+
+    private readonly Mapping[] _mappings;
+    private readonly Dictionary<string, INotifyPropertyChanged> _observedModels = new();
+
+    protected ViewModelBase()
+    {
+        UniqueIdentifier = Interlocked.Increment(ref _lastUniqueIdentifier);
+        _mappings = MappingsByType.GetOrAdd(GetType(), CreateMappings);
+    }
+
+    public event AsyncEventHandler<ViewModelClosedEventArgs> ClosedAsync;
+
+    public virtual string Title { get; protected set; }
+
+    public int UniqueIdentifier { get; }
+
+    public bool IsInitialized { get; private set; }
+
+    public bool IsClosed { get; private set; }
+
+    /// <summary>
+    /// While true, a changed value does not start a validation; Validate still runs on request.
+    /// </summary>
+    public bool DeferValidationUntilFirstSaveCall { get; set; } = true;
+
+    protected override bool ValidatesOnChange => !DeferValidationUntilFirstSaveCall;
+
+    #region Life cycle
+
+    public async Task InitializeViewModelAsync()
+    {
+        if (IsInitialized)
+        {
+            return;
+        }
+
+        IsInitialized = true;
+        await InitializeAsync();
+    }
+
+    protected virtual Task InitializeAsync() => Task.CompletedTask;
+
+    public Task<bool> CancelViewModelAsync() => Task.FromResult(!IsClosed);
+
+    public async Task CloseViewModelAsync(bool? result)
+    {
+        if (IsClosed)
+        {
+            return;
+        }
+
+        await CloseAsync();
+        IsClosed = true;
+        foreach (var name in _observedModels.Keys.ToArray())
+        {
+            ObserveModel(name, null);
+        }
+
+        var handlers = ClosedAsync?.GetInvocationList().Cast<AsyncEventHandler<ViewModelClosedEventArgs>>() ?? [];
+        var e = new ViewModelClosedEventArgs(this, result);
+        foreach (var handler in handlers)
+        {
+            await handler(this, e);
+        }
+    }
+
+    protected virtual Task CloseAsync() => Task.CompletedTask;
+
+    #endregion
+
+    #region Models
+
+    private sealed record Mapping(string ViewModelProperty, string Model, string[] ModelProperties, ViewModelToModelMode Mode,
+        Type ConverterType);
+
+    private static Mapping[] CreateMappings(Type type)
+    {
+        var properties = type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        var models = properties.Where(p => p.IsDefined(typeof(ModelAttribute), true)).Select(p => p.Name).Distinct().ToArray();
+        var defaultModel = models.Length == 1 ? models[0] : "Model";
+        return properties
+            .Select(p => (Property: p, Attribute: p.GetCustomAttribute<ViewModelToModelAttribute>(true)))
+            .Where(x => x.Attribute != null)
+            .GroupBy(x => x.Property.Name)
+            .Select(g => g.First())
+            .Select(x => new Mapping(x.Property.Name,
+                string.IsNullOrEmpty(x.Attribute.Model) ? defaultModel : x.Attribute.Model,
+                (string.IsNullOrEmpty(x.Attribute.Property) ? x.Property.Name : x.Attribute.Property).Split(',').Select(s => s.Trim()).ToArray(),
+                x.Attribute.Mode, x.Attribute.ConverterType))
+            .ToArray();
+    }
+
+    protected override void OnPropertyChanged(AdvancedPropertyChangedEventArgs e)
+    {
+        if (_mappings.Length > 0 && !string.IsNullOrEmpty(e.PropertyName))
+        {
+            if (_mappings.Any(m => m.Model == e.PropertyName))
+            {
+                ObserveModel(e.PropertyName, e.NewValue);
+                foreach (var mapping in _mappings.Where(m => m.Model == e.PropertyName))
+                {
+                    CopyToViewModel(mapping, e.NewValue);
+                }
+            }
+
+            foreach (var mapping in _mappings.Where(m => m.ViewModelProperty == e.PropertyName && m.Mode == ViewModelToModelMode.TwoWay))
+            {
+                CopyToModel(mapping, e.NewValue);
+            }
+        }
+
+        base.OnPropertyChanged(e);
+    }
+
+    protected virtual void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+    {
+    }
+
+    private void ObserveModel(string modelName, object model)
+    {
+        if (_observedModels.Remove(modelName, out var old))
+        {
+            old.PropertyChanged -= OnObservedModelPropertyChanged;
+        }
+
+        if (model is INotifyPropertyChanged observable && !IsClosed)
+        {
+            _observedModels[modelName] = observable;
+            observable.PropertyChanged += OnObservedModelPropertyChanged;
+        }
+    }
+
+    private void OnObservedModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+    {
+        foreach (var modelName in _observedModels.Where(x => x.Value == sender).Select(x => x.Key).ToArray())
+        {
+            foreach (var mapping in _mappings.Where(m => m.Model == modelName
+                         && (string.IsNullOrEmpty(e.PropertyName) || m.ModelProperties.Contains(e.PropertyName))))
+            {
+                CopyToViewModel(mapping, sender);
+            }
+        }
+
+        OnModelPropertyChanged(sender, e);
+    }
+
+    private IViewModelToModelConverter CreateConverter(Mapping mapping)
+        => mapping.ConverterType == null ? null : (IViewModelToModelConverter)Activator.CreateInstance(mapping.ConverterType, [mapping.ModelProperties]);
+
+    private void CopyToViewModel(Mapping mapping, object model)
+    {
+        if (model == null || !RegisteredProperties.TryGetValue(mapping.ViewModelProperty, out var propertyData))
+        {
+            return;
+        }
+
+        var modelProperties = mapping.ModelProperties.Select(name => model.GetType().GetProperty(name)).ToArray();
+        if (modelProperties.Any(p => p == null || !p.CanRead))
+        {
+            return;
+        }
+
+        var values = modelProperties.Select(p => p.GetValue(model)).ToArray();
+        var converter = CreateConverter(mapping);
+        if (converter == null)
+        {
+            SetValue(propertyData, values[0]);
+        }
+        else if (converter.CanConvert(modelProperties.Select(p => p.PropertyType).ToArray(), propertyData.Type, GetType()))
+        {
+            SetValue(propertyData, converter.Convert(values, this));
+        }
+    }
+
+    private void CopyToModel(Mapping mapping, object value)
+    {
+        var model = RegisteredProperties.TryGetValue(mapping.Model, out var modelData) ? GetValue(modelData)
+            : GetType().GetProperty(mapping.Model, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(this);
+        if (model == null)
+        {
+            return;
+        }
+
+        var modelProperties = mapping.ModelProperties.Select(name => model.GetType().GetProperty(name)).ToArray();
+        if (modelProperties.Any(p => p == null || !p.CanWrite))
+        {
+            return;
+        }
+
+        var converter = CreateConverter(mapping);
+        var values = new[] { value };
+        if (converter != null)
+        {
+            if (!converter.CanConvertBack(RegisteredProperties[mapping.ViewModelProperty].Type,
+                    modelProperties.Select(p => p.PropertyType).ToArray(), GetType()))
+            {
+                return;
+            }
+
+            values = converter.ConvertBack(value, this);
+        }
+
+        for (var i = 0; i < modelProperties.Length; i++)
+        {
+            if (!Equals(modelProperties[i].GetValue(model), values[i]))
+            {
+                modelProperties[i].SetValue(model, values[i]);
+            }
+        }
+    }
+
+    #endregion
+}

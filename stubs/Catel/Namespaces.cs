@@ -1,0 +1,23 @@
+// Stands in for the Catel MVVM framework: the namespaces that the callers import.
+namespace Catel { public class ZzPlaceholder { } }
+namespace Catel.Data { public class ZzPlaceholder { } }
+namespace Catel.MVVM { public class ZzPlaceholder { } }
+namespace Catel.MVVM.Converters { public class ZzPlaceholder { } }
+namespace Catel.MVVM.Providers { public class ZzPlaceholder { } }
+namespace Catel.MVVM.Views { public class ZzPlaceholder { } }
+namespace Catel.IoC { public class ZzPlaceholder { } }
+namespace Catel.Services { public class ZzPlaceholder { } }
+namespace Catel.Logging { public class ZzPlaceholder { } }
+namespace Catel.Collections { public class ZzPlaceholder { } }
+namespace Catel.Reflection { public class ZzPlaceholder { } }
+namespace Catel.Runtime.Serialization { public class ZzPlaceholder { } }
+namespace Catel.Runtime.Serialization.Xml { public class ZzPlaceholder { } }
+namespace Catel.Threading { public class ZzPlaceholder { } }
+namespace Catel.Windows { public class ZzPlaceholder { } }
+namespace Catel.Windows.Controls { public class ZzPlaceholder { } }
+namespace Catel.Windows.Data { public class ZzPlaceholder { } }
+namespace Catel.Windows.Interactivity { public class ZzPlaceholder { } }
+namespace Catel.Windows.Threading { public class ZzPlaceholder { } }
+namespace Catel.IO { public class ZzPlaceholder { } }
+namespace Catel.ExceptionHandling { public class ZzPlaceholder { } }
+namespace Catel.Diagnostics { public class ZzPlaceholder { } }

@@ -1,0 +1,6 @@
+// Stands in for Catel's Catel.Services.DetermineSaveFileContext.
+namespace Catel.Services;
+
+public class DetermineSaveFileContext : DetermineFileContext
+{
+}
