@@ -1,0 +1,10 @@
+// Stands in for Catel's Catel.Collections.SuspensionMode.
+namespace Catel.Collections;
+
+public enum SuspensionMode
+{
+    None,
+    Adding,
+    Removing,
+    Mixed
+}

@@ -1,0 +1,10 @@
+// Stands in for Catel's Catel.Logging.LogEvent.
+namespace Catel.Logging;
+
+public enum LogEvent
+{
+    Debug,
+    Info,
+    Warning,
+    Error
+}
