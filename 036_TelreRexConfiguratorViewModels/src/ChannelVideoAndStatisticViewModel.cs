@@ -1,3 +1,4 @@
+using Catel.Data;
 using Catel.MVVM;
 using Catel.Services;
 using JetBrains.Annotations;

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Threading;
+using Catel.Data;
 using Catel.MVVM;
 using TelreRex.Client;
 using TelreRex.Client.Controls;

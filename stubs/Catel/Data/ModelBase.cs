@@ -12,7 +12,7 @@ using System.Reflection;
 namespace Catel.Data;
 
 public abstract class ModelBase : INotifyPropertyChanged, INotifyDataErrorInfo, IDataErrorInfo,
-    INotifyDataWarningInfo, IDataWarningInfo, IValidatable
+    INotifyDataWarningInfo, IDataWarningInfo, IValidatable, IEditableObject
 {
     private static readonly ConcurrentDictionary<Type, IReadOnlyDictionary<string, PropertyData>> PropertiesByType = new();
 
@@ -35,10 +35,14 @@ public abstract class ModelBase : INotifyPropertyChanged, INotifyDataErrorInfo, 
     public static PropertyData RegisterProperty<TModel, TValue>(string name, TValue defaultValue = default)
         => new(name, typeof(TValue), () => defaultValue, null);
 
+    /// <summary>
+    /// The default value is taken as an object, so that a null or default argument chooses the
+    /// overload with the default-value factory.
+    /// </summary>
     public static PropertyData RegisterProperty<TModel, TValue>(Expression<Func<TModel, TValue>> propertyExpression,
-        TValue defaultValue, Action<TModel, AdvancedPropertyChangedEventArgs> propertyChangedEventHandler = null,
-        bool includeInSerialization = true, bool includeInBackup = true)
-        => new(GetPropertyName(propertyExpression), typeof(TValue), () => defaultValue, ToHandler(propertyChangedEventHandler));
+        object defaultValue, Action<TModel, AdvancedPropertyChangedEventArgs> propertyChangedEventHandler = null,
+        bool includeInSerialization = true, bool includeInBackup = true, bool validateValue = true)
+        => new(GetPropertyName(propertyExpression), typeof(TValue), () => defaultValue, ToHandler(propertyChangedEventHandler), validateValue);
 
     public static PropertyData RegisterProperty<TModel, TValue>(Expression<Func<TModel, TValue>> propertyExpression,
         Func<TValue> createDefaultValue = null, Action<TModel, AdvancedPropertyChangedEventArgs> propertyChangedEventHandler = null,
@@ -127,9 +131,39 @@ public abstract class ModelBase : INotifyPropertyChanged, INotifyDataErrorInfo, 
         var e = new AdvancedPropertyChangedEventArgs(this, property.Name, oldValue, value);
         property.RaiseChanged(this, e);
         OnPropertyChanged(e);
-        if (_suspendedValidations == 0 && ValidatesOnChange)
+        if (_suspendedValidations == 0 && ValidatesOnChange && property.ValidatesValue)
         {
             Validate();
+        }
+    }
+
+    private Dictionary<string, object> _backup;
+
+    /// <summary>
+    /// Keeps the current values, to which CancelEdit returns.
+    /// </summary>
+    public void BeginEdit()
+    {
+        lock (_values)
+        {
+            _backup = new Dictionary<string, object>(_values);
+        }
+    }
+
+    public void EndEdit() => _backup = null;
+
+    public void CancelEdit()
+    {
+        var backup = _backup;
+        _backup = null;
+        if (backup == null)
+        {
+            return;
+        }
+
+        foreach (var property in RegisteredProperties.Values)
+        {
+            SetValue(property, backup.TryGetValue(property.Name, out var value) ? value : property.GetDefaultValue());
         }
     }
 

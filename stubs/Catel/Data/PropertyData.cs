@@ -9,8 +9,9 @@ public class PropertyData
     private readonly Action<object, AdvancedPropertyChangedEventArgs> _propertyChangedEventHandler;
 
     internal PropertyData(string name, Type type, Func<object> createDefaultValue,
-        Action<object, AdvancedPropertyChangedEventArgs> propertyChangedEventHandler)
+        Action<object, AdvancedPropertyChangedEventArgs> propertyChangedEventHandler, bool validatesValue = true)
     {
+        ValidatesValue = validatesValue;
         Name = name;
         Type = type;
         _createDefaultValue = createDefaultValue;
@@ -21,15 +22,27 @@ public class PropertyData
 
     public Type Type { get; }
 
+    /// <summary>
+    /// Whether a change of the value starts a validation of its model.
+    /// </summary>
+    internal bool ValidatesValue { get; }
+
+    /// <summary>
+    /// A default given as another numeric type, such as an int for a double, is converted to the
+    /// property's type.
+    /// </summary>
     internal object GetDefaultValue()
     {
         var value = _createDefaultValue?.Invoke();
-        if (value == null && Type.IsValueType && Nullable.GetUnderlyingType(Type) == null)
+        var valueType = Nullable.GetUnderlyingType(Type) ?? Type;
+        if (value == null)
         {
-            return Activator.CreateInstance(Type);
+            return Type.IsValueType && valueType == Type ? Activator.CreateInstance(Type) : null;
         }
 
-        return value;
+        return !valueType.IsInstanceOfType(value) && value is IConvertible && valueType.IsPrimitive
+            ? Convert.ChangeType(value, valueType)
+            : value;
     }
 
     internal void RaiseChanged(object model, AdvancedPropertyChangedEventArgs e) => _propertyChangedEventHandler?.Invoke(model, e);

@@ -53,12 +53,36 @@ public abstract class ViewModelBase : ModelBase, IViewModel
         }
 
         IsInitialized = true;
+        foreach (var model in EditedModels())
+        {
+            model.BeginEdit();
+        }
+
         await InitializeAsync();
     }
 
     protected virtual Task InitializeAsync() => Task.CompletedTask;
 
-    public Task<bool> CancelViewModelAsync() => Task.FromResult(!IsClosed);
+    /// <summary>
+    /// Cancels the edits of the view model; the models that it edits go back to the values that
+    /// they had when it was initialized.
+    /// </summary>
+    public async Task<bool> CancelViewModelAsync()
+    {
+        if (IsClosed || !await CancelAsync())
+        {
+            return false;
+        }
+
+        foreach (var model in EditedModels())
+        {
+            model.CancelEdit();
+        }
+
+        return true;
+    }
+
+    protected virtual Task<bool> CancelAsync() => Task.FromResult(true);
 
     public async Task CloseViewModelAsync(bool? result)
     {
@@ -67,12 +91,20 @@ public abstract class ViewModelBase : ModelBase, IViewModel
             return;
         }
 
+        await OnClosingAsync();
         await CloseAsync();
         IsClosed = true;
         foreach (var name in _observedModels.Keys.ToArray())
         {
             ObserveModel(name, null);
         }
+
+        foreach (var model in EditedModels())
+        {
+            model.EndEdit();
+        }
+
+        await OnClosedAsync(result);
 
         var handlers = ClosedAsync?.GetInvocationList().Cast<AsyncEventHandler<ViewModelClosedEventArgs>>() ?? [];
         var e = new ViewModelClosedEventArgs(this, result);
@@ -82,7 +114,11 @@ public abstract class ViewModelBase : ModelBase, IViewModel
         }
     }
 
+    protected virtual Task OnClosingAsync() => Task.CompletedTask;
+
     protected virtual Task CloseAsync() => Task.CompletedTask;
+
+    protected virtual Task OnClosedAsync(bool? result) => Task.CompletedTask;
 
     #endregion
 
@@ -90,6 +126,16 @@ public abstract class ViewModelBase : ModelBase, IViewModel
 
     private sealed record Mapping(string ViewModelProperty, string Model, string[] ModelProperties, ViewModelToModelMode Mode,
         Type ConverterType);
+
+    /// <summary>
+    /// The models of [Model] properties that support IEditableObject.
+    /// </summary>
+    private IEnumerable<IEditableObject> EditedModels()
+        => GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .Where(p => p.GetCustomAttribute<ModelAttribute>(true) is { SupportIEditableObject: true } && p.GetIndexParameters().Length == 0)
+            .Select(p => p.GetValue(this) as IEditableObject)
+            .Where(model => model != null && model != this)
+            .ToArray();
 
     private static Mapping[] CreateMappings(Type type)
     {
