@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using Catel;
 using Catel.Data;
 using Catel.MVVM;
 using TelreRex.AlarmMonitor.Models;

@@ -1,4 +1,5 @@
 using System;
+using Catel;
 using System.Collections.Generic;
 using System.Linq;
 using TelreRex.Client.SDK;

@@ -3,8 +3,5 @@ namespace Catel.Collections;
 
 public enum SuspensionMode
 {
-    None,
-    Adding,
-    Removing,
-    Mixed
+    Adding
 }

@@ -5,11 +5,11 @@ namespace Catel;
 
 public class DisposableToken : DisposableToken<object>
 {
-    public DisposableToken(object instance, Action<IDisposableToken<object>> initialize, Action<IDisposableToken<object>> dispose, object tag = null)
-        : base(instance, initialize, dispose, tag)
+    public DisposableToken(object instance, Action<IDisposableToken<object>> initialize, Action<IDisposableToken<object>> dispose)
+        : base(instance, initialize, dispose)
     {
     }
 
-    public static IDisposableToken<T> Create<T>(T instance, Action<IDisposableToken<T>> initialize, Action<IDisposableToken<T>> dispose, object tag = null)
-        => new DisposableToken<T>(instance, initialize, dispose, tag);
+    public static IDisposableToken<T> Create<T>(T instance, Action<IDisposableToken<T>> initialize, Action<IDisposableToken<T>> dispose)
+        => new DisposableToken<T>(instance, initialize, dispose);
 }

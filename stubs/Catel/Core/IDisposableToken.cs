@@ -6,6 +6,4 @@ namespace Catel;
 public interface IDisposableToken<T> : IDisposable
 {
     T Instance { get; }
-
-    object Tag { get; }
 }

@@ -8,12 +8,9 @@ public class AdvancedPropertyChangedEventArgs : PropertyChangedEventArgs
     public AdvancedPropertyChangedEventArgs(object sender, string propertyName, object oldValue, object newValue)
         : base(propertyName)
     {
-        OriginalSender = sender;
         OldValue = oldValue;
         NewValue = newValue;
     }
-
-    public object OriginalSender { get; }
 
     public object OldValue { get; }
 

@@ -1,19 +1,11 @@
-// Stands in for Catel's Catel.IoC.MissingTypeEventArgs: a handler may supply the missing service.
+// Stands in for Catel's Catel.IoC.MissingTypeEventArgs: the service type that nothing is registered for.
 using System;
 
 namespace Catel.IoC;
 
 public class MissingTypeEventArgs : EventArgs
 {
-    public MissingTypeEventArgs(Type interfaceType, object tag)
-    {
-        InterfaceType = interfaceType;
-        Tag = tag;
-    }
+    public MissingTypeEventArgs(Type interfaceType) => InterfaceType = interfaceType;
 
     public Type InterfaceType { get; }
-
-    public object Tag { get; }
-
-    public object ImplementingInstance { get; set; }
 }

@@ -41,6 +41,7 @@ public class ServiceLocator : IServiceLocator, IDisposable
         var locator = new ServiceLocator();
         locator.RegisterType(typeof(IViewModelFactory), typeof(ViewModelFactory));
         locator.RegisterType(typeof(IViewLocator), typeof(ViewLocator));
+        locator.RegisterType(typeof(ICommandManager), typeof(CommandManager));
         locator.RegisterType(typeof(IDispatcherService), typeof(DispatcherService));
         locator.RegisterType(typeof(IDispatcherProviderService), typeof(DispatcherProviderService));
         locator.RegisterType(typeof(ILanguageService), typeof(LanguageService));
@@ -106,9 +107,8 @@ public class ServiceLocator : IServiceLocator, IDisposable
             return TypeFactory.CreateInstance(serviceType);
         }
 
-        var e = new MissingTypeEventArgs(serviceType, tag);
-        MissingType?.Invoke(this, e);
-        return e.ImplementingInstance ?? throw new TypeNotRegisteredException(serviceType, $"Type '{serviceType}' is not registered");
+        MissingType?.Invoke(this, new MissingTypeEventArgs(serviceType));
+        throw new TypeNotRegisteredException(serviceType, $"Type '{serviceType}' is not registered");
     }
 
     /// <summary>

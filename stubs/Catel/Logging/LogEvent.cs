@@ -3,8 +3,5 @@ namespace Catel.Logging;
 
 public enum LogEvent
 {
-    Debug,
-    Info,
-    Warning,
     Error
 }

@@ -28,8 +28,6 @@ public abstract class CommandBase : ICatelCommand
         return CanExecuteCore(parameter);
     }
 
-    public void Execute() => Execute(null);
-
     public void Execute(object parameter)
     {
         if (CanExecute(parameter))

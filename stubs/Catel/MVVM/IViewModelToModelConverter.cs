@@ -6,8 +6,6 @@ namespace Catel.MVVM;
 
 public interface IViewModelToModelConverter
 {
-    string[] PropertyNames { get; }
-
     bool CanConvert(Type[] types, Type outType, Type viewModelType);
 
     object Convert(object[] values, IViewModel viewModel);

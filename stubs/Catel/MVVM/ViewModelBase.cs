@@ -107,7 +107,7 @@ public abstract class ViewModelBase : ModelBase, IViewModel
         await OnClosedAsync(result);
 
         var handlers = ClosedAsync?.GetInvocationList().Cast<AsyncEventHandler<ViewModelClosedEventArgs>>() ?? [];
-        var e = new ViewModelClosedEventArgs(this, result);
+        var e = new ViewModelClosedEventArgs(result);
         foreach (var handler in handlers)
         {
             await handler(this, e);

@@ -5,13 +5,7 @@ namespace Catel.MVVM;
 
 public class ViewModelClosedEventArgs : EventArgs
 {
-    public ViewModelClosedEventArgs(IViewModel viewModel, bool? result)
-    {
-        ViewModel = viewModel;
-        Result = result;
-    }
-
-    public IViewModel ViewModel { get; }
+    public ViewModelClosedEventArgs(bool? result) => Result = result;
 
     public bool? Result { get; }
 }

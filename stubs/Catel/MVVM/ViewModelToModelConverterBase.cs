@@ -5,9 +5,9 @@ namespace Catel.MVVM;
 
 public abstract class ViewModelToModelConverterBase : IViewModelToModelConverter
 {
-    protected ViewModelToModelConverterBase(string[] propertyNames) => PropertyNames = propertyNames;
-
-    public string[] PropertyNames { get; }
+    protected ViewModelToModelConverterBase(string[] propertyNames)
+    {
+    }
 
     public abstract bool CanConvert(Type[] types, Type outType, Type viewModelType);
 
