@@ -24,6 +24,7 @@ public abstract class ViewModelBase : ModelBase, IViewModel
     {
         UniqueIdentifier = Interlocked.Increment(ref _lastUniqueIdentifier);
         _mappings = MappingsByType.GetOrAdd(GetType(), CreateMappings);
+        ViewModelCommandManager = new ViewModelCommandManager(this);
     }
 
     public event AsyncEventHandler<ViewModelClosedEventArgs> ClosedAsync;
@@ -35,6 +36,11 @@ public abstract class ViewModelBase : ModelBase, IViewModel
     public bool IsInitialized { get; private set; }
 
     public bool IsClosed { get; private set; }
+
+    /// <summary>
+    /// Re-evaluates the view model's commands; every change of a property does so too.
+    /// </summary>
+    protected IViewModelCommandManager ViewModelCommandManager { get; }
 
     /// <summary>
     /// While true, a changed value does not start a validation; Validate still runs on request.
@@ -174,6 +180,7 @@ public abstract class ViewModelBase : ModelBase, IViewModel
         }
 
         base.OnPropertyChanged(e);
+        ViewModelCommandManager?.InvalidateCommands();
     }
 
     protected virtual void OnModelPropertyChanged(object sender, PropertyChangedEventArgs e)
