@@ -1,0 +1,22 @@
+// Stands in for Catel's Catel.DisposableToken<T>: runs the initialize action when made and the dispose
+// action once, on Dispose.
+using System;
+using System.Threading;
+
+namespace Catel;
+
+public class DisposableToken<T> : IDisposableToken<T>
+{
+    private Action<IDisposableToken<T>> _disposeAction;
+
+    public DisposableToken(T instance, Action<IDisposableToken<T>> initialize, Action<IDisposableToken<T>> dispose)
+    {
+        Instance = instance;
+        _disposeAction = dispose;
+        initialize?.Invoke(this);
+    }
+
+    public T Instance { get; }
+
+    public void Dispose() => Interlocked.Exchange(ref _disposeAction, null)?.Invoke(this);
+}

@@ -1,0 +1,7 @@
+// Stands in for Catel's Catel.Logging.LogEvent.
+namespace Catel.Logging;
+
+public enum LogEvent
+{
+    Error
+}
