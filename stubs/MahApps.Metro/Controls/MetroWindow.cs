@@ -66,5 +66,13 @@ public class MetroWindow : Window
         window.WindowStyle = window.UseNoneWindowStyle || !window.ShowTitleBar
             ? WindowStyle.None
             : WindowStyle.SingleBorderWindow;
+
+        // A maximized window takes its bounds when it is maximized, so it is maximized again to
+        // cover, or leave free, the taskbar under its new style.
+        if (window.WindowState == WindowState.Maximized)
+        {
+            window.WindowState = WindowState.Normal;
+            window.WindowState = WindowState.Maximized;
+        }
     }
 }

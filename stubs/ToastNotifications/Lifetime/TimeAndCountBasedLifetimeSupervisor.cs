@@ -27,6 +27,7 @@ public class TimeAndCountBasedLifetimeSupervisor : INotificationsLifetimeSupervi
         _maximumShownCount = maximumShownCount;
         _maximumCount = maximumCount;
         _timer = new DispatcherTimer(TimeSpan.FromMilliseconds(200), DispatcherPriority.Normal, (_, _) => CloseExpired(), Dispatcher.CurrentDispatcher);
+        _timer.Stop();
     }
 
     public event EventHandler<ShowNotificationEventArgs> ShowNotificationRequested;

@@ -17,7 +17,7 @@ public class MetroDialogSettings
     /// <summary>
     /// The button that Enter presses.
     /// </summary>
-    public MessageDialogResult DefaultButtonFocus { get; set; } = MessageDialogResult.Negative;
+    public MessageDialogResult DefaultButtonFocus { get; set; } = MessageDialogResult.Affirmative;
 
     /// <summary>
     /// Kept for the callers; the plain dialog windows here open and close without animation.
