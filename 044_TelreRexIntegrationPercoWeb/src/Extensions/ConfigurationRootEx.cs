@@ -3,7 +3,7 @@ using Microsoft.Extensions.Configuration.Json;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
-namespace TelreRex.Integration.PercoWeb.Extensions;
+namespace TelreRex.Integrations.PercoWeb.Extensions;
 
 public static class ConfigurationRootEx
 {

@@ -1,4 +1,4 @@
-namespace TelreRex.Integration.PercoWeb.Models;
+namespace TelreRex.Integrations.PercoWeb.Models;
 
 /// <summary>
 /// Describes one analytics channel. Index is unsigned, so it is never negative.

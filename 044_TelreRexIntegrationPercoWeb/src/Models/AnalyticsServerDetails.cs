@@ -1,4 +1,4 @@
-namespace TelreRex.Integration.PercoWeb.Models;
+namespace TelreRex.Integrations.PercoWeb.Models;
 
 /// <summary>
 /// A server address together with the credentials kept for it.

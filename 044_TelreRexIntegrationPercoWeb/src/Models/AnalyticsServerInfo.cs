@@ -1,6 +1,6 @@
 using TelreRex.Analytics.SDK;
 
-namespace TelreRex.Integration.PercoWeb.Models;
+namespace TelreRex.Integrations.PercoWeb.Models;
 
 /// <summary>
 /// A server address with its ServerId and storage connection settings.

@@ -1,4 +1,4 @@
-namespace TelreRex.Integration.PercoWeb.Models;
+namespace TelreRex.Integrations.PercoWeb.Models;
 
 /// <summary>
 /// An access token together with the moment it stops being valid.

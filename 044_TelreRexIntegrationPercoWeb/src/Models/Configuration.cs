@@ -1,7 +1,8 @@
-using TelreRex.Integration.PercoWeb.Interfaces;
+using TelreRex.Integrations.PercoWeb.Interfaces;
 using System.ComponentModel.DataAnnotations;
+using IConfigurationRoot = TelreRex.Integrations.PercoWeb.Interfaces.IConfigurationRoot;
 
-namespace TelreRex.Integration.PercoWeb.Models;
+namespace TelreRex.Integrations.PercoWeb.Models;
 
 public record Configuration : IConfigurationRoot, IValidatableObject
 {
@@ -18,7 +19,7 @@ public record Configuration : IConfigurationRoot, IValidatableObject
     {
         return new(
             PercoWebServer.Uri,
-            [.. AnalyticsServers.Select(static r => new AnalyticsServerDescription(r.Uri, r.Pairs))]
+            [.. AnalyticsServers.Select(static r => new AnalyticsServerDescription(r.Uri, [.. r.Pairs.Select(static p => p.ToDescription())]))]
         );
     }
 

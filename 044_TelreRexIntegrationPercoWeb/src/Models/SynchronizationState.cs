@@ -1,6 +1,6 @@
 using System.Text.Json.Serialization;
 
-namespace TelreRex.Integration.PercoWeb.Models;
+namespace TelreRex.Integrations.PercoWeb.Models;
 /// <summary>Представляет статус синхронизации.</summary>
 [JsonDerivedType(typeof(NoneSynchronization), nameof(NoneSynchronization))]
 public record NoneSynchronization : SynchronizationState;

@@ -1,29 +1,50 @@
 using Microsoft.Extensions.Options;
-using TelreRex.Integration.PercoWeb.Interfaces;
-using TelreRex.Integration.PercoWeb.Interfaces.Reporters;
-using TelreRex.Integration.PercoWeb.Models;
-using TelreRex.Integration.PercoWeb.Models.Perco;
+using TelreRex.Integrations.PercoWeb.Interfaces;
+using TelreRex.Integrations.PercoWeb.Interfaces.Reporters;
+using TelreRex.Integrations.PercoWeb.Models;
+using TelreRex.Integrations.PercoWeb.Models.Perco;
+using System.Net;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json;
 
-namespace TelreRex.Integration.PercoWeb.Services
+namespace TelreRex.Integrations.PercoWeb.Services
 {
-    public class PercoWebSdkService : IPercoWebSdkService
+    public class PercoWebSdkService : BackgroundService, IPercoWebSdkService
     {
         private readonly HttpClient _httpClient;
         private readonly IOptionsMonitor<PercoWebServer> _optionsMonitor;
+        private readonly IReportersFactory _reportersFactory;
+        private readonly TaskCompletionSource<string> _authentication = new(TaskCreationOptions.RunContinuationsAsynchronously);
 
 
         public PercoWebSdkService(HttpClient httpClient, 
-            IOptionsMonitor<PercoWebServer> optionsMonitor)
+            IOptionsMonitor<PercoWebServer> optionsMonitor, IReportersFactory reportersFactory)
         {
             _httpClient = httpClient;
             _optionsMonitor = optionsMonitor;
+            _reportersFactory = reportersFactory;
 
             // BaseAddress is read once here, so later option changes do not move it, while
             // Credentials are reread on each AuthAsync.
             _httpClient.BaseAddress = _optionsMonitor.CurrentValue.Uri;            
+        }
+
+        public string CurrentToken { get; private set; }
+
+        /// <summary>
+        /// Completes once the service has logged in to the access-control server.
+        /// </summary>
+        public Task<string> WaitForAuthenticationAsync(CancellationToken cancellationToken) => _authentication.Task.WaitAsync(cancellationToken);
+
+        /// <summary>
+        /// Logs in when the service starts, and again every ten seconds until the server lets it in.
+        /// </summary>
+        protected override async Task ExecuteAsync(CancellationToken stoppingToken)
+        {
+            using var reporterContext = _reportersFactory.Create<IPercoWebServerConnectionReporter, PercoWebSdkService>();
+            while (!await AuthAsync(reporterContext.Reporter, stoppingToken))
+                await Task.Delay(TimeSpan.FromSeconds(10), stoppingToken);
         }
 
         private async IAsyncEnumerable<PersonWithPhoto> GetPersonsAsync(string endPoint, IPercoWebServerConnectionReporter percoWebServerConnectionReporter, [System.Runtime.CompilerServices.EnumeratorCancellation] CancellationToken cancellationToken = default)
@@ -75,7 +96,7 @@ namespace TelreRex.Integration.PercoWeb.Services
                     // When the photo request fails, the error is reported and this person is not
                     // yielded; the loop goes on with the next row.
                     var photoResponseError = await photoResponse.Content.ReadFromJsonAsync<RequestError>(cancellationToken);
-                    percoWebServerConnectionReporter.RequestError(photoResponseError?.Error ?? string.Empty);
+                    percoWebServerConnectionReporter.PercoWebServerRequestError(photoResponseError?.Error ?? string.Empty);
                 }
             }
         }
@@ -108,7 +129,23 @@ namespace TelreRex.Integration.PercoWeb.Services
             }
             catch (Exception ex)
             {
-                percoWebServerConnectionErrors.UnknowException(ex);
+                Report(ex, percoWebServerConnectionErrors);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The same list with the fields of each point's reader: template, device and direction.
+        /// </summary>
+        public async Task<IReadOnlyList<VerifyPointInternal>?> GetVerifyPointsInternalAsync(IPercoWebServerConnectionReporter percoWebServerConnectionReporter, CancellationToken cancellationToken)
+        {
+            try
+            {
+                return await _httpClient.GetFromJsonAsync<IReadOnlyList<VerifyPointInternal>>("api/verify/points/list", cancellationToken);
+            }
+            catch (Exception ex)
+            {
+                Report(ex, percoWebServerConnectionReporter);
                 return null;
             }
         }
@@ -122,7 +159,7 @@ namespace TelreRex.Integration.PercoWeb.Services
             }
             catch (Exception ex)
             {
-                percoWebServerConnectionErrors.UnknowException(ex);
+                Report(ex, percoWebServerConnectionErrors);
                 return null;
             }
         }
@@ -136,7 +173,7 @@ namespace TelreRex.Integration.PercoWeb.Services
             }
             catch (Exception ex)
             {
-                percoWebServerConnectionReporter.UnknowException(ex);
+                Report(ex, percoWebServerConnectionReporter);
                 return null;
             }
         }
@@ -156,6 +193,8 @@ namespace TelreRex.Integration.PercoWeb.Services
                         // Set on DefaultRequestHeaders so every later call carries the token; if
                         // the body is null, true is still returned with no header set.
                         _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", result.Token);
+                        CurrentToken = result.Token;
+                        _authentication.TrySetResult(result.Token);
                     }
 
                     return true;
@@ -163,15 +202,28 @@ namespace TelreRex.Integration.PercoWeb.Services
                 else
                 {
                     var resultError = await response.Content.ReadFromJsonAsync<RequestError>(cancellationToken);
-                    percoWebServerConnectionErrors.RequestError(resultError?.Error ?? string.Empty);
+                    percoWebServerConnectionErrors.PercoWebServerRequestError(resultError?.Error ?? string.Empty);
                 }
             }
             catch (Exception ex)
             {
-                percoWebServerConnectionErrors.UnknowException(ex);
+                Report(ex, percoWebServerConnectionErrors);
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// A server that does not answer and a refused token have messages of their own.
+        /// </summary>
+        private void Report(Exception exception, IPercoWebServerConnectionReporter percoWebServerConnectionReporter)
+        {
+            if (exception is HttpRequestException { StatusCode: HttpStatusCode.Unauthorized })
+                percoWebServerConnectionReporter.PercoWebServerUnauthorized(_httpClient.BaseAddress!);
+            else if (exception is HttpRequestException { StatusCode: null })
+                percoWebServerConnectionReporter.PercoWebServerConnectionError(_httpClient.BaseAddress!);
+            else
+                percoWebServerConnectionReporter.UnknowException(exception);
         }
     }
 }

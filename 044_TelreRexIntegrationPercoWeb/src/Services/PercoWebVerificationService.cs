@@ -1,10 +1,10 @@
 using Microsoft.Extensions.Options;
-using TelreRex.Integration.PercoWeb.Interfaces;
-using TelreRex.Integration.PercoWeb.Interfaces.Reporters;
-using TelreRex.Integration.PercoWeb.Models.Perco;
+using TelreRex.Integrations.PercoWeb.Interfaces;
+using TelreRex.Integrations.PercoWeb.Interfaces.Reporters;
+using TelreRex.Integrations.PercoWeb.Models.Perco;
 using System.Diagnostics.CodeAnalysis;
 
-namespace TelreRex.Integration.PercoWeb.Services;
+namespace TelreRex.Integrations.PercoWeb.Services;
 
 /// <summary>
 /// Every failure on either path returns Deny, so a checkpoint opens only on a positive match from
@@ -32,8 +32,8 @@ public class PercoWebVerificationService(
             return new VerificationResult(Result.Deny);
         }
 
-        var perconAuthResult = await _percoWebSdkService.AuthAsync(verifyPersonReporter, cancellationToken);
-        if (!perconAuthResult)
+        var perconAuthResult = await _percoWebSdkService.WaitForAuthenticationAsync(cancellationToken);
+        if (string.IsNullOrEmpty(perconAuthResult))
         {
             return new VerificationResult(Result.Deny);
         }
@@ -56,7 +56,7 @@ public class PercoWebVerificationService(
             cancellationToken);
 
         // Anything other than exactly true, including null, denies passage.
-        return new VerificationResult(successVerificationCode == true ? Result.Permit : Result.Deny);
+        return new VerificationResult(successVerificationCode == true ? Result.Ok : Result.Deny);
     }
 
     public async Task<VerificationResult> VerifyCarAsync(
@@ -70,8 +70,8 @@ public class PercoWebVerificationService(
             return new VerificationResult(Result.Deny);
         }
 
-        var perconAuthResult = await _percoWebSdkService.AuthAsync(verifyCarReporter, cancellationToken);
-        if (!perconAuthResult)
+        var perconAuthResult = await _percoWebSdkService.WaitForAuthenticationAsync(cancellationToken);
+        if (string.IsNullOrEmpty(perconAuthResult))
         {
             return new VerificationResult(Result.Deny);
         }
@@ -102,7 +102,43 @@ public class PercoWebVerificationService(
             verifyCarReporter,
             cancellationToken);
 
-        return new VerificationResult(successVerificationCode == true ? Result.Permit : Result.Deny);
+        return new VerificationResult(successVerificationCode == true ? Result.Ok : Result.Deny);
+    }
+
+    /// <summary>
+    /// The person or any of their cars: the check that the access-control server's WebSocket asks
+    /// for, which names the person only.
+    /// </summary>
+    public async Task<VerificationResult> VerifyMixAsync(
+        VerificationEvent verificationEvent,
+        IVerifyMixReporter verifyMixReporter,
+        CancellationToken cancellationToken)
+    {
+        if (!TryGetCongiguration(verificationEvent.Point_id, out var analyticsServer, out var pair))
+        {
+            verifyMixReporter.BindingNotFound(verificationEvent.Point_id);
+            return new VerificationResult(Result.Deny);
+        }
+
+        var carsResult = await _percoWebSdkService.GetCarsAsync(verificationEvent.User_id, verifyMixReporter, cancellationToken);
+        var deviceSchemaResult = carsResult == null ? null : await _percoWebSdkService.GetDeviceSchemaAsync(verificationEvent.Device_id, verifyMixReporter, cancellationToken);
+        if (deviceSchemaResult == null)
+        {
+            return new VerificationResult(Result.Deny);
+        }
+
+        var successVerificationCode = await _analyticsServersManager.WaitUntilPersonOrCarAppearsAsync(
+            verificationEvent.User_id,
+            carsResult!.Select(r => r.Number).ToArray(),
+            pair.ChannelIndex,
+            analyticsServer.Uri,
+            analyticsServer.Credentials.Login,
+            analyticsServer.Credentials.Password,
+            deviceSchemaResult.GetWaitTimeout(),
+            verifyMixReporter,
+            cancellationToken);
+
+        return new VerificationResult(successVerificationCode == true ? Result.Ok : Result.Deny);
     }
 
     /// <summary>

@@ -6,6 +6,7 @@ using TelreRex.Integrations.PercoWeb.Extensions;
 using TelreRex.Integrations.PercoWeb.Interfaces;
 using TelreRex.Integrations.PercoWeb.Interfaces.Reporters;
 using TelreRex.Integrations.PercoWeb.Models;
+using IConfigurationRoot = Microsoft.Extensions.Configuration.IConfigurationRoot;
 
 namespace TelreRex.Integrations.PercoWeb.Services;
 

@@ -1,4 +1,4 @@
-namespace TelreRex.Integration.PercoWeb.Interfaces.Reporters;
+namespace TelreRex.Integrations.PercoWeb.Interfaces.Reporters;
 
 /// <summary>
 /// Saving a pair needs both the server and the point pairing to be found.

@@ -1,7 +1,7 @@
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
-namespace TelreRex.Integration.PercoWeb.Models.Perco;
+namespace TelreRex.Integrations.PercoWeb.Models.Perco;
 
 /// <summary>
 /// Параметры проверки в «мягком» режиме: время ожидания ответа.

@@ -1,6 +1,6 @@
 using System.Text.Json.Serialization;
 
-namespace TelreRex.Integration.PercoWeb.Models.Perco;
+namespace TelreRex.Integrations.PercoWeb.Models.Perco;
 
 /// <summary>
 /// Данные поползователя с фотографией

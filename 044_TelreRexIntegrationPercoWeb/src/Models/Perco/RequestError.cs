@@ -1,4 +1,4 @@
-namespace TelreRex.Integration.PercoWeb.Models.Perco;
+namespace TelreRex.Integrations.PercoWeb.Models.Perco;
 
 /// <summary>
 /// Ошибка запроса извне

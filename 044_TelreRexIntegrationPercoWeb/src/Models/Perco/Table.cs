@@ -1,6 +1,6 @@
 using System.Text.Json.Serialization;
 
-namespace TelreRex.Integration.PercoWeb.Models.Perco;
+namespace TelreRex.Integrations.PercoWeb.Models.Perco;
 
 public record Person(
     [property: JsonPropertyName("id")] uint Id,
