@@ -137,6 +137,11 @@ public sealed class Server : IAsyncDisposable
                 test.Frames.Writer.TryWrite((frame.ToString(Formatting.None), image));
     }
 
+    /// <summary>
+    /// The persons added to its face base, as stored.
+    /// </summary>
+    public IReadOnlyList<JObject> Persons { get { lock (_sync) return [.. _persons.Values]; } }
+
     public int OpenStreams { get { lock (_sync) return _streams.Count + _detectorTests.Count + _settingsSockets.Count; } }
 
     private string? UserOf(string authorization)
