@@ -59,6 +59,23 @@ public class SettingsTests : ServiceTests
         using var shared = await Client.PostAsJsonAsync("api/v1/settings/analyticsServers", details);
         Assert.Equal(HttpStatusCode.OK, shared.StatusCode);
         await EventuallyAsync(async () => (await SettingsAsync())["analyticsServers"]!.AsArray().Count == 2);
+
+        Assert.Equal(HttpStatusCode.NoContent, (await Client.DeleteAsync("api/v1/settings/analyticsServers/localhost")).StatusCode);
+        await EventuallyAsync(async () => (await SettingsAsync())["analyticsServers"]!.AsArray().Count == 1);
+    }
+
+    [Fact]
+    public async Task The_access_control_server_is_moved_to_an_absolute_address_only()
+    {
+        await LoginAsync();
+        var credentials = new { login = PercoLogin, password = PercoPassword };
+
+        using var relative = await Client.PatchAsJsonAsync("api/v1/settings/perco", new { uri = "perco/", credentials });
+        Assert.Equal(HttpStatusCode.BadRequest, relative.StatusCode);
+
+        using var moved = await Client.PatchAsJsonAsync("api/v1/settings/perco", new { uri = "http://127.0.0.1:1/", credentials });
+        Assert.Equal(HttpStatusCode.OK, moved.StatusCode);
+        await EventuallyAsync(async () => (await SettingsAsync())["percoWebServerUri"]!.GetValue<string>() == "http://127.0.0.1:1/");
     }
 
     [Fact]

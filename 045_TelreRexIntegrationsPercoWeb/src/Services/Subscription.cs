@@ -100,10 +100,21 @@ public sealed class Subscription : ISubscription
     }
 
     /// <summary>
-    /// The info of an identified analytics person, asked once per person.
+    /// The info of an identified analytics person, asked once per person, again after a failure.
     /// </summary>
-    private Task<string?> GetPersonInfoAsync(string analyticsPersonId) =>
-        _personsInfo.GetOrAdd(analyticsPersonId, async id => (await _service.FaceRecognition.GetPersonAsync(id, _cancellationTokenSource.Token))?.Information);
+    private async Task<string?> GetPersonInfoAsync(string analyticsPersonId)
+    {
+        var info = _personsInfo.GetOrAdd(analyticsPersonId, async id => (await _service.FaceRecognition.GetPersonAsync(id, _cancellationTokenSource.Token))?.Information);
+        try
+        {
+            return await info;
+        }
+        catch
+        {
+            _personsInfo.TryRemove(analyticsPersonId, out _);
+            throw;
+        }
+    }
 
     private async Task ReadAsync(EventsStreamReader reader)
     {
