@@ -33,7 +33,7 @@ public class LottieView : LottieSharp.WPF.LottieAnimationView
         DependencyProperty.Register(nameof(DelayMs), typeof(int), typeof(LottieView),
             new PropertyMetadata(0));
 
-    private TelreRex.UICommon.Behavior.DelayedAction? _delayedAction;
+    private DelayedAction? _delayedAction;
 
     private const int MaxParallelCount = 16;
 

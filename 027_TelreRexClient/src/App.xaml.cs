@@ -21,7 +21,7 @@ using TelreRex.Client.GamePad;
 using TelreRex.Client.HotKey;
 using TelreRex.Client.Integration;
 using TelreRex.Client.Localization;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.Models;
 using TelreRex.Client.Models.Analytics;
 using TelreRex.Client.Playback;

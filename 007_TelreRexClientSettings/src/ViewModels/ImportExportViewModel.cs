@@ -16,7 +16,7 @@ using MahApps.Metro.Controls.Dialogs;
 using TelreRex.UICommon;
 using TelreRex.Client;
 using TelreRex.Client.Models;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.ClientSettings.Services;
 using TelreRex.ClientSettings.Views;
 using TelreRex.Client.SDK;

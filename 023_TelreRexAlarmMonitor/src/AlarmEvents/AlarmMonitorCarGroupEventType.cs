@@ -1,6 +1,6 @@
 namespace TelreRex.AlarmMonitor.AlarmEvents
 {
-    using TelreRex.Client.Localization.Global;
+    using static TelreRex.Client.Localization.Global;
     using TelreRex.Client.SDK;
     using TelreRex.Client.SDK.Events;
     using System.Runtime.Serialization;

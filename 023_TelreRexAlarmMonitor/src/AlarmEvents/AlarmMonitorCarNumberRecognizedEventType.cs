@@ -4,7 +4,7 @@ namespace TelreRex.AlarmMonitor.AlarmEvents
     using System.Linq;
     using System.Runtime.Serialization;
     using System.Text.RegularExpressions;
-    using TelreRex.Client.Localization.Global;
+    using static TelreRex.Client.Localization.Global;
     using TelreRex.Client.SDK;
     using TelreRex.Client.SDK.Events;
     using TelreRex.UICommon.Helpers;

@@ -2,7 +2,7 @@ namespace TelreRex.AlarmMonitor.AlarmEvents
 {
     using System;
     using System.Runtime.Serialization;
-    using TelreRex.Client.Localization.Global;
+    using static TelreRex.Client.Localization.Global;
     using TelreRex.Client.SDK;
     using TelreRex.Client.SDK.Events;
     using static TelreRex.AlarmMonitor.AlarmEvents.AlarmMonitorAnalyticsEventType;

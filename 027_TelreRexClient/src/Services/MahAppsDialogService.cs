@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Catel.IoC;
 using Catel.MVVM;
 using MahApps.Metro.Controls.Dialogs;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
 using TelreRex.ClientCore.ViewModels;

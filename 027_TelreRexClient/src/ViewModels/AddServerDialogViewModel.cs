@@ -7,7 +7,7 @@ using System.Linq.Expressions;
 using System.Net;
 using Catel.MVVM;
 using Microsoft.Extensions.Logging;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
 using Marker 

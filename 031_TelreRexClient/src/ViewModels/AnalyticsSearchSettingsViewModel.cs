@@ -11,7 +11,7 @@ using Catel.MVVM;
 using GongSolutions.Wpf.DragDrop;
 using JetBrains.Annotations;
 using TelreRex.Client.Helpers;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Events;
 using TelreRex.Client.SDK.Reports;

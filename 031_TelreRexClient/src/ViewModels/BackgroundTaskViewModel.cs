@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using Catel.Data;
 using Catel.MVVM;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK.Services.BackgroundTaskService;
 

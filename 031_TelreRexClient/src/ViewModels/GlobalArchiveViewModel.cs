@@ -6,7 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Catel.Data;
 using Catel.MVVM;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.Models;
 using TelreRex.Client.Models.GlobalArchive;
 using TelreRex.Client.Models.Security;

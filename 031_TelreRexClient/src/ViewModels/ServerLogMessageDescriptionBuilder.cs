@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Text;
 using TelreRex.Client.Localization;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.SDK;
 using TelreRex.UICommon.Collections;
 

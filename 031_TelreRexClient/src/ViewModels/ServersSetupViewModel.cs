@@ -12,7 +12,7 @@ namespace TelreRex.Client.ViewModels
     using Catel.MVVM;
     using Catel.Services;
     using Catel.Windows.Threading;
-    using Localization.Global;
+    using static Localization.Global;
     using Models;
     using UICommon;
     using SDK;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Catel.Data;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.ViewModels;
 using TelreRex.EventFeed.ViewModels;
 

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using Catel.Data;
 using Catel.MVVM;
 using GongSolutions.Wpf.DragDrop;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;

@@ -8,7 +8,7 @@ using Catel.Collections;
 using Catel.Data;
 using Catel.MVVM;
 using TelreRex.Client;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.Models.Analytics;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;

@@ -1,5 +1,5 @@
 using Catel.Data;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using System;
 using System.Collections.Generic;
 

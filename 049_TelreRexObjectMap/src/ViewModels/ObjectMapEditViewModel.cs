@@ -7,7 +7,7 @@ using Catel.MVVM.Views;
 using Catel.Services;
 using Catel.Threading;
 using TelreRex.Client;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.Controls.TreeView;
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK.Services.BackgroundTaskService;

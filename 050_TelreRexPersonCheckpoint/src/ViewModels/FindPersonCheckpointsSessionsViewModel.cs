@@ -13,7 +13,7 @@ using Catel.Data;
 using Catel.MVVM;
 
 using TelreRex.Client;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.Models;
 using TelreRex.Client.Models.Analytics;
 using TelreRex.Client.Models.Security;

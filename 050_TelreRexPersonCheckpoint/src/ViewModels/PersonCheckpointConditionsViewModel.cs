@@ -6,7 +6,7 @@ using System.Windows.Data;
 using Catel.Data;
 using Catel.MVVM;
 using MahApps.Metro.Controls.Dialogs;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.SDK;
 using TelreRex.UICommon;
 

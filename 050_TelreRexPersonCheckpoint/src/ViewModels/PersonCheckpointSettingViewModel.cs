@@ -11,7 +11,7 @@ using GongSolutions.Wpf.DragDrop;
 using MahApps.Metro.Controls.Dialogs;
 using TelreRex.AnalyticsServer;
 using TelreRex.Client.Controls;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using TelreRex.PersonCheckpoint.Controls;

@@ -10,7 +10,7 @@ using Catel.MVVM;
 using Catel.Runtime.Serialization;
 using GongSolutions.Wpf.DragDrop;
 using TelreRex.Client;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;

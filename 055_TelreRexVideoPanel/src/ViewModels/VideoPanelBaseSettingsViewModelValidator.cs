@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using Catel.Data;
 
 namespace TelreRex.VideoPanel.ViewModels

@@ -3,7 +3,7 @@ using Catel.MVVM;
 using Catel.Runtime.Serialization;
 using Catel.Services;
 using TelreRex.Client;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.SDK;
 using TelreRex.UICommon;
 using TelreRex.VideoPanel.Profile;

@@ -4,7 +4,7 @@ using Catel.MVVM;
 using Catel.Services;
 using MahApps.Metro.Controls.Dialogs;
 using TelreRex.Client;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.Models;
 using TelreRex.ClientSettings.Services;
 using TelreRex.ClientSettings.Views;

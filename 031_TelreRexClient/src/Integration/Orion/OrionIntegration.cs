@@ -1,6 +1,6 @@
 using System.Collections.Specialized;
 using Catel.Data;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.Models;
 using TelreRex.Client.Models.Analytics;
 using TelreRex.Client.SDK;

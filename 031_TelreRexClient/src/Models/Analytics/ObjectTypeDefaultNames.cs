@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.SDK.Events;
 
 namespace TelreRex.Client.Models.Analytics;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using TelreRex.Client.SDK.Events;
-using TelreRex.Client.Localization.Global;
+using static TelreRex.Client.Localization.Global;
 
 namespace TelreRex.Client.Models.Analytics;
 

@@ -13,7 +13,7 @@ using Marker = TelreRex.Client.SDK.Marker;
 
 namespace TelreRex.ClientCore.Integration.NewOrion
 {
-	using Client.Localization.Global;
+	using static Client.Localization.Global;
 	using Client.SDK;
 
 	using Newtonsoft.Json;
