@@ -1,6 +1,7 @@
+using System;
 using System.Collections.ObjectModel;
 
-namespace TelreRex.UICommon.Collections;
+namespace TelreRex.Configurator.SDK.Helpers;
 
 /// <summary>
 /// Keeps the newest items only: past the limit, the oldest ones are dropped.
