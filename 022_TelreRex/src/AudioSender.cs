@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using JetBrains.Annotations;
 using TelreRex.IPCamsDesc;
 using TelreRex.Messaging;
-using TelreRex.RealTimeMessageClient;
 
 namespace TelreRex
 {

@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using JetBrains.Annotations;
-using TelreRex.Seismic.Settings;
 using TelreRex.Settings;
 using TelreRex.Utils;
 namespace TelreRex;

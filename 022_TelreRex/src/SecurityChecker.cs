@@ -1,4 +1,5 @@
 using System;
+using TelreRex.Enterprise.Domain.Shared.Security;
 using TelreRex.Utils;
 
 namespace TelreRex

@@ -3,10 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
-using TelreRex.Executables.ServerControl;
-using TelreRex.Executables.ServerControl.PTZ;
 using TelreRex.Utils;
-using NetXmlSettings.Serialization;
 
 namespace TelreRex
 {

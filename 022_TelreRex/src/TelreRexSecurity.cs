@@ -1,7 +1,5 @@
 using JetBrains.Annotations;
-using TelreRex.Executables.ServerControl.Security;
 using TelreRex.Utils;
-using NetXmlSettings.Serialization;
 
 namespace TelreRex
 {

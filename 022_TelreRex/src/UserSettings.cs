@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using TelreRex.Enterprise.Domain.Shared.Security;
 using TelreRex.Settings;
 using TelreRex.Settings.Security;
-using NetworkAdaptersRestriction = TelreRex.Settings.Security.NetworkAdaptersRestriction;
+using NetworkAdaptersRestriction = TelreRex.NetworkAdaptersRestriction;
 
 namespace TelreRex
 {

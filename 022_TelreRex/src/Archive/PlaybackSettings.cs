@@ -121,7 +121,7 @@ namespace TelreRex.Archive
             var alarmMask = new TelreRexMask(this.Channels.Select(c => c.IsPlayAlarm).ToArray());
             var motionMask = new TelreRexMask(this.Channels.Select(c => c.IsPlayMotion).ToArray());
             var audioMask = new TelreRexMask(this.Channels.Select(c => c.IsPlayAudio).ToArray());
-            var analyticsMask = new TelreRexMask(this.Channels.Select(c => c.AnalyticsPlayMode != AnalyticsPlayMode.NoData).ToArray());
+            var analyticsMask = new TelreRexMask(this.Channels.Select(c => c.AnalyticsPlayMode != AnalyticsPlayMode.None).ToArray());
             // A channel in MessagesWithFrames mode sets its bit in both analytics masks, since
             // that mode is also not NoData.
             var analyticsWithVideoMask = new TelreRexMask(this.Channels.Select(c => c.AnalyticsPlayMode == AnalyticsPlayMode.MessagesWithFrames).ToArray());

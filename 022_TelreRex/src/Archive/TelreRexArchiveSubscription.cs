@@ -585,7 +585,7 @@ namespace TelreRex.Archive
 			RaiseNewMedia(cloned);
 		}
 
-		private static TelreRexAudio ConvertAudioPacket([NotNull] TelreRexAudioPacket audio)
+		internal static TelreRexAudio ConvertAudioPacket([NotNull] TelreRexAudioPacket audio)
 		{
 			var cloned = new TelreRexAudio
 			{

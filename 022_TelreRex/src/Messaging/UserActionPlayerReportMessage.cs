@@ -5,6 +5,7 @@ using JetBrains.Annotations;
 
 using TelreRex.Archive;
 using TelreRex.Enterprise.Domain.Shared;
+using TimeRange = TelreRex.Enterprise.Domain.Shared.TimeRange;
 
 namespace TelreRex.Messaging
 {

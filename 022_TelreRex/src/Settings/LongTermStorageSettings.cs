@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using TelreRex.Archive;
-using TelreRex.Support;
 using JetBrains.Annotations;
 
 // ReSharper disable CheckNamespace

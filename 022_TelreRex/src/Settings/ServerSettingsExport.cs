@@ -1,7 +1,5 @@
 using System.Xml;
 using JetBrains.Annotations;
-using TelreRex.Client;
-using TelreRex.Client.Settings;
 using TelreRex.Settings.Automation;
 using TelreRex.Settings.ExportImport;
 

@@ -1,0 +1,12 @@
+namespace TelreRex.Networking;
+
+/// <summary>
+/// The peer broke the framing: a wrong marker, or a body longer than the protocol allows.
+/// </summary>
+public class NetworkProtocolException : Exception
+{
+    public NetworkProtocolException(string message)
+        : base(message)
+    {
+    }
+}
