@@ -332,7 +332,7 @@ namespace TelreRex
         /// Example: below 1.8.0 the limit is 16 cameras, from 1.8.0 up to 1.9.1 it is 32, and from
         /// 1.9.1 on it is 128.
         /// </summary>
-        public static int MaxCams(DominationVersion version)
+        public static int MaxCams(this DominationVersion version)
         {
             if (!version.IsNewer(1, 8, 0))
             {
@@ -529,7 +529,7 @@ namespace TelreRex
             return version.IsNewer(2, 0, 4, 4);
         }
 
-        public static bool IsAlarmMaskSupported(DominationVersion version)
+        public static bool IsAlarmMaskSupported(this DominationVersion version)
         {
             return version.IsNewer(2, 0, 4, 4);
         }

@@ -27,6 +27,23 @@ namespace TelreRex
         private NetworkCredential Credential { get; }
 
         /// <summary>
+        /// The server with the identity <paramref name="inn"/>, reached through the enterprise
+        /// service: logins are approved by <paramref name="acquireApprove"/>, rights follow
+        /// <paramref name="permissionsSubscription"/>.
+        /// </summary>
+        public EnterpriseApprovedServer([NotNull] string host, ushort port, VideoServerId inn, [NotNull] Func<bool> isEnterpriseAvailable,
+            [NotNull] AcquireApproveHandler acquireApprove, [NotNull] IPermissionsSubscription permissionsSubscription)
+            : base(host, port, _ => CreateSecurityChecker())
+        {
+            Inn = inn;
+            IsEnterpriseAvailable = isEnterpriseAvailable ?? throw new ArgumentNullException(nameof(isEnterpriseAvailable));
+            AcquireApprove = (token, cancellationToken) => acquireApprove(this, token, cancellationToken);
+            Credential = new NetworkCredential();
+            _permissionsSubscription = permissionsSubscription ?? throw new ArgumentNullException(nameof(permissionsSubscription));
+            _permissionsSubscription.PermissionsChanged += PermissionsSubscriptionOnPermissionsChanged;
+        }
+
+        /// <summary>
         /// The checker starts from a refused permission, so nothing is allowed until the
         /// subscription supplies permissions.
         /// </summary>

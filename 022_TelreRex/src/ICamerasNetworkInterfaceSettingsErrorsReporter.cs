@@ -3,9 +3,9 @@ namespace TelreRex {
 	/// Reports adapter-pair problems, with each method receiving the IDs of the adapters involved.
 	/// </summary>
 	public interface ICamerasNetworkInterfaceSettingsErrorsReporter : INetworkInterfaceSettingsErrorsReporter {
-		void BothAdaptersAreDisabled(int[] adaptersIds);
-		void BothAdaptersHaveTheSameAddress(int[] adaptersIds);
-		void AdaptersHaveDifferentMask(int[] adaptersIds);
-		void Adapter1ShouldBeEnabledToEnableAdapter2(int[] adaptersIds);
+		void BothAdaptersAreDisabled(params int[] adaptersIds);
+		void BothAdaptersHaveTheSameAddress(params int[] adaptersIds);
+		void AdaptersHaveDifferentMask(params int[] adaptersIds);
+		void Adapter1ShouldBeEnabledToEnableAdapter2(params int[] adaptersIds);
 	}
 }

@@ -53,7 +53,7 @@ namespace TelreRex
                     {
                         errorMessage = TelreRexEncoding.GetString1251(compiledMacros, nBodyByte, iSizeData);
                     }
-                    else if (Type == PacketType.AutomationMacros)
+                    else if (Type == PacketType.StringCommand)
                     {
                         StringCommands Command = (StringCommands)(compiledMacros[nBodyByte]); // Команда
                         String sText = TelreRexEncoding.Instance.GetString(compiledMacros, nBodyByte + sizeof(Byte), iSizeData - sizeof(Byte));

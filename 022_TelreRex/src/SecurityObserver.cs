@@ -2,6 +2,8 @@ using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using TelreRex.Utils;
+using TelreRexDenyCameraActions = TelreRex.TelreRexDeny;
+using TelreRexDenySoundActions = TelreRex.TelreRexDeny;
 
 namespace TelreRex
 {
@@ -151,16 +153,16 @@ namespace TelreRex
             {
                 switch (args.PropertyName)
                 {
-                    case nameof(TelreRexUser.DenyArchiveExportAction.Read):
+                    case nameof(TelreRexDeny.Read):
                         _server.UpdateCanConnect();
                         break;
-                    case nameof(TelreRexUser.DenyArchiveExportAction.Write):
+                    case nameof(TelreRexDeny.Write):
                         _server.UpdateCanSetup();
                         break;
-                    case nameof(TelreRexUser.DenyArchiveExportAction.Play):
+                    case nameof(TelreRexDeny.Play):
                         _server.UpdateCanPlay();
                         break;
-                    case nameof(TelreRexUser.DenyArchiveExportAction.PTZ):
+                    case nameof(TelreRexDeny.PTZ):
                         _server.UpdateCanControl();
                         break;
                 }
@@ -170,11 +172,11 @@ namespace TelreRex
                 switch (args.PropertyName)
                 {
                     // Read and Write both affect the single log reading capability.
-                    case nameof(TelreRexUser.DenyLogAction.Read):
-                    case nameof(TelreRexUser.DenyLogAction.Write):
+                    case nameof(TelreRexDeny.Read):
+                    case nameof(TelreRexDeny.Write):
                         _server.UpdateCanReadLog();
                         break;
-                    case nameof(TelreRexUser.DenyLogAction.Play):
+                    case nameof(TelreRexDeny.Play):
                         _server.UpdateCanPlayLog();
                         break;
                 }

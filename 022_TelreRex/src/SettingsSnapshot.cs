@@ -49,7 +49,16 @@ public abstract class SettingsSnapshotBase
 	protected void SetValueExactly([NotNull] TelreRexServer server, [NotNull] string key, bool value)
 		=> Send(server, key, value ? "1" : "0");
 
-	protected static bool AreStringSettingsEqual([CanBeNull] string left, [CanBeNull] string right)
+	/// <summary>
+	/// Removes the setting from the server (UNSET), which then falls back to its default.
+	/// </summary>
+	protected void ResetValue([NotNull] TelreRexServer server, [NotNull] string key)
+	{
+		Trace?.Invoke($"{key} reset");
+		server.SendRequest(new UnsetCommand(key));
+	}
+
+	protected internal static bool AreStringSettingsEqual([CanBeNull] string left, [CanBeNull] string right)
 		=> string.Equals(left ?? string.Empty, right ?? string.Empty, StringComparison.Ordinal);
 
 	private void Send(TelreRexServer server, string key, string value)
@@ -95,6 +104,9 @@ public abstract class ChannelSettingOnServerBase<TSettings> : SettingsSnapshot<T
 		=> SetValue(server, ChannelKey(keyFormat), value);
 
 	protected void SetChannelValue([NotNull] TelreRexServer server, [NotNull] string keyFormat, double value)
+		=> SetValue(server, ChannelKey(keyFormat), value);
+
+	protected void SetChannelValue([NotNull] TelreRexServer server, [NotNull] string keyFormat, TimeSpan value)
 		=> SetValue(server, ChannelKey(keyFormat), value);
 
 	protected void SetChannelValue([NotNull] TelreRexServer server, [NotNull] string keyFormat, bool value)

@@ -44,6 +44,7 @@ namespace TelreRex {
 		ONVIFPTZPRESETS = 37,
 		ONVIFSETUP = 38,
 		GETJSON = 39,
-		TOKENLOGIN = 40
+		TOKENLOGIN = 40,
+		Unknown = 255
 	}
 }

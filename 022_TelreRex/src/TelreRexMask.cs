@@ -51,6 +51,8 @@ public readonly struct TelreRexMask : IEnumerable<bool>, IEquatable<TelreRexMask
 		return new TelreRexMask(bits);
 	}
 
+	public static TelreRexMask operator &(TelreRexMask left, TelreRexMask right) => left.And(right);
+
 	/// <summary>
 	/// The bits set in either mask, as long as the longer one.
 	/// </summary>

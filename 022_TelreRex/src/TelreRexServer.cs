@@ -317,7 +317,7 @@ public abstract class TelreRexServer : ControlConnection
 
 		_requestDispatcher = RequestDispatcherFactory.CreateInitialDispatcher(this);
 
-		_dispatcher = new SessionMessageDispatcher(getRequestDispatcher: () => _requestDispatcher);
+		_dispatcher = new SessionMessageDispatcher(getDispatcher: () => _requestDispatcher);
 
 		_settings = new TelreRexServerSettings(this);
 		// Kept so settings changes are raised again as server properties. The handler is moved to
@@ -638,12 +638,12 @@ public class TelreRexServerAdministrativeMethods
 	{
 		// A false value restarts more than the server process; RebootServer passes true to restart
 		// only the server.
-		_server.SendRequest(new RebootCommand(isOnlyServer: false));
+		_server.SendRequest(new RebootCommand(forceReboot: false));
 	}
 
 	public void RebootServer()
 	{
-		_server.SendRequest(new RebootCommand(isOnlyServer: true));
+		_server.SendRequest(new RebootCommand(forceReboot: true));
 	}
 
 	public void SaveSystemConfiguration()

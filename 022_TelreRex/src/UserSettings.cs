@@ -118,7 +118,7 @@ namespace TelreRex
 
 			private void NetOnPropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs args)
 			{
-				if (args.PropertyName == nameof( TelreRexUserSecurity.DenySettings.NetSettings.Adapters))
+				if (args.PropertyName == nameof( TelreRexNetDeny.Adapters))
 					InvokePropertyChanged(sender, args);
 			}
 

@@ -25,6 +25,13 @@ public class ArchiveChannel : IEquatable<ArchiveChannel>
 
 	public AnalyticsPlayMode AnalyticsPlayMode { get; set; }
 
+	/// <summary>
+	/// When exporting: the gap between the frames taken, and between alarm frames.
+	/// </summary>
+	public TimeSpan TimeGapForExport { get; set; }
+
+	public TimeSpan AlarmTimeGapForExport { get; set; }
+
 	public bool HasPlayModes() => IsPlayRecord || IsPlayAlarm || IsPlayMotion || IsPlayAudio || AnalyticsPlayMode != AnalyticsPlayMode.None;
 
 	public void CopyTo([NotNull] ArchiveChannel other)
@@ -34,11 +41,14 @@ public class ArchiveChannel : IEquatable<ArchiveChannel>
 		other.IsPlayMotion = IsPlayMotion;
 		other.IsPlayAudio = IsPlayAudio;
 		other.AnalyticsPlayMode = AnalyticsPlayMode;
+		other.TimeGapForExport = TimeGapForExport;
+		other.AlarmTimeGapForExport = AlarmTimeGapForExport;
 	}
 
 	public bool Equals(ArchiveChannel other)
 		=> other is not null && ChannelID == other.ChannelID && IsPlayRecord == other.IsPlayRecord && IsPlayAlarm == other.IsPlayAlarm
-		   && IsPlayMotion == other.IsPlayMotion && IsPlayAudio == other.IsPlayAudio && AnalyticsPlayMode == other.AnalyticsPlayMode;
+		   && IsPlayMotion == other.IsPlayMotion && IsPlayAudio == other.IsPlayAudio && AnalyticsPlayMode == other.AnalyticsPlayMode
+		   && TimeGapForExport == other.TimeGapForExport && AlarmTimeGapForExport == other.AlarmTimeGapForExport;
 
 	public override bool Equals(object obj) => Equals(obj as ArchiveChannel);
 

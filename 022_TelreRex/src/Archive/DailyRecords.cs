@@ -593,7 +593,7 @@ namespace TelreRex.Archive
                     // 1. Разворачиваем интервал времени до конца дня
                     var timeInterval = new TimeRange(lastItem.BeginTime, lastTime.AddSeconds(offsetTotalSeconds).AddTicks(-1));
                     // 2. Интервал с временем до конца дня - в новый конец архива, плюс соотв. маска записи
-                    var timeCorrectedItem = new StorageItemRecord(timeInterval.BeginTime, timeInterval.EndTime,
+                    var timeCorrectedItem = new StorageItemRecord(timeInterval.Start, timeInterval.End,
                         lastItem.AlarmMask, lastItem.MotionMask, lastItem.RecordMask,
                         lastItem.AudioMask, lastItem.MiscMask, lastItem.TimeOffset);
                     // 3. Вариант когда 1 запись за период

@@ -59,7 +59,7 @@ namespace TelreRex.Archive
 
 		private readonly ConcurrentQueue<Tuple<DateTime, StorageFilter>> _acquireDayInfos = new();
 
-		private StorageFilter _acquireDaysFilter = null;
+		private StorageFilter _acquireDaysFilter = default;
 
 		private const int AcquirePreviewIntervalSec = 10;
 
@@ -437,7 +437,7 @@ namespace TelreRex.Archive
 
 		private void RequestMore()
 		{
-			if (_confirmationMode == TelreRexArchiveConfirmationMode.ConfirmSomeFrames)
+			if (_confirmationMode == TelreRexArchiveConfirmationMode.Video)
 				SendRequest(RequestArchiveFramesCommand.RequestOneMore);
 		}
 
@@ -749,7 +749,7 @@ namespace TelreRex.Archive
 				requests.AddRequest(BuildChannelsTimeGapsFilterCommand(playbackSettings));
 			}
 
-			if (_confirmationMode == TelreRexArchiveConfirmationMode.ConfirmSomeFrames)
+			if (_confirmationMode == TelreRexArchiveConfirmationMode.Video)
 				requests.AddRequest(RequestArchiveFramesCommand.RequestOneMore);
 			return SendRequests(requests, () => { });
 		}

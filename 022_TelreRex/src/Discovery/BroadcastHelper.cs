@@ -11,6 +11,12 @@ internal static class BroadcastHelper
 {
     public static IReadOnlyList<IPEndPoint> GetAllPoints(ushort broadcastPort)
     {
+        // The setting TELREREX_DISCOVERY_ENDPOINT (host:port) sends the discovery to that one point
+        // instead, such as a server on this machine.
+        var endpoint = Environment.GetEnvironmentVariable("TELREREX_DISCOVERY_ENDPOINT");
+        if (!string.IsNullOrEmpty(endpoint))
+            return new[] { IPEndPoint.Parse(endpoint) };
+
         var adapterProperties = NetworkInterface.GetAllNetworkInterfaces()
             .Where(networkInterface => networkInterface.Supports(NetworkInterfaceComponent.IPv4)
                 && networkInterface.OperationalStatus == OperationalStatus.Up)

@@ -38,7 +38,7 @@ internal sealed class UdpDiscoveryClient : IDisposable
         string mask, 
         CancellationToken cancellationToken) 
     {
-        var message = new ConfigureNetSettingsCommand(login, password, serverInn, ip, mask).Serialize();
+        var message = new ConfigureNetSettingsCommand(login, password, serverInn, ip, mask).Serialize(0);
         // Configuration is sent a single time to every broadcast point.
         return SendMessageAsync(message, 1, cancellationToken);
     }
@@ -138,7 +138,7 @@ internal sealed class UdpDiscoveryClient : IDisposable
     private static byte[] GetDiscoverMessage()
     {
         var message = new HelloCommand();
-        return message.Serialize();
+        return message.Serialize(0);
     }
 
     private static void CheckMagicSequence([NotNull] byte[] header)

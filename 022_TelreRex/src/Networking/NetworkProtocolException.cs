@@ -9,4 +9,9 @@ public class NetworkProtocolException : Exception
         : base(message)
     {
     }
+
+    public NetworkProtocolException(string message, Exception innerException)
+        : base(message, innerException)
+    {
+    }
 }

@@ -332,7 +332,7 @@ namespace TelreRex.Settings
 
             private void StorageOnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
             {
-                if (args.PropertyName is nameof(TelreRexArchiveStorage.EnabledMask))
+                if (args.PropertyName is nameof(TelreRexArchive.RecorderStorage.EnabledMask))
                     InvokePropertyChanged(sender, args);
             }
 

@@ -9,7 +9,7 @@ internal sealed class StringTokenizer
     private readonly string _text;
     private int _position;
 
-    public StringTokenizer(string text)
+    public StringTokenizer(in string text)
     {
         _text = text ?? string.Empty;
     }
@@ -41,6 +41,19 @@ internal sealed class StringTokenizer
     public string GetTokenOrReminder(char separator)
     {
         var index = IsDone ? -1 : _text.IndexOf(separator, _position);
+        if (index < 0)
+            return GetReminder();
+        var token = _text.Substring(_position, index - _position);
+        _position = index + 1;
+        return token;
+    }
+
+    /// <summary>
+    /// The text up to the first of the separators, or the remainder when none follows.
+    /// </summary>
+    public string GetTokenOrReminder(params char[] separators)
+    {
+        var index = IsDone ? -1 : _text.IndexOfAny(separators, _position);
         if (index < 0)
             return GetReminder();
         var token = _text.Substring(_position, index - _position);

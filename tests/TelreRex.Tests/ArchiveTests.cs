@@ -1,0 +1,44 @@
+using TelreRex.Archive;
+using Xunit;
+
+namespace TelreRex.Tests;
+
+public class ArchiveTests
+{
+    [Fact]
+    public async Task Lists_the_recorded_days_and_plays_the_archive_from_a_time()
+    {
+        using var standIn = new StandIn();
+        var server = await standIn.ConnectAsync();
+        var archive = new TelreRexArchiveSubscription(server.Archive, isExport: false);
+        await archive.ConnectAsync(StandIn.Timeout);
+        var frames = new List<MediaPacket>();
+        archive.NewMedia += (_, packet) => { lock (frames) frames.Add(packet); };
+
+        var day = new DateTime(2025, 3, 4);
+        var settings = new PlaybackSettings(archive) { Position = day.AddHours(10).AddMinutes(1) };
+        settings.Channels[0].IsPlayRecord = true;
+        await archive.ApplyPlaybackSettingsAsync(settings, StandIn.Timeout);
+
+        var range = new TimeRange(day, day.AddHours(23));
+        var days = await archive.Records.GetRecordsAsync(0, range, RecordsDetalization.DaysList, StandIn.Timeout);
+        Assert.Equal(day, Assert.Single(days).BeginTime);
+        var records = await archive.Records.GetRecordsAsync(0, range, RecordsDetalization.TimeIntervals, StandIn.Timeout);
+        var record = Assert.Single(records);
+        Assert.Equal(day.AddHours(10), record.BeginTime);
+        Assert.Equal(day.AddHours(10).AddMinutes(5), record.EndTime);
+
+        settings.Direction = ArchivePlayDirection.Forward;
+        await archive.ApplyPlaybackSettingsAsync(settings, StandIn.Timeout);
+
+        await StandIn.WaitFor(() => { lock (frames) return frames.Count >= 5; });
+        lock (frames)
+        {
+            Assert.All(frames, frame => Assert.Equal(0, frame.ChannelID));
+            Assert.All(frames, frame => Assert.InRange(frame.Timestamp, settings.Position, day.AddHours(10).AddMinutes(5)));
+        }
+
+        archive.Close();
+        server.Close();
+    }
+}

@@ -1,0 +1,41 @@
+using TelreRex.Messaging;
+using Xunit;
+
+namespace TelreRex.Tests;
+
+public class RealtimeTests
+{
+    [Fact]
+    public async Task Live_video_audio_and_the_server_log_arrive_for_what_is_subscribed()
+    {
+        using var standIn = new StandIn();
+        var server = await standIn.ConnectAsync();
+        var channel = server.Channels[1];
+
+        var frames = new List<TelreRexImage>();
+        var video = new RealtimeVideoSubscription(channel) { Mode = VideoStreamMode.AllFrames };
+        video.NewMedia += (_, packet) => { lock (frames) frames.Add((TelreRexImage)packet); };
+        await video.ConnectAsync(StandIn.Timeout);
+
+        var sounds = new List<TelreRexAudio>();
+        var audio = new RealtimeAudioSubscription(channel);
+        audio.NewMedia += (_, packet) => { lock (sounds) sounds.Add((TelreRexAudio)packet); };
+        await audio.ConnectAsync(StandIn.Timeout);
+
+        var log = new List<LogMessage>();
+        server.LogMessage += (_, message) => { lock (log) log.Add(message); };
+
+        await StandIn.WaitFor(() => { lock (frames) lock (sounds) lock (log) return frames.Count >= 3 && sounds.Count >= 3 && log.Count >= 3; });
+        lock (frames)
+            Assert.All(frames, frame => Assert.Equal(1, frame.ChannelID));
+        lock (sounds)
+            Assert.All(sounds, sound => Assert.Equal(1, sound.ChannelID));
+        lock (log)
+            Assert.Contains(log, message => message.SenderName == "guest");
+
+        video.Close();
+        audio.Close();
+        server.Close();
+        Assert.False(video.IsConnected);
+    }
+}
