@@ -31,6 +31,8 @@ namespace TelreRex
         protected override void OnPropertyChanged(string propertyName)
         {
             base.OnPropertyChanged(propertyName);
+            if (propertyName == nameof(UserCount))
+                base.OnPropertyChanged(nameof(Users));
         }
 
         [PublicAPI]

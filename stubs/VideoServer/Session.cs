@@ -371,7 +371,74 @@ internal sealed class Session : IDisposable
             case Packets.SetEventList:
                 Data.EventList = data.Length % 24 == 0 ? data : Array.Empty<byte>();
                 break;
+            case Packets.SetMacros:
+                var id = BitConverter.ToInt32(data, 0);
+                lock (Data.Macros)
+                {
+                    if (data.Length == 4)
+                        Data.Macros.Remove(id);
+                    else
+                        Data.Macros[id] = WithoutPadding(data);
+                }
+                break;
+            case Packets.GetMacrosList:
+                Send(Packets.MacrosList, MacrosList());
+                break;
+            case Packets.GetMacros:
+                byte[]? macro;
+                lock (Data.Macros)
+                    Data.Macros.TryGetValue(BitConverter.ToInt32(data, 0), out macro);
+                if (macro != null)
+                    Send(Packets.Macros, macro);
+                break;
         }
+    }
+
+    /// <summary>
+    /// Each macro's id, title length and title (ending with a zero byte); a single zero byte when
+    /// there is none. A macro's title is the text of its first log packet.
+    /// </summary>
+    private byte[] MacrosList()
+    {
+        List<byte[]> entries;
+        lock (Data.Macros)
+            entries = Data.Macros.OrderBy(m => m.Key).Select(m =>
+            {
+                var title = Packets.Text.GetBytes(MacroTitle(m.Value) + "\0");
+                return Packets.Concat(BitConverter.GetBytes(m.Key), BitConverter.GetBytes(title.Length), title);
+            }).ToList();
+        return entries.Count == 0 ? new byte[1] : Packets.Concat(entries.ToArray());
+    }
+
+    /// <summary>
+    /// The macro without the empty commands that clients add to reach a minimum length.
+    /// </summary>
+    private static byte[] WithoutPadding(byte[] macro)
+    {
+        var parts = new List<byte[]> { macro[..4] };
+        for (var offset = 4; offset + Packets.HeaderSize <= macro.Length;)
+        {
+            var length = BitConverter.ToInt32(macro, offset + 12);
+            var empty = BitConverter.ToInt32(macro, offset + 8) == Packets.StringCommand && length <= 1;
+            if (!empty)
+                parts.Add(macro[offset..Math.Min(macro.Length, offset + Packets.HeaderSize + length)]);
+            offset += Packets.HeaderSize + length;
+        }
+
+        return Packets.Concat(parts.ToArray());
+    }
+
+    private static string MacroTitle(byte[] macro)
+    {
+        for (var offset = 4; offset + Packets.HeaderSize <= macro.Length;)
+        {
+            var length = BitConverter.ToInt32(macro, offset + 12);
+            if (BitConverter.ToInt32(macro, offset + 8) == Packets.Log)
+                return Packets.Text.GetString(macro, offset + Packets.HeaderSize, length);
+            offset += Packets.HeaderSize + length;
+        }
+
+        return string.Empty;
     }
 
     private void SetLog(bool on)

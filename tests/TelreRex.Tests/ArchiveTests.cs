@@ -18,7 +18,10 @@ public class ArchiveTests
         var day = new DateTime(2025, 3, 4);
         var settings = new PlaybackSettings(archive) { Position = day.AddHours(10).AddMinutes(1) };
         settings.Channels[0].IsPlayRecord = true;
+        var daysReceived = new TaskCompletionSource();
+        archive.Records.DaysChanged += (_, _) => daysReceived.TrySetResult();
         await archive.ApplyPlaybackSettingsAsync(settings, StandIn.Timeout);
+        await daysReceived.Task.WaitAsync(TimeSpan.FromSeconds(10));
 
         var range = new TimeRange(day, day.AddHours(23));
         var days = await archive.Records.GetRecordsAsync(0, range, RecordsDetalization.DaysList, StandIn.Timeout);

@@ -1,0 +1,97 @@
+using System.Net;
+using TelreRex.Settings.Automation;
+using TelreRex.Settings.ExportImport;
+using TelreRex.Settings.Security;
+using TelreRex.Settings;
+using Xunit;
+
+namespace TelreRex.Tests;
+
+public class SettingsTests
+{
+    [Fact]
+    public async Task Reads_the_full_dump_and_changes_a_setting_by_its_dotted_key()
+    {
+        using var standIn = new StandIn();
+        var server = await standIn.ConnectAsync();
+        Assert.Equal("Yard", server.Configuration.GetAllSettingsSnapShot()["video.input.[1].title1251"]);
+
+        var common = new CommonSettings(server.Settings, server.Channels, server.Version) { ServerName = "Gate house" };
+        var traced = new List<string>();
+        await server.ApplySettingsAsync(common, traced.Add, false, StandIn.Timeout);
+
+        await StandIn.WaitFor(() => server.Settings.Caption == "Gate house");
+        Assert.Equal("\"Gate house\"", standIn.Server.Data.Get("server.title1251"));
+        Assert.Equal(new[] { "server.title1251=\"Gate house\"" }, traced);
+        server.Close();
+    }
+
+    [Fact]
+    public async Task Creates_a_user_denies_a_channel_and_removes_the_user()
+    {
+        using var standIn = new StandIn();
+        var server = await standIn.ConnectAsync();
+
+        server.AdministrativeMethods.CreateNewUser("operator", "secret", new Enterprise.Domain.Shared.Security.AccessLevel(50));
+        await StandIn.WaitFor(() => server.Security.Users.Any(u => u.Login == "operator"));
+        var operatorLogin = await standIn.ConnectAsync("operator", "secret");
+        Assert.True(operatorLogin.Channels[0].CanRealtimeVideo);
+        operatorLogin.Close();
+
+        var security = new SecurityPermissionsSettings(server);
+        var permissions = security.UserPermissions.Single(u => u.UserName == "operator");
+        permissions.ChannelsPermissions.First(c => c.ChannelId == 0).CanConnect = false;
+        await server.ApplySettingsAsync(security, null, false, StandIn.Timeout);
+
+        var user = server.Security.Users.Single(u => u.Login == "operator");
+        await StandIn.WaitFor(() => user.Deny.Camera.Read0 == 1);
+        Assert.False(new SecurityPermissionsSettings(server).UserPermissions.Single(u => u.UserName == "operator")
+            .ChannelsPermissions.First(c => c.ChannelId == 0).CanConnect);
+
+        await server.AdministrativeMethods.RemoveExistingUserAsync(user.ID, StandIn.Timeout);
+        await StandIn.WaitFor(() => server.Security.Users.All(u => u.Login != "operator"));
+        await Assert.ThrowsAsync<UnauthorizedAccessException>(() => standIn.ConnectAsync("operator", "secret"));
+        server.Close();
+    }
+
+    [Fact]
+    public async Task Stores_automation_events_and_macros_and_exports_the_settings()
+    {
+        using var standIn = new StandIn();
+        var server = await standIn.ConnectAsync();
+        var reporter = new Reporter();
+
+        var macro = new AutomationMacroSettings(7, "Night", new MacroCommand[] { new PauseMacroCommand(TimeSpan.FromSeconds(5)) });
+        await server.ApplySettingsAsync(macro, null, false, StandIn.Timeout);
+        var events = new AutomationEventsSettings(new EventSettings[] { new TimerEventSettings(7, EventBehavior.Drop, TimeSpan.FromHours(22), TimerEventPeriod.EachDay) }, reporter);
+        await server.ApplySettingsAsync(events, null, false, StandIn.Timeout);
+
+        var macros = await AutomationMacroSettings.GetMacrosListAsync(server, StandIn.Timeout);
+        Assert.Equal(7, Assert.Single(macros).Id);
+        Assert.Equal(macro, await AutomationMacroSettings.CreateAsync(server, 7, StandIn.Timeout));
+        Assert.Equal(events, await AutomationEventsSettings.CreateAsync(server, reporter, StandIn.Timeout));
+
+        var file = Path.GetTempFileName();
+        try
+        {
+            var parameters = new ExportImportParameters { ShouldNamesBeCopied = true, ShouldMacrosAndEventsBeCopied = true, ShouldServerSettingsBeCopied = true, ShouldChannelSettingsBeCopied = new[] { true, true } };
+            await new ServerSettingsExport(file, server, reporter).StartAsync(parameters, StandIn.Timeout);
+            var text = File.ReadAllText(file);
+            Assert.Contains("Night", text);
+            Assert.Contains("Yard", text);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+
+        server.Close();
+    }
+
+    private sealed class Reporter : AutomationEventsSettings.IReporter
+    {
+        public void ReportUndefinedEventType(int eventType, int address, int argument, int macrosId, EventBehavior behavior, int access) => throw new InvalidOperationException();
+
+        public void ReportSettingsCreationError(Exception exception, int eventType, int address, int argument, int macrosId, EventBehavior behavior, int access) => throw exception;
+    }
+}
