@@ -4,6 +4,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Onvif;
+using TelreRex.Messaging;
 
 namespace TelreRex
 {

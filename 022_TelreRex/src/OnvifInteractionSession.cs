@@ -1,3 +1,5 @@
+using TelreRex.Messaging;
+
 namespace TelreRex
 {
 	/// <summary>

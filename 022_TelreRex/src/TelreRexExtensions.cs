@@ -51,7 +51,7 @@ public static class TelreRexExtensions
 	/// Decides whether a channel's PTZ goes the ONVIF route. A value of 1 is replaced by the media
 	/// type before the check, so 1 itself never qualifies.
 	/// </summary>
-	internal static bool IsIPPtzKindOfOnvif(int ipptz, int mediaType)
+	internal static bool IsIPPtzKindOfOnvif(this int ipptz, int mediaType)
 	{
 		// PTZServiceType::LocalPush
 		if (ipptz == 1)
@@ -81,7 +81,7 @@ public static class TelreRexExtensions
 			// behavior. Older ones get a direct ONVIF session.
 			if (TelreRexServerFeatures.CanOnvifPtzThroughtIPPTZ(channel.Server.Version))
 			{
-				return new IpIptzSession(channel, behavior: null, continuesPTZ: true, trace: trace);
+				return new IpIptzSession(channel, ptzBehavior: null, isContinues: true, trace: trace);
 			}
 
 			return new DominationOnvifPtzSession(channel, trace);
@@ -92,10 +92,10 @@ public static class TelreRexExtensions
 		{
 			// The behavior comes from the camera model description and may be null. Continuous PTZ
 			// is then off.
-			IPCamDescription camDescriptions = IPCamDescriptionList.Instance[(IPCamModelType)IPCamDescriptionList.Instance.Translate(camModel: channel.CamModel)];
+			IPCamDescription camDescriptions = IPCamDescriptionList.Instance[(IPCamModelType)IPCamDescriptionList.Instance.Translate(index: channel.CamModel)];
 			var continuesPTZ = camDescriptions?.PTZBehavior?.ContinuesPTZ == true;
 
-			return new IpIptzSession(channel, behavior: camDescriptions?.PTZBehavior, continuesPTZ: continuesPTZ, trace: trace);
+			return new IpIptzSession(channel, ptzBehavior: camDescriptions?.PTZBehavior, isContinues: continuesPTZ, trace: trace);
 		}
 
 		if (channel.Ptz.Address != 0 &&
@@ -172,12 +172,12 @@ public static class TelreRexExtensions
 	[PublicAPI]
 	public static void DisableDisk(this TelreRexServer server, int diskIndex)
 	{
-		server.SendRequest(new HddHotExchangeCommand(diskIndex, state: 0));
+		server.SendRequest(new HddHotExchangeCommand(diskIndex, exchangeCommand: 0));
 	}
 
 	[PublicAPI]
 	public static void EnableDisk(this TelreRexServer server, int diskIndex)
 	{
-		server.SendRequest(new HddHotExchangeCommand(diskIndex, state: 1));
+		server.SendRequest(new HddHotExchangeCommand(diskIndex, exchangeCommand: 1));
 	}
 }

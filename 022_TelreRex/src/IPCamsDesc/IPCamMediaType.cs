@@ -61,6 +61,9 @@ namespace TelreRex.IPCamsDesc
 		RaySharpAudioBackChannel = 89,
 		CubeFemto = 90,
         MOXA = 91,
-		ItTechCamera3D = 92
+		ItTechCamera3D = 92,
+		// Gpio gives this media type a temperature and humidity sensor; its number is not known from
+		// this code and is taken past the last one.
+		TEMP_HUM_AUDIO_GPIO = 93
     }
 }
