@@ -112,7 +112,7 @@ namespace TelreRex
         /// set for sub-channel 1. Codecs with no entry, such as AAC or PCM, encode as 0 and read
         /// back as Generic.
         /// </summary>
-        internal static byte GetPayloadTypeFromAudioType(AudioCodecType audioCodecType, int subChannel)
+        internal static byte GetPayloadTypeFromAudioType(AudioCodecType audioCodecType, int subChannel = 0)
         {
             byte GetPayload()
             {

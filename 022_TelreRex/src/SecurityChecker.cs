@@ -59,7 +59,7 @@ namespace TelreRex
 		/// </summary>
 		public bool HasServerControlPermissions()
 		{
-			TelreRexUser user = _server.GetCurrentUser();
+			TelreRexUser user = (_server as DirectConnectedServer)?.GetCurrentUser();
 
 			if (user == null)
 			{
@@ -276,7 +276,7 @@ namespace TelreRex
 		private static bool HaveAccessTo(TelreRexServer server, AccessLevel featureAccessLevel,
 			Func<TelreRexUser.DenyAccess, bool> getDeny)
 		{
-			TelreRexUser user = server.GetCurrentUser();
+			TelreRexUser user = (server as DirectConnectedServer)?.GetCurrentUser();
 
 			if (user == null)
 			{
