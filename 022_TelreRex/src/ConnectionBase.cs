@@ -51,8 +51,13 @@ public abstract class ConnectionBase : NotifyObject, IConnection
 	/// </summary>
 	internal virtual Task ContinueConnectAsync(ITransport session, CancellationToken cancellationToken) => Task.CompletedTask;
 
+	/// <summary>
+	/// Connects and logs in; InvalidOperationException when the connection is already up.
+	/// </summary>
 	public virtual async Task ConnectAsync(CancellationToken cancellationToken)
 	{
+		if (IsConnected)
+			throw new InvalidOperationException("The connection is already up");
 		var transport = CreateTransport();
 		transport.NewMessage += TransportOnNewMessage;
 		transport.Error += TransportOnError;
