@@ -1,4 +1,5 @@
 using System;
+using TelreRex.Enterprise.Domain.Shared.Security;
 using TelreRex.Utils;
 
 namespace TelreRex
@@ -58,7 +59,7 @@ namespace TelreRex
 		/// </summary>
 		public bool HasServerControlPermissions()
 		{
-			TelreRexUser user = _server.GetCurrentUser();
+			TelreRexUser user = (_server as DirectConnectedServer)?.GetCurrentUser();
 
 			if (user == null)
 			{
@@ -275,7 +276,7 @@ namespace TelreRex
 		private static bool HaveAccessTo(TelreRexServer server, AccessLevel featureAccessLevel,
 			Func<TelreRexUser.DenyAccess, bool> getDeny)
 		{
-			TelreRexUser user = server.GetCurrentUser();
+			TelreRexUser user = (server as DirectConnectedServer)?.GetCurrentUser();
 
 			if (user == null)
 			{

@@ -1,7 +1,5 @@
 using JetBrains.Annotations;
-using TelreRex.Executables.ServerControl.Security;
 using TelreRex.Utils;
-using NetXmlSettings.Serialization;
 
 namespace TelreRex
 {
@@ -33,6 +31,8 @@ namespace TelreRex
         protected override void OnPropertyChanged(string propertyName)
         {
             base.OnPropertyChanged(propertyName);
+            if (propertyName == nameof(UserCount))
+                base.OnPropertyChanged(nameof(Users));
         }
 
         [PublicAPI]

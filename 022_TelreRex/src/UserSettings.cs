@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using TelreRex.Enterprise.Domain.Shared.Security;
 using TelreRex.Settings;
 using TelreRex.Settings.Security;
-using NetworkAdaptersRestriction = TelreRex.Settings.Security.NetworkAdaptersRestriction;
+using NetworkAdaptersRestriction = TelreRex.NetworkAdaptersRestriction;
 
 namespace TelreRex
 {
@@ -118,7 +118,7 @@ namespace TelreRex
 
 			private void NetOnPropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs args)
 			{
-				if (args.PropertyName == nameof( TelreRexUserSecurity.DenySettings.NetSettings.Adapters))
+				if (args.PropertyName == nameof( TelreRexNetDeny.Adapters))
 					InvokePropertyChanged(sender, args);
 			}
 

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using TelreRex.Archive;
-using TelreRex.Support;
 using JetBrains.Annotations;
 
 // ReSharper disable CheckNamespace
@@ -333,7 +332,7 @@ namespace TelreRex.Settings
 
             private void StorageOnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
             {
-                if (args.PropertyName is nameof(TelreRexArchiveStorage.EnabledMask))
+                if (args.PropertyName is nameof(TelreRexArchive.RecorderStorage.EnabledMask))
                     InvokePropertyChanged(sender, args);
             }
 
