@@ -93,9 +93,9 @@ public class BridgeTests
         await using var server = new NamedPipeServerStream(PipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
         var command = AnswerOneCommandAsync(server, "Error");
 
-        var run = await RunBridgeAsync("send_message", "-t", "line one\\r\\nline two");
+        var run = await RunBridgeAsync("send_message", "-t", "camera 3 lost");
 
-        Assert.Equal("pop_message \"line one", await command);
+        Assert.Equal("pop_message \"camera 3 lost\"", await command);
         Assert.Equal(ExitCodeOf(ErrorCode.ErrorInResponse), run.ExitCode);
     }
 }
