@@ -1,5 +1,6 @@
 using Catel.Collections;
 using Catel.MVVM;
+using Catel.Services;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -8,7 +8,7 @@ namespace TelreRex.UICommon.Behavior
     /// <summary>
     /// Clears the selection when the user clicks the control's empty area instead of an item.
     /// </summary>
-    public class ResetFocusFromSelectedItemBehavior : Behavior<Selector>
+    public class ResetFocusFromSelectedItemBehavior : Behavior<System.Windows.Controls.Primitives.Selector>
     {
         protected override void OnAttached()
         {

@@ -8,7 +8,7 @@ namespace TelreRex.UICommon.Behavior
     /// Scrolls a selector to its selected item whenever the selection changes.
     /// </summary>
     public abstract class ScrollIntoViewBehavior<T> : Behavior<T>
-        where T : Selector
+        where T : System.Windows.Controls.Primitives.Selector
     {
         protected override void OnAttached()
         {

@@ -12,7 +12,7 @@ namespace TelreRex.UICommon.Behavior
         protected override void OnAttached()
         {
             if (AssociatedObject != null)
-                AssociatedObject.Items.CollectionChanged += OnCollectionChanged;
+                ((INotifyCollectionChanged)AssociatedObject.Items).CollectionChanged += OnCollectionChanged;
             base.OnAttached();
         }
 
@@ -31,7 +31,7 @@ namespace TelreRex.UICommon.Behavior
         protected override void OnDetaching()
         {
             if (AssociatedObject != null)
-                AssociatedObject.Items.CollectionChanged -= OnCollectionChanged;
+                ((INotifyCollectionChanged)AssociatedObject.Items).CollectionChanged -= OnCollectionChanged;
             base.OnDetaching();
         }
 
