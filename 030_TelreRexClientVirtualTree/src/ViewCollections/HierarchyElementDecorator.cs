@@ -33,7 +33,8 @@ namespace TelreRex.Client.VirtualTree.ViewCollections
         private bool _canSelected = true;
 
         public Type? ValueType => typeof(T);
-        public IHierarchyElement? Parent => _parent;
+        public HierarchyElementDecorator<T>? Parent => _parent;
+        IHierarchyElement? IHierarchyElement.Parent => _parent;
         public T? Value => _value;
         public bool HasValue => _value is not null && !_value.Equals(default(T));
 

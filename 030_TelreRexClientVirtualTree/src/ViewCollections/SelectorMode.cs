@@ -10,5 +10,6 @@ namespace TelreRex.Client.VirtualTree.ViewCollections
         Multiple
         , Single
         , Extended
+        , SingleItemHighlighted
     }
 }

@@ -1,0 +1,7 @@
+namespace TelreRex.Client.VirtualTree.ViewCollections;
+
+public enum FindDirection
+{
+    Next,
+    Previous
+}

@@ -1,0 +1,9 @@
+namespace TelreRex.Client.VirtualTree.ViewCollections;
+
+/// <summary>
+/// An item that may refuse selection.
+/// </summary>
+public interface ICanSelectable
+{
+    bool CanSelected { get; }
+}

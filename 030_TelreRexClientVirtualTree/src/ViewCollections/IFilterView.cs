@@ -1,0 +1,6 @@
+namespace TelreRex.Client.VirtualTree.ViewCollections;
+
+public interface IFilterView
+{
+    Predicate<object> Filter { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace TelreRex.Client.VirtualTree.ViewCollections;
+
+public interface ISelectorOptions
+{
+    SelectorMode SelectionMode { get; set; }
+}
