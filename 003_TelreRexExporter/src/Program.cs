@@ -1,6 +1,7 @@
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Microsoft.Extensions.Diagnostics.HealthChecks;
+using TelreRex.Analytics.Sources.Decoders;
 using TelreRex.Exporter;
 using TelreRex.Exporter.Api;
 using TelreRex.Exporter.ArchiveSource;
@@ -187,6 +188,7 @@ internal class Program
             .MinimumLevel.Override("TelreRex.Exporter.Codec.MediaDecoder.Encoder", LogEventLevel.Information)
             .WriteTo.Console(new ExpressionTemplate(
                 "[{@t:HH:mm:ss} {@l:u3}]{#if SourceContext is not null} [{Replace(Substring(SourceContext, LastIndexOf(SourceContext, '.') + 1),'Middleware','')}]{#end}{#if Length(Substring(SourceContext, LastIndexOf(SourceContext, '.') + 1))>6}\t{#else}\t\t{#end}{@m}\n{@x}",
+                nameResolver: new StaticMemberNameResolver(typeof(TemplateFunctions)),
                 theme: TemplateTheme.Sixteen))
             .Enrich.FromLogContext();
     }

@@ -21,8 +21,11 @@ using TelreRex.Exporter.Codec.MediaDecoder;
 using TelreRex.Exporter.Core;
 using TelreRex.Exporter.Models.Middleware;
 using TelreRex.Exporter.Services;
+using TelreRex.Play;
 
 namespace TelreRex.Exporter.ArchiveSource;
+
+using MediaPacket = TelreRex.Exporter.Codec.Common.MediaPacket;
 
 /// <summary>
 /// Plays one channel's archive from the server over [start, end] and pushes video (stream 0), audio
@@ -645,7 +648,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         return movText;
     }
 
-    private void OnNewMedia(object? sender, MediaPacket packet)
+    private void OnNewMedia(object? sender, global::TelreRex.MediaPacket packet)
     {
         if (packet is TelreRexImage image)
         {

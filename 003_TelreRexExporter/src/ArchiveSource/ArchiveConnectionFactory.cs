@@ -6,8 +6,6 @@ using TelreRex.Exporter.Codec.Utils;
 using TelreRex.Exporter.Core;
 using TelreRex.Exporter.Services;
 using System.Text.Json;
-using AudioCodecType = TelreRex.Enterprise.Domain.Shared.Enums.AudioCodecType;
-using ImageCodecType = TelreRex.Enterprise.Domain.Shared.Enums.ImageCodecType;
 
 namespace TelreRex.Exporter.ArchiveSource;
 

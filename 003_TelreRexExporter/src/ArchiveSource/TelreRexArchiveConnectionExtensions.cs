@@ -1,5 +1,5 @@
-using AudioCodecType = TelreRex.Enterprise.Domain.Shared.Enums.AudioCodecType;
-using ImageCodecType = TelreRex.Enterprise.Domain.Shared.Enums.ImageCodecType;
+using AudioCodecType = TelreRex.AudioCodecType;
+using ImageCodecType = TelreRex.ImageCodecType;
 using TelreRex.Exporter.Core;
 
 namespace TelreRex.Exporter.ArchiveSource;
@@ -16,42 +16,46 @@ internal static class TelreRexArchiveConnectionExtensions
 
 		switch (codec)
 		{
-			case AudioCodecType.Nopcma:
-				result = CodecType.CodecIdPcmS16Le;
+			case AudioCodecType.PCM:
+				result = CodecType.CodecIdPcmS16Be;
 				break;
-			case AudioCodecType.Nop726:
-				result = CodecType.CodecIdAdpcmG726;
-				 break;
-			case AudioCodecType.Notdm:
+			case AudioCodecType.G711ULaw:
+				result = CodecType.CodecIdPcmMulaw;
+				break;
+			case AudioCodecType.G711ALaw:
+				result = CodecType.CodecName_PCM_ALAW;
+				break;
+			case AudioCodecType.G726_16kbps:
+				result = CodecType.CodecIdAdpcmG726_16;
+				break;
+			case AudioCodecType.G726_24kbps:
+				result = CodecType.CodecIdAdpcmG726_24;
+				break;
+			case AudioCodecType.G726_32kbps:
+				result = CodecType.CodecName_ADPCM_G721;
+				break;
+			case AudioCodecType.G726_40kbps:
+				result = CodecType.CodecName_ADPCM_G726_;
+				break;
+			case AudioCodecType.G722:
 				result = CodecType.CodecIdAdpcmG722;
-				break;    
-			case AudioCodecType.Mppcm16_537:
-				result = CodecType.CodecIdVnd5187PcmMc16; 
 				break;
-			case AudioCodecType.Mppcm16_737:
-				result = CodecType.CodecIdVnd7106PcmMc16; 
+			case AudioCodecType.G729:
+				result = CodecType.CodecName_G729;
 				break;
-			case AudioCodecType.Mppcm8_735:
-				result = CodecType.CodecIdVnd7105PcmLeaf8; 
+			case AudioCodecType.GSM:
+				result = CodecType.CodecName_GSM6_10_;
 				break;
-			case AudioCodecType.Mppcm8_737:
-				result = CodecType.CodecIdVnd7106PcmLeaf8;
+			case AudioCodecType.AAC:
+				result = CodecType.CodecName_AAC_;
 				break;
-			case AudioCodecType.Nopcm:
-				result = CodecType.CodecIdPcmAlaw;
+			case AudioCodecType.MPA:
+				result = CodecType.CodecName_MP3;
 				break;
-			case AudioCodecType.Bppcm:
-				result = CodecType.CodecIdVndBt1120;
-				break;
-			case AudioCodecType.Mppcm8_537:
-				result = CodecType.CodecIdVnd5187PcmLeaf8;
-				break;
-			case AudioCodecType.Mopcma:
-				result = CodecType.CodecIdVndIrisDnxhd; 
-				break;
-			// None does not mean no audio: it maps to the same codec as Nop726.
-			case AudioCodecType.None:
-				result = CodecType.CodecIdAdpcmG726;
+			// Generic and Hikvision are the cameras' own formats, which FFmpeg does not decode.
+			case AudioCodecType.Generic:
+			case AudioCodecType.Hikvision:
+				result = CodecType.CodecIdNone;
 				break;
 			default:
 				throw new ArgumentOutOfRangeException(nameof(codec), codec, null);
@@ -62,7 +66,7 @@ internal static class TelreRexArchiveConnectionExtensions
 	
 	/// <summary>
 	/// Maps an archive image codec to the internal codec type; unlike the audio overload it never
-	/// throws, and unknown values fall back to the same result as Monochrome16.
+	/// throws, and unknown values fall back to the same result as H264.
 	/// </summary>
 	public static CodecType Convert(this ImageCodecType codecType)
 	{
@@ -70,27 +74,20 @@ internal static class TelreRexArchiveConnectionExtensions
 
 		switch (codecType)
 		{
-			// Bmp, Tiff and Jpg all map to the same codec type.
-			case ImageCodecType.Bmp:
-				result = CodecType.CodecIdRawvideo;
+			case ImageCodecType.Mjpeg:
+				result = CodecType.CodecIdMjpeg;
 				break;
-			case ImageCodecType.Tiff:
-				result = CodecType.CodecIdRawvideo;
+			case ImageCodecType.Mpeg4:
+				result = CodecType.CodecIdMpeg4;
 				break;
-			case ImageCodecType.Jpg:
-				result = CodecType.CodecIdRawvideo;
+			case ImageCodecType.H265:
+				result = CodecType.CodecIdHevc;
 				break;
-			case ImageCodecType.Tga:
-				result = CodecType.CodecIdR210;
-				break;
-			case ImageCodecType.Monochrome16:
-				result = CodecType.CodecIdH261;
-				break;
-			case ImageCodecType.Monochrome18:
-				result = CodecType.CodecIdH263;
+			case ImageCodecType.H264:
+				result = CodecType.CodecIdH264;
 				break;
 			default:
-				result = CodecType.CodecIdH261;
+				result = CodecType.CodecIdH264;
 				break;
 		}
 

@@ -1,6 +1,6 @@
-using TelreRex.Exporter.Codec.Common;
-
 namespace TelreRex.Exporter.Models;
+
+using TelreRex.Exporter.Codec.Common;
 
 /// <summary>
 /// Packet predicates used to route demuxer output by media type when connecting pipeline blocks.

@@ -168,7 +168,7 @@ internal class JobScheduler : BackgroundService, IJobScheduler
             // blocks cleanup until it is over 60 seconds old.
             bool allJobsInactive = _jobs.Values.All(x =>
                 x.Status != JobStatus.Running &&
-                x.Status != JobStatus.Pending &&
+                x.Status != JobStatus.Queued &&
                 DateTime.UtcNow - x.CreatedAt > _timeOutClear);
 
             if (!allJobsInactive)

@@ -25,7 +25,7 @@ internal static class ResultJsonParser
         {
             try
             {
-                using var document = TelreRex.Parse(bytes);
+                using var document = JsonDocument.Parse(bytes);
                 // Clone is required because the document, and the element's backing memory, are
                 // disposed when this scope ends.
                 return new JsonUploadSessionResult(document.RootElement.Clone());

@@ -1,4 +1,5 @@
 using FFmpeg.AutoGen;
+using Microsoft.Extensions.Logging;
 using System.Runtime.InteropServices;
 
 
@@ -46,6 +47,90 @@ public static class FFmpegLoader
     }
 
     public static void SafeThreadLoad() => _ = LazyLoader.Value; // Thread Safe Singleton invoke is enough
+
+    /// <summary>
+    /// Kept alive here, since FFmpeg holds only a native pointer to it.
+    /// </summary>
+    private static av_log_set_callback_callback? _logCallback;
+
+    /// <summary>
+    /// Loads FFmpeg for a program that logs through ILogger: FFmpeg's own lines at
+    /// <paramref name="level"/> or above go to <paramref name="logger"/>. Where the system holds
+    /// another major version of a library than the bindings name (Debian 12 has FFmpeg 5.1), the
+    /// installed one is loaded.
+    /// </summary>
+    public static unsafe void Initialize(ILogger logger, LogLevel level)
+    {
+        UseInstalledVersions();
+        SafeThreadLoad();
+        ffmpeg.av_log_set_level(level switch
+        {
+            LogLevel.Trace => ffmpeg.AV_LOG_TRACE,
+            LogLevel.Debug => ffmpeg.AV_LOG_DEBUG,
+            LogLevel.Information => ffmpeg.AV_LOG_INFO,
+            LogLevel.Warning => ffmpeg.AV_LOG_WARNING,
+            LogLevel.Error => ffmpeg.AV_LOG_ERROR,
+            LogLevel.Critical => ffmpeg.AV_LOG_FATAL,
+            _ => ffmpeg.AV_LOG_QUIET
+        });
+        _logCallback = (avClass, avLevel, format, arguments) =>
+        {
+            if (avLevel > ffmpeg.av_log_get_level())
+                return;
+
+            const int size = 1024;
+            var line = stackalloc byte[size];
+            var printPrefix = 1;
+            ffmpeg.av_log_format_line2(avClass, avLevel, format, arguments, line, size, &printPrefix);
+            var text = Marshal.PtrToStringUTF8((nint)line)?.TrimEnd();
+            if (string.IsNullOrEmpty(text))
+                return;
+
+            logger.Log(avLevel switch
+            {
+                <= ffmpeg.AV_LOG_FATAL => LogLevel.Critical,
+                <= ffmpeg.AV_LOG_ERROR => LogLevel.Error,
+                <= ffmpeg.AV_LOG_WARNING => LogLevel.Warning,
+                <= ffmpeg.AV_LOG_INFO => LogLevel.Information,
+                <= ffmpeg.AV_LOG_DEBUG => LogLevel.Debug,
+                _ => LogLevel.Trace
+            }, "{Message}", text);
+        };
+        ffmpeg.av_log_set_callback(_logCallback);
+    }
+
+    /// <summary>
+    /// For each library whose bound version (libavcodec.so.61 and so on) is not installed, takes
+    /// the highest major version that is, in the application folder and the system library folders.
+    /// </summary>
+    private static void UseInstalledVersions()
+    {
+        if (_isPathSet || !RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
+            return;
+
+        var dirs = new[] { AppContext.BaseDirectory, "/lib", "/lib64" }
+            .Concat(File.Exists("/etc/ld.so.conf") ? ParseLdSoConf("/etc/ld.so.conf") : [])
+            .Concat(Directory.Exists("/etc/ld.so.conf.d/")
+                ? Directory.GetFiles("/etc/ld.so.conf.d/").SelectMany(ParseLdSoConf)
+                : [])
+            .Where(Directory.Exists)
+            .ToList();
+
+        foreach (var (name, version) in ffmpeg.LibraryVersionMap.ToList())
+        {
+            var prefix = $"lib{name}.so.";
+            if (dirs.Any(d => File.Exists(Path.Combine(d, prefix + version))))
+                continue;
+
+            var installed = dirs.SelectMany(d => Directory.GetFiles(d, prefix + "*"))
+                .Select(Path.GetFileName)
+                .Select(f => f!.StartsWith(prefix) && int.TryParse(f[prefix.Length..], out var major) ? major : -1)
+                .DefaultIfEmpty(-1)
+                .Max();
+            if (installed >= 0)
+                ffmpeg.LibraryVersionMap[name] = installed;
+        }
+    }
 
     /// <summary>
     /// This method should be called before using any of the FFmpeg libraries!

@@ -1,0 +1,135 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
+using Xunit;
+
+namespace TelreRex.Exporter.Tests;
+
+/// <summary>
+/// Export jobs through the running service against the video-server stand-in: create, follow,
+/// download and cancel, and the errors the endpoints answer.
+/// </summary>
+public sealed class ExportJobTests : IDisposable
+{
+    private readonly VideoServerHost _server = new();
+    private readonly ExporterHost _exporter = new();
+    private readonly HttpClient _client;
+    private readonly string _folder = Directory.CreateTempSubdirectory("exporter-tests").FullName;
+
+    public ExportJobTests() => _client = _exporter.CreateClient();
+
+    [Fact]
+    public async Task CreatedJobCopiesTheArchiveToAFileThatDownloads()
+    {
+        var path = Path.Combine(_folder, "clip.mp4");
+        var created = await _client.PostAsJsonAsync("/api/jobs", ExporterHost.Request(_server, 10, path));
+        var id = (await created.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("job_id").GetString()!;
+
+        var job = await ExporterHost.WaitForAsync(_client, id, "completed", "failed");
+        Assert.Equal("completed", job.GetProperty("status").GetString());
+        Assert.Equal(100, job.GetProperty("progress").GetDouble());
+        Assert.Equal(path, job.GetProperty("output_files")[0].GetString());
+
+        var download = await _client.GetAsync($"/api/jobs/{id}/download");
+        Assert.Equal("video/mp4", download.Content.Headers.ContentType?.MediaType);
+        Assert.Equal(await File.ReadAllBytesAsync(path), await download.Content.ReadAsByteArrayAsync());
+        Assert.Equal("mjpeg,11", ExporterHost.ProbeVideo(path));
+    }
+
+    [Fact]
+    public async Task WatermarkedJobIsEncodedAgainInTheCodecAsked()
+    {
+        var path = Path.Combine(_folder, "watermarked.mp4");
+        var request = ExporterHost.Request(_server, 10, path, new { text = "Пример", opacity = 0.5 }, codec: "H265");
+        var created = await _client.PostAsJsonAsync("/api/v2/jobs", request);
+        var id = (await created.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("job_id").GetString()!;
+
+        Assert.Equal("completed", (await ExporterHost.WaitForAsync(_client, id, "completed", "failed")).GetProperty("status").GetString());
+        Assert.Equal("hevc,11", ExporterHost.ProbeVideo(path));
+    }
+
+    [Fact]
+    public async Task EventStreamFollowsAJobToItsEnd()
+    {
+        // The stream's headers come with its first event, so the job is created while it opens.
+        var events = _client.GetAsync("/api/jobs/stream", HttpCompletionOption.ResponseHeadersRead);
+        var created = await _client.PostAsJsonAsync("/api/jobs", ExporterHost.Request(_server, 100, Path.Combine(_folder, "sse.mp4")));
+        var id = (await created.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("job_id").GetString();
+        using var stream = await events;
+        Assert.Equal("text/event-stream", stream.Content.Headers.ContentType?.MediaType);
+
+        using var reader = new StreamReader(await stream.Content.ReadAsStreamAsync());
+        var progress = new List<double>();
+        while (await reader.ReadLineAsync() is { } line)
+        {
+            if (!line.StartsWith("data: "))
+                continue;
+            var job = JsonDocument.Parse(line[6..]).RootElement;
+            if (job.GetProperty("job_id").GetString() != id)
+                continue;
+            progress.Add(job.GetProperty("progress").GetDouble());
+            if (job.GetProperty("status").GetString() == "completed")
+                break;
+        }
+
+        Assert.Equal(100, progress[^1]);
+        Assert.Equal(progress.Order(), progress);
+    }
+
+    [Fact]
+    public async Task CancelledJobStopsAndCannotBeCancelledAgain()
+    {
+        var created = await _client.PostAsJsonAsync("/api/jobs", ExporterHost.Request(_server, 3000, Path.Combine(_folder, "long.mp4")));
+        var id = (await created.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("job_id").GetString()!;
+        await ExporterHost.WaitForAsync(_client, id, "running");
+
+        Assert.Equal(HttpStatusCode.NoContent, (await _client.DeleteAsync($"/api/jobs/{id}")).StatusCode);
+        var job = await _client.GetFromJsonAsync<JsonElement>($"/api/jobs/{id}");
+        Assert.Equal("canceled", job.GetProperty("status").GetString());
+        Assert.Equal(HttpStatusCode.NotFound, (await _client.DeleteAsync($"/api/jobs/{id}")).StatusCode);
+    }
+
+    [Fact]
+    public async Task RefusedLoginFailsTheJobAsAConnectionError()
+    {
+        var request = ExporterHost.Request(_server, 10, Path.Combine(_folder, "refused.mp4"), password: "wrong");
+        var created = await _client.PostAsJsonAsync("/api/v2/jobs", request);
+        var id = (await created.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("job_id").GetString()!;
+
+        var job = await ExporterHost.WaitForAsync(_client, id, "completed", "failed");
+        Assert.Equal("failed", job.GetProperty("status").GetString());
+        var error = job.GetProperty("errors")[0];
+        Assert.Equal("ArchiveConnection", error.GetProperty("block").GetString());
+        Assert.Equal("connectionFailed", error.GetProperty("code").GetString());
+        Assert.False(File.Exists(Path.Combine(_folder, "refused.mp4")));
+    }
+
+    [Fact]
+    public async Task EndpointsAnswerBadRequestsAndUnknownJobs()
+    {
+        var badOpacity = ExporterHost.Request(_server, 10, watermark: new { text = "x", opacity = 1.5 });
+        Assert.Equal(HttpStatusCode.BadRequest, (await _client.PostAsJsonAsync("/api/jobs", badOpacity)).StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, (await _client.PostAsJsonAsync("/api/jobs", new { output = new { } })).StatusCode);
+
+        var unknown = Guid.NewGuid();
+        Assert.Equal(HttpStatusCode.NotFound, (await _client.GetAsync($"/api/jobs/{unknown}")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await _client.GetAsync($"/api/v2/jobs/{unknown}")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await _client.GetAsync($"/api/jobs/{unknown}/download")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await _client.DeleteAsync($"/api/jobs/{unknown}")).StatusCode);
+    }
+
+    [Fact]
+    public async Task HealthChecksAnswerHealthy()
+    {
+        Assert.Equal("Healthy", await _client.GetStringAsync("/health"));
+        Assert.Equal("Healthy", await _client.GetStringAsync("/alive"));
+    }
+
+    public void Dispose()
+    {
+        _client.Dispose();
+        _exporter.Dispose();
+        _server.Dispose();
+        Directory.Delete(_folder, true);
+    }
+}
