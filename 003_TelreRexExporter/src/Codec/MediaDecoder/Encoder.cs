@@ -93,7 +93,8 @@ internal sealed unsafe class Encoder : IDisposable
         ffmpeg.av_opt_set_chlayout(context, "ch_layout", &layout, 0);
         FFmpegAbi.SampleFormat(context) = AVSampleFormat.AV_SAMPLE_FMT_FLTP;
         ffmpeg.av_opt_set_q(context, "time_base", timeBase, 0);
-        ffmpeg.av_opt_set_int(context, "b", 64000 * channels, 0);
+        // AAC carries at most 6144 bits a channel in a frame of 1024 samples.
+        ffmpeg.av_opt_set_int(context, "b", Math.Min(64000, 6 * sampleRate) * channels, 0);
         ffmpeg.av_opt_set(context, "flags", "+global_header", 0);
 
         var result = ffmpeg.avcodec_open2(context, codec, null);

@@ -12,8 +12,8 @@ using TelreRex.Exporter.Codec.Common;
 /// <summary>
 /// Writes the export as fragmented MP4 (video, optional AAC audio, the source time as mov_text
 /// subtitles) straight into the upload session, fragment by fragment, and completes the session at
-/// the end. Copied video needs its stream headers, so then the file starts with the first video
-/// packet (a key frame), which carries them.
+/// the end. Copied video may need the stream headers of its first packet (a key frame), so then
+/// the file starts with that packet.
 /// </summary>
 public sealed class Fmp4MuxerEngine : TargetBlockBase<MediaPacket>, IPipelineSink
 {
@@ -168,7 +168,12 @@ public sealed class Fmp4MuxerEngine : TargetBlockBase<MediaPacket>, IPipelineSin
         ffmpeg.av_opt_set_pixel_fmt(context, "pixel_format", _source.Video.PixelFormat, 0);
         ffmpeg.avcodec_parameters_from_context(parameters, context);
         ffmpeg.avcodec_free_context(&context);
-        SetExtradata(parameters, new ReadOnlySpan<byte>(firstPacket->data, firstPacket->size));
+        // MP4 keeps H.264's and H.265's parameter sets in the sample description (avcC, hvcC); the
+        // muxer takes them from the first frame, which holds them.
+        if (_source.VideoCodec is AVCodecID.AV_CODEC_ID_H264 or AVCodecID.AV_CODEC_ID_HEVC)
+        {
+            SetExtradata(parameters, new ReadOnlySpan<byte>(firstPacket->data, firstPacket->size));
+        }
     }
 
     private static unsafe void SetExtradata(AVCodecParameters* parameters, ReadOnlySpan<byte> data)
