@@ -33,7 +33,10 @@ public sealed class ExportJobTests : IDisposable
         var download = await _client.GetAsync($"/api/jobs/{id}/download");
         Assert.Equal("video/mp4", download.Content.Headers.ContentType?.MediaType);
         Assert.Equal(await File.ReadAllBytesAsync(path), await download.Content.ReadAsByteArrayAsync());
-        Assert.Equal("mjpeg,11", ExporterHost.ProbeVideo(path));
+        // The stand-in plays a frame a second: every one of the 11 in the period is there.
+        var (codec, packets) = ExporterHost.ProbeVideo(path);
+        Assert.Equal("mjpeg", codec);
+        Assert.InRange(packets, 11, 60);
     }
 
     [Fact]
@@ -45,7 +48,9 @@ public sealed class ExportJobTests : IDisposable
         var id = (await created.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("job_id").GetString()!;
 
         Assert.Equal("completed", (await ExporterHost.WaitForAsync(_client, id, "completed", "failed")).GetProperty("status").GetString());
-        Assert.Equal("hevc,11", ExporterHost.ProbeVideo(path));
+        var (codec, packets) = ExporterHost.ProbeVideo(path);
+        Assert.Equal("hevc", codec);
+        Assert.InRange(packets, 11, 60);
     }
 
     [Fact]
@@ -81,7 +86,8 @@ public sealed class ExportJobTests : IDisposable
     {
         var created = await _client.PostAsJsonAsync("/api/jobs", ExporterHost.Request(_server, 3000, Path.Combine(_folder, "long.mp4")));
         var id = (await created.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("job_id").GetString()!;
-        await ExporterHost.WaitForAsync(_client, id, "running");
+        // Under way: connected, and the first frames exported.
+        await ExporterHost.WaitForAsync(_client, id, job => job.GetProperty("progress").GetDouble() > 0);
 
         Assert.Equal(HttpStatusCode.NoContent, (await _client.DeleteAsync($"/api/jobs/{id}")).StatusCode);
         var job = await _client.GetFromJsonAsync<JsonElement>($"/api/jobs/{id}");

@@ -37,28 +37,31 @@ internal sealed class ExporterHost(string? objectStoreUrl = null) : WebApplicati
     /// <summary>
     /// Polls the job until its status is one of <paramref name="statuses"/>.
     /// </summary>
-    public static async Task<JsonElement> WaitForAsync(HttpClient client, string id, params string[] statuses)
+    public static Task<JsonElement> WaitForAsync(HttpClient client, string id, params string[] statuses)
+        => WaitForAsync(client, id, job => statuses.Contains(job.GetProperty("status").GetString()));
+
+    public static async Task<JsonElement> WaitForAsync(HttpClient client, string id, Func<JsonElement, bool> done)
     {
         var watch = Stopwatch.StartNew();
         while (true)
         {
             var job = await client.GetFromJsonAsync<JsonElement>($"/api/v2/jobs/{id}");
-            if (statuses.Contains(job.GetProperty("status").GetString()) || watch.Elapsed > TimeSpan.FromSeconds(60))
+            if (done(job) || watch.Elapsed > TimeSpan.FromSeconds(60))
                 return job;
             await Task.Delay(50);
         }
     }
 
     /// <summary>
-    /// The codec and packet count of a file's video stream, as ffprobe reads them ("h264,12").
+    /// The codec and packet count of a file's video stream, as ffprobe reads them.
     /// </summary>
-    public static string ProbeVideo(string path)
+    public static (string Codec, int Packets) ProbeVideo(string path)
     {
         using var probe = Process.Start(new ProcessStartInfo("ffprobe",
             ["-v", "error", "-select_streams", "v", "-count_packets", "-show_entries", "stream=codec_name,nb_read_packets",
              "-of", "csv=p=0", path]) { RedirectStandardOutput = true })!;
-        var output = probe.StandardOutput.ReadToEnd().Trim();
+        var output = probe.StandardOutput.ReadToEnd().Trim().Split(',');
         probe.WaitForExit();
-        return output;
+        return (output[0], int.Parse(output[1]));
     }
 }

@@ -296,7 +296,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         var hasFrames = false;
 
         // Stop is sent only once, when the server position passes the end. After that, the loop
-        // flushes and exits on its next pass.
+        // hands on what is queued, then flushes and exits.
         while (!cancellationToken.IsCancellationRequested)
         {
             if (!_hasStopBeenSent && _archiveSub.CurrentPosition > _endPosition)
@@ -318,9 +318,9 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
                 throw new InvalidOperationException("Failed connection to video server");
             }
 
-            // Also reached through EndOfRecording. Stopping before any message was dequeued counts
-            // as an empty period.
-            if (_hasStopBeenSent)
+            // Also reached through EndOfRecording, once the messages already queued are handed on.
+            // Stopping before any message was dequeued counts as an empty period.
+            if (_hasStopBeenSent && _video.IsEmpty)
             {
                 if (!hasFrames)
                 {
@@ -693,7 +693,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         // One AAC container can hold several frames. Each one gets a timestamp equal to the
         // container start plus the total duration of the frames up to and including itself, and
         // the cursor skips a 4-byte header plus the payload.
-        if (audio.AudioCodecType is AudioCodecType.AAC_NEACSOFT)
+        if (audio.AudioCodecType is AudioCodecType.AAC)
         {
             var offset = audio.Data.Offset;
             var size = audio.Data.Count;

@@ -91,6 +91,15 @@ public class ImageArchiveQueue<T> where T : class
 		Apply(command);
 	}
 
+	public bool IsEmpty
+	{
+		get
+		{
+			using var _ = _syncRoot.EnterScope();
+			return _queue.Count == 0;
+		}
+	}
+
 	public bool TryDequeue([NotNullWhen(true)] out T? item)
 	{
 		FlowCommand command;
