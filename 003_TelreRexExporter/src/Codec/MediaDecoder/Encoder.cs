@@ -16,13 +16,19 @@ internal sealed unsafe class Encoder : IDisposable
 {
     private AVCodecContext* _context;
 
-    private Encoder(AVCodecContext* context, AVRational timeBase)
+    private Encoder(AVCodecContext* context, AVRational timeBase, AVPixelFormat pixelFormat = AVPixelFormat.AV_PIX_FMT_NONE)
     {
         _context = context;
         TimeBase = timeBase;
+        PixelFormat = pixelFormat;
     }
 
     public AVRational TimeBase { get; }
+
+    /// <summary>
+    /// The pictures a video encoder takes: nv12 for Quick Sync, yuv420p for the others.
+    /// </summary>
+    public AVPixelFormat PixelFormat { get; }
 
     public string Name => new((sbyte*)_context->codec->name);
 
@@ -40,8 +46,8 @@ internal sealed unsafe class Encoder : IDisposable
     }
 
     /// <summary>
-    /// Opens the named encoder for yuv420p pictures of the given size, or returns null when this
-    /// machine has no such encoder or it does not open (no GPU, no driver).
+    /// Opens the named encoder for pictures of the given size, or returns null when this machine has
+    /// no such encoder or it does not open (no GPU, no driver).
     /// </summary>
     public static Encoder? TryOpenVideo(ILogger logger, string name, int width, int height, double fps)
     {
@@ -52,9 +58,10 @@ internal sealed unsafe class Encoder : IDisposable
         }
 
         var timeBase = new AVRational { num = 1, den = 90000 };
+        var pixelFormat = name.EndsWith("_qsv") ? AVPixelFormat.AV_PIX_FMT_NV12 : AVPixelFormat.AV_PIX_FMT_YUV420P;
         var context = ffmpeg.avcodec_alloc_context3(codec);
         ffmpeg.av_opt_set_image_size(context, "video_size", width, height, 0);
-        ffmpeg.av_opt_set_pixel_fmt(context, "pixel_format", AVPixelFormat.AV_PIX_FMT_YUV420P, 0);
+        ffmpeg.av_opt_set_pixel_fmt(context, "pixel_format", pixelFormat, 0);
         ffmpeg.av_opt_set_q(context, "time_base", timeBase, 0);
         FFmpegAbi.FrameRate(context) = ffmpeg.av_d2q(fps, 1000);
         ffmpeg.av_opt_set_int(context, "g", Math.Max(1, (int)Math.Round(fps * 2)), 0);
@@ -76,7 +83,7 @@ internal sealed unsafe class Encoder : IDisposable
             return null;
         }
 
-        return new Encoder(context, timeBase);
+        return new Encoder(context, timeBase, pixelFormat);
     }
 
     /// <summary>

@@ -34,7 +34,7 @@ public sealed class VideoTranscode : TargetBlockBase<MediaPacket>
     {
         _text = text;
         _opacity = opacity;
-        // yuv420p wants an even width and height.
+        // yuv420p and nv12 want an even width and height.
         _width = source.Video.Width & ~1;
         _height = source.Video.Height & ~1;
         _decoder = new Decoder(loggerFactory.CreateLogger<Decoder>(), source.VideoCodec);
@@ -178,8 +178,8 @@ public sealed class VideoTranscode : TargetBlockBase<MediaPacket>
     }
 
     /// <summary>
-    /// buffer → drawtext → scale (to the encoder's size) → format (yuv420p) → buffersink, set up for
-    /// the pictures the decoder gives.
+    /// buffer → drawtext → scale (to the encoder's size) → format (the encoder's) → buffersink, set
+    /// up for the pictures the decoder gives.
     /// </summary>
     private unsafe void CreateGraph(AVFrame* frame)
     {
@@ -206,7 +206,7 @@ public sealed class VideoTranscode : TargetBlockBase<MediaPacket>
         Check(ffmpeg.avfilter_graph_create_filter(&scale, ffmpeg.avfilter_get_by_name("scale"), "scale",
             $"{_width}:{_height}", null, _graph));
         Check(ffmpeg.avfilter_graph_create_filter(&format, ffmpeg.avfilter_get_by_name("format"), "format",
-            "pix_fmts=yuv420p", null, _graph));
+            "pix_fmts=" + ffmpeg.av_get_pix_fmt_name(_encoder.PixelFormat), null, _graph));
         Check(ffmpeg.avfilter_graph_create_filter(&output, ffmpeg.avfilter_get_by_name("buffersink"), "out", null, null,
             _graph));
         Check(ffmpeg.avfilter_link(input, 0, text, 0));
