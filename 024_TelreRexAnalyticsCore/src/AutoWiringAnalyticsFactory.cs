@@ -13,6 +13,7 @@ namespace TelreRex.Analytics.Core
 		private readonly IVideoSourceFactory _videoSourceFactory;
 		private readonly IImageConverterFactory _imageConverterFactory;
 		private readonly IVisualizerFactory _visualizerFactory;
+		private readonly IAnalyticsResultSourceFactory _resultSourceFactory;
 
 		/// <summary>
 		/// All four inner factories are built here and share the same resolve delegate.
@@ -23,6 +24,7 @@ namespace TelreRex.Analytics.Core
 			_videoSourceFactory = new AutoWiringVideoSourceFactory(resolve);
 			_imageConverterFactory = new AutoWiringImageConverterFactory(resolve);
 			_visualizerFactory = new AutoWiringVisualizerFactory(resolve);
+			_resultSourceFactory = new AutoWiringAnalyticsResultSourceFactory(resolve);
 		}
 
 		public IAnalyticsProcessor CreateAnalyticsProcessor(string processorID)
@@ -43,6 +45,16 @@ namespace TelreRex.Analytics.Core
 		public IVisualizer CreateVisualizer()
 		{
 			return _visualizerFactory.CreateVisualizer();
+		}
+
+		public bool IsAnalyticsResultSource(Configuration.Channel channel)
+		{
+			return _resultSourceFactory.IsAnalyticsResultSource(channel);
+		}
+
+		public IAnalyticsResultSource CreateAnalyticsResultSource(Configuration.SourceSection sourceConfiguration)
+		{
+			return _resultSourceFactory.CreateAnalyticsResultSource(sourceConfiguration);
 		}
 	}
 }

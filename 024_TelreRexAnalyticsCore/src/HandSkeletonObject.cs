@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Drawing;
-using GuardantShared.Json.Convertors;
 using Newtonsoft.Json;
 
 namespace TelreRex.Analytics.Core;

@@ -10,4 +10,9 @@ public interface IStorageService
     /// applied.
     /// </summary>
     Task CheckConnectionAsync(Configuration.StorageConnectionConfiguration config, CancellationToken cancellationToken);
+
+    /// <summary>
+    /// Removes the records older than the given depth.
+    /// </summary>
+    Task CollectOutDateRecordsAsync(System.TimeSpan depth, CancellationToken cancellationToken);
 }

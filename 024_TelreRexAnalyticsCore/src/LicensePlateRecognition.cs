@@ -132,7 +132,7 @@ namespace TelreRex.Analytics.Core
 		{
 		}
 	}
-	public class CarGroup
+	public class CarGroup : IEquatable<CarGroup>
 	{
 		public Guid ID       { get; set; }
 		public string Name   { get; set; }
@@ -140,6 +140,10 @@ namespace TelreRex.Analytics.Core
 		/// Colour is stored as a packed unsigned integer; its channel layout is not defined here.
 		/// </summary>
 		public uint   Color  { get; set; }
+
+		public bool Equals(CarGroup other) => other != null && ID == other.ID;
+		public override bool Equals(object obj) => Equals(obj as CarGroup);
+		public override int GetHashCode() => ID.GetHashCode();
 	}
 	public class CarGroupRequest : AuthorizedRequest
 	{

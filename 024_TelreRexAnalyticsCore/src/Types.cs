@@ -521,6 +521,7 @@ namespace TelreRex.Analytics.Core.Configuration
         Guardant,
         Hasp,
         LicenseServer,
+        Software,
     }
 
     public enum ProcessorSource

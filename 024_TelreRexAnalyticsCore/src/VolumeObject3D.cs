@@ -1,4 +1,3 @@
-using GuardantShared.Json.Convertors;
 using Newtonsoft.Json;
 using System.Drawing;
 

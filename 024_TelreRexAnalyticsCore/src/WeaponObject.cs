@@ -1,4 +1,3 @@
-using GuardantShared.Json.Convertors;
 using Newtonsoft.Json;
 
 namespace TelreRex.Analytics.Core;

@@ -5,4 +5,11 @@ public enum GrdE
 {
 	OK = 0,
 	DongleNotFound = 1,
+	AlgorithmNotFound,
+	DongleNoMoreInst,
+	IncorrectPassword,
+	AlgorithmNotImplemented,
+	IncorrectArgument,
+	IncorrectGrdHandle,
+	FileRead,
 }

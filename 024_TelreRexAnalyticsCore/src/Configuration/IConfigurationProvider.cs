@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace TelreRex.Analytics.Core.Configuration;
 
@@ -7,10 +8,18 @@ namespace TelreRex.Analytics.Core.Configuration;
 /// </summary>
 public interface IConfigurationProvider
 {
+    string ServerId { get; }
+
     ServerInformation ServerInformation { get; }
     event EventHandler ServerInformationChanged;
 
     ServerConfig CurrentConfiguration { get; }
     event EventHandler CurrentConfigurationChanged;
+
+    IReadOnlyDictionary<int, Channel> Channels { get; }
+    event Action<IReadOnlyDictionary<int, Channel>> ChannelsChanged;
+
+    StorageConfiguration Storage { get; }
+    event Action<StorageConfiguration> StorageChanged;
 
 }

@@ -20,6 +20,9 @@ namespace TelreRex.Analytics.Core.Configuration
         public DateTime? ExpiresAt { get; }
         public IReadOnlyDictionary<AnalyticsModule, int> AvailableModules { get; }
         public IReadOnlyDictionary<AnalyticsModuleOption, int> AvailableOptions { get; }
+        public int MaxExternalChannelsCount { get; }
+        public IReadOnlyDictionary<AnalyticsReportOption, int> AvailableReports { get; } = new Dictionary<AnalyticsReportOption, int>();
+        public LicenseType Type { get; }
 
         /// <summary>
         /// Fallback with no channels and no modules. ExpiresAt is set to a value here, so IsDemo is
@@ -49,6 +52,23 @@ namespace TelreRex.Analytics.Core.Configuration
             AvailableModules = availableModules ?? throw new ArgumentNullException(nameof(availableModules));
             AvailableOptions = availableOptions ?? throw new ArgumentNullException(nameof(availableOptions));
             ExpiresAt = expiresAt;
+        }
+
+        public ServerInformation(string id, int maxChannels, IReadOnlyDictionary<AnalyticsModule, int> availableModules,
+            IReadOnlyDictionary<AnalyticsModuleOption, int> availableOptions, IReadOnlyDictionary<AnalyticsReportOption, int> availableReports,
+            DateTime? expiresAt, LicenseType type)
+            : this(id, maxChannels, 0, availableModules, availableOptions, availableReports, expiresAt, type)
+        {
+        }
+
+        public ServerInformation(string id, int maxChannels, int maxExternalChannels, IReadOnlyDictionary<AnalyticsModule, int> availableModules,
+            IReadOnlyDictionary<AnalyticsModuleOption, int> availableOptions, IReadOnlyDictionary<AnalyticsReportOption, int> availableReports,
+            DateTime? expiresAt, LicenseType type)
+            : this(id, maxChannels, availableModules, availableOptions, expiresAt)
+        {
+            MaxExternalChannelsCount = maxExternalChannels;
+            AvailableReports = availableReports ?? throw new ArgumentNullException(nameof(availableReports));
+            Type = type;
         }
 
         #region Equals and HashCode

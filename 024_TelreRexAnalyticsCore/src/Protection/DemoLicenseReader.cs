@@ -142,7 +142,7 @@ internal static class DemoLicenseReader
         return license;
     }
 
-    private static IReadOnlyDictionary<AnalyticsModule, int> GetModules(IReadOnlyDictionary<string, int> fileModules,
+    internal static IReadOnlyDictionary<AnalyticsModule, int> GetModules(IReadOnlyDictionary<string, int> fileModules,
         StringBuilder logger)
     {
         // Entries that map to the "Unknow" engine are dropped here, so only recognised modules
@@ -152,14 +152,14 @@ internal static class DemoLicenseReader
             .ToDictionary(item => item.Key, item => item.Value);
     }
 
-    private static IReadOnlyDictionary<AnalyticsModuleOption, int> GetOptions(IReadOnlyDictionary<string, int> fileOptions, StringBuilder logger)
+    internal static IReadOnlyDictionary<AnalyticsModuleOption, int> GetOptions(IReadOnlyDictionary<string, int> fileOptions, StringBuilder logger)
     {
         return fileOptions.Select(kvp => new { Key = ToOption(kvp.Key, logger), kvp.Value })
                       .Where(kvp => kvp.Key.Engine != UnknowModuleName)
                       .ToDictionary(item => item.Key, item => item.Value);
     }
 
-    private static IReadOnlyDictionary<AnalyticsReportOption, int> GetReports(IReadOnlyDictionary<string, int> fileReports, StringBuilder logger)
+    internal static IReadOnlyDictionary<AnalyticsReportOption, int> GetReports(IReadOnlyDictionary<string, int> fileReports, StringBuilder logger)
     {
         return fileReports.Select(kvp => new { Key = ToReport(kvp.Key, logger), kvp.Value })
                           .Where(kvp => kvp.Key.Engine != UnknowModuleName)

@@ -13,6 +13,9 @@ namespace TelreRex.Analytics.Core.Protection
         [JsonProperty("channels")]
         public int MaxChannelsCount { get; set; } = 4;
 
+        [JsonProperty("external_channels")]
+        public int MaxExternalChannelsCount { get; set; }
+
         [JsonProperty("expires")]
         public DateTime Expiration { get; set; } = DateTime.MinValue;
 
@@ -21,5 +24,8 @@ namespace TelreRex.Analytics.Core.Protection
 
         [JsonProperty("options")]
         public Dictionary<string, int> Options { get; set; } = new Dictionary<string, int>();
+
+        [JsonProperty("reports")]
+        public Dictionary<string, int> Reports { get; set; } = new Dictionary<string, int>();
     }
 }
