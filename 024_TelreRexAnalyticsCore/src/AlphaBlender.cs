@@ -12,10 +12,10 @@ namespace TelreRex.Analytics.Core
             // The I420 frame is one plane of Width x Height luma plus two quarter-size chroma
             // planes, hence Height * 3/2 rows, e.g. 1920x1080 gives 1620 rows; the Mat wraps the
             // frame's own buffer.
-            using (var originalYUV = new Mat(original.Height + original.Height / 2, original.Width, MatType.CV_8UC1, original.Data.DangerousGetHandle()))
+            using (var originalYUV = Mat.FromPixelData(original.Height + original.Height / 2, original.Width, MatType.CV_8UC1, original.Data.DangerousGetHandle()))
             using (var originalBGR = originalYUV.CvtColor(ColorConversionCodes.YUV2BGR_I420))
-            using (var overlayBGR = new Mat(overlay.Height, overlay.Width, MatType.CV_8UC3, overlay.Data.DangerousGetHandle()))
-            using (var overlayAlpha = new Mat(overlay.Height, overlay.Width, MatType.CV_8UC1, alpha.DangerousGetHandle()))
+            using (var overlayBGR = Mat.FromPixelData(overlay.Height, overlay.Width, MatType.CV_8UC3, overlay.Data.DangerousGetHandle()))
+            using (var overlayAlpha = Mat.FromPixelData(overlay.Height, overlay.Width, MatType.CV_8UC1, alpha.DangerousGetHandle()))
             {
                 if (dest.Width != overlayBGR.Width || dest.Height != overlayBGR.Height)
                 {

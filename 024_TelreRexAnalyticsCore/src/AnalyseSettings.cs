@@ -1,6 +1,6 @@
 namespace TelreRex.Analytics.Core
 {
-	public class AnalyseSettings
+	public record AnalyseSettings
 	{
 		public AnalysisFrameRate FrameRate
 		{
@@ -51,6 +51,18 @@ namespace TelreRex.Analytics.Core
 		}
 
 		public bool DynamicMode
+		{
+			get;
+			set;
+		}
+
+		public bool NeuroTracking3D
+		{
+			get;
+			set;
+		}
+
+		public bool SkeletonTracking
 		{
 			get;
 			set;

@@ -99,6 +99,10 @@ namespace TelreRex.Analytics.Core
 	{
 		public int ObjectCount { get; set; } = 0;
 
+		public Shape Shape { get; set; }
+
+		public float? ObjectWeight { get; set; }
+
 		public ObjectViolatedEvent() { }
 	}
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace TelreRex.Analytics.Core
 {
-	public class AnalyticsSettings
+	public record AnalyticsSettings
 	{
 		public SceneSettings Scene
 		{

@@ -8,6 +8,26 @@ namespace TelreRex.Analytics.Core
 		public static readonly IColorizer LinearBlueToWhite = new LinearBlueToWhite();
 
 		public abstract void ToColor(float value, out byte r, out byte g, out byte b);
+
+		/// <summary>
+		/// Colours each value of the matrix into one pixel of a BGR24 image of the matrix's size.
+		/// </summary>
+		public unsafe RasterImage ToBgr24Image(FloatMatrix floatMatrix)
+		{
+			var image = RasterImage.CreateBgr24(floatMatrix.Width, floatMatrix.Height);
+			for (var y = 0; y < floatMatrix.Height; y++)
+			{
+				var row = (byte*)image.Plane0 + y * image.Stride0;
+				for (var x = 0; x < floatMatrix.Width; x++)
+				{
+					ToColor(floatMatrix.Data[y * floatMatrix.Width + x], out var r, out var g, out var b);
+					row[3 * x] = b;
+					row[3 * x + 1] = g;
+					row[3 * x + 2] = r;
+				}
+			}
+			return image;
+		}
 	}
 
 	internal class LinearBlueToRed : Colorizer

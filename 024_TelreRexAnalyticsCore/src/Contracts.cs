@@ -756,7 +756,7 @@ namespace TelreRex.Analytics.Core
             // callers, and every later call returns the cached result.
             _pixelsLazy = new Lazy<Image<Bgr24>>(() =>
             {
-                return Image.Load<Bgr24>(bytes, out _);
+                return SixLabors.ImageSharp.Image.Load<Bgr24>(bytes, out _);
             });
         }
 

@@ -15,14 +15,14 @@ public class DoubleMovingAverage : MovingAverageBase<double>
     /// <summary>
     /// An empty window gives 0; otherwise the plain mean, e.g. values 2, 4 and 9 give 5.
     /// </summary>
-    protected override double CalcAverage(IReadOnlyCollection<(DateTime time, double value)> valueTuples)
+    protected override double CalcAverage(IReadOnlyCollection<(DateTime Time, double Value)> valueTuples)
     {
         if(valueTuples.Count == 0)
         {
             return 0;
         }
         
-        var sumValue = valueTuples!.Sum(item => item.value);
+        var sumValue = valueTuples!.Sum(item => item.Value);
         var average = sumValue / valueTuples.Count;
         
         return average;

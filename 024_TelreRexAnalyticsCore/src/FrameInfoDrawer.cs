@@ -16,7 +16,7 @@ public class FrameInfoDrawer
     {
         if (frameInfo == null) return;
 
-        using var mat = new Mat(
+        using var mat = Mat.FromPixelData(
             original.Height + original.Height / 2, original.Width, MatType.CV_8UC1, original.Data.DangerousGetHandle());
         using var bgr = mat.CvtColor(ColorConversionCodes.YUV2BGR_I420);
         var point = new Point(x0, y0);

@@ -19,6 +19,15 @@ namespace TelreRex.Analytics.Core
 		/// Throws if JpegPictureLazy was never assigned, unlike DebugPicture, which yields null.
 		/// </summary>
 		public byte[] Jpeg => JpegPictureLazy.Value;
+
+		/// <summary>
+		/// The JPEG of the picture is encoded on first read of Jpeg.
+		/// </summary>
+		public SceneImage(RasterImage picture)
+		{
+			Picture = picture ?? throw new ArgumentNullException(nameof(picture));
+			JpegPictureLazy = new Lazy<byte[]>(() => picture.ToJpeg());
+		}
 	};
 
 	public class FrameImageCollection

@@ -37,6 +37,14 @@ public enum MovingDirection
     Right,
     Toward,
     Backward,
+    LeftTop,
+    LeftBottom,
+    RightTop,
+    RightBottom,
+    /// <summary>
+    /// Any direction: a trigger with this direction matches every event.
+    /// </summary>
+    None = Unknown,
 }
 
 /// <summary>

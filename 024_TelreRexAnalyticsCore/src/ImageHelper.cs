@@ -245,7 +245,7 @@ namespace TelreRex.Analytics.Core
 		{
 			// Assumes three 8-bit channels per pixel with tightly packed rows (step 0 means
 			// width*3 bytes); Data must outlive the Mat.
-			return new Mat(image.Height, image.Width, MatType.CV_8UC3, image.Data.DangerousGetHandle(), 0L);
+			return Mat.FromPixelData(image.Height, image.Width, MatType.CV_8UC3, image.Data.DangerousGetHandle(), 0L);
 		}
 	}
 }

@@ -13,7 +13,7 @@ namespace TelreRex.Analytics.Core
 			var mask = new byte[maskWidth, maskHeight];
 			// The Mat shares the array's memory with maskWidth bytes per row, so drawing into it
 			// fills the returned array.
-			using (var mat = new Mat(maskHeight, maskWidth, MatType.CV_8UC1, mask, 0L))
+			using (var mat = Mat.FromPixelData(maskHeight, maskWidth, MatType.CV_8UC1, mask, 0L))
 			{
 				var points = roi.Select(p => new OpenCvSharp.Point((double)(p.X * maskWidth), (double)(p.Y * maskHeight)));
 				mat.FillPoly(Enumerable.Repeat(points, 1), Scalar.White, LineTypes.Link8, 0, null);
@@ -30,9 +30,9 @@ namespace TelreRex.Analytics.Core
 			var width = mask1.GetLength(0);
 			var height = mask1.GetLength(1);
 			var result = new byte[width, height];
-			using (var resultMat = new Mat(height, width, MatType.CV_8UC1, result, 0L))
-			using (var firstMat = new Mat(height, width, MatType.CV_8UC1, mask1, 0L))
-			using (var secondMat = new Mat(height, width, MatType.CV_8UC1, mask2, 0L))
+			using (var resultMat = Mat.FromPixelData(height, width, MatType.CV_8UC1, result, 0L))
+			using (var firstMat = Mat.FromPixelData(height, width, MatType.CV_8UC1, mask1, 0L))
+			using (var secondMat = Mat.FromPixelData(height, width, MatType.CV_8UC1, mask2, 0L))
 				firstMat.CopyTo(resultMat, secondMat);
 
 			return result;

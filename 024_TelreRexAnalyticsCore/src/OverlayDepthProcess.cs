@@ -19,15 +19,15 @@ public class OverlayDepthProcess
     {
         // Wraps the raster buffer without copying; rows must be packed BGR24 since no step is
         // given.
-        using var overlayBgr = new Mat(overlay.Height, overlay.Width, MatType.CV_8UC3, overlay.Data.DangerousGetHandle());
+        using var overlayBgr = Mat.FromPixelData(overlay.Height, overlay.Width, MatType.CV_8UC3, overlay.Data.DangerousGetHandle());
         return Processing(originalBgr, overlayBgr);
     }
     
     public float Processing(RasterImage original, RasterImage overlay)
     {
         // The original raster is wrapped, not copied, so Processing rewrites it in place.
-        using var originalBgr = new Mat(original.Height, original.Width, MatType.CV_8UC3, original.Data.DangerousGetHandle());
-        using var overlayBgr = new Mat(overlay.Height, overlay.Width, MatType.CV_8UC3, overlay.Data.DangerousGetHandle());
+        using var originalBgr = Mat.FromPixelData(original.Height, original.Width, MatType.CV_8UC3, original.Data.DangerousGetHandle());
+        using var overlayBgr = Mat.FromPixelData(overlay.Height, overlay.Width, MatType.CV_8UC3, overlay.Data.DangerousGetHandle());
         return Processing(originalBgr, overlayBgr);
     }
     

@@ -1,3 +1,4 @@
+using TelreRex.Analytics.Core.MetricsExporting;
 using System;
 using System.Collections.Generic;
 using System.Linq;

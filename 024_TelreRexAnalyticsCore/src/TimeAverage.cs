@@ -11,6 +11,8 @@ namespace TelreRex.Analytics.Core
 
         public TimeSpan AverageTime { get; private set; }
 
+        public TimeSpan Elapsed => _stopwatch.Elapsed;
+
         public void StartMeasure() => _stopwatch.Restart();
 
         public void EndMeasure()

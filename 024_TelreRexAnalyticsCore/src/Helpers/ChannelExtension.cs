@@ -6,6 +6,6 @@ public static class ChannelExtension
 {
     public static bool IsExternalSourceChannel(this Channel channel)
     {
-        return channel.ExternalSourceSettings != null && channel.ExternalSourceSettings.SourceType != VideoSourceType.NotExternal;
+        return channel.ExternalSourceSettings != null && channel.ExternalSourceSettings.SourceType != EventSourceType.None;
     }
 }

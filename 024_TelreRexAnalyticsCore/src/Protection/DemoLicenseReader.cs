@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using System.Text;
-using GuardantDotNetCoreApi;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using TelreRex.Analytics.Core.Configuration;

@@ -49,9 +49,9 @@ public class DominationLicenseLimiter
                     // Options are taken only when the flag is set, so a disabled option never
                     // consumes a slot.
                     var estimateLiveness = face.EstimateLiveness &&
-                                           TryTakeOne(new AnalyticsModuleOption(detector.Engine, typeof(FaceLivenessOption)));
+                                           TryTakeOneOption(new AnalyticsModuleOption(detector.Engine, typeof(FaceLivenessOption)));
 
-                    var detectMask = face.DetectMask && TryTakeOne(new AnalyticsModuleOption(detector.Engine, typeof(FaceRecognitionMaskDetectionOption)));
+                    var detectMask = face.DetectMask && TryTakeOneOption(new AnalyticsModuleOption(detector.Engine, typeof(FaceRecognitionMaskDetectionOption)));
 
                     // The face settings object is changed in place, so the caller's detector
                     // instance also sees the trimmed flags.
@@ -68,10 +68,10 @@ public class DominationLicenseLimiter
             var analyse = analytics.Analyse;
             // These options are keyed by fixed engine names, not by a detector engine, so they are
             // drawn from a shared pool across all channels.
-            var neuroTracking = analyse.NeuroTracking && TryTakeOne(new AnalyticsModuleOption("TelreRex", typeof(NeuroTrackingOption)));
-            var neuroTracking3D = analyse.NeuroTracking3D && TryTakeOne(new AnalyticsModuleOption("TelreRex 3D", typeof(NeuroTracking3DOption)));
-            var skeletonTracking = analyse.SkeletonTracking && TryTakeOne(new AnalyticsModuleOption("TelreRex", typeof(SkeletonTrackingOption)));
-            var dynamicMode = analyse.DynamicMode && TryTakeOne(new AnalyticsModuleOption("TelreRex", typeof(DynamicModeOption)));
+            var neuroTracking = analyse.NeuroTracking && TryTakeOneOption(new AnalyticsModuleOption("TelreRex", typeof(NeuroTrackingOption)));
+            var neuroTracking3D = analyse.NeuroTracking3D && TryTakeOneOption(new AnalyticsModuleOption("TelreRex 3D", typeof(NeuroTracking3DOption)));
+            var skeletonTracking = analyse.SkeletonTracking && TryTakeOneOption(new AnalyticsModuleOption("TelreRex", typeof(SkeletonTrackingOption)));
+            var dynamicMode = analyse.DynamicMode && TryTakeOneOption(new AnalyticsModuleOption("TelreRex", typeof(DynamicModeOption)));
             analyse = analyse with
             {
                 NeuroTracking = neuroTracking,
@@ -112,7 +112,7 @@ public class DominationLicenseLimiter
             return true;
         }
 
-        bool TryTakeOne(AnalyticsModuleOption moduleOption)
+        bool TryTakeOneOption(AnalyticsModuleOption moduleOption)
         {
             if (!optionsPool.TryGetValue(moduleOption, out var count) || count <= 0)
             {

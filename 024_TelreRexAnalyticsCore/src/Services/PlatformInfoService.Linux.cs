@@ -12,7 +12,7 @@ namespace TelreRex.Analytics.Core.Services;
 [System.Runtime.Versioning.SupportedOSPlatform("linux")]
 internal class LinuxPlatformInfo : IPlatformInfo
 {
-    public CpuInfo GetCpuInfo()
+    public static CpuInfo GetCpuInfo()
     {
         var info = new CpuInfo();
 
@@ -28,6 +28,7 @@ internal class LinuxPlatformInfo : IPlatformInfo
             if (int.TryParse(ParseLinesByToken(cpuInfoLines, "cpu cores"), out var cores))
                 info.NumberOfCores = cores;
             info.Name = ParseLinesByToken(cpuInfoLines, "model name");
+            info.SerialNumber = ParseLinesByToken(cpuInfoLines, "Serial");
         }
 
         // Fallback order is the cpu0 name, then the SoC model, then the device-tree model. Only
@@ -174,6 +175,15 @@ internal class LinuxPlatformInfo : IPlatformInfo
         }
         return string.Empty;
     }
+
+    /// <summary>
+    /// The host name and the board's serial number from the device tree (empty where there is none).
+    /// </summary>
+    public static Types.EnvironmentInfo GetEnvironmentInfo() => new()
+    {
+        HostName = Environment.MachineName,
+        DeviceTreeSerialNumber = string.Join("", TryReadLineFromFile("/proc/device-tree/serial-number")).Trim('\0', ' '),
+    };
 
     public MemoryInfo GetMemoryInfo()
     {

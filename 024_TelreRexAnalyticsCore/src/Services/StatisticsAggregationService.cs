@@ -1,3 +1,4 @@
+using TelreRex.Analytics.Core.MetricsExporting;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;

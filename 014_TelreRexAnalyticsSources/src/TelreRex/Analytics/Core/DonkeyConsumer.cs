@@ -10,6 +10,10 @@ public class DonkeyConsumer : IFrameResultProcessor, IMessageProcessor<IBusMessa
 
     public bool OnlyProcessedResults { get; } = true;
 
+    public int InboundCapacity => GetCalcInboundCapacity(1);
+
+    public void Process(IBusMessage message) => Process(message, () => { });
+
     /// <summary>
     /// The timestamp is copied before the message is released, so the one-second sleep and the
     /// print never read the message after release.

@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using System.Drawing;
 using Microsoft.Extensions.Logging;
-using TelreRex.Analytics.Core.Face;
 // ReSharper disable PossiblyMistakenUseOfParamsMethod
 // ReSharper disable ArrangeObjectCreationWhenTypeEvident
 
@@ -94,6 +93,10 @@ namespace TelreRex.Analytics.Core
         public TimeSpan MinPostInterval => TimeSpan.Zero;
 
         public bool OnlyProcessedResults { get; } = true;
+
+        public int InboundCapacity => GetCalcInboundCapacity(1);
+
+        public void Process(IBusMessage message) => Process(message, () => { });
 
         public EventConsoleLogger(ILogger<EventConsoleLogger> logger)
         {

@@ -1,0 +1,3 @@
+namespace TelreRex.Analytics.Core;
+
+public class FaceRecognitionMaskDetectionOption : DetectorOptionSettings;

@@ -1,0 +1,8 @@
+namespace TelreRex.Analytics.Core.Types;
+
+public enum WorkingStatus
+{
+    Success,
+    Warning,
+    Failed
+}
