@@ -278,6 +278,8 @@ namespace TelreRex.Analytics.Core
 	{
 		public string Country { get; set; }
 
+		public float Speed { get; set; }
+
 		protected LicensePlateEvent() { }
 	}
 

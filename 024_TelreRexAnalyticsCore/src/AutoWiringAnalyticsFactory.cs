@@ -13,7 +13,7 @@ namespace TelreRex.Analytics.Core
 		private readonly IVideoSourceFactory _videoSourceFactory;
 		private readonly IImageConverterFactory _imageConverterFactory;
 		private readonly IVisualizerFactory _visualizerFactory;
-		private readonly IAnalyticsResultSourceFactory _resultSourceFactory;
+		private readonly Lazy<IAnalyticsResultSourceFactory> _resultSourceFactory;
 
 		/// <summary>
 		/// All four inner factories are built here and share the same resolve delegate.
@@ -24,7 +24,8 @@ namespace TelreRex.Analytics.Core
 			_videoSourceFactory = new AutoWiringVideoSourceFactory(resolve);
 			_imageConverterFactory = new AutoWiringImageConverterFactory(resolve);
 			_visualizerFactory = new AutoWiringVisualizerFactory(resolve);
-			_resultSourceFactory = new AutoWiringAnalyticsResultSourceFactory(resolve);
+			// Made on first use: it needs the external event sources' assembly, which a server may lack.
+			_resultSourceFactory = new Lazy<IAnalyticsResultSourceFactory>(() => new AutoWiringAnalyticsResultSourceFactory(resolve));
 		}
 
 		public IAnalyticsProcessor CreateAnalyticsProcessor(string processorID)
@@ -49,12 +50,12 @@ namespace TelreRex.Analytics.Core
 
 		public bool IsAnalyticsResultSource(Configuration.Channel channel)
 		{
-			return _resultSourceFactory.IsAnalyticsResultSource(channel);
+			return _resultSourceFactory.Value.IsAnalyticsResultSource(channel);
 		}
 
 		public IAnalyticsResultSource CreateAnalyticsResultSource(Configuration.SourceSection sourceConfiguration)
 		{
-			return _resultSourceFactory.CreateAnalyticsResultSource(sourceConfiguration);
+			return _resultSourceFactory.Value.CreateAnalyticsResultSource(sourceConfiguration);
 		}
 	}
 }

@@ -83,6 +83,10 @@ namespace TelreRex.Analytics.Core
     public class MotionDetectedEvent : FrameEvent
     {
         public float Intensity { get; set; }
+
+        public ObjectClassType ClassType { get; set; }
+
+        public float ClassConfidence { get; set; }
     }
 
     /// <summary>
