@@ -16,12 +16,15 @@ namespace TelreRex.Analytics.Host;
 /// <summary>
 /// Starts the analytics server as a generic host: the licence (CompositeLicenseManager), the
 /// channel configuration, the factories that find video sources and processors by name, the
-/// message bus, the server with its pipelines and the background services.
+/// message bus, the server with its pipelines, the event store (SQLite) with its image queue and
+/// retention, and the statistics.
 /// </summary>
 public static class Program
 {
     public static async Task Main(string[] args)
     {
+        // Files named in the settings (the channels, the database) lie beside the program.
+        Environment.CurrentDirectory = AppContext.BaseDirectory;
         // The sources and processors are found by name among the loaded assemblies.
         System.Reflection.Assembly.Load("TelreRex.Analytics.Sources");
 
@@ -33,7 +36,7 @@ public static class Program
         services.AddSingleton<LicenseCheckingReport>();
         services.AddSingleton<ILicenseManager, CompositeLicenseManager>();
         services.AddSingleton<IConfigurationManager>(sp => new ConfigurationManager(
-            Path.GetFullPath(options.ConfigurationFile, AppContext.BaseDirectory), storage,
+            Path.GetFullPath(options.ConfigurationFile), storage,
             sp.GetRequiredService<ILicenseManager>().License, sp.GetRequiredService<ILogger<ConfigurationManager>>()));
         services.AddSingleton<IConfigurationProvider>(sp => sp.GetRequiredService<IConfigurationManager>());
 
@@ -55,6 +58,12 @@ public static class Program
         });
         services.AddSingleton<IPerformanceViewService, PerformanceViewService>();
         services.AddSingleton<IPrometheusMetricService, PrometheusMetricService>();
+
+        services.AddSingleton(_ => new SqliteStorageService(storage.Connection));
+        services.AddSingleton<IStorageService>(sp => sp.GetRequiredService<SqliteStorageService>());
+        services.AddSingleton<IImagesRepository>(sp => sp.GetRequiredService<SqliteStorageService>());
+        services.AddSingleton<IImagesService, ImagesService>();
+        services.AddHostedService<OutDatesCollector>();
 
         services.AddHostedService<ExternalLibraryLoader>();
         services.AddHostedService<AnalyticsServerService>();

@@ -1,7 +1,6 @@
 using System.Net.Sockets;
 using System.Threading.Tasks.Dataflow;
 using Newtonsoft.Json;
-using TelreRex.Analytics.ParkingInfo;
 using OpenCvSharp;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Formats.Jpeg;

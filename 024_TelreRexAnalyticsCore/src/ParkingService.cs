@@ -2,8 +2,6 @@ namespace TelreRex.Analytics.Core
 {
     using Microsoft.Extensions.Logging;
     using TelreRex.Analytics.Core.Configuration;
-    using TelreRex.Analytics.Core.Database.Exceptions;
-    using TelreRex.Analytics.Core.Database.Repositores.Parking.Models;
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;
@@ -113,7 +111,7 @@ namespace TelreRex.Analytics.Core
                         ?.Detectors
                         ?.OfType<LicensePlateRecognitionDetectorSettings>()
                         ?.Where(ds => ds.Parking != null)
-                        ?.Select(ds => ds.Parking)
+                        ?.Select(ds => MigrateFromObsoletePropertiesHelper.ToParkingSettings(ds.Parking))
                         ?.FirstOrDefault()
                 })
                 .Where(x => x.settings != null)

@@ -1,8 +1,6 @@
 using Microsoft.Extensions.Logging;
 using System.Net.Sockets;
-using TelreRex.Analytics.ParkingInfo;
 using System.Threading.Tasks.Dataflow;
-using TelreRex.Analytics.Core.SocketManager;
 using BCrypt.Net;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Formats.Jpeg;

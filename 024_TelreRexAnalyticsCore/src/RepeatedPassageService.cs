@@ -68,10 +68,10 @@ public class RepeatedPassageService : IRepeatedPassageService
         foreach (var licensePlateEvent in licensePlateEvents)
         {
             // At most one exceeded event per object ID in a batch.
-            if (passageExceededEvents.Select(x => x.TraceId).Contains(licensePlateEvent.ObjectID))
+            if (passageExceededEvents.Select(x => x.TraceId).Contains(licensePlateEvent.NumberID))
                 continue;
             
-            FindCarEventsRequest request = new FindCarEventsRequest {
+            FindCarEventsRequest request = new FindCarEventsRequest(new UnknownUser()) {
                 StartTime = startTime,
                 EndTime = endTime,
                 Channels = new[] {marker},
@@ -86,7 +86,7 @@ public class RepeatedPassageService : IRepeatedPassageService
             var count = passesEvents.Count;
             // If the stored results do not already include this object, the current pass is added
             // to the count.
-            if(passesEvents.All(x => x != licensePlateEvent.ObjectID))
+            if(passesEvents.All(x => x != licensePlateEvent.NumberID))
                 count++; 
             
             // E.g. Count 3 with two stored passes plus the current one gives 3, which raises an
@@ -102,7 +102,7 @@ public class RepeatedPassageService : IRepeatedPassageService
                 Id = Guid.NewGuid(),
                 IsRepeatedPassage = true,
                 Timestamp = licensePlateEvent.EventTime,
-                TraceId = licensePlateEvent.ObjectID,
+                TraceId = licensePlateEvent.NumberID,
                 PassesCount = passesEvents.Count,
                 AvailableCount = settings.Count,
                 Interval = settings.Interval.TotalSeconds,

@@ -69,14 +69,14 @@ public class CovidCertResponseService : IDisposable
 
     private static QrVerificationStatus CheckStatus(DateTime eventTime, QrVerificationData data)
     {
-        // An expiry strictly later than the event time is Valid; an expiry equal to or before it
-        // is Invalid.
+        // An expiry strictly later than the event time is Ok; an expiry equal to or before it
+        // is Expired.
         if (data.ExpiredAt > eventTime)
         {
-            return QrVerificationStatus.Valid;
+            return QrVerificationStatus.Ok;
         }
         
-        return QrVerificationStatus.Invalid;
+        return QrVerificationStatus.Expired;
     }
 
     private static QrVerificationData ReadMessageBody(string jsonContent, JsonConverter jsonConverter)

@@ -1,6 +1,4 @@
 using Microsoft.Extensions.DependencyInjection;
-using TelreRex.Analytics.Core.Detectors;
-using TelreRex.Analytics.Core.Workers;
 using System;
 
 namespace TelreRex.Analytics.Core.Services
