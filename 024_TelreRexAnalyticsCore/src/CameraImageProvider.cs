@@ -135,7 +135,7 @@ public class CameraImageProvider : ICameraImageProvider
                 var responseText = await loginResponse.Content.ReadAsStringAsync(cancellationToken);
                 try
                 {
-                    using var doc = TelreRex.Parse(responseText);
+                    using var doc = JsonDocument.Parse(responseText);
                     if (!doc.RootElement.TryGetProperty("token", out var tokenElement))
                     {
                         Token = "";

@@ -30,4 +30,9 @@ public enum ObjectClassType
     Bird      = 0b0001_0000_0000,
     Stock     = 0b0010_0000_0000,
     Airplane  = 0b0100_0000_0000,
+    Weapon       = 0x1_0000,
+    Plate        = 0x2_0000,
+    Skeleton     = 0x4_0000,
+    SkeletonFace = 0x8_0000,
+    SkeletonHand = 0x10_0000,
 }

@@ -1,4 +1,3 @@
-using TelreRex.Analytics.Landing;
 using Newtonsoft.Json;
 using System;
 using System.Drawing;

@@ -1,5 +1,4 @@
 using TelreRex.Analytics.Core.Helpers;
-using TelreRex.Analytics.Landing;
 using System;
 using System.Collections.Concurrent;
 using System.Reflection;
