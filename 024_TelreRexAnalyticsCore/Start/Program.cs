@@ -6,6 +6,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using TelreRex.Analytics.Core;
+using TelreRex.Analytics.Core.AlarmEvents;
 using TelreRex.Analytics.Core.Configuration;
 using TelreRex.Analytics.Core.Diagnostic;
 using TelreRex.Analytics.Core.Protection;
@@ -16,7 +17,7 @@ namespace TelreRex.Analytics.Host;
 /// <summary>
 /// Starts the analytics server as a generic host: the licence (CompositeLicenseManager), the
 /// channel configuration, the factories that find video sources and processors by name, the
-/// message bus, the server with its pipelines, the event store (SQLite) with its image queue and
+/// message bus that checks the alarm rules (code conditions), the server with its pipelines, the event store (SQLite) with its image queue and
 /// retention, and the statistics.
 /// </summary>
 public static class Program
@@ -43,9 +44,19 @@ public static class Program
         services.AddSingleton<IChannelMarkerService, ChannelMarkerService>();
         services.AddSingleton<IVideoSourceService, VideoSourceService>();
         services.AddSingleton<IPipelineComponentFactory>(sp => new AutoWiringAnalyticsFactory(sp.GetService));
+        var connectionString = storage.Connection.ConnectionString;
+        services.AddSingleton<IRepository<ChannelsGroup, ChannelsGroup>>(_ =>
+            new SqliteRepository<ChannelsGroup, ChannelsGroup>(connectionString, "channels-group", g => g.Id, g => g));
+        services.AddSingleton<IRepository<AlarmCodeDetailed, AlarmCode>>(_ =>
+            new SqliteRepository<AlarmCodeDetailed, AlarmCode>(connectionString, "alarm-code", c => c.Id, c => c));
+        services.AddSingleton<IRepository<CodeAlarmCondition, AlarmConditionDescription>>(_ =>
+            new SqliteRepository<CodeAlarmCondition, AlarmConditionDescription>(connectionString, "code-alarm-condition", c => c.Id, c => c));
+        services.AddSingleton<CodeAlarmEventsChecker>();
+        services.AddSingleton<CompositeAlarmEventsChecker>();
+
         services.AddSingleton<IFrameResultProcessor, EventConsoleLogger>();
-        services.AddSingleton<IMessageBus>(sp => new MessageBus(
-            sp.GetServices<IFrameResultProcessor>().ToArray(), sp.GetRequiredService<ILogger<IMessageBus>>()));
+        services.AddSingleton<IMessageBus>(sp => new AlarmCheckingMessageBus(sp.GetServices<IFrameResultProcessor>().ToArray(),
+            sp.GetRequiredService<CompositeAlarmEventsChecker>(), sp.GetRequiredService<ILogger<IMessageBus>>()));
         services.AddSingleton<AnalyticsServer>();
 
         services.AddSingleton<ProcessMetricsService>();
