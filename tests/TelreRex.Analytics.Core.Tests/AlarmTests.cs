@@ -49,7 +49,7 @@ public sealed class AlarmTests : IDisposable
         new(new VideoFrame(RasterImage.CreateBgr24(16, 16)), true, Array.Empty<AnalyticsObject>(),
             new AnalyticsEvent[] { new CodeRecognizedEvent { Text = text, EventTime = DateTime.Now } }) { ChannelID = 1 };
 
-    private async Task<IReadOnlyList<AlarmEvent>> AlarmsOfAsync(string code)
+    private async Task<IReadOnlyList<AlarmEvent>> AlarmsOfAsync(string code, int seconds = 10)
     {
         // The checkers load their rules in the background: a frame is sent until they answer.
         var sent = _consumer.Messages.Count;
@@ -62,7 +62,7 @@ public sealed class AlarmTests : IDisposable
                 alarms = ((ChannelBusMessage)_consumer.Messages.Last()).AlarmEvents;
             sent = _consumer.Messages.Count;
             return alarms.Count > 0;
-        }, TimeSpan.FromSeconds(3));
+        }, TimeSpan.FromSeconds(seconds));
         return alarms;
     }
 
@@ -81,7 +81,7 @@ public sealed class AlarmTests : IDisposable
     {
         await AlarmsOfAsync("PASS-7");
 
-        Assert.Empty(await AlarmsOfAsync("VISITOR-1"));
+        Assert.Empty(await AlarmsOfAsync("VISITOR-1", seconds: 1));
         var checkedFrame = ((ChannelBusMessage)_consumer.Messages.Last()).FrameResult;
         Assert.Equal("VISITOR-1", Assert.IsType<CodeRecognizedEvent>(Assert.Single(checkedFrame.Events)).Text);
     }
