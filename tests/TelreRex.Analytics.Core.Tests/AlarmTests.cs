@@ -49,27 +49,33 @@ public sealed class AlarmTests : IDisposable
         new(new VideoFrame(RasterImage.CreateBgr24(16, 16)), true, Array.Empty<AnalyticsObject>(),
             new AnalyticsEvent[] { new CodeRecognizedEvent { Text = text, EventTime = DateTime.Now } }) { ChannelID = 1 };
 
-    private async Task<IReadOnlyList<AlarmEvent>> AlarmsOfAsync(string code, int seconds = 10)
+    /// <summary>
+    /// Sends a frame with the code and returns the alarms of the reply. The checkers load their
+    /// rules in the background, so when an alarm is expected frames are sent until one comes.
+    /// </summary>
+    private async Task<IReadOnlyList<AlarmEvent>> AlarmsOfAsync(string code, bool expectAlarm)
     {
-        // The checkers load their rules in the background: a frame is sent until they answer.
         var sent = _consumer.Messages.Count;
-        var alarms = Array.Empty<AlarmEvent>() as IReadOnlyList<AlarmEvent>;
+        _frames.Post(FrameWithCode(code));
+        IReadOnlyList<AlarmEvent> alarms = null;
         await Channels.WaitAsync(() =>
         {
             if (_consumer.Messages.Count == sent)
-                _frames.Post(FrameWithCode(code));
-            else
-                alarms = ((ChannelBusMessage)_consumer.Messages.Last()).AlarmEvents;
+                return false;
+            alarms = ((ChannelBusMessage)_consumer.Messages.Last()).AlarmEvents;
+            if (!expectAlarm || alarms.Count > 0)
+                return true;
             sent = _consumer.Messages.Count;
-            return alarms.Count > 0;
-        }, TimeSpan.FromSeconds(seconds));
+            _frames.Post(FrameWithCode(code));
+            return false;
+        }, TimeSpan.FromSeconds(10));
         return alarms;
     }
 
     [Fact]
     public async Task A_known_code_in_a_channel_of_the_condition_raises_its_alarm()
     {
-        var alarm = Assert.IsType<CodeAlarmEvent>(Assert.Single(await AlarmsOfAsync("PASS-7")));
+        var alarm = Assert.IsType<CodeAlarmEvent>(Assert.Single(await AlarmsOfAsync("PASS-7", expectAlarm: true)));
 
         Assert.Equal("Staff at the gate", alarm.AlarmCondition.Name);
         Assert.Equal("Pass 7", alarm.AlarmCode.Name);
@@ -79,9 +85,9 @@ public sealed class AlarmTests : IDisposable
     [Fact]
     public async Task An_unknown_code_raises_no_alarm_of_an_intersect_condition()
     {
-        await AlarmsOfAsync("PASS-7");
+        await AlarmsOfAsync("PASS-7", expectAlarm: true);
 
-        Assert.Empty(await AlarmsOfAsync("VISITOR-1", seconds: 1));
+        Assert.Empty(await AlarmsOfAsync("VISITOR-1", expectAlarm: false));
         var checkedFrame = ((ChannelBusMessage)_consumer.Messages.Last()).FrameResult;
         Assert.Equal("VISITOR-1", Assert.IsType<CodeRecognizedEvent>(Assert.Single(checkedFrame.Events)).Text);
     }
