@@ -99,6 +99,10 @@ namespace TelreRex.Analytics.Core
 	{
 		public int ObjectCount { get; set; } = 0;
 
+		public Shape Shape { get; set; }
+
+		public float? ObjectWeight { get; set; }
+
 		public ObjectViolatedEvent() { }
 	}
 
@@ -273,6 +277,8 @@ namespace TelreRex.Analytics.Core
 	public abstract class LicensePlateEvent : NumberRecognitionEvent
 	{
 		public string Country { get; set; }
+
+		public float Speed { get; set; }
 
 		protected LicensePlateEvent() { }
 	}
