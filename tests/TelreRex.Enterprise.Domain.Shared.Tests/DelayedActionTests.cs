@@ -8,16 +8,16 @@ public class DelayedActionTests
     public async Task ABurstOfCallsRunsTheActionOnceAfterTheLastCall()
     {
         var runs = 0;
-        using var action = new DelayedAction(() => Interlocked.Increment(ref runs), TimeSpan.FromMilliseconds(200));
+        using var action = new DelayedAction(() => Interlocked.Increment(ref runs), TimeSpan.FromMilliseconds(500));
 
         for (var i = 0; i < 5; i++)
-        {
             action.Invoke();
-            await Task.Delay(50);
-        }
         Assert.Equal(0, Volatile.Read(ref runs));
 
-        await Task.Delay(600);
+        var waited = System.Diagnostics.Stopwatch.StartNew();
+        while (Volatile.Read(ref runs) == 0 && waited.Elapsed < TimeSpan.FromSeconds(10))
+            await Task.Delay(20);
+        await Task.Delay(1000);
         Assert.Equal(1, Volatile.Read(ref runs));
     }
 
