@@ -174,6 +174,12 @@ internal sealed class Session : IDisposable
             case Packets.Unsubscribe:
                 Subscribe(int.Parse(text, CultureInfo.InvariantCulture), command == Packets.Subscribe);
                 break;
+            case Packets.OnvifSetup:
+                _server.Onvif.Setup(text);
+                break;
+            case Packets.GetJson when text == "onvifDiscovery":
+                SendText(Packets.OnvifDiscoveryList, _server.Onvif.ListJson());
+                break;
         }
     }
 
@@ -321,6 +327,9 @@ internal sealed class Session : IDisposable
     {
         switch (command)
         {
+            case Packets.OnvifTunnel:
+                _ = _server.Onvif.ForwardAsync(data, answer => Send(Packets.Onvif, answer));
+                break;
             case Packets.RealtimeFilter:
                 lock (_stateLock)
                 {

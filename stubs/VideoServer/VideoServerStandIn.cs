@@ -1,7 +1,8 @@
 // Stand-in for the video server that TelreRex (022) talks to. It is not the server (which
 // commands cameras): it speaks the control protocol on 127.0.0.1, keeps its settings in memory,
 // checks the login, sends the frames and log lines of its data file, answers archive days and
-// plays the archive, and answers discovery on a UDP port of 127.0.0.1.
+// plays the archive, passes ONVIF requests on to cameras on loopback (OnvifSide.cs), and answers
+// discovery on a UDP port of 127.0.0.1.
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -23,9 +24,15 @@ public sealed class VideoServerStandIn : IDisposable
         ProtocolVersion = protocolVersion;
         _listener = new TcpListener(IPAddress.Loopback, port);
         _discovery = new UdpClient(new IPEndPoint(IPAddress.Loopback, discoveryPort));
+        Onvif = new OnvifSide(Data);
     }
 
     public ServerData Data { get; }
+
+    /// <summary>
+    /// The ONVIF tunnel and camera discovery; its DiscoveryEndpoint is where probes go.
+    /// </summary>
+    public OnvifSide Onvif { get; }
 
     public int ProtocolVersion { get; }
 

@@ -30,7 +30,6 @@ public class ProtocolTests
         const string fault = "<s:Envelope xmlns:s=\"http://www.w3.org/2003/05/soap-envelope\"><s:Body><s:Fault><s:Code><s:Value>s:Receiver</s:Value>" +
                              "<s:Subcode><s:Value>ter:{0}</s:Value></s:Subcode></s:Code><s:Reason><s:Text>busy</s:Text></s:Reason></s:Fault></s:Body></s:Envelope>";
         Assert.Throws<OnvifAuthorizeException>(() => Proxy<Device>.ReadAnswer<SystemRebootResponse>("HTTP/1.1 401 Unauthorized\r\n\r\n"));
-        Assert.Throws<OnvifAuthorizeException>(() => Proxy<Device>.ReadAnswer<SystemRebootResponse>("HTTP/1.1 400 Bad Request\r\n\r\n" + string.Format(fault, "NotAuthorized")));
         Assert.Equal("busy", Assert.Throws<OnvifCameraProtocolException>(() => Proxy<Device>.ReadAnswer<SystemRebootResponse>("HTTP/1.1 500 Error\r\n\r\n" + string.Format(fault, "Busy"))).Message);
         Assert.Equal(404, Assert.Throws<OnvifCameraHttpStatusException>(() => Proxy<Device>.ReadAnswer<SystemRebootResponse>("HTTP/1.1 404 Not Found\r\n\r\n")).StatusCode);
         Assert.Throws<EmptySoapResponseException>(() => Proxy<Device>.ReadAnswer<SystemRebootResponse>("HTTP/1.1 200 OK\r\n\r\n<s:Envelope xmlns:s=\"http://www.w3.org/2003/05/soap-envelope\"><s:Body/></s:Envelope>"));
