@@ -8,7 +8,7 @@ public class AudioStreamDescription
     /// A plain data holder describing the format of an audio stream. It has no validation, so every
     /// value comes straight from the caller.
     /// </summary>
-    public AudioCodecType AudioCodec { get; set; }
+    public Play.Decoding.AudioCodecType AudioCodec { get; set; }
 
     public int BitsPerSample { get; set; }
 

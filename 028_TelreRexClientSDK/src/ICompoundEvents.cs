@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using TelreRex.Client.SDK.Events;
-using TelreRex.Enterprise.Domain.Shared.ObjectsDescription;
 
 namespace TelreRex.Client.SDK;
 

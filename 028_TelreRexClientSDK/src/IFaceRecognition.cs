@@ -1,6 +1,5 @@
 using System.Threading;
 using System.Threading.Tasks;
-using TelreRex.Enterprise.Domain.Shared.Analytics;
 
 namespace TelreRex.Client.SDK;
 

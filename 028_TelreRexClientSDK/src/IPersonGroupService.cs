@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using TelreRex.Enterprise.Domain.Shared.Markers;
-using TelreRex.Enterprise.Domain.Shared.Analytics;
 
 namespace TelreRex.Client.SDK;
 

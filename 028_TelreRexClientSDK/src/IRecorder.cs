@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using TelreRex.Client.SDK;
-using TelreRex.Enterprise.Domain.Shared.Analytics;
 
 namespace TelreRex.Client.SDK;
 

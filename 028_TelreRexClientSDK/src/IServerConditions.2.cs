@@ -1,5 +1,4 @@
 using TelreRex.Client.SDK.Reports;
-using TelreRex.Enterprise.Domain.Shared.Responsible;
 
 namespace TelreRex.Client.SDK;
 

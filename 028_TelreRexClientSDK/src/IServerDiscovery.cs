@@ -1,4 +1,3 @@
-using TelreRex.Enterprise.Domain.Responsible.Cameras;
 
 namespace TelreRex.Client.SDK;
 

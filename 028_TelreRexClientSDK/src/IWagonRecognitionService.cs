@@ -1,5 +1,4 @@
 using System.Threading.Channels;
-using TelreRex.Enterprise.Domain.Responsible.Cameras;
 
 namespace TelreRex.Client.SDK;
 

@@ -8,5 +8,6 @@ public enum NotificationAlignment : byte {
     BottomLeft,
     BottomCenter,
     TopRight,
-    TopLeft
+    TopLeft,
+    None
 }

@@ -1,5 +1,4 @@
 using System;
-using TelreRex.Client.SDK.Interop;
 
 namespace TelreRex.Client.SDK;
 

@@ -1,4 +1,3 @@
-using TelreRex.Client.SDK.Interop;
 
 namespace TelreRex.Client.SDK;
 

@@ -23,7 +23,7 @@ public static class VideoMessageFactory
         return new VideoMessage
         {
             Data = FrameDataFactory.FromBytes(data),
-            ImageCodecType = ImageCodecType.Jpeg,
+            ImageCodecType = Play.Decoding.ImageCodecType.Jpeg,
             IsKeyFrame = true,
         };
     }
@@ -44,7 +44,7 @@ public static class VideoMessageFactory
             ChannelID = channelID,
             Server = serverMarker,
             Timestamp = position,
-            MessageType = ChannelMessageType.CheckLagFrames,
+            MessageType = ChannelMessageType.OutdateStateChecking,
             Data = FrameDataFactory.Empty,
         };
     }

@@ -48,7 +48,7 @@ namespace TelreRex.Client.Models
         /// Unlike the other members, this one has no Create prefix, yet it still returns a new
         /// report.
         /// </summary>
-        public IConnectionReport ConnectedToSecondaryNetworkAdapter()
+        public IConnectionReport ConnectedToSecondaryNetworkAdapter(string primaryIP)
         {
             return new ConnectedToSecondaryNetworkAdapterReport();
         }
@@ -59,6 +59,16 @@ namespace TelreRex.Client.Models
         public IConnectionReport CreateUnknownError(Exception exception)
         {
             return new UnknownErrorReport();
+        }
+
+        public IConnectionReport CreateAuthError()
+        {
+            return new AuthErrorReport();
+        }
+
+        public IConnectionReport CreateEnterpriseError()
+        {
+            return new EnterpriseErrorReport();
         }
 
         #endregion

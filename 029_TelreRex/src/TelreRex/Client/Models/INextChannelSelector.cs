@@ -7,7 +7,7 @@ namespace TelreRex.Client.Models;
 
 public interface INextChannelSelector<
 	#if NET5_0_OR_GREATER
-	in T> where T : IPeekFrame
+	T> where T : IPeekFrame
 	#else
 	T> where T : IPeekFrame
 	#endif

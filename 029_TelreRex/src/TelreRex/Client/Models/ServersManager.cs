@@ -27,12 +27,12 @@ public class ServersManager : NotifyObject, IServersManager
 		// Existing servers are added before subscribing, so each server gets exactly one
 		// connector.
 		AddServers(ServerProvider.Servers);
-		ServerProvider.Servers.CollectionChanged += Servers_CollectionChanged;
+		((INotifyCollectionChanged)ServerProvider.Servers).CollectionChanged += Servers_CollectionChanged;
 	}
 
 	public void Dispose()
 	{
-		ServerProvider.Servers.CollectionChanged -= Servers_CollectionChanged;
+		((INotifyCollectionChanged)ServerProvider.Servers).CollectionChanged -= Servers_CollectionChanged;
 		ClearConnectors();
 	}
 

@@ -1,0 +1,16 @@
+namespace TelreRex.Client.SDK;
+
+/// <summary>
+/// A face's emotion as the face recognition estimates it.
+/// </summary>
+public enum Emotion
+{
+    Unknown,
+    None,
+    Neutral,
+    Smile,
+    Happiness,
+    Sadness,
+    Surprise,
+    Anger
+}

@@ -1,0 +1,52 @@
+using System.Collections.ObjectModel;
+using System.Runtime.Serialization;
+
+namespace TelreRex.Client.SDK.Events;
+
+// The channels and servers whose archived events a search covers.
+
+/// <summary>
+/// A channel chosen for an event search, kept by its marker.
+/// </summary>
+[DataContract(Namespace = "")]
+public class ChannelForSearching(Marker marker, string name) : NotifyObject
+{
+    [DataMember(Name = "Marker")]
+    public Marker Marker { get; private set; } = marker;
+
+    [DataMember(Name = "Name")]
+    public string Name { get; private set; } = name;
+}
+
+/// <summary>
+/// A server offered to a log search; Server is the connected server, null while there is none.
+/// </summary>
+[DataContract(Namespace = "")]
+public class ServerForSearching(Marker marker, string name) : NotifyObject
+{
+    private bool _isChecked;
+    private IServer? _server;
+
+    [DataMember(Name = "Marker")]
+    public Marker Marker { get; private set; } = marker;
+
+    [DataMember(Name = "Name")]
+    public string Name { get; private set; } = name;
+
+    [DataMember(Name = "IsChecked")]
+    public bool IsChecked
+    {
+        get => _isChecked;
+        set => SetProperty(ref _isChecked, value);
+    }
+
+    public IServer? Server => _server;
+
+    public void SetServer(IServer? server) => SetProperty(ref _server, server, nameof(Server));
+}
+
+public class AnalyticsEventsSourcesCollection(ObservableCollection<ChannelForSearching> channels)
+    : ReadOnlyObservableCollection<ChannelForSearching>(channels);
+
+public class ServerEventsSourcesCollection(ObservableCollection<ServerForSearching> servers)
+    : ReadOnlyObservableCollection<ServerForSearching>(servers);
