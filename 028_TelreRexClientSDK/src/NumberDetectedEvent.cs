@@ -8,7 +8,7 @@ public abstract class NumberDetectedEvent(Marker channelMarker, Marker analytics
 {
 	public string Number { get; set; }
 
-	public float Confidence { get; set; }
+	public int Confidence { get; set; }
 
 	public MoveDirection Direction { get; set; } = Directions.Unknown;
 
