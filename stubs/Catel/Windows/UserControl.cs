@@ -1,6 +1,9 @@
 // Stands in for Catel's Catel.Windows.Controls.UserControl: a user control whose data context is its
-// view model, initialized when the control loads.
+// view model, initialized when the control loads. As in Catel, a control whose view model is found by
+// the naming convention (namespace "Views" becoming "ViewModels", the "View", "Control" or "Window"
+// suffix becoming "ViewModel") makes that view model when its data context is not one already.
 using System.Windows;
+using Catel.IoC;
 using Catel.MVVM;
 
 namespace Catel.Windows.Controls;
@@ -22,9 +25,32 @@ public class UserControl : System.Windows.Controls.UserControl
 
     private async void OnLoaded(object sender, RoutedEventArgs e)
     {
+        if (ResolveViewModelType() is { } viewModelType && !viewModelType.IsInstanceOfType(DataContext))
+        {
+            var factory = (IViewModelFactory)ServiceLocator.Default.ResolveType(typeof(IViewModelFactory));
+            DataContext = factory.CreateViewModel(viewModelType, DataContext);
+        }
+
         if (ViewModel is { IsInitialized: false, IsClosed: false } viewModel)
         {
             await viewModel.InitializeViewModelAsync();
         }
+    }
+
+    private System.Type ResolveViewModelType()
+    {
+        var type = GetType();
+        var name = type.Name;
+        foreach (var suffix in new[] { "View", "Control", "Window" })
+        {
+            if (name.EndsWith(suffix, System.StringComparison.Ordinal))
+            {
+                name = name[..^suffix.Length];
+                break;
+            }
+        }
+
+        var viewModelType = type.Assembly.GetType($"{type.Namespace?.Replace("Views", "ViewModels")}.{name}ViewModel");
+        return typeof(IViewModel).IsAssignableFrom(viewModelType) ? viewModelType : null;
     }
 }
