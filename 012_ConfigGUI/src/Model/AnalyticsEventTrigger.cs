@@ -25,7 +25,7 @@ namespace ConfigGUI.Model
         /// Subclasses override this with a fixed value. Deserializing then has nothing to assign
         /// for those types, so the type comes from the concrete class.
         /// </summary>
-        [JsonProperty] public virtual EventTriggerType EventType { get; set; }
+        [JsonProperty] public virtual EventTriggerType EventType { get; }
 
 
         /// <summary>

@@ -1,9 +1,7 @@
 using System;
 using ConfigGUI.ViewModel.EditChannelModules;
-using ConfigGUI.ViewModel.Video;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
-using TelreRex.Utils.Automation;
 using System.Collections.ObjectModel;
 
 namespace ConfigGUI.Model;

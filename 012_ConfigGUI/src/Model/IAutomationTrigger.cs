@@ -125,7 +125,7 @@ public interface IAutomationTrigger
 {
     #region Properties
 
-    [JsonProperty] public EventTriggerType EventType { get; set; }
+    [JsonProperty] public EventTriggerType EventType { get; }
     [JsonProperty] public IAnalyticsEventTriggerSettings CurrentSetting { get; set; }
     /// <summary>
     /// Not serialized; it is the choice list the saved CurrentSetting is picked from.

@@ -1,4 +1,3 @@
-using TelreRex.Utils.Automation;
 using ConfigGUI.ViewModel.EditChannelModules;
 using Newtonsoft.Json;
 

@@ -244,7 +244,7 @@ internal sealed class SokolScreenshotClient : IDisposable
     /// </summary>
     private static IReadOnlyList<SokolDetectorInfo> ParseDetectors(string responseText)
     {
-        using var json    = TelreRex.Parse(responseText);
+        using var json    = JsonDocument.Parse(responseText);
         var       rootElement = json.RootElement;
         JsonElement? detectorsElement = rootElement.ValueKind switch
         {

@@ -10,7 +10,6 @@ using TelreRex.Analytics.SDK.Http;
 using TelreRex.Analytics.SDK;
 using ConfigGUI.Utils;
 using ConfigGUI.ViewModel.Base;
-using ConfigGUI.ViewModel.Component;
 using Microsoft.Extensions.Logging;
 using static ConfigGUI.Utils.VersionHelper;
 

@@ -1,12 +1,10 @@
 using System.Windows.Input;
 using Config.GUI.Helpers.Wpf;
 using ConfigGUI.Model.Data;
-using ConfigGUI.Model.Net;
 using ConfigGUI.View;
 using ConfigGUI.ViewModel.Base;
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
-using TelreRex.Analytics.SDK.Http.Messaging;
 
 namespace ConfigGUI.ViewModel;
 

@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using TelreRex.Analytics.Core;
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
+using AccessSettings = TelreRex.Analytics.SDK.AccessSettings;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -15,7 +15,6 @@ namespace ConfigGUI.ViewModel
     using Config.GUI.Helpers.Wpf;
 
     using ConfigGUI.Model.Data;
-    using ConfigGUI.Model.Statistic;
     using ConfigGUI.Utils;
     using ConfigGUI.View;
     using ConfigGUI.ViewModel.Base;

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Windows.Threading;
 using ConfigGUI.Helpers.Wpf;
 using ConfigGUI.Model;
+using ConfigGUI.Model.Data;
 using ConfigGUI.Resources.Dialog;
 using ConfigGUI.View;
 using ConfigGUI.ViewModel.Base;
