@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ConfigGUI.Model.Video;
 
 namespace ConfigGUI.Model;
 

@@ -136,7 +136,7 @@ internal sealed class SokolScreenshotClient : IDisposable
             var responseText = await loginResponse.Content.ReadAsStringAsync();
             try
             {
-                using var doc = TelreRex.Parse(responseText);
+                using var doc = JsonDocument.Parse(responseText);
                 if (!doc.RootElement.TryGetProperty("token", out var tokenElement))
                 {
                     Debug.WriteLine($"[Sokol] Login succeeded, but response has no token. endpoint={cacheKey}, url={loginUrl}, body={TrimForLog(responseText)}");

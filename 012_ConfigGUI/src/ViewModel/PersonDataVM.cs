@@ -4,7 +4,6 @@ using System.Linq;
 using ConfigGUI.ViewModel.Base;
 using ConfigGUI.ViewModel.Common;
 using TelreRex.Analytics.SDK;
-using TelreRex.Analytics.Sources.Common;
 
 
 namespace ConfigGUI.ViewModel;

@@ -113,8 +113,11 @@ public abstract class HttpServiceViewModel<TView, TModel> : NavigationViewModel<
     protected Task<ServerStatus?> GetServerStatusAsync(Uri serviceUri, Version apiVersion, CancellationToken cancellationToken = default)
         => RequestAsync(() => _httpService.Status.GetServerStatusAsync(Parameters(serviceUri), apiVersion, cancellationToken));
 
-    protected Task<PerformanceStatus?> GetPerformanceStatusAsync(Uri serviceUri, CancellationToken cancellationToken)
-        => RequestAsync(() => _httpService.Status.GetPerformanceStatusAsync(Parameters(serviceUri), cancellationToken));
+    /// <summary>
+    /// Null when the request failed.
+    /// </summary>
+    protected async Task<PerformanceStatus?> GetPerformanceStatusAsync(Uri serviceUri, CancellationToken cancellationToken)
+        => await RequestAsync<PerformanceStatus?>(async () => await _httpService.Status.GetPerformanceStatusAsync(Parameters(serviceUri), cancellationToken));
 
     protected Task<AccessSettings?> GetGroupAsync(Uri serviceUri)
         => RequestAsync(() => _httpService.Access.GetAccessSettingsAsync(Parameters(serviceUri), CancellationToken.None));

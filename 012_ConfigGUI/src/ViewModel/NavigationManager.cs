@@ -2,7 +2,9 @@ using System.Windows;
 using System.Windows.Controls;
 using TelreRex.Analytics.SDK.Http;
 
-namespace ConfigGUI.ViewModel.Base;
+using ConfigGUI.ViewModel.Base;
+
+namespace ConfigGUI.ViewModel;
 
 /// <summary>
 /// Shows a view with its view model in a container. The view model is made with the server's HTTP
