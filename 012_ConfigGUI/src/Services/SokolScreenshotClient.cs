@@ -136,7 +136,7 @@ internal sealed class SokolScreenshotClient : IDisposable
             var responseText = await loginResponse.Content.ReadAsStringAsync();
             try
             {
-                using var doc = TelreRex.Parse(responseText);
+                using var doc = JsonDocument.Parse(responseText);
                 if (!doc.RootElement.TryGetProperty("token", out var tokenElement))
                 {
                     Debug.WriteLine($"[Sokol] Login succeeded, but response has no token. endpoint={cacheKey}, url={loginUrl}, body={TrimForLog(responseText)}");
@@ -244,7 +244,7 @@ internal sealed class SokolScreenshotClient : IDisposable
     /// </summary>
     private static IReadOnlyList<SokolDetectorInfo> ParseDetectors(string responseText)
     {
-        using var json    = TelreRex.Parse(responseText);
+        using var json    = JsonDocument.Parse(responseText);
         var       rootElement = json.RootElement;
         JsonElement? detectorsElement = rootElement.ValueKind switch
         {
