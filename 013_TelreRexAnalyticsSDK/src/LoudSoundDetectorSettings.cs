@@ -1,8 +1,10 @@
 namespace TelreRex.Analytics.SDK;
 
 /// <summary>
-/// Loud sound detector: only the engine and sensitivity of every detector.
+/// Loud sound detector: the engine and sensitivity of every detector, and the loudness (0 to 1)
+/// above which a sound is loud.
 /// </summary>
 public class LoudSoundDetectorSettings : DetectorSettings
 {
+    public float Level { get; set; } = .5F;
 }

@@ -4,7 +4,6 @@ using TelreRex.Analytics.Core;
 using TelreRex.Analytics.Core.Configuration;
 using TelreRex.Analytics.Core.Diagnostic;
 using TelreRex.Analytics.Sources;
-using TelreRex.Analytics.Sources.Extensions;
 using TelreRex.Codec.Audio;
 
 namespace TelreRex.Analytics.Sources;
@@ -48,6 +47,10 @@ public class DalviNixProcessor: IAnalyticsProcessor
     {
         Logger = logger ?? throw new ArgumentNullException(nameof(logger));
     }
+
+    // 024's pipeline calls a processor in its synchronous form, without a runtime settings updater.
+    ProcessorRequirements IAnalyticsProcessor.Initialize(AnalyticsSettings analyticsSettings) => Initialize(analyticsSettings, null);
+    AnalyticsProcessorResult IAnalyticsProcessor.Process(AnalyzeFrame frame) => ProcessAsync(frame).GetAwaiter().GetResult();
 
     public ProcessorRequirements Initialize(AnalyticsSettings analyticsSettings, IRuntimeSettingsUpdater runtimeSettingsUpdater)
     {

@@ -47,7 +47,7 @@ public class ServerTimeOffsetManager(
 
                 server = new DirectConnectedServer(uri.Host, (ushort)uri.Port);
                 var credentials = uri.GetUsernamePassword();
-                server.SetCredentials(credentials.Username, credentials.Password);
+                server.SetCredentials(credentials.Item1, credentials.Item2);
                 // Local time is taken before connecting, so connect latency is counted into the
                 // offset.
                 var currentTime = DateTime.Now;

@@ -3,11 +3,8 @@ using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
 using TelreRex.Analytics.Core;
 using TelreRex.Analytics.Core.Diagnostic;
-using TelreRex.Analytics.Sources.Extensions;
-using TelreRex.Analytics.Core.Types.Common;
 using TelreRex.Analytics.Core.Types.RasterImage;
 using TelreRex.Analytics.Sources;
-using TelreRex.Play.Helpers.RtspUtility;
 
 namespace TelreRex.Analytics.Sources;
 

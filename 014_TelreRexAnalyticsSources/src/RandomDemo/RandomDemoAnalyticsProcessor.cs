@@ -22,6 +22,12 @@ public class RandomDemoAnalyticsProcessor : IAnalyticsProcessor
     /// Reads the optional settings file before registering generators, so the period is in place
     /// before the first frame.
     /// </summary>
+    // 024's pipeline calls a processor in its synchronous form and hands in no runtime settings
+    // updater: the anchor vector then stays with the processor.
+    ProcessorRequirements IAnalyticsProcessor.Initialize(AnalyticsSettings analyticsSettings) =>
+        Initialize(analyticsSettings, new ChannelRuntimeSettings());
+    AnalyticsProcessorResult IAnalyticsProcessor.Process(AnalyzeFrame frame) => ProcessAsync(frame).GetAwaiter().GetResult();
+
     public ProcessorRequirements Initialize(AnalyticsSettings analyticsSettings, IRuntimeSettingsUpdater runtimeSettingsUpdater)
     {
         _settings = analyticsSettings
