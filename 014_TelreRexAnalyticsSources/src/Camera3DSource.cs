@@ -10,7 +10,6 @@ using Microsoft.Extensions.Logging;
 using TelreRex.Analytics.Core;
 using TelreRex.Analytics.Core.Configuration;
 using TelreRex.Analytics.Core.Diagnostic;
-using TelreRex.Analytics.Core.Types.RasterImage;
 using TelreRex.Analytics.Sources.Rtsp;
 using RtspClientSharp;
 using RtspClientSharp.RawFrames;

@@ -4,7 +4,6 @@ using Microsoft.Extensions.Logging;
 using TelreRex.Analytics.Core;
 using TelreRex.Analytics.Core.Configuration;
 using TelreRex.Analytics.Core.Diagnostic;
-using TelreRex.Analytics.Core.Types.RasterImage;
 using OpenCvSharp;
 
 namespace TelreRex.Analytics.Sources;

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Extensions.Logging;
 using TelreRex.Analytics.Core;
 using TelreRex.Analytics.Core.Diagnostic;
-using TelreRex.Analytics.Core.Types.RasterImage;
 using OpenCvSharp;
 
 namespace TelreRex.Analytics.Sources;

@@ -1,6 +1,6 @@
 using System;
 using TelreRex.Analytics.Core.Helpers;
-using TelreRex.Analytics.Core.Types.RasterImage;
+using TelreRex.Analytics.Core;
 using TelreRex.Codec;
 
 namespace TelreRex.Analytics.Sources;

@@ -2,7 +2,7 @@ using System;
 using TelreRex.Codec;
 using OpenCvSharp;
 using ColorConversionCodes = OpenCvSharp.ColorConversionCodes;
-using RasterImage = TelreRex.Analytics.Core.Types.RasterImage;
+using RasterImage = TelreRex.Analytics.Core;
 
 namespace TelreRex.Analytics.Sources;
 
@@ -18,14 +18,14 @@ internal static class FrameHelper
             _ => throw new ArgumentOutOfRangeException(nameof(rasterType), rasterType, $"Unknown raster type: {rasterType}.")
         };
     
-    internal static RasterImage.RasterType GetPixelFormat(PixelFormat pixelFormat)
+    internal static RasterImage.RasterType GetPixelFormat(this PixelFormat pixelFormat)
         => pixelFormat switch
         {
-            TelreRex.Codec.PixelFormat.Bgr24 => RasterImage.RasterType.Bgr24,
-            TelreRex.Codec.PixelFormat.Gray8 => RasterImage.RasterType.Gray8,
-            TelreRex.Codec.PixelFormat.Yuvj420P => RasterImage.RasterType.Gray8,
-            TelreRex.Codec.PixelFormat.Nv12 => RasterImage.RasterType.Nv12,
-            TelreRex.Codec.PixelFormat.Nv21 => RasterImage.RasterType.Nv21,
+            PixelFormat.Bgr24 => RasterImage.RasterType.Bgr24,
+            PixelFormat.Gray8 => RasterImage.RasterType.Gray8,
+            PixelFormat.Yuvj420P => RasterImage.RasterType.Gray8,
+            PixelFormat.Nv12 => RasterImage.RasterType.Nv12,
+            PixelFormat.Nv21 => RasterImage.RasterType.Nv21,
             _ => throw new ArgumentOutOfRangeException(nameof(pixelFormat), pixelFormat, $"Unknown raster type: {pixelFormat}.")
         };
     

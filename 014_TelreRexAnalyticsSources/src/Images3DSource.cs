@@ -3,7 +3,7 @@ using JetBrains.Annotations;
 using TelreRex.Analytics.Core;
 using TelreRex.Analytics.Core.Configuration;
 using System.IO;
-using RasterImage = TelreRex.Analytics.Core.Types.RasterImage;
+using RasterImage = TelreRex.Analytics.Core;
 
 namespace TelreRex.Analytics.Sources;
 

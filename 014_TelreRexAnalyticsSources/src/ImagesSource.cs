@@ -10,7 +10,7 @@ using Microsoft.Extensions.Logging;
 using TelreRex.Analytics.Core;
 using TelreRex.Analytics.Core.Configuration;
 using OpenCvSharp;
-using RasterImage = TelreRex.Analytics.Core.Types.RasterImage;
+using RasterImage = TelreRex.Analytics.Core;
 
 namespace TelreRex.Analytics.Sources;
 
@@ -40,7 +40,7 @@ public class ImagesSource : VideoSourceBase, IFileSource
     
     public double FPS { get; private set; } = 40;
     
-    private readonly Channel<VideoFrame> _queueVideoFrame = Channel.CreateBounded<VideoFrame>(new BoundedChannelOptions(30)
+    private readonly System.Threading.Channels.Channel<VideoFrame> _queueVideoFrame = System.Threading.Channels.Channel.CreateBounded<VideoFrame>(new BoundedChannelOptions(30)
     {
         SingleReader = false,
         SingleWriter = true,
@@ -174,7 +174,7 @@ public class ImagesSource : VideoSourceBase, IFileSource
         frame.SourceImage = new CompressedData
         {
             Data = formatConverter.Convert(frame.Raster, frame.Raster.Width, frame.Raster.Height, RasterImage.RasterType.Bgr24, false).ToJpeg(),
-            ImageCodecType = ImageCodecType.JPEG,
+            ImageCodecType = Core.ImageCodecType.Jpeg,
             IsInvertedColors = false,
             IsKeyFrame = true,
             IsSubstream = false,

@@ -3,7 +3,6 @@ using JetBrains.Annotations;
 using TelreRex.Analytics.Core;
 using TelreRex.Analytics.Core.Configuration;
 using TelreRex.Analytics.Core.Diagnostic;
-using TelreRex.Analytics.Core.Types.RasterImage;
 using TelreRex.Codec;
 
 namespace TelreRex.Analytics.Sources;

@@ -4,7 +4,7 @@ using TelreRex.Analytics.Core;
 using TelreRex.Codec;
 using JetBrains.Annotations;
 using OpenCvSharp;
-using RasterImage = TelreRex.Analytics.Core.Types.RasterImage;
+using RasterImage = TelreRex.Analytics.Core;
 
 namespace TelreRex.Analytics.Sources;
 
@@ -18,6 +18,10 @@ public class LibavImageConverter : IImageConverter
         _converter = new ThreadLocal<IFormatConverter>(() => new FormatConverter());
     }
     
+    // The form in which 024's pipes call a converter.
+    RasterImage.RasterImage IImageConverter.Convert(RasterImage.RasterImage srcImage, int width, int height, RasterImage.RasterType rasterType) =>
+        Convert(srcImage, width, height, rasterType);
+
     public RasterImage.RasterImage Convert(RasterImage.RasterImage srcImage, int width, int height, RasterImage.RasterType rasterType, bool isInvertedColors = false)
     {
         return TryConvert(srcImage, width, height, out var destImage, rasterType, isInvertedColors) ? destImage : null;
@@ -41,28 +45,28 @@ public class LibavImageConverter : IImageConverter
     {
         if (srcImage.RasterType == RasterImage.RasterType.Gray8) // In:Gray8
         {
-            using var mat = new Mat(srcImage.Height + srcImage.Height / 2, srcImage.Width, MatType.CV_8UC1, srcImage.DataPtr);
+            using var mat = Mat.FromPixelData(srcImage.Height + srcImage.Height / 2, srcImage.Width, MatType.CV_8UC1, srcImage.DataPtr);
             destImage = mat.CreateRasterImageFromYUV420(destType);
             return true;
         }
         
         if (srcImage.RasterType == RasterImage.RasterType.Bgr24) // In:BGR
         {
-            using var mat = new Mat(srcImage.Height, srcImage.Width, MatType.CV_8UC3, srcImage.DataPtr);
+            using var mat = Mat.FromPixelData(srcImage.Height, srcImage.Width, MatType.CV_8UC3, srcImage.DataPtr);
             destImage = mat.CreateRasterImageFromBGR24(destType);
             return true;
         }
 
         if (srcImage.RasterType == RasterImage.RasterType.Nv12)
         {
-            using var mat = new Mat(srcImage.Height + srcImage.Height / 2, srcImage.Width, MatType.CV_8UC1, srcImage.DataPtr);
+            using var mat = Mat.FromPixelData(srcImage.Height + srcImage.Height / 2, srcImage.Width, MatType.CV_8UC1, srcImage.DataPtr);
             destImage = mat.CreateRasterImageFromNV12(destType);
             return true;
         }
         
         if (srcImage.RasterType == RasterImage.RasterType.Nv21)
         {
-            using var mat = new Mat(srcImage.Height + srcImage.Height / 2, srcImage.Width, MatType.CV_8UC1, srcImage.DataPtr);
+            using var mat = Mat.FromPixelData(srcImage.Height + srcImage.Height / 2, srcImage.Width, MatType.CV_8UC1, srcImage.DataPtr);
             destImage = mat.CreateRasterImageFromNV21(destType);
             return true;
         }

@@ -1,6 +1,5 @@
 using System;
 using TelreRex.Analytics.Core;
-using TelreRex.Analytics.Core.Types.RasterImage;
 
 namespace TelreRex.Analytics.Sources;
 

@@ -3,7 +3,6 @@ using JetBrains.Annotations;
 using Microsoft.Extensions.Logging;
 using TelreRex.Analytics.Core;
 using TelreRex.Analytics.Core.Diagnostic;
-using TelreRex.Analytics.Core.Types.RasterImage;
 using TelreRex.Analytics.Sources;
 
 namespace TelreRex.Analytics.Sources;

@@ -804,7 +804,7 @@ namespace TelreRex.Analytics.Core
         }
     }
 
-    public class RasterImage
+    public class RasterImage : IDisposable
     {
         public UnmanagedArray Data { get; }
         public RasterType RasterType { get; }
@@ -910,6 +910,27 @@ namespace TelreRex.Analytics.Core
                     break;
                 }
 
+                // Semi-planar 4:2:0: the luma plane, then one plane of interleaved chroma pairs as
+                // wide as the luma and half as high.
+                case RasterType.NV12:
+                case RasterType.NV21:
+                {
+                    Bpp = 12;
+                    Stride0 = width;
+                    Stride1 = width;
+                    Size0 = width * height;
+                    Size1 = width * height / 2;
+                    Width0 = width;
+                    Width1 = width / 2;
+                    Height0 = height;
+                    Height1 = height / 2;
+
+                    planeOffset0 = 0;
+                    planeOffset1 = width * height;
+                    planeOffset2 = -1;
+                    break;
+                }
+
                 default:
                     throw new ArgumentOutOfRangeException(nameof(rasterType), $"Unknown raster type: {rasterType}.");
             }
@@ -963,6 +984,9 @@ namespace TelreRex.Analytics.Core
                     return CreateBgr24(width, height);
                 case RasterType.YUV420:
                     return CreateYuv420(width, height);
+                case RasterType.NV12:
+                case RasterType.NV21:
+                    return new RasterImage(width, height, rasterType, new UnmanagedArray(width * height * 3 / 2));
                 default:
                     throw new ArgumentOutOfRangeException();
             }
@@ -978,6 +1002,20 @@ namespace TelreRex.Analytics.Core
             MemoryExtensions.CopyFrom(image.Data, Data.DangerousGetHandle());
             return image;
         }
+
+        /// <summary>
+        /// The start of the picture's memory, where plane 0 begins.
+        /// </summary>
+        public IntPtr DataPtr => Data.DangerousGetHandle();
+
+        /// <summary>
+        /// Fills the picture from memory that holds Data.Size bytes in the same layout.
+        /// </summary>
+        public void CopyFrom(IntPtr source) => Data.CopyFrom(source);
+
+        public void CopyTo(IntPtr destination) => Data.CopyTo(destination);
+
+        public void Dispose() => Data.Dispose();
 
         /// <summary>
         /// Copies every plane in storage order into a new managed array of Data.Size bytes.

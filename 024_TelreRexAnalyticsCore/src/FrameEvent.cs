@@ -4,7 +4,7 @@ namespace TelreRex.Analytics.Core
     using System.Drawing;
     using Newtonsoft.Json;
 
-    public abstract class FrameEvent : AnalyticsEvent
+    public abstract class FrameEvent : AnalyticsEvent, IFrameEvent
     {
         /// <summary>
         /// Defaults to the unit rectangle at the origin, spanning 0 to 1 on both axes.

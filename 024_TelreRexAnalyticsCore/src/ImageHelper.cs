@@ -130,6 +130,16 @@ namespace TelreRex.Analytics.Core
 				return JpegConvert.ToJpegArray(bitmap);
 		}
 
+		public static byte[] ToJpeg(this RasterImage image, int quality)
+		{
+			using (var bitmap = JpegConvert.ToBitmap(image))
+			using (var stream = new MemoryStream())
+			{
+				bitmap.SaveJpeg(stream, quality);
+				return stream.ToArray();
+			}
+		}
+
 		public static byte[] ToJpeg(this RasterImage image, DrawingRectangleF cropRectangle)
 		{
 			var rectangle = ToImageRectangle(new DrawingSize(image.Width, image.Height), cropRectangle);

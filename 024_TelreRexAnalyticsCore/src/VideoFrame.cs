@@ -16,17 +16,29 @@ public class OverlayImageDescriptor
     public RectangleF Dest { get; }
 }
 
-public class VideoFrame
+public class VideoFrame : IDisposable
 {
     /// <summary>
     /// Frames without sound carry the shared empty clip instead of null.
     /// </summary>
     public AudioData Audio { get; set; } = AudioData.Empty;
 
-    public VideoFrame(RasterImage raster)
+    public VideoFrame(RasterImage raster, RasterImage depth = null)
     {
         // A frame always has a raster, and a null one throws.
         Raster = raster ?? throw new ArgumentNullException(nameof(raster));
+        Depth = depth;
+    }
+
+    /// <summary>
+    /// The depth picture of a 3D source (BGR24, distance coded as colour), else null.
+    /// </summary>
+    public RasterImage Depth { get; }
+
+    public void Dispose()
+    {
+        Raster.Dispose();
+        Depth?.Dispose();
     }
 
     /// <summary>

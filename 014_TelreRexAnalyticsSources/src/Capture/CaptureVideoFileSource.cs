@@ -2,7 +2,6 @@ using JetBrains.Annotations;
 using TelreRex.Analytics.Core;
 using TelreRex.Analytics.Core.Configuration;
 using TelreRex.Analytics.Core.Diagnostic;
-using TelreRex.Analytics.Core.Types.RasterImage;
 using OpenCvSharp;
 
 namespace TelreRex.Analytics.Sources.Capture;
@@ -171,7 +170,7 @@ public class CaptureVideoFileSource : VideoSourceBase, IFileSource
                 frame.SourceImage = new CompressedData
                 {
                     Data = ToCompressedJpeg(CurrentMat),
-                    ImageCodecType = ImageCodecType.Jpeg,
+                    ImageCodecType = Core.ImageCodecType.Jpeg,
                     IsInvertedColors = false,
                     IsKeyFrame = true,
                     IsSubstream = false,
@@ -193,7 +192,7 @@ public class CaptureVideoFileSource : VideoSourceBase, IFileSource
     {
         const int imageWidth = 1000;
         const int quality = 70;
-        var size = ImageHelper.CalculateImageSize(imageWidth, mat.Width, mat.Height);
+        var size = ImageHelper.CalculateImageSize(imageWidth, imageWidth, mat.Width, mat.Height);
 
         using var resizedMat = mat.Resize(new Size(size.Width, size.Height));
         using var rasterImage = FrameHelper.CreateRasterImageFromBGR24(resizedMat, RasterType.BGR24);

@@ -1,4 +1,4 @@
-using TelreRex.Analytics.Core.Types.RasterImage;
+using TelreRex.Analytics.Core;
 using TelreRex.Codec;
 using FFmpeg.AutoGen;
 using static FFmpeg.AutoGen.ffmpeg;

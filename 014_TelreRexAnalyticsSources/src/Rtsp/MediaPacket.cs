@@ -1,5 +1,4 @@
 using TelreRex.Analytics.Core;
-using TelreRex.Analytics.Core.Types.RasterImage;
 using System;
 
 namespace TelreRex.Analytics.Sources.Rtsp

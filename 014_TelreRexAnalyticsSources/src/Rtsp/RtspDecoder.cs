@@ -1,5 +1,5 @@
 using TelreRex.Analytics.Core.Configuration;
-using TelreRex.Analytics.Core.Types.RasterImage;
+using TelreRex.Analytics.Core;
 using TelreRex.Codec;
 using RtspClientSharp.RawFrames;
 using RtspClientSharp.RawFrames.Video;

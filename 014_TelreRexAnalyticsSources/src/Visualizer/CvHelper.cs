@@ -1,6 +1,5 @@
 using System.Drawing;
 using TelreRex.Analytics.Core;
-using TelreRex.Analytics.Core.Types.RasterImage;
 using JetBrains.Annotations;
 using OpenCvSharp;
 using Point = OpenCvSharp.Point;
@@ -35,7 +34,7 @@ internal static partial class CvHelper
     private static Mat ResizeImage([NotNull] RasterImage img, int maxSize)
     {
         using var srcMat = CvHelper.ToMat(img);
-        var size = ImageHelper.CalculateImageSize(maxSize, img.Width, img.Height);
+        var size = ImageHelper.CalculateImageSize(maxSize, maxSize, img.Width, img.Height);
         // Three-channel 8-bit output, the same format ToMat assumes for the source.
         var resizedMat = new Mat(size.Height, size.Width, MatType.CV_8UC3);
         Cv2.Resize(srcMat, resizedMat, resizedMat.Size(), 0, 0, InterpolationFlags.Linear);
@@ -48,7 +47,7 @@ internal static partial class CvHelper
     {
         // Wraps img.DataPtr without copying. The raster must outlive the Mat, and drawing writes
         // into the raster itself.
-        return new Mat(img.Height, img.Width, MatType.CV_8UC3, img.DataPtr);
+        return Mat.FromPixelData(img.Height, img.Width, MatType.CV_8UC3, img.DataPtr);
     }
     
     public static void DrawPolyline([NotNull] this Mat img, [NotNull] IEnumerable<Point> points, Scalar color, int thickness = 1)

@@ -34,7 +34,7 @@ namespace TelreRex.Analytics.Sources.Visualizer
         /// Events are drawn first so a heat-map update in this frame's events is already applied
         /// when overlays are drawn.
         /// </summary>
-        public void Draw([NotNull] Mat image, [NotNull] ImagedFrameResult frameResult)
+        public void Draw([NotNull] Mat image, [NotNull] FrameResult frameResult)
         {
             DrawEvents(image, frameResult.Events);
             DrawObjects(image, frameResult.Objects);
@@ -87,7 +87,7 @@ namespace TelreRex.Analytics.Sources.Visualizer
             Cv2.NamedWindow("HEATMAP ARCHIVE");
             // The Mat wraps the heat-map buffer as single-channel floats, so Data must hold Width
             // times Height floats.
-            using var image = new Mat(map.Height, map.Width, MatType.CV_32FC1, map.Data);
+            using var image = Mat.FromPixelData(map.Height, map.Width, MatType.CV_32FC1, map.Data);
             Cv2.ImShow("HEATMAP ARCHIVE", image);
         }
 

@@ -1,6 +1,5 @@
 using JetBrains.Annotations;
 using TelreRex.Analytics.Core;
-using TelreRex.Analytics.Core.Types.RasterImage;
 using TelreRex.Analytics.Core.Visualization.Analytics;
 using OpenCvSharp;
 using System;

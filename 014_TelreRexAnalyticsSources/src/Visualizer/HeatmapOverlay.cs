@@ -1,6 +1,5 @@
 using JetBrains.Annotations;
 using TelreRex.Analytics.Core;
-using TelreRex.Analytics.Core.Types.RasterImage;
 using OpenCvSharp;
 using System;
 

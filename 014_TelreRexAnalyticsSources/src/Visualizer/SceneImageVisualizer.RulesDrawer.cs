@@ -1,6 +1,8 @@
 using TelreRex.Analytics.Core;
 using JetBrains.Annotations;
 using OpenCvSharp;
+using Polygon = TelreRex.Analytics.SDK.Polygon;
+using Polyline = TelreRex.Analytics.SDK.Polyline;
 
 namespace TelreRex.Analytics.Sources.Visualizer;
 

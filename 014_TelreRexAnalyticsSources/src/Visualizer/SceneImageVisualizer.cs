@@ -1,6 +1,5 @@
 using System.Drawing;
 using TelreRex.Analytics.Core;
-using TelreRex.Analytics.Core.Types.RasterImage;
 using JetBrains.Annotations;
 using OpenCvSharp;
 using Point = OpenCvSharp.Point;
@@ -23,7 +22,7 @@ public class SceneImageVisualizer : IVisualizer
     /// <summary>
     /// Draws directly into srcImage, because ToMat shares its buffer.
     /// </summary>
-    public void Visualize([NotNull] RasterImage srcImage, ImagedFrameResult frameResult)
+    public void Visualize([NotNull] RasterImage srcImage, FrameResult frameResult)
     {
         using var img = srcImage.ToMat();
         foreach (var ev in frameResult.Events)
@@ -49,7 +48,7 @@ public class SceneImageVisualizer : IVisualizer
         }
     }
 
-    public void DebugVisualize(RasterImage srcImage, ImagedFrameResult frameResult)
+    public void DebugVisualize(RasterImage srcImage, FrameResult frameResult)
     {
         using var img = srcImage.ToMat();
         _drawer.Draw(img, frameResult);
