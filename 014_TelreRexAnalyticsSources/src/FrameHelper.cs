@@ -24,6 +24,7 @@ internal static class FrameHelper
             PixelFormat.Bgr24 => RasterImage.RasterType.Bgr24,
             PixelFormat.Gray8 => RasterImage.RasterType.Gray8,
             PixelFormat.Yuvj420P => RasterImage.RasterType.Gray8,
+            PixelFormat.YUV420P => RasterImage.RasterType.Gray8,
             PixelFormat.Nv12 => RasterImage.RasterType.Nv12,
             PixelFormat.Nv21 => RasterImage.RasterType.Nv21,
             _ => throw new ArgumentOutOfRangeException(nameof(pixelFormat), pixelFormat, $"Unknown raster type: {pixelFormat}.")

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using TelreRex.Analytics.Core.Configuration;
 
 namespace TelreRex.Analytics.Core
 {
@@ -28,8 +29,11 @@ namespace TelreRex.Analytics.Core
 			if (!TryGetType(scheme, out var type))
 				throw new Exception("Unknown URI scheme: " + scheme + "!");
 
-			// The found type needs a public constructor taking a single Uri, or Activator throws.
-			return (IVideoSource)Activator.CreateInstance(type, uri);
+			// The found type's one public constructor takes the channel's source section (the
+			// sources of TelreRex.Analytics.Sources) or a single Uri.
+			var takesSection = type.GetConstructors().Single().GetParameters()[0].ParameterType == typeof(SourceSection);
+			return (IVideoSource)Activator.CreateInstance(type,
+				takesSection ? new SourceSection { Uri = uri.OriginalString } : uri);
 		}
 	}
 }

@@ -1,0 +1,112 @@
+using TelreRex.Analytics.Core;
+
+namespace TelreRex.Analytics.Sources.Tests;
+
+public class VideoSourceTests
+{
+    private static IVideoSource Open(string uri) => Plugins.Factory().CreateVideoSource(new Uri(uri));
+
+    /// <summary>
+    /// Polls the source as the pipeline does until it has the frames or the time is up.
+    /// </summary>
+    private static List<VideoFrame> Read(IVideoSource source, int count)
+    {
+        var frames = new List<VideoFrame>();
+        var end = DateTime.UtcNow.AddSeconds(20);
+        while (frames.Count < count && DateTime.UtcNow < end)
+        {
+            if (source.QueryFrame() is { } frame)
+                frames.Add(frame);
+            else
+                Thread.Sleep(10);
+        }
+        return frames;
+    }
+
+    [Fact]
+    public void A_folder_of_pictures_plays_in_name_order_with_a_jpeg_of_each()
+    {
+        var folder = Media.NewFolder();
+        Media.Make(Media.Pattern(3), Path.Combine(folder, "%03d.png"));
+        using var source = Open("images://" + folder);
+        var ended = false;
+        ((IFileSource)source).StreamEnded += _ => ended = true;
+
+        var frames = Read(source, 3);
+
+        Assert.Equal(new[] { 0, 1, 2 }, frames.Select(f => f.ID));
+        Assert.All(frames, f => Assert.Equal((160, 120), (f.Raster.Width, f.Raster.Height)));
+        Assert.Equal(new byte[] { 0xFF, 0xD8 }, frames[0].SourceImage!.Data.Take(2));
+        Assert.Equal(TimeSpan.FromMilliseconds(25), frames[1].Timestamp - frames[0].Timestamp);
+        Assert.Null(source.QueryFrame());
+        Assert.True(ended);
+    }
+
+    [Fact]
+    public void An_empty_folder_ends_at_once()
+    {
+        using var source = Open("images://" + Media.NewFolder());
+        var ended = false;
+        ((IFileSource)source).StreamEnded += _ => ended = true;
+
+        Assert.Null(source.QueryFrame());
+        Assert.True(ended);
+    }
+
+    [Fact]
+    public void Pictures_with_depth_come_with_their_depth_picture()
+    {
+        var folder = Media.NewFolder();
+        Media.Make(Media.Pattern(2), Path.Combine(folder, "%d.png"));
+        Media.Make("-f lavfi -i color=c=blue:size=160x120 -frames:v 2", Path.Combine(folder, "%dd.png"));
+        using var source = Open("images3d://" + folder);
+
+        var frames = Read(source, 2);
+
+        Assert.IsAssignableFrom<I3DSource>(source);
+        Assert.Equal(2, frames.Count);
+        Assert.All(frames, f => Assert.Equal((160, 120), (f.Depth!.Width, f.Depth.Height)));
+    }
+
+    [Theory]
+    [InlineData("file")]
+    [InlineData("filecv")]
+    public void A_clip_plays_frame_by_frame(string scheme)
+    {
+        var clip = Media.Make(Media.Pattern(10) + " -c:v libx264 -pix_fmt yuv420p", Path.Combine(Media.NewFolder(), "clip.mp4"));
+        using var source = Open($"{scheme}://{clip}");
+        var file = (IFileSource)source;
+
+        var frames = Read(source, 10);
+
+        Assert.True(source.IsOpen);
+        Assert.Equal(10, file.FrameCount);
+        Assert.Equal(25, file.FPS);
+        Assert.Equal(10, frames.Count);
+        Assert.Equal(TimeSpan.FromMilliseconds(40), frames[5].Timestamp - frames[4].Timestamp);
+        Assert.All(frames, f => Assert.Equal((160, 120), (f.Raster.Width, f.Raster.Height)));
+    }
+
+    [Fact]
+    public void A_missing_clip_is_refused()
+    {
+        var missing = Path.Combine(Media.NewFolder(), "none.mp4");
+
+        Assert.IsType<FileNotFoundException>(Assert.ThrowsAny<Exception>(() => Open("file://" + missing)).InnerException);
+        Assert.False(Open("filecv://" + missing).IsOpen);
+    }
+
+    [Fact]
+    public void Without_a_camera_the_webcam_gives_no_frame()
+    {
+        using var source = Open("webcam:///0");
+
+        Assert.Null(source.QueryFrame());
+    }
+
+    [Fact]
+    public void An_unknown_scheme_is_refused()
+    {
+        Assert.Contains("Unknown URI scheme", Assert.ThrowsAny<Exception>(() => Open("nosuch://x")).Message);
+    }
+}
