@@ -19,6 +19,9 @@ using RtspClientSharp.Rtsp;
 
 namespace TelreRex.Analytics.Sources;
 
+// 022's TelreRex.ImageCodecType would be found first, in the enclosing namespace TelreRex.
+using ImageCodecType = global::TelreRex.Analytics.Core.ImageCodecType;
+
 /// <summary>
 /// Color comes from the decoded RTSP video frame and depth from the SEI segment of the same H.264
 /// frame; a frame is queued only when both decode.

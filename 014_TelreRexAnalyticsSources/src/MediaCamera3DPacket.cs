@@ -3,6 +3,9 @@ using TelreRex.Analytics.Core;
 
 namespace TelreRex.Analytics.Sources;
 
+// 022's TelreRex.ImageCodecType would be found first, in the enclosing namespace TelreRex.
+using ImageCodecType = global::TelreRex.Analytics.Core.ImageCodecType;
+
 /// <summary>
 /// Record equality compares RawData by array, offset and count, not bytes.
 /// </summary>

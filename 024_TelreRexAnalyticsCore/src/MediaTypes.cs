@@ -10,6 +10,8 @@ public enum ImageCodecType : byte
     Mpeg4,
     H264,
     H265,
+
+    Hevc = H265,
 }
 
 public enum RasterType

@@ -530,5 +530,14 @@ namespace TelreRex.Analytics.Core.Configuration
         Intel,
         Cuda,
         Rockchip,
+
+        /// <summary>
+        /// Decoding on the processor into gray pictures, the form the analytics reads.
+        /// </summary>
+        ConvertDownsampledGraySource,
+
+        // The names the video sources (014) give decoding on the processor.
+        Cpu = None,
+        CPU = None,
     }
 }
