@@ -10,12 +10,13 @@ using TelreRex.Analytics.Core;
 using TelreRex.Analytics.Core.Configuration;
 using TelreRex.Analytics.Core.Exceptions;
 using TelreRex.Analytics.Core.Types;
-using TelreRex.Analytics.Core.Utils;
-using TelreRex.Transport.Protocol;
 using ImageCodecType = TelreRex.Analytics.Core.ImageCodecType;
-using ProtocolImageCodecType = TelreRex.Transport.Protocol.ImageCodecType;
+using ProtocolImageCodecType = TelreRex.ImageCodecType;
 
 namespace TelreRex.Analytics.Sources.TelreRex;
+
+// 022's TelreRex.ImageCodecType would be found first, in the enclosing namespace TelreRex.
+using ImageCodecType = global::TelreRex.Analytics.Core.ImageCodecType;
 
 #region TelreRexArchiveSource
 
@@ -499,12 +500,9 @@ public class TelreRexArchiveSource : VideoSourceBase, IFileSource
         {
             ProtocolImageCodecType.H264 => ImageCodecType.H264,
 
-            ProtocolImageCodecType.Jpeg => ImageCodecType.Jpeg,
-
-            ProtocolImageCodecType.Jpeg2000 => ImageCodecType.Jpeg2000,
-
-            ProtocolImageCodecType.MxpegMasica => ImageCodecType.MxpegMasica,
-            _ => ImageCodecType.Raw,
+            // This protocol version has neither JPEG 2000 nor Mxpeg pictures.
+            ProtocolImageCodecType.Mjpeg => ImageCodecType.Jpeg,
+            _ => ImageCodecType.Unknown,
         };
 
     #region Dispose & Destructor
