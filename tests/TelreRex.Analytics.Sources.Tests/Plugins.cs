@@ -22,4 +22,21 @@ internal static class Plugins
         type.IsGenericType && type.GetGenericTypeDefinition() == typeof(ILogger<>)
             ? Activator.CreateInstance(typeof(NullLogger<>).MakeGenericType(type.GetGenericArguments()))
             : null;
+
+    /// <summary>
+    /// Polls the source as the pipeline does until it has the frames or the time is up.
+    /// </summary>
+    public static List<VideoFrame> Read(IVideoSource source, int count)
+    {
+        var frames = new List<VideoFrame>();
+        var end = DateTime.UtcNow.AddSeconds(20);
+        while (frames.Count < count && DateTime.UtcNow < end)
+        {
+            if (source.QueryFrame() is { } frame)
+                frames.Add(frame);
+            else
+                Thread.Sleep(10);
+        }
+        return frames;
+    }
 }

@@ -89,27 +89,13 @@ public class RtspSourceTests
         return sei.ToArray();
     }
 
-    private static List<VideoFrame> Read(IVideoSource source, int count)
-    {
-        var frames = new List<VideoFrame>();
-        var end = DateTime.UtcNow.AddSeconds(20);
-        while (frames.Count < count && DateTime.UtcNow < end)
-        {
-            if (source.QueryFrame() is { } frame)
-                frames.Add(frame);
-            else
-                Thread.Sleep(10);
-        }
-        return frames;
-    }
-
     [Fact]
     public void A_3D_camera_gives_colour_and_depth_of_each_frame()
     {
         using var camera = new RtspCamera(CameraStream(5));
         using var source = Plugins.Factory().CreateVideoSource(new Uri($"camera3d://127.0.0.1:{camera.Port}/stream"));
 
-        var frames = Read(source, 5);
+        var frames = Plugins.Read(source, 5);
 
         Assert.True(frames.Count >= 4, $"{frames.Count} frames");
         Assert.True(source.IsOpen);

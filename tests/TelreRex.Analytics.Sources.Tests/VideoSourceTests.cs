@@ -6,23 +6,6 @@ public class VideoSourceTests
 {
     private static IVideoSource Open(string uri) => Plugins.Factory().CreateVideoSource(new Uri(uri));
 
-    /// <summary>
-    /// Polls the source as the pipeline does until it has the frames or the time is up.
-    /// </summary>
-    private static List<VideoFrame> Read(IVideoSource source, int count)
-    {
-        var frames = new List<VideoFrame>();
-        var end = DateTime.UtcNow.AddSeconds(20);
-        while (frames.Count < count && DateTime.UtcNow < end)
-        {
-            if (source.QueryFrame() is { } frame)
-                frames.Add(frame);
-            else
-                Thread.Sleep(10);
-        }
-        return frames;
-    }
-
     [Fact]
     public void A_folder_of_pictures_plays_in_name_order_with_a_jpeg_of_each()
     {
@@ -32,7 +15,7 @@ public class VideoSourceTests
         var ended = false;
         ((IFileSource)source).StreamEnded += _ => ended = true;
 
-        var frames = Read(source, 3);
+        var frames = Plugins.Read(source, 3);
 
         Assert.Equal(new[] { 0, 1, 2 }, frames.Select(f => f.ID));
         Assert.All(frames, f => Assert.Equal((160, 120), (f.Raster.Width, f.Raster.Height)));
@@ -61,7 +44,7 @@ public class VideoSourceTests
         Media.Make("-f lavfi -i color=c=blue:size=160x120 -frames:v 2", Path.Combine(folder, "%dd.png"));
         using var source = Open("images3d://" + folder);
 
-        var frames = Read(source, 2);
+        var frames = Plugins.Read(source, 2);
 
         Assert.IsAssignableFrom<I3DSource>(source);
         Assert.Equal(2, frames.Count);
@@ -77,7 +60,7 @@ public class VideoSourceTests
         using var source = Open($"{scheme}://{clip}");
         var file = (IFileSource)source;
 
-        var frames = Read(source, 10);
+        var frames = Plugins.Read(source, 10);
 
         Assert.True(source.IsOpen);
         Assert.Equal(10, file.FrameCount);
