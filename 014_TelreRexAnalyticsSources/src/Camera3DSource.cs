@@ -10,7 +10,6 @@ using Microsoft.Extensions.Logging;
 using TelreRex.Analytics.Core;
 using TelreRex.Analytics.Core.Configuration;
 using TelreRex.Analytics.Core.Diagnostic;
-using TelreRex.Analytics.Core.Types.RasterImage;
 using TelreRex.Analytics.Sources.Rtsp;
 using RtspClientSharp;
 using RtspClientSharp.RawFrames;
@@ -19,6 +18,9 @@ using RtspClientSharp.Rtsp;
 #pragma warning disable IDE0130 // Пространство имен не соответствует структуре папок
 
 namespace TelreRex.Analytics.Sources;
+
+// 022's TelreRex.ImageCodecType would be found first, in the enclosing namespace TelreRex.
+using ImageCodecType = global::TelreRex.Analytics.Core.ImageCodecType;
 
 /// <summary>
 /// Color comes from the decoded RTSP video frame and depth from the SEI segment of the same H.264

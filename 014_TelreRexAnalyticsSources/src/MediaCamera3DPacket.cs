@@ -1,8 +1,10 @@
 using System;
 using TelreRex.Analytics.Core;
-using TelreRex.Analytics.Core.Types.RasterImage;
 
 namespace TelreRex.Analytics.Sources;
+
+// 022's TelreRex.ImageCodecType would be found first, in the enclosing namespace TelreRex.
+using ImageCodecType = global::TelreRex.Analytics.Core.ImageCodecType;
 
 /// <summary>
 /// Record equality compares RawData by array, offset and count, not bytes.
