@@ -17,7 +17,8 @@ namespace TelreRex.Analytics.Host;
 /// <summary>
 /// Starts the analytics server as a generic host: the licence (CompositeLicenseManager), the
 /// channel configuration, the factories that find video sources and processors by name, the
-/// message bus that checks the alarm rules (code conditions), the server with its pipelines, the event store (SQLite) with its image queue and
+/// message bus that checks the alarm rules (codes, plates, class counting, QR certificates) and records plates, parkings and
+/// repeated passages, the server with its video and external events pipelines, the event store (SQLite) with its image queue and
 /// retention, and the statistics.
 /// </summary>
 public static class Program
@@ -32,6 +33,8 @@ public static class Program
         var builder = Microsoft.Extensions.Hosting.Host.CreateApplicationBuilder(args);
         var options = builder.Configuration.GetSection("Analytics").Get<AnalyticsHostOptions>() ?? new AnalyticsHostOptions();
         var storage = builder.Configuration.GetSection("Storage").Get<StorageConfiguration>() ?? new StorageConfiguration();
+        var licenseWatcher = builder.Configuration.GetSection("License").Get<LicenseWatcherOptions>() ?? new LicenseWatcherOptions();
+        var qrVerificationServer = builder.Configuration.GetValue<Uri>("QrVerification:Server");
         var services = builder.Services;
 
         services.AddSingleton<LicenseCheckingReport>();
@@ -51,13 +54,50 @@ public static class Program
             new SqliteRepository<AlarmCodeDetailed, AlarmCode>(connectionString, "alarm-code", c => c.Id, c => c));
         services.AddSingleton<IRepository<CodeAlarmCondition, AlarmConditionDescription>>(_ =>
             new SqliteRepository<CodeAlarmCondition, AlarmConditionDescription>(connectionString, "code-alarm-condition", c => c.Id, c => c));
+        services.AddSingleton<IRepository<LicensePlateCondition, AlarmConditionDescription>>(_ =>
+            new SqliteRepository<LicensePlateCondition, AlarmConditionDescription>(connectionString, "license-plate-condition", c => c.Id, c => c));
+        services.AddSingleton<IRepository<ClassCountingCondition, AlarmConditionDescription>>(_ =>
+            new SqliteRepository<ClassCountingCondition, AlarmConditionDescription>(connectionString, "class-counting-condition", c => c.Id, c => c));
         services.AddSingleton<CodeAlarmEventsChecker>();
-        services.AddSingleton<CompositeAlarmEventsChecker>();
+        services.AddSingleton<AutoAlarmEventsChecker>();
+        services.AddSingleton<ClassCountingAlarmEventsChecker>();
+        services.AddSingleton(sp => new CovidCertResponseService(sp.GetRequiredService<ILogger<CovidCertResponseService>>(), qrVerificationServer));
+        services.AddSingleton<QrVerificationEventsChecker>();
+        services.AddSingleton(sp => new CompositeAlarmEventsChecker(sp.GetRequiredService<IConfigurationProvider>(),
+            sp.GetRequiredService<IRepository<ChannelsGroup, ChannelsGroup>>(), sp.GetRequiredService<CodeAlarmEventsChecker>(),
+            sp.GetRequiredService<ILogger<CompositeAlarmEventsChecker>>(), new IAlarmEventsChecker[]
+            {
+                sp.GetRequiredService<AutoAlarmEventsChecker>(), sp.GetRequiredService<ClassCountingAlarmEventsChecker>(),
+                sp.GetRequiredService<QrVerificationEventsChecker>(),
+            }));
+
+        // Plates, parkings and repeated passages: the cars' part of the store, the parking and
+        // repeated-passage services, and the recorder through which the bus runs them.
+        services.AddSingleton(sp => new SqliteCarsDatabase(connectionString, sp.GetRequiredService<IConfigurationProvider>(),
+            sp.GetRequiredService<IChannelMarkerService>()));
+        services.AddSingleton<IParkingDatabase>(sp => sp.GetRequiredService<SqliteCarsDatabase>());
+        services.AddSingleton<ILicensePlateRepository>(sp => sp.GetRequiredService<SqliteCarsDatabase>());
+        services.AddSingleton<IRepeatedPassageRepository>(sp => sp.GetRequiredService<SqliteCarsDatabase>());
+        services.AddSingleton<IParkingService, ParkingService>();
+        services.AddSingleton<IRepeatedPassageService, RepeatedPassageService>();
+        services.AddSingleton<CarEventsRecorder>();
 
         services.AddSingleton<IFrameResultProcessor, EventConsoleLogger>();
         services.AddSingleton<IMessageBus>(sp => new AlarmCheckingMessageBus(sp.GetServices<IFrameResultProcessor>().ToArray(),
-            sp.GetRequiredService<CompositeAlarmEventsChecker>(), sp.GetRequiredService<ILogger<IMessageBus>>()));
-        services.AddSingleton<AnalyticsServer>();
+            sp.GetRequiredService<CompositeAlarmEventsChecker>(), sp.GetRequiredService<ILogger<IMessageBus>>(),
+            sp.GetRequiredService<CarEventsRecorder>()));
+
+        // External events: what a channel's event source pushes comes out of the result source
+        // (TelreRex.Analytics.ExternalEventSource, found by the scheme of the channel's URI) into
+        // an external events pipeline.
+        services.AddSingleton<IExternalEventService, ExternalEventService>();
+        services.AddSingleton<IAnalyticsEventFactory, AnalyticsEventFactory>();
+        services.AddSingleton(sp => new AnalyticsServer(sp.GetRequiredService<IConfigurationManager>(), sp.GetRequiredService<ILoggerFactory>(),
+            sp.GetRequiredService<IPipelineComponentFactory>(), sp.GetRequiredService<IVideoSourceService>(), sp.GetRequiredService<IMessageBus>(),
+            sp.GetRequiredService<LicenseCheckingReport>(),
+            () => new ExternalEventsPipeline(sp.GetRequiredService<ILoggerFactory>(), sp.GetRequiredService<IPipelineComponentFactory>(),
+                sp.GetRequiredService<IChannelMarkerService>(), sp.GetRequiredService<IConfigurationProvider>(), sp.GetRequiredService<IImagesService>()),
+            licenseWatcher));
 
         services.AddSingleton<ProcessMetricsService>();
         services.AddSingleton<IDiagnosticMonitor>(sp =>

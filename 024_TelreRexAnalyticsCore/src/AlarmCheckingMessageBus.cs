@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using TelreRex.Analytics.Core.AlarmEvents;
@@ -9,17 +10,20 @@ namespace TelreRex.Analytics.Core
     /// <summary>
     /// The message bus of a server with alarm rules: each frame's events are checked against the
     /// alarm conditions of the frame's channel, and the alarms raised travel in the message to every
-    /// consumer.
+    /// consumer; with a car events recorder, the frame's plates are recorded and its parking
+    /// travels in the message too.
     /// </summary>
     public class AlarmCheckingMessageBus : MessageBus
     {
-        private readonly CompositeAlarmEventsChecker _alarmEventsChecker;
+        private readonly ICompositeAlarmEventsChecker _alarmEventsChecker;
+        private readonly CarEventsRecorder _carEvents;
 
-        public AlarmCheckingMessageBus(IReadOnlyList<IFrameResultProcessor> consumers, CompositeAlarmEventsChecker alarmEventsChecker,
-            ILogger<IMessageBus> logger)
+        public AlarmCheckingMessageBus(IReadOnlyList<IFrameResultProcessor> consumers, ICompositeAlarmEventsChecker alarmEventsChecker,
+            ILogger<IMessageBus> logger, CarEventsRecorder carEvents = null)
             : base(consumers, logger)
         {
             _alarmEventsChecker = alarmEventsChecker ?? throw new ArgumentNullException(nameof(alarmEventsChecker));
+            _carEvents = carEvents;
         }
 
         protected override async Task<IBusMessage> PopulateAsync(FrameResult frameResult)
@@ -32,7 +36,19 @@ namespace TelreRex.Analytics.Core
             catch (Exception e)
             {
                 OnError(e, "Alarm conditions check failed.");
-                message.AlarmEvents = Array.Empty<AlarmEvent>();
+                message.AlarmEvents = Array.Empty<InfoEventBase>();
+            }
+
+            if (_carEvents != null)
+            {
+                try
+                {
+                    message.Parking = await _carEvents.RecordAsync(frameResult, CancellationToken.None);
+                }
+                catch (Exception e)
+                {
+                    OnError(e, "Car events recording failed.");
+                }
             }
             return message;
         }

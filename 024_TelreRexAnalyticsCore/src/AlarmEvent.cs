@@ -7,18 +7,8 @@ namespace TelreRex.Analytics.Core
     /// Id is generated per instance. The constructor is protected, so only subclasses create
     /// alarms, and arguments are stored unchecked.
     /// </summary>
-    public class AlarmEvent
+    public class AlarmEvent : AlarmEventBase
     {
-        public Guid Id { get; } = Guid.NewGuid();
-
-        public AlarmConditionDescription AlarmCondition { get; }
-
-        public DateTime Timestamp { get; }
-
-        public AnalyticsEvent CauseEvent { get; }
-
-        public int ChannelID { get; }
-
         public IReadOnlyList<ChannelsGroup> TriggeredChannelsGroups { get; }
 
         protected AlarmEvent(
@@ -27,11 +17,8 @@ namespace TelreRex.Analytics.Core
             AnalyticsEvent causeEvent,
             int channelID,
             IReadOnlyList<ChannelsGroup> triggeredChannelsGroups)
+            : base(alarmCondition, timestamp, causeEvent, channelID)
         {
-            AlarmCondition = alarmCondition;
-            Timestamp = timestamp;
-            CauseEvent = causeEvent;
-            ChannelID = channelID;
             TriggeredChannelsGroups = triggeredChannelsGroups;
         }
     }

@@ -25,12 +25,19 @@ namespace TelreRex.Analytics.Core
         private readonly Dictionary<IAnalyticsPipeline, IDisposable> _links = new Dictionary<IAnalyticsPipeline, IDisposable>();
         private readonly IMessageBus _messageBus;
         private readonly LicenseCheckingReport _licenseCheckingReport;
+        private readonly Func<IAnalyticsPipeline> _createExternalEventsPipeline;
 
         public event Action<AnalyticsServer> Inited;
 
+        /// <summary>
+        /// A channel of external events gets a pipeline of createExternalEventsPipeline when one is
+        /// given; the watcher reads the licence files that licenseWatcherOptions name.
+        /// </summary>
         public AnalyticsServer(IConfigurationManager configurationManager, ILoggerFactory loggerFactory, IPipelineComponentFactory pipelineComponentFactory,
-            IVideoSourceService videoSourceService, IMessageBus messageBus, LicenseCheckingReport licenseCheckingReport)
+            IVideoSourceService videoSourceService, IMessageBus messageBus, LicenseCheckingReport licenseCheckingReport,
+            Func<IAnalyticsPipeline> createExternalEventsPipeline = null, LicenseWatcherOptions licenseWatcherOptions = null)
         {
+            _createExternalEventsPipeline = createExternalEventsPipeline;
             VideoSourceService = videoSourceService ?? throw new ArgumentNullException(nameof(videoSourceService));
             _configurationManager = configurationManager ?? throw new ArgumentNullException(nameof(configurationManager));
             _loggerFactory = loggerFactory ?? throw new ArgumentNullException(nameof(loggerFactory));
@@ -38,7 +45,7 @@ namespace TelreRex.Analytics.Core
             _messageBus = messageBus ?? throw new ArgumentNullException(nameof(messageBus));
             _licenseCheckingReport = licenseCheckingReport ?? throw new ArgumentNullException(nameof(licenseCheckingReport));
 
-            _licenseWatcher = new LicenseWatcher(_configurationManager, licenseCheckingReport, _configurationManager.UpdateServerInformation);
+            _licenseWatcher = new LicenseWatcher(_configurationManager, licenseCheckingReport, _configurationManager.UpdateServerInformation, licenseWatcherOptions);
 
             // Both handlers read _pipelines. Dispose unsubscribes them first, so no handler runs
             // against pipelines that are being torn down.
@@ -122,7 +129,9 @@ namespace TelreRex.Analytics.Core
                 return;
             }
 
-            IAnalyticsPipeline pipeline = CreateAnalyticsPipeline(VideoSourceService, _loggerFactory, _pipelineComponentFactory);
+            IAnalyticsPipeline pipeline = _createExternalEventsPipeline != null && _pipelineComponentFactory.IsAnalyticsResultSource(channel)
+                ? _createExternalEventsPipeline()
+                : CreateAnalyticsPipeline(VideoSourceService, _loggerFactory, _pipelineComponentFactory);
             pipeline.AnalyticsChannelID = channelID;
             pipeline.ExpiresAt = _configurationManager.ServerInformation.ExpiresAt;
             pipeline.IsLicenseViolated = _licenseCheckingReport.HasAnyError;

@@ -48,6 +48,17 @@ namespace TelreRex.Analytics.Core
 		public RasterImage OriginalQualityBgr24 => OriginalQualityBgr24Lazy?.Value;
 
 		/// <summary>
+		/// Frees the pixels of the pictures made so far.
+		/// </summary>
+		public void Dispose()
+		{
+			if (OriginalQualityBgr24Lazy?.IsValueCreated == true)
+				OriginalQualityBgr24Lazy.Value.Data.Dispose();
+			if (SceneLazy?.IsValueCreated == true && SceneLazy.Value.DebugPictureLazy?.IsValueCreated == true)
+				SceneLazy.Value.DebugPicture.Data.Dispose();
+		}
+
+		/// <summary>
 		/// Crops are built lazily per event, so JPEG encoding only happens for events whose crop is
 		/// actually requested, and at most once each.
 		/// </summary>
@@ -252,17 +263,25 @@ namespace TelreRex.Analytics.Core
 		public bool IsProcessed => FrameResult.Events.Count > 0;
 
 		// video frame and analytics results
-		public FrameResult FrameResult { get; }
+		public virtual FrameResult FrameResult { get; }
 
 		public ParkingInfo Parking { get; internal set; }
 
 		// alarms
-		public IReadOnlyList<AlarmEvent> AlarmEvents { get; internal set; }
+		public IReadOnlyList<InfoEventBase> AlarmEvents { get; internal set; }
 
 		public ChannelBusMessage(FrameResult frameResult)
 		{
 			FrameResult = frameResult ?? throw new ArgumentNullException("frameResult");
 		}
+
+		/// <summary>
+		/// A holder of the message takes and gives back its share of the frame; the frame of a
+		/// plain message is left to the collector.
+		/// </summary>
+		public virtual void AddRef() { }
+
+		public virtual void Release() { }
 	}
 	public class FrameResult : IFrameResult
 	{
@@ -299,6 +318,11 @@ namespace TelreRex.Analytics.Core
 			// Returns the first object whose ID matches, or null when no object matches.
 			return Objects.FirstOrDefault(x => x.ID == ev.ObjectID);
 		}
+
+		/// <summary>
+		/// Frees what the result holds; a plain result leaves its frame to the collector.
+		/// </summary>
+		public virtual void Dispose() { }
 	}
 
 	public class LicensePlateAppearance

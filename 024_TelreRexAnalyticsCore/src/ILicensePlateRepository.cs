@@ -11,6 +11,11 @@ namespace TelreRex.Analytics.Core
     public interface ILicensePlateRepository : IAutoGroupManagementService, IAutoManagementService
     {
         /// <summary>
+        /// Raised when a car or a car group changes.
+        /// </summary>
+        event Action CarItemsChanged;
+
+        /// <summary>
         /// Returns identifiers only; the full events are loaded with GetEventsAsync.
         /// </summary>
         Task<IReadOnlyList<Guid>> FindEventsAsync(FindCarEventsRequest findEventsRequest, CancellationToken cancellationToken);

@@ -12,8 +12,7 @@ public class ImagedFrameResult : FrameResult
     public ImagedFrameResult(VideoFrame frame,
         bool wasProcessed,
         [NotNull] [ItemNotNull] IReadOnlyList<AnalyticsObject> objects,
-        [NotNull] [ItemNotNull] IReadOnlyList<AnalyticsEvent> events) : base(wasProcessed, objects, events,
-        frame.VideoFrameInfo)
+        [NotNull] [ItemNotNull] IReadOnlyList<AnalyticsEvent> events) : base(frame, wasProcessed, objects, events)
     {
         VideoFrame = frame ?? throw new ArgumentNullException(nameof(frame));
     }

@@ -15,6 +15,24 @@ namespace TelreRex.Analytics.Core
         }
 
         /// <summary>
+        /// The factory of an external events pipeline; its pipe reads the configuration and image
+        /// store that it is given through its component factory alone.
+        /// </summary>
+        public ProcessorPipeFactory(int analyticsChannelID, Configuration.IConfigurationProvider configurationProvider,
+            IPipelineComponentFactory componentFactory, IImagesService imagesService)
+            : this(analyticsChannelID, componentFactory)
+        {
+        }
+
+        /// <summary>
+        /// The pipe that turns an external source's batches of results into frame results.
+        /// </summary>
+        public IExternalEventsPipe CreateExternalEventsPipe(Channel channel)
+        {
+            return new ExternalEventsPipe(AnalyticsChannelID, channel, ComponentFactory);
+        }
+
+        /// <summary>
         /// Always builds a single-processor pipe.
         /// </summary>
         public IPipe<VideoFrame, FrameResult> CreatePipe(Channel channel)

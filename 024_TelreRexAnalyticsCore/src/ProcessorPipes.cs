@@ -100,7 +100,7 @@ namespace TelreRex.Analytics.Core
         /// Scene and full-quality pictures are built only on first access, so frames nobody looks
         /// at cost no conversion.
         /// </summary>
-        private void FillPictures(FrameResult result)
+        protected void FillPictures(FrameResult result)
         {
             var sourceImage = result.VideoFrame.Raster;
             var images = result.Images;

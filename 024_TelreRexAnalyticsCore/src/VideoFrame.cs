@@ -53,6 +53,11 @@ public class VideoFrame : IDisposable
     public CompressedData? SourceImage { get; set; }
 
     public OverlayImageDescriptor? Overlay { get; set; }
+
+    /// <summary>
+    /// Frees the frame's pixels.
+    /// </summary>
+    public void Dispose() => Raster.Data.Dispose();
 }
 
 public class AudioData

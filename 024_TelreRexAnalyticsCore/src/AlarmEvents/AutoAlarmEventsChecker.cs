@@ -55,7 +55,6 @@ namespace TelreRex.Analytics.Core.AlarmEvents
             try
             {
                 _autos = await _licensePlateRepository.GetAllCarsAsync(new[] { "groups" }, 
-                                                                       null, 
                                                                        Lifetime.Token);
             }
             catch (Exception ex)

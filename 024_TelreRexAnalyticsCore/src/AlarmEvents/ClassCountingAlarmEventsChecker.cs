@@ -153,7 +153,7 @@ namespace TelreRex.Analytics.Core.AlarmEvents
                     var channelId = x.Key;
                     var channelGroups = x.Value.ChannelsGroupsIds;
                     var ccds = x.Value.Analytics.Detectors.FirstOrDefault(ds=>ds is ClassCounterDetectorSettings) as ClassCounterDetectorSettings;
-                    var classes = ccds?.Limits.Select(y => y.ClassType).ToArray();
+                    var classes = ccds?.Limits.Select(y => (ObjectClassType)y.ClassType).ToArray();
                     return (channelId, (channelGroups, classes));
                 }).ToDictionary(x=>x.Item1, x=>x.Item2);
             return res;

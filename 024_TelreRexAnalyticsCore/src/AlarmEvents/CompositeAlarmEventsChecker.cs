@@ -10,7 +10,7 @@ namespace TelreRex.Analytics.Core.AlarmEvents
     /// <summary>
     /// Проверяет сработку условий обнаружения событий тревоги.
     /// </summary>
-    public class CompositeAlarmEventsChecker : IDisposable
+    public class CompositeAlarmEventsChecker : ICompositeAlarmEventsChecker, IDisposable
     {
         /// <summary>
         /// Depends on the configuration, the channel group repository and the code checker; any of
@@ -20,7 +20,8 @@ namespace TelreRex.Analytics.Core.AlarmEvents
             IConfigurationProvider configurationProvider,
             IRepository<ChannelsGroup, ChannelsGroup> channelsGroupsRepository,
             CodeAlarmEventsChecker codeAlarmEventsChecker,
-            ILogger<CompositeAlarmEventsChecker> logger)
+            ILogger<CompositeAlarmEventsChecker> logger,
+            IEnumerable<IAlarmEventsChecker> otherCheckers = null)
         {
             if (codeAlarmEventsChecker == null)
                 throw new ArgumentNullException(nameof(codeAlarmEventsChecker));
@@ -34,7 +35,7 @@ namespace TelreRex.Analytics.Core.AlarmEvents
             _checkers = new IAlarmEventsChecker[]
             {
                 codeAlarmEventsChecker
-            };
+            }.Concat(otherCheckers ?? Array.Empty<IAlarmEventsChecker>()).ToArray();
             // Loads the groups once at construction; the call is async void, so the constructor
             // returns before the list is filled and an empty list is used until then.
             UpdateChannelsGroups();
@@ -58,10 +59,10 @@ namespace TelreRex.Analytics.Core.AlarmEvents
         }
 
         /// <summary>
-        /// Returns an empty list when the channel is not configured or none of its group ids
-        /// matches a loaded group.
+        /// Returns an empty list when the channel is not configured; the checkers that need the
+        /// channel's groups find none when none of its group ids matches a loaded group.
         /// </summary>
-        public IReadOnlyList<AlarmEvent> CheckConditions(
+        public IReadOnlyList<InfoEventBase> CheckConditions(
             IReadOnlyList<AnalyticsEvent> events,
             int channelID)
         {
@@ -69,13 +70,10 @@ namespace TelreRex.Analytics.Core.AlarmEvents
                 return Array.Empty<AlarmEvent>();
 
             // Ids without a loaded group are skipped; a duplicate id yields the same group twice.
-            var channelsGroups = channel.ChannelsGroupsIds
+            var channelsGroups = new Lazy<IReadOnlyList<ChannelsGroup>>(() => channel.ChannelsGroupsIds
                 .Select(id => _channelsGroups.FirstOrDefault(group => group.Id == id))
                 .Where(item => item != null)
-                .ToArray();
-
-            if (channelsGroups.Length == 0)
-                return Array.Empty<AlarmEvent>();
+                .ToArray());
 
             return _checkers
                 .SelectMany(checker => checker.CheckConditions(events, channelsGroups, channelID))

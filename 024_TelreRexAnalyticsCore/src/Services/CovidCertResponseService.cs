@@ -13,10 +13,16 @@ public class CovidCertResponseService : IDisposable
 {
     private readonly HttpClient _client;
     private readonly ILogger<CovidCertResponseService> _logger;
+    private readonly Uri _verificationServer;
 
-    public CovidCertResponseService(ILogger<CovidCertResponseService> logger)
+    /// <summary>
+    /// The checks go to verificationServer where it is given (a setting), else to the address that
+    /// each code's requester names.
+    /// </summary>
+    public CovidCertResponseService(ILogger<CovidCertResponseService> logger, Uri verificationServer = null)
     {
         _logger = logger ?? throw new ArgumentNullException(nameof(logger));
+        _verificationServer = verificationServer;
         
         var proxy = new HttpClientHandler
         {
@@ -44,6 +50,8 @@ public class CovidCertResponseService : IDisposable
         {
             var covidCert = CovidRequesterFactory.Create(url);
             var requestUri = covidCert.GetApiUri();
+            if (_verificationServer != null)
+                requestUri = new Uri(_verificationServer, requestUri.PathAndQuery);
             
             var response = await _client.GetAsync(requestUri, token);
 
