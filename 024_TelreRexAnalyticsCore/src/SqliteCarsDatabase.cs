@@ -272,14 +272,17 @@ namespace TelreRex.Analytics.Core
 
         /// <summary>
         /// The first (or, ordered descending, the last) trace of the plate on the given channels
-        /// within the time span, with the parking it takes part in.
+        /// within the time span, with the parking it takes part in; asked for an enter (or an exit),
+        /// only a trace in its channel's enter (exit) direction.
         /// </summary>
         public async Task<LicensePlateAppearance> FindNearEventAsync(FindNearEventRequest request, CancellationToken cancellationToken)
         {
             await using var db = Open();
             var traces = (await ReadTracesAsync(db, "number IS $number AND country IS $country AND start_time >= $from AND start_time <= $to", cancellationToken,
                     ("$number", request.Number), ("$country", request.Country), ("$from", Time(request.StartTime)), ("$to", Time(request.FinishTime))))
-                .Where(t => request.Channels == null || request.Channels.Contains(t.Channel.AsString()));
+                .Where(t => request.Channels == null || request.Channels.Contains(t.Channel.AsString()))
+                .Where(t => !request.IsEnter || ParkingSettingsOf(t.Channel)?.Enter?.Direction == t.Direction)
+                .Where(t => !request.IsExit || ParkingSettingsOf(t.Channel)?.Exit?.Direction == t.Direction);
             traces = request.OrderByDescending == true ? traces.OrderByDescending(t => t.StartTime) : traces.OrderBy(t => t.StartTime);
             return traces.FirstOrDefault();
         }

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Data.Sqlite;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 
 namespace TelreRex.Analytics.Core
@@ -45,7 +46,7 @@ namespace TelreRex.Analytics.Core
         {
             await using (var db = Open())
                 await Command(db, "INSERT INTO entities (kind, id, json) VALUES ($kind, $id, $json)",
-                    ("$id", _id(newItem).ToString()), ("$json", JsonConvert.SerializeObject(newItem, SerializerSettings)))
+                    ("$id", _id(newItem).ToString()), ("$json", JsonConvert.SerializeObject(newItem, typeof(TEntity), SerializerSettings)))
                     .ExecuteNonQueryAsync(cancellationToken);
             ItemsChanged?.Invoke(EntityOperation.Create, _describe(newItem));
             return newItem;
@@ -77,7 +78,7 @@ namespace TelreRex.Analytics.Core
         {
             await using (var db = Open())
                 await Command(db, "UPDATE entities SET json = $json WHERE kind = $kind AND id = $id",
-                    ("$id", id.ToString()), ("$json", JsonConvert.SerializeObject(item, SerializerSettings)))
+                    ("$id", id.ToString()), ("$json", JsonConvert.SerializeObject(item, typeof(TEntity), SerializerSettings)))
                     .ExecuteNonQueryAsync(cancellationToken);
             ItemsChanged?.Invoke(EntityOperation.Update, _describe(item));
         }
@@ -92,7 +93,24 @@ namespace TelreRex.Analytics.Core
                 ItemsChanged?.Invoke(EntityOperation.Delete, _describe(item));
         }
 
-        private static TEntity Read(string json) => JsonConvert.DeserializeObject<TEntity>(json, SerializerSettings);
+        /// <summary>
+        /// A constructor parameter that no property is named after (the settings of a class-counting
+        /// condition, which it keeps as its own properties) is read from the entity itself.
+        /// </summary>
+        private static TEntity Read(string json)
+        {
+            var entity = JObject.Parse(json);
+            var type = entity.Value<string>("$type") is { } name ? Type.GetType(name, throwOnError: true) : typeof(TEntity);
+            foreach (var parameter in type.GetConstructors().SelectMany(c => c.GetParameters())
+                         .Where(p => p.ParameterType.IsClass && p.ParameterType != typeof(string)
+                                     && !entity.Properties().Any(j => j.Name.StartsWith(p.Name, StringComparison.OrdinalIgnoreCase))))
+            {
+                var settings = (JObject)entity.DeepClone();
+                settings.Remove("$type");
+                entity[parameter.Name] = settings;
+            }
+            return entity.ToObject<TEntity>(JsonSerializer.Create(SerializerSettings));
+        }
 
         private SqliteConnection Open()
         {

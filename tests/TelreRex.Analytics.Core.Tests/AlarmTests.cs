@@ -53,11 +53,11 @@ public sealed class AlarmTests : IDisposable
     /// Sends a frame with the code and returns the alarms of the reply. The checkers load their
     /// rules in the background, so when an alarm is expected frames are sent until one comes.
     /// </summary>
-    private async Task<IReadOnlyList<AlarmEvent>> AlarmsOfAsync(string code, bool expectAlarm)
+    private async Task<IReadOnlyList<InfoEventBase>> AlarmsOfAsync(string code, bool expectAlarm)
     {
         var sent = _consumer.Messages.Count;
         _frames.Post(FrameWithCode(code));
-        IReadOnlyList<AlarmEvent> alarms = null;
+        IReadOnlyList<InfoEventBase> alarms = null;
         await Channels.WaitAsync(() =>
         {
             if (_consumer.Messages.Count == sent)
