@@ -21,8 +21,13 @@ namespace TelreRex.Analytics.Core
             if (string.IsNullOrEmpty(to)) return false;
             if (to == from) return false;
             _replacements.AddOrUpdate(from, to, (key, value) => to);
+            AddedMarker?.Invoke(this, GetMarker(from).AsString());
             return true;
         }
+
+        public event System.EventHandler<string> AddedMarker;
+
+        public IReadOnlyCollection<ChannelMarker> Markers => _replacements.Keys.Select(GetMarker).Distinct().ToArray();
 
         public ChannelMarker GetMarker(string marker)
         {

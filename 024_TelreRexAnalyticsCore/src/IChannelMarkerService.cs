@@ -15,5 +15,15 @@ namespace TelreRex.Analytics.Core
         bool TryAddReplacement(string from, string to);
 
         IReadOnlyDictionary<string, string> GetAllReplacements();
+
+        /// <summary>
+        /// Raised with the marker that a replacement resolves to.
+        /// </summary>
+        event System.EventHandler<string> AddedMarker;
+
+        /// <summary>
+        /// The markers that the replaced channels resolve to.
+        /// </summary>
+        IReadOnlyCollection<ChannelMarker> Markers { get; }
     }
 }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using AnalyticsEvent = TelreRex.Analytics.Core.Analytics.AnalyticsEvent;
+using AnalyticsEvent = TelreRex.Analytics.Core.AnalyticsEvent;
 using Channel = TelreRex.Analytics.Core.Configuration.Channel;
 using TelreRex.Analytics.Core.Helpers;
 using TelreRex.Analytics.Core.Configuration;
@@ -443,13 +443,13 @@ public class PersonCheckpointSessionsManager : IPersonCheckpointSessionManager, 
             ScheduleId = schedule.Id,
             WaitingTime = schedule.WaitingTime
         };
-        var sessionEvent = await PersonCheckpointRepository.CreateSessionAsync(request, cancellationToken);
-        // The session is tracked in memory only after the repository has created it, so trace
+        // The sessions are tracked in memory only after the repository has created them, so trace
         // updates always refer to a stored session.
-        _runningSessions.AddSession(sessionEvent);
-       
-
-        NewEvent?.Invoke(this, new StartSessionEvent(sessionEvent));
+        foreach (var sessionEvent in await PersonCheckpointRepository.CreateSessionAsync(request, cancellationToken))
+        {
+            _runningSessions.AddSession(sessionEvent);
+            NewEvent?.Invoke(this, new StartSessionEvent(sessionEvent));
+        }
     }
 
     /// <summary>

@@ -1,0 +1,6 @@
+namespace TelreRex.Analytics.Core;
+
+public sealed class EndSessionEvent(Guid sessionId) : PersonCheckpointCommandSessionEvent
+{
+    public Guid SessionId { get; } = sessionId;
+}
