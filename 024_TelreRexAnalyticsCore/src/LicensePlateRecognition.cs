@@ -152,6 +152,9 @@ namespace TelreRex.Analytics.Core
 		public CarGroupRequest(AuthorizedUser user) : base(user)
 		{
 		}
+
+		public static CarGroupRequest Create(Guid id, uint color, string name) =>
+			new(new UnknownUser()) { Group = new CarGroup { ID = id, Color = color, Name = name } };
 	}
 
 	public class AddCarOwner : AuthorizedRequest
@@ -219,11 +222,9 @@ namespace TelreRex.Analytics.Core
 		{
 		}
 	}
-	public class CarInfoEditRequest : AuthorizedRequest
+	public class CarInfoEditRequest : CarInfoAddRequest
 	{
 		public Guid ID { get; set; }
-		public CarInformation              CarInformation { get; set; }
-		public List<CarGroup> Groups { get; set; }
 
 		public CarInfoEditRequest(AuthorizedUser user) : base(user)
 		{
@@ -270,6 +271,9 @@ namespace TelreRex.Analytics.Core
 		public CarModelRequest(AuthorizedUser user) : base(user)
 		{
 		}
+
+		public static CarModelRequest Create(Guid id, string brand, string model) =>
+			new(new UnknownUser()) { ID = id, Brand = brand, Model = model };
 	}
 
 	public class CarBrandModel
@@ -297,6 +301,9 @@ namespace TelreRex.Analytics.Core
 		public EditCarColorRequest(AuthorizedUser user) : base(user)
 		{
 		}
+
+		public static EditCarColorRequest Create(Guid id, uint color, string name) =>
+			new(new UnknownUser()) { ID = id, Color = color, Name = name };
 	}
 
 	public class AddCarColorRequest : AuthorizedRequest

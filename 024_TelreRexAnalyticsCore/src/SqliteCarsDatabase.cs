@@ -375,7 +375,7 @@ namespace TelreRex.Analytics.Core
         #region Car catalog
 
         public async Task<CarProperties> AddCarAsync(CarInfoAddRequest request, CancellationToken cancellationToken) =>
-            await _cars.CreateAsync(await CarAsync(Guid.NewGuid(), request.CarInformation, request.Groups, cancellationToken), cancellationToken);
+            await _cars.CreateAsync(await CarAsync(IdOf(request), request.CarInformation, request.Groups, cancellationToken), cancellationToken);
 
         public async Task<IReadOnlyList<CarProperties>> AddCarsAsync(CarsInfoAddRequest request, CancellationToken cancellationToken)
         {
@@ -455,7 +455,7 @@ namespace TelreRex.Analytics.Core
         public Task<IReadOnlyList<CarOwner>> GetAllCarOwnersAsync(CancellationToken cancellationToken) => _owners.ReadAllAsync(cancellationToken);
 
         public Task<CarOwner> AddCarOwnerAsync(AddCarOwner request, CancellationToken cancellationToken) => _owners.CreateAsync(
-            new CarOwner { ID = Guid.NewGuid(), FirstName = request.FirstName, MiddleName = request.MiddleName, LastName = request.LastName }, cancellationToken);
+            new CarOwner { ID = IdOf(request), FirstName = request.FirstName, MiddleName = request.MiddleName, LastName = request.LastName }, cancellationToken);
 
         public async Task<CarOwner> EditCarOwnerAsync(EditCarOwner request, CancellationToken cancellationToken)
         {
@@ -469,7 +469,7 @@ namespace TelreRex.Analytics.Core
         public Task<IReadOnlyList<CarBrandModel>> GetAllCarModelsAsync(CancellationToken cancellationToken) => _models.ReadAllAsync(cancellationToken);
 
         public Task<CarBrandModel> AddCarModelAsync(AddCarModel model, CancellationToken cancellationToken) =>
-            _models.CreateAsync(new CarBrandModel { ID = Guid.NewGuid(), Brand = model.Brand, Model = model.Model }, cancellationToken);
+            _models.CreateAsync(new CarBrandModel { ID = IdOf(model), Brand = model.Brand, Model = model.Model }, cancellationToken);
 
         public async Task<CarBrandModel> EditCarModelAsync(CarModelRequest model, CancellationToken cancellationToken)
         {
@@ -481,7 +481,7 @@ namespace TelreRex.Analytics.Core
         public Task DeleteCarModelAsync(DeleteRequest model, CancellationToken cancellationToken) => _models.DeleteAsync(model.ID, cancellationToken);
 
         public Task<CarColor> AddCarColorAsync(AddCarColorRequest color, CancellationToken cancellationToken) =>
-            _colors.CreateAsync(new CarColor { ID = Guid.NewGuid(), Name = color.Name, Color = color.Color }, cancellationToken);
+            _colors.CreateAsync(new CarColor { ID = IdOf(color), Name = color.Name, Color = color.Color }, cancellationToken);
 
         public async Task<CarColor> EditCarColorAsync(EditCarColorRequest color, CancellationToken cancellationToken)
         {
@@ -597,6 +597,19 @@ namespace TelreRex.Analytics.Core
         }
 
         private static string Id(Guid? id) => id?.ToString();
+
+        /// <summary>
+        /// An item added under the id that an edit request carries (the catalog's) keeps it; else
+        /// it gets a new one.
+        /// </summary>
+        private static Guid IdOf(AuthorizedRequest request) => request switch
+        {
+            CarInfoEditRequest car => car.ID,
+            EditCarOwner owner => owner.ID,
+            CarModelRequest model => model.ID,
+            EditCarColorRequest color => color.ID,
+            _ => Guid.NewGuid(),
+        };
 
         private static Guid? ReadId(SqliteDataReader reader, int column) => reader.IsDBNull(column) ? null : Guid.Parse(reader.GetString(column));
 

@@ -123,7 +123,7 @@ namespace TelreRex.Analytics.Core.Services.SynchronizationCatalog
 
             // Local car ids are read once before paging and never refreshed during the loop. Each
             // page is classified as add or update against this one snapshot.
-            var existingCars = await mRepository.GetAllCarsAsync(["groups", "models"], null, cancellationToken);
+            var existingCars = await mRepository.GetAllCarsAsync(["groups", "models"], cancellationToken);
             var existsCarsIds = existingCars.Select(m => m.ID).ToList();
 
             // The loop also stops once cancellation is requested. The delete step below still uses

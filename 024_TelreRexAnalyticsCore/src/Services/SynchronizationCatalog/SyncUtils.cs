@@ -16,7 +16,7 @@ internal static class SyncUtils
     /// <summary>
     /// Returns 0 when the text cannot be parsed.
     /// </summary>
-    public static uint ParseHexColor(string externalColor)
+    public static uint ParseHexColor(this string externalColor)
         => TryParseHexColor(externalColor, out var color) ? (uint)color : 0;
 
     public static bool TryParseHexColor(string hexColor, out uint color)
