@@ -62,7 +62,7 @@ namespace TelreRex.Analytics.Core
         {
             AnalyticsChannelName = channel.Name;
 
-            MediaSource = _componentFactory.CreateVideoSource(new Uri(channel.Source.Uri));
+            MediaSource = _componentFactory.CreateVideoSource(channel.Source);
             _disposables.Add(MediaSource);
             MediaSource.Logger = _loggerFactory.CreateLogger(MediaSource.GetType());
             MediaSource.Configure(channel.GetSourcePreferences());

@@ -38,6 +38,11 @@ namespace TelreRex.Analytics.Core
 			return _videoSourceFactory.CreateVideoSource(uri);
 		}
 
+		public IVideoSource CreateVideoSource(Configuration.SourceSection source)
+		{
+			return _videoSourceFactory.CreateVideoSource(source);
+		}
+
 		public IImageConverter CreateImageConverter()
 		{
 			return _imageConverterFactory.CreateImageConverter();

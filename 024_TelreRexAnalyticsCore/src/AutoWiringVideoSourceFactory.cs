@@ -35,5 +35,16 @@ namespace TelreRex.Analytics.Core
 			return (IVideoSource)Activator.CreateInstance(type,
 				takesSection ? new SourceSection { Uri = uri.OriginalString } : uri);
 		}
+
+		/// <summary>
+		/// A source whose constructor takes the source section gets it whole; the others get its URI.
+		/// </summary>
+		public IVideoSource CreateVideoSource(Configuration.SourceSection source)
+		{
+			var uri = new Uri(source.Uri);
+			if (TryGetType(uri.Scheme, out var type) && type.GetConstructor(new[] { typeof(Configuration.SourceSection) }) != null)
+				return (IVideoSource)Activator.CreateInstance(type, source);
+			return CreateVideoSource(uri);
+		}
 	}
 }

@@ -53,9 +53,9 @@ namespace TelreRex.Analytics.Core
 		public void Dispose()
 		{
 			if (OriginalQualityBgr24Lazy?.IsValueCreated == true)
-				OriginalQualityBgr24Lazy.Value.Data.Dispose();
+				OriginalQualityBgr24Lazy.Value.Dispose();
 			if (SceneLazy?.IsValueCreated == true && SceneLazy.Value.DebugPictureLazy?.IsValueCreated == true)
-				SceneLazy.Value.DebugPicture.Data.Dispose();
+				SceneLazy.Value.DebugPicture.Dispose();
 		}
 
 		/// <summary>

@@ -57,7 +57,7 @@ public class VideoFrame : IDisposable
     /// <summary>
     /// Frees the frame's pixels.
     /// </summary>
-    public void Dispose() => Raster.Data.Dispose();
+    public void Dispose() => Raster.Dispose();
 }
 
 public class AudioData

@@ -29,7 +29,7 @@ public class GestureConditionService : IGestureConditionService, IDisposable
 
     private readonly IRepository<GestureCondition, AlarmConditionDescription> _conditionRepository;
     private readonly CancellationTokenSource _lifetime;
-    private readonly Lazy<IFaceRecognitionService> _faceService;
+    private readonly Lazy<IPersonManagementService> _faceService;
     private readonly List<GestureCondition> _conditions;
     private readonly IConfigurationManager _configManager;
     /// <summary>
@@ -44,6 +44,27 @@ public class GestureConditionService : IGestureConditionService, IDisposable
     /// </summary>
     private Dictionary<int, IReadOnlyList<Guid>> _channels;
     private readonly Timer _cleanupTimer;
+
+    /// <summary>
+    /// Reads the conditions and the channels' groups now and again on each change, and sweeps the
+    /// expired events every few seconds.
+    /// </summary>
+    public GestureConditionService(IRepository<GestureCondition, AlarmConditionDescription> conditionRepository,
+        Lazy<IPersonManagementService> faceService, IConfigurationManager configManager, ILogger<GestureConditionService> logger)
+    {
+        _conditionRepository = conditionRepository ?? throw new ArgumentNullException(nameof(conditionRepository));
+        _faceService = faceService ?? throw new ArgumentNullException(nameof(faceService));
+        _configManager = configManager ?? throw new ArgumentNullException(nameof(configManager));
+        _logger = logger ?? throw new ArgumentNullException(nameof(logger));
+        _lifetime = new CancellationTokenSource();
+        _conditions = new List<GestureCondition>();
+        _eventDictionary = new ConcurrentDictionary<Guid, (int ChannelId, FrameEvent Event, DateTime ExpirationTime)>();
+        GetChannelGroups();
+        _configManager.ChannelsChanged += ConfigManager_CurrentConfigurationChanged;
+        _conditionRepository.ItemsChanged += GestureConditionRepositoryOnItemsChanged;
+        GetGestureConditions();
+        _cleanupTimer = new Timer(CleanupExpiredEvents, null, CheckPeriod, CheckPeriod);
+    }
 
     private void ConfigManager_CurrentConfigurationChanged(IReadOnlyDictionary<int, Channel> a) => 
         GetChannelGroups();
