@@ -11,11 +11,17 @@ namespace TelreRex.Analytics.Core.Services;
 /// </summary>
 public class PersonManagementService : IPersonManagementService, IPersonGroupManagementService
 {
-    private IObjectDatabase _databaseContext;
+    private IObjectDatabaseInternal _databaseContext;
     /// <summary>
     /// The recognition builder is resolved lazily, so operations without photos never create it.
     /// </summary>
     private readonly Lazy<IFaceIdentificationBuilder> _faceRecognitionService;
+
+    public PersonManagementService(IObjectDatabaseInternal databaseContext, Lazy<IFaceIdentificationBuilder> faceRecognitionService)
+    {
+        _databaseContext = databaseContext ?? throw new ArgumentNullException(nameof(databaseContext));
+        _faceRecognitionService = faceRecognitionService ?? throw new ArgumentNullException(nameof(faceRecognitionService));
+    }
     public Task<FaceClassProperties?> GetPersonAsync(GetPersonDataRequest request, CancellationToken cancellationToken) => _databaseContext.GetPersonAsync(request, cancellationToken);
 
     public Task<IReadOnlyList<FaceClassProperties>> GetAllPersonsAsync(GetAllPersonsRequest request, CancellationToken cancellationToken) => _databaseContext.GetAllPersonsAsync(request, cancellationToken);
