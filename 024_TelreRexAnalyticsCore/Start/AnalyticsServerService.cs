@@ -26,6 +26,9 @@ public sealed class AnalyticsServerService : BackgroundService
 
     protected override async Task ExecuteAsync(CancellationToken stoppingToken)
     {
+        // The server starts on the empty configuration and takes the loaded one as a change, so
+        // each channel gets one pipeline.
+        var run = _server.RunAsync();
         _configurationManager.TryLoad();
         var license = _configurationManager.ServerInformation;
         _logger.LogInformation("Licence {Type} of server {Id}: {Channels} channels, expires {Expires}.",
@@ -33,7 +36,6 @@ public sealed class AnalyticsServerService : BackgroundService
         if (license.ExpiresAt <= DateTime.Now)
             _logger.LogWarning("No valid licence: the channels process no frame.");
 
-        var run = _server.RunAsync();
         await Task.WhenAny(run, Task.Delay(Timeout.Infinite, stoppingToken)).ConfigureAwait(false);
     }
 

@@ -63,25 +63,21 @@ public static class Program
         services.AddSingleton<ClassCountingAlarmEventsChecker>();
         services.AddSingleton(sp => new CovidCertResponseService(sp.GetRequiredService<ILogger<CovidCertResponseService>>(), qrVerificationServer));
         services.AddSingleton<QrVerificationEventsChecker>();
-        // Person-checkpoint sessions on their schedules, which run on the video servers' clocks:
-        // the sources' ServerTimeOffsetManager tells them, where that assembly builds it.
+        // Person-checkpoint sessions on their schedules, which run on the video servers' clocks
+        // (the sources' ServerTimeOffsetManager).
         services.AddSingleton<IRepository<PersonCheckpointSchedule>>(_ =>
             new SqliteEntityRepository<PersonCheckpointSchedule>(connectionString, "person-checkpoint-schedule", s => s.Id));
         services.AddSingleton(_ => new SqlitePersonCheckpointRepository(connectionString));
         services.AddSingleton<IPersonCheckpointRepository>(sp => sp.GetRequiredService<SqlitePersonCheckpointRepository>());
-        var timeOffsets = Type.GetType("TelreRex.Analytics.Sources.ServerTimeOffsetManager, TelreRex.Analytics.Sources");
-        if (timeOffsets != null)
-        {
-            services.AddSingleton(typeof(IServerTimeOffsetManager), timeOffsets);
-            services.AddSingleton<IPersonCheckpointSessionManager, PersonCheckpointSessionsManager>();
-        }
+        services.AddSingleton<IServerTimeOffsetManager, TelreRex.Analytics.Sources.ServerTimeOffsetManager>();
+        services.AddSingleton<IPersonCheckpointSessionManager, PersonCheckpointSessionsManager>();
         services.AddSingleton(sp => new CompositeAlarmEventsChecker(sp.GetRequiredService<IConfigurationProvider>(),
             sp.GetRequiredService<IRepository<ChannelsGroup, ChannelsGroup>>(), sp.GetRequiredService<CodeAlarmEventsChecker>(),
             sp.GetRequiredService<ILogger<CompositeAlarmEventsChecker>>(), new IAlarmEventsChecker[]
             {
                 sp.GetRequiredService<AutoAlarmEventsChecker>(), sp.GetRequiredService<ClassCountingAlarmEventsChecker>(),
-                sp.GetRequiredService<QrVerificationEventsChecker>(),
-            }.Concat(sp.GetServices<IPersonCheckpointSessionManager>())));
+                sp.GetRequiredService<QrVerificationEventsChecker>(), sp.GetRequiredService<IPersonCheckpointSessionManager>(),
+            }));
 
         // Plates, parkings and repeated passages: the cars' part of the store, the parking and
         // repeated-passage services, and the recorder through which the bus runs them.

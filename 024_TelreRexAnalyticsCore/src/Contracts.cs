@@ -964,11 +964,6 @@ namespace TelreRex.Analytics.Core
             return data.DangerousGetHandle() + offset;
         }
 
-        /// <summary>
-        /// Frees the pixels.
-        /// </summary>
-        public void Dispose() => Data.Dispose();
-
         public static RasterImage CreateBgr24(int width, int height)
         {
             var data = new UnmanagedArray(width * height * 3);

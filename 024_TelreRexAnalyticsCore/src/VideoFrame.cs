@@ -53,11 +53,6 @@ public class VideoFrame : IDisposable
     public CompressedData? SourceImage { get; set; }
 
     public OverlayImageDescriptor? Overlay { get; set; }
-
-    /// <summary>
-    /// Frees the frame's pixels.
-    /// </summary>
-    public void Dispose() => Raster.Dispose();
 }
 
 public class AudioData
