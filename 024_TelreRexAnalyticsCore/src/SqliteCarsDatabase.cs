@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Data.Sqlite;
+using static TelreRex.Analytics.Core.SqliteCommands;
 using TelreRex.Analytics.Core.Configuration;
 
 namespace TelreRex.Analytics.Core
@@ -615,25 +615,7 @@ namespace TelreRex.Analytics.Core
 
         private static string Text(SqliteDataReader reader, int column) => reader.IsDBNull(column) ? null : reader.GetString(column);
 
-        private static string Time(DateTime time) => time.ToUniversalTime().ToString("O", CultureInfo.InvariantCulture);
-
-        private static DateTime ReadTime(string time) => DateTime.Parse(time, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind).ToLocalTime();
-
-        private SqliteConnection Open()
-        {
-            var db = new SqliteConnection(_connectionString);
-            db.Open();
-            return db;
-        }
-
-        private static SqliteCommand Command(SqliteConnection db, string sql, params (string Name, object Value)[] parameters)
-        {
-            var command = db.CreateCommand();
-            command.CommandText = sql;
-            foreach (var (name, value) in parameters)
-                command.Parameters.AddWithValue(name, value ?? DBNull.Value);
-            return command;
-        }
+        private SqliteConnection Open() => SqliteCommands.Open(_connectionString);
 
         #endregion
     }
