@@ -12,7 +12,7 @@ public class WebSocketTests : ServiceTests
     [Fact]
     public async Task Verify_requests_of_bound_points_are_confirmed_over_the_socket()
     {
-        Perco.DeviceWaitSeconds[10] = 1;
+        Perco.DeviceWaitSeconds[10] = 5;
         Perco.Points.Add(new PercoWebServer.Server.VerifyPoint(2, "Без связки", 6, 11, 1));
         var person = await SendToAnalyticsAsync(AnalyticsUri, HttpMethod.Post, "api/face/addperson",
             new { lastname = "Иванов", firstname = "Иван", info = "7", photo = new byte[] { 1, 2, 3 } });
