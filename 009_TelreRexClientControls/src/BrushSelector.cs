@@ -1,5 +1,5 @@
 using System.Windows.Media;
-using Timeline;
+using static TelreRex.Client.Controls.Timeline;
 using TelreRex.Client.SDK;
 
 namespace TelreRex.Client.Controls;
@@ -23,7 +23,7 @@ public class BrushSelector: IBrushSelector
     }
 
     /// <summary>
-    /// The checks run by priority, so Backup beats Event and Event beats Motion. Event|Motion draws
+    /// The checks run by priority, so Backup beats Alarm and Alarm beats Motion. Alarm|Motion draws
     /// red.
     /// </summary>
     public Brush? SelectBrush(RecordingContent state)
@@ -31,7 +31,7 @@ public class BrushSelector: IBrushSelector
         if ((state & RecordingContent.Backup) != 0)
             return BackupBrush;
 
-        if ((state & RecordingContent.Event) != 0)
+        if ((state & RecordingContent.Alarm) != 0)
             return MaterialRed;
 
         if ((state & RecordingContent.Motion) != 0)
