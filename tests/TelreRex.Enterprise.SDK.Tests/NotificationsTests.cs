@@ -34,10 +34,10 @@ public sealed class NotificationsTests
         var seen = new List<EventsHandlingHub.IEventBaseInfo>();
         var stream = Task.Run(async () =>
         {
-            await foreach (var item in annaHub.StreamEvents(0, stop.Token))
+            // A history of ten seconds: the states raised before the subscription is in place arrive too.
+            await foreach (var item in annaHub.StreamEvents(100, stop.Token))
                 lock (seen) seen.Add(item);
         });
-        await Task.Delay(300);
 
         Assert.True(VideoServerId.TryCreate("vs-1", out var serverId));
         var trigger = new TriggerIdentity(new TriggerId(Guid.NewGuid()), "Fence");
