@@ -7,6 +7,7 @@ using System.Threading;
 using Catel;
 using Catel.Collections;
 using TelreRex.Configurator.SDK.Infrastructure;
+using TelreRex.Configurator.SDK.Models.Servers;
 
 namespace TelreRex.Configurator.SDK.Models;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using TelreRex.Configurator.SDK.Models.Servers;
 using TelreRex.Settings.Security;
 
 namespace TelreRex.Configurator.SDK.Models;

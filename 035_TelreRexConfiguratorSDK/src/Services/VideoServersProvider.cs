@@ -33,7 +33,7 @@ namespace TelreRex.Configurator.SDK.Services
             return new SynchronizingObservableCollection<IVideoServer, ServerData>(
                 configServers,
                 s => new ServerData(s)
-                , videoServers);
+                , videoServers, null);
         }
     }
 }

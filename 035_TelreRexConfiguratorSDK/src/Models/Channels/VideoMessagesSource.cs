@@ -268,7 +268,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels
             public bool IsKeyFrame { get; set; }
             public int KeyFrameIdx { get; set; }
             public bool IsInvertedColors { get; set; }
-            public ImageCodecType ImageCodecType { get; set; }
+            public Play.Decoding.ImageCodecType ImageCodecType { get; set; }
             public bool HasAlarm { get; set; }
 
             public IntPtr DecoderParameters => IntPtr.Zero;
@@ -336,16 +336,16 @@ namespace TelreRex.Configurator.SDK.Models.Channels
         /// Throws ArgumentOutOfRangeException for any codec not listed; SubscriptionOnNewMedia
         /// depends on that exception type.
         /// </summary>
-        private static ImageCodecType GetCodecType(Enterprise.SDK.Cameras.ImageCodecType codecType)
+        private static Play.Decoding.ImageCodecType GetCodecType(ImageCodecType codecType)
         {
             return codecType switch
             {
-                Enterprise.SDK.Cameras.ImageCodecType.Mjpeg => ImageCodecType.MJPG,
-                Enterprise.SDK.Cameras.ImageCodecType.Mpeg4 => ImageCodecType.MPEG4,
-                Enterprise.SDK.Cameras.ImageCodecType.H264 => ImageCodecType.H264,
-                Enterprise.SDK.Cameras.ImageCodecType.Jpeg => ImageCodecType.JPEG,
-                Enterprise.SDK.Cameras.ImageCodecType.H265 => ImageCodecType.H265,
-                Enterprise.SDK.Cameras.ImageCodecType.Screen => ImageCodecType.Screen,
+                ImageCodecType.TelreRexPicture => Play.Decoding.ImageCodecType.TelreRexPicture,
+                ImageCodecType.Mjpeg => Play.Decoding.ImageCodecType.Jpeg,
+                ImageCodecType.Hikvision => Play.Decoding.ImageCodecType.Hikvision,
+                ImageCodecType.Mpeg4 => Play.Decoding.ImageCodecType.Mpeg4,
+                ImageCodecType.H264 => Play.Decoding.ImageCodecType.H264,
+                ImageCodecType.H265 => Play.Decoding.ImageCodecType.H265,
                 _ => throw new ArgumentOutOfRangeException(nameof(codecType), codecType, null)
             };
         }

@@ -91,7 +91,7 @@ public interface IVideoServer : IServer, IDisposable, INotifyPropertyChanged
     /// <summary>
     /// The watcher reports adapter changes until it is disposed.
     /// </summary>
-    IDisposable CreateNetworkAdaptersWatcher(EthernetAdaptersStates.IReporter reporter);
+    IDisposable CreateNetworkAdaptersWatcher(TelreRex.EthernetAdaptersStates.IReporter reporter);
 
     bool IsDiskInfoSupported { get; }
     /// <summary>

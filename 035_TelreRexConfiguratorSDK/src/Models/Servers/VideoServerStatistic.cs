@@ -21,7 +21,7 @@ public class VideoServerStatistic : NotifyObject, IDisposable
 	private int _incomeTraffic;
 	private int _outcomeTraffic;
 	private readonly TelreRexServerSettings _settings;
-	private readonly TelreRex.Archive.TelreRexArchive _recorder;
+	private readonly TelreRex.TelreRexArchive _recorder;
 	private readonly TelreRexChannels _channels;
 	private readonly Timer _updateStatisticTimer;
 	/// <summary>

@@ -11,6 +11,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels.Settings
     using Catel;
     using Catel.Reflection;
     using PropertyChanged;
+    using NoWeavingAttribute = PropertyChanged.DoNotNotifyAttribute;
 
     using TelreRex;
     using TelreRex.IPCamsDesc;

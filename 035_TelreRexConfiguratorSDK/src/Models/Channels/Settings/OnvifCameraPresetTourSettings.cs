@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Xml;
 
-using TelreRex.Configurator.SDK.Localization;
+using static TelreRex.Configurator.SDK.Localization;
 using TelreRex.Settings.Onvif;
 
 using Onvif.Services;

@@ -7,7 +7,7 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 
-using TelreRex.Configurator.SDK.Localization;
+using static TelreRex.Configurator.SDK.Localization;
 using TelreRex.Settings.Onvif;
 
 namespace TelreRex.Configurator.SDK.Models.Channels.Settings;
