@@ -16,6 +16,7 @@ public class AppModule: IAppModule
 
         // Each registration passes registerIfAlreadyRegistered: true, so calling this again, or
         // after another module, replaces earlier mappings rather than failing.
+        serviceLocator.RegisterType<ISysPathProvider, SysPathsProvider>(registerIfAlreadyRegistered: true);
         serviceLocator.RegisterType<IFilesPathsProvider, DefaultFilePathProvider>(registerIfAlreadyRegistered: true);
         serviceLocator.RegisterType<IDataModel<ISession>, SessionModel>(registerIfAlreadyRegistered: true);
         serviceLocator.RegisterType<ISessionAuthorizationService, SessionAuthorizationService>(registerIfAlreadyRegistered: true);

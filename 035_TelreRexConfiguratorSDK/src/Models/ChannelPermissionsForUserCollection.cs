@@ -193,20 +193,20 @@ public class ChannelPermissionsForUserCollection: NotifyObject, IReadOnlyList<Ch
 
         switch (args.PropertyName)
         {
-            case nameof(Models.ChannelPermissions.CanConnect):
-            case nameof(Models.ChannelPermissions.CanSetConnect):
+            case nameof(TelreRex.Settings.Security.SecurityPermissions.CanConnect):
+            case nameof(TelreRex.Settings.Security.SecurityPermissions.CanSetConnect):
                 UpdateCanConnect();
                 break;
-            case nameof(Models.ChannelPermissions.CanSetup):
-            case nameof(Models.ChannelPermissions.CanSetSetup):
+            case nameof(TelreRex.Settings.Security.SecurityPermissions.CanSetup):
+            case nameof(TelreRex.Settings.Security.SecurityPermissions.CanSetSetup):
                 UpdateCanSetup();
                 break;
-            case nameof(Models.ChannelPermissions.CanPlayArchive):
-            case nameof(Models.ChannelPermissions.CanSetReadArchive):
+            case nameof(TelreRex.Settings.Security.SecurityPermissions.CanPlayArchive):
+            case nameof(TelreRex.Settings.Security.SecurityPermissions.CanSetReadArchive):
                 UpdateCanReadArchive();
                 break;
-            case nameof(Models.ChannelPermissions.CanControl):
-            case nameof(Models.ChannelPermissions.CanSetControl):
+            case nameof(TelreRex.Settings.Security.SecurityPermissions.CanControl):
+            case nameof(TelreRex.Settings.Security.SecurityPermissions.CanSetControl):
                 UpdateCanControl();
                 break;
         }
@@ -221,14 +221,14 @@ public class ChannelPermissionsForUserCollection: NotifyObject, IReadOnlyList<Ch
         {
             // Audio rights share the property names of video rights, so the same names are matched
             // here.
-            case nameof(Models.ChannelPermissions.CanConnect):
-            case nameof(Models.ChannelPermissions.CanSetConnect):
+            case nameof(TelreRex.Settings.Security.SecurityPermissions.CanConnect):
+            case nameof(TelreRex.Settings.Security.SecurityPermissions.CanSetConnect):
                 // CanAudioPlayArchive contingency
                 UpdateCanAudioConnect();
                 UpdateCanAudioReadArchive();
                 break;
-            case nameof(Models.ChannelPermissions.CanPlayArchive):
-            case nameof(Models.ChannelPermissions.CanSetReadArchive):
+            case nameof(TelreRex.Settings.Security.SecurityPermissions.CanPlayArchive):
+            case nameof(TelreRex.Settings.Security.SecurityPermissions.CanSetReadArchive):
                 UpdateCanAudioReadArchive();
                 break;
         }

@@ -5,8 +5,8 @@ namespace Catel;
 
 public class DisposableToken : DisposableToken<object>
 {
-    public DisposableToken(object instance, Action<IDisposableToken<object>> initialize, Action<IDisposableToken<object>> dispose)
-        : base(instance, initialize, dispose)
+    public DisposableToken(object instance, Action<IDisposableToken<object>> initialize, Action<IDisposableToken<object>> dispose, object tag = null)
+        : base(instance, initialize, dispose, tag)
     {
     }
 

@@ -7,4 +7,6 @@ namespace Catel.Services;
 public class DispatcherProviderService : IDispatcherProviderService
 {
     public object GetCurrentDispatcher() => Application.Current?.Dispatcher ?? Dispatcher.CurrentDispatcher;
+
+    public object GetApplicationDispatcher() => Application.Current?.Dispatcher ?? Dispatcher.CurrentDispatcher;
 }

@@ -4,4 +4,9 @@ namespace Catel.Services;
 public interface IDispatcherProviderService
 {
     object GetCurrentDispatcher();
+
+    /// <summary>
+    /// The application's dispatcher, whichever thread asks.
+    /// </summary>
+    object GetApplicationDispatcher();
 }

@@ -67,41 +67,39 @@ namespace TelreRex.Configurator.SDK.Models.Channels
 				   };
 		}
 		/// <summary>
-		/// Maps the transport codec enum to the decoder enum; names that don't match are kept
-		/// exactly as they stand. Any value not listed throws.
+		/// Maps the transport codec enum to the decoder enum by name; codecs the decoder lacks map to
+		/// Unknown. Any value not listed throws.
 		/// </summary>
-		private static DecodingAudioCodecType ToCodecType(AudioCodecType codec)
+		private static DecodingAudioCodecType ToCodecType(TelreRex.AudioCodecType codec)
 		{
 			switch (codec)
 			{
-				case AudioCodecType.None:
+				case TelreRex.AudioCodecType.Generic:
+				case TelreRex.AudioCodecType.Hikvision:
+				case TelreRex.AudioCodecType.G722:
 					return DecodingAudioCodecType.Unknown;
-				case AudioCodecType.PCMA8:
-					return DecodingAudioCodecType.G711a;
-				case AudioCodecType.PCMA16:
-					return DecodingAudioCodecType.Unknown;
-				case AudioCodecType.PCMU8:
-					return DecodingAudioCodecType.G711u;
-				case AudioCodecType.PCMU16:
-					return DecodingAudioCodecType.G722;
-				case AudioCodecType.PCMS16:
-					return DecodingAudioCodecType.G726_16;
-				case AudioCodecType.PCMS8:
-					return DecodingAudioCodecType.G726_32;
-				case AudioCodecType.IMAADPCM:
-					return DecodingAudioCodecType.G726_24;
-				case AudioCodecType.MSADPCM:
-					return DecodingAudioCodecType.G726_40;
-				case AudioCodecType.YAMAHA:
-					return DecodingAudioCodecType.G726_48;
-				case AudioCodecType.IMA3:
-					return DecodingAudioCodecType.Unknown;
-				case AudioCodecType.AAC:
-					return DecodingAudioCodecType.AAC;
-				case AudioCodecType.G7221:
+				case TelreRex.AudioCodecType.GSM:
+					return DecodingAudioCodecType.GSM;
+				case TelreRex.AudioCodecType.PCM:
+					return DecodingAudioCodecType.PCM;
+				case TelreRex.AudioCodecType.G711ULaw:
+					return DecodingAudioCodecType.G711U;
+				case TelreRex.AudioCodecType.G711ALaw:
+					return DecodingAudioCodecType.G711A;
+				case TelreRex.AudioCodecType.G726_16kbps:
+					return DecodingAudioCodecType.G726_16k;
+				case TelreRex.AudioCodecType.G726_24kbps:
+					return DecodingAudioCodecType.G726_24k;
+				case TelreRex.AudioCodecType.G726_32kbps:
+					return DecodingAudioCodecType.G726_32k;
+				case TelreRex.AudioCodecType.G726_40kbps:
+					return DecodingAudioCodecType.G726_40k;
+				case TelreRex.AudioCodecType.G729:
 					return DecodingAudioCodecType.G729;
-                case AudioCodecType.G7231:
-                    return DecodingAudioCodecType.G728;
+				case TelreRex.AudioCodecType.AAC:
+					return DecodingAudioCodecType.AAC;
+				case TelreRex.AudioCodecType.MPA:
+					return DecodingAudioCodecType.MPA;
 				default:
 					throw new ArgumentOutOfRangeException(nameof(codec), codec, null);
 			}

@@ -46,6 +46,21 @@ namespace TelreRex.Configurator.SDK.Models.Channels
 
         private Task _messagesPumpTask;
 
+        /// <summary>
+        /// Subscribes to the channel's realtime video; frames flow once StartAsync connects.
+        /// </summary>
+        public VideoMessagesSource(TelreRexChannel channel)
+        {
+            _channel = channel ?? throw new ArgumentNullException(nameof(channel));
+            _lifetime = new CancellationTokenSource();
+            _messages = new Queue<IVideoMessage>();
+            _messagesChannel = Channel.CreateUnbounded<IVideoMessage>();
+            _timeSynchronizer = new Synchronizer(new ClockBasedRealtimeSynchronizer(new MonotonicTimeProvider()), this);
+            _subscription = new RealtimeVideoSubscription(channel);
+            _subscription.NewMedia += SubscriptionOnNewMedia;
+            _subscription.Disconnected += SubscriptionOnDisconnected;
+        }
+
         public bool UseSubstream
         {
             get => _subscription.UseSubstream;
@@ -272,7 +287,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels
             public bool HasAlarm { get; set; }
 
             public IntPtr DecoderParameters => IntPtr.Zero;
-            public ChannelMessageType MessageType => ChannelMessageType.VideoMessage;
+            public ChannelMessageType MessageType => ChannelMessageType.StreamData;
             public Crop Crop => null;
             public object Tag => null;
         }
@@ -329,7 +344,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels
             KeyFrameIdx = telreRexImage.KeyFrameIdx,
             IsInvertedColors = telreRexImage.IsInvertedColors,
             IsKeyFrame = telreRexImage.IsKeyFrame,
-            HasAlarm = telreRexImage.Alarm == AlarmType.IO_ALARM
+            HasAlarm = telreRexImage.Alarm == AlarmType.Alarm
         };
 
         /// <summary>

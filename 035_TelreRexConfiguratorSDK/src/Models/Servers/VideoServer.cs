@@ -111,7 +111,6 @@ public class VideoServer : ServerBase, IVideoServer
 			Disconnect();
 		}
 		_server.Disconnected -= ServerOnDisconnected;
-		_server.Dispose();
 		Host = newHost;
 		Port = newPort;
 		_server = CreateServer();
@@ -122,7 +121,6 @@ public class VideoServer : ServerBase, IVideoServer
 	{
 		base.Dispose();
 		_server.Disconnected -= ServerOnDisconnected;
-		_server.Dispose();
 	}
 
 	private DirectConnectedServer CreateServer()
@@ -191,15 +189,15 @@ public class VideoServer : ServerBase, IVideoServer
 
 	public CamerasDiscoverySettings GetCamerasDiscoverySettings() => new CamerasDiscoverySettings(_server);
 
-	public IOnvifCamerasDiscoveryService CreateOnvifCamerasDiscoveryService() => new OnvifCamerasDiscoveryService(_server);
+	public IOnvifCamerasDiscoveryService CreateOnvifCamerasDiscoveryService() => _server.CreateOnvifCamerasDiscoveryService();
 
 	public void Restart() => _server.AdministrativeMethods.RestartServer();
 
 	public void Reboot() => _server.AdministrativeMethods.RebootServer();
 
-	public ICamerasNetworkInterfacesChecker CreateCamerasNetworkInterfacesChecker() => new CamerasNetworkInterfacesChecker(_server);
+	public ICamerasNetworkInterfacesChecker CreateCamerasNetworkInterfacesChecker() => _server.CreateCamerasNetworkInterfacesChecker();
 
-	public IFreeIpAddressesScanner CreateFreeIpAddressesScanner() => new FreeIpAddressesScanner(_server);
+	public IFreeIpAddressesScanner CreateFreeIpAddressesScanner() => _server.CreateFreeIpAddressesScanner();
 
 	public void SaveSystemConfiguration() => _server.AdministrativeMethods.SaveSystemConfiguration();
 
@@ -208,7 +206,7 @@ public class VideoServer : ServerBase, IVideoServer
 	public void LoadUserConfiguration() => _server.AdministrativeMethods.ReadUserConfiguration();
 
 	public TelreRex.Services.IChangeCameraIpService CreateChangeCameraIpService(IOnvifCamerasDiscoveryService discoveryService, NetworkCredential networkCredential)
-		=> new TelreRex.Services.ChangeCameraIpService(_server, discoveryService, networkCredential);
+		=> _server.CreateChangeCameraIpService(discoveryService, networkCredential);
 
 	public IDisposable CreateNetworkAdaptersWatcher(TelreRex.EthernetAdaptersStates.IReporter reporter)
 		=> TelreRex.EthernetAdaptersStates.CreateWatcher(_server, reporter);

@@ -65,8 +65,8 @@ namespace TelreRex.Configurator.SDK.Models.Servers
         /// </summary>
         private CommonSettings _settingsActual;
 
-        private ServerTimeSettings _timeSettingsOriginal;
-        private ServerTimeSettings _timeSettingsActual;
+        private TelreRex.ServerTimeSettings _timeSettingsOriginal;
+        private TelreRex.ServerTimeSettings _timeSettingsActual;
 
         private SNMPSettings _snmpSettingsOriginal;
         private SNMPSettings _snmpSettingsActual;
@@ -355,7 +355,7 @@ namespace TelreRex.Configurator.SDK.Models.Servers
 
         private void InitPropertiesFrom(
             CommonSettings commonSettings,
-            ServerTimeSettings timeSettings,
+            TelreRex.ServerTimeSettings timeSettings,
             SNMPSettings snmpSettings,
             AuthServerSettings authServerSettings,
             RedirectToSafeRegionSettings redirectToSafeRegionSettings,

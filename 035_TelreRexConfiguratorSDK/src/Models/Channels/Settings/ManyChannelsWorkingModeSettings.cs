@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using Catel;
 
 namespace TelreRex.Configurator.SDK.Models.Channels.Settings;
 
