@@ -49,5 +49,9 @@ namespace Onvif.Services {
         /// <remarks/>
         [System.Xml.Serialization.XmlElementAttribute("WhiteBalance")]
         public WhiteBalanceOptions20 WhiteBalance { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Extension")]
+        public ImagingOptions20Extension Extension { get; set; }
     }
 }

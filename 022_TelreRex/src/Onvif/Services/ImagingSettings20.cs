@@ -69,5 +69,9 @@ namespace Onvif.Services {
         /// <remarks/>
         [System.Xml.Serialization.XmlElementAttribute("WhiteBalance")]
         public WhiteBalance20 WhiteBalance { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Extension")]
+        public ImagingSettingsExtension20 Extension { get; set; }
     }
 }

@@ -1,0 +1,15 @@
+namespace Onvif.Services {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.SerializableAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public partial class ImagingOptions20Extension2 {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Extension")]
+        public ImagingOptions20Extension3 Extension { get; set; }
+    }
+}

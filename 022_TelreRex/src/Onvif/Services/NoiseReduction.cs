@@ -1,0 +1,15 @@
+namespace Onvif.Services {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.SerializableAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public partial class NoiseReduction {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Level")]
+        public float Level { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+namespace Onvif.Services {
+    using System.Xml.Serialization;
+    
+    
+    /// <remarks/>
+    [System.SerializableAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.onvif.org/ver10/schema")]
+    public partial class ToneCompensationOptions {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Mode")]
+        public string[] Mode { get; set; }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute("Level")]
+        public bool Level { get; set; }
+    }
+}
