@@ -164,7 +164,7 @@ public class VideoServerStatistic : NotifyObject, IDisposable
 
 	private void RecorderStorageOnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
 	{
-		if (args.PropertyName == nameof(TelreRex.Archive.IRecorderStorage.Speed))
+		if (args.PropertyName == nameof(TelreRex.TelreRexArchive.RecorderStorage.Speed))
 		{
 			RecordSpeed = _recorder.Storage.Speed;
 		}
