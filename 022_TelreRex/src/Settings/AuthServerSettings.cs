@@ -10,6 +10,7 @@ public sealed class AuthServerSettings : SettingsSnapshot<AuthServerSettings>, I
 {
 	public AuthServerSettings(TelreRexServerSettings.AuthServerProperties authServer, DominationVersion version)
 	{
+		IsEnabled = authServer.IsEnabled;
 		Address = authServer.Address ?? string.Empty;
 		Port = authServer.Port;
 	}
@@ -18,27 +19,31 @@ public sealed class AuthServerSettings : SettingsSnapshot<AuthServerSettings>, I
 	{
 	}
 
-	public bool IsEnabled => !string.IsNullOrEmpty(Address);
+	/// <summary>
+	/// Turning it off writes an empty address; the address typed stays here.
+	/// </summary>
+	public bool IsEnabled { get; set; }
 
 	public string Address { get; set; }
 
 	public uint Port { get; set; }
 
-	public AuthServerSettings Clone() => new() { Address = Address, Port = Port };
+	public AuthServerSettings Clone() => new() { IsEnabled = IsEnabled, Address = Address, Port = Port };
 
 	internal override Task<AuthServerSettings> ApplyAsync(TelreRexServer server, CancellationToken cancellationToken)
 	{
 		var current = server.Settings.AuthServer;
 		var applied = Clone();
-		if (!AreStringSettingsEqual(applied.Address, current.Address))
-			SetValue(server, "server.uplink.ip", applied.Address);
+		var address = applied.IsEnabled ? applied.Address : string.Empty;
+		if (!AreStringSettingsEqual(address, current.Address))
+			SetValue(server, "server.uplink.ip", address);
 		if (applied.Port != current.Port)
 			SetValue(server, "server.uplink.port", applied.Port);
 		return Task.FromResult(applied);
 	}
 
 	public bool Equals(AuthServerSettings other)
-		=> other != null && AreStringSettingsEqual(Address, other.Address) && Port == other.Port;
+		=> other != null && IsEnabled == other.IsEnabled && AreStringSettingsEqual(Address, other.Address) && Port == other.Port;
 
 	public override bool Equals(object obj) => Equals(obj as AuthServerSettings);
 

@@ -35,9 +35,9 @@ public sealed class NetworkSettings : SettingsSnapshot<NetworkSettings>, IEquata
 			settings.IP3, settings.Mask3, settings.DHCP3, secondaryGateways, settings.Gateway3);
 		ClientsSecondAdapter = new NetworkAdapterSettings(3, !string.IsNullOrEmpty(settings.Mac3), settings.Mac3, settings.HasNetworkAdapter4,
 			settings.IP4, settings.Mask4, settings.DHCP4, secondaryGateways, settings.Gateway4);
-		Port = settings.Port;
+		Port = (uint)settings.Port;
 		ProxyHost = settings.ProxyHost ?? string.Empty;
-		ProxyPort = settings.ProxyPort;
+		ProxyPort = (uint)settings.ProxyPort;
 		ProxyUsername = settings.ProxyUsername ?? string.Empty;
 		ProxyPassword = settings.ProxyPassword ?? string.Empty;
 	}
@@ -54,11 +54,11 @@ public sealed class NetworkSettings : SettingsSnapshot<NetworkSettings>, IEquata
 
 	public NetworkAdapterSettings ClientsSecondAdapter { get; private set; }
 
-	public int Port { get; set; }
+	public uint Port { get; set; }
 
 	public string ProxyHost { get; set; }
 
-	public int ProxyPort { get; set; }
+	public uint ProxyPort { get; set; }
 
 	public string ProxyUsername { get; set; }
 
@@ -137,7 +137,7 @@ public sealed class NetworkSettings : SettingsSnapshot<NetworkSettings>, IEquata
 
 	public override bool Equals(object obj) => Equals(obj as NetworkSettings);
 
-	public override int GetHashCode() => Port;
+	public override int GetHashCode() => (int)Port;
 
 	public static IPropertyWatcher CreateWatcher(TelreRexServer server) => new Watcher(server);
 

@@ -9,6 +9,7 @@ public sealed class SNMPSettings : SettingsSnapshot<SNMPSettings>, IEquatable<SN
 {
 	public SNMPSettings(TelreRexServerSettings.SnmpProperties snmp)
 	{
+		IsExist = snmp.Exists;
 		IsEnabled = snmp.IsEnabled;
 		TrapIP = snmp.TrapIP ?? string.Empty;
 		TrapPort = snmp.TrapPort;
@@ -18,13 +19,18 @@ public sealed class SNMPSettings : SettingsSnapshot<SNMPSettings>, IEquatable<SN
 	{
 	}
 
+	/// <summary>
+	/// Whether the server has an SNMP agent at all.
+	/// </summary>
+	public bool IsExist { get; private init; }
+
 	public bool IsEnabled { get; set; }
 
 	public string TrapIP { get; set; }
 
 	public uint TrapPort { get; set; }
 
-	public SNMPSettings Clone() => new() { IsEnabled = IsEnabled, TrapIP = TrapIP, TrapPort = TrapPort };
+	public SNMPSettings Clone() => new() { IsExist = IsExist, IsEnabled = IsEnabled, TrapIP = TrapIP, TrapPort = TrapPort };
 
 	internal override Task<SNMPSettings> ApplyAsync(TelreRexServer server, CancellationToken cancellationToken)
 	{

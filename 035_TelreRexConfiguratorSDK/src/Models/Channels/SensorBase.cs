@@ -62,8 +62,9 @@ namespace TelreRex.Configurator.SDK.Models.Channels
 			if (Subscribed)
 				return;
 
-			// Asks the channel for all detector notifications; unsubscribing does not reset this.
-			Channel.DetectorNotifications = DetectorSubscriptionMode.All;
+			// Asks the channel for its detector notifications, without images; unsubscribing does
+			// not reset this.
+			Channel.DetectorNotifications = DetectorSubscriptionMode.WithoutImage;
 			Channel.VideoAnalytics += ChannelOnVideoAnalytics;
 			Channel.PropertyChanged += ChannelOnPropertyChanged;
 
@@ -107,7 +108,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels
 
 		public override void ChannelOnVideoAnalytics(object? sender, VideoAnalyticsPacket e)
 		{
-			if (e.EventType == AnalyticsEventType.Temperature)
+			if (e.EventType == AnalyticsEventType.SunellTemperature)
 			{
 				// A temperature reading replaces Value; other packets keep the last reading.
 				if (e.ExtraData is FemtoSensorData sensor)

@@ -127,7 +127,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels
                     }
 
                     break;
-                case IPCamError.HtmlResponseError:
+                case IPCamError.HtmlResponse:
 
                     if (args is IPCamHtmlResponseErrorArgs htmlErrorArgs)
                     {
@@ -136,7 +136,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels
                     }
 
                     break;
-                case IPCamError.RtspResponseError:
+                case IPCamError.RtspResponse:
 
                     if (args is IPCamRtspResponseErrorArgs rtspErrorArgs)
                     {
@@ -145,7 +145,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels
                     }
 
                     break;
-                case IPCamError.PtzError:
+                case IPCamError.Ptz:
 
                     // PTZ errors carry their code in the same argument type as HTML response
                     // errors.
@@ -156,7 +156,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels
                     }
 
                     break;
-                case IPCamError.SocketCreationError:
+                case IPCamError.SocketCreation:
                     _reporter.ReportSocketCreationError(args.Source);
                     break;
                 case IPCamError.ConnectionFailed:
@@ -165,20 +165,20 @@ namespace TelreRex.Configurator.SDK.Models.Channels
                 case IPCamError.HdrOverflow:
                     _reporter.ReportHdrOverflow(args.Source);
                     break;
-                case IPCamError.FindBoundaryOutOfRange:
+                case IPCamError.FindBoundary_OutOfRange:
                     _reporter.ReportFindBoundaryOutOfRange(args.Source);
                     break;
-                case IPCamError.FindBoundaryNotFound:
+                case IPCamError.FindBoundary_NotFound:
                     _reporter.ReportFindBoundaryNotFound(args.Source);
                     break;
-                case IPCamError.ReadContentLengthOutOfRange:
+                case IPCamError.ReadContentLenght_OutOfRange:
                     _reporter.ReportReadContentLengthOutOfRange(args.Source);
                     break;
                 case IPCamError.MediaTypeUnknown:
                     _reporter.ReportMediaTypeUnknown(args.Source);
                     break;
                 // Error types not listed here are ignored.
-                case IPCamError.UnknownError:
+                case IPCamError.Unknown:
 
                     if (args is IPCamUnknownErrorArgs unknownErrorArgs)
                     {

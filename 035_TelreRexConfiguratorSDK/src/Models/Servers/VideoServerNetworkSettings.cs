@@ -108,11 +108,11 @@ public class VideoServerNetworkSettings : NotifyObject, INetworkSettings, IDispo
 		ClientsSecondAdapter = new VideoServerNetworkAdapterSettings(_settingsActual.ClientsSecondAdapter,
 			isDhcpSupported, NoNet, CheckForUnsavedChanges);
 
-		bool isIntegrationSettingsSupported = server.Settings.ApiFeatures.HasFlag(DominationApiFeatures.Manager);
-		// Both flags need the Manager API feature; NAT settings, which gate the IVI user name,
+		bool isIntegrationSettingsSupported = server.Settings.ApiFeatures.HasFlag(DominationApiFeatures.IntegrationApi);
+		// Both flags need the integration API feature; NAT settings, which gate the IVI user name,
 		// also need a server version that supports them.
 		bool isNatSettingsSupported = TelreRexServerFeatures.IsNATSettingsSupported(server.Version) &&
-		                              server.Settings.ApiFeatures.HasFlag(DominationApiFeatures.Manager);
+		                              server.Settings.ApiFeatures.HasFlag(DominationApiFeatures.IntegrationApi);
 		
 		PrimaryIntegrationAdapter =
 			new VideoServerIntegrationAdapterSettings(_integrationSettingsActual.PrimaryAdapter,
