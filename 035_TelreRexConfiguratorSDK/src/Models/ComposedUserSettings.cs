@@ -341,16 +341,16 @@ namespace TelreRex.Configurator.SDK.Models
             var result = new List<NetworkAdaptersRestriction>
             {
                 NetworkAdaptersRestriction.None,
-                NetworkAdaptersRestriction.LocalNetworkAccessOnly,
+                NetworkAdaptersRestriction.OnlyPrimary,
             };
             if (restrictions.Count > 0)
             {
-                // LocalNetworkAccessOnly and None are always offered. PublicNetworkAccessOnly is
-                // offered only when every server supports it, so a value that one server cannot
-                // take is never offered. No servers: only the two defaults.
-                if (restrictions.All(item => item.Contains(NetworkAdaptersRestriction.PublicNetworkAccessOnly)))
+                // OnlyPrimary and None are always offered. OnlySecondary is offered only when every
+                // server supports it, so a value that one server cannot take is never offered. No
+                // servers: only the two defaults.
+                if (restrictions.All(item => item.Contains(NetworkAdaptersRestriction.OnlySecondary)))
                 {
-                    result.Add(NetworkAdaptersRestriction.PublicNetworkAccessOnly);
+                    result.Add(NetworkAdaptersRestriction.OnlySecondary);
                 }
             }
             return result;

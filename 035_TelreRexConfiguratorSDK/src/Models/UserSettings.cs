@@ -218,17 +218,17 @@ namespace TelreRex.Configurator.SDK.Models
 
         private static IReadOnlyList<NetworkAdaptersRestriction> DetectPossibleNetworkRestrictions([NotNull] TelreRexServer server)
         {
-            // Main and service adapters are always offered; the clients adapter only when the
-            // server has a second clients adapter installed.
+            // No restriction and the primary adapter are always offered; the secondary adapter only
+            // when the server has a second clients adapter installed.
             var restrictions = new List<NetworkAdaptersRestriction>
                                {
-                                   NetworkAdaptersRestriction.MainAdapter,
-                                   NetworkAdaptersRestriction.ServiceAdapter,
+                                   NetworkAdaptersRestriction.None,
+                                   NetworkAdaptersRestriction.OnlyPrimary,
                                };
 
             if (server.GetNetworkSettings().ClientsSecondAdapter.IsInstalled)
             {
-                restrictions.Add(NetworkAdaptersRestriction.ClientsAdapter);
+                restrictions.Add(NetworkAdaptersRestriction.OnlySecondary);
             }
 
             return restrictions;

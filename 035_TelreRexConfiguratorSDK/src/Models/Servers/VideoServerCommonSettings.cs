@@ -300,9 +300,9 @@ namespace TelreRex.Configurator.SDK.Models.Servers
             IsIntegrationDigestSettingsSupported = TelreRexServerFeatures.IsIntegrationSettingsSupported(server.Version);
             IsNATSupported = TelreRexServerFeatures.IsNATSettingsSupported(server.Version);
 
-            // RTSP port editing needs both a supported server version and the RTSP binding API
+            // RTSP port editing needs both a supported server version and the integration API
             // flag in the server's API features.
-            IsRtspPortSupported = TelreRexServerFeatures.IsRtspPortSupported(server.Version) && server.Settings.ApiFeatures.HasFlag(DominationApiFeatures.VideoRtspBindingApi);
+            IsRtspPortSupported = TelreRexServerFeatures.IsRtspPortSupported(server.Version) && server.Settings.ApiFeatures.HasFlag(DominationApiFeatures.IntegrationApi);
             IsDisableWebInterfaceSupported = TelreRexServerFeatures.IsDisableWebInterfaceSupported(server.Version);
 
             // Runs before NatSettingsModel is created, so the NAT block inside is skipped on this
