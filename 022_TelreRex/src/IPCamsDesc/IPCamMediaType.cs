@@ -64,6 +64,12 @@ namespace TelreRex.IPCamsDesc
 		ItTechCamera3D = 92,
 		// Gpio gives this media type a temperature and humidity sensor; its number is not known from
 		// this code and is taken past the last one.
-		TEMP_HUM_AUDIO_GPIO = 93
+		TEMP_HUM_AUDIO_GPIO = 93,
+		// The channel's ipptz setting takes these beside the media types: 0, which turns IP PTZ off
+		// (IP PTZ on a plain JPEG stream), 1, which follows the channel's media type (as
+		// TelreRexExtensions.IsIPPtzKindOfOnvif reads it), and -1 for a value not read yet.
+		Unknown = -1,
+		Disabled = Jpeg,
+		Auto = MJpeg
     }
 }

@@ -205,7 +205,7 @@ namespace TelreRex.Settings.Onvif
         /// </summary>
         public void CopyFrom(OnvifPrimaryConfigOnCamera primaryConfig, OnvifPtzConfigOnCamera ptzConfig, bool isGpioInUse, bool isPtzInUse)
         {
-            CamModel = (int)IPCamPresetType.OnvifMatrixPartial;
+            CamModel = (int)IPCamModelType.Onvif;
             // Pull-point support decides both the media type here and whether OnvifEventsUrl gets
             // the events address below.
             var mediaType = primaryConfig.Events_PullPointSupport ? IPCamMediaType.OnvifPullPoint : IPCamMediaType.ONVIF;
