@@ -166,7 +166,7 @@ namespace TelreRex.Settings.Onvif
 
             if (clone.Timeout != origChannel.Timeout)
             {
-                SetChannelValue(server, "video.input.[{0}].usetcp2", clone.Timeout);
+                SetChannelValue(server, "video.input.[{0}].timeout", clone.Timeout);
             }
 
             if (!AreStringSettingsEqual(clone.OnvifProfileToken, origChannel.OnvifProfileToken))
