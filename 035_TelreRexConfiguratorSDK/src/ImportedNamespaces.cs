@@ -1,5 +1,27 @@
-// Namespaces that this assembly's files import without using any of their members; these
-// declarations only make them exist.
+// Namespaces that this assembly's files, and those of 034 and 036, import without using any of
+// their members; these declarations only make them exist. A namespace that other assemblies import
+// exists for them only through a type, so those hold an empty marker.
+namespace TelreRex.Configurator.SDK.Logging
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace TelreRex.Configurator.SDK.UI
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
+namespace TelreRex.Configurator.SDK.Options
+{
+    internal static class NamespaceMarker
+    {
+    }
+}
+
 namespace TelreRex.Configurator.SDK.Diagnostics
 {
 }
