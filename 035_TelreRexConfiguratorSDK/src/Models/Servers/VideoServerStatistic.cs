@@ -21,7 +21,7 @@ public class VideoServerStatistic : NotifyObject, IDisposable
 	private int _incomeTraffic;
 	private int _outcomeTraffic;
 	private readonly TelreRexServerSettings _settings;
-	private readonly TelreRex.Archive.TelreRexArchive _recorder;
+	private readonly TelreRex.TelreRexArchive _recorder;
 	private readonly TelreRexChannels _channels;
 	private readonly Timer _updateStatisticTimer;
 	/// <summary>
@@ -164,7 +164,7 @@ public class VideoServerStatistic : NotifyObject, IDisposable
 
 	private void RecorderStorageOnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs args)
 	{
-		if (args.PropertyName == nameof(TelreRex.Archive.IRecorderStorage.Speed))
+		if (args.PropertyName == nameof(TelreRex.TelreRexArchive.RecorderStorage.Speed))
 		{
 			RecordSpeed = _recorder.Storage.Speed;
 		}
