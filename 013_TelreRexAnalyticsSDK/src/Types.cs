@@ -425,7 +425,7 @@ namespace TelreRex.Analytics.SDK
     };
     
     /// <summary>
-    /// OrigFrame is 0x10; bit 0x08 is left unused.
+    /// OrigFrame is 0x10; FullFrameOnMotion, appended after it, takes bit 0x08.
     /// </summary>
     [Flags]
     [JsonConverter(typeof(TolerantEnumConverter))]
@@ -435,7 +435,9 @@ namespace TelreRex.Analytics.SDK
         Motion = 1,
         Tracked = 2,
         FullFrame = 4,
-        OrigFrame = 0x0010
+        OrigFrame = 0x0010,
+        FullFrameOnMotion = 0x0008,
+        OrigFrameOnMotion = 0x0020
     }
 
     [JsonConverter(typeof(TolerantEnumConverter))]
@@ -475,8 +477,9 @@ namespace TelreRex.Analytics.SDK
     }
 
     /// <summary>
-    /// Bit 0x01 is left unused and Weapon jumps to 0x10000, so checks must use these exact values
-    /// and not bit positions.
+    /// Bit 0x01 is left unused and Weapon jumps to 0x10000; the bag classes after it skip the
+    /// server's plate and skeleton bits (0x20000 to 0x100000), so checks must use these exact
+    /// values and not bit positions.
     /// </summary>
     [Flags]
     public enum ObjectClassType
@@ -507,7 +510,14 @@ namespace TelreRex.Analytics.SDK
         [Description("Водный транспорт")]
         WaterCraft = 0x1000,
         [Description("Оружие")]
-        Weapon = 0x10000
+        Weapon = 0x10000,
+        [Description("Рюкзак")]
+        Backpack = 0x200000,
+        [Description("Сумка")]
+        Handbag = 0x400000,
+        [Description("Спортивная сумка")]
+        SportBagHandbag = 0x800000,
+        UnmovableA = 0x1000000
     }
 
     /// <summary>

@@ -250,9 +250,9 @@ namespace ConfigGUI.Model
                 case EventTriggerType.SabotageEvent:
                     return new SabotageDetectedEventTrigger();
                 case EventTriggerType.MotionEvent:
-                    // The motion trigger is created for the Man class, the same as in the
-                    // BiometricAnalysis case of the detector overload.
-                    return new MotionEventTrigger(ObjectClassType.Man);
+                    // The motion trigger is created for the Human class, the same as in the
+                    // RcMotion case of the detector overload.
+                    return new MotionEventTrigger(ObjectClassType.Human);
 				case EventTriggerType.ShiftEvent:
                     return new ShiftDetectedEventTrigger();
                 default:
@@ -269,13 +269,13 @@ namespace ConfigGUI.Model
         {
             switch (type)
             {
-                case AnalyticsDetectorType.AbandonedObject:
+                case AnalyticsDetectorType.ObjectLeft:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new ObjectLeftTrigger(),
                         new ObjectRemovedTrigger()
                     };
-                case AnalyticsDetectorType.MovingObject:
+                case AnalyticsDetectorType.ObjectRemoved:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new ObjectLeftTrigger(),
@@ -283,8 +283,8 @@ namespace ConfigGUI.Model
                     };
                 // Both line detector variants share the same in and out pair, each starting at
                 // area 0.
-                case AnalyticsDetectorType.LineCrossing:
-                case AnalyticsDetectorType.LineCrossingVector:
+                case AnalyticsDetectorType.CrossLine:
+                case AnalyticsDetectorType.RcCrossLine:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new LineCrossedInTrigger(0),
@@ -292,61 +292,61 @@ namespace ConfigGUI.Model
                     };
                 // Both motion detector variants offer the intrusion pair, reading area 0 by
                 // default.
-                case AnalyticsDetectorType.MotionDetection:
-                case AnalyticsDetectorType.MotionDetectionPerson:
+                case AnalyticsDetectorType.Intrusion:
+                case AnalyticsDetectorType.RcIntrusion:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new IntrusionEnteredTrigger(0),
                         new IntrusionExitedTrigger(0)
                     };
-                case AnalyticsDetectorType.RegionInterest:
+                case AnalyticsDetectorType.Activity:
                     return new List<AnalyticsEventTrigger>
                     {
                         new ZoneInactiveTrigger(0),
                         new ZoneActiveTrigger(0)
                     };
-                case AnalyticsDetectorType.FaceDetection:
+                case AnalyticsDetectorType.Face:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new FaceDetectedTrigger()
                     };
-                case AnalyticsDetectorType.PeopleDetection:
+                case AnalyticsDetectorType.Human:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new HumanDetectedTrigger()
                     };
                 case AnalyticsDetectorType.Counter:
-                case AnalyticsDetectorType.CounterCamera:
+                case AnalyticsDetectorType.RcCounter:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new CounterInTrigger(),
                         new CounterOutTrigger()
                     };
-                case AnalyticsDetectorType.FireDetection:
-                case AnalyticsDetectorType.FireDetectionFilter:
+                case AnalyticsDetectorType.Fire:
+                case AnalyticsDetectorType.RcFire:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new FireDetectedTrigger()
                     };
-                case AnalyticsDetectorType.SmokeDetection:
-                case AnalyticsDetectorType.SmokeDetectionFilter:
+                case AnalyticsDetectorType.Smoke:
+                case AnalyticsDetectorType.RcSmoke:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new SmokeDetectedTrigger()
                     };
-                case AnalyticsDetectorType.SpeedControl:
+                case AnalyticsDetectorType.Speed:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new LowSpeedDetectedTrigger(),
                         new HighSpeedDetectedTrigger(),
                         new WrongDirectionTrigger()
                     };
-                case AnalyticsDetectorType.FaceHiding:
+                case AnalyticsDetectorType.HiddenFace:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new FaceHiddenTrigger()
                     };
-                case AnalyticsDetectorType.Sound:
+                case AnalyticsDetectorType.LoudSound:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new LoudSoundDetectedTrigger()
@@ -356,41 +356,41 @@ namespace ConfigGUI.Model
                     {
                         new RecognitionTrigger(new NotRecognizedSettings())
                     };
-                case AnalyticsDetectorType.TrainNumberRecognition:
+                case AnalyticsDetectorType.WagonRecognition:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new WagonNumberRecognizedTrigger(new WagonRecognitionSettings())
                     };
-                // Gives the same trigger set as TrainNumberRecognition.
-                case AnalyticsDetectorType.PersonTypeClassification:
+                // Gives the same trigger set as WagonRecognition.
+                case AnalyticsDetectorType.WagonPlateCore:
                    return new List<AnalyticsEventTrigger>()
                     {
                         new WagonNumberRecognizedTrigger(new WagonRecognitionSettings())
                     };
-                case AnalyticsDetectorType.LicensePlateRecognitionEU:
+                case AnalyticsDetectorType.LicensePlateRecognition:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new LicensePlateRecognitionTrigger(new NumberNotRecognizedSettings())
                     };
                 // The detector kinds that return Array.Empty here raise no automation triggers. An
                 // empty list is a valid result.
-                case AnalyticsDetectorType.ObjectClassification:
+                case AnalyticsDetectorType.Motion:
                     return Array.Empty<AnalyticsEventTrigger>();
-                case AnalyticsDetectorType.SceneChangeDetection:
+                case AnalyticsDetectorType.Heatmap:
                     return Array.Empty<AnalyticsEventTrigger>();
-                case AnalyticsDetectorType.VideoContentMonitoring:
+                case AnalyticsDetectorType.Sabotage:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new DefocusTrigger(),
                         new FlashTrigger(),
                         new DarkenTrigger()
                     };
-                case AnalyticsDetectorType.VideoTampering:
+                case AnalyticsDetectorType.RcSabotage:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new SabotageDetectedEventTrigger()
                     };
-                case AnalyticsDetectorType.ObjectCounting:
+                case AnalyticsDetectorType.UploadDetector:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new MaxTotalMassTrigger(),
@@ -398,13 +398,13 @@ namespace ConfigGUI.Model
                     };
                 // This trigger type has no case in the EventTriggerType factory above, so it
                 // cannot be rebuilt from a saved event type through that method.
-                case AnalyticsDetectorType.ObjectsDiscovery:
-                case AnalyticsDetectorType.WeaponsDetection:
+                case AnalyticsDetectorType.Weapon:
+                case AnalyticsDetectorType.RcWeapon:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new WeaponDetectedTrigger()
                     };
-                case AnalyticsDetectorType.DimensionMeasurement:
+                case AnalyticsDetectorType.Volume3d:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new MaxVolumeViolatedEventTrigger(),
@@ -412,30 +412,30 @@ namespace ConfigGUI.Model
                         new MaxHeightViolatedEventTrigger()
 
                     };
-                case AnalyticsDetectorType.NoProtectiveMaskDetection:
+                case AnalyticsDetectorType.PersonalControl:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new NoFaceMaskTrigger()
                     };
-                case AnalyticsDetectorType.RedZone:
+                case AnalyticsDetectorType.ZoneControl:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new HumanInDangerTrigger()
                     };
-                    case AnalyticsDetectorType.UniformPresence:
+                    case AnalyticsDetectorType.CoverallsControl:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new NoTopCoverallsTrigger(),
                         new NoBottomCoverallsTrigger()
                     };
-                case AnalyticsDetectorType.ObjectMonitoring:
-                case AnalyticsDetectorType.ObjectMonitoringFilter:
+                case AnalyticsDetectorType.RoomControl:
+                case AnalyticsDetectorType.RoomControl3D:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new MaxObjectViolatedTrigger(),
                         new ObstacleAppearedTrigger()
                     };
-                case AnalyticsDetectorType.EquipmentMonitoring:
+                case AnalyticsDetectorType.DeviceControl:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new DeviceActivatedTrigger(),
@@ -443,17 +443,17 @@ namespace ConfigGUI.Model
                     };
                 // Unlike the event-type factory, this uses the parameterless constructor, so no
                 // wildcard settings object is passed in.
-                case AnalyticsDetectorType.TextRecognition:
+                case AnalyticsDetectorType.QRCodes:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new TextMatchTrigger()
                     };
-                case AnalyticsDetectorType.CigaretteDetection:
+                case AnalyticsDetectorType.SmokingControl:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new SmokingDetectedTrigger()
                     };
-                case AnalyticsDetectorType.ClassDetection:
+                case AnalyticsDetectorType.ObjectClassDetector:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new HumanDetectedTrigger(),
@@ -467,49 +467,49 @@ namespace ConfigGUI.Model
                         new StockDetectedTrigger(),
                         new AirplaneDetectedTrigger()
                     };
-                case AnalyticsDetectorType.HelmetDetection:
+                case AnalyticsDetectorType.HardhatControl:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new NoHardhatDetectedTrigger()
                     };
 
-                case AnalyticsDetectorType.LicensePlateRecognitionKZ:
+                case AnalyticsDetectorType.QRVerification:
                     return Array.Empty<AnalyticsEventTrigger>();
 
-                case AnalyticsDetectorType.CiliaDetection:
+                case AnalyticsDetectorType.GestureDetector:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new GestureReactionEventTrigger()
                     };
-                case AnalyticsDetectorType.ScaleDetection:
+                case AnalyticsDetectorType.ObjectCounterDetector:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new MaxClassViolatedEventTrigger()
                     };
-                // Gives the same trigger set as LicensePlateRecognitionEU.
-                case AnalyticsDetectorType.NllnessDetection:
+                // Gives the same trigger set as LicensePlateRecognition.
+                case AnalyticsDetectorType.AutoPlateCore:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new LicensePlateRecognitionTrigger(new NumberNotRecognizedSettings())
                     };
-                // Gives the same trigger set as LicensePlateRecognitionEU.
-                case AnalyticsDetectorType.sleepDetection:
+                // Gives the same trigger set as LicensePlateRecognition.
+                case AnalyticsDetectorType.Plate:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new LicensePlateRecognitionTrigger(new NumberNotRecognizedSettings())
                     };
-                case AnalyticsDetectorType.PoseDetection:
+                case AnalyticsDetectorType.PoseDetector:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new PoseDetectedEventTrigger()
                     };
-                case AnalyticsDetectorType.LoiteringDetection:
-                case AnalyticsDetectorType.QueueWalking:
+                case AnalyticsDetectorType.LoiteringDetector:
+                case AnalyticsDetectorType.RcLoiteringDetector:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new HumanLoiteringEventTrigger()
                     };
-                case AnalyticsDetectorType.UniformControl:
+                case AnalyticsDetectorType.ProtectiveEquipmentDetector:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new NoGlassesDetectedEventTrigger(),
@@ -523,7 +523,7 @@ namespace ConfigGUI.Model
                         new NoSafetyRopeDetectedEventTrigger(),
                         new NoCapDetectedEventTrigger()
                     };
-                case AnalyticsDetectorType.BeltDetection:
+                case AnalyticsDetectorType.ItemsDetector:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new PhoneFoundEventTrigger(),
@@ -534,7 +534,7 @@ namespace ConfigGUI.Model
                         new SprayFoundEventTrigger(),
                         new BackpackFoundEventTrigger()
                     };
-                case AnalyticsDetectorType.StickerDetection:
+                case AnalyticsDetectorType.SafetyControl:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new ArmUnsafeEventTrigger(),
@@ -542,21 +542,19 @@ namespace ConfigGUI.Model
                         new HeadUnsafeEventTrigger(),
                         new BodyUnsafeEventTrigger()
                     };
-                case AnalyticsDetectorType.BiometricAnalysis:
+                case AnalyticsDetectorType.RcMotion:
                     return new List<AnalyticsEventTrigger>()
                     {
-                        new MotionEventTrigger(ObjectClassType.Man)
+                        new MotionEventTrigger(ObjectClassType.Human)
                     };
-                case AnalyticsDetectorType.ControlCount:
+                case AnalyticsDetectorType.RcClassCounterDetector:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new MaxClassViolatedEventTrigger(),
                         new MinClassViolatedEventTrigger()
 
                     };
-                case AnalyticsDetectorType.GestureDetector:
-                    return Array.Empty<AnalyticsEventTrigger>();
-                case AnalyticsDetectorType.SiteControl:
+                case AnalyticsDetectorType.RcShiftDetector:
                     return new List<AnalyticsEventTrigger>()
                     {
                         new ShiftDetectedEventTrigger()

@@ -103,6 +103,9 @@ public enum EventTriggerType
     /// </summary>
     MotionEvent,
     ShiftEvent,
+    NoBraceletDetected,
+    NoFrameDetected,
+    NoVestDetected,
 }
 
 /// <summary>

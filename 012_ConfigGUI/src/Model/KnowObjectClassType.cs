@@ -34,30 +34,30 @@ namespace ConfigGUI.Model
         /// DefaultClassesInitialArm.
         /// </summary>
         public static IEnumerable<ObjectClassType> ObjectClassTypesForArm =>
-     new List<ObjectClassType> { ObjectClassType.Man, ObjectClassType.Vehicle, ObjectClassType.Backpack, ObjectClassType.Handbag, ObjectClassType.SportBagHandbag };
+     new List<ObjectClassType> { ObjectClassType.Human, ObjectClassType.Vehicle, ObjectClassType.Backpack, ObjectClassType.Handbag, ObjectClassType.SportBagHandbag };
 
         /// <summary>
         /// ORs the enum values together, so ObjectClassType has to be a flags enum with distinct
         /// bits for this combination to hold each class.
         /// </summary>
-        public static ObjectClassType DefaultClassesInitialArm => ObjectClassType.SportBagHandbag | ObjectClassType.Man | ObjectClassType.Vehicle | ObjectClassType.Backpack | ObjectClassType.Handbag;
+        public static ObjectClassType DefaultClassesInitialArm => ObjectClassType.SportBagHandbag | ObjectClassType.Human | ObjectClassType.Vehicle | ObjectClassType.Backpack | ObjectClassType.Handbag;
 
         /// <summary>
         /// Object classes the QR feature offers.
         /// </summary>
         public static IEnumerable<ObjectClassType> ObjectClassTypesForQr =>
-            new List<ObjectClassType> { ObjectClassType.Man, ObjectClassType.Vehicle, ObjectClassType.Motorbike, ObjectClassType.Bicycle, ObjectClassType.Bus, ObjectClassType.Train };
+            new List<ObjectClassType> { ObjectClassType.Human, ObjectClassType.Vehicle, ObjectClassType.Motobike, ObjectClassType.Bicycle, ObjectClassType.Bus, ObjectClassType.Train };
 
         /// <summary>
         /// Object classes the plate feature offers. Only vehicle-type classes are included.
         /// </summary>
         public static IEnumerable<ObjectClassType> ObjectClassTypesForPlate =>
-         new List<ObjectClassType> { ObjectClassType.Vehicle, ObjectClassType.Motorbike, ObjectClassType.Bus };
+         new List<ObjectClassType> { ObjectClassType.Vehicle, ObjectClassType.Motobike, ObjectClassType.Bus };
 
         /// <summary>
-        /// Room control offers only the Man class.
+        /// Room control offers only the Human class.
         /// </summary>
         public static IEnumerable<ObjectClassType> ObjectClassTypesForRoomControl =>
-            new List<ObjectClassType> { ObjectClassType.Man };
+            new List<ObjectClassType> { ObjectClassType.Human };
     }
 }

@@ -16,12 +16,12 @@ public static class MigrationDataConverter
     {
         return status switch
         {
-            TelreRex.Analytics.SDK.MigrationStatus.Pending => MigrationStatus.NotStarted,
+            TelreRex.Analytics.SDK.MigrationStatus.NotAvailable => MigrationStatus.NotAvailable,
             TelreRex.Analytics.SDK.MigrationStatus.NotStarted => MigrationStatus.NotStarted,
             TelreRex.Analytics.SDK.MigrationStatus.InProgress => MigrationStatus.InProgress,
             TelreRex.Analytics.SDK.MigrationStatus.Completed => MigrationStatus.Completed,
             TelreRex.Analytics.SDK.MigrationStatus.Cancelled => MigrationStatus.Cancelled,
-            TelreRex.Analytics.SDK.MigrationStatus.Failed => MigrationStatus.Failed,
+            TelreRex.Analytics.SDK.MigrationStatus.CompletedWithErrors => MigrationStatus.Failed,
             TelreRex.Analytics.SDK.MigrationStatus.Scheduled => MigrationStatus.Scheduled,
             _ => throw new ArgumentOutOfRangeException(nameof(status), status, null)
         };

@@ -13,35 +13,35 @@ internal class StatusDescriptionHelper
     public static readonly Dictionary<Enum, string> StatusDescriptionMapping = new()
     {
         {
-            StatusCause.ProcessingSlowDown,
+            StatusCause.ZeroProcessingSpeed,
             "Обрабатывается 0 к/cек"
         },
         {
-            StatusCause.DecodingSlowDown,
+            StatusCause.ZeroDecodingSpeed,
             "Декодируется 0 к/cек"
         },
         {
-            StatusCause.GettingSlowDown,
+            StatusCause.ZeroSourceReciveSpeed,
             "Получение 0 к/cек"
         },
         {
-            StatusCause.MillisecondLagging,
+            StatusCause.LargeLagTime,
             "Отставание более 500 мс "
         },
         {
-            StatusCause.Reconnected,
+            StatusCause.HasReconnection,
             "Произошло переподключение"
         },
         {
-            StatusCause.DecodingSkippedFrames,
+            StatusCause.DecodingHasSkippedFrames,
             "Пропущены кадры при декодировании"
         },
         {
-            StatusCause.ProcessingSkippedFrames,
+            StatusCause.ProcessingHasSkippedFrames,
             "Пропущены кадры при обработке"
         },
         {
-            StatusCause.Working,
+            StatusCause.Works,
             "Работает"
         }
     };

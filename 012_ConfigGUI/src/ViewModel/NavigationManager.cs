@@ -16,7 +16,7 @@ public static class NavigationManager
         TModel model,
         ContentControl container,
         AnalyticServiceHttp? httpService = null,
-        ViewModelBase? parent = null)
+        ViewModelBase? navigatedBy = null)
         where TView : FrameworkElement, new()
         where TViewModel : ViewModelFullBase<TView, TModel>
     {

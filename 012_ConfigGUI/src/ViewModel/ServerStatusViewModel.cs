@@ -796,18 +796,18 @@ namespace ConfigGUI.ViewModel
         }
 
         private static bool IsFaceRecognitionAvailableOptions(AnalyticsDetectorOption option)
-            => option is AnalyticsDetectorOption.SupportRenai or AnalyticsDetectorOption.SupportGender or AnalyticsDetectorOption.SupportAge;
+            => option is AnalyticsDetectorOption.FaceEmotionsEstimator or AnalyticsDetectorOption.FaceGenderEstimator or AnalyticsDetectorOption.FaceAgeEstimator;
 
         private static bool IsStandaloneAvailableOptions(AnalyticsDetectorOption option)
-            => option is AnalyticsDetectorOption.SupportDebugDetectors or AnalyticsDetectorOption.SupportCrowdDetector or AnalyticsDetectorOption.SupportTrash or
-                AnalyticsDetectorOption.SupportIntrusionDetector;
+            => option is AnalyticsDetectorOption.NeuroTracking or AnalyticsDetectorOption.DynamicMode or AnalyticsDetectorOption.SkeletonTracking or
+                AnalyticsDetectorOption.NeuroTracking3D;
 
         private static bool IsCountryGroupAvailableOptions(AnalyticsDetectorOption option)
-            => option is AnalyticsDetectorOption.SupportVideoFormatSela or
-                AnalyticsDetectorOption.SupportVideoFormatHD or
-                AnalyticsDetectorOption.SupportVideoFormatStandart or
-                AnalyticsDetectorOption.SupportVideoFormatZX or
-                AnalyticsDetectorOption.SupportVideoFormatIPCamera;
+            => option is AnalyticsDetectorOption.RussiaGroupOption or
+                AnalyticsDetectorOption.CisGroupOption or
+                AnalyticsDetectorOption.AmericaGroupOption or
+                AnalyticsDetectorOption.EuropeGroupOption or
+                AnalyticsDetectorOption.AsiaGroupOption;
 
         public string Error => null!;
 

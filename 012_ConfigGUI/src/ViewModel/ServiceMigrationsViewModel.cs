@@ -184,7 +184,7 @@ public sealed class ServiceMigrationsViewModel : HttpServiceViewModel<ServiceMig
                 // Successful migrations are hidden, and the rest are shown oldest LastUpdate
                 // first.
                 var migrations = settings
-                    .Where(x => x.Status != MigrationStatus.Success)
+                    .Where(x => x.Status != MigrationStatus.Completed)
                     .OrderBy(x => x.LastUpdate);
                 Migrations = new ObservableCollection<MigrationData>(migrations);
 

@@ -18,10 +18,10 @@ namespace ConfigGUI.Model.Data;
 public sealed class AnalyticsChannel : NotifyObject
 {
     /// <summary>
-    /// Channels built without a processor type fall back to NeuroCore. CreateChannelsData sets it
+    /// Channels built without a processor type fall back to None. CreateChannelsData sets it
     /// explicitly from the server architecture.
     /// </summary>
-    private TelreRex.Analytics.SDK.ProcessorSourceType _processorType = ProcessorSourceType.NeuroCore;
+    private TelreRex.Analytics.SDK.ProcessorSourceType _processorType = ProcessorSourceType.None;
 
     private int _index;
     private bool _isEnabled;
@@ -295,12 +295,12 @@ public sealed class AnalyticsChannel : NotifyObject
                     };
                 }
             }
-            // General is optional. ProcessMask is rebuilt from the edited mask through MaskUtils.
+            // General is optional. The SDK packs the edited mask for the wire itself.
             if (Analytics.General != null)
             {
                 analytics.General = new TelreRex.Analytics.SDK.GeneralSettings
                 {
-                    ProcessMask = MaskUtils.Create(Analytics.General.ProcessMask)
+                    ProcessMask = Analytics.General.ProcessMask
                 };
             }
                 

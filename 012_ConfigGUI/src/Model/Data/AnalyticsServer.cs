@@ -34,7 +34,7 @@ public sealed class AnalyticsServer
     
     /// <summary>
     /// Replaces the whole channel array. Each channel holds only basic info until UpdateChannelData
-    /// fills in its settings. ARM servers get the TelreRex processor source, all others NeuroCore.
+    /// fills in its settings. ARM servers get the Rockchip processor source, all others None.
     /// </summary>
     public void CreateChannelsData(IReadOnlyList<ChannelInfo> channels, bool isArm)
     {
@@ -48,7 +48,7 @@ public sealed class AnalyticsServer
                 Name = channelInfo.Name!,
                 IsEnabled = channelInfo.IsEnabled,
                 Index = channelInfo.Index,
-                ProcessorType = isArm ? ProcessorSourceType.TelreRex : ProcessorSourceType.NeuroCore,
+                ProcessorType = isArm ? ProcessorSourceType.Rockchip : ProcessorSourceType.None,
                 Status = channelInfo.Status
             };
             Data.AnalyticsChannels[i] = analyticsChannel;

@@ -65,13 +65,16 @@ public abstract class HttpServiceViewModel<TView, TModel> : NavigationViewModel<
         _ => "Ошибка соединения с сервером"
     };
 
+    /// <summary>
+    /// The server's refusal of the Kafka settings is left to the caller, which shows its text.
+    /// </summary>
     private async Task<T?> RequestAsync<T>(Func<Task<T>> request)
     {
         try
         {
             return await request().ConfigureAwait(true);
         }
-        catch (Exception exception)
+        catch (Exception exception) when (exception is not KafkaSettingsErrorException)
         {
             ConnectError = DescribeError(exception);
             return default;
