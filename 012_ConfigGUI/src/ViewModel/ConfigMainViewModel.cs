@@ -14,7 +14,7 @@ namespace ConfigGUI.ViewModel;
 /// The active server's page: its name and address, and the way to each of its settings pages,
 /// which come back here. Back leaves the server for the server list.
 /// </summary>
-public sealed class ConfigMainViewModel : HttpServiceViewModel<ConfigMain, DataModel>
+public sealed partial class ConfigMainViewModel : HttpServiceViewModel<ConfigMain, DataModel>
 {
     public ConfigMainViewModel(AnalyticServiceHttp httpService)
         : base(httpService)
@@ -27,9 +27,7 @@ public sealed class ConfigMainViewModel : HttpServiceViewModel<ConfigMain, DataM
             () => Open<LicenseCheckingReportView, LicenseCheckingReportViewModel>(),
             () => IsSupported(ServerFeatures.IsLicenseCheckingReportSupported));
         ServerManageCommand = new CommandHandler(() => Open<ServerManage, ServerManageViewModel>());
-        ServiceMigrationsCommand = new CommandHandler(
-            () => Open<ServiceMigrations, ServiceMigrationsViewModel>(),
-            () => IsSupported(ServerFeatures.IsServiceMigrationSupported));
+        AddServiceMigrationsCommand();
         AboutCommand = new CommandHandler(() => Open<AboutView, AboutViewModel>());
     }
 
@@ -43,7 +41,7 @@ public sealed class ConfigMainViewModel : HttpServiceViewModel<ConfigMain, DataM
     public ICommand ServerStatusCommand { get; }
     public ICommand LicenseCheckingReportCommand { get; }
     public ICommand ServerManageCommand { get; }
-    public ICommand ServiceMigrationsCommand { get; }
+    public ICommand? ServiceMigrationsCommand { get; private set; }
     public ICommand AboutCommand { get; }
 
     /// <summary>
@@ -73,6 +71,12 @@ public sealed class ConfigMainViewModel : HttpServiceViewModel<ConfigMain, DataM
         _licenseCheckingWatcher = null;
         base.Dispose();
     }
+
+    /// <summary>
+    /// The migrations page (ConfigMainViewModel.ServiceMigrations.cs) builds with its view model,
+    /// which also opens the face database for the persons that a migration could not move.
+    /// </summary>
+    partial void AddServiceMigrationsCommand();
 
     private bool IsSupported(Func<Version, bool> feature) => VersionHelper.IsSupport(Server, feature);
 

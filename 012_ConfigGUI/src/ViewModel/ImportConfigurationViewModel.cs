@@ -315,7 +315,7 @@ public class ImportConfigurationViewModel : ImportExportConfigurationViewModelBa
 			}
 			catch (Exception ex)
 			{
-				onError.Invoke($"Ошибка удаления канала №{i} '{actualChannels[i].Name}': {ex.Message}");
+				onError.Invoke($"Ошибка удаления канала №{i} '{actualChannels.FirstOrDefault(c => c.Index == i)?.Name}': {ex.Message}");
 			}
 		}
 

@@ -160,6 +160,8 @@ public sealed class ManageServersViewModel : NavigationViewModel<ManageServers, 
             httpService.RequestParameters.User = AnonymousUser.User;
 
         server.UpdateServerData(serverInfo);
+        // The channel list (names and indexes) that the status, export and import pages show.
+        server.CreateChannelsData(await httpService.Channels.GetAnalyticsChannelsInfoAsync(token), serverInfo.IsArm);
         server.UpdateLicenseInfo(await httpService.Server.GetServerLicenseInfoAsync(token));
         server.UpdateGroups(await httpService.Access.GetAccessSettingsAsync(token));
         server.UpdateStorageConfiguration(await httpService.Storage.GetStorageSettingsAsync(token));
