@@ -1,9 +1,10 @@
 // Stand-in for the analytics server that TelreRex.Analytics.SDK talks to, not the server itself: its
 // HTTP API on 127.0.0.1 with a free port, everything held in memory. Logins are checked against the
 // users of its access settings and answered with tokens; channels, storage, access, cars, persons and
-// parkings are stored as the client sends them; searches filter the events it was given by time and
-// count; its event stream, detector-test and settings websockets push what it is told to publish; it
-// serves UPnP descriptions for discovery. No analytics runs here.
+// parkings are stored as the client sends them, Kafka settings once one of their brokers answers;
+// searches filter the events it was given by time and count; its event stream, detector-test and
+// settings websockets push what it is told to publish; it serves UPnP descriptions for discovery. No
+// analytics runs here.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.WebSockets;
@@ -35,6 +36,7 @@ public sealed class Server : IAsyncDisposable
     private readonly DateTime _started = DateTime.UtcNow;
     private JObject _access;
     private JObject _storage = new();
+    private JObject _kafka = JObject.FromObject(new { IsEnabled = false, Url = "", Topic = "" });
     private WebApplication? _app;
     private CancellationTokenSource _streamCuts = new();
 
@@ -242,6 +244,30 @@ public sealed class Server : IAsyncDisposable
         app.MapGet("/api/commands/restart", () => Restart());
     }
 
+    /// <summary>
+    /// Kafka settings are taken only when one of the brokers (host:port, comma-separated) accepts a
+    /// connection, as the server checks before it uses them.
+    /// </summary>
+    private static async Task<bool> AnyBrokerAnswersAsync(string brokers)
+    {
+        foreach (var broker in brokers.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+        {
+            var colon = broker.LastIndexOf(':');
+            if (colon < 0 || !int.TryParse(broker[(colon + 1)..], out var port))
+                continue;
+            using var client = new System.Net.Sockets.TcpClient();
+            try
+            {
+                await client.ConnectAsync(broker[..colon], port).WaitAsync(TimeSpan.FromSeconds(2));
+                return true;
+            }
+            catch (Exception exception) when (exception is System.Net.Sockets.SocketException or TimeoutException)
+            {
+            }
+        }
+        return false;
+    }
+
     private IResult Restart()
     {
         lock (_sync)
@@ -344,6 +370,17 @@ public sealed class Server : IAsyncDisposable
             return Results.Ok();
         });
         app.MapPost("/api/access/key", () => Json(new JValue(Convert.ToBase64String(Guid.NewGuid().ToByteArray()))));
+        app.MapGet("/api/integrations/kafka", () => { lock (_sync) return Json(_kafka); });
+        app.MapPost("/api/integrations/kafka", async (HttpRequest request) =>
+        {
+            var kafka = await ReadAsync(request);
+            var url = kafka["Url"]?.Value<string>() ?? "";
+            if (kafka["IsEnabled"]?.Value<bool?>() == true && !await AnyBrokerAnswersAsync(url))
+                return Results.Json(new { code = "KafkaSettingsError", description = $"No Kafka broker answers at {url}" }, statusCode: 400);
+            lock (_sync)
+                _kafka = kafka;
+            return Json(kafka);
+        });
 
         MapEventStore(app, "/api/events/", "events");
         MapEventStore(app, "/api/qr/events", "qr");

@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using TelreRex.Analytics.SDK.Http;
@@ -140,5 +142,25 @@ public class RestApiTests : ServerTests
         var token = await service.JwtAuthGetAsync(Parameters(new ServerUser(Login, Password)), Timeout);
         Assert.Equal(token, service.GetBearer()!.Token);
         Assert.Empty(await service.Channels.GetAnalyticsChannelsInfoAsync(Timeout));
+    }
+
+    [Fact]
+    public async Task KafkaSettingsWhoseBrokerDoesNotAnswerAreRefusedWithTheServersReason()
+    {
+        var service = await ConnectAsync();
+        var broker = new TcpListener(IPAddress.Loopback, 0);
+        broker.Start();
+        var closed = new TcpListener(IPAddress.Loopback, 0);
+        closed.Start();
+        var closedPort = ((IPEndPoint)closed.LocalEndpoint).Port;
+        closed.Stop();
+        var working = new KafkaConfiguration(true, $"127.0.0.1:{((IPEndPoint)broker.LocalEndpoint).Port}", "events");
+
+        var refused = await Assert.ThrowsAsync<KafkaSettingsErrorException>(() =>
+            service.Integrations.UpdateKafkaConfigurationAsync(new KafkaConfiguration(true, $"127.0.0.1:{closedPort}", "events"), Timeout));
+        Assert.Contains($"127.0.0.1:{closedPort}", refused.Message);
+        Assert.Equal(working, await service.Integrations.UpdateKafkaConfigurationAsync(working, Timeout));
+        Assert.Equal(working, await service.Integrations.GetKafkaConfigurationAsync(Timeout));
+        broker.Stop();
     }
 }
