@@ -37,13 +37,15 @@ public abstract class ViewModelFullBase<TView, TModel> : ViewModelBase, IViewMod
     public ContentControl ViewContainer { get; internal set; } = null!;
 
     /// <summary>
-    /// Shows this view model in the view and hands it the model.
+    /// Hands this view model the model and shows it in the view.
     /// </summary>
     public void Initialize(TView view, TModel model)
     {
         View = view;
-        view.DataContext = this;
         Model = model;
+        // The bindings read the view model once its model has set it up: some pages fill
+        // properties in OnModelInitalized that raise no change.
+        view.DataContext = this;
 
         if (view.IsLoaded)
             OnViewInitalized();
