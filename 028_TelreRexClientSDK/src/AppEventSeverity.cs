@@ -9,6 +9,7 @@ public enum AppEventSeverity
     Unknown,
     Debug,
     Info,
+    Information = Info,
     Warning,
     Error
 }

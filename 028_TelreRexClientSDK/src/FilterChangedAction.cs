@@ -7,4 +7,9 @@ public enum FilterChangedAction
 {
     Add,
     Remove,
+    /// <summary>
+    /// Flags were added to a server's filter (the same value as Add).
+    /// </summary>
+    FlagChanged = Add,
+    Removed = Remove,
 }

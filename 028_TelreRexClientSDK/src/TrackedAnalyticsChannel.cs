@@ -7,7 +7,7 @@ namespace TelreRex.Client.SDK;
 /// channel, null while there is none.
 /// </summary>
 [DataContract(Namespace = "")]
-public class TrackedAnalyticsChannel : NotifyObject
+public class TrackedAnalyticsChannel : NotifyObject, IChannelPresentation
 {
     [DataMember(Name = "Marker")]
     private Marker _marker;
@@ -17,6 +17,8 @@ public class TrackedAnalyticsChannel : NotifyObject
 
     private IServerChannel? _channel;
     private bool _isAnalyzing;
+    private bool _isAnalyticsSource;
+    private IReadOnlyList<AnalyticsModule> _modules = [];
 
     public TrackedAnalyticsChannel(Marker marker, string name)
     {
@@ -41,6 +43,18 @@ public class TrackedAnalyticsChannel : NotifyObject
     {
         get => _isAnalyzing;
         set => SetProperty(ref _isAnalyzing, value);
+    }
+
+    public bool IsAnalyticsSource
+    {
+        get => _isAnalyticsSource;
+        set => SetProperty(ref _isAnalyticsSource, value);
+    }
+
+    public IReadOnlyList<AnalyticsModule> Modules
+    {
+        get => _modules;
+        set => SetProperty(ref _modules, value ?? []);
     }
 
     public void SetChannel(IServerChannel? channel)

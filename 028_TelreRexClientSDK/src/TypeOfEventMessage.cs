@@ -5,5 +5,16 @@ namespace TelreRex.Client.SDK;
 /// </summary>
 public enum TypeOfEventMessage {
     ServerEvent,
-    UserEvent
+    UserEvent,
+    /// <summary>
+    /// An event of the client itself, from no server or user.
+    /// </summary>
+    System,
+    FromServer = ServerEvent,
+    FromUser = UserEvent,
+    /// <summary>
+    /// A server log message's kinds: the server's own information, or a user's action.
+    /// </summary>
+    Info = ServerEvent,
+    UserAction = UserEvent
 }

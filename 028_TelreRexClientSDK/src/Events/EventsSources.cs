@@ -9,13 +9,47 @@ namespace TelreRex.Client.SDK.Events;
 /// A channel chosen for an event search, kept by its marker.
 /// </summary>
 [DataContract(Namespace = "")]
-public class ChannelForSearching(Marker marker, string name) : NotifyObject
+public class ChannelForSearching(Marker marker, string name) : NotifyObject, IChannelPresentation
 {
+    private IServerChannel? _channel;
+    private bool _isAnalyzing;
+    private bool _isAnalyticsSource;
+    private IReadOnlyList<AnalyticsModule> _modules = [];
+
     [DataMember(Name = "Marker")]
     public Marker Marker { get; private set; } = marker;
 
     [DataMember(Name = "Name")]
     public string Name { get; private set; } = name;
+
+    /// <summary>
+    /// The connected channel; null while there is none.
+    /// </summary>
+    public IServerChannel? Channel => _channel;
+
+    public bool IsAnalyzing
+    {
+        get => _isAnalyzing;
+        set => SetProperty(ref _isAnalyzing, value);
+    }
+
+    public bool IsAnalyticsSource
+    {
+        get => _isAnalyticsSource;
+        set => SetProperty(ref _isAnalyticsSource, value);
+    }
+
+    public IReadOnlyList<AnalyticsModule> Modules
+    {
+        get => _modules;
+        set => SetProperty(ref _modules, value ?? []);
+    }
+
+    public void SetChannel(IServerChannel? channel)
+    {
+        if (SetProperty(ref _channel, channel, nameof(Channel)) && channel != null)
+            Name = channel.Name;
+    }
 }
 
 /// <summary>

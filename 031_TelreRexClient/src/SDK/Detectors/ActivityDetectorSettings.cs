@@ -1,0 +1,8 @@
+namespace TelreRex.Client.SDK;
+
+public class ActivityDetectorSettings(IReadOnlyList<Polygon> areas) : AreasDetectorSettingsBase(areas)
+{
+    public ActivityDetectorSettings() : this([])
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Client.SDK;
+
+public class RcIntrusionDetectorSettings(IReadOnlyList<Polygon> areas) : AreasDetectorSettingsBase(areas)
+{
+    public RcIntrusionDetectorSettings() : this([])
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Client.SDK;
+
+public class RoomControl3DDetectorSettings(IReadOnlyList<Polygon> areas) : AreasDetectorSettingsBase(areas)
+{
+    public RoomControl3DDetectorSettings() : this([])
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Client.SDK;
+
+public class RoomControlDetectorSettings(IReadOnlyList<Polygon> areas) : AreasDetectorSettingsBase(areas)
+{
+    public RoomControlDetectorSettings() : this([])
+    {
+    }
+}

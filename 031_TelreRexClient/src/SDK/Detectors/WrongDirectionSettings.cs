@@ -1,0 +1,8 @@
+namespace TelreRex.Client.SDK;
+
+public class WrongDirectionSettings(IReadOnlyList<Polyline> lines) : LinesDetectorSettingsBase(lines)
+{
+    public WrongDirectionSettings() : this([])
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TelreRex.Client.SDK;
+
+/// <summary>
+/// An analytics module kind (see AnalyticsModule).
+/// </summary>
+public class FireDetectorModule : AnalyticsModule;
