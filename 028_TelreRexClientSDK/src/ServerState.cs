@@ -6,5 +6,14 @@ namespace TelreRex.Client.SDK;
 public enum ServerState : byte {
     Disconnected,
     Connecting,
-    Connected
+    Connected,
+    /// <summary>
+    /// Switched off by the user; no connection is tried.
+    /// </summary>
+    Disabled,
+    // The names other parts of the client give the same states.
+    Offline = Disconnected,
+    NotConnected = Disconnected,
+    Idle = Disconnected,
+    Online = Connected
 }

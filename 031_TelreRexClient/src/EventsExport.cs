@@ -1,6 +1,5 @@
 using System.IO;
 using System.Text;
-using TelreRex.ClientCore.Logging;
 using TelreRex.Client.ViewModels;
 using TelreRex.UICommon;
 

@@ -7,7 +7,6 @@ using TelreRex.Client.Localization;
 using TelreRex.Client.SDK.Services.BackgroundTaskService;
 using TelreRex.Client.ViewModels;
 using TelreRex.Export;
-using TelreRex.ClientCore.Logging;
 using TelreRex.UICommon;
 
 namespace TelreRex.Client

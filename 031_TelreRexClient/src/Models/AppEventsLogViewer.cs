@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Threading;
 using Catel.Windows.Threading;
 using TelreRex.Client.SDK;
-using TelreRex.Client.SDK.Extensions;
 
 namespace TelreRex.Client.Models;
 

@@ -1,5 +1,4 @@
 using TelreRex.Client.SDK;
-using TelreRex.Client.SDK.Extensions;
 
 namespace TelreRex.Client.Models;
 

@@ -3,6 +3,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using Catel.IoC;
+using TelreRex.Play;
 using TelreRex.Client.SDK;
 using TelreRex.Play.Audio;
 using TelreRex.Play.Libav;
@@ -19,6 +21,20 @@ namespace TelreRex.Client.Models;
 /// </summary>
 public class RealtimeProcessing : IVideoProcessing, IRawFrameSource, IDisposableAsync
 {
+	public RealtimeProcessing(IChannelInteraction subscription, IServerChannel channel)
+	{
+		Subscription = subscription ?? throw new ArgumentNullException(nameof(subscription));
+		Channel = channel ?? throw new ArgumentNullException(nameof(channel));
+		RenderTargets = new CompositeRenderTarget<BitmapSource>();
+		_audioProvider = new RealtimeAudioProvider(subscription);
+
+		var dependencyResolver = this.GetDependencyResolver();
+		VideoPipeline = new RealtimeVideoPipeline<BitmapSource, Bgra>(this,
+			new ClockBasedRealtimeSynchronizer(new MonotonicTimeProvider()),
+			dependencyResolver.Resolve<IFrameRenderer<BitmapSource>>(),
+			dependencyResolver.Resolve<IDecoderService<Bgra>>());
+	}
+
 	public event EventHandler Disconnected;
 
 	public void Start()

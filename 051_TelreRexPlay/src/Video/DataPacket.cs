@@ -7,7 +7,11 @@ public enum ChannelMessageType
 {
     StreamData,
     Preview,
-    OutdateStateChecking
+    OutdateStateChecking,
+    /// <summary>
+    /// A frame of the stream: the name the client's archive player uses for StreamData.
+    /// </summary>
+    Frame = StreamData
 }
 
 public enum RotationMode

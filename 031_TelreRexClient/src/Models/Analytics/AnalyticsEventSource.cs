@@ -6,7 +6,6 @@ using TelreRex.Client.Localization;
 using Catel;
 using Catel.Data;
 using Catel.Logging;
-using TelreRex.Client.Logging;
 using TelreRex.Client.SDK;
 using System.Collections.Specialized;
 using System.ComponentModel;

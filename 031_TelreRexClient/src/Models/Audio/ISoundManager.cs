@@ -2,7 +2,6 @@ using System;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using TelreRex.Play.Audio;
-using TelreRex.Play.IO;
 
 namespace TelreRex.Client.Models.Audio
 {

@@ -4,11 +4,7 @@ using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
 using TelreRex.Client.Services;
 using TelreRex.Codec;
-using TelreRex.Common.MessageProtocol.NetMessages;
-using TelreRex.Common.MessageProtocol.NetMessages.VideoStreaming.VideoProcessing;
-using TelreRex.Common.MessageProtocol.VideoProcessing;
 using TelreRex.Play;
-using TelreRex.Play.Drawings;
 
 namespace TelreRex.ClientCore.ViewModels
 {
