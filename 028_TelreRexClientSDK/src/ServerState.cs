@@ -7,13 +7,7 @@ public enum ServerState : byte {
     Disconnected,
     Connecting,
     Connected,
-    /// <summary>
-    /// Switched off by the user; no connection is tried.
-    /// </summary>
-    Disabled,
-    // The names other parts of the client give the same states.
+    // The client's view models (031) name the two ends of the connection this way too.
     Offline = Disconnected,
-    NotConnected = Disconnected,
-    Idle = Disconnected,
     Online = Connected
 }

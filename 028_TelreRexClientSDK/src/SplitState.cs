@@ -6,5 +6,9 @@ namespace TelreRex.Client.SDK;
 public enum SplitState {
     Unsplit,
     HorizontalSplit,
-    VerticalSplit
+    VerticalSplit,
+    /// <summary>
+    /// A pane that holds a widget: not split (the name the workspace editor uses).
+    /// </summary>
+    Empty = Unsplit
 }

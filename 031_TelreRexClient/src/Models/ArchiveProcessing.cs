@@ -15,7 +15,7 @@ using TelreRex.Play.Wpf;
 
 namespace TelreRex.Client.Models
 {
-	public class ArchiveProcessing : IVideoProcessing, IRawFrameSource, IDisposableAsync
+	public class ArchiveProcessing : IVideoProcessing, IRawFrameSource, IPeekFrame, IDisposableAsync
 	{
 		private volatile bool _isDisposed;
 		private readonly ArchiveAudioProvider _audioProvider;

@@ -1,5 +1,4 @@
 using System;
-using Catel;
 using System.Collections.Generic;
 using System.Linq;
 using TelreRex.Client.SDK;

@@ -25,5 +25,5 @@ public class PlayerErrorsReporter(IAppEventsLog appEventsLog) : IPlayerErrorsRep
     public void FrameBackError(Exception exception) => Report(Language.FrameBackError, exception);
 
     private void Report(string text, Exception exception)
-        => AppEventsLog.Error(Marker.Empty, $"{text}: {exception.Message}", TypeOfEventMessage.System, exception);
+        => AppEventsLog.Error(Marker.Empty, $"{text}: {exception.Message}", TypeOfEventMessage.FromServer, exception);
 }

@@ -8,11 +8,11 @@ public interface IAppEventsLog : IObservable<IAppEvent>, IDisposable
 {
     void AddEvent(IAppEvent appEvent);
 
-    void Error(Marker marker, string message, TypeOfEventMessage type, Exception? exception = null);
+    void Error(Marker marker, string message, TypeOfEventMessage type = TypeOfEventMessage.FromServer, Exception? exception = null);
 
-    void Notify(Marker marker, string message, TypeOfEventMessage type, Exception? exception = null);
+    void Notify(Marker marker, string message, TypeOfEventMessage type = TypeOfEventMessage.FromServer, Exception? exception = null);
 
-    void Trace(Marker marker, string message, TypeOfEventMessage type, Exception? exception = null);
+    void Trace(Marker marker, string message, TypeOfEventMessage type = TypeOfEventMessage.FromServer, Exception? exception = null);
 
     IReadOnlyList<UserEventAppEvent> GetUserEvents();
 

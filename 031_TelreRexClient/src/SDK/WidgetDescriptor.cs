@@ -28,5 +28,15 @@ public abstract class WidgetDescriptor
 
     public abstract Widget CreateWidget();
 
+    /// <summary>
+    /// Offered to every user; a widget that is not is offered only with the beta features on.
+    /// </summary>
+    public virtual bool IsPubliclyVisible => true;
+
+    /// <summary>
+    /// Offered only while the client is connected to the enterprise server.
+    /// </summary>
+    public virtual bool OnlyEnterprise => false;
+
     public override string ToString() => Name;
 }

@@ -1,4 +1,3 @@
-using TelreRex.Client.SDK.Commands;
 
 namespace TelreRex.Client.Services
 {

@@ -7,7 +7,6 @@ using Catel.Windows.Threading;
 using TelreRex.Client.Models;
 using TelreRex.Client.Models.Analytics;
 using TelreRex.Client.SDK;
-using TelreRex.Client.SDK.Analytics;
 using TelreRex.Client.SDK.Events;
 using TelreRex.Client.Services;
 using TelreRex.Client.ViewModels;

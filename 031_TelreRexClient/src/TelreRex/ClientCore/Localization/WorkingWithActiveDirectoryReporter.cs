@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Extensions.Logging;
 using TelreRex.Client.Localization;
-using TelreRex.Client.Utils.WorkingWithActiveDirectory;
+using static TelreRex.Client.Utils.WorkingWithActiveDirectory;
 
 namespace TelreRex.ClientCore.Localization;
 

@@ -10,7 +10,6 @@ using Catel.Services;
 using TelreRex.Client.SDK;
 using TelreRex.UICommon;
 using TelreRex.UICommon.Collections;
-using TelreRex.UICommon.Models;
 using Timer = System.Timers.Timer;
 using Microsoft.Extensions.Logging;
 

@@ -1,0 +1,8 @@
+namespace TelreRex.Client.SDK;
+
+/// <summary>
+/// The compound (gesture) conditions of every analytics server.
+/// </summary>
+public interface ICompoundEventsConditionProvider : IConditionProvider
+{
+}
