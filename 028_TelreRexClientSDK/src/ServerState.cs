@@ -6,5 +6,8 @@ namespace TelreRex.Client.SDK;
 public enum ServerState : byte {
     Disconnected,
     Connecting,
-    Connected
+    Connected,
+    // The client's view models (031) name the two ends of the connection this way too.
+    Offline = Disconnected,
+    Online = Connected
 }

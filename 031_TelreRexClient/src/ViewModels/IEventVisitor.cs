@@ -5,6 +5,16 @@ namespace TelreRex.Client.ViewModels
         void Visit<TEvent>(TEvent element) where TEvent : IEventVisitable;
     }
 
+    public interface IEventVisitor<in TEvent> where TEvent : IEventVisitable
+    {
+        /// <summary>
+        /// Exposes a typed visitor through the generic non-typed interface.
+        /// </summary>
+        IEventVisitor AsVisitor();
+
+        void Visit(TEvent ev);
+    }
+
     /// <summary>
     /// Forwards a visit to the wrapped visitor only when it implements IEventVisitor for that event
     /// type; otherwise the event is skipped.

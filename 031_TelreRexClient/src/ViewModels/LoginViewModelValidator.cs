@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using Catel;
 using Catel.Data;
 using TelreRex.Client.Models;
-using TelreRex.Client.Services.Identification;
 
 namespace TelreRex.Client.ViewModels
 {

@@ -1,7 +1,6 @@
 using System;
 using Catel.Data;
 using TelreRex.Client.SDK;
-using TelreRex.Client.ViewModels.Visitors;
 using TelreRex.Utils;
 
 #pragma warning disable IDE1006 // Naming Styles

@@ -1,0 +1,6 @@
+namespace TelreRex.Client.SDK;
+
+public class CreateUserLogMessage : LogMessage
+{
+    public string CreatedUserName { get; set; }
+}

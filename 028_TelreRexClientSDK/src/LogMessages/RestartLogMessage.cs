@@ -1,0 +1,3 @@
+namespace TelreRex.Client.SDK;
+
+public class RestartLogMessage : LogMessage;

@@ -1,0 +1,6 @@
+namespace TelreRex.Client.SDK;
+
+public class UserLogoutLogMessage : UserActionLogMessage
+{
+    public string UserName { get; set; }
+}

@@ -1,0 +1,8 @@
+namespace TelreRex.Client.SDK;
+
+/// <summary>
+/// The class-counting conditions of every analytics server.
+/// </summary>
+public interface IClassCountingConditionProvider : IConditionProvider
+{
+}

@@ -1,0 +1,43 @@
+using System;
+using TelreRex.Client.SDK;
+
+namespace TelreRex.Client.ViewModels
+{
+    /// <summary>
+    /// A class-counting alarm: the counted value against the condition's value, with the condition
+    /// it broke once that is known.
+    /// </summary>
+    public class ClassCountingAlarmEventViewModel : AnalyticsEventViewModel
+    {
+        private ClassCountingConditionViewModel _conditionInfo;
+
+        public ClassCountingAlarmEventViewModel(ClassCountingAlarmEvent @event, MeasurementUnitsSettings unitsSettings)
+            : base(@event, unitsSettings)
+        {
+        }
+
+        private ClassCountingAlarmEvent AlarmEvent => (ClassCountingAlarmEvent)Event;
+
+        public int Value => AlarmEvent.Value;
+
+        public int ConditionValue => AlarmEvent.ConditionValue;
+
+        public TimeSpan TrackingTime => AlarmEvent.TrackingTime;
+
+        public ClassCountingConditionViewModel ConditionInfo
+        {
+            get => _conditionInfo;
+            private set => SetProperty(ref _conditionInfo, value);
+        }
+
+        public void UpdateConditionInfo(ClassCountingConditionViewModel conditionInfo)
+        {
+            ConditionInfo = conditionInfo;
+        }
+
+        public override void Accept(IEventVisitor visitor)
+        {
+            visitor.Visit(this);
+        }
+    }
+}
