@@ -12,5 +12,6 @@ public enum Emotion
     Happiness,
     Sadness,
     Surprise,
-    Anger
+    Anger,
+    Annoyance
 }

@@ -25,7 +25,16 @@ public interface IChannelAppearanceManager: IDisposable
     AvailabilityAppearanceDescription AvailabilityAppearance { get; }
     bool HasChannelVisibility { get; }
     bool IsOnlyBackupStreamAvailable { get; }
-    event Action AppearanceChanged;
+    /// <summary>
+    /// Raised with the new icon and colour when they change on the server.
+    /// </summary>
+    event EventHandler<ChannelAppearance> AppearanceChanged;
+    ChannelAppearance GetAppearance();
+    /// <summary>
+    /// Stores the icon and colour on the server.
+    /// </summary>
+    void SetAppearance(ChannelAppearance appearance);
+    void ResetAppearance();
     Task SwitchToCompatModeIfNeeded(CancellationToken cancellationToken);
     /// <summary>
     /// Shows text on the channel for the given number of seconds.

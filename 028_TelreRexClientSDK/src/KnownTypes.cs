@@ -40,6 +40,30 @@ public static class KnownEventTypes
         typeof(StopPersonCheckpointEvent), typeof(ModifyPersonCheckpointEvent)
     ];
 
+    /// <summary>
+    /// Technical events of a channel, which no list or overlay shows as such.
+    /// </summary>
+    public static IReadOnlyList<Type> UglyEventTypes { get; } =
+    [
+        typeof(UnknownAnalyticsEvent), typeof(RealtimeHeatmapEvent), typeof(DepthMapOneFrameEvent),
+        typeof(TextIntegrationEvent), typeof(FemtoStatusEvent)
+    ];
+
+    /// <summary>
+    /// Events that their own widgets follow live (alarms, class counting, checkpoints, parkings,
+    /// repeated passages); the event lists find them in the archive.
+    /// </summary>
+    public static IReadOnlyList<Type> OnlyFromArchiveEventTypes { get; } =
+        AlarmEvents.Concat(ClassCountingRelatedEvents).Concat(PersonCheckpointRelatedEvents)
+            .Concat(ParkingRelatedEvents).Concat(RepeatedPassageRelatedEvents).Distinct().ToList();
+
+    /// <summary>
+    /// The analytics events that the live event lists and overlays show: all but the two groups
+    /// above.
+    /// </summary>
+    public static IReadOnlyList<Type> GoodEventTypes { get; } =
+        AllAnalyticsEventTypes.Except(UglyEventTypes).Except(OnlyFromArchiveEventTypes).ToList();
+
     internal static IReadOnlyList<Type> Concrete<TBase>() =>
         typeof(TBase).Assembly.ExportedTypes
             .Where(type => !type.IsAbstract && typeof(TBase).IsAssignableFrom(type))

@@ -5,7 +5,7 @@ namespace TelreRex.Client.SDK;
 /// the server's marker), who did it (SenderName, from SenderAddress) and whether a server or a user
 /// made it (Type).
 /// </summary>
-public abstract class LogMessage
+public abstract class LogMessage : IServerEvent
 {
     public DateTime Timestamp { get; set; }
 

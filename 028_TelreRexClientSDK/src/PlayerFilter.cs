@@ -7,5 +7,7 @@ public enum PlayerFilter {
     VideoAlarmOnly = 2,
     Audio = 4,
     AnalyticsText = 8,
-    AnalyticsVideo = 16
+    AnalyticsVideo = 16,
+    // The analytics metadata of the frames, which the client's log describes.
+    Metadata = 32
 }

@@ -96,15 +96,17 @@ public class SceneChangedEvent(Marker channelMarker, Marker analyticsServerMarke
 
 public class WrongDirectionDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
 
-public class LowSpeedDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker)
+/// <summary>
+/// An object moving slower or faster than the detector allows, at Speed.
+/// </summary>
+public abstract class SpeedDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker)
 {
 	public Speed Speed { get; set; }
 }
 
-public class HighSpeedDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker)
-{
-	public Speed Speed { get; set; }
-}
+public class LowSpeedDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : SpeedDetectedEvent(channelMarker, analyticsServerMarker);
+
+public class HighSpeedDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : SpeedDetectedEvent(channelMarker, analyticsServerMarker);
 
 public class DeviceActivatedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
 

@@ -31,6 +31,13 @@ namespace TelreRex.Client
 
 		#region ctor
 
+		/// <summary>
+		/// Kilometres per hour, the first unit the settings offer.
+		/// </summary>
+		public SpeedMeasurement() : this(SpeedUnit.KilometersPerHour)
+		{
+		}
+
 		public SpeedMeasurement(SpeedUnit unit)
 		{
 			Unit = unit;
@@ -48,7 +55,7 @@ namespace TelreRex.Client
 				case SpeedUnit.MetersPerSecond:
 					return "м/с";
 
-				case SpeedUnit.KilometresPerHour:
+				case SpeedUnit.KilometersPerHour:
 					return "км/ч";
 
 				case SpeedUnit.FeetPerSecond:
@@ -60,7 +67,7 @@ namespace TelreRex.Client
 				case SpeedUnit.Knots:
 					return "узлов";
 
-				case SpeedUnit.Mach:
+				case SpeedUnit.Machs:
 					return "маха";
 
 				default:

@@ -31,6 +31,13 @@ namespace TelreRex.Client
 
 		#region ctor
 
+		/// <summary>
+		/// Degrees Celsius, the unit the settings offer.
+		/// </summary>
+		public TemperatureMeasurement() : this(TemperatureUnit.Celsius)
+		{
+		}
+
 		public TemperatureMeasurement(TemperatureUnit unit)
 		{
 			Unit = unit;

@@ -42,7 +42,23 @@ public class ServerForSearching(Marker marker, string name) : NotifyObject
 
     public IServer? Server => _server;
 
-    public void SetServer(IServer? server) => SetProperty(ref _server, server, nameof(Server));
+    /// <summary>
+    /// The server is enabled and connected (attached).
+    /// </summary>
+    public bool IsConnected => _server != null;
+
+    /// <summary>
+    /// The server lets this user read its archive, where its log is.
+    /// </summary>
+    public bool HasLogAccess => _server?.Archive != null;
+
+    public void SetServer(IServer? server)
+    {
+        if (!SetProperty(ref _server, server, nameof(Server)))
+            return;
+        OnPropertyChanged(nameof(IsConnected));
+        OnPropertyChanged(nameof(HasLogAccess));
+    }
 }
 
 public class AnalyticsEventsSourcesCollection(ObservableCollection<ChannelForSearching> channels)

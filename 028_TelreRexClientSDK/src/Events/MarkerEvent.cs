@@ -4,7 +4,7 @@ namespace TelreRex.Client.SDK.Events;
 /// An event of a marked source (camera, pin, server): Source is where it happened, OriginalSource
 /// the server that reported it.
 /// </summary>
-public abstract class MarkerEvent
+public abstract class MarkerEvent : IServerEvent
 {
     protected MarkerEvent(Marker source, Marker originalSource)
     {

@@ -8,6 +8,10 @@ namespace TelreRex.Client.Models
     public interface IChannelDisplaySettingsService
     {
         event EventHandler<ChannelDisplaySettings> SettingsChanged; 
+
+        void AddOrUpdate(Marker marker, int brightness, int contrast);
+
+        ChannelDisplaySettings FindSource(Marker marker);
     }
 
     public class ChannelDisplaySettingsService : IChannelDisplaySettingsService, IDisposable

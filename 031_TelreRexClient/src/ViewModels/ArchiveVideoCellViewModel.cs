@@ -12,7 +12,6 @@ using Catel.Threading;
 using TelreRex.Client.Models;
 using TelreRex.Client.Models.Security;
 using TelreRex.Client.SDK;
-using TelreRex.Client.SDK.Logics;
 using TelreRex.Client.SDK.Services.BackgroundTaskService;
 using TelreRex.ClientCore.Helpers;
 using TelreRex.Play;

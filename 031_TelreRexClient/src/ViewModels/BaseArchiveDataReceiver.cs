@@ -39,7 +39,7 @@ public abstract class BaseArchiveDataReceiver<TArchiveData> : IArchiveEventsStre
         // The merge yields in order only if each receiver already returns its events in ascending
         // Timestamp order.
         return SortAsyncLinq.GetSortedStreamAsync(
-            joinedStreams: requests,
+            streams: requests,
             comparison: (a, b) => a.Timestamp.CompareTo(b.Timestamp),
             cancellationToken: cancellationToken);
     }

@@ -5,7 +5,6 @@ using TelreRex.Client.SDK.Services.BackgroundTaskService;
 using TelreRex.ClientCore.Helpers;
 using TelreRex.ClientCore.Models;
 using TelreRex.Export;
-using TelreRex.UICommon.Windows;
 
 namespace TelreRex.Client.ViewModels;
 

@@ -121,7 +121,7 @@ namespace TelreRex.Client.ViewModels
             // the channel methods.
             ChannelsWatcher.Watch(_channels);
             
-            ConnectedServersProvider.EnabledServers.CollectionChanged += EnabledServers_CollectionChanged;
+            ((INotifyCollectionChanged)ConnectedServersProvider.EnabledServers).CollectionChanged += EnabledServers_CollectionChanged;
 
             // Relays item property changes from Servers, so Server_PropertyChanged runs for every
             // server entry, including ones added later.
@@ -438,7 +438,7 @@ namespace TelreRex.Client.ViewModels
         public void Dispose()
         {
             SettingsStorage.BeforeSave -= Settings_BeforeSave;
-            ConnectedServersProvider.EnabledServers.CollectionChanged -= EnabledServers_CollectionChanged;
+            ((INotifyCollectionChanged)ConnectedServersProvider.EnabledServers).CollectionChanged -= EnabledServers_CollectionChanged;
             _changeNotificationWrapper.CollectionItemPropertyChanged -= Server_PropertyChanged;
             _changeNotificationWrapper.UnsubscribeFromAllEvents();
             ChannelsWatcher.Dispose();

@@ -1,4 +1,3 @@
-using TelreRex.Client.SDK.Cameras.Archive;
 using TelreRex.Client.SDK.Events;
 
 namespace TelreRex.Client.ViewModels

@@ -1,5 +1,6 @@
 #nullable enable
 using System.Diagnostics;
+using System.IO;
 using Catel.MVVM;
 
 namespace TelreRex.Client.ViewModels

@@ -254,7 +254,7 @@ public class OthersSettingsViewModel : ViewModelBase
     /// </summary>
     public IReadOnlyList<TemperatureMeasurement> PossibleTemperatureUnits { get; } = new[]
     {
-        new TemperatureMeasurement(TemperatureUnit.Celsium),
+        new TemperatureMeasurement(TemperatureUnit.Celsius),
     };
 
     public IReadOnlyList<ImageFormat> PossibleImageFormats { get; } = new[]

@@ -19,7 +19,6 @@ using Catel.Windows.Threading;
 using GongSolutions.Wpf.DragDrop;
 using TelreRex.Client.Models;
 using TelreRex.Client.Models.Audio;
-using TelreRex.Client.Models.Context;
 using TelreRex.Client.Models.Security;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Services.BackgroundTaskService;

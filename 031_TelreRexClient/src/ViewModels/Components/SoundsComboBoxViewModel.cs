@@ -4,6 +4,7 @@ using Catel.Data;
 using Catel.MVVM;
 using Catel.Services;
 using TelreRex.Client.Localization;
+using TelreRex.Client.Models;
 using TelreRex.Client.Models.Sound;
 using TelreRex.UICommon;
 using Command = Catel.MVVM.Command;

@@ -1,7 +1,7 @@
 namespace TelreRex.Client.SDK;
 
 /// <summary>
-/// A log entry of a kind the client does not know.
+/// A server log entry of a kind that the client does not tell apart; Content says what it was.
 /// </summary>
 public class UnknownTypeLogMessage : LogMessage
 {
