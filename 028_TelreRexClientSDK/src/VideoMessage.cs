@@ -7,10 +7,6 @@ namespace TelreRex.Client.SDK;
 /// </summary>
 public class VideoMessage : ChannelMessage, IVideoMessage
 {
-    public int ChannelID { get; set; }
-
-    public Marker Server { get; set; }
-
     public bool IsKeyFrame { get; set; }
 
     public int KeyFrameIdx { get; set; }
@@ -19,15 +15,11 @@ public class VideoMessage : ChannelMessage, IVideoMessage
 
     public bool IsSubstream { get; set; }
 
-    public int SequenceID { get; set; }
-
     public Play.Decoding.ImageCodecType ImageCodecType { get; set; }
 
     public IntPtr DecoderParameters { get; set; }
 
     public bool HasAlarm { get; set; }
-
-    public ChannelMessageType MessageType { get; set; }
 
     public Crop Crop { get; set; }
 

@@ -13,4 +13,20 @@ public abstract class ChannelMessage : IChannelMessage
     public DateTime Timestamp { get; set; }
 
     public IFrameData Data { get; set; }
+
+    public int ChannelID { get; set; }
+
+    /// <summary>
+    /// The server that sent the message.
+    /// </summary>
+    public Marker Server { get; set; }
+
+    public int SequenceID { get; set; }
+
+    public ChannelMessageType MessageType { get; set; }
+
+    /// <summary>
+    /// A shallow copy: the frame data is shared.
+    /// </summary>
+    public ChannelMessage Clone() => (ChannelMessage)MemberwiseClone();
 }

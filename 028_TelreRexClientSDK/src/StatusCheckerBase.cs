@@ -1,0 +1,72 @@
+namespace TelreRex.Client.SDK;
+
+/// <summary>
+/// Asks a server for its status every few seconds once started: a status that differs from the
+/// last one calls the change handler, a failed request (no status) calls the failure handler and
+/// ends the checks.
+/// </summary>
+public abstract class StatusCheckerBase<TStatus> : IDisposable where TStatus : class
+{
+    private static readonly TimeSpan Period = TimeSpan.FromSeconds(5);
+    private CancellationTokenSource? _checks;
+
+    protected ConnectionErrors ConnectionErrors { get; }
+
+    protected LicenseErrors LicenseErrors { get; }
+
+    /// <summary>
+    /// The last status received.
+    /// </summary>
+    public TStatus? Status { get; private set; }
+
+    protected StatusCheckerBase(ConnectionErrors connectionErrors, LicenseErrors licenseErrors)
+    {
+        ConnectionErrors = connectionErrors ?? throw new ArgumentNullException(nameof(connectionErrors));
+        LicenseErrors = licenseErrors ?? throw new ArgumentNullException(nameof(licenseErrors));
+    }
+
+    /// <summary>
+    /// Null when the server did not answer; the reason is in the errors.
+    /// </summary>
+    public abstract Task<TStatus?> GetStatusAsync(CancellationToken cancellationToken);
+
+    public void Start(TStatus status, Action onChanged, Action onFailed)
+    {
+        Status = status;
+        _checks?.Cancel();
+        _checks = new CancellationTokenSource();
+        _ = CheckAsync(onChanged, onFailed, _checks.Token);
+    }
+
+    private async Task CheckAsync(Action onChanged, Action onFailed, CancellationToken cancellationToken)
+    {
+        try
+        {
+            while (true)
+            {
+                await Task.Delay(Period, cancellationToken).ConfigureAwait(false);
+                var status = await GetStatusAsync(cancellationToken).ConfigureAwait(false);
+                cancellationToken.ThrowIfCancellationRequested();
+                if (status is null)
+                {
+                    onFailed();
+                    return;
+                }
+
+                if (!Equals(status, Status))
+                {
+                    Status = status;
+                    onChanged();
+                }
+            }
+        }
+        catch (OperationCanceledException)
+        {
+        }
+    }
+
+    public virtual void Dispose()
+    {
+        _checks?.Cancel();
+    }
+}
