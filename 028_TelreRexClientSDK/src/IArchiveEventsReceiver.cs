@@ -12,7 +12,7 @@ public interface IArchiveEventsReceiver<T> : IDisposable
     /// <summary>
     /// The days with events for the query's channels.
     /// </summary>
-    Task<IReadOnlyList<DateTime>> GetAvailableDaysAsync(LogQuery logQuery, CancellationToken cancellationToken);
+    Task<IReadOnlyList<DateTime>> GetAvailableDaysAsync(LogQuery logQuery, IArchiveEventsReceiverReporter reporter, CancellationToken cancellationToken);
 
     Task<IReadOnlyList<DateTime>> GetAvailableDaysAsync(CancellationToken cancellationToken);
 

@@ -19,6 +19,9 @@ using RtspClientSharp.Rtsp;
 
 namespace TelreRex.UnifiedVideoServer;
 
+// 022's TelreRex.ImageCodecType would be found first, in the enclosing namespace TelreRex.
+using ImageCodecType = TelreRex.Play.Decoding.ImageCodecType;
+
 class TelreRexImageQueue : ImageQueue<VideoMessage>
 {
 	protected override DateTime Timestamp(VideoMessage image)
@@ -46,7 +49,7 @@ public class RtspChannelInteraction : IChannelInteraction
 	/// Capacity 1 with Wait mode makes the pusher block until the player reads, so at most one
 	/// message sits here and the rest stay in the image queue.
 	/// </summary>
-	private readonly Channel<ChannelMessage> _messages = Channel.CreateBounded<ChannelMessage>(new BoundedChannelOptions(1)
+	private readonly Channel<ChannelMessage> _messages = System.Threading.Channels.Channel.CreateBounded<ChannelMessage>(new BoundedChannelOptions(1)
 	{
 		SingleReader = true,
 		SingleWriter = true,

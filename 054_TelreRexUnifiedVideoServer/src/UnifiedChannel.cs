@@ -130,7 +130,7 @@ namespace TelreRex.UnifiedVideoServer
         {
             get
             {
-                return RotationMode.Normal;
+                return RotationMode.Rotate0;
             }
         }
 
@@ -213,8 +213,8 @@ namespace TelreRex.UnifiedVideoServer
             Marker = Marker.ForCamera(server.Marker, ChannelID);
             UniqueMarker = Marker.ForCamera(server.UniqueMarker, ChannelID);
             // Only cameras with status Ok allow live video; NoSignal and any other status do not.
-            CanRealtimeVideo = camera.Status == CameraStatus.Ok;
-            IsNoSignal = camera.Status == CameraStatus.NoSignal;
+            CanRealtimeVideo = camera.Status == CameraStatus.Working;
+            IsNoSignal = camera.Status == CameraStatus.SignalLost;
             IsPtz = camera.HasPtz;
             CanReadArchive = camera.IsRecording;
             // All channels sit directly under one root named after the server.
@@ -249,6 +249,12 @@ namespace TelreRex.UnifiedVideoServer
         {
             return NullChannelAppearanceManager.Instance;
         }
+
+        public IEventDistributor GetEventDistributor() => new EventDistributorStub();
+
+        public IPtzSession StartPtzSession(Action<string> trace) => throw new NotSupportedException();
+
+        public IRecordingSession StartRecordingSession() => throw new NotSupportedException();
 
         #endregion
     }

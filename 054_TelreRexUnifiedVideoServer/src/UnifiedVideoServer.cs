@@ -102,7 +102,7 @@ namespace TelreRex.UnifiedVideoServer
                 Disconnect();
                 return connectionReports.CreateNotResponding();
             }
-            catch (UnauthorizedAccessException)
+            catch (System.Net.Http.HttpRequestException e) when (e.StatusCode == System.Net.HttpStatusCode.Unauthorized)
             {
                 _connectionErrors.AddUnauthorizedAccessError();
                 Disconnect();
@@ -134,7 +134,7 @@ namespace TelreRex.UnifiedVideoServer
 
         public override void Disconnect()
         {
-            ServerState = ServerState.Idle;
+            ServerState = ServerState.Disconnected;
             Client?.Dispose();
             Client = null;
 
