@@ -53,7 +53,7 @@ public abstract partial class BackupRecordsSource : RecordsSourceBase<RecordsSou
 		// travel along so playback can be mapped to the backup server.
 		return new RecordInterval( record.RangeOnReservedServer.Start,
 			record.RangeOnReservedServer.End,
-			RecordingContent.Unknown,
+			RecordingContent.Backup,
 			record.BackupChannel,
 			record.RangeOnBackupServer );
 	}

@@ -1,7 +1,8 @@
 using TelreRex.Archive;
 using TelreRex.Client.SDK;
 using TelreRex.Enterprise.Domain.Shared;
-using TelreRex.Recorders.Network;
+// IArchiveRecords takes 022's TelreRex.Archive.TimeRange, which this one converts to.
+using TimeRange = TelreRex.Enterprise.Domain.Shared.TimeRange;
 
 namespace TelreRex.IntegrationV1;
 

@@ -73,7 +73,7 @@ internal class DataStreamControl
     {
         Interlocked.Add(ref _currentSize, image.Data.Size);
 
-        if (image.MessageType != ChannelMessageType.Keyframe)
+        if (image is not VideoMessage { IsKeyFrame: true })
         {
             return;
         }
@@ -100,7 +100,7 @@ internal class DataStreamControl
     {
         Interlocked.Add(ref _currentSize, -image.Data.Size);
 
-        if (image.MessageType != ChannelMessageType.Keyframe)
+        if (image is not VideoMessage { IsKeyFrame: true })
         {
             return;
         }

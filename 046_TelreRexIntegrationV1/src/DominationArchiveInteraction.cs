@@ -208,7 +208,7 @@ namespace TelreRex.IntegrationV1
                 // Passing false leaves the current analytics mode unchanged.
                 if (value)
                 {
-                    archiveChannel.AnalyticsPlayMode = AnalyticsPlayMode.AnalyticsInCrop;
+                    archiveChannel.AnalyticsPlayMode = AnalyticsPlayMode.MessagesWithFrames;
                 }
 
                 return _subscription.ApplyPlaybackSettingsAsync(_subSettings, cancellationToken);
@@ -235,9 +235,9 @@ namespace TelreRex.IntegrationV1
                         // The candidate becomes the first real frame behind it without checking
                         // its sequence, and it replaces whatever earlier channels produced instead
                         // of being compared by timestamp.
-                        if (firstMessage.MessageType == ChannelMessageType.CheckOutdatedFrames)
+                        if (firstMessage.MessageType == ChannelMessageType.OutdateStateChecking)
                         {
-                            message = channelQueue.FirstOrDefault(p => p.MessageType != ChannelMessageType.CheckOutdatedFrames);
+                            message = channelQueue.FirstOrDefault(p => p.MessageType != ChannelMessageType.OutdateStateChecking);
                             break;
                         }
 
@@ -319,7 +319,7 @@ namespace TelreRex.IntegrationV1
                     }
 
                     // Markers bypass the sequence check and are handed to the caller as they are.
-                    if (message.MessageType == ChannelMessageType.CheckOutdatedFrames)
+                    if (message.MessageType == ChannelMessageType.OutdateStateChecking)
                     {
                         return message;
                     }
@@ -368,7 +368,7 @@ namespace TelreRex.IntegrationV1
                         break;
                     }
 
-                    if (message.MessageType == ChannelMessageType.CheckOutdatedFrames)
+                    if (message.MessageType == ChannelMessageType.OutdateStateChecking)
                     {
                         return Task.FromResult(message);
                     }
@@ -407,7 +407,7 @@ namespace TelreRex.IntegrationV1
                     {
                         if (channelQueue.TryPeek(out ChannelMessage message))
                         {
-                            if (message.MessageType == ChannelMessageType.CheckOutdatedFrames)
+                            if (message.MessageType == ChannelMessageType.OutdateStateChecking)
                             {
                                 return message;
                             }
@@ -511,9 +511,9 @@ namespace TelreRex.IntegrationV1
                     case VideoAnalyticsPacket analytics:
                         switch (analytics.EventType)
                         {
-                            case AnalyticsEventType.DepthImage:
+                            case AnalyticsEventType.DepthMapOneFrame:
                                 DepthData depth = (DepthData)analytics.ExtraData;
-                                Enqueue(queue, analytics.ToVideoAnalytycsMessage(Marker, ImageCodecType.Depth16, depth.DepthImage));
+                                Enqueue(queue, analytics.ToVideoAnalytycsMessage(Marker, Play.Decoding.ImageCodecType.TelreRexDepthPicture, depth.DepthImage));
                                 break;
                         }
 
@@ -708,13 +708,13 @@ namespace TelreRex.IntegrationV1
         public Task PlayFromPositionAsync(DateTime position, CancellationToken cancellationToken)
         {
             _isPaused = false;
-            return PlayFromPositionInternalAsync(ArchivePlayDirection.FastForward, position, cancellationToken);
+            return PlayFromPositionInternalAsync(ArchivePlayDirection.Forward, position, cancellationToken);
         }
 
         public Task PlayBackFromPositionAsync(DateTime position, CancellationToken cancellationToken)
         {
             _isPaused = false;
-            return PlayFromPositionInternalAsync(ArchivePlayDirection.FastRewind, position, cancellationToken);
+            return PlayFromPositionInternalAsync(ArchivePlayDirection.Backward, position, cancellationToken);
         }
 
         /// <summary>
@@ -724,13 +724,13 @@ namespace TelreRex.IntegrationV1
         public Task PlayOneFrameFromPositionAsync(DateTime position, CancellationToken cancellationToken)
         {
             _isPaused = true;
-            return PlayFromPositionInternalAsync(ArchivePlayDirection.FastForward, position, cancellationToken);
+            return PlayFromPositionInternalAsync(ArchivePlayDirection.Forward, position, cancellationToken);
         }
 
         public Task PlayOneFrameBackFromPositionAsync(DateTime position, CancellationToken cancellationToken)
         {
             _isPaused = true;
-            return PlayFromPositionInternalAsync(ArchivePlayDirection.FastRewind, position, cancellationToken);
+            return PlayFromPositionInternalAsync(ArchivePlayDirection.Backward, position, cancellationToken);
         }
 
         private async Task PlayFromPositionInternalAsync(ArchivePlayDirection direction, DateTime position, CancellationToken cancellationToken)
@@ -886,8 +886,8 @@ namespace TelreRex.IntegrationV1
                         // channels get analytics in crop mode.
                         archiveChannel.IsPlayRecord = _channels.ContainsKey(archiveChannel.ChannelID);
                         archiveChannel.AnalyticsPlayMode = _channels.ContainsKey(archiveChannel.ChannelID)
-                            ? AnalyticsPlayMode.AnalyticsInCrop
-                            : AnalyticsPlayMode.NoAnalytics;
+                            ? AnalyticsPlayMode.MessagesWithFrames
+                            : AnalyticsPlayMode.None;
                     }
 
                     _subSettings.ForceRewind = false;

@@ -21,8 +21,8 @@ public sealed partial class DominationPtzSession :
     public DominationPtzSession(IPTZSession session)
     {
         _session = session;
-        _exceptionsTranslator = new ExceptionsTranslator();
-        PositionDescriptions = new PositionDescriptions();
+        _exceptionsTranslator = new ExceptionsTranslator(SourceMarker);
+        PositionDescriptions = PositionDescriptions.CreateNotSupported();
         _errorsContainer = new ErrorsContainer();
     }
 

@@ -5,7 +5,8 @@ using TelreRex.Client.SDK.Exceptions;
 using TelreRex.Common;
 using TelreRex.IntegrationV1.Server;
 using TelreRex.Messaging;
-using DisconnectReason = TelreRex.Messaging.DisconnectReason;
+using LogMessage = TelreRex.Client.SDK.LogMessage;
+using ServerDisconnectedException = TelreRex.Client.SDK.Exceptions.ServerDisconnectedException;
 
 namespace TelreRex.IntegrationV1;
 
@@ -75,7 +76,7 @@ public abstract class DominationServer : ServerBase, IRecorder, ILogMessagesSour
 
         // Errors from a previous attempt are cleared so the container reflects only this attempt.
         _connectionErrors.Clear();
-        ServerState = ServerState.ConnectionInProgress;
+        ServerState = ServerState.Connecting;
 
         var host = Marker.Host;
         // A marker without a port falls back to 7000; a port above 65535 is truncated by the cast.
@@ -184,7 +185,7 @@ public abstract class DominationServer : ServerBase, IRecorder, ILogMessagesSour
     public override void Disconnect()
     {
         CloseConnection();
-        ServerState = ServerState.NotConnected;
+        ServerState = ServerState.Disconnected;
     }
 
     /// <summary>

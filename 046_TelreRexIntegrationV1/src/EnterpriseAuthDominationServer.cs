@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using Common.Events;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Exceptions;
 using TelreRex.Enterprise.Domain.Shared;

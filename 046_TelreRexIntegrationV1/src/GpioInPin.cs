@@ -1,5 +1,4 @@
 using TelreRex.Client.SDK;
-using TelreRex.Enterprise.Domain.Shared.Services.GpioService;
 using System.Text.Json;
 
 namespace TelreRex.IntegrationV1;

@@ -1,14 +1,16 @@
 using TelreRex.Client.SDK;
 using TelreRex.Messaging;
 using TelreRex.Play;
-using IPCamErrorArgs = TelreRex.Client.SDK.IPCamErrorArgs;
-using IPCamErrorTimeoutArgs = TelreRex.Client.SDK.IPCamErrorTimeoutArgs;
-using IPCamErrorIFrameTimeoutArgs = TelreRex.Client.SDK.IPCamErrorIFrameTimeoutArgs;
-using IPCamErrorBufferOverflowArgs = TelreRex.Client.SDK.IPCamErrorBufferOverflowArgs;
-using IPCamHtmlResponseErrorArgs = TelreRex.Client.SDK.IPCamHtmlResponseErrorArgs;
 
 namespace TelreRex.IntegrationV1
 {
+    // Inside the namespace, so that they come before 022's types of the same names in TelreRex.
+    using IPCamErrorArgs = TelreRex.Client.SDK.IPCamErrorArgs;
+    using IPCamErrorTimeoutArgs = TelreRex.Client.SDK.IPCamErrorTimeoutArgs;
+    using IPCamErrorIFrameTimeoutArgs = TelreRex.Client.SDK.IPCamErrorIFrameTimeoutArgs;
+    using IPCamErrorBufferOverflowArgs = TelreRex.Client.SDK.IPCamErrorBufferOverflowArgs;
+    using IPCamHtmlResponseErrorArgs = TelreRex.Client.SDK.IPCamHtmlResponseErrorArgs;
+
     internal static class ImageConverter
     {
         /// <summary>
@@ -48,7 +50,7 @@ namespace TelreRex.IntegrationV1
                 IsSubstream = telreRexImage.IsSubstream,
                 SequenceID = telreRexImage.PlayerSequenceID,
                 ImageCodecType = GetCodecType(telreRexImage.ImageCodecType),
-                HasAlarm = (int)telreRexImage.Alarm == (int)AlarmType.Motion, //-V3054 //-V3110
+                HasAlarm = (int)telreRexImage.Alarm == (int)AlarmType.Alarm, //-V3054 //-V3110
                 Tag = tag
             };
             return message;
@@ -75,42 +77,39 @@ namespace TelreRex.IntegrationV1
         }
 
         /// <summary>
-        /// Maps server audio codecs to decoder codecs. Adpcm and Mp1 map to None, which callers
-        /// should treat as unplayable. An unknown value throws instead of falling back.
+        /// Maps server audio codecs to decoder codecs. Generic, Hikvision and G722 map to Unknown,
+        /// which callers should treat as unplayable. An unknown value throws instead of falling back.
         /// </summary>
-        public static TelreRex.Play.Decoding.AudioCodecType ToCodecType(AudioCodecType codec)
+        public static TelreRex.Play.Decoding.AudioCodecType ToCodecType(this AudioCodecType codec)
         {
             switch (codec)
             {
-                case AudioCodecType.None:
-                    return Play.Decoding.AudioCodecType.None;
-                case AudioCodecType.Ulaw:
-                    return Play.Decoding.AudioCodecType.Pcm16bit8khz;
-                case AudioCodecType.Adpcm:
-                    return TelreRex.Play.Decoding.AudioCodecType.None;
-                case AudioCodecType.AacRaw:
-                    return Play.Decoding.AudioCodecType.AacRaw;
-                case AudioCodecType.G721_24:
-                    return Play.Decoding.AudioCodecType.G721_24;
-                case AudioCodecType.G721_32:
-                    return Play.Decoding.AudioCodecType.G721_32;
-                case AudioCodecType.G723_24:
-                    return Play.Decoding.AudioCodecType.G723_24;
-                case AudioCodecType.G723_40:
-                    return Play.Decoding.AudioCodecType.G723_40;
-                case AudioCodecType.G728_16:
-                    return Play.Decoding.AudioCodecType.G728_16;
+                case AudioCodecType.Generic:
+                case AudioCodecType.Hikvision:
+                case AudioCodecType.G722:
+                    return Play.Decoding.AudioCodecType.Unknown;
+                case AudioCodecType.GSM:
+                    return Play.Decoding.AudioCodecType.GSM;
+                case AudioCodecType.PCM:
+                    return Play.Decoding.AudioCodecType.PCM;
+                case AudioCodecType.G711ULaw:
+                    return Play.Decoding.AudioCodecType.G711U;
+                case AudioCodecType.G711ALaw:
+                    return Play.Decoding.AudioCodecType.G711A;
+                case AudioCodecType.G726_16kbps:
+                    return Play.Decoding.AudioCodecType.G726_16k;
+                case AudioCodecType.G726_24kbps:
+                    return Play.Decoding.AudioCodecType.G726_24k;
+                case AudioCodecType.G726_32kbps:
+                    return Play.Decoding.AudioCodecType.G726_32k;
+                case AudioCodecType.G726_40kbps:
+                    return Play.Decoding.AudioCodecType.G726_40k;
                 case AudioCodecType.G729:
                     return Play.Decoding.AudioCodecType.G729;
-                case AudioCodecType.Mp1:
-                    return Play.Decoding.AudioCodecType.None;
-                case AudioCodecType.NvPcm:
-                    return Play.Decoding.AudioCodecType.NvPcm;
-                case AudioCodecType.NvPcmNew:
-                    return Play.Decoding.AudioCodecType.NvPcmNew;
-                case AudioCodecType.NvAdpcm:
-                    // NvAdpcm maps to the big-endian NvPcmNew decoder, not an ADPCM one.
-                    return Play.Decoding.AudioCodecType.NvPcmNewBigEndian;
+                case AudioCodecType.AAC:
+                    return Play.Decoding.AudioCodecType.AAC;
+                case AudioCodecType.MPA:
+                    return Play.Decoding.AudioCodecType.MPA;
                 default:
                     throw new System.ArgumentOutOfRangeException(nameof(codec), codec, null);
             }
@@ -120,40 +119,42 @@ namespace TelreRex.IntegrationV1
         /// Any codec not listed here throws, so a new server codec stops frame conversion until it
         /// is added.
         /// </summary>
-        private static Play.Decoding.ImageCodecType GetCodecType(TelreRex.Messaging.ImageCodecType codecType)
+        private static Play.Decoding.ImageCodecType GetCodecType(TelreRex.ImageCodecType codecType)
         {
             switch (codecType)
             {
-                case TelreRex.Messaging.ImageCodecType.Jpeg:
+                case TelreRex.ImageCodecType.TelreRexPicture:
+                    return TelreRex.Play.Decoding.ImageCodecType.TelreRexPicture;
+                case TelreRex.ImageCodecType.Mjpeg:
                     return TelreRex.Play.Decoding.ImageCodecType.Jpeg;
-                case TelreRex.Messaging.ImageCodecType.ZipMq1:
-                    return TelreRex.Play.Decoding.ImageCodecType.ZipMq1;
-                case TelreRex.Messaging.ImageCodecType.ZipMq2:
-                    return TelreRex.Play.Decoding.ImageCodecType.ZipMq2;
-                case TelreRex.Messaging.ImageCodecType.ZipMq3:
-                    return TelreRex.Play.Decoding.ImageCodecType.ZipMq3;
-                case TelreRex.Messaging.ImageCodecType.Jpeg2:
-                    return TelreRex.Play.Decoding.ImageCodecType.Jpeg2;
-                case TelreRex.Messaging.ImageCodecType.DefaultFormat:
-                    return TelreRex.Play.Decoding.ImageCodecType.DefaultFormat;
+                case TelreRex.ImageCodecType.Hikvision:
+                    return TelreRex.Play.Decoding.ImageCodecType.Hikvision;
+                case TelreRex.ImageCodecType.Mpeg4:
+                    return TelreRex.Play.Decoding.ImageCodecType.Mpeg4;
+                case TelreRex.ImageCodecType.H264:
+                    return TelreRex.Play.Decoding.ImageCodecType.H264;
+                case TelreRex.ImageCodecType.H265:
+                    return TelreRex.Play.Decoding.ImageCodecType.H265;
                 default:
                     throw new System.ArgumentOutOfRangeException(nameof(codecType), codecType, null);
             }
         }
         
-        public static IPCamErrorArgs ToIPCamErrorArgs(this Messaging.IPCamErrorArgs args, Marker marker)
+        public static IPCamErrorArgs ToIPCamErrorArgs(this TelreRex.IPCamErrorArgs args, Marker marker)
         {
             var stream = args.Source.Stream;
+            // The server's error kinds and the client's share their names, not their numbers.
+            var errorType = Enum.TryParse(args.ErrorType.ToString(), out Client.SDK.IPCamError type) ? type : Client.SDK.IPCamError.Unknown;
             // Specific subtypes are matched before the catch-all, which keeps only the error type
             // and loses the detail fields.
             return args switch
             {
-                Messaging.IPCamErrorTimeoutArgs timeoutArgs => new IPCamErrorTimeoutArgs(marker, stream, timeoutArgs.TimeoutSec),
-                Messaging.IPCamErrorIFrameTimeoutArgs iFrameTimeoutArgs => new IPCamErrorIFrameTimeoutArgs(marker, stream, iFrameTimeoutArgs.TimeoutSec),
-                Messaging.IPCamErrorBufferOverflowArgs bufferOverflowArgs => new IPCamErrorBufferOverflowArgs(marker, stream, bufferOverflowArgs.FrameSize),
-                Messaging.IPCamHtmlResponseErrorArgs htmlResponseErrorArgs => new IPCamHtmlResponseErrorArgs(marker, stream, args.ErrorType, htmlResponseErrorArgs.HtmlCode),
-                Messaging.IPCamUnknownErrorArgs unknownErrorArgs => new IpCamUnknownErrorArgs(marker, stream, unknownErrorArgs.OriginalMessage),
-                _ => new IPCamErrorArgs(marker, stream, args.ErrorType)
+                TelreRex.IPCamErrorTimeoutArgs timeoutArgs => new IPCamErrorTimeoutArgs(marker, stream, timeoutArgs.TimeoutSec),
+                TelreRex.IPCamErrorIFrameTimeoutArgs iFrameTimeoutArgs => new IPCamErrorIFrameTimeoutArgs(marker, stream, iFrameTimeoutArgs.TimeoutSec),
+                TelreRex.IPCamErrorBufferOverflowArgs bufferOverflowArgs => new IPCamErrorBufferOverflowArgs(marker, stream, bufferOverflowArgs.FrameSize),
+                TelreRex.IPCamHtmlResponseErrorArgs htmlResponseErrorArgs => new IPCamHtmlResponseErrorArgs(marker, stream, errorType, htmlResponseErrorArgs.HtmlCode),
+                TelreRex.IPCamUnknownErrorArgs unknownErrorArgs => new IpCamUnknownErrorArgs(marker, stream, unknownErrorArgs.OriginalMessage),
+                _ => new IPCamErrorArgs(marker, stream, errorType)
             };
         }
     }

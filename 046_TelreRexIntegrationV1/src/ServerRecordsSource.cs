@@ -8,6 +8,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+// IArchiveRecords takes 022's TelreRex.Archive.TimeRange, which this one converts to.
+using TimeRange = TelreRex.Enterprise.Domain.Shared.TimeRange;
 
 namespace TelreRex.IntegrationV1
 {

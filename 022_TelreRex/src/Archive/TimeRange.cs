@@ -61,5 +61,10 @@ namespace TelreRex.Archive
 		/// gives a different hash.
 		/// </summary>
 		public override int GetHashCode() => Start.GetHashCode() * 397 ^ End.GetHashCode();
+
+		/// <summary>
+		/// The client's ranges (TelreRex.Enterprise.Domain.Shared) ask the archive for the same span.
+		/// </summary>
+		public static implicit operator TimeRange(Enterprise.Domain.Shared.TimeRange range) => new(range.Start, range.End);
 	}
 }

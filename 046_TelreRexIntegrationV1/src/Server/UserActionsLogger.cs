@@ -29,7 +29,7 @@ namespace TelreRex.IntegrationV1.Server
 
             try
             {
-                impl.SendSnapshotTaken(channelID, snapshootTime, _currentUser.UserId, _currentUser.LoginName, Environment.MachineName);
+                impl.SendSnapshotTaken(channelID, snapshootTime, _currentUser.UserId, _currentUser.LoginName, Environment.MachineName, null);
             }
             catch (Exception)
             {

@@ -7,7 +7,8 @@ public enum ChannelMessageType
 {
     StreamData,
     Preview,
-    OutdateStateChecking
+    OutdateStateChecking,
+    Stop
 }
 
 public enum RotationMode

@@ -68,6 +68,19 @@ public sealed class Marker : IEquatable<Marker>
             [Cameras, cameraIndex.ToString(System.Globalization.CultureInfo.InvariantCulture)]);
     }
 
+    /// <summary>
+    /// An input (isIn) or output pin of the camera.
+    /// </summary>
+    public static Marker ForCameraPin(Marker camera, bool isIn, int pinIndex)
+    {
+        if (camera is null || !camera.TryGetCameraIndex(out _))
+            throw new ArgumentException("A pin marker needs a camera marker.", nameof(camera));
+        if (pinIndex < 0)
+            throw new ArgumentOutOfRangeException(nameof(pinIndex));
+        return new Marker(camera.ServerType, camera.OriginalHost, camera.Port,
+            [.. camera._path[..2], isIn ? InPin : OutPin, pinIndex.ToString(System.Globalization.CultureInfo.InvariantCulture)]);
+    }
+
     public static bool IsSameServer(Marker? first, Marker? second)
         => first is not null && second is not null && first.CropToServerMarker() == second.CropToServerMarker();
 
