@@ -7,8 +7,12 @@ namespace TelreRex.Client.SDK;
 /// </summary>
 public abstract class StatusCheckerBase<TStatus> : IDisposable where TStatus : class
 {
-    private static readonly TimeSpan Period = TimeSpan.FromSeconds(5);
     private CancellationTokenSource? _checks;
+
+    /// <summary>
+    /// How long it waits before each check.
+    /// </summary>
+    protected virtual TimeSpan Period => TimeSpan.FromSeconds(5);
 
     protected ConnectionErrors ConnectionErrors { get; }
 

@@ -48,4 +48,19 @@ public class MarkerTests
         Assert.Throws<ArgumentException>(() => Marker.ForCamera(Marker.Empty, 1));
         Assert.Null(Marker.ForServer("nva", "host", 5000).CropToCameraMarker());
     }
+
+    [Fact]
+    public void APinMarkerNamesItsCameraAndPin()
+    {
+        // As the video-server plug-in (046) names the pins of a channel.
+        var camera = Marker.ForCamera(Marker.ForServer("telrerex", "host", 7000), 3);
+
+        var pin = Marker.ForCameraPin(camera, false, 1);
+
+        Assert.Equal("telrerex://host:7000/cams/3/out/1", pin.ToString());
+        Assert.True(pin.TryParseCameraPinMarker(out var channel, out var isIn, out var index));
+        Assert.Equal((3, false, 1), (channel, isIn, index));
+        Assert.Equal(camera, pin.CropToCameraMarker());
+        Assert.Throws<ArgumentException>(() => Marker.ForCameraPin(camera.CropToServerMarker(), true, 0));
+    }
 }
