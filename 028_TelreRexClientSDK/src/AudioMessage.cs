@@ -1,24 +1,17 @@
 using TelreRex.Play;
-using TelreRex.Play.Decoding;
 using TelreRex.Play.Video;
 
 namespace TelreRex.Client.SDK;
 
 /// <summary>
-/// An audio packet of one channel of a server (or of the client's microphone); Data holds the
-/// encoded samples.
+/// A sound packet of one channel of a server; DataBytes and Offset point into the received buffer,
+/// Data holds what the decoder takes.
 /// </summary>
 public class AudioMessage : ChannelMessage, IAudioMessage
 {
-    public int ChannelID { get; set; }
-
-    public Marker Server { get; set; }
-
     public int SubChannelID { get; set; }
 
     public int KeyFrameIdx { get; set; }
-
-    public int SequenceID { get; set; }
 
     public Play.Decoding.AudioCodecType AudioCodecType { get; set; }
 
@@ -29,12 +22,10 @@ public class AudioMessage : ChannelMessage, IAudioMessage
     public int Offset { get; set; }
 
     /// <summary>
-    /// Takes the bytes from offset on, without copying.
+    /// Data becomes the bytes from offset to the end.
     /// </summary>
     public void SetDataFromBytes(byte[] bytes, int offset = 0)
     {
-        DataBytes = bytes;
-        Offset = offset;
         Data = FrameDataFactory.FromBytes(bytes, offset, bytes.Length - offset);
     }
 }

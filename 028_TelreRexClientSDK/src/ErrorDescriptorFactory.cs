@@ -1,13 +1,16 @@
+using TelreRex.Client.SDK.Exceptions;
+
 namespace TelreRex.Client.SDK;
 
 /// <summary>
-/// Makes error descriptors for diagnostics.
+/// The error descriptor of a failed request: permission errors by kind, the rest with their text.
 /// </summary>
 public static class ErrorDescriptorFactory
 {
-    /// <summary>
-    /// An error whose text is the exception's message.
-    /// </summary>
-    public static IErrorDescriptor CreateFrom(Exception exception)
-        => new ErrorDescriptor(exception?.Message ?? string.Empty);
+    public static IErrorDescriptor CreateFrom(Exception exception) => exception switch
+    {
+        ArchivePermissionException => new ArchivePermissionErrorDescriptor(exception.Message),
+        PermissionException => new PermissionErrorDescriptor(exception.Message),
+        _ => new UnknownErrorDescriptor(exception.Message)
+    };
 }

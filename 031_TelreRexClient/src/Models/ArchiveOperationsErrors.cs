@@ -43,6 +43,6 @@ public sealed class ArchiveOperationsErrors(ErrorsContainer internalContainer) :
         RemoveError(ref slot);
         slot = AddError(title == null
             ? ErrorDescriptorFactory.CreateFrom(exception)
-            : new ErrorDescriptor($"{title}: {exception.Message}"));
+            : new UnknownErrorDescriptor($"{title}: {exception.Message}"));
     }
 }

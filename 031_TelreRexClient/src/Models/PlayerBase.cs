@@ -82,6 +82,6 @@ public abstract class PlayerBase : NotifyObject, IVideoPlayer
     private void SoundManager_Error(object? sender, AudioErrorEventArgs e)
     {
         if (SoundManager.Decoder == VideoProcessing.AudioProvider)
-            Error?.Invoke(this, new ErrorDescriptor(e.Message));
+            Error?.Invoke(this, new UnknownErrorDescriptor(e.Message));
     }
 }

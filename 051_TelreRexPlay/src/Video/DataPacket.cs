@@ -8,6 +8,7 @@ public enum ChannelMessageType
     StreamData,
     Preview,
     OutdateStateChecking,
+    Stop,
     /// <summary>
     /// A frame of the stream: the name the client's archive player uses for StreamData.
     /// </summary>
