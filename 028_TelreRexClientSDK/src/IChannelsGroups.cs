@@ -5,10 +5,9 @@ using System.Threading.Tasks;
 namespace TelreRex.Client.SDK;
 
 /// <summary>
-/// Channel groups and geo regions from the server.
+/// Channel groups from the analytics server, which the client asks for by id.
 /// </summary>
 public interface IChannelsGroups
 {
-    Task<List<IChannelsGroup>> GetChannelsGroupsAsync(CancellationToken cancellationToken);
-    Task<List<IChannelGeoRegions>> GetChannelsGeoRegionsAsync(CancellationToken cancellationToken);
+    Task<ChannelGroupsResponse> GetGroupsAsync(GetChannelGroupRequest request, CancellationToken cancellationToken);
 }

@@ -6,5 +6,6 @@ namespace TelreRex.Client.SDK;
 public enum ServerState : byte {
     Disconnected,
     Connecting,
-    Connected
+    Connected,
+    ChannelsLoaded
 }
