@@ -21,6 +21,14 @@ namespace TelreRex.Analytics.SDK
             IsDeleted = isDeleted;
         }
 
+        /// <summary>
+        /// A schedule as the client sends it: no automation and not deleted.
+        /// </summary>
+        public CheckpointScheduleRequest(string channel, IReadOnlyList<string> personGroups, TimeSpan startTime, TimeSpan endTime, DaysOfWeek daysOfWeek)
+            : this(channel, personGroups, startTime, endTime, daysOfWeek, 0, false)
+        {
+        }
+
         [JsonProperty("channel")]
         public string Channel { get; }
 

@@ -42,7 +42,7 @@ public static class ServerFeatures
     /// Needs a later version than WebSocket by JWT (2.10.39). JWT GET is available from 2.8.95.
     /// </summary>
     public static bool IsJwtPostSupported(Version apiVersion) => apiVersion >= new Version(2, 11, 41);
-    public static bool IsWebSocketByJwtSupported(Version apiVersion) => apiVersion >= new Version(2, 10, 39);
+    public static bool IsWebSocketByJwtSupported(this Version apiVersion) => apiVersion >= new Version(2, 10, 39);
     public static bool IsPersonCheckpointConditionsSupported(Version apiVersion) => apiVersion >= new Version(2, 11, 50);
     public static bool IsServiceMigrationSupported(Version apiVersion) => apiVersion >= new Version(2, 12, 54);
     public static bool IsGestureConditionsSupported(Version apiVersion) => apiVersion >= new Version(2, 12, 56);

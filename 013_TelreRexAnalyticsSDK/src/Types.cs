@@ -13,7 +13,9 @@ namespace TelreRex.Analytics.SDK
         Jpeg,
         Mpeg4,
         H264,
-        H265
+        H265,
+        JpegDiff,
+        UncompressedImageDiff
     }
 
     /// <summary>
@@ -320,7 +322,9 @@ namespace TelreRex.Analytics.SDK
         [Description("Вверх-влево")] LeftTop = 0x07,
         [Description("Вниз-влево")] LeftBottom = 0x08,
         [Description("Вверх-вправо")] RightTop = 0x09,
-        [Description("Вниз-вправо")] RightBottom = 0x0A
+        [Description("Вниз-вправо")] RightBottom = 0x0A,
+        Up = 0x01,
+        Down = 0x02
     }
     
     public enum QrVerificationStatus
@@ -507,7 +511,11 @@ namespace TelreRex.Analytics.SDK
         [Description("Водный транспорт")]
         WaterCraft = 0x1000,
         [Description("Оружие")]
-        Weapon = 0x10000
+        Weapon = 0x10000,
+        // The server's licence-plate class.
+        Plate = 0x20000,
+        // A class the server could not tell; no class's bit.
+        Unknown = 0x40000000
     }
 
     /// <summary>

@@ -44,13 +44,16 @@ public class CarModel(string id, string brand, string model)
 /// <summary>
 /// A colour of the registry: its name and its value as the server keeps it.
 /// </summary>
-public class CarColor(string id, string name, string color)
+public class CarColor(string id, string name, uint color)
 {
     public string ID { get; } = id;
 
     public string Name { get; } = name;
 
-    public string Color { get; } = color;
+    /// <summary>
+    /// ARGB.
+    /// </summary>
+    public uint Color { get; } = color;
 }
 
 public class CarGroup
@@ -59,7 +62,7 @@ public class CarGroup
 
     public string Name { get; set; }
 
-    public string Color { get; set; }
+    public uint Color { get; set; }
 }
 
 /// <summary>
@@ -113,11 +116,11 @@ public class AddCarModel(string brand, string model)
     public string Model { get; } = model;
 }
 
-public class AddCarColor(string name, string color)
+public class AddCarColor(string name, uint color)
 {
     public string Name { get; } = name;
 
-    public string Color { get; } = color;
+    public uint Color { get; } = color;
 }
 
 public class FindCarRequest(CarNumber carNumber)

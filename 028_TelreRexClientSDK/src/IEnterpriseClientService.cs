@@ -50,5 +50,5 @@ public interface IEnterpriseClientService: IEnterpriseConnectionWatcher, IBackup
     /// <summary>
     /// Returns null when approval is not granted; otherwise permissions with a string.
     /// </summary>
-    Task<(AnalyticsServerPermissions, string)?> TryAcquireApproveAsync(AnalyticsServerId serverId, Action<string> onError, CancellationToken cancellationToken);
+    Task<(AnalyticsServerPermissions Permissions, string Token)?> TryAcquireApproveAsync(AnalyticsServerId serverId, Action<string> onError, CancellationToken cancellationToken);
 }

@@ -61,23 +61,23 @@ public class NoTopCoverallsEvent(Marker channelMarker, Marker analyticsServerMar
 
 public class NoBottomCoverallsEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
 
-public class NoGlassesDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class NoGlassesDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : NoEquipmentEvent(channelMarker, analyticsServerMarker);
 
-public class NoRespiratorDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class NoRespiratorDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : NoEquipmentEvent(channelMarker, analyticsServerMarker);
 
-public class NoGlovesDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class NoGlovesDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : NoEquipmentEvent(channelMarker, analyticsServerMarker);
 
-public class NoBootsDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class NoBootsDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : NoEquipmentEvent(channelMarker, analyticsServerMarker);
 
-public class NoGasMaskDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class NoGasMaskDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : NoEquipmentEvent(channelMarker, analyticsServerMarker);
 
-public class NoBabushkaDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class NoBabushkaDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : NoEquipmentEvent(channelMarker, analyticsServerMarker);
 
-public class NoHeadphonesDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class NoHeadphonesDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : NoEquipmentEvent(channelMarker, analyticsServerMarker);
 
-public class NoHelmetDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class NoHelmetDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : NoEquipmentEvent(channelMarker, analyticsServerMarker);
 
-public class NoSafetyRopeDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class NoSafetyRopeDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : NoEquipmentEvent(channelMarker, analyticsServerMarker);
 
 public class ArmUnsafeEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
 

@@ -43,7 +43,7 @@ public class PersonCheckpointSessionEvent(Marker channelMarker, Marker analytics
 /// A session began.
 /// </summary>
 public class StartPersonCheckpointEvent(Marker channelMarker, Marker analyticsServerMarker)
-	: AnalyticsEvent(channelMarker, analyticsServerMarker)
+	: PersonCheckpointEventBase(channelMarker, analyticsServerMarker)
 {
 	public PersonCheckpointSessionEvent Event { get; set; }
 }
@@ -52,13 +52,13 @@ public class StartPersonCheckpointEvent(Marker channelMarker, Marker analyticsSe
 /// A session ended.
 /// </summary>
 public class StopPersonCheckpointEvent(Marker channelMarker, Marker analyticsServerMarker)
-	: AnalyticsEvent(channelMarker, analyticsServerMarker);
+	: PersonCheckpointEventBase(channelMarker, analyticsServerMarker);
 
 /// <summary>
 /// A person's record of a session was changed.
 /// </summary>
 public class ModifyPersonCheckpointEvent(Marker channelMarker, Marker analyticsServerMarker)
-	: AnalyticsEvent(channelMarker, analyticsServerMarker)
+	: PersonCheckpointEventBase(channelMarker, analyticsServerMarker)
 {
 	public PersonCheckpointEvent Event { get; set; }
 }

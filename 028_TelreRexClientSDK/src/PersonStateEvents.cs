@@ -39,4 +39,6 @@ public class PoseDetectedEvent(Marker channelMarker, Marker analyticsServerMarke
 	: AnalyticsEvent(channelMarker, analyticsServerMarker)
 {
 	public PoseDetectedClassType Pose { get; set; } = new PoseUndefinedDetectedClassType();
+
+	public int PoseConfidence { get; set; }
 }

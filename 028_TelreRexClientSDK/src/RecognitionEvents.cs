@@ -6,10 +6,7 @@ namespace TelreRex.Client.SDK;
 /// A code seen by the code recognition, read with Confidence percent.
 /// </summary>
 public abstract class CodeRecognitionEvent(Marker channelMarker, Marker analyticsServerMarker)
-	: AnalyticsEvent(channelMarker, analyticsServerMarker)
-{
-	public int Confidence { get; set; }
-}
+	: ConfidenceEvent(channelMarker, analyticsServerMarker);
 
 public class CodeRecognizedEvent(Marker channelMarker, Marker analyticsServerMarker)
 	: CodeRecognitionEvent(channelMarker, analyticsServerMarker), IRecognizedEvent
@@ -27,7 +24,7 @@ public class CodeNotFoundEvent(Marker channelMarker, Marker analyticsServerMarke
 /// A QR code read for verification.
 /// </summary>
 public abstract class QrVerificationEvent(Marker channelMarker, Marker analyticsServerMarker)
-	: AnalyticsEvent(channelMarker, analyticsServerMarker);
+	: ConfidenceEvent(channelMarker, analyticsServerMarker);
 
 public class QrVerificationRecognizedEvent(Marker channelMarker, Marker analyticsServerMarker)
 	: QrVerificationEvent(channelMarker, analyticsServerMarker), IRecognizedEvent

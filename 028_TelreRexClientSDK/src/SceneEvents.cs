@@ -70,15 +70,23 @@ public class ObjectLeftEvent(Marker channelMarker, Marker analyticsServerMarker)
 
 public class ObjectRemovedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
 
-public class FireDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class FireDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : ConfidenceEvent(channelMarker, analyticsServerMarker);
 
-public class SmokeDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class SmokeDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : ConfidenceEvent(channelMarker, analyticsServerMarker);
 
 public class SmokingDetectedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
 
 public class LoudSoundEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
 
-public class LoiteringEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+/// <summary>
+/// A person stayed LoiteringTime in zone AreaID (counted from 1).
+/// </summary>
+public class LoiteringEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker)
+{
+	public int AreaID { get; set; }
+
+	public TimeSpan LoiteringTime { get; set; }
+}
 
 public class DefocusedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
 
@@ -116,25 +124,25 @@ public class ObstacleDisappearedEvent(Marker channelMarker, Marker analyticsServ
 
 public class HumanInDangerEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
 
-public class MinObjectViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class MinObjectViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : FigureEvent(channelMarker, analyticsServerMarker);
 
-public class MaxObjectViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class MaxObjectViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : FigureEvent(channelMarker, analyticsServerMarker);
 
-public class MinVolumeViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class MinVolumeViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : Data3DViolatedEvent(channelMarker, analyticsServerMarker);
 
-public class MaxVolumeViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class MaxVolumeViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : Data3DViolatedEvent(channelMarker, analyticsServerMarker);
 
-public class MinAreaViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class MinAreaViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : Data3DViolatedEvent(channelMarker, analyticsServerMarker);
 
-public class MaxAreaViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class MaxAreaViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : Data3DViolatedEvent(channelMarker, analyticsServerMarker);
 
-public class MinHeightViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class MinHeightViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : Data3DViolatedEvent(channelMarker, analyticsServerMarker);
 
-public class MaxHeightViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class MaxHeightViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : Data3DViolatedEvent(channelMarker, analyticsServerMarker);
 
-public class MinClassViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class MinClassViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : ClassViolatedEvent(channelMarker, analyticsServerMarker);
 
-public class MaxClassViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : AnalyticsEvent(channelMarker, analyticsServerMarker);
+public class MaxClassViolatedEvent(Marker channelMarker, Marker analyticsServerMarker) : ClassViolatedEvent(channelMarker, analyticsServerMarker);
 
 /// <summary>
 /// A text that an integrated system sent with a camera's picture.

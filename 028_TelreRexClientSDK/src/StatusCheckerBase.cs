@@ -3,7 +3,7 @@ namespace TelreRex.Client.SDK;
 /// <summary>
 /// Asks a connected server for its status every few seconds. The status it started with is the
 /// baseline: a status that differs from the last one calls onChanged, no status (the server is gone,
-/// GetStatusAsync has recorded why) calls onLost and ends the watch.
+/// GetStatusAsync has recorded why) or a failed request calls onLost and ends the watch.
 /// </summary>
 public abstract class StatusCheckerBase<TStatus> : IDisposable where TStatus : class
 {
@@ -64,8 +64,13 @@ public abstract class StatusCheckerBase<TStatus> : IDisposable where TStatus : c
                 }
             }
         }
-        catch (OperationCanceledException)
+        catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
         {
+        }
+        catch (Exception exception)
+        {
+            ConnectionErrors.AddUnknownError(exception);
+            onLost();
         }
     }
 

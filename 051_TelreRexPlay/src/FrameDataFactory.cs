@@ -27,6 +27,11 @@ public static class FrameDataFactory
         return FromBytes(new ArraySegment<byte>(data, offset, count));
     }
 
+    public static IFrameData FromBytes(this byte[] data)
+    {
+        return FromBytes(new ArraySegment<byte>(data));
+    }
+
     public static bool IsNullOrEmpty(this IFrameData data)
     {
         return data == null || data.Size == 0;

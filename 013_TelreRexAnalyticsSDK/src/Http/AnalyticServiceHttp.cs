@@ -36,6 +36,7 @@ public sealed class AnalyticServiceHttp
         Parking = new ParkingApi("api/parking", json, requestParameters, http);
         RepeatedPassage = new RepeatedPassageApi(json, requestParameters, http);
         AutoAlarmEvents = new AutoAlarmEventsApi("api/auto/alarm", json, requestParameters, http);
+        LicensePlateConditions = new CRUDApi<LicensePlateCondition, AlarmConditionDescription>("api/auto/conditions/", json, requestParameters, http);
         WagonRecognition = new WagonRecognitionApi("api/wagon", json, requestParameters, http);
         CodeRecognition = new CodeRecognitionApi(json, requestParameters, http);
         CodeRecognized = new CodeRecognizedApi("api/code/recognized", json, requestParameters, http);
@@ -77,6 +78,7 @@ public sealed class AnalyticServiceHttp
     public ParkingApi Parking { get; }
     public RepeatedPassageApi RepeatedPassage { get; }
     public AutoAlarmEventsApi AutoAlarmEvents { get; }
+    public CRUDApi<LicensePlateCondition, AlarmConditionDescription> LicensePlateConditions { get; }
     public WagonRecognitionApi WagonRecognition { get; }
     public CodeRecognitionApi CodeRecognition { get; }
     public CodeRecognizedApi CodeRecognized { get; }

@@ -164,6 +164,7 @@ public class HttpMethods
             ExceptionEnum.ManyFaces => new TooManyFacesException(message),
             ExceptionEnum.CarInParking => new CarAlreadyInParkingException(message),
             ExceptionEnum.ReportLicenseMiss => new ReportLicenseMissException(message),
+            ExceptionEnum.SessionIsRunning => new UpdateRunningConditionException(message),
             _ => new UnknownHttpApiException(message)
         };
     }

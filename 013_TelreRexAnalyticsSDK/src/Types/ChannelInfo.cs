@@ -20,5 +20,12 @@ namespace TelreRex.Analytics.SDK
         public string Source { get; set; }
 
         public WorkingStatusInfo Status { get; set; }
+
+        /// <summary>
+        /// The detectors that the channel runs, and their drawn settings.
+        /// </summary>
+        public IReadOnlyList<AnalyticsDetectorType> Detectors { get; set; } = [];
+
+        public IReadOnlyList<AnalyticsDetectorsSettings> DetectorsSettings { get; set; } = [];
     }
 }

@@ -1,7 +1,7 @@
 namespace TelreRex.Play.Decoding;
 
 /// <summary>
-/// Values are explicit and contiguous from 0 to 12.
+/// Values are explicit and contiguous from 0 to 14.
 /// </summary>
 public enum ImageCodecType : byte
 {
@@ -18,4 +18,7 @@ public enum ImageCodecType : byte
     Ffv1 = 10,
     VP8 = 11,
     VP9 = 12,
+    // The analytics server's frames that carry only the change against the frame before.
+    JpegDiff = 13,
+    UncompressedImageDiff = 14,
 }

@@ -27,4 +27,14 @@ public static class TasksEx
 
         return outputs.Select(output => output.Task);
     }
+
+    /// <summary>
+    /// Completes when the first of the tasks does (at once when there are none); its outcome is not
+    /// looked at.
+    /// </summary>
+    public static Task WhenAnyCompletedAsync(this IEnumerable<Task> tasks)
+    {
+        var list = tasks.ToList();
+        return list.Count == 0 ? Task.CompletedTask : Task.WhenAny(list);
+    }
 }
