@@ -8,7 +8,6 @@ using TelreRex.Analytics.SDK.Http;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Helpers;
 using Microsoft.Extensions.Logging;
-using TelreRex.Analytics.SDK.Http.Responses;
 
 namespace TelreRex.AnalyticsServer
 {

@@ -2,7 +2,6 @@ using System.Reflection;
 using TelreRex.Analytics.SDK;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Events;
-using TelreRex.AnalyticsServer.Converters;
 using TelreRex.AnalyticsServer.Reports;
 using AnalyticsEvent = TelreRex.Client.SDK.AnalyticsEvent;
 using CodeAlarmEvent = TelreRex.Client.SDK.CodeAlarmEvent;
@@ -13,6 +12,18 @@ using EventPropertiesFilter = TelreRex.Client.SDK.EventPropertiesFilter;
 using CompoundEventsFilter = TelreRex.Client.SDK.CompoundEventsFilter;
 using Polyline = TelreRex.Client.SDK.Polyline;
 using Polygon = TelreRex.Client.SDK.Polygon;
+using ObjectClassType = TelreRex.Analytics.SDK.ObjectClassType;
+using AlarmConditionDescription = TelreRex.Client.SDK.AlarmConditionDescription;
+using CrossLineDetectorSettings = TelreRex.Client.SDK.CrossLineDetectorSettings;
+using RcCrossLineDetectorSettings = TelreRex.Client.SDK.RcCrossLineDetectorSettings;
+using IntrusionDetectorSettings = TelreRex.Client.SDK.IntrusionDetectorSettings;
+using RcIntrusionDetectorSettings = TelreRex.Client.SDK.RcIntrusionDetectorSettings;
+using RoomControlDetectorSettings = TelreRex.Client.SDK.RoomControlDetectorSettings;
+using RoomControl3DDetectorSettings = TelreRex.Client.SDK.RoomControl3DDetectorSettings;
+using DeviceControlDetectorSettings = TelreRex.Client.SDK.DeviceControlDetectorSettings;
+using ZoneControlDetectorSettings = TelreRex.Client.SDK.ZoneControlDetectorSettings;
+using ActivityDetectorSettings = TelreRex.Client.SDK.ActivityDetectorSettings;
+using LoiteringDetectorSettings = TelreRex.Client.SDK.LoiteringDetectorSettings;
 
 namespace TelreRex.AnalyticsServer;
 
@@ -48,53 +59,53 @@ public static class AnalyticsTypesBuilder
     static readonly IReadOnlyDictionary<AnalyticsDetectorType, AnalyticsModule> KnownDetectors =
         new Dictionary<AnalyticsDetectorType, AnalyticsModule>
         {
-            { AnalyticsDetectorType.MotionDetector, AnalyticsModules.MotionDetector},
-            {AnalyticsDetectorType.ObjectLeftDetector, AnalyticsModules.ObjectLeftDetector},
-            { AnalyticsDetectorType.ObjectRemovedDetector, AnalyticsModules.ObjectRemovedDetector },
-            {AnalyticsDetectorType.CrossLineDetector, AnalyticsModules.CrossLineDetector},
-            { AnalyticsDetectorType.RcCrossLineDetector, AnalyticsModules.RcCrossLineDetector},
-            {AnalyticsDetectorType.IntrusionDetector, AnalyticsModules.IntrusionDetector},
-            { AnalyticsDetectorType.RcIntrusionDetector, AnalyticsModules.RcIntrusionDetector},
-            {AnalyticsDetectorType.FaceDetector, AnalyticsModules.FaceDetector},
+            { AnalyticsDetectorType.Motion, AnalyticsModules.MotionDetector},
+            {AnalyticsDetectorType.ObjectLeft, AnalyticsModules.ObjectLeftDetector},
+            { AnalyticsDetectorType.ObjectRemoved, AnalyticsModules.ObjectRemovedDetector },
+            {AnalyticsDetectorType.CrossLine, AnalyticsModules.CrossLineDetector},
+            { AnalyticsDetectorType.RcCrossLine, AnalyticsModules.RcCrossLineDetector},
+            {AnalyticsDetectorType.Intrusion, AnalyticsModules.IntrusionDetector},
+            { AnalyticsDetectorType.RcIntrusion, AnalyticsModules.RcIntrusionDetector},
+            {AnalyticsDetectorType.Face, AnalyticsModules.FaceDetector},
             {AnalyticsDetectorType.Heatmap, AnalyticsModules.Heatmap},
-            {AnalyticsDetectorType.SabotageDetector, AnalyticsModules.SabotageDetector},
-            {AnalyticsDetectorType.PeopleCounter, AnalyticsModules.PeopleCounter},
-            { AnalyticsDetectorType.RcPeopleCounter, AnalyticsModules.RcPeopleCounter},
-            {AnalyticsDetectorType.FireDetector, AnalyticsModules.FireDetector},
-            { AnalyticsDetectorType.RcFireDetector, AnalyticsModules.RcFireDetector},
-            {AnalyticsDetectorType.SmokeDetector, AnalyticsModules.SmokeDetector},
-            { AnalyticsDetectorType.RcSmokeDetector, AnalyticsModules.RcSmokeDetector},
-            {AnalyticsDetectorType.SpeedMeter, AnalyticsModules.SpeedDirection},
-            {AnalyticsDetectorType.LoudSoundDetector, AnalyticsModules.LoudSoundDetector},
-            {AnalyticsDetectorType.FaceHidingDetector, AnalyticsModules.FaceHidingDetector},
-            {AnalyticsDetectorType.HumanDetector, AnalyticsModules.HumanDetector},
-            {AnalyticsDetectorType.ObjectDetector, AnalyticsModules.ObjectDetector},
-            {AnalyticsDetectorType.ActivityDetector, AnalyticsModules.ActivityDetector},
-            {AnalyticsDetectorType.DetailedFaceDectector, AnalyticsModules.FaceRecognition},
-            {AnalyticsDetectorType.DetailedCarDectector, AnalyticsModules.WagonRecognition},
-            {AnalyticsDetectorType.DetailedNumberDetector, AnalyticsModules.LicensePlateRecognition},
-            {AnalyticsDetectorType.PersonalControlDetector, AnalyticsModules.PersonalControlDetector},
-            {AnalyticsDetectorType.HardhatControlDetector, AnalyticsModules.HardhatControlDetector},
-            {AnalyticsDetectorType.CoverallsControlDetector, AnalyticsModules.CoverallsControlDetector},
-            {AnalyticsDetectorType.SmartDeviceChangeDetector, AnalyticsModules.DeviceControlDetector},
-            {AnalyticsDetectorType.BoundsControlDetector, AnalyticsModules.ZoneControlDetector},
-            {AnalyticsDetectorType.RoomControlDetector, AnalyticsModules.RoomControlDetector},
-            {AnalyticsDetectorType.RoomControl3DDetector, AnalyticsModules.RoomControl3DDetector},
-            {AnalyticsDetectorType.CodeDetector, AnalyticsModules.CodeDetector},
-            {AnalyticsDetectorType.QRVerificatyonDetector, AnalyticsModules.QRVerificationDetector},
-            {AnalyticsDetectorType.NeuroLicensePlateRecognition, AnalyticsModules.NeuroLicensePlateRecognition},
-            {AnalyticsDetectorType.SmokingControlDetector, AnalyticsModules.SmokingControl},
+            {AnalyticsDetectorType.Sabotage, AnalyticsModules.SabotageDetector},
+            {AnalyticsDetectorType.Counter, AnalyticsModules.PeopleCounter},
+            { AnalyticsDetectorType.RcCounter, AnalyticsModules.RcPeopleCounter},
+            {AnalyticsDetectorType.Fire, AnalyticsModules.FireDetector},
+            { AnalyticsDetectorType.RcFire, AnalyticsModules.RcFireDetector},
+            {AnalyticsDetectorType.Smoke, AnalyticsModules.SmokeDetector},
+            { AnalyticsDetectorType.RcSmoke, AnalyticsModules.RcSmokeDetector},
+            {AnalyticsDetectorType.Speed, AnalyticsModules.SpeedDirection},
+            {AnalyticsDetectorType.LoudSound, AnalyticsModules.LoudSoundDetector},
+            {AnalyticsDetectorType.HiddenFace, AnalyticsModules.FaceHidingDetector},
+            {AnalyticsDetectorType.Human, AnalyticsModules.HumanDetector},
+            {AnalyticsDetectorType.Object, AnalyticsModules.ObjectDetector},
+            {AnalyticsDetectorType.Activity, AnalyticsModules.ActivityDetector},
+            {AnalyticsDetectorType.FaceRecognition, AnalyticsModules.FaceRecognition},
+            {AnalyticsDetectorType.WagonRecognition, AnalyticsModules.WagonRecognition},
+            {AnalyticsDetectorType.LicensePlateRecognition, AnalyticsModules.LicensePlateRecognition},
+            {AnalyticsDetectorType.PersonalControl, AnalyticsModules.PersonalControlDetector},
+            {AnalyticsDetectorType.HardhatControl, AnalyticsModules.HardhatControlDetector},
+            {AnalyticsDetectorType.CoverallsControl, AnalyticsModules.CoverallsControlDetector},
+            {AnalyticsDetectorType.DeviceControl, AnalyticsModules.DeviceControlDetector},
+            {AnalyticsDetectorType.ZoneControl, AnalyticsModules.ZoneControlDetector},
+            {AnalyticsDetectorType.RoomControl, AnalyticsModules.RoomControlDetector},
+            {AnalyticsDetectorType.RoomControl3D, AnalyticsModules.RoomControl3DDetector},
+            {AnalyticsDetectorType.QRCodes, AnalyticsModules.CodeDetector},
+            {AnalyticsDetectorType.QRVerification, AnalyticsModules.QRVerificationDetector},
+            {AnalyticsDetectorType.Plate, AnalyticsModules.NeuroLicensePlateRecognition},
+            {AnalyticsDetectorType.SmokingControl, AnalyticsModules.SmokingControl},
             {AnalyticsDetectorType.ObjectClassDetector, AnalyticsModules.ObjectClassDetector},
-            {AnalyticsDetectorType.WeaponDetector, AnalyticsModules.WeaponDetector},
-            {AnalyticsDetectorType.RcWeaponDetector, AnalyticsModules.RcWeaponDetector},
-            {AnalyticsDetectorType.Volume3DDetector, AnalyticsModules.Volume3DDetector},
+            {AnalyticsDetectorType.Weapon, AnalyticsModules.WeaponDetector},
+            {AnalyticsDetectorType.RcWeapon, AnalyticsModules.RcWeaponDetector},
+            {AnalyticsDetectorType.Volume3d, AnalyticsModules.Volume3DDetector},
             {AnalyticsDetectorType.GestureDetector, AnalyticsModules.GestureDetector},
-            {AnalyticsDetectorType.MultiObjectCounterDetector, AnalyticsModules.MultiObjectCounterDetector},
+            {AnalyticsDetectorType.ObjectCounterDetector, AnalyticsModules.MultiObjectCounterDetector},
             {AnalyticsDetectorType.PoseDetector, AnalyticsModules.PoseDetector},
-            {AnalyticsDetectorType.EquipmentDetector, AnalyticsModules.EquipmentDetector},
+            {AnalyticsDetectorType.ProtectiveEquipmentDetector, AnalyticsModules.EquipmentDetector},
             {AnalyticsDetectorType.LoiteringDetector, AnalyticsModules.LoiteringDetectorModule},
             {AnalyticsDetectorType.ItemsDetector, AnalyticsModules.ItemsDetector},
-            {AnalyticsDetectorType.SafetyControlDetector, AnalyticsModules.SafetyControl}
+            {AnalyticsDetectorType.SafetyControl, AnalyticsModules.SafetyControl}
         };
 
     /// <summary>
@@ -574,7 +585,7 @@ public static class AnalyticsTypesBuilder
 
         switch (kind)
         {
-            case AnalyticsDetectorType.CrossLineDetector:
+            case AnalyticsDetectorType.CrossLine:
                 if (detectorClass.DetectorSettings is CrossLinesDrawSettings crossLineDetectorSettings)
                 {
                     return new CrossLineDetectorSettings(Convert(crossLineDetectorSettings.Lines));
@@ -584,7 +595,7 @@ public static class AnalyticsTypesBuilder
                     return new CrossLineDetectorSettings();
                 }
 
-            case AnalyticsDetectorType.RcCrossLineDetector:
+            case AnalyticsDetectorType.RcCrossLine:
                 if (detectorClass.DetectorSettings is RcCrossLinesDrawSettings rcCrossLineDetectorSettings)
                 {
                     return new RcCrossLineDetectorSettings(Convert(rcCrossLineDetectorSettings.Lines));
@@ -594,7 +605,7 @@ public static class AnalyticsTypesBuilder
                     return new RcCrossLineDetectorSettings();
                 }
 
-            case AnalyticsDetectorType.IntrusionDetector:
+            case AnalyticsDetectorType.Intrusion:
                 if (detectorClass.DetectorSettings is IntrusionAreasSettings intersectionDetectorSettings)
                 {
                     return new IntrusionDetectorSettings(Convert(intersectionDetectorSettings.Areas));
@@ -604,7 +615,7 @@ public static class AnalyticsTypesBuilder
                     return new IntrusionDetectorSettings();
                 }
 
-            case AnalyticsDetectorType.RcIntrusionDetector:
+            case AnalyticsDetectorType.RcIntrusion:
                 if (detectorClass.DetectorSettings is RcIntrusionAreasSettings rcIntersectionDetectorSettings)
                 {
                     return new RcIntrusionDetectorSettings(Convert(rcIntersectionDetectorSettings.Areas));
@@ -614,7 +625,7 @@ public static class AnalyticsTypesBuilder
                     return new RcIntrusionDetectorSettings();
                 }
 
-            case AnalyticsDetectorType.SpeedMeter:
+            case AnalyticsDetectorType.Speed:
                 // SpeedMeter geometry is carried over as wrong-direction settings.
                 if (detectorClass.DetectorSettings is SpeedLinesSettings wrongDirectionDetectorSettings)
                 {
@@ -625,7 +636,7 @@ public static class AnalyticsTypesBuilder
                     return new WrongDirectionSettings();
                 }
 
-            case AnalyticsDetectorType.RoomControlDetector:
+            case AnalyticsDetectorType.RoomControl:
                 if (detectorClass.DetectorSettings is RoomControlDetectorAreasSettings roomControlDetectorSettings)
                 {
                     return new RoomControlDetectorSettings(Convert(roomControlDetectorSettings.Areas));
@@ -635,7 +646,7 @@ public static class AnalyticsTypesBuilder
                     return new RoomControlDetectorSettings();
                 }
 
-            case AnalyticsDetectorType.RoomControl3DDetector:
+            case AnalyticsDetectorType.RoomControl3D:
                 if (detectorClass.DetectorSettings is RoomControl3DDetectorAreasSettings roomControl3DDetectorSettings)
                 {
                     return new RoomControl3DDetectorSettings(Convert(roomControl3DDetectorSettings.Areas));
@@ -645,7 +656,7 @@ public static class AnalyticsTypesBuilder
                     return new RoomControl3DDetectorSettings();
                 }
 
-            case AnalyticsDetectorType.SmartDeviceChangeDetector:
+            case AnalyticsDetectorType.DeviceControl:
                 if (detectorClass.DetectorSettings is DeviceControlDetectorAreasSettings deviceControlDetectorSettings)
                 {
                     return new DeviceControlDetectorSettings(Convert(deviceControlDetectorSettings.Areas));
@@ -655,7 +666,7 @@ public static class AnalyticsTypesBuilder
                     return new DeviceControlDetectorSettings();
                 }
 
-            case AnalyticsDetectorType.BoundsControlDetector:
+            case AnalyticsDetectorType.ZoneControl:
                 if (detectorClass.DetectorSettings is ZoneControlDetectorAreasSettings zoneControlDetectorSettings)
                 {
                     return new ZoneControlDetectorSettings(Convert(zoneControlDetectorSettings.Areas));
@@ -665,7 +676,7 @@ public static class AnalyticsTypesBuilder
                     return new ZoneControlDetectorSettings();
                 }
 
-            case AnalyticsDetectorType.ActivityDetector:
+            case AnalyticsDetectorType.Activity:
                 if (detectorClass.DetectorSettings is ActivityDetectorAreasSettings activityDetectorSettings)
                 {
                     return new ActivityDetectorSettings(Convert(activityDetectorSettings.Areas));

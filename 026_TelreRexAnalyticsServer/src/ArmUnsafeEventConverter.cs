@@ -1,3 +1,4 @@
+using Marker = TelreRex.Client.SDK.Marker;
 using CommonAnalyticsEvent = TelreRex.Analytics.SDK.ArmUnsafeEvent;
 using ClientAnalyticsEvent = TelreRex.Client.SDK.ArmUnsafeEvent;
 
@@ -12,7 +13,7 @@ namespace TelreRex.AnalyticsServer;
 internal class ArmUnsafeEventConverter
     : EventConverter<CommonAnalyticsEvent, ClientAnalyticsEvent>
 {
-    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.ArmUnsafe;
+    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.ArmUnsafeEvent;
     public override EventFilterType FilterType { get; } = EventFilterType.Both;
 
 

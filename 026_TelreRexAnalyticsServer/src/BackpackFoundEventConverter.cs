@@ -1,3 +1,4 @@
+using Marker = TelreRex.Client.SDK.Marker;
 using CommonAnalyticsEvent = TelreRex.Analytics.SDK.BackpackFoundEvent;
 using ClientAnalyticsEvent = TelreRex.Client.SDK.BackpackFoundEvent;
 
@@ -12,7 +13,7 @@ namespace TelreRex.AnalyticsServer;
 internal class BackpackFoundEventConverter
     : EventConverter<CommonAnalyticsEvent, ClientAnalyticsEvent>
 {
-    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.BackpackFound;
+    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.BackpackFoundEvent;
     public override EventFilterType FilterType { get; } = EventFilterType.Both;
 
     public override ClientAnalyticsEvent Convert(Marker source, Marker originalSource,

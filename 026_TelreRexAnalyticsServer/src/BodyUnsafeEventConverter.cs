@@ -1,3 +1,4 @@
+using Marker = TelreRex.Client.SDK.Marker;
 using CommonAnalyticsEvent = TelreRex.Analytics.SDK.BodyUnsafeEvent;
 using ClientAnalyticsEvent = TelreRex.Client.SDK.BodyUnsafeEvent;
 
@@ -12,7 +13,7 @@ namespace TelreRex.AnalyticsServer;
 internal class BodyUnsafeEventConverter
     : EventConverter<CommonAnalyticsEvent, ClientAnalyticsEvent>
 {
-    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.BodyUnsafe;
+    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.BodyUnsafeEvent;
     public override EventFilterType FilterType { get; } = EventFilterType.Both;
 
 

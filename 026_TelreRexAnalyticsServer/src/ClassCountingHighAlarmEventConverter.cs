@@ -5,7 +5,7 @@ namespace TelreRex.AnalyticsServer;
 
 // server -> client
 internal class ClassCountingHighAlarmEventConverter : EventConverter<AnalyticsSDK.ClassCountingHighAlarmEvent, ClientSDK.ClassCountingHighAlarmEvent> {
-    public override AnalyticsSDK.EventType EventType { get; } = AnalyticsSDK.EventType.ClassCountingHighAlarm;
+    public override AnalyticsSDK.EventType EventType { get; } = AnalyticsSDK.EventType.ClassCountingHighAlarmEvent;
     /// <summary>
     /// With no initializer, this holds the enum's default value.
     /// </summary>

@@ -5,7 +5,7 @@ namespace TelreRex.AnalyticsServer;
 
 // server -> client
 internal class ClassCountingLowAlarmEventConverter : EventConverter<AnalyticsSDK.ClassCountingLowAlarmEvent, ClientSDK.ClassCountingLowAlarmEvent> {
-    public override AnalyticsSDK.EventType EventType { get; } = AnalyticsSDK.EventType.ClassCountingLowAlarm;
+    public override AnalyticsSDK.EventType EventType { get; } = AnalyticsSDK.EventType.ClassCountingLowAlarmEvent;
     /// <summary>
     /// With no initializer, this holds the enum's default value.
     /// </summary>

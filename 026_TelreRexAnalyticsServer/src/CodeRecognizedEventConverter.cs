@@ -5,7 +5,7 @@ namespace TelreRex.AnalyticsServer;
 
 // server -> client
 internal class CodeRecognizedEventConverter : EventConverter<AnalyticsSDK.CodeRecognizedEvent, ClientSDK.CodeRecognitionEvent> {
-    public override AnalyticsSDK.EventType EventType { get; } = AnalyticsSDK.EventType.RecognizedCode;
+    public override AnalyticsSDK.EventType EventType { get; } = AnalyticsSDK.EventType.CodeRecognized;
     public override EventFilterType FilterType { get; } = EventFilterType.Scene;
 
     public override ClientSDK.CodeRecognitionEvent Convert(ClientSDK.Marker source, ClientSDK.Marker originalSource, AnalyticsSDK.CodeRecognizedEvent ev) {

@@ -15,7 +15,7 @@ namespace TelreRex.AnalyticsServer
             switch (requestDirection)
             {
                 case BackwardMoveDirection _:
-                    return MovingDirection.Backword;
+                    return MovingDirection.Backward;
                 case DownMoveDirection _:
                     return MovingDirection.Down;
                 case LeftMoveDirection _:
@@ -23,7 +23,7 @@ namespace TelreRex.AnalyticsServer
                 case RightMoveDirection _:
                     return MovingDirection.Right;
                 case TowardMoveDirection _:
-                    return MovingDirection.Toword;
+                    return MovingDirection.Toward;
                 case UnknownMoveDirection _:
                     return MovingDirection.Unknown;
                 case UpMoveDirection _:
@@ -39,12 +39,12 @@ namespace TelreRex.AnalyticsServer
         public static MoveDirection Convert(this MovingDirection direction) =>
             direction switch
             {
-                MovingDirection.Backword => Directions.Backward,
+                MovingDirection.Backward => Directions.Backward,
                 MovingDirection.Down => Directions.Down,
                 MovingDirection.Left => Directions.Left,
                 MovingDirection.Right => Directions.Right,
                 MovingDirection.Up => Directions.Up,
-                MovingDirection.Toword => Directions.Toward,
+                MovingDirection.Toward => Directions.Toward,
                 _ => Directions.Unknown
             };
     }

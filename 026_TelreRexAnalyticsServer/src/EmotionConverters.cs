@@ -11,12 +11,12 @@ namespace TelreRex.AnalyticsServer
         public static Emotion Convert(this Client.SDK.Emotion e) =>
             e switch
             {
-                Client.SDK.Emotion.Anger => Emotion.Anger,
-                Client.SDK.Emotion.Happiness => Emotion.Happiness,
+                Client.SDK.Emotion.Anger => Emotion.Angry,
+                Client.SDK.Emotion.Happiness => Emotion.Happy,
                 Client.SDK.Emotion.Neutral => Emotion.Neutral,
-                Client.SDK.Emotion.Sadness => Emotion.Sadness,
+                Client.SDK.Emotion.Sadness => Emotion.Sad,
                 Client.SDK.Emotion.Surprise => Emotion.Surprise,
-                _ => Emotion.Undefined
+                _ => Emotion.Unknown
             };
 
         /// <summary>

@@ -1,6 +1,9 @@
 using TelreRex.Analytics.SDK;
+using TelreRex.Analytics.SDK.Events;
 using TelreRex.Client.SDK;
 using AnalyticsEvent = TelreRex.Client.SDK.AnalyticsEvent;
+using AlarmEvent = TelreRex.Analytics.SDK.AlarmEvent;
+using CompoundEvent = TelreRex.Analytics.SDK.CompoundEvent;
 
 namespace TelreRex.AnalyticsServer
 {

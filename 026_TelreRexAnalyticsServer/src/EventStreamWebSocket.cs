@@ -1,6 +1,7 @@
 using TelreRex.Analytics.SDK;
 using TelreRex.Client.SDK;
 using AnalyticsEvent = TelreRex.Client.SDK.AnalyticsEvent;
+using FrameResponseObject = TelreRex.Analytics.SDK.FrameResponseObject;
 
 namespace TelreRex.AnalyticsServer
 {

@@ -19,7 +19,7 @@ namespace TelreRex.AnalyticsServer
         /// This value links the converter to the module's event stream, so changing it moves which
         /// events reach this class.
         /// </summary>
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionCameraFaceHidden;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.FaceHidden;
         /// <summary>
         /// Every converter in this file uses the Both filter type.
         /// </summary>
@@ -32,7 +32,7 @@ namespace TelreRex.AnalyticsServer
             // A human-in-danger event carries only its two markers.
             return new Client.SDK.HumanInDangerEvent(source, originalSource);
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionHumanInDanger;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.HumanInDangerDetected;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     class MinObjectViolatedEventConverter : EventConverter<Analytics.SDK.MinObjectViolatedEvent, Client.SDK.MinObjectViolatedEvent>
@@ -50,7 +50,7 @@ namespace TelreRex.AnalyticsServer
             };            
             return evt;
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionMinObjects;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MinObjectViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     class MaxObjectViolatedEventConverter : EventConverter<Analytics.SDK.MaxObjectViolatedEvent, Client.SDK.MaxObjectViolatedEvent>
@@ -68,7 +68,7 @@ namespace TelreRex.AnalyticsServer
             };
             return evt;
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionMaxObjects;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MaxObjectViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     class MaxVolumeViolatedEventConverter : EventConverter<Analytics.SDK.MaxVolumeViolatedEvent, Client.SDK.MaxVolumeViolatedEvent>
@@ -82,7 +82,7 @@ namespace TelreRex.AnalyticsServer
             };            
             return evt;
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionMaxVolume;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MaxVolumeViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     class MinVolumeViolatedEventConverter : EventConverter<Analytics.SDK.MinVolumeViolatedEvent, Client.SDK.MinVolumeViolatedEvent>
@@ -96,7 +96,7 @@ namespace TelreRex.AnalyticsServer
             };            
             return evt;
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionMinVolume;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MinVolumeViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     class MaxAreaViolatedEventConverter : EventConverter<Analytics.SDK.MaxAreaViolatedEvent, Client.SDK.MaxAreaViolatedEvent>
@@ -110,7 +110,7 @@ namespace TelreRex.AnalyticsServer
             };            
             return evt;
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionMaxArea;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MaxAreaViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     class MinAreaViolatedEventConverter : EventConverter<Analytics.SDK.MinAreaViolatedEvent, Client.SDK.MinAreaViolatedEvent>
@@ -124,7 +124,7 @@ namespace TelreRex.AnalyticsServer
             };            
             return evt;
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionMinArea;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MinAreaViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     class MaxHeightViolatedEventConverter : EventConverter<Analytics.SDK.MaxHeightViolatedEvent, Client.SDK.MaxHeightViolatedEvent>
@@ -138,7 +138,7 @@ namespace TelreRex.AnalyticsServer
             };            
             return evt;
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionMaxHeight;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MaxHeightViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     class MinHeightViolatedEventConverter : EventConverter<Analytics.SDK.MinHeightViolatedEvent, Client.SDK.MinHeightViolatedEvent>
@@ -152,7 +152,7 @@ namespace TelreRex.AnalyticsServer
             };            
             return evt;
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionMinHeight;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MinHeightViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     class GestureReactionEventConverter : EventConverter<Analytics.SDK.GestureReactionEvent, Client.SDK.GestureReactionEvent>
@@ -164,7 +164,7 @@ namespace TelreRex.AnalyticsServer
                 Reaction = GestureTypesConverter.Convert(ev.Reaction)
             };
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionGestureReaction;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.GestureReaction;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     class MinClassViolatedEventConverter : EventConverter<Analytics.SDK.MinClassViolatedEvent, Client.SDK.MinClassViolatedEvent>
@@ -180,7 +180,7 @@ namespace TelreRex.AnalyticsServer
                 ObjectClassType = ObjectClassTypesConverter.Convert(ev.ClassType)
             };
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionMinClass;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MinClassViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     class MaxClassViolatedEventConverter : EventConverter<Analytics.SDK.MaxClassViolatedEvent, Client.SDK.MaxClassViolatedEvent>
@@ -195,7 +195,7 @@ namespace TelreRex.AnalyticsServer
                 ObjectClassType = ObjectClassTypesConverter.Convert(ev.ClassType)
             };            
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionMaxClass;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MaxClassViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     /// <summary>
@@ -213,7 +213,7 @@ namespace TelreRex.AnalyticsServer
                 PoseConfidence = (int)ev.PoseConfidence.GetValueOrDefault(),
             };            
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionHumanPose;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.PoseDetected;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     internal class HumanLoiteringEventConverter : EventConverter<HumanLoiteringEvent, Client.SDK.LoiteringEvent>
@@ -230,7 +230,7 @@ namespace TelreRex.AnalyticsServer
                 LoiteringTime = ev.LoiteringTime
             };
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionHumanLoitering;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.HumanLoitering;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     internal class NoGlassesDetectedEventConverter : EventConverter<Analytics.SDK.NoGlassesDetectedEvent, Client.SDK.NoGlassesDetectedEvent>
@@ -244,7 +244,7 @@ namespace TelreRex.AnalyticsServer
                 EquipmentConfidence = (int)ev.NoEquipmentConfidence.GetValueOrDefault()
             };
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionNoGlasses;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.NoGlassesDetected;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     internal class NoRespiratorDetectedEventConverter : EventConverter<Analytics.SDK.NoRespiratorDetectedEvent, Client.SDK.NoRespiratorDetectedEvent>
@@ -256,7 +256,7 @@ namespace TelreRex.AnalyticsServer
                 EquipmentConfidence = (int)ev.NoEquipmentConfidence.GetValueOrDefault()
             };
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionNoRespirator;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.NoRespiratorDetected;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     internal class NoGlovesDetectedEventConverter : EventConverter<Analytics.SDK.NoGlovesDetectedEvent, Client.SDK.NoGlovesDetectedEvent>
@@ -268,7 +268,7 @@ namespace TelreRex.AnalyticsServer
                 EquipmentConfidence = (int)ev.NoEquipmentConfidence.GetValueOrDefault()
             };
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionNoGloves;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.NoGlovesDetected;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     internal class NoBootsDetectedEventConverter : EventConverter<Analytics.SDK.NoBootsDetectedEvent, Client.SDK.NoBootsDetectedEvent>
@@ -280,7 +280,7 @@ namespace TelreRex.AnalyticsServer
                 EquipmentConfidence = (int)ev.NoEquipmentConfidence.GetValueOrDefault()
             };
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionNoBoots;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.NoBootsDetected;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     internal class NoGasMaskDetectedEventConverter : EventConverter<Analytics.SDK.NoGasMaskDetectedEvent, Client.SDK.NoGasMaskDetectedEvent>
@@ -292,7 +292,7 @@ namespace TelreRex.AnalyticsServer
                 EquipmentConfidence = (int)ev.NoEquipmentConfidence.GetValueOrDefault()
             };
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionNoGasMask;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.NoGasMaskDetected;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     internal class NoBabushkaDetectedEventConverter : EventConverter<Analytics.SDK.NoBabushkaDetectedEvent, Client.SDK.NoBabushkaDetectedEvent>
@@ -304,7 +304,7 @@ namespace TelreRex.AnalyticsServer
                 EquipmentConfidence = (int)ev.NoEquipmentConfidence.GetValueOrDefault()
             };
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionNoBabushka;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.NoBabushkaDetected;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     internal class NoHeadphonesDetectedEventConverter : EventConverter<Analytics.SDK.NoHeadphonesDetectedEvent, Client.SDK.NoHeadphonesDetectedEvent>
@@ -316,7 +316,7 @@ namespace TelreRex.AnalyticsServer
                 EquipmentConfidence = (int)ev.NoEquipmentConfidence.GetValueOrDefault()
             };
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionNoHeadphones;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.NoHeadphonesDetected;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     internal class NoHelmetDetectedEventConverter : EventConverter<Analytics.SDK.NoHelmetDetectedEvent, Client.SDK.NoHelmetDetectedEvent>
@@ -328,7 +328,7 @@ namespace TelreRex.AnalyticsServer
                 EquipmentConfidence = (int)ev.NoEquipmentConfidence.GetValueOrDefault()
             };
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionNoHelmet;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.NoHelmetDetected;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     /// <summary>
@@ -344,7 +344,7 @@ namespace TelreRex.AnalyticsServer
                 EquipmentConfidence = (int)ev.NoEquipmentConfidence.GetValueOrDefault()
             };
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionNoSafetyRope;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.NoSafetyRopeDetected;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
     internal class PhoneFoundEventConverter : EventConverter<Analytics.SDK.PhoneFoundEvent, Client.SDK.PhoneFoundEvent>
@@ -356,7 +356,7 @@ namespace TelreRex.AnalyticsServer
                 ItemConfidence = (int)ev.ItemConfidence.GetValueOrDefault()
             };
         }
-        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.AntivisionDetectPhone;
+        public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.PhoneFoundEvent;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
     }
 }

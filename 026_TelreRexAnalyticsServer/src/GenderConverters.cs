@@ -13,8 +13,8 @@ namespace TelreRex.AnalyticsServer
             {
                 Client.SDK.Gender.Female => Gender.Female,
                 Client.SDK.Gender.Male => Gender.Male,
-                Client.SDK.Gender.Undefined => Gender.Undefined,
-                _ => Gender.Undefined
+                Client.SDK.Gender.Undefined => Gender.Unknown,
+                _ => Gender.Unknown
             };
 
         /// <summary>

@@ -12,12 +12,12 @@ namespace TelreRex.AnalyticsServer;
 public static class GestureTypesConverter
 {
     /// <summary>
-    /// The instances are shared across all calls and must not be mutated. Burning maps to
+    /// The instances are shared across all calls and must not be mutated. Fire maps to
     /// FireReactionType.
     /// </summary>
     private static readonly Dictionary<ReactionKind, GestureReactionClassType> EnumToObjectMap = new Dictionary<ReactionKind, GestureReactionClassType>
     {
-        { ReactionKind.None, new NoReactionType() },
+        { ReactionKind.NoReaction, new NoReactionType() },
         { ReactionKind.Note, new NoteReactionType() },
         { ReactionKind.Alarm, new AlarmReactionType() },
         { ReactionKind.Help, new HelpReactionType() },
@@ -25,7 +25,7 @@ public static class GestureTypesConverter
         { ReactionKind.SOS, new SOSReactionType() },
         { ReactionKind.Danger, new DangerReactionType() },
         { ReactionKind.Trouble, new TroubleReactionType() },
-        { ReactionKind.Burning, new FireReactionType() }
+        { ReactionKind.Fire, new FireReactionType() }
     };
 
     /// <summary>

@@ -1,3 +1,4 @@
+using Marker = TelreRex.Client.SDK.Marker;
 using CommonAnalyticsEvent = TelreRex.Analytics.SDK.GunFoundEvent;
 using ClientAnalyticsEvent = TelreRex.Client.SDK.GunFoundEvent;
 
@@ -12,7 +13,7 @@ namespace TelreRex.AnalyticsServer;
 internal class GunFoundEventConverter
     : EventConverter<CommonAnalyticsEvent, ClientAnalyticsEvent>
 {
-    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.GunFound;
+    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.GunFoundEvent;
     public override EventFilterType FilterType { get; } = EventFilterType.Both;
 
     public override ClientAnalyticsEvent Convert(Marker source, Marker originalSource,

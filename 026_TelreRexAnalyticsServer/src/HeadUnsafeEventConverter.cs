@@ -1,3 +1,4 @@
+using Marker = TelreRex.Client.SDK.Marker;
 using CommonAnalyticsEvent = TelreRex.Analytics.SDK.HeadUnsafeEvent;
 using ClientAnalyticsEvent = TelreRex.Client.SDK.HeadUnsafeEvent;
 
@@ -12,7 +13,7 @@ namespace TelreRex.AnalyticsServer;
 internal class HeadUnsafeEventConverter
     : EventConverter<CommonAnalyticsEvent, ClientAnalyticsEvent>
 {
-    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.HeadUnsafe;
+    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.HeadUnsafeEvent;
     public override EventFilterType FilterType { get; } = EventFilterType.Both;
 
 

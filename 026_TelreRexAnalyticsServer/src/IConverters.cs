@@ -32,6 +32,9 @@ abstract class EventConverter<TSourceEvent,TTargetEvent> : IEventConverter
     /// </summary>
     public abstract TTargetEvent Convert(Marker source, Marker originalSource, TSourceEvent ev);
 
+    Client.SDK.AnalyticsEvent IEventConverter.Convert(Marker source, Marker originalSource, AnalyticsEvent ev) =>
+        Convert(source, originalSource, (TSourceEvent)ev);
+
     /// <summary>
     /// This overload takes a service event, which this converter never handles, so it always
     /// returns null. A caller that picks the overload by the event's runtime kind gets null here
@@ -56,6 +59,9 @@ abstract class ServiceEventConverter<TSourceEvent, TTargetEvent> : IEventConvert
     public abstract EventFilterType FilterType { get; }
 
     public abstract TTargetEvent Convert(Marker source, Marker originalSource, TSourceEvent ev);
+
+    Client.SDK.AnalyticsEvent IEventConverter.Convert(Marker source, Marker originalSource, Analytics.SDK.ServiceEvent ev) =>
+        Convert(source, originalSource, (TSourceEvent)ev);
 
     /// <summary>
     /// Mirror of the overload in the converter base: this converter handles only service events, so
@@ -128,7 +134,7 @@ class FakeFaceEventConverter : EventConverter<FakeFaceDetectedEvent, Client.SDK.
     /// The engine calls this event SpoofFace, while both the source and the client types are named
     /// fake face.
     /// </summary>
-    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.SpoofFace;
+    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.FakeFaceDetected;
 
     public override EventFilterType FilterType => EventFilterType.Both;
 
@@ -174,7 +180,7 @@ class LineCrossedInEventConverter : EventConverter<LineCrossedInEvent, Client.SD
     /// The engine names this event TripwireIn, while the client event is a line-crossed-in event.
     /// In and out map one-to-one.
     /// </summary>
-    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.TripwireIn;
+    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.LineCrossedIn;
 
     public override EventFilterType FilterType => EventFilterType.Both;
 
@@ -185,7 +191,7 @@ class LineCrossedInEventConverter : EventConverter<LineCrossedInEvent, Client.SD
 }
 class LineCrossedOutEventConverter : EventConverter<LineCrossedOutEvent, Client.SDK.LineCrossedOutEvent>
 {
-    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.TripwireOut;
+    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.LineCrossedOut;
 
     public override EventFilterType FilterType => EventFilterType.Both;
 
@@ -282,7 +288,7 @@ class RealtimeHeatMapEventConverter : EventConverter<RealtimeHeatMapEvent, Clien
     /// The engine type is RealtimeHeatMapEvent and the client type is RealtimeHeatmapEvent, so the
     /// capitalisation differs between the two libraries.
     /// </summary>
-    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.RealtimeHeatmap;
+    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.HeatmapRealtime;
 
     public override EventFilterType FilterType => EventFilterType.Both;
 
@@ -313,7 +319,7 @@ class ZoneActiveEventConverter : EventConverter<ZoneActiveEvent, Client.SDK.Acti
     /// The engine's ZonePositive and ZoneNegative map to the client's active and inactive area
     /// events.
     /// </summary>
-    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.ZonePositive;
+    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.ZoneActive;
 
     public override EventFilterType FilterType => EventFilterType.Both;
 
@@ -328,7 +334,7 @@ class ZoneActiveEventConverter : EventConverter<ZoneActiveEvent, Client.SDK.Acti
 
 class ZoneInactiveEventConverter : EventConverter<ZoneInactiveEvent, Client.SDK.InactiveAreaEvent>
 {
-    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.ZoneNegative;
+    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.ZoneInactive;
 
     public override EventFilterType FilterType => EventFilterType.Both;
 
@@ -496,7 +502,7 @@ class NoFaceMaskEventConverter : EventConverter<NoFaceMaskEvent, Client.SDK.NoFa
     /// <summary>
     /// The engine names this type NoMask, while both event types are named no face mask.
     /// </summary>
-    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.NoMask;
+    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.NoFaceMaskDetected;
 
     public override EventFilterType FilterType => EventFilterType.Both;
 
@@ -508,7 +514,7 @@ class NoFaceMaskEventConverter : EventConverter<NoFaceMaskEvent, Client.SDK.NoFa
 
 class NoHardhatEventConverter : EventConverter<NoHardhatEvent, Client.SDK.NoHardhatEvent>
 {
-    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.NoHardhat;
+    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.NoHardhatEvent;
 
     public override EventFilterType FilterType => EventFilterType.Both;
 
@@ -520,7 +526,7 @@ class NoHardhatEventConverter : EventConverter<NoHardhatEvent, Client.SDK.NoHard
 
 class NoTopCoverallsEventConverter : EventConverter<NoTopCoverallsEvent, Client.SDK.NoTopCoverallsEvent>
 {
-    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.NoTopCoveralls;
+    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.NoTopCoverallsEvent;
 
     public override EventFilterType FilterType => EventFilterType.Both;
 
@@ -532,7 +538,7 @@ class NoTopCoverallsEventConverter : EventConverter<NoTopCoverallsEvent, Client.
 
 class NoBottomCoverallsEventConverter : EventConverter<NoBottomCoverallsEvent, Client.SDK.NoBottomCoverallsEvent>
 {
-    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.NoBottomCoveralls;
+    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.NoBottomCoverallsEvent;
 
     public override EventFilterType FilterType => EventFilterType.Both;
 

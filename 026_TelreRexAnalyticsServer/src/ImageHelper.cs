@@ -70,7 +70,7 @@ internal static class ImageHelper
         var message = new VideoMessage
         {
             Data = FrameDataFactory.FromBytes(imageBytes),
-            ImageCodecType = TelreRex.Play.Decoding.ImageCodecType.XHeatMap,
+            ImageCodecType = TelreRex.Play.Decoding.ImageCodecType.Heatmap,
             IsKeyFrame = true,
             ChannelID = channelID,
             Server = serverMarker,

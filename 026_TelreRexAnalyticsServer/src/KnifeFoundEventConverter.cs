@@ -1,3 +1,4 @@
+using Marker = TelreRex.Client.SDK.Marker;
 using CommonAnalyticsEvent = TelreRex.Analytics.SDK.KnifeFoundEvent;
 using ClientAnalyticsEvent = TelreRex.Client.SDK.KnifeFoundEvent;
 
@@ -12,7 +13,7 @@ namespace TelreRex.AnalyticsServer;
 internal class KnifeFoundEventConverter
     : EventConverter<CommonAnalyticsEvent, ClientAnalyticsEvent>
 {
-    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.KnifeFound;
+    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.KnifeFoundEvent;
     public override EventFilterType FilterType { get; } = EventFilterType.Both;
 
     public override ClientAnalyticsEvent Convert(Marker source, Marker originalSource,

@@ -1,3 +1,4 @@
+using Marker = TelreRex.Client.SDK.Marker;
 using CommonAnalyticsEvent = TelreRex.Analytics.SDK.LegUnsafeEvent;
 using ClientAnalyticsEvent = TelreRex.Client.SDK.LegUnsafeEvent;
 
@@ -12,7 +13,7 @@ namespace TelreRex.AnalyticsServer;
 internal class LegUnsafeEventConverter
     : EventConverter<CommonAnalyticsEvent, ClientAnalyticsEvent>
 {
-    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.LegUnsafe;
+    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.LegUnsafeEvent;
     public override EventFilterType FilterType { get; } = EventFilterType.Both;
 
 

@@ -1,3 +1,4 @@
+using Marker = TelreRex.Client.SDK.Marker;
 using CommonAnalyticsEvent = TelreRex.Analytics.SDK.LicensePlateNotFoundEvent;
 using ClientAnalyticsEvent = TelreRex.Client.SDK.CarDetectedEvent;
 
@@ -11,7 +12,7 @@ namespace TelreRex.AnalyticsServer;
 internal class LicensePlateNotFoundEventConverter
     : EventConverter<CommonAnalyticsEvent, ClientAnalyticsEvent>
 {
-    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.CarDetected;
+    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.LicensePlateNotFound;
     public override EventFilterType FilterType { get; } = EventFilterType.Both;
 
 

@@ -1,3 +1,4 @@
+using Marker = TelreRex.Client.SDK.Marker;
 using CommonAnalyticsEvent = TelreRex.Analytics.SDK.LicensePlateNotRecognizedEvent;
 using ClientAnalyticsEvent = TelreRex.Client.SDK.CarNumberUnrecognizedEvent;
 
@@ -11,7 +12,7 @@ namespace TelreRex.AnalyticsServer;
 internal class LicensePlateNotRecognizedEventConverter
     : EventConverter<CommonAnalyticsEvent, ClientAnalyticsEvent>
 {
-    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.CarNumberUnrecognized;
+    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.LicensePlateNotRecognized;
     public override EventFilterType FilterType { get; } = EventFilterType.Both;
 
 

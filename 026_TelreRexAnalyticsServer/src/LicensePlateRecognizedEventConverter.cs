@@ -1,3 +1,4 @@
+using Marker = TelreRex.Client.SDK.Marker;
 using CommonAnalyticsEvent = TelreRex.Analytics.SDK.LicensePlateRecognizedEvent;
 using ClientAnalyticsEvent = TelreRex.Client.SDK.CarNumberRecognizedEvent;
 
@@ -11,7 +12,7 @@ namespace TelreRex.AnalyticsServer;
 internal class LicensePlateRecognizedEventConverter
     : EventConverter<CommonAnalyticsEvent, ClientAnalyticsEvent>
 {
-    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.CarNumberRecognized;
+    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.LicensePlateRecognition;
     public override EventFilterType FilterType { get; } = EventFilterType.Both;
 
 

@@ -7,7 +7,7 @@ namespace TelreRex.AnalyticsServer;
 
 // server -> client
 internal class ModifyPersonCheckpointEventConverter : ServiceEventConverter<AnalyticsSDK.ModifyPersonCheckpointEvent, ClientSDK.ModifyPersonCheckpointEvent> {
-    public override AnalyticsSDK.EventType EventType => AnalyticsSDK.EventType.PersonCheckpointService;
+    public override AnalyticsSDK.EventType EventType => AnalyticsSDK.EventType.CheckpointSessionEvent;
     public override EventFilterType FilterType => EventFilterType.None;
 
     public override ClientSDK.ModifyPersonCheckpointEvent Convert(ClientSDK.Marker source, ClientSDK.Marker originalSource, AnalyticsSDK.ModifyPersonCheckpointEvent modifyEvent) {
@@ -24,7 +24,7 @@ internal class ModifyPersonCheckpointEventConverter : ServiceEventConverter<Anal
                 PersonId = updatedEvent.PersonId,
                 ID = updatedEvent.ID,
                 TraceId = updatedEvent.TraceId,
-                ReasonsAbsence = updatedEvent.AbsenceReason,
+                ReasonsAbsence = (ClientSDK.ReasonsAbsence)updatedEvent.AbsenceReason,
                 LastDateChange = updatedEvent.LastDateChange,
                 RecognitionTime = updatedEvent.RecognitionTime
             }

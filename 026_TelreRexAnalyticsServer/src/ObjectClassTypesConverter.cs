@@ -26,8 +26,8 @@ public static class ObjectClassTypesConverter
         { ObjectClassType.Train, new TrainObjectType() },
         { ObjectClassType.Pet, new PetObjectType() },
         { ObjectClassType.Bird, new BirdObjectType() },
-        { ObjectClassType.Stuff, new StockObjectType() },
-        { ObjectClassType.FlyingApparatus, new AirplaneObjectType() },
+        { ObjectClassType.Stock, new StockObjectType() },
+        { ObjectClassType.Airplane, new AirplaneObjectType() },
         { ObjectClassType.Weapon, new WeaponObjectType() }
     };
 

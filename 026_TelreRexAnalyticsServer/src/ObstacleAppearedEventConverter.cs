@@ -1,3 +1,4 @@
+using Marker = TelreRex.Client.SDK.Marker;
 using CommonAnalyticsEvent = TelreRex.Analytics.SDK.ObstacleAppearedEvent;
 using ClientAnalyticsEvent = TelreRex.Client.SDK.ObstacleAppearedEvent;
 

@@ -1,3 +1,5 @@
+using ParkingProperties = TelreRex.Client.SDK.ParkingProperties;
+using Marker = TelreRex.Client.SDK.Marker;
 using CommonAnalyticsEvent = TelreRex.Analytics.SDK.ParkingEnterEvent;
 using ClientAnalyticsEvent = TelreRex.Client.SDK.ParkingEnterEvent;
 
@@ -11,7 +13,7 @@ internal class ParkingEnterEventConverter
     /// Keyed to CarNumberRecognized like the plate and passage converters, so a filter on that type
     /// also drops or keeps parking entries.
     /// </summary>
-    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.CarNumberRecognized;
+    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.LicensePlateRecognition;
     public override EventFilterType FilterType => EventFilterType.Both;
 
 

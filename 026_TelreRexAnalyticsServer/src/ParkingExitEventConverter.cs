@@ -1,3 +1,5 @@
+using ParkingProperties = TelreRex.Client.SDK.ParkingProperties;
+using Marker = TelreRex.Client.SDK.Marker;
 using CommonAnalyticsEvent = TelreRex.Analytics.SDK.ParkingExitEvent;
 using ClientAnalyticsEvent = TelreRex.Client.SDK.ParkingExitEvent;
 
@@ -11,7 +13,7 @@ internal class ParkingExitEventConverter
     /// Keyed to CarNumberRecognized like the entry converter, so a filter on that type treats
     /// parking entries and exits alike.
     /// </summary>
-    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.CarNumberRecognized;
+    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.LicensePlateRecognition;
     public override EventFilterType FilterType => EventFilterType.Both;
 
 

@@ -1,3 +1,4 @@
+using Marker = TelreRex.Client.SDK.Marker;
 using CommonAnalyticsEvent = TelreRex.Analytics.SDK.PassageExceededEvent;
 using ClientAnalyticsEvent = TelreRex.Client.SDK.PassageExceededEvent;
 
@@ -11,7 +12,7 @@ internal class PassageExceededEventConverter
     /// Keyed to CarNumberRecognized, the same type as the plate converter, so filtering on that
     /// type affects both kinds of event.
     /// </summary>
-    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.CarNumberRecognized;
+    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.LicensePlateRecognition;
     public override EventFilterType FilterType => EventFilterType.Both;
 
 

@@ -12,7 +12,7 @@ internal class PersonCheckpointSessionEventConverter : EventConverter<AnalyticsS
     /// Sessions arrive as ordinary events, while start, stop and modify arrive as service events
     /// under PersonCheckpointService.
     /// </summary>
-    public override AnalyticsSDK.EventType EventType => AnalyticsSDK.EventType.PersonCheckpoint;
+    public override AnalyticsSDK.EventType EventType => AnalyticsSDK.EventType.CheckpointSessionEvent;
     public override EventFilterType FilterType => EventFilterType.None;
 
     /// <summary>
@@ -28,7 +28,7 @@ internal class PersonCheckpointSessionEventConverter : EventConverter<AnalyticsS
                 PersonId = x.PersonId,
                 ID = x.ID,
                 TraceId = x.TraceId,
-                ReasonsAbsence = x.AbsenceReason,
+                ReasonsAbsence = (ClientSDK.ReasonsAbsence)x.AbsenceReason,
                 LastDateChange = x.LastDateChange,
                 RecognitionTime = x.RecognitionTime,
                 Processed = x.Processed

@@ -27,8 +27,8 @@ namespace TelreRex.AnalyticsServer
         {
             return data switch
             {
-                Analytics.SDK.QrVerificationStatus.Success => new QrSuccessStatus(),
-                Analytics.SDK.QrVerificationStatus.Fail => new QrFailStatus(),
+                Analytics.SDK.QrVerificationStatus.Ok => new QrSuccessStatus(),
+                Analytics.SDK.QrVerificationStatus.Error => new QrFailStatus(),
                 Analytics.SDK.QrVerificationStatus.Expired => new QrExpiredStatus(),
                 _ => throw new ArgumentOutOfRangeException(nameof(data), data, null)
             };

@@ -8,6 +8,7 @@ using TelreRex.Client.SDK;
 using TelreRex.Logging;
 using TelreRex.UICommon;
 using AnalyticsEvent = TelreRex.Client.SDK.AnalyticsEvent;
+using Channel = System.Threading.Channels.Channel;
 
 namespace TelreRex.AnalyticsServer;
 

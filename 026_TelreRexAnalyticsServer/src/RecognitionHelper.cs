@@ -103,11 +103,11 @@ internal static class RecognitionHelper
     {
         return emotion switch
         {
-            Analytics.SDK.Emotion.None => Client.SDK.Emotion.None,
-            Analytics.SDK.Emotion.Smile => Client.SDK.Emotion.Smile,
-            Analytics.SDK.Emotion.Sadness => Client.SDK.Emotion.Sadness,
+            Analytics.SDK.Emotion.Neutral => Client.SDK.Emotion.None,
+            Analytics.SDK.Emotion.Happy => Client.SDK.Emotion.Smile,
+            Analytics.SDK.Emotion.Sad => Client.SDK.Emotion.Sadness,
             Analytics.SDK.Emotion.Surprise => Client.SDK.Emotion.Surprise,
-            Analytics.SDK.Emotion.Anger => Client.SDK.Emotion.Anger,
+            Analytics.SDK.Emotion.Angry => Client.SDK.Emotion.Anger,
             Analytics.SDK.Emotion.Unknown => Client.SDK.Emotion.Unknown,
             _ => Client.SDK.Emotion.Unknown
         };

@@ -8,7 +8,7 @@ internal class SmokingDetectedEventConverter : EventConverter<AnalyticsSDK.Smoki
     /// <summary>
     /// The server's enum member is used under its own spelling.
     /// </summary>
-    public override AnalyticsSDK.EventType EventType { get; } = AnalyticsSDK.EventType.SmockingDetectionOnImage;
+    public override AnalyticsSDK.EventType EventType { get; } = AnalyticsSDK.EventType.SmokingDetected;
     public override EventFilterType FilterType { get; } = EventFilterType.Both;
 
     public override ClientSDK.SmokingDetectedEvent Convert(ClientSDK.Marker source, ClientSDK.Marker originalSource, AnalyticsSDK.SmokingDetectedEvent ev) {

@@ -1,3 +1,4 @@
+using Marker = TelreRex.Client.SDK.Marker;
 using CommonAnalyticsEvent = TelreRex.Analytics.SDK.SprayFoundEvent;
 using ClientAnalyticsEvent = TelreRex.Client.SDK.SprayFoundEvent;
 
@@ -12,7 +13,7 @@ namespace TelreRex.AnalyticsServer;
 internal class SprayFoundEventConverter
     : EventConverter<CommonAnalyticsEvent, ClientAnalyticsEvent>
 {
-    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.SprayFound;
+    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.SprayFoundEvent;
     public override EventFilterType FilterType { get; } = EventFilterType.Both;
 
     public override ClientAnalyticsEvent Convert(Marker source, Marker originalSource,

@@ -8,7 +8,7 @@ namespace TelreRex.AnalyticsServer;
 
 // server -> client
 internal class StartPersonCheckpointEventConverter : ServiceEventConverter<AnalyticsSDK.StartPersonCheckpointSessionEvent, ClientSDK.StartPersonCheckpointEvent> {
-    public override AnalyticsSDK.EventType EventType => AnalyticsSDK.EventType.PersonCheckpointService;
+    public override AnalyticsSDK.EventType EventType => AnalyticsSDK.EventType.CheckpointSessionEvent;
     public override EventFilterType FilterType => EventFilterType.None;
 
     public override ClientSDK.StartPersonCheckpointEvent Convert(ClientSDK.Marker source, ClientSDK.Marker originalSource, AnalyticsSDK.StartPersonCheckpointSessionEvent personCheckpointEvent) {
@@ -32,7 +32,7 @@ internal class StartPersonCheckpointEventConverter : ServiceEventConverter<Analy
                     PersonId = x.PersonId,
                     ID = x.ID,
                     TraceId = x.TraceId,
-                    ReasonsAbsence = x.AbsenceReason,
+                    ReasonsAbsence = (ClientSDK.ReasonsAbsence)x.AbsenceReason,
                     LastDateChange = x.LastDateChange,
                     RecognitionTime = x.RecognitionTime
                 })

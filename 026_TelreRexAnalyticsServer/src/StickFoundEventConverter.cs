@@ -1,3 +1,4 @@
+using Marker = TelreRex.Client.SDK.Marker;
 using CommonAnalyticsEvent = TelreRex.Analytics.SDK.StickFoundEvent;
 using ClientAnalyticsEvent = TelreRex.Client.SDK.StickFoundEvent;
 
@@ -12,7 +13,7 @@ namespace TelreRex.AnalyticsServer;
 internal class StickFoundEventConverter
     : EventConverter<CommonAnalyticsEvent, ClientAnalyticsEvent>
 {
-    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.StickFound;
+    public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.StickFoundEvent;
     public override EventFilterType FilterType { get; } = EventFilterType.Both;
 
     public override ClientAnalyticsEvent Convert(Marker source, Marker originalSource,

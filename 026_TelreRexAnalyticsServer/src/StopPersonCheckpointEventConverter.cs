@@ -7,7 +7,7 @@ namespace TelreRex.AnalyticsServer;
 
 // server -> client
 internal class StopPersonCheckpointEventConverter : ServiceEventConverter<AnalyticsSDK.EndPersonCheckpointSessionEvent, ClientSDK.StopPersonCheckpointEvent> {
-    public override AnalyticsSDK.EventType EventType => AnalyticsSDK.EventType.PersonCheckpointService;
+    public override AnalyticsSDK.EventType EventType => AnalyticsSDK.EventType.CheckpointSessionEvent;
     public override EventFilterType FilterType => EventFilterType.None;
 
     public override ClientSDK.StopPersonCheckpointEvent Convert(ClientSDK.Marker source, ClientSDK.Marker originalSource, AnalyticsSDK.EndPersonCheckpointSessionEvent personCheckpointEvent) {

@@ -87,9 +87,9 @@ namespace TelreRex.AnalyticsServer
             shape switch
             {
                 Shape.Nothing => ShapeTypes.Nothing,
-                Shape.LeftTopCorner => ShapeTypes.Triangle,
-                Shape.OccupiedZone => ShapeTypes.Quadrangle,
-                Shape.NormalizedSquare => ShapeTypes.Circle,
+                Shape.Triangle => ShapeTypes.Triangle,
+                Shape.Quadrangle => ShapeTypes.Quadrangle,
+                Shape.Circle => ShapeTypes.Circle,
                 _ => ShapeTypes.Nothing
             };
 
@@ -109,7 +109,7 @@ namespace TelreRex.AnalyticsServer
         public static Maybe Convert(this bool? b) =>
             b.HasValue
                 ? b.Value ? Maybe.Yes : Maybe.No
-                : Maybe.Undefined;
+                : Maybe.Unknown;
 
         public static bool? Convert(this Maybe maybe)
         {

@@ -21,6 +21,9 @@ internal abstract class ObjectConverter<TTargetEvent> : IObjectConverter
     /// Implementations may ignore both arguments; the ones below always return a new instance.
     /// </summary>
     public abstract TTargetEvent Convert(ObjectClassType source, TTargetEvent ev);
+
+    TelreRex.Client.SDK.Events.ObjectClassType IObjectConverter.Convert(ObjectClassType source, ObjectClassType target) =>
+        Convert(source, null!);
 }
 
 internal class UnclassifiedObjectConverter : ObjectConverter<UnclassifiedObjectType>
@@ -121,7 +124,7 @@ internal class BirdObjectConverter : ObjectConverter<BirdObjectType>
 /// </summary>
 internal class StockObjectConverter : ObjectConverter<StockObjectType>
 {
-    public override ObjectClassType ObjectType { get; } = ObjectClassType.Stuff;
+    public override ObjectClassType ObjectType { get; } = ObjectClassType.Stock;
 
     public override StockObjectType Convert(ObjectClassType source, StockObjectType ev)
     {

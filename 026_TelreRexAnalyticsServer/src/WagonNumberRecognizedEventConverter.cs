@@ -5,7 +5,7 @@ namespace TelreRex.AnalyticsServer;
 
 // server -> client
 internal class WagonNumberRecognizedEventConverter : EventConverter<AnalyticsSDK.WagonNumberRecognizedEvent, ClientSDK.WagonNumberEvent> {
-    public override AnalyticsSDK.EventType EventType { get; } = AnalyticsSDK.EventType.RecognizedWagonNumber;
+    public override AnalyticsSDK.EventType EventType { get; } = AnalyticsSDK.EventType.WagonNumberRecognized;
     public override EventFilterType FilterType { get; } = EventFilterType.Both;
 
     /// <summary>
@@ -35,7 +35,7 @@ internal class WagonNumberRecognizedEventConverter : EventConverter<AnalyticsSDK
         switch (ev.State) {
             case AnalyticsSDK.NumberRecognitionState.Recognized:
                 return new ClientSDK.WagonNumberRecognizedEvent(source, originalSource);
-            case AnalyticsSDK.NumberRecognitionState.Unrecognized:
+            case AnalyticsSDK.NumberRecognitionState.NotRecognized:
                 return new ClientSDK.WagonNumberUnrecognizedEvent(source, originalSource);
             default:
                 return null;

@@ -1,6 +1,7 @@
 using System;
 using TelreRex.Analytics.SDK;
 using TelreRex.Client.SDK.Events;
+using ObjectClassType = TelreRex.Analytics.SDK.ObjectClassType;
 
 namespace TelreRex.AnalyticsServer;
 internal class WeaponObjectConverter : ObjectConverter<WeaponObjectType>

@@ -11,7 +11,7 @@ namespace TelreRex.AnalyticsServer.Reports
         /// Turns SDK exceptions into exceptions with Russian user-facing messages. The original is
         /// kept as the inner exception, except when a timeout is reported as a cancellation.
         /// </summary>
-        public static AnalyticsException WrapException(Exception ex, bool canceled = false)
+        public static AnalyticsException WrapException(this Exception ex, bool canceled = false)
         {
             switch (ex)
             {

@@ -118,7 +118,7 @@ internal static class BuilderHelper
                 {
                     Include = new List<CodeRecognitionState>
                     {
-                        CodeRecognitionState.Incomplete
+                        CodeRecognitionState.NotFound
                     }
                 };
             }
@@ -127,8 +127,8 @@ internal static class BuilderHelper
             {
                 Include = new List<CodeRecognitionState>
                 {
-                    CodeRecognitionState.Match,
-                    CodeRecognitionState.NotMatch
+                    CodeRecognitionState.Recognized,
+                    CodeRecognitionState.NotRecognized
                 }
             };
         }

@@ -2,6 +2,10 @@ using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Reports;
+using AnalyticsEvent = TelreRex.Client.SDK.AnalyticsEvent;
+using ChannelsGroup = TelreRex.Client.SDK.ChannelsGroup;
+using ClassCountingCondition = TelreRex.Client.SDK.ClassCountingCondition;
+using GetEventsRequest = TelreRex.Client.SDK.GetEventsRequest;
 
 namespace TelreRex.AnalyticsServer.Reports;
 
@@ -266,7 +270,7 @@ public class ClassCountingConditionsBuilder : IServerConditions
         };
         var group = Convert(classCountingCondition.Group);
         condition.UpdateData(classCountingCondition.Name, classCountingCondition.Description,
-            (ConditionType)classCountingCondition.ConditionType,
+            (int)classCountingCondition.ConditionType,
             classCountingCondition.Value,
             ObjectClassTypesConverter.Convert(classCountingCondition.ClassType),
             group,

@@ -6,6 +6,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using TelreRex.Analytics.SDK;
+using FindCodeEventsRequest = TelreRex.Client.SDK.FindCodeEventsRequest;
+using GetEventsRequest = TelreRex.Client.SDK.GetEventsRequest;
 
 namespace TelreRex.AnalyticsServer.Reports;
 

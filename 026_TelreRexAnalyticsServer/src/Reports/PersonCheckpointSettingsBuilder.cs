@@ -10,6 +10,7 @@ using AnalyticsEvent = TelreRex.Client.SDK.AnalyticsEvent;
 using GetPersonCheckpointsSessionsResponse = TelreRex.Client.SDK.GetPersonCheckpointsSessionsResponse;
 using IServer = TelreRex.Client.SDK.IServer;
 using PersonCheckpointEvent = TelreRex.Client.SDK.PersonCheckpointEvent;
+using SessionStatus = TelreRex.Analytics.SDK.SessionStatus;
 
 #pragma warning disable CA2007
 
@@ -171,7 +172,7 @@ public class PersonCheckpointSettingsBuilder(AnalyticsServer server, AnalyticSer
                 Channels = [TypeConverters.ConvertMarker(request.Channel)],
                 StartTime = request.StartTime,
                 EndTime = request.EndTime,
-                SessionStatus = SessionStatus.Active
+                SessionStatus = SessionStatus.Running
             };
 
             var openResponse = await HttpService.PersonCheckpointEvents.FindAllPersonCheckpoints(filter, cancellationToken).ConfigureAwait(false);
@@ -183,7 +184,7 @@ public class PersonCheckpointSettingsBuilder(AnalyticsServer server, AnalyticSer
                 Channels = [TypeConverters.ConvertMarker(request.Channel)],
                 StartTime = DateTime.MinValue,
                 EndTime = request.StartTime,
-                SessionStatus = SessionStatus.Closed
+                SessionStatus = SessionStatus.Processed
             };
 
             var closedResponse = await HttpService.PersonCheckpointEvents.FindAllPersonCheckpoints(filterClosed, cancellationToken).ConfigureAwait(false);
@@ -258,7 +259,7 @@ public class PersonCheckpointSettingsBuilder(AnalyticsServer server, AnalyticSer
             var modifyRequest = new ModifyPersonCheckpointRequest
             {
                 Description = request.Description,
-                AbsenceReason = request.ReasonsAbsence,
+                AbsenceReason = (AbsenceReason)request.ReasonsAbsence,
                 ChangeTime = DateTime.SpecifyKind(request.LastDateChange, DateTimeKind.Unspecified)
             };
 
@@ -286,7 +287,7 @@ public class PersonCheckpointSettingsBuilder(AnalyticsServer server, AnalyticSer
                 TraceId = x.TraceId,
                 PersonId = x.PersonId,
                 Description = x.Description,
-                ReasonsAbsence = x.AbsenceReason,
+                ReasonsAbsence = (ReasonsAbsence)x.AbsenceReason,
                 LastDateChange = x.LastDateChange,
                 RecognitionTime = x.RecognitionTime
             }).ToList(),

@@ -16,6 +16,7 @@ using AlarmConditionDescription = TelreRex.Client.SDK.AlarmConditionDescription;
 using AddCarOwner = TelreRex.Client.SDK.AddCarOwner;
 using AddCarModel = TelreRex.Client.SDK.AddCarModel;
 using AddCarColor = TelreRex.Client.SDK.AddCarColor;
+using GetEventsRequest = TelreRex.Client.SDK.GetEventsRequest;
 
 namespace TelreRex.AnalyticsServer.Reports
 {
@@ -68,7 +69,7 @@ namespace TelreRex.AnalyticsServer.Reports
                 // Nested calls wrap their own errors, and the outer catch wraps them again;
                 // WrapException must therefore accept exceptions it already produced.
                 ObjectAppearanceIdResponse findResponse = await FindEventsAsync(findRequest, cancellationToken).ConfigureAwait(false);
-                GetEventsRequest getRequest = new GetEventsRequest(findResponse.Ids);
+                GetEventsRequest getRequest = new GetEventsRequest(findResponse.Ids, true);
                 return await GetEventsAsync(getRequest, cancellationToken).ConfigureAwait(false);
             }
             catch (Exception ex)
@@ -98,7 +99,7 @@ namespace TelreRex.AnalyticsServer.Reports
                 WasModified = lpa.WasModified,
                 Country = lpa.Country,
                 CarID = lpa.CarID,
-                ClassType = ObjectClassTypesConverter.Convert(ObjectClassType.LicensePlate)
+                ClassType = ObjectClassTypesConverter.Convert(ObjectClassType.Plate)
             };
         }
 
@@ -575,7 +576,7 @@ namespace TelreRex.AnalyticsServer.Reports
             try
             {
                 FindAutoAlarmEventsRequest httpRequest = ConvertRequest(request);
-                FindAutoAlarmEventsResponse httpResponse = await HttpService.AutoAlarmEvents.FindEventsAsync(httpRequest, GetParameters(), cancellationToken).ConfigureAwait(false);
+                FindAlarmEventsResponse httpResponse = await HttpService.AutoAlarmEvents.FindEventsAsync(httpRequest, GetParameters(), cancellationToken).ConfigureAwait(false);
                 return new FindCarAlarmResponse(httpResponse.Events);
             }
             catch (Exception ex)

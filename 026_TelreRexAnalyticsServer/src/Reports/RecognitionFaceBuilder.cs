@@ -10,6 +10,8 @@ using System.Threading.Tasks;
 using ObjectAppearance = TelreRex.Client.SDK.ObjectAppearance;
 using ObjectAppearanceRequest = TelreRex.Client.SDK.ObjectAppearanceRequest;
 using ObjectSearchRequest = TelreRex.Client.SDK.ObjectSearchRequest;
+using GetEventsRequest = TelreRex.Client.SDK.GetEventsRequest;
+using GetPersonsRequest = TelreRex.Client.SDK.GetPersonsRequest;
 
 namespace TelreRex.AnalyticsServer.Reports;
 

@@ -72,7 +72,7 @@ internal class VisitorsReportBuilder
             }
             
             // A non-empty report list without a Visitors entry means this report is not available.
-            if (!availableReport.TryGetValue(Analytics.SDK.AnalyticsReportType.Visitors, out int maxChannel))
+            if (!availableReport.TryGetValue(Analytics.SDK.AnalyticsReportType.UniqueReport, out int maxChannel))
             {
                 return false;
             }

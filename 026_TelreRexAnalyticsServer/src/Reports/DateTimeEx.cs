@@ -1,0 +1,12 @@
+namespace TelreRex.AnalyticsServer.Reports;
+
+internal static class DateTimeEx
+{
+    /// <summary>
+    /// The same clock time with no kind: the analytics server reads the times of a request as they
+    /// are written.
+    /// </summary>
+    public static DateTime AsUnspecified(this DateTime value) => DateTime.SpecifyKind(value, DateTimeKind.Unspecified);
+
+    public static DateTime? AsUnspecified(this DateTime? value) => value?.AsUnspecified();
+}
