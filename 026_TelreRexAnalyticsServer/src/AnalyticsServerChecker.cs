@@ -1,6 +1,7 @@
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 using TelreRex.Client.SDK;
+using TelreRex.Client.SDK.Helpers;
 
 namespace TelreRex.AnalyticsServer;
 

@@ -1,55 +1,50 @@
 namespace TelreRex.Client.SDK;
 
 /// <summary>
-/// The connection errors of one server in its errors container: each Add puts one error in, Clear
-/// takes back all of those that this holder put in.
+/// The errors of a server's connection in the server's container, one method for each way that
+/// connecting fails; Clear takes back these errors and no others.
 /// </summary>
 public class ConnectionErrors(ErrorsContainer internalContainer) : ErrorsHolderBase(internalContainer)
 {
-    private readonly object _sync = new();
-    private readonly List<IErrorDescriptor> _errors = [];
-
-    public void AddUnauthorizedAccessError() => Add(new UnauthorizedAccessErrorDescriptor());
-
-    public void AddOperationCanceledError() => Add(new UnknownErrorDescriptor("The server did not answer in time"));
-
-    public void AddPermissionError(string message) => Add(new PermissionErrorDescriptor(message));
-
-    public void AddServerUnavailableError() => Add(new UnknownErrorDescriptor("The server is unavailable"));
-
-    public void AddUnknownError(Exception exception) => Add(new UnknownErrorDescriptor(exception.Message));
-
-    public void AddConnectionLimitError() => Add(new UnknownErrorDescriptor("The server's limit of connections is reached"));
-
-    public void AddConnectedToSecondaryNetworkAdapterError(string primaryIP) =>
-        Add(new UnknownErrorDescriptor($"Connected to a secondary network adapter; the server's primary address is {primaryIP}"));
-
-    public void AddDuplicateConnectionError(IEnumerable<IServer> duplicates) =>
-        Add(new UnknownErrorDescriptor($"The server is connected already: {string.Join(", ", duplicates.Select(x => x.Marker))}"));
-
-    public void EnterpriseUnavailableUnavailableError(Marker marker) =>
-        Add(new EnterpriseErrorDescriptor($"The enterprise server is unavailable; server {marker}"));
-
-    public void EnterpriseAcquireApproveError(string error, Marker marker) =>
-        Add(new EnterpriseErrorDescriptor($"The enterprise server refused access to server {marker}: {error}"));
+    private readonly List<IErrorDescriptor> _errors = new();
 
     public void Clear()
     {
-        IErrorDescriptor[] errors;
-        lock (_sync)
+        lock (_errors)
         {
-            errors = _errors.ToArray();
+            foreach (var error in _errors)
+                InternalContainer.RemoveError(error);
             _errors.Clear();
         }
-
-        foreach (var error in errors)
-            InternalContainer.RemoveError(error);
     }
+
+    public void AddOperationCanceledError() => Add(new UnknownErrorDescriptor("Сервер не ответил"));
+
+    public void AddUnauthorizedAccessError() => Add(new UnauthorizedAccessErrorDescriptor("Неверный логин или пароль"));
+
+    public void AddServerUnavailableError() => Add(new UnknownErrorDescriptor("Сервер недоступен"));
+
+    public void AddConnectionLimitError() => Add(new UnknownErrorDescriptor("Превышено число подключений к серверу"));
+
+    public void AddConnectedToSecondaryNetworkAdapterError(string primaryIP) =>
+        Add(new UnknownErrorDescriptor($"Подключение через второй сетевой адаптер, основной адрес сервера {primaryIP}"));
+
+    public void AddPermissionError(string message) => Add(new PermissionErrorDescriptor(message));
+
+    public void AddUnknownError(Exception exception) => Add(new UnknownErrorDescriptor(exception.Message));
+
+    public void AddDuplicateConnectionError(IEnumerable<IServer> servers) =>
+        Add(new UnknownErrorDescriptor("Сервер уже подключён: " + string.Join(", ", servers.Select(server => server.Marker))));
+
+    public void EnterpriseUnavailableUnavailableError(Marker marker) =>
+        Add(new EnterpriseErrorDescriptor($"Корпоративный сервер недоступен, сервер {marker} не подключён"));
+
+    public void EnterpriseAcquireApproveError(string error, Marker marker) =>
+        Add(new EnterpriseErrorDescriptor($"Корпоративный сервер не разрешил подключение к {marker}: {error}"));
 
     private void Add(IErrorDescriptor error)
     {
-        lock (_sync)
-            _errors.Add(error);
-        AddError(error);
+        lock (_errors)
+            _errors.Add(AddError(error));
     }
 }

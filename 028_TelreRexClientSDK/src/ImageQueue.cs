@@ -1,81 +1,95 @@
 namespace TelreRex.Client.SDK;
 
 /// <summary>
-/// The frames of a live stream waiting to be shown, oldest first. Until the first key frame since
-/// the start (or Clear) came, other frames are refused: they can't be decoded without it.
+/// The frames of a live stream waiting to be shown, oldest first. A delta frame is taken only
+/// after the key frame of its block (same key index): one that comes without it, at the start or
+/// after a loss, cannot be decoded and is dropped.
 /// </summary>
-public abstract class ImageQueue<T> where T : class
+public abstract class ImageQueue<TImage>
 {
-    private readonly object _sync = new();
-    private readonly Queue<T> _images = new();
-    private bool _hasKeyFrame;
+    private readonly Queue<TImage> _images = new();
+    private int? _lastKeyIndex;
+    private int _keyFramesCount;
+    private DateTime _lastTimestamp;
 
-    protected abstract DateTime Timestamp(T image);
+    protected abstract DateTime Timestamp(TImage image);
 
-    protected abstract bool IsKeyFrame(T image);
+    protected abstract bool IsKeyFrame(TImage image);
 
-    protected abstract int GetKeyIndex(T image);
+    protected abstract int GetKeyIndex(TImage image);
 
     public int Count
     {
         get
         {
-            lock (_sync)
+            lock (_images)
                 return _images.Count;
         }
     }
 
     /// <summary>
-    /// The blocks of frames queued: frames of one key index make one block.
+    /// The blocks in the queue: a key frame with the delta frames after it.
     /// </summary>
     public int PacketsCount
     {
         get
         {
-            lock (_sync)
-                return _images.Select(GetKeyIndex).Distinct().Count();
+            lock (_images)
+                return _keyFramesCount;
         }
     }
 
     /// <summary>
-    /// How far the newest queued frame is ahead of the oldest one.
+    /// How much later the newest frame is than the oldest; zero with fewer than two.
     /// </summary>
     public TimeSpan TimeDifference
     {
         get
         {
-            lock (_sync)
-                return _images.Count == 0 ? TimeSpan.Zero : Timestamp(_images.Last()) - Timestamp(_images.Peek());
+            lock (_images)
+                return _images.Count < 2 ? TimeSpan.Zero : _lastTimestamp - Timestamp(_images.Peek());
         }
     }
 
-    public bool TryAdd(T image)
+    public bool TryAdd(TImage image)
     {
-        lock (_sync)
+        lock (_images)
         {
-            _hasKeyFrame |= IsKeyFrame(image);
-            if (!_hasKeyFrame)
+            if (IsKeyFrame(image))
+            {
+                _lastKeyIndex = GetKeyIndex(image);
+                _keyFramesCount++;
+            }
+            else if (_lastKeyIndex != GetKeyIndex(image))
+            {
                 return false;
+            }
 
             _images.Enqueue(image);
+            _lastTimestamp = Timestamp(image);
             return true;
         }
     }
 
-    public bool TryTake(out T image)
+    public bool TryTake(out TImage image)
     {
-        lock (_sync)
+        lock (_images)
         {
-            return _images.TryDequeue(out image);
+            if (!_images.TryDequeue(out image))
+                return false;
+            if (IsKeyFrame(image))
+                _keyFramesCount--;
+            return true;
         }
     }
 
     public void Clear()
     {
-        lock (_sync)
+        lock (_images)
         {
             _images.Clear();
-            _hasKeyFrame = false;
+            _lastKeyIndex = null;
+            _keyFramesCount = 0;
         }
     }
 }

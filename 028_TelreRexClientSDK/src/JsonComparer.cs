@@ -1,17 +1,17 @@
-using Newtonsoft.Json;
+using System.Text.Json;
 
 namespace TelreRex.Client.SDK;
 
 /// <summary>
-/// A snapshot that equals another when both give the same JSON: a server's status, polled again,
-/// tells whether anything in it changed.
+/// Two objects are equal when their JSON texts are.
 /// </summary>
 public abstract class JsonComparer<T> : IEquatable<T> where T : JsonComparer<T>
 {
-    public bool Equals(T? other) =>
-        other is not null && JsonConvert.SerializeObject(this) == JsonConvert.SerializeObject(other);
+    public bool Equals(T? other) => other is not null && ToJson() == other.ToJson();
 
-    public override bool Equals(object? obj) => obj is T other && Equals(other);
+    public override bool Equals(object? obj) => Equals(obj as T);
 
-    public override int GetHashCode() => JsonConvert.SerializeObject(this).GetHashCode();
+    public override int GetHashCode() => ToJson().GetHashCode();
+
+    private string ToJson() => JsonSerializer.Serialize((T)this);
 }

@@ -1,30 +1,22 @@
 namespace TelreRex.Client.SDK;
 
 /// <summary>
-/// The licence errors of one server in its errors container: one ServerLicenseErrorDescriptor that
-/// holds the licence faults as the server last told them, or none.
+/// What the server's licence does not allow, as an error in the server's container; Clear takes it
+/// back.
 /// </summary>
 public class LicenseErrors(ErrorsContainer internalContainer) : ErrorsHolderBase(internalContainer)
 {
-    private readonly object _sync = new();
     private IErrorDescriptor _error;
 
+    public void Clear() => RemoveError(ref _error);
+
     /// <summary>
-    /// The faults become these; no faults take the error out.
+    /// The licence faults become these (one error that holds them all); none takes the error back.
     /// </summary>
     public void SetErrors(IReadOnlyList<string> messages)
     {
-        lock (_sync)
-        {
-            RemoveError(ref _error);
-            if (messages.Count > 0)
-                _error = AddError(new ServerLicenseErrorDescriptor(messages));
-        }
-    }
-
-    public void Clear()
-    {
-        lock (_sync)
-            RemoveError(ref _error);
+        RemoveError(ref _error);
+        if (messages.Count > 0)
+            _error = AddError(new ServerLicenseErrorDescriptor(messages));
     }
 }

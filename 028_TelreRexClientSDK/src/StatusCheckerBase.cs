@@ -1,20 +1,28 @@
 namespace TelreRex.Client.SDK;
 
 /// <summary>
-/// Asks a connected server for its status every few seconds. The status it started with is the
-/// baseline: a status that differs from the last one calls onChanged, no status (the server is gone,
-/// GetStatusAsync has recorded why) or a failed request calls onLost and ends the watch.
+/// Asks a server for its status every few seconds once started: a status that differs from the
+/// last one calls the change handler, a failed request (no status, or an exception, which goes into
+/// the connection errors) calls the failure handler and ends the checks.
 /// </summary>
 public abstract class StatusCheckerBase<TStatus> : IDisposable where TStatus : class
 {
-    public static readonly TimeSpan Interval = TimeSpan.FromSeconds(5);
-
-    private CancellationTokenSource? _lifetime;
+    private CancellationTokenSource? _checks;
     private TaskCompletionSource _checkNow = new(TaskCreationOptions.RunContinuationsAsynchronously);
+
+    /// <summary>
+    /// How long it waits before each check.
+    /// </summary>
+    protected virtual TimeSpan Period => TimeSpan.FromSeconds(5);
 
     protected ConnectionErrors ConnectionErrors { get; }
 
     protected LicenseErrors LicenseErrors { get; }
+
+    /// <summary>
+    /// The last status received.
+    /// </summary>
+    public TStatus? Status { get; private set; }
 
     protected StatusCheckerBase(ConnectionErrors connectionErrors, LicenseErrors licenseErrors)
     {
@@ -23,43 +31,37 @@ public abstract class StatusCheckerBase<TStatus> : IDisposable where TStatus : c
     }
 
     /// <summary>
-    /// The server's status, or null when it can't be had.
+    /// Null when the server did not answer; the reason is in the errors.
     /// </summary>
-    public abstract Task<TStatus> GetStatusAsync(CancellationToken cancellationToken);
+    public abstract Task<TStatus?> GetStatusAsync(CancellationToken cancellationToken);
 
-    public void Start(TStatus status, Action onChanged, Action onLost)
+    public void Start(TStatus status, Action onChanged, Action onFailed)
     {
-        var lifetime = new CancellationTokenSource();
-        Interlocked.Exchange(ref _lifetime, lifetime)?.Cancel();
-        _ = WatchAsync(status, onChanged, onLost, lifetime.Token);
+        Status = status;
+        _checks?.Cancel();
+        _checks = new CancellationTokenSource();
+        _ = CheckAsync(onChanged, onFailed, _checks.Token);
     }
 
-    /// <summary>
-    /// The next check runs at once instead of after the interval.
-    /// </summary>
-    protected void CheckNow() => Interlocked.Exchange(ref _checkNow,
-        new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously)).TrySetResult();
-
-    private async Task WatchAsync(TStatus last, Action onChanged, Action onLost, CancellationToken cancellationToken)
+    private async Task CheckAsync(Action onChanged, Action onFailed, CancellationToken cancellationToken)
     {
         try
         {
             while (true)
             {
-                await Task.WhenAny(Task.Delay(Interval, cancellationToken), _checkNow.Task).ConfigureAwait(false);
+                await Task.WhenAny(Task.Delay(Period, cancellationToken), _checkNow.Task).ConfigureAwait(false);
                 cancellationToken.ThrowIfCancellationRequested();
-
                 var status = await GetStatusAsync(cancellationToken).ConfigureAwait(false);
                 cancellationToken.ThrowIfCancellationRequested();
                 if (status is null)
                 {
-                    onLost();
+                    onFailed();
                     return;
                 }
 
-                if (!Equals(status, last))
+                if (!Equals(status, Status))
                 {
-                    last = status;
+                    Status = status;
                     onChanged();
                 }
             }
@@ -70,12 +72,18 @@ public abstract class StatusCheckerBase<TStatus> : IDisposable where TStatus : c
         catch (Exception exception)
         {
             ConnectionErrors.AddUnknownError(exception);
-            onLost();
+            onFailed();
         }
     }
 
+    /// <summary>
+    /// The next check runs at once instead of after the period.
+    /// </summary>
+    protected void CheckNow() => Interlocked.Exchange(ref _checkNow,
+        new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously)).TrySetResult();
+
     public virtual void Dispose()
     {
-        Interlocked.Exchange(ref _lifetime, null)?.Cancel();
+        _checks?.Cancel();
     }
 }

@@ -1,15 +1,18 @@
-using TelreRex.Client.SDK;
 using TelreRex.Enterprise.Domain.Shared;
 
-namespace TelreRex.AnalyticsServer;
+namespace TelreRex.Client.SDK;
 
 /// <summary>
-/// An analytics channel is always shown as available; it has no backup stream, no compatibility
-/// mode and no text overlay of the server.
+/// The appearance of a channel whose server tells nothing of it: available and visible, and it
+/// never changes; text on it is not shown.
 /// </summary>
-internal sealed class NullChannelAppearanceManager : IChannelAppearanceManager
+public sealed class NullChannelAppearanceManager : IChannelAppearanceManager
 {
     public static NullChannelAppearanceManager Instance { get; } = new();
+
+    private NullChannelAppearanceManager()
+    {
+    }
 
     public AvailabilityAppearanceDescription AvailabilityAppearance => AvailabilityAppearanceDescription.Available;
 

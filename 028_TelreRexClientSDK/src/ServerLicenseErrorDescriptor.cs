@@ -4,7 +4,7 @@ namespace TelreRex.Client.SDK;
 /// The server's licence does not allow its work; Messages tells each fault.
 /// </summary>
 public class ServerLicenseErrorDescriptor(IReadOnlyList<string> messages)
-    : MessageErrorDescriptor(string.Join(Environment.NewLine, messages))
+    : ErrorDescriptor(string.Join(Environment.NewLine, messages))
 {
     public IReadOnlyList<string> Messages { get; } = messages;
 }

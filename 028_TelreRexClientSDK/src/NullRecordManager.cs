@@ -1,13 +1,15 @@
-using TelreRex.Client.SDK;
-
-namespace TelreRex.AnalyticsServer;
+namespace TelreRex.Client.SDK;
 
 /// <summary>
-/// An analytics channel records nothing: there is no recording mode to set.
+/// The recording mode of a channel whose server lets the client change none of it.
 /// </summary>
-internal sealed class NullRecordManager : IChannelRecordingModeManager
+public sealed class NullRecordManager : IChannelRecordingModeManager
 {
     public static NullRecordManager Instance { get; } = new();
+
+    private NullRecordManager()
+    {
+    }
 
     public bool CanCustomizeRecording => false;
 
