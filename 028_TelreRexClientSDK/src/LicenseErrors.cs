@@ -9,4 +9,14 @@ public class LicenseErrors(ErrorsContainer internalContainer) : ErrorsHolderBase
     private IErrorDescriptor _error;
 
     public void Clear() => RemoveError(ref _error);
+
+    /// <summary>
+    /// The licence faults become these (one error that holds them all); none takes the error back.
+    /// </summary>
+    public void SetErrors(IReadOnlyList<string> messages)
+    {
+        RemoveError(ref _error);
+        if (messages.Count > 0)
+            _error = AddError(new ServerLicenseErrorDescriptor(messages));
+    }
 }

@@ -7,6 +7,7 @@ public enum ServerState : byte {
     Disconnected,
     Connecting,
     Connected,
+    ChannelsLoaded,
     // The client's view models (031) name the two ends of the connection this way too.
     Offline = Disconnected,
     Online = Connected

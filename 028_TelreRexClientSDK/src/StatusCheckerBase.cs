@@ -2,12 +2,13 @@ namespace TelreRex.Client.SDK;
 
 /// <summary>
 /// Asks a server for its status every few seconds once started: a status that differs from the
-/// last one calls the change handler, a failed request (no status) calls the failure handler and
-/// ends the checks.
+/// last one calls the change handler, a failed request (no status, or an exception, which goes into
+/// the connection errors) calls the failure handler and ends the checks.
 /// </summary>
 public abstract class StatusCheckerBase<TStatus> : IDisposable where TStatus : class
 {
     private CancellationTokenSource? _checks;
+    private TaskCompletionSource _checkNow = new(TaskCreationOptions.RunContinuationsAsynchronously);
 
     /// <summary>
     /// How long it waits before each check.
@@ -48,7 +49,8 @@ public abstract class StatusCheckerBase<TStatus> : IDisposable where TStatus : c
         {
             while (true)
             {
-                await Task.Delay(Period, cancellationToken).ConfigureAwait(false);
+                await Task.WhenAny(Task.Delay(Period, cancellationToken), _checkNow.Task).ConfigureAwait(false);
+                cancellationToken.ThrowIfCancellationRequested();
                 var status = await GetStatusAsync(cancellationToken).ConfigureAwait(false);
                 cancellationToken.ThrowIfCancellationRequested();
                 if (status is null)
@@ -64,10 +66,21 @@ public abstract class StatusCheckerBase<TStatus> : IDisposable where TStatus : c
                 }
             }
         }
-        catch (OperationCanceledException)
+        catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
         {
         }
+        catch (Exception exception)
+        {
+            ConnectionErrors.AddUnknownError(exception);
+            onFailed();
+        }
     }
+
+    /// <summary>
+    /// The next check runs at once instead of after the period.
+    /// </summary>
+    protected void CheckNow() => Interlocked.Exchange(ref _checkNow,
+        new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously)).TrySetResult();
 
     public virtual void Dispose()
     {

@@ -165,6 +165,7 @@ public class HttpMethods
             ExceptionEnum.CarInParking => new CarAlreadyInParkingException(message),
             ExceptionEnum.ReportLicenseMiss => new ReportLicenseMissException(message),
             ExceptionEnum.KafkaSettingsError => new KafkaSettingsErrorException(message),
+            ExceptionEnum.SessionIsRunning => new UpdateRunningConditionException(message),
             _ => new UnknownHttpApiException(message)
         };
     }
