@@ -128,6 +128,11 @@ namespace TelreRex {
 
 		ShiftDetectedEvent = 96,
 
-		RcMotionDetected = 97
+		RcMotionDetected = 97,
+
+		// Codes that the analytics server's recorder events (014) map and that had no member here.
+		MotionAppeared = 98,
+		LicensePlateRecognized = 99,
+		LightsOff = 100
 	}
 }

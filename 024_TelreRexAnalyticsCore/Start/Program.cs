@@ -100,6 +100,14 @@ public static class Program
         // an external events pipeline.
         services.AddSingleton<IExternalEventService, ExternalEventService>();
         services.AddSingleton<IAnalyticsEventFactory, AnalyticsEventFactory>();
+        // A video server's channel (the sources' DominationEventsSourceFactory): its events through
+        // the recorder's realtime connection, its camera's pictures.
+        services.AddHttpClient();
+        services.AddSingleton<ICameraSourceService, CameraSourceService>();
+        services.AddSingleton<TelreRex.Analytics.Core.IHardwareCapabilityService, HardwareCapabilityService>();
+        services.AddSingleton<IEventToDetectorMappingService, EventToDetectorMappingService>();
+        services.AddSingleton<IDominationEventsTypeDictionary, TelreRex.Analytics.Sources.TelreRex.DominationEventsTypeDictionary>();
+        services.AddSingleton<IDominationEventsSourceFactory, TelreRex.Analytics.Sources.TelreRex.DominationEventsSourceFactory>();
         services.AddSingleton(sp => new AnalyticsServer(sp.GetRequiredService<IConfigurationManager>(), sp.GetRequiredService<ILoggerFactory>(),
             sp.GetRequiredService<IPipelineComponentFactory>(), sp.GetRequiredService<IVideoSourceService>(), sp.GetRequiredService<IMessageBus>(),
             sp.GetRequiredService<LicenseCheckingReport>(),

@@ -103,6 +103,8 @@ namespace TelreRex.Analytics.Core
 
 		public float? ObjectWeight { get; set; }
 
+		public System.Drawing.Color Color { get; set; }
+
 		public ObjectViolatedEvent() { }
 	}
 
@@ -286,6 +288,8 @@ namespace TelreRex.Analytics.Core
 	public sealed class LicensePlateRecognizedEvent : LicensePlateEvent
 	{
 		public CarProperties Car { get; set; }
+
+		public ObjectClassType ClassType { get; set; }
 
 		public LicensePlateRecognizedEvent() { }
 	}

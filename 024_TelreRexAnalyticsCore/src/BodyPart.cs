@@ -15,4 +15,5 @@ public enum BodyPart
     /// </summary>
     Hands = LeftHand | RightHand,
     Legs = LeftLeg | RightLeg,
+    All = Hands | Legs | Body | Head,
 }

@@ -201,6 +201,7 @@ namespace TelreRex.Analytics.Core
 
     public class BaseObject : AnalyticsObject
     {
+        public ObjectClassType ClassType { get; set; }
     }
 
     public class TrackedObject : AnalyticsObject

@@ -31,6 +31,8 @@ namespace TelreRex.Analytics.Core
         public Guid ObjectID { get; set; }
 
         public ObjectClassType ClassType { get; set; }
+
+        public float ClassConfidence { get; set; }
     }
 
     /// <summary>

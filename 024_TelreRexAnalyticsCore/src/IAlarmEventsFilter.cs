@@ -45,6 +45,9 @@ public enum MovingDirection
     /// Any direction: a trigger with this direction matches every event.
     /// </summary>
     None = Unknown,
+    // Into and out of the watched place, numbered after RightBottom.
+    In = RightBottom + 1,
+    Out,
 }
 
 /// <summary>

@@ -7,7 +7,10 @@ public class ImagedFrameResult : FrameResult
     [NotNull]
     private VideoFrame VideoFrame { get; }
 
-    public FrameImageCollection Images { get; } = new FrameImageCollection();
+    /// <summary>
+    /// The pictures that the pipes fill in, those of the frame result.
+    /// </summary>
+    public new FrameImageCollection Images => base.Images;
 
     public ImagedFrameResult(VideoFrame frame,
         bool wasProcessed,

@@ -74,7 +74,9 @@ namespace TelreRex.Analytics.Core
 
 		protected virtual Task<IBusMessage> PopulateAsync(FrameResult frameResult)
 		{
-			return Task.FromResult<IBusMessage>(new ChannelBusMessage(frameResult));
+			return Task.FromResult<IBusMessage>(frameResult is ImagedFrameResult imaged
+				? new ImagedBusMessage(imaged)
+				: new ChannelBusMessage(frameResult));
 		}
 
 		// consumer message handlers

@@ -35,4 +35,13 @@ public enum ObjectClassType
     Skeleton     = 0x4_0000,
     SkeletonFace = 0x8_0000,
     SkeletonHand = 0x10_0000,
+    // The later classes that the sources' demo events (014) name; their bits are ones that neither
+    // this enum nor the SDK's ObjectClassType (whose bag classes run to 0x100_0000) uses.
+    Truck        = 0x2000,
+    Van          = 0x4000,
+    Cat          = 0x8000,
+    Dog          = 0x200_0000,
+    Waterfowl    = 0x400_0000,
+    Yellow       = 0x800_0000,
+    Gesture      = 0x1000_0000,
 }

@@ -226,7 +226,8 @@ namespace TelreRex.Analytics.Core
         Undefined = 0x0,
         Standing = 0x1,    // Стоит
         Squatting = 0x2,   // Приседает
-        Lying = 0x4        // Лежит
+        Lying = 0x4,       // Лежит
+        StandUp = 0x8
     }
 
     // битовые флаги для жестов

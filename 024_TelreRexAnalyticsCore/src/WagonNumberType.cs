@@ -13,4 +13,6 @@ public enum WagonNumberType
     Unknown,
     Cargo,
     Passenger,
+    Wagon,
+    Loco,
 }

@@ -13,7 +13,7 @@ public static class Packets
 
     // Packet types.
     public const int StringCommand = 0, Reply = 1, Event = 2, Picture = 4, BinaryCommand = 5, DaysList = 37, DayList = 38,
-        PlayerPosition = 12, Jpeg = 13, Log = 14, Macros = 15, MacrosList = 16, EventList = 17, PcmAudio = 31, Onvif = 40, AllSettings = 52, OnvifDiscoveryList = 57;
+        PlayerPosition = 12, Jpeg = 13, Log = 14, Macros = 15, MacrosList = 16, EventList = 17, PcmAudio = 31, Onvif = 40, VideoAnalytics = 41, AllSettings = 52, OnvifDiscoveryList = 57;
 
     // String command codes.
     public const byte Get = 0, Set = 1, Unset = 3, Delete = 5, Create = 6, Login = 7, Halt = 9, GetImage = 10, Subscribe = 11,

@@ -19,6 +19,7 @@ internal sealed class Session : IDisposable
     private readonly object _stateLock = new();
     private readonly HashSet<int> _video = new();
     private readonly HashSet<int> _audio = new();
+    private readonly HashSet<int> _events = new();
     private readonly HashSet<int> _archiveChannels = new();
     private byte _cipher;
     private string? _nonce;
@@ -298,8 +299,8 @@ internal sealed class Session : IDisposable
     }
 
     /// <summary>
-    /// Old servers' subscriptions: video by channel (with flag bits), audio 300 + channel, the log
-    /// 500.
+    /// Old servers' subscriptions: video by channel (with flag bits), the analytics events 200 +
+    /// channel, audio 300 + channel, the log 500.
     /// </summary>
     private void Subscribe(int code, bool on)
     {
@@ -307,6 +308,8 @@ internal sealed class Session : IDisposable
         {
             if (code == 500)
                 SetLog(on);
+            else if (code is >= 200 and < 232)
+                Toggle(_events, code - 200, on);
             else if (code is >= 300 and < 400)
                 Toggle(_audio, code - 300, on);
             else if (code < 100 || (code & 0x440) != 0)
@@ -335,6 +338,7 @@ internal sealed class Session : IDisposable
                 {
                     _video.Clear();
                     _audio.Clear();
+                    _events.Clear();
                     for (var channel = 0; channel < data[2] && 4 + channel < data.Length; channel++)
                     {
                         var mode = data[4 + channel];
@@ -342,6 +346,8 @@ internal sealed class Session : IDisposable
                             _video.Add(channel);
                         if ((mode & 0x40) != 0)
                             _audio.Add(channel);
+                        if ((mode & 0x80) != 0)
+                            _events.Add(channel);
                     }
 
                     SetLog((data[1] & 1) != 0);
@@ -469,6 +475,22 @@ internal sealed class Session : IDisposable
         var name = Packets.Text.GetBytes(user);
         Send(Packets.Log, Packets.Concat(Packets.MediaHeader(0, 0, Packets.TimeIndex(DateTime.UtcNow)),
             new byte[] { 127, 0, 0, 1, command, (byte)name.Length }, name, Packets.Text.GetBytes(text)));
+    }
+
+    /// <summary>
+    /// An analytics event of a channel whose events the client asked for: the media header, the
+    /// event type, the start flag, the delta frame index and the description.
+    /// </summary>
+    public void SendAnalyticsEvent(int channel, byte eventType, string description)
+    {
+        lock (_stateLock)
+        {
+            if (!_events.Contains(channel))
+                return;
+        }
+
+        Send(Packets.VideoAnalytics, Packets.Concat(Packets.MediaHeader(0, channel, Packets.TimeIndex(DateTime.UtcNow)),
+            new byte[] { eventType, 1 }, BitConverter.GetBytes(0), Packets.Text.GetBytes(description)));
     }
 
     private void UpdateStream()

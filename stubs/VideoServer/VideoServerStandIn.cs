@@ -1,8 +1,8 @@
 // Stand-in for the video server that TelreRex (022) talks to. It is not the server (which
 // commands cameras): it speaks the control protocol on 127.0.0.1, keeps its settings in memory,
-// checks the login, sends the frames and log lines of its data file, answers archive days and
-// plays the archive, passes ONVIF requests on to cameras on loopback (OnvifSide.cs), and answers
-// discovery on a UDP port of 127.0.0.1.
+// checks the login, sends the frames and log lines of its data file and the analytics events it is
+// told to raise, answers archive days and plays the archive, passes ONVIF requests on to cameras
+// on loopback (OnvifSide.cs), and answers discovery on a UDP port of 127.0.0.1.
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -70,6 +70,15 @@ public sealed class VideoServerStandIn : IDisposable
     {
         foreach (var session in Sessions())
             session.SendRaw(Packets.Header(type, length));
+    }
+
+    /// <summary>
+    /// Raises an analytics event of the channel at the clients that subscribed to its events.
+    /// </summary>
+    public void RaiseAnalyticsEvent(int channel, byte eventType, string description)
+    {
+        foreach (var session in Sessions())
+            session.SendAnalyticsEvent(channel, eventType, description);
     }
 
     internal IReadOnlyList<Session> Sessions()

@@ -12,10 +12,11 @@ namespace TelreRex.Analytics.Sources.Tests;
 /// </summary>
 internal static class Plugins
 {
-    public static AutoWiringAnalyticsFactory Factory()
+    /// <param name="services">The services that the server's start registers and a test hands in.</param>
+    public static AutoWiringAnalyticsFactory Factory(Func<Type, object> services = null)
     {
         Assembly.Load("TelreRex.Analytics.Sources");
-        return new AutoWiringAnalyticsFactory(Resolve);
+        return new AutoWiringAnalyticsFactory(type => services?.Invoke(type) ?? Resolve(type));
     }
 
     private static object Resolve(Type type) =>

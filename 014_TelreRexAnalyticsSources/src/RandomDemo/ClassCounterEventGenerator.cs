@@ -44,7 +44,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 			{
 				ID = Guid.NewGuid(),
 				Region = _random.RandomRect(),
-				ClassType = ObjectClassType.Car,
+				ClassType = ObjectClassType.Vehicle,
 				TrackingTime = _random.RandomTimeSpan(0, 5000),
 				Time = timestamp,
 				Value = _random.RandomPercent(0, 5)
@@ -61,7 +61,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 				// it is being walked.
 				foreach(var ev in events.OfType<ClassCountingNotifyEvent>().ToList())
 				{
-					if(limit.ClassType  == ev.ClassType )
+					if((ObjectClassType)limit.ClassType  == ev.ClassType )
 					{
 						// The check is strict, so a value equal to Max adds no breach. With Max 3,
 						// only a value of 4 breaches it.
@@ -114,10 +114,10 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 			ev.Region = _random.RandomRect();
 			ev.ID = Guid.NewGuid();
 
-			var classTypes = _settings.Limits.Select(x => x.ClassType).ToList();
+			var classTypes = _settings.Limits.Select(x => (ObjectClassType)x.ClassType).ToList();
 			// With no limits configured, the class falls back to None rather than failing on an
 			// empty pick.
-			ev.ClassType = classTypes.Any() ? _random.RandomElement(classTypes) : ObjectClassType.None;
+			ev.ClassType = classTypes.Any() ? _random.RandomElement(classTypes) : ObjectClassType.Unclassified;
 			
 			ev.TrackingTime = _random.RandomTimeSpan(0,5000);
 			ev.Value = _random.RandomPercent(0, 50);

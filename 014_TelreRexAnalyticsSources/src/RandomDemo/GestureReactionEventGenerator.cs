@@ -25,12 +25,9 @@ public class GestureReactionEventGenerator : IRandomEventGenerator
 
         return new GestureReactionEvent
         {
-            Reaction = _settings.Reactions[choise].Reaction,
-            Gesture = _settings.Reactions[choise].Gesture
-        } with
-        {
-            // The with-expression copies the initialized event and fills in the remaining
-            // per-event fields, including random confidences.
+            Reaction = (ReactionKind)_settings.Reactions[choise].Reaction,
+            Gesture = (PersonGesture)_settings.Reactions[choise].Gesture,
+            // The remaining per-event fields, including random confidences.
             EventTime = timestamp,
             Region = _random.RandomRect(),
             ID = Guid.NewGuid(),

@@ -28,7 +28,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 		public AnalyticsEvent Create(DateTime timestamp)
 		{
 
-			var ev = GenerateEv(_settings.Items);
+			var ev = GenerateEv((Item)_settings.Items);
 			ev.EventTime = timestamp;
 			ev.Region = _random.RandomRect03();
 			ev.ID = Guid.NewGuid();
@@ -42,7 +42,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 			var _itemVariant = new List<Item>();
 			// None is kept so the pick has something to choose. No branch below maps it, so the
 			// result is null.
-			if (item == Item.None) _itemVariant.Add(Item.None);
+			if (item == Item.NoItem) _itemVariant.Add(Item.NoItem);
 			if ((item & Item.Knife) == Item.Knife) _itemVariant.Add(Item.Knife);
 
 			if ((item & Item.Backpack) == Item.Backpack) _itemVariant.Add(Item.Backpack);

@@ -29,7 +29,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 		public AnalyticsEvent Create(DateTime timestamp)
 		{
 			
-			var ev = GenerateEv(_settings.Equipments);
+			var ev = GenerateEv((ProtectiveEquipment)_settings.Equipments);
 			ev.EventTime = timestamp;
 			ev.Region = _random.RandomRect03();
 			ev.ID = Guid.NewGuid();
@@ -43,7 +43,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 			var equipmentVariant = new List<ProtectiveEquipment>();
 			// None is kept so the list is never empty. No branch below handles it, so it leads to
 			// a null event.
-			if (equipment == ProtectiveEquipment.None) equipmentVariant.Add(ProtectiveEquipment.None);
+			if (equipment == ProtectiveEquipment.NoEquipment) equipmentVariant.Add(ProtectiveEquipment.NoEquipment);
 			if ((equipment & ProtectiveEquipment.Glasses) == ProtectiveEquipment.Glasses) equipmentVariant.Add(ProtectiveEquipment.Glasses);
 			if ((equipment & ProtectiveEquipment.Respirator) == ProtectiveEquipment.Respirator) equipmentVariant.Add(ProtectiveEquipment.Respirator);
 			if ((equipment & ProtectiveEquipment.Gloves) == ProtectiveEquipment.Gloves) equipmentVariant.Add(ProtectiveEquipment.Gloves);

@@ -22,13 +22,14 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 
 		public AnalyticsEvent Create(DateTime timestamp)
 		{
+			var poses = (PersonPose)_settings.Poses;
 			var variants = new List<PersonPose>();
 			// None is added only when no flag is set, so the variant list is never empty for known
 			// flags.
-			if (_settings.Poses == PersonPose.None) variants.Add(PersonPose.None);
-			if ((_settings.Poses & PersonPose.Standing) > 0) variants.Add(PersonPose.Standing);
-			if ((_settings.Poses & PersonPose.StandUp) > 0) variants.Add(PersonPose.StandUp);
-			if ((_settings.Poses & PersonPose.Lie) > 0) variants.Add(PersonPose.Lie);
+			if (poses == PersonPose.Undefined) variants.Add(PersonPose.Undefined);
+			if ((poses & PersonPose.Standing) > 0) variants.Add(PersonPose.Standing);
+			if ((poses & PersonPose.StandUp) > 0) variants.Add(PersonPose.StandUp);
+			if ((poses & PersonPose.Lying) > 0) variants.Add(PersonPose.Lying);
 
 			var pose = _random.RandomPercent(0, variants.Count);
 			var ev = new PoseDetectedEvent
@@ -41,7 +42,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 				ID = Guid.NewGuid(),
 
 				ClassConfidence = _random.RandomFloat(0,1),
-				ClassType = ObjectClassType.Person,
+				ClassType = ObjectClassType.Human,
 				ObjectID = _random.RandomID(),
 			};
 			

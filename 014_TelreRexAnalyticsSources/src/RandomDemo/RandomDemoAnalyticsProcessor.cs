@@ -225,7 +225,7 @@ public class RandomDemoAnalyticsProcessor : IAnalyticsProcessor
         var objects = _objects.Count > 0 ? _objects.ToArray() : Array.Empty<AnalyticsObject>();
         _events.Clear();
         _objects.Clear();
-        return new AnalyticsProcessorResult(frame, isProcessed: true, events, objects);
+        return new AnalyticsProcessorResult(frame, wasProcessed: true, events, objects);
     }
 
     public void Dispose()

@@ -10,7 +10,7 @@ public static class RandomHelper
     /// Builds a weighted pick list: each item appears prob times, so (3, A),(1, B) gives A,A,A,B
     /// and a uniform index picks A three times in four. A prob of zero or less leaves the item out.
     /// </summary>
-    public static IReadOnlyList<T> CreateProbabilityList<T>(IEnumerable<(int prob, T item)> items)
+    public static IReadOnlyList<T> CreateProbabilityList<T>(params IEnumerable<(int prob, T item)> items)
         where T : struct
     {
         return CreateProbabilityList(items.Select(x => (x.prob, new Func<T>(() => x.item))));

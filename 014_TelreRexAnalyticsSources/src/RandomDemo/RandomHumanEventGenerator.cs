@@ -16,6 +16,16 @@ public class RandomHumanEventGenerator : IRandomEventGenerator
     private int _maxState;
 
     /// <summary>
+    /// Positions 0 to 9: the disappearance at 9 closes the cycle.
+    /// </summary>
+    public RandomHumanEventGenerator(HumanDetectorSettings settings)
+    {
+        _random = new RandomThings();
+        _settings = settings ?? throw new ArgumentNullException(nameof(settings));
+        _maxState = 10;
+    }
+
+    /// <summary>
     /// The counter is taken modulo _maxState, so the sequence repeats every _maxState calls.
     /// </summary>
     public AnalyticsEvent Create(DateTime timestamp) =>

@@ -166,7 +166,7 @@ internal class RandomLicensePlateEventGenerator : IRandomEventGenerator
         var e = new LicensePlateRecognizedEvent
         {
             EventTime = timestamp,
-            ObjectID = _random.RandomID(),
+            NumberID = _random.RandomID(),
             Number = number,
             Country = country,
             Confidence = _random.RandomPercent(0, 101),
@@ -177,7 +177,7 @@ internal class RandomLicensePlateEventGenerator : IRandomEventGenerator
             {
                 ObjectClassType.Bus,
                 ObjectClassType.Van,
-                ObjectClassType.Car
+                ObjectClassType.Vehicle
             })
         };
 
@@ -189,7 +189,7 @@ internal class RandomLicensePlateEventGenerator : IRandomEventGenerator
         var e = new LicensePlateNotRecognizedEvent
         {
             EventTime = timestamp,
-            ObjectID = _random.RandomID(),
+            NumberID = _random.RandomID(),
             Number = RandomLicensePlate(_random),
             Country = _random.RandomElement(Countries),
             Confidence = _random.RandomPercent(0, 101),
@@ -209,7 +209,7 @@ internal class RandomLicensePlateEventGenerator : IRandomEventGenerator
         var e = new LicensePlateNumberNotFoundEvent()
         {
             EventTime = timestamp,
-            ObjectID = _random.RandomID(),
+            NumberID = _random.RandomID(),
             Number = null,
             Confidence = _random.RandomPercent(0, 101),
             Region = new RectangleF(0, 0, 1, 1),

@@ -29,7 +29,7 @@ internal class RandomWagonEventGenerator : IRandomEventGenerator
         var e = new WagonNumberRecognizedEvent
         {
             EventTime = timestamp,
-            ObjectID = _random.RandomID(),
+            NumberID = _random.RandomID(),
             Number = _random.RandomNumberString(8),
             Confidence = _random.RandomPercent(0, 101),
             Region = _random.RandomAspectRect(3),
@@ -45,7 +45,7 @@ internal class RandomWagonEventGenerator : IRandomEventGenerator
         var e = new WagonNumberNotRecognizedEvent
         {
             EventTime = timestamp,
-            ObjectID = _random.RandomID(),
+            NumberID = _random.RandomID(),
             Number = _random.RandomNumberString(8),
             Confidence = _random.RandomPercent(0, 101),
             Region = _random.RandomAspectRect(3),

@@ -27,10 +27,10 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 			ev.Region = _random.RandomRect();
 			ev.ID = Guid.NewGuid();
 
-			var classTypes = _settings.Limits.Select(x => x.ClassType).ToList();
+			var classTypes = _settings.Limits.Select(x => (ObjectClassType)x.ClassType).ToList();
 			// With no limits configured, ClassType is None, so the pick never runs on an empty
 			// list.
-			ev.ClassType = classTypes.Count != 0 ? _random.RandomElement(classTypes) : ObjectClassType.None;
+			ev.ClassType = classTypes.Count != 0 ? _random.RandomElement(classTypes) : ObjectClassType.Unclassified;
 
 			ev.TrackingTime = _random.RandomTimeSpan(0, 5000);
 			ev.Value = _random.RandomPercent(0, 50);

@@ -28,7 +28,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 				Region = _random.RandomRect(),
 				ID = Guid.NewGuid(),
 
-				ClassType = TryGetRandomObjectClass(_settings.Classes),
+				ClassType = TryGetRandomObjectClass((ObjectClassType)_settings.Classes),
 				ClassConfidence = _random.RandomPercent(0, 101) / 100f,
 			};
 			
@@ -44,16 +44,16 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 			var classTypes = new List<ObjectClassType>();
 			// None is added only when the mask is empty, so an empty mask gives None instead of an
 			// empty list.
-			if (selectedClasses == ObjectClassType.None) classTypes.Add(ObjectClassType.None);
+			if (selectedClasses == ObjectClassType.Unclassified) classTypes.Add(ObjectClassType.Unclassified);
 			// Each test requires every bit of that flag to be set. If a flag covers several bits,
 			// a mask holding only some of them will skip it.
-			if ((selectedClasses & ObjectClassType.Car) == ObjectClassType.Car) classTypes.Add(ObjectClassType.Car);
+			if ((selectedClasses & ObjectClassType.Vehicle) == ObjectClassType.Vehicle) classTypes.Add(ObjectClassType.Vehicle);
 			if ((selectedClasses & ObjectClassType.Truck) == ObjectClassType.Truck) classTypes.Add(ObjectClassType.Truck);
 			if ((selectedClasses & ObjectClassType.Bus) == ObjectClassType.Bus) classTypes.Add(ObjectClassType.Bus);
 			if ((selectedClasses & ObjectClassType.Bicycle) == ObjectClassType.Bicycle) classTypes.Add(ObjectClassType.Bicycle);
-			if ((selectedClasses & ObjectClassType.Motorcycle) == ObjectClassType.Motorcycle) classTypes.Add(ObjectClassType.Motorcycle);
+			if ((selectedClasses & ObjectClassType.Motobike) == ObjectClassType.Motobike) classTypes.Add(ObjectClassType.Motobike);
 			if ((selectedClasses & ObjectClassType.Airplane) == ObjectClassType.Airplane) classTypes.Add(ObjectClassType.Airplane);
-			if ((selectedClasses & ObjectClassType.Animal) == ObjectClassType.Animal) classTypes.Add(ObjectClassType.Animal);
+			if ((selectedClasses & ObjectClassType.Pet) == ObjectClassType.Pet) classTypes.Add(ObjectClassType.Pet);
 			if ((selectedClasses & ObjectClassType.Cat) == ObjectClassType.Cat) classTypes.Add(ObjectClassType.Cat);
 			if ((selectedClasses & ObjectClassType.Dog) == ObjectClassType.Dog) classTypes.Add(ObjectClassType.Dog);
 			if ((selectedClasses & ObjectClassType.Waterfowl) == ObjectClassType.Waterfowl) classTypes.Add(ObjectClassType.Waterfowl);

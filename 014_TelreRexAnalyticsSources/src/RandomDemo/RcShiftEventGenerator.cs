@@ -54,7 +54,7 @@ public class RcShiftEventGenerator : IRandomEventGenerator
             AnchorVector = anchorVector,
             Region = rectangle,
             ClassConfidence = _random.RandomFloat(0.0f,1.0f),
-            ClassType = (_count % _shiftEventCount == 0) ? (ObjectClassType.None) : ObjectClassType.Person,
+            ClassType = (_count % _shiftEventCount == 0) ? (ObjectClassType.Unclassified) : ObjectClassType.Human,
         };
         return ev;
     }

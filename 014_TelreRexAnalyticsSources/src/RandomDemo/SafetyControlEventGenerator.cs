@@ -21,7 +21,7 @@ public class SafetyControlEventGenerator : IRandomEventGenerator
 
     public AnalyticsEvent Create(DateTime timestamp)
     {
-        var ev = GenerateEv(_settings.Parts);
+        var ev = GenerateEv((BodyPart)_settings.Parts);
    
         ev.EventTime = timestamp;
         ev.Region = _random.RandomRect03();
@@ -41,12 +41,12 @@ public class SafetyControlEventGenerator : IRandomEventGenerator
         // returns null.
         if (bodyPart == BodyPart.All)
             posibleEvents.Add(BodyPart.All);
-        if ((bodyPart & BodyPart.Leg) != 0)
-            posibleEvents.Add(BodyPart.Leg);
+        if ((bodyPart & BodyPart.Legs) != 0)
+            posibleEvents.Add(BodyPart.Legs);
         if ((bodyPart & BodyPart.Body) != 0)
             posibleEvents.Add(BodyPart.Body);
-        if ((bodyPart & BodyPart.Arm) != 0)
-            posibleEvents.Add(BodyPart.Arm);
+        if ((bodyPart & BodyPart.Hands) != 0)
+            posibleEvents.Add(BodyPart.Hands);
         if ((bodyPart & BodyPart.Head) != 0)
             posibleEvents.Add(BodyPart.Head);
         
@@ -62,12 +62,12 @@ public class SafetyControlEventGenerator : IRandomEventGenerator
             retVal.ZoneID = _random.RandomPercent(0 , 4);
         }
          
-        else if (posibleEvents[index] == BodyPart.Leg)
+        else if (posibleEvents[index] == BodyPart.Legs)
         {
             retVal = new LegUnsafeEvent();
             retVal.ZoneID = _random.RandomPercent(0 , 4);
         }
-        else if (posibleEvents[index] == BodyPart.Arm)
+        else if (posibleEvents[index] == BodyPart.Hands)
         {
             retVal = new ArmUnsafeEvent();
             retVal.ZoneID = _random.RandomPercent(0 , 4);

@@ -7,6 +7,8 @@ using TelreRex.Analytics.Core.Configuration;
 using TelreRex.Analytics.Core.Helpers;
 using TelreRex.Analytics.Core.Services;
 using TelreRex.Play;
+// The hardware capabilities that the server implements (HardwareCapabilityService).
+using IHardwareCapabilityService = TelreRex.Analytics.Core.IHardwareCapabilityService;
 
 namespace TelreRex.Analytics.Sources.TelreRex;
 

@@ -3,6 +3,8 @@ using Microsoft.Extensions.Logging;
 using TelreRex.Analytics.Core;
 using TelreRex.Analytics.Core.Configuration;
 using TelreRex.Analytics.Core.Services;
+// The hardware capabilities that the server implements (HardwareCapabilityService).
+using IHardwareCapabilityService = TelreRex.Analytics.Core.IHardwareCapabilityService;
 
 namespace TelreRex.Analytics.Sources.TelreRex;
 

@@ -1,0 +1,32 @@
+using TelreRex.Analytics.Core;
+using CrossLineDetectorSettings = TelreRex.Analytics.SDK.CrossLineDetectorSettings;
+using DetectorSettings = TelreRex.Analytics.SDK.DetectorSettings;
+using HumanDetectorSettings = TelreRex.Analytics.SDK.HumanDetectorSettings;
+
+namespace TelreRex.Analytics.Sources.Tests;
+
+public class RandomDemoTests
+{
+    private static readonly DateTime Start = new(2026, 1, 1, 12, 0, 0);
+
+    [Fact]
+    public void Each_detector_gives_its_demo_events_once_a_period_of_frame_time()
+    {
+        using var processor = Plugins.Factory().CreateAnalyticsProcessor("RandomDemo");
+        processor.Initialize(new AnalyticsSettings
+        {
+            Detectors = new DetectorSettings[] { new CrossLineDetectorSettings(), new HumanDetectorSettings() },
+        });
+        IReadOnlyList<AnalyticsEvent> At(double seconds) => processor.Process(new AnalyzeFrame(
+            new VideoFrame(RasterImage.CreateBgr24(16, 16)) { Timestamp = Start.AddSeconds(seconds) }, true)).Events;
+
+        var first = At(0);
+        Assert.Equal(2, first.Count);
+        Assert.Contains(first, e => e is LineCrossedEvent);
+        Assert.Contains(first, e => e is HumanDetectedEvent { ClassType: ObjectClassType.Human });
+        // RandomDemoSettings.json beside the program: a period of 10 s, which must have passed.
+        Assert.Empty(At(5));
+        Assert.Empty(At(10));
+        Assert.Equal(2, At(11).Count);
+    }
+}
