@@ -217,7 +217,7 @@ public sealed class EnterpriseClientService : IEnterpriseClientService, IBackupC
         return Array.Empty<AnalyticsServerDescription>();
     }
     
-    public async Task<(AnalyticsServerPermissions permissions, string token)?> TryAcquireApproveAsync(AnalyticsServerId serverId, Action<string> onError, CancellationToken cancellationToken)
+    public async Task<(AnalyticsServerPermissions Permissions, string Token)?> TryAcquireApproveAsync(AnalyticsServerId serverId, Action<string> onError, CancellationToken cancellationToken)
     {
         var result = await _enterpriseServiceHttp.AnalyticsServerAuthenticationApi.AcquireAccessAsync(serverId, cancellationToken);
 

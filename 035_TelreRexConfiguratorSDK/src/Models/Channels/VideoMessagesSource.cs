@@ -46,6 +46,21 @@ namespace TelreRex.Configurator.SDK.Models.Channels
 
         private Task _messagesPumpTask;
 
+        /// <summary>
+        /// Subscribes to the channel's realtime video; frames flow once StartAsync connects.
+        /// </summary>
+        public VideoMessagesSource(TelreRexChannel channel)
+        {
+            _channel = channel ?? throw new ArgumentNullException(nameof(channel));
+            _lifetime = new CancellationTokenSource();
+            _messages = new Queue<IVideoMessage>();
+            _messagesChannel = Channel.CreateUnbounded<IVideoMessage>();
+            _timeSynchronizer = new Synchronizer(new ClockBasedRealtimeSynchronizer(new MonotonicTimeProvider()), this);
+            _subscription = new RealtimeVideoSubscription(channel);
+            _subscription.NewMedia += SubscriptionOnNewMedia;
+            _subscription.Disconnected += SubscriptionOnDisconnected;
+        }
+
         public bool UseSubstream
         {
             get => _subscription.UseSubstream;
@@ -268,11 +283,11 @@ namespace TelreRex.Configurator.SDK.Models.Channels
             public bool IsKeyFrame { get; set; }
             public int KeyFrameIdx { get; set; }
             public bool IsInvertedColors { get; set; }
-            public ImageCodecType ImageCodecType { get; set; }
+            public Play.Decoding.ImageCodecType ImageCodecType { get; set; }
             public bool HasAlarm { get; set; }
 
             public IntPtr DecoderParameters => IntPtr.Zero;
-            public ChannelMessageType MessageType => ChannelMessageType.VideoMessage;
+            public ChannelMessageType MessageType => ChannelMessageType.StreamData;
             public Crop Crop => null;
             public object Tag => null;
         }
@@ -329,23 +344,23 @@ namespace TelreRex.Configurator.SDK.Models.Channels
             KeyFrameIdx = telreRexImage.KeyFrameIdx,
             IsInvertedColors = telreRexImage.IsInvertedColors,
             IsKeyFrame = telreRexImage.IsKeyFrame,
-            HasAlarm = telreRexImage.Alarm == AlarmType.IO_ALARM
+            HasAlarm = telreRexImage.Alarm == AlarmType.Alarm
         };
 
         /// <summary>
         /// Throws ArgumentOutOfRangeException for any codec not listed; SubscriptionOnNewMedia
         /// depends on that exception type.
         /// </summary>
-        private static ImageCodecType GetCodecType(Enterprise.SDK.Cameras.ImageCodecType codecType)
+        private static Play.Decoding.ImageCodecType GetCodecType(ImageCodecType codecType)
         {
             return codecType switch
             {
-                Enterprise.SDK.Cameras.ImageCodecType.Mjpeg => ImageCodecType.MJPG,
-                Enterprise.SDK.Cameras.ImageCodecType.Mpeg4 => ImageCodecType.MPEG4,
-                Enterprise.SDK.Cameras.ImageCodecType.H264 => ImageCodecType.H264,
-                Enterprise.SDK.Cameras.ImageCodecType.Jpeg => ImageCodecType.JPEG,
-                Enterprise.SDK.Cameras.ImageCodecType.H265 => ImageCodecType.H265,
-                Enterprise.SDK.Cameras.ImageCodecType.Screen => ImageCodecType.Screen,
+                ImageCodecType.TelreRexPicture => Play.Decoding.ImageCodecType.TelreRexPicture,
+                ImageCodecType.Mjpeg => Play.Decoding.ImageCodecType.Jpeg,
+                ImageCodecType.Hikvision => Play.Decoding.ImageCodecType.Hikvision,
+                ImageCodecType.Mpeg4 => Play.Decoding.ImageCodecType.Mpeg4,
+                ImageCodecType.H264 => Play.Decoding.ImageCodecType.H264,
+                ImageCodecType.H265 => Play.Decoding.ImageCodecType.H265,
                 _ => throw new ArgumentOutOfRangeException(nameof(codecType), codecType, null)
             };
         }
