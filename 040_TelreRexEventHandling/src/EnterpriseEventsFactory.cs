@@ -12,6 +12,7 @@ using static TelreRex.Enterprise.SDK.API.EventsHandlingHub;
 using IMarked = TelreRex.Client.SDK.IMarked;
 using IServerProvider = Client.SDK.IServerProvider;
 using TelreRex.Client.Models.Analytics;
+using TelreRex.Client.Models.VideoSource;
 
 public partial class EnterpriseEventsFactory : Client.Models.Analytics.IEnterpriseEventsFactory, IDisposable {
     private readonly Lifetime _lifetime = new Lifetime();

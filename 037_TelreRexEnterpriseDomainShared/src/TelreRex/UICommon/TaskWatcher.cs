@@ -8,7 +8,7 @@ namespace TelreRex.UICommon;
 /// </summary>
 public static class TaskWatcher
 {
-    public static void Watch(this Task task, string message)
+    public static void Watch(this Task task, string message = null)
         => task.ContinueWith(t => Trace.TraceError($"{message}{Environment.NewLine}{t.Exception}"),
             CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, TaskScheduler.Default);
 

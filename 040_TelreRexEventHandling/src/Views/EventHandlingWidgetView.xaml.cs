@@ -1,0 +1,9 @@
+namespace TelreRex.EventHandling.Views;
+
+public partial class EventHandlingWidgetView
+{
+    public EventHandlingWidgetView()
+    {
+        InitializeComponent();
+    }
+}
