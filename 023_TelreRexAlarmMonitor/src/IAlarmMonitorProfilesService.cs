@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using TelreRex.AlarmMonitor.Profile;
 using TelreRex.Client.SDK;
 using TelreRex.Client.Services;
-using TelreRex.Client.Services.Events;
 
 namespace TelreRex.AlarmMonitor
 {

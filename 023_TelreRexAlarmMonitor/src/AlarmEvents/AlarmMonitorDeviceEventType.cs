@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using TelreRex.Client.Common.Helpers;
 using TelreRex.Client.Controls;
 using TelreRex.Client.Models.Analytics;
 using TelreRex.Client.SDK;

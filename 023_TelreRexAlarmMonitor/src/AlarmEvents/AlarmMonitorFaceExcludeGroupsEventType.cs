@@ -1,12 +1,7 @@
 using System.Linq;
-using TelreRex.Client.Parameters;
 using System.Runtime.Serialization;
-using TelreRex.Client.Models.Devices;
-using TelreRex.Client.SDK.Parameters;
 using TelreRex.Client.SDK.Events;
 using System.Collections.ObjectModel;
-using TelreRex.Client.Common.Helpers;
-using TelreRex.Client.Common;
 using TelreRex.Client.Localization;
 using TelreRex.Client.SDK;
 

@@ -3,7 +3,6 @@ using TelreRex.Client.SDK;
 using TelreRex.ClientCore.Helpers;
 using System.Collections.Generic;
 using System.Linq;
-using TelreRex.Client.Common.Helpers;
 
 namespace TelreRex.AlarmMonitor.AlarmEvents
 {
@@ -21,7 +20,7 @@ namespace TelreRex.AlarmMonitor.AlarmEvents
         {
             // Only the module's event types that implement the alarm monitor interface are
             // returned; the others are dropped.
-            return analyticsModule.GetAnalyticsEventTypes().GetInstancesByGenericTypes<IAlarmMonitorDeviceEventType>();
+            return AssemblyHelper.GetInstancesByGenericTypes<IAlarmMonitorDeviceEventType>(analyticsModule.GetAnalyticsEventTypes());
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using TelreRex.Client.Controls;
-using TelreRex.Client.Models.Devices;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Events;
 

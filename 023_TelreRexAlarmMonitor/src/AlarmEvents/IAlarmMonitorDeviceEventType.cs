@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using TelreRex.Client.Helpers;
 using TelreRex.Client.SDK.Events;
-using TelreRex.Client.SDK.Parameters;
 
 namespace TelreRex.AlarmMonitor.AlarmEvents
 {

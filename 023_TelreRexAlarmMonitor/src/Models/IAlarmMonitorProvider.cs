@@ -1,9 +1,7 @@
 using System.Collections.ObjectModel;
-using TelreRex.AlarmMonitor.Configuration;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Events;
 using TelreRex.Client.Services;
-using TelreRex.Client.Services.Events;
 
 namespace TelreRex.AlarmMonitor.Models
 {

@@ -14,14 +14,10 @@ using System;
 using System.Linq;
 using System.Collections.Specialized;
 using System.ComponentModel;
-using TelreRex.AlarmMonitor.Models.Frames;
-using TelreRex.AlarmMonitor.Video;
 using TelreRex.Client.Models;
 using TelreRex.Client.Models.Sound;
-using TelreRex.Client.PanelManagement;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Events;
-using TelreRex.Client.SDK.Internal;
 
 namespace TelreRex.AlarmMonitor.ViewModels
 {
@@ -56,7 +52,7 @@ namespace TelreRex.AlarmMonitor.ViewModels
             RegisterProperty<AlarmMonitorWidgetViewModel, AlarmMonitorProfile>(x => x.SelectedProfile);
 
         private readonly AlarmMonitor.Models.AlarmMonitor _alarmMonitor;
-        private DisposableToken<CellGrid> _gridNotifications;
+        private Common.DisposableToken<CellGrid> _gridNotifications;
 
         /// <summary>
         /// ViewModel, отображаемая в данный момент
@@ -374,7 +370,7 @@ namespace TelreRex.AlarmMonitor.ViewModels
 
             if (grid is not null)
             {
-                _gridNotifications = new DisposableToken<CellGrid>(grid, 
+                _gridNotifications = new Common.DisposableToken<CellGrid>(grid, 
                                                                    grid =>
                                                                    {
                                                                        grid.Instance.PropertyChanged +=

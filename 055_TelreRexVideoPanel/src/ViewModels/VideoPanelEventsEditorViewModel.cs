@@ -1,7 +1,6 @@
 using Catel.Data;
 using Catel.MVVM;
 using TelreRex.Client.SDK;
-using TelreRex.Client.SDK.Enums;
 using TelreRex.ClientCore.Helpers;
 using TelreRex.VideoPanel.Profile;
 using TelreRex.VideoPanel.VideoPanelEvents;

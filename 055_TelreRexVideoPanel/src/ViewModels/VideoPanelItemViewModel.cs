@@ -5,7 +5,6 @@ using System.Windows;
 using TelreRex.Client.Helpers;
 using TelreRex.Client.Localization;
 using TelreRex.Client.SDK;
-using TelreRex.Client.SDK.Helpers.VideoPanel;
 using TelreRex.UICommon;
 using TelreRex.UICommon.Behavior;
 

@@ -2,7 +2,6 @@ using Catel.Data;
 using Catel.Runtime.Serialization;
 using TelreRex.Client;
 using TelreRex.Client.SDK;
-using TelreRex.Client.SDK.Enums;
 using TelreRex.VideoPanel.Profile;
 
 namespace TelreRex.VideoPanel.ViewModels;

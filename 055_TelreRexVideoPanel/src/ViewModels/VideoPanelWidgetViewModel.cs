@@ -17,7 +17,6 @@ using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using TelreRex.UICommon;
-using TelreRex.VideoPanel.Models;
 using TelreRex.VideoPanel.Profile;
 using TelreRex.VideoPanel.ViewModels.VideoPanelsTree;
 

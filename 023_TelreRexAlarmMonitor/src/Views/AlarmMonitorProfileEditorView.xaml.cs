@@ -1,0 +1,9 @@
+namespace TelreRex.AlarmMonitor.Views;
+
+public partial class AlarmMonitorProfileEditorView
+{
+    public AlarmMonitorProfileEditorView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace TelreRex.AlarmMonitor.Views;
+
+public partial class AlarmPanelView
+{
+    public AlarmPanelView()
+    {
+        InitializeComponent();
+    }
+}

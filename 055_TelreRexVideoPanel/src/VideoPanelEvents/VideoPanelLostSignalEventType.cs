@@ -1,0 +1,11 @@
+using System.Runtime.Serialization;
+using TelreRex.Client.SDK;
+using TelreRex.Client.SDK.Events;
+
+namespace TelreRex.VideoPanel.VideoPanelEvents
+{
+    [DataContract(Namespace = "")]
+    internal class VideoPanelLostSignalEventType : VideoPanelDeviceEventType<ChannelLostSignal>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace TelreRex.VideoPanel.Views;
+
+public partial class VideoPanelHeaderView
+{
+    public VideoPanelHeaderView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,21 @@
+using System.Windows;
+using TelreRex.VideoPanel.ViewModels;
+
+namespace TelreRex.VideoPanel.Views;
+
+public partial class VideoPanelWidgetView
+{
+    public VideoPanelWidgetView()
+    {
+        InitializeComponent();
+    }
+
+    /// <summary>
+    /// A tree's selection can't be bound: the view hands it to the widget's view model.
+    /// </summary>
+    private void OnSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+    {
+        if (DataContext is VideoPanelWidgetViewModel viewModel)
+            viewModel.SelectedTreeViewItem = e.NewValue as WidgetVideoPanelsTreeItemViewModel;
+    }
+}
