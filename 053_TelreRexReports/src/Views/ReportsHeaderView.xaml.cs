@@ -1,0 +1,9 @@
+namespace TelreRex.Reports.Views;
+
+public partial class ReportsHeaderView
+{
+    public ReportsHeaderView()
+    {
+        InitializeComponent();
+    }
+}
