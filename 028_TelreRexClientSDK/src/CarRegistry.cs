@@ -44,7 +44,7 @@ public class CarModel(string id, string brand, string model)
 /// <summary>
 /// A colour of the registry: its name and its value as the server keeps it.
 /// </summary>
-public class CarColor(string id, string name, uint color)
+public class CarColor(string id, string name, uint color) : CarColorBase
 {
     public string ID { get; } = id;
 
@@ -56,7 +56,7 @@ public class CarColor(string id, string name, uint color)
     public uint Color { get; } = color;
 }
 
-public class CarGroup
+public class CarGroup : CarGroupBase
 {
     public string ID { get; set; }
 

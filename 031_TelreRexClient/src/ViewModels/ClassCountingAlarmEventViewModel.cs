@@ -7,7 +7,7 @@ namespace TelreRex.Client.ViewModels
     /// A class-counting alarm: the counted value against the condition's value, with the condition
     /// it broke once that is known.
     /// </summary>
-    public class ClassCountingAlarmEventViewModel : AnalyticsEventViewModel
+    public class ClassCountingAlarmEventViewModel : MultiCameraEventViewModel
     {
         private ClassCountingConditionViewModel _conditionInfo;
 

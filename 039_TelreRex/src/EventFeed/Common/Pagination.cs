@@ -32,6 +32,7 @@ public class Pagination<T>: IPagination
     
     public Task GetFirstEventsAsync(CancellationToken cancellationToken)
     {
+        Interlocked.Exchange(ref _needNextPageState, IsRequesting);
         var result = new List<T>();
 
         // Stops early when the list runs out; with no items the first batch is empty.
@@ -106,13 +107,19 @@ public class Pagination<T>: IPagination
     public Task GetNextEventsAsync(CancellationToken cancellationToken)
     {
         // Any state above zero means a load is running or queued. The flag set here makes that
-        // load fetch one more page.
-        if(Interlocked.Exchange(ref _needNextPageState, NextRequested) > 0)
+        // load fetch one more page; with none running, this request's load runs as IsRequesting.
+        while (true)
         {
-            return Task.CompletedTask;
+            var state = Interlocked.CompareExchange(ref _needNextPageState, IsRequesting, NoNeed);
+            if (state == NoNeed)
+            {
+                return AddNextEventsAsync(cancellationToken);
+            }
+            if (Interlocked.CompareExchange(ref _needNextPageState, NextRequested, state) == state)
+            {
+                return Task.CompletedTask;
+            }
         }
-        
-        return AddNextEventsAsync(cancellationToken);
     }
 
     public IReadOnlyList<T> GetAllPages()
