@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using TelreRex.Client;
 using TelreRex.Client.Localization;
 using TelreRex.Client.ViewModels;
+using TelreRex.EventFeed.ViewModels;
 
 namespace TelreRex.EventFeed
 {

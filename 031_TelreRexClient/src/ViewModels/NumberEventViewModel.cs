@@ -6,7 +6,7 @@ namespace TelreRex.Client.ViewModels
     /// A plate or wagon number event. Number, Direction and State are read from (and Number
     /// written to) the event, so an update of the event shows through them.
     /// </summary>
-    public abstract class NumberEventViewModel : ChainingEventViewModel
+    public abstract class NumberEventViewModel : TextEventViewModel
     {
         protected NumberEventViewModel(NumberDetectedEvent @event, MeasurementUnitsSettings unitsSettings)
             : base(@event, unitsSettings, @event.Confidence)
@@ -15,7 +15,7 @@ namespace TelreRex.Client.ViewModels
 
         private NumberDetectedEvent NumberEvent => (NumberDetectedEvent)Event;
 
-        public string Number
+        public override string Number
         {
             get => NumberEvent.Number;
             protected set => NumberEvent.Number = value;

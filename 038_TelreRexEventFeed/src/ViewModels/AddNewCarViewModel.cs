@@ -4,7 +4,6 @@ using Catel.MVVM;
 using TelreRex.Client.SDK;
 using TelreRex.ClientCore.ViewModels;
 using TelreRex.Client.ViewModels;
-using TelreRex.Client.Data;
 using TelreRex.UICommon;
 using TelreRex.UICommon.Helpers;
 

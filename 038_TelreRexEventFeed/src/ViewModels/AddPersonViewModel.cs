@@ -14,13 +14,11 @@ namespace TelreRex.EventFeed.ViewModels
     using Catel.Services;
     using ClientCore;
     using EventFeed.Common.ViewModels;
-    using EventFeed.Helpers;
     using EventFeedCore;
     using EventFeed.FaceRecognition.Helpers;
     using TelreRex.UICommon;
     using Client.SDK;
     using Client.Models;
-    using Models;
     using ViewModels;
 
     public class AddPersonViewModel : HeaderedDialogViewModel

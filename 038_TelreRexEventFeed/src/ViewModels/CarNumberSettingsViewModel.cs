@@ -13,7 +13,6 @@ using Microsoft.Extensions.Logging;
 using TelreRex.Client.Controls;
 using TelreRex.Client.Localization;
 using TelreRex.Client.Models;
-using TelreRex.Client.Preferences;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using TelreRex.ClientCore;

@@ -2,8 +2,6 @@ using Catel.Data;
 using Catel.MVVM;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
-using TelreRex.EventFeed.Common.AnalyticsEvents;
-using TelreRex.EventFeed.Services;
 using TelreRex.UICommon;
 using IViewModelFactory = Catel.MVVM.IViewModelFactory;
 

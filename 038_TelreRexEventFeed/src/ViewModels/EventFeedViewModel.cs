@@ -16,9 +16,6 @@ using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Reports;
 using TelreRex.Client.ViewModels;
 using TelreRex.Common;
-using TelreRex.EventFeed.Controls.ContextMenus;
-using TelreRex.EventFeedCore.Helpers;
-using TelreRex.Properties.Reports;
 using TelreRex.UICommon;
 
 namespace TelreRex.EventFeed.ViewModels;

@@ -10,7 +10,6 @@ using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
-using TelreRex.Client.Models.Capabilities;
 using TelreRex.UICommon;
 
 namespace TelreRex.EventFeed.ViewModels;

@@ -13,9 +13,8 @@ using TelreRex.Client.SDK.Services.BackgroundTaskService;
 using TelreRex.Client.ViewModels;
 using TelreRex.ClientCore.ViewModels;
 using TelreRex.UICommon;
-using TelreRex.Client.Models.BaseModels;
 using TelreRex.Client.Models.Security;
-using ParkingAssistant = TelreRex.Client.ViewModels.ParkingAssistant;
+using ParkingAssistant = TelreRex.Client.SDK.ParkingAssistant;
 
 namespace TelreRex.EventFeed.ViewModels;
 

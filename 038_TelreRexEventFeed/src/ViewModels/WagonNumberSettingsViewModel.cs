@@ -2,7 +2,6 @@ using Catel.Collections;
 using Catel.Data;
 using Catel.MVVM;
 using GongSolutions.Wpf.DragDrop;
-using TelreRex.Client.ClientInfo;
 using TelreRex.Client.Localization;
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using TelreRex.Client.Core.Extensions;
 using TelreRex.Client.ViewModels;
 
 namespace TelreRex.EventFeed.ViewModels

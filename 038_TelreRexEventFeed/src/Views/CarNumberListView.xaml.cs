@@ -1,6 +1,5 @@
 using System.Windows;
 using GongSolutions.Wpf.DragDrop;
-using TelreRex.Client.Extensions;
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;

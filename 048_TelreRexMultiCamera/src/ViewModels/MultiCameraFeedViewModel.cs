@@ -10,7 +10,6 @@ using Catel;
 using Catel.Data;
 using Catel.MVVM;
 using TelreRex.Client;
-using TelreRex.Client.Commands;
 using TelreRex.Client.Controls;
 using TelreRex.Client.Models;
 using TelreRex.Client.Models.Analytics;

@@ -19,7 +19,6 @@ using TelreRex.Client.Models.Analytics;
 using TelreRex.Client.Models.Security;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Reports;
-using TelreRex.Client.SDK.Security;
 using TelreRex.Client.ViewModels;
 using TelreRex.EventFeed.ViewModels;
 using TelreRex.EventFeedCore;
