@@ -44,8 +44,22 @@ public class LastParkingRecognitionRequest(int count)
 /// <summary>
 /// A car that enters ParkingID at Time, seen by Channel.
 /// </summary>
-public class OpenParkingTicketRequest(CarNumber carNumber, DateTime time, string parkingID, IServerChannel channel)
+public class OpenParkingTicketRequest(CarNumber carNumber, DateTime time, string parkingID, IServerChannel channel) : ChangeParkingRequest
 {
+    /// <summary>
+    /// Goes to the active parking server that has the parking ParkingID.
+    /// </summary>
+    public override async Task<ParkingEvent> ModifyAsync(IParkingService parkingService, CancellationToken cancellationToken)
+    {
+        foreach (var parking in parkingService.GetAllActive())
+        {
+            var groups = await parking.GetParkingGroupsAsync(cancellationToken).ConfigureAwait(false);
+            if (groups.Any(x => x.Matches(ParkingID)))
+                return await parking.AddCarAsync(this, cancellationToken).ConfigureAwait(false);
+        }
+        throw new AnalyticsException($"No parking server holds the parking {ParkingID}.");
+    }
+
     public CarNumber CarNumber { get; } = carNumber;
 
     public DateTime Time { get; } = time;
@@ -58,8 +72,12 @@ public class OpenParkingTicketRequest(CarNumber carNumber, DateTime time, string
 /// <summary>
 /// The car of the parking event ID (kept on ServerMarker) leaves at Time, seen by Channel.
 /// </summary>
-public class CloseParkingTicketRequest(string id, Marker serverMarker, DateTime time, IServerChannel channel)
+public class CloseParkingTicketRequest(string id, Marker serverMarker, DateTime time, IServerChannel channel) : ChangeParkingRequest
 {
+    public override Task<ParkingEvent> ModifyAsync(IParkingService parkingService, CancellationToken cancellationToken)
+        => (parkingService.TryGetParking(ServerMarker) ?? throw new AnalyticsException($"No parking server {ServerMarker}."))
+            .DropCarAsync(this, cancellationToken);
+
     public string ID { get; } = id;
 
     public Marker ServerMarker { get; } = serverMarker;

@@ -9,6 +9,8 @@ using TelreRex.Client.Models.Analytics;
 using TelreRex.Client.Localization;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
+using TelreRex.Client.Models;
+using TelreRex.EventFeed.ViewModels;
 using TelreRex.EventFeed.Common.ViewModels;
 using TelreRex.UICommon;
 

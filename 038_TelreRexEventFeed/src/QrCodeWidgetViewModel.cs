@@ -5,6 +5,7 @@ using Catel.MVVM;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using TelreRex.EventFeed;
+using TelreRex.EventFeed.ViewModels;
 using TelreRex.UICommon;
 
 namespace TelreRex.EventFeed

@@ -11,7 +11,7 @@ namespace TelreRex.EventFeed.ViewModels
                               ReadOnlyObservableCollection<TrackedAnalyticsChannel> numberRecognitionChannels,
                               Client.SDK.IAnalyticsLinkService analyticsLinkService,
                               Client.SDK.ICarRecognitionService carRecognitionService,
-                              Client.Models.ICarsDictionaryService carsDictionaryService)
+                              Client.SDK.ICarsDictionaryService carsDictionaryService)
         {
             Event = @event;
             Events = events ?? throw new ArgumentNullException(nameof(events));
@@ -137,7 +137,7 @@ namespace TelreRex.EventFeed.ViewModels
         private ReadOnlyObservableCollection<TrackedAnalyticsChannel> NumberRecognitionChannels { get; }
         private Client.SDK.IAnalyticsLinkService AnalyticsLinkService { get; }
         private Client.SDK.ICarRecognitionService CarRecognitionService { get; }
-        private Client.Models.ICarsDictionaryService CarsDictionaryService { get; }
+        private Client.SDK.ICarsDictionaryService CarsDictionaryService { get; }
 
         /// <summary>
         /// The result is lazy, so every call walks the channels again. Channels without a channel

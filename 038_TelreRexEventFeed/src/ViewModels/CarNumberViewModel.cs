@@ -42,7 +42,7 @@ namespace TelreRex.EventFeed.ViewModels
 		private ICarRecognitionService? CarRecognitionService => ServiceLocator.Default.TryResolveAndRegister(() => CarRecognitionService, EventFeedServiceFactory);
 		private IParkingService? ParkingService => ServiceLocator.Default.TryResolveAndRegister(() => ParkingService, EventFeedServiceFactory);
 		private IRepeatedPassageService? RepeatedPassageService => ServiceLocator.Default.TryResolveAndRegister(() => RepeatedPassageService, EventFeedServiceFactory);
-		private Client.Models.ICarsDictionaryService? CarsDictionaryService => ServiceLocator.Default.TryResolveAndRegister(() => CarsDictionaryService, EventFeedServiceFactory);
+		private Client.SDK.ICarsDictionaryService? CarsDictionaryService => ServiceLocator.Default.TryResolveAndRegister(() => CarsDictionaryService, EventFeedServiceFactory);
 
 		public TaskCommand<CarNumberEventViewModel> AddCarFromEventCommand { get; }
 
