@@ -14,6 +14,7 @@ using TelreRex.Settings.Onvif;
 using Onvif.Services;
 
 using IValueConverter = System.Windows.Data.IValueConverter;
+using IntRange = TelreRex.Settings.Onvif.IntRange;
 
 namespace TelreRex.Configurator.Converters;
 

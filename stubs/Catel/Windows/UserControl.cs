@@ -1,7 +1,9 @@
 // Stands in for Catel's Catel.Windows.Controls.UserControl: a user control whose data context is its
 // view model, initialized when the control loads. As in Catel, a control whose view model is found by
 // the naming convention (namespace "Views" becoming "ViewModels", the "View", "Control" or "Window"
-// suffix becoming "ViewModel") makes that view model when its data context is not one already.
+// suffix becoming "ViewModel", in any loaded assembly) makes that view model when its data context is
+// not one already.
+using System.Linq;
 using System.Windows;
 using Catel.IoC;
 using Catel.MVVM;
@@ -50,7 +52,15 @@ public class UserControl : System.Windows.Controls.UserControl
             }
         }
 
-        var viewModelType = type.Assembly.GetType($"{type.Namespace?.Replace("Views", "ViewModels")}.{name}ViewModel");
-        return typeof(IViewModel).IsAssignableFrom(viewModelType) ? viewModelType : null;
+        // As in Catel, the view model may stand in another assembly, and under the view assembly's
+        // name: TelreRex.Configurator's Views.Sub.XView finds TelreRex.Configurator.ViewModels.XViewModel.
+        var candidates = new[]
+        {
+            $"{type.Namespace?.Replace("Views", "ViewModels")}.{name}ViewModel",
+            $"{type.Assembly.GetName().Name}.ViewModels.{name}ViewModel",
+        };
+        return candidates.SelectMany(candidate => System.AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
+                .Select(a => a.GetType(candidate)))
+            .FirstOrDefault(candidate => typeof(IViewModel).IsAssignableFrom(candidate));
     }
 }
