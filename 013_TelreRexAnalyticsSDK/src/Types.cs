@@ -13,7 +13,9 @@ namespace TelreRex.Analytics.SDK
         Jpeg,
         Mpeg4,
         H264,
-        H265
+        H265,
+        JpegDiff,
+        UncompressedImageDiff
     }
 
     /// <summary>
@@ -320,7 +322,9 @@ namespace TelreRex.Analytics.SDK
         [Description("Вверх-влево")] LeftTop = 0x07,
         [Description("Вниз-влево")] LeftBottom = 0x08,
         [Description("Вверх-вправо")] RightTop = 0x09,
-        [Description("Вниз-вправо")] RightBottom = 0x0A
+        [Description("Вниз-вправо")] RightBottom = 0x0A,
+        Up = 0x01,
+        Down = 0x02
     }
     
     public enum QrVerificationStatus
@@ -425,7 +429,7 @@ namespace TelreRex.Analytics.SDK
     };
     
     /// <summary>
-    /// OrigFrame is 0x10; bit 0x08 is left unused.
+    /// OrigFrame is 0x10; FullFrameOnMotion, appended after it, takes bit 0x08.
     /// </summary>
     [Flags]
     [JsonConverter(typeof(TolerantEnumConverter))]
@@ -435,7 +439,9 @@ namespace TelreRex.Analytics.SDK
         Motion = 1,
         Tracked = 2,
         FullFrame = 4,
-        OrigFrame = 0x0010
+        OrigFrame = 0x0010,
+        FullFrameOnMotion = 0x0008,
+        OrigFrameOnMotion = 0x0020
     }
 
     [JsonConverter(typeof(TolerantEnumConverter))]
@@ -475,8 +481,9 @@ namespace TelreRex.Analytics.SDK
     }
 
     /// <summary>
-    /// Bit 0x01 is left unused and Weapon jumps to 0x10000, so checks must use these exact values
-    /// and not bit positions.
+    /// Bit 0x01 is left unused and Weapon jumps to 0x10000; the bag classes after it skip the
+    /// server's plate and skeleton bits (0x20000 to 0x100000), so checks must use these exact
+    /// values and not bit positions.
     /// </summary>
     [Flags]
     public enum ObjectClassType
@@ -507,7 +514,18 @@ namespace TelreRex.Analytics.SDK
         [Description("Водный транспорт")]
         WaterCraft = 0x1000,
         [Description("Оружие")]
-        Weapon = 0x10000
+        Weapon = 0x10000,
+        [Description("Рюкзак")]
+        Backpack = 0x200000,
+        [Description("Сумка")]
+        Handbag = 0x400000,
+        [Description("Спортивная сумка")]
+        SportBagHandbag = 0x800000,
+        UnmovableA = 0x1000000,
+        // The server's licence-plate class.
+        Plate = 0x20000,
+        // A class the server could not tell; no class's bit.
+        Unknown = 0x40000000
     }
 
     /// <summary>
