@@ -26,10 +26,10 @@ namespace TelreRex.Configurator.Converters
                 case CameraEventType.SignalLost:
                     return Localization.CameraEvent_SignalLost;
 
-                case CameraEventType.SignalRestore:
+                case CameraEventType.SignalResstore:
                     return Localization.CameraEvent_SignalResstore;
 
-                case CameraEventType.Analytics:
+                case CameraEventType.Analitics:
                     return Localization.CameraEvent_Analitics;
             }
         }

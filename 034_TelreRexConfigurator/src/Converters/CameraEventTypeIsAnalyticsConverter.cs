@@ -11,7 +11,7 @@ namespace TelreRex.Configurator.Converters
         protected override object Convert(CameraEventType value, Type targetType, object parameter)
         {
             // Only the analytics type gives true, enabling analytics-specific fields.
-            return value == CameraEventType.Analytics;
+            return value == CameraEventType.Analitics;
         }
         #endregion
     }

@@ -15,6 +15,7 @@ using Onvif.Services;
 
 using IValueConverter = System.Windows.Data.IValueConverter;
 using IntRange = TelreRex.Settings.Onvif.IntRange;
+using DateTime = System.DateTime;
 
 namespace TelreRex.Configurator.Converters;
 
@@ -48,9 +49,9 @@ public class ImageTransformationConverter : ValueConverterBase<ImageTransformati
         return value switch
         {
             ImageTransformationType.None => Localization.No,
-            ImageTransformationType.R90  => "90°",
-            ImageTransformationType.R180 => "180°",
-            ImageTransformationType.R270 => "270°",
+            ImageTransformationType.Rotation90  => "90°",
+            ImageTransformationType.Rotation180 => "180°",
+            ImageTransformationType.Rotation270 => "270°",
             _                            => "?",
         };
     }
@@ -67,9 +68,9 @@ public class CameraAnalyticsEventTypeConverter : ValueConverterBase<CameraAnalyt
             CameraAnalyticsEventType.EnterArea                     => Localization.CameraAnalyticsEvent_EnterArea,
             CameraAnalyticsEventType.ExitArea                      => Localization.CameraAnalyticsEvent_ExitArea,
             CameraAnalyticsEventType.Intrusion                     => Localization.CameraAnalyticsEvent_Intrusion,
-            CameraAnalyticsEventType.ObjectLeftOrTakenAway         => Localization.CameraAnalyticsEvent_ObjectLeftOrTake,
+            CameraAnalyticsEventType.ObjectLeftOrTake              => Localization.CameraAnalyticsEvent_ObjectLeftOrTake,
             CameraAnalyticsEventType.ObjectLeft                    => Localization.CameraAnalyticsEvent_ObjectLeft,
-            CameraAnalyticsEventType.ObjectTakenAway               => Localization.CameraAnalyticsEvent_ObjectTakenaway,
+            CameraAnalyticsEventType.ObjectTakenaway               => Localization.CameraAnalyticsEvent_ObjectTakenaway,
             CameraAnalyticsEventType.Face                          => Localization.CameraAnalyticsEvent_Face,
             CameraAnalyticsEventType.EnterOrExit                   => Localization.CameraAnalyticsEvent_EnterOrExit,
             CameraAnalyticsEventType.AudioException                => Localization.CameraAnalyticsEvent_AudioException,
@@ -451,7 +452,7 @@ public class ImageStabilizationModeToStringConverter : ValueConverterBase<ImageS
             ImageStabilizationMode.ON       => Localization.On,
             ImageStabilizationMode.OFF      => Localization.Off,
             ImageStabilizationMode.AUTO     => Localization.Auto,
-            ImageStabilizationMode.EXTENDED => Localization.Extended,
+            ImageStabilizationMode.Extended => Localization.Extended,
             _                               => "?",
         };
     }

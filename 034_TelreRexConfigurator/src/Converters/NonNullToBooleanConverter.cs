@@ -1,6 +1,7 @@
 using Catel.MVVM.Converters;
 using System;
 using System.Windows.Data;
+using IValueConverter = System.Windows.Data.IValueConverter;
 
 namespace TelreRex.Configurator.Converters
 {

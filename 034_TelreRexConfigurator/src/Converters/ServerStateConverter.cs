@@ -16,13 +16,13 @@ namespace TelreRex.Configurator.Converters
         {
             switch (value)
             {
-                case ServerStates.NoConnection:
+                case ServerStates.Disconnected:
                     return SDK.Localization.NoConnection;
 
                 case ServerStates.Connecting:
                     return SDK.Localization.Connecting;
 
-                case ServerStates.AccessDenied:
+                case ServerStates.BadAuthorization:
                     return SDK.Localization.AccessDenied;
 
                 case ServerStates.Connected:

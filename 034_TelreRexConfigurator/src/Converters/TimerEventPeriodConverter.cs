@@ -20,7 +20,7 @@ namespace TelreRex.Configurator.Converters
                 default:
                     return "?";
 
-                case TimerEventPeriod.EveryDay:
+                case TimerEventPeriod.EachDay:
                     // Every-day period gets its own label apart from single weekdays.
                     return Localization.EachDay;
 

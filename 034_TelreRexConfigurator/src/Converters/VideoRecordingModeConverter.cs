@@ -31,7 +31,7 @@ namespace TelreRex.Configurator.Converters
                 case RecodingMode.TenFramesPerMinute:
                     return SDK.Localization.Recording_TenFramesPerMinute;
 
-                case RecodingMode.KeyFrames:
+                case RecodingMode.KeysFrames:
                     return SDK.Localization.Recording_KeysFrames;
 
                 case RecodingMode.AllFrames:

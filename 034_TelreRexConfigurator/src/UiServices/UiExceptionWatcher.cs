@@ -1,5 +1,6 @@
 using TelreRex.Configurator.SDK.Services;
 using System.Windows.Threading;
+using Catel.Logging;
 
 namespace TelreRex.Configurator.UiServices;
 

@@ -11,6 +11,11 @@ public abstract class ValueConverterBase<TConvert> : MarkupExtension, IValueConv
 {
     public CultureInfo CurrentCulture { get; private set; }
 
+    /// <summary>
+    /// A converter that a subclass may hand its result on to.
+    /// </summary>
+    public IValueConverter Link { get; set; }
+
     public override object ProvideValue(IServiceProvider serviceProvider) => this;
 
     /// <summary>
