@@ -9,4 +9,5 @@ public enum ImageFileFormat
     Jpeg,
     Png,
     Gif,
+    Jpg = Jpeg,
 }

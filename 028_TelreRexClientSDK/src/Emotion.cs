@@ -13,5 +13,9 @@ public enum Emotion
     Sadness,
     Surprise,
     Anger,
-    Annoyance
+    Annoyance,
+    // The client's emotion names (031's EmotionType).
+    Happy = Happiness,
+    Sad = Sadness,
+    Angry = Anger
 }

@@ -7,6 +7,7 @@ public enum Gender
 {
     Unknown = 0,
     Undefined = Unknown,
+    Unspecified = Unknown,
     Male,
     Female
 }

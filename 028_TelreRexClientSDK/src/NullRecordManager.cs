@@ -19,6 +19,27 @@ public sealed class NullRecordManager : IChannelRecordingModeManager
     {
     }
 
+    public IServerChannel? Channel => null;
+
+    // Nothing is recorded and nothing changes, so these events never fire.
+    public event EventHandler<int>? CurrentTimezoneChanged { add { } remove { } }
+
+    public event EventHandler<VideoRecordingMode>? PermanentRecordingModeChanged { add { } remove { } }
+
+    public event EventHandler<VideoRecordingMode>? MotionRecordingModeChanged { add { } remove { } }
+
+    public VideoRecordingMode GetPermanentRecordingModeForCurrentTimezone() => VideoRecordingMode.Disabled;
+
+    public VideoRecordingMode GetMotionRecordingModeForCurrentTimezone() => VideoRecordingMode.Disabled;
+
+    public void SetPermanentRecordingMode(VideoRecordingMode mode)
+    {
+    }
+
+    public void RestorePermanentRecordingMode()
+    {
+    }
+
     public void Dispose()
     {
     }

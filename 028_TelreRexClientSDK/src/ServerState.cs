@@ -8,7 +8,12 @@ public enum ServerState : byte {
     Connecting,
     Connected,
     ChannelsLoaded,
+    IncorrectRole,
+    Disabled,
     // The client's view models (031) name the two ends of the connection this way too.
     Offline = Disconnected,
-    Online = Connected
+    Online = Connected,
+    // The condition providers (031) wait for an analytics server that has loaded its channels.
+    Running = ChannelsLoaded,
+    Stopped = Disconnected
 }

@@ -6,5 +6,12 @@ namespace TelreRex.Client.SDK;
 public enum SourceTypeAnalytics {
     Analytics,
     Camera,
-    Both
+    Both,
+    // Callers that track only object types, or events for their own view, name their purpose.
+    None,
+    Manual,
+    Record,
+    RealtimeLive,
+    // The channel provider (031) reads the camera's own events as the archive's.
+    Archive = Camera
 }

@@ -8,5 +8,9 @@ public enum VideoRecordingMode {
     OneFramePerMinute,
     TenFramesPerMinute,
     KeysFrames,
-    AllFrames
+    AllFrames,
+    // The client's names: off, on (every frame), and the archive recording that an external system asks for.
+    Off = Disabled,
+    On = AllFrames,
+    Archive = AllFrames
 }

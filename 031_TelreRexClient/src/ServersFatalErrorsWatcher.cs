@@ -42,7 +42,7 @@ public class ServersFatalErrorsWatcher : IDisposable
         _notification = new ChangeNotificationWrapper(_observers);
         _notification.CollectionItemPropertyChanged += ObserverOnPropertyChanged;
 
-        _serverProvider.Servers.CollectionChanged += OnServersCollectionChanged;
+        ((INotifyCollectionChanged)_serverProvider.Servers).CollectionChanged += OnServersCollectionChanged;
     }
 
     public void Dispose()
@@ -51,7 +51,7 @@ public class ServersFatalErrorsWatcher : IDisposable
         // teardown.
         _notification.CollectionItemPropertyChanged -= ObserverOnPropertyChanged;
 
-        _serverProvider.Servers.CollectionChanged -= OnServersCollectionChanged;
+        ((INotifyCollectionChanged)_serverProvider.Servers).CollectionChanged -= OnServersCollectionChanged;
 
         _observersSyncRoot.EnterWriteLock();
         foreach (var observer in _observers)

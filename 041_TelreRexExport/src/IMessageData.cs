@@ -11,7 +11,14 @@ namespace TelreRex.Export
         ExportStartTimeMoreOrEqualEndTime,
         ExportFilePathSetWrong,
         ExportUnauthorizedAccess,
-        ExportCreateFileError
+        ExportCreateFileError,
+        // The client's export view (031) names them by their cause.
+        FileNameNull = ExportFilePathSetWrong,
+        StartTimeNull = ExportStartTimeSetIncorrectly,
+        EndTimeNull = ExportEndTimeSetIncorrectly,
+        StartTimeMoreThenEndTime = ExportStartTimeMoreOrEqualEndTime,
+        UnauthorizedAccess = ExportUnauthorizedAccess,
+        ErrorDuringFileCreation = ExportCreateFileError
     }
 
     public enum DirectoryCreationError
@@ -19,7 +26,11 @@ namespace TelreRex.Export
         DirectoryUnauthorizedAccess,
         DirectoryNotFound,
         DirectoryBadPath,
-        DirectoryCreationGenericError
+        DirectoryCreationGenericError,
+        Unauthorized = DirectoryUnauthorizedAccess,
+        NotFound = DirectoryNotFound,
+        BadPath = DirectoryBadPath,
+        OtherError = DirectoryCreationGenericError
     }
 
     public interface IMessageData

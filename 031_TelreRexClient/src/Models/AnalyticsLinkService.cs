@@ -27,7 +27,7 @@ public sealed class AnalyticsLinkService : IAnalyticsLinkService
         // Links are built before subscribing, so the first collection change always sees a
         // populated map.
         Initialize();
-        ChannelsProvider.EnabledChannels.CollectionChanged += Channels_CollectionChanged;
+        ((INotifyCollectionChanged)ChannelsProvider.EnabledChannels).CollectionChanged += Channels_CollectionChanged;
     }
 
     private void Initialize()
@@ -244,6 +244,6 @@ public sealed class AnalyticsLinkService : IAnalyticsLinkService
 
     public void Dispose()
     {
-        ChannelsProvider.EnabledChannels.CollectionChanged -= Channels_CollectionChanged;
+        ((INotifyCollectionChanged)ChannelsProvider.EnabledChannels).CollectionChanged -= Channels_CollectionChanged;
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Diagnostics;
 using Catel.Reflection;
 using TelreRex.UICommon;
+using EmbeddedResource = TelreRex.Analytics.SDK.EmbeddedResource;
 
 namespace TelreRex.Client.Models;
 

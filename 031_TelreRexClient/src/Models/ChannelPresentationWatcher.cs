@@ -41,7 +41,7 @@ public class ChannelPresentationWatcher : IChannelPresentationWatcher
 
         if (WatchingChannels is INotifyCollectionChanged watchingNotifier)
             watchingNotifier.CollectionChanged += OnWatchingChannelsCollectionChanged;
-        ChannelsProvider.AllChannels.CollectionChanged += OnChannelsCollectionChanged;
+        ((INotifyCollectionChanged)ChannelsProvider.AllChannels).CollectionChanged += OnChannelsCollectionChanged;
         LinkService.IsAnalyzingChanged += LinkService_IsAnalyzingChanged;
     }
 

@@ -1,6 +1,7 @@
 using Catel.IoC;
 
 using TelreRex.Client.Models.Analytics;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 

@@ -1,4 +1,5 @@
 using TelreRex.Client.Models.Analytics;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 

@@ -8,6 +8,7 @@ using System;
 using System.Linq;
 using GongSolutions.Wpf.DragDrop.Utilities;
 using TelreRex.Client.Models.Analytics;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 
 namespace TelreRex.Client.Models;
 

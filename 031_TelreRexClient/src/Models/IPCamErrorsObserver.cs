@@ -34,13 +34,13 @@ namespace TelreRex.Client.Models
 
             // Only channels added after construction are subscribed here; channels already in the
             // collection get no handler.
-            _channelsProvider.AllChannels.CollectionChanged += ChannelsOnCollectionChanged;
+            ((INotifyCollectionChanged)_channelsProvider.AllChannels).CollectionChanged += ChannelsOnCollectionChanged;
 
         }
 
         public void Dispose()
         {
-            _channelsProvider.AllChannels.CollectionChanged -= ChannelsOnCollectionChanged;
+            ((INotifyCollectionChanged)_channelsProvider.AllChannels).CollectionChanged -= ChannelsOnCollectionChanged;
             foreach (var subscription in _ipCamErrorSubscriptions.Values)
             {
                 subscription.Dispose();

@@ -6,6 +6,7 @@ using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using System.Collections.Generic;
 using TelreRex.Client.Models.Analytics;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 
 namespace TelreRex.Client.Models;
 

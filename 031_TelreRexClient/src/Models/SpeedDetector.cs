@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TelreRex.Client.Models.Analytics;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 
 namespace TelreRex.Client.Models;
 

@@ -1,3 +1,4 @@
+using System.Collections.Specialized;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -171,7 +172,7 @@ namespace TelreRex.Client.ViewModels
             // if IsAvailableChanged never fires.
             IsEventsOnMapViewAccessible = EventsOnMapFactory.IsAvailable;
             EventsOnMapFactory.IsAvailableChanged += EventsOnMapFactory_IsAvailableChanged;
-            Events.CollectionChanged += OnCollectionChanged;
+            ((INotifyCollectionChanged)Events).CollectionChanged += OnCollectionChanged;
             return base.InitializeAsync();
  }
 
@@ -224,7 +225,7 @@ namespace TelreRex.Client.ViewModels
             EventsFilterViewModel.Refresh -= EventsFilterViewModel_Refresh;
             Events.TypesChanged -= Events_TypesChanged;
             EventsOnMapFactory.IsAvailableChanged -= EventsOnMapFactory_IsAvailableChanged;
-            Events.CollectionChanged -= OnCollectionChanged;
+            ((INotifyCollectionChanged)Events).CollectionChanged -= OnCollectionChanged;
             AnalyticsEventsListView.Filter = null;
             UICommon.CatelViewModelHelper.Destroy(EventsFilterViewModel);
             // Events is the collection passed to the constructor, so this empties the caller's

@@ -167,7 +167,7 @@ public class CameraAnalyticsOverlay : BaseAnalyticsOverlay, IDisposable
         if (!analyticsEvent.OriginalSource.IsVideoServerMarker())
             return;
 
-        var eventViewModel = await AnalyticsEventsFactory!.GetEventViewModelAsync(analyticsEvent, context: EventContext.Realtime, CancellationToken.None).ConfigureAwait(false);
+        var eventViewModel = await AnalyticsEventsFactory!.GetEventViewModelAsync(analyticsEvent, context: Models.Analytics.EventContext.Realtime, CancellationToken.None).ConfigureAwait(false);
         await _uiTaskFactory.StartNew(() =>
         {
             AddTrack(eventViewModel);

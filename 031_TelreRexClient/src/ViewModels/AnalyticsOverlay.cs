@@ -1,6 +1,4 @@
 using TelreRex.Client.Models;
-using TelreRex.Client.Models.Analytics.Detectors;
-using TelreRex.Client.Models.Group;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Events;
 using TelreRex.ClientCore.ViewModels;

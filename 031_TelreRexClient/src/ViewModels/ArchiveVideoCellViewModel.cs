@@ -1,3 +1,4 @@
+using System.Collections.Specialized;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -181,7 +182,7 @@ namespace TelreRex.Client.ViewModels
 			FrameBackwardCommand = new Command(FrameBackward, CanFrameForwardExecute);
 			SetExportPanelCommand = new Command(SetExportPanel, tag: SecurityCommandsTags.ExportVideoCommandTag);
 			UpdateCanExport();
-			Glyphs.CollectionChanged += OnCollectionChanged;
+			((INotifyCollectionChanged)Glyphs).CollectionChanged += OnCollectionChanged;
 
 			GlyphsSensors = new(
 				Glyphs
@@ -304,7 +305,7 @@ namespace TelreRex.Client.ViewModels
 			// Detaches from the static command tag first; otherwise the tag would keep this closed
 			// cell alive through its handler.
 			SecurityCommandsTags.ExportVideoCommandTag.CanExecuteChanged -= ExportCommandTag_CanExecuteChanged;
-			Glyphs.CollectionChanged -= OnCollectionChanged;
+			((INotifyCollectionChanged)Glyphs).CollectionChanged -= OnCollectionChanged;
 			SetPlayer(null);
 			await Task.WhenAll(GlyphsSensors.Select(s => s.CloseViewModelAsync(false)));
 			await base.CloseAsync();

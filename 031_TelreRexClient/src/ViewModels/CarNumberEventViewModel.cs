@@ -179,13 +179,13 @@ namespace TelreRex.Client.ViewModels
                 };
 
                 ParkingData =
-                    analyticsEventsFactory.CreateParkingViewModel(pe, EventContext.Realtime,
+                    analyticsEventsFactory.CreateParkingViewModel(pe, Models.Analytics.EventContext.Realtime,
                         CarProperties);
             }
             else if (ID == exitEvID)
             {
                 ParkingData =
-                    analyticsEventsFactory.CreateParkingViewModel(ev, EventContext.Realtime, CarProperties);
+                    analyticsEventsFactory.CreateParkingViewModel(ev, Models.Analytics.EventContext.Realtime, CarProperties);
             }
             else
             {

@@ -45,7 +45,7 @@ namespace TelreRex.Client.ViewModels
 
         protected override Task InitializeAsync()
         {
-            Servers.CollectionChanged += OnCollectionChanged;
+            ((INotifyCollectionChanged)Servers).CollectionChanged += OnCollectionChanged;
             InputDataProvider.ServerConnectingChanged += InputDataProvider_ServerConnectingChanged;
             InputDataProvider.ServerArchiveAccessChanged +=InputDataProvider_ServerArchiveAccessChanged;
 
@@ -197,7 +197,7 @@ namespace TelreRex.Client.ViewModels
         
         protected override Task CloseAsync()
         {
-            Servers.CollectionChanged -= OnCollectionChanged;
+            ((INotifyCollectionChanged)Servers).CollectionChanged -= OnCollectionChanged;
             InputDataProvider.ServerConnectingChanged -= InputDataProvider_ServerConnectingChanged;
             InputDataProvider.ServerArchiveAccessChanged -=InputDataProvider_ServerArchiveAccessChanged;
 

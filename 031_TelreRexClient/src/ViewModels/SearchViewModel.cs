@@ -365,7 +365,7 @@ namespace TelreRex.Client.ViewModels
             EventsListViewModel.ExpandEventListCellCommand = ExpandEventListCellCommand;
             // Subscribed here and removed in CloseAsync; the handler collapses the list cell
             // whenever the list becomes empty.
-            EventsListViewModel.Events.CollectionChanged += SearchViewModel_CollectionChanged;
+            ((INotifyCollectionChanged)EventsListViewModel.Events).CollectionChanged += SearchViewModel_CollectionChanged;
 
             await EventsListViewModel.InitializeViewModelAsync().ConfigureAwait(true);
 
@@ -624,7 +624,7 @@ namespace TelreRex.Client.ViewModels
             _events.ClearEvents();
             if (EventsListViewModel != null)
             {
-                EventsListViewModel.Events.CollectionChanged -= SearchViewModel_CollectionChanged;
+                ((INotifyCollectionChanged)EventsListViewModel.Events).CollectionChanged -= SearchViewModel_CollectionChanged;
                 CatelViewModelHelper.Destroy(EventsListViewModel);
                 EventsListViewModel = null;
             }

@@ -19,6 +19,7 @@ using TelreRex.UICommon;
 using Catel.Data;
 using Catel.MVVM;
 using Catel.Runtime.Serialization;
+using TelreRex.Client.ViewModels.Components;
 using TelreRex.Client.Localization;
 using WmlMarker = TelreRex.Client.SDK.Marker;
 

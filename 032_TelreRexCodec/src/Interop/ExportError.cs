@@ -23,5 +23,18 @@ public enum ExportError
     Unknown = 10,
 
     ExportFail = Unknown,
-    ExportFailed = Unknown
+    ExportFailed = Unknown,
+
+    // The client's export view (031) names the codes by their cause.
+    BadParameter = ExportTypeNotSet,
+    EncoderAllocationError = ExportOpenError,
+    InternalError = MustOpenBeforeError,
+    BadCodec = WriteHeadersError,
+    IoOperationFailed = WriteDataError,
+    OperationWasCanceled3 = FinalizeError,
+    OperationWasCanceled5 = 11,
+    OutOfSpace = NoSpaceLeftError,
+    AccessDenied = PermissionDeniedError,
+    InvalidFileName = BadFileNameError,
+    UnknownError = Unknown
 }

@@ -12,6 +12,9 @@ public class AudioDecoderException : Exception
         None,
         DecoderError,
         NoDevice,
+        // The client's sound manager (031) names them so.
+        DecodeError = DecoderError,
+        DeviceError = NoDevice,
     }
 
     public AudioDecoderException(AudioError error, Exception innerException)

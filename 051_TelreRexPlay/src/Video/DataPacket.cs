@@ -12,7 +12,11 @@ public enum ChannelMessageType
     /// <summary>
     /// A frame of the stream: the name the client's archive player uses for StreamData.
     /// </summary>
-    Frame = StreamData
+    Frame = StreamData,
+    /// <summary>
+    /// A message that carries no frame but the state of the stream: the name the pause selector uses.
+    /// </summary>
+    Control = OutdateStateChecking
 }
 
 public enum RotationMode

@@ -51,7 +51,7 @@ namespace TelreRex.Client.ViewModels.Surveillance
             ViewModels = new ReadOnlyObservableCollection<IGlyphViewModel>(_viewModelsObservable);
 
             ((INotifyCollectionChanged)_descriptors).CollectionChanged += OnGlyphsDescriptorsChanged;
-            _channelsProvider.EnabledChannels.CollectionChanged += OnEnabledChannelsChanged;
+            ((INotifyCollectionChanged)_channelsProvider.EnabledChannels).CollectionChanged += OnEnabledChannelsChanged;
             
             // Initial sync so glyphs already present before subscription get view models.
             Sync();
@@ -140,7 +140,7 @@ namespace TelreRex.Client.ViewModels.Surveillance
         
         public void Dispose()
         {
-            _channelsProvider.EnabledChannels.CollectionChanged -= OnEnabledChannelsChanged;
+            ((INotifyCollectionChanged)_channelsProvider.EnabledChannels).CollectionChanged -= OnEnabledChannelsChanged;
             ((INotifyCollectionChanged)_descriptors).CollectionChanged -= OnGlyphsDescriptorsChanged;
             
             // The values are copied before clearing so that teardown works from a snapshot.
