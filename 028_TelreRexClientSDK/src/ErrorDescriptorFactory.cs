@@ -9,6 +9,7 @@ public static class ErrorDescriptorFactory
 {
     public static IErrorDescriptor CreateFrom(Exception exception) => exception switch
     {
+        PlayerConnectException connect => new PlayerConnectErrorDescriptor(exception.Message, connect.Report),
         ArchivePermissionException => new ArchivePermissionErrorDescriptor(exception.Message),
         PermissionException => new PermissionErrorDescriptor(exception.Message),
         _ => new UnknownErrorDescriptor(exception.Message)

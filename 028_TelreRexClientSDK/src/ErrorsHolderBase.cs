@@ -11,6 +11,8 @@ public abstract class ErrorsHolderBase(ErrorsContainer internalContainer)
 
     protected IErrorDescriptor AddError(IErrorDescriptor error) => InternalContainer.AddError(error);
 
+    protected IErrorDescriptor AddError(Exception exception) => AddError(ErrorDescriptorFactory.CreateFrom(exception));
+
     /// <summary>
     /// Takes the error out of the container, if it is there, and forgets it.
     /// </summary>

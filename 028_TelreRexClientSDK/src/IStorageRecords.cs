@@ -10,7 +10,7 @@ using TelreRex.UICommon.Collections;
 /// <summary>
 /// Record checks grouped by channel, along with the sources that contributed checks.
 /// </summary>
-public interface IStorageRecords: INotifyCollectionChanged
+public interface IStorageRecords: INotifyCollectionChanged, IDisposable
 {
     IReadOnlyList<ChecksContributor> Sources { get; }
     IReadOnlyObservableCollection<RecordChecksGroup> Groups { get; }

@@ -30,6 +30,15 @@ public sealed class RealtimeAnalyticsFilter
     public ConditionsEventsFilter ConditionsEventsFilter { get; }
 
     public CompoundEventsFilter CompoundEventsFilter { get; }
+
+    /// <summary>
+    /// True when the filter asks for nothing: no channel event, service event, alarm or condition.
+    /// </summary>
+    public bool IsEmpty => Channels.All(channel => channel.Events.Count == 0)
+                           && !ServiceEventsFilter.Parking && !ServiceEventsFilter.RepeatedPassage && !ServiceEventsFilter.PersonCheckpoint
+                           && !AlarmEventsPropertiesFilter.IncludeAlarmEvents
+                           && ConditionsEventsFilter.ConditionGuids.Count == 0
+                           && CompoundEventsFilter.ConditionGuids.Count == 0;
 }
 
 /// <summary>

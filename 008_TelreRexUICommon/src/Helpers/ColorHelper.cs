@@ -7,6 +7,20 @@ namespace TelreRex.UICommon.Helpers;
 /// </summary>
 public static class ColorHelper
 {
+    /// <summary>
+    /// The colours a user may give a channel's icon; the first, no colour, is the default.
+    /// </summary>
+    public static IReadOnlyList<SolidColorBrush> Colors { get; } = new[]
+    {
+        Brushes.Transparent, Brushes.Red, Brushes.Orange, Brushes.Yellow, Brushes.LimeGreen, Brushes.DeepSkyBlue, Brushes.Blue, Brushes.Violet,
+    };
+
+    public static System.Drawing.Color DrawingColor(this Color color)
+        => System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
+
+    public static SolidColorBrush SolidColorBrush(this System.Drawing.Color color)
+        => new(Color.FromArgb(color.A, color.R, color.G, color.B));
+
     public static Color UIntToColor(this uint color)
         => Color.FromArgb((byte)(color >> 24), (byte)(color >> 16), (byte)(color >> 8), (byte)color);
 

@@ -7,7 +7,7 @@ namespace TelreRex.Client.Models;
 /// <summary>
 /// Per-cell archive player that mirrors the shared sync service state and forwards commands to it.
 /// </summary>
-public class ArchivePlayer : PlayerBase, IPlayerModel
+public class ArchivePlayer : PlayerBase, IPlayerModel, TelreRex.Play.Audio.IPlayStateProvider
 {
     private IRecordsSource _recordsSource = RecordsSourceStub.Instance;
     private DateTime _position;

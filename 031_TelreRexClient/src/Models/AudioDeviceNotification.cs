@@ -6,7 +6,7 @@ namespace TelreRex.Client.Models;
 /// Watches the capture devices of this computer (Windows' device notifications) and says when
 /// their number may have changed.
 /// </summary>
-internal sealed class AudioDeviceNotification
+internal sealed class AudioDeviceNotification : IDisposable
 {
     private readonly MMDeviceEnumerator _enumerator = new();
     private readonly MMDeviceNotificationClient _notificationClient;
@@ -24,4 +24,6 @@ internal sealed class AudioDeviceNotification
     public int CaptureDevicesCount => _enumerator.EnumerateAudioEndPoints(DataFlow.Capture, DeviceState.Active).Count;
 
     private void OnChanged() => CaptureDevicesCountChanged?.Invoke(this, EventArgs.Empty);
+
+    public void Dispose() => _enumerator.Dispose();
 }

@@ -13,6 +13,9 @@ using TelreRex.UICommon;
 
 namespace TelreRex.Client.Models;
 
+// The player's codec names, not the server protocol's AudioCodecType of namespace TelreRex.
+using AudioCodecType = TelreRex.Play.Decoding.AudioCodecType;
+
 /// <summary>
 /// Records from one capture device while at least one subscription exists and fans the chunks out
 /// through a bounded channel to every subscriber.

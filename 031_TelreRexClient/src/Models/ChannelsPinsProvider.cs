@@ -74,7 +74,7 @@ public class ChannelsPinsProvider : IChannelsPinsProvider
       // The channel's pin list lock is taken before this provider's lock, so the snapshot copied
       // into the flat lists cannot change mid-copy. Every path that holds both locks takes them in
       // this order.
-      lock (inPins.SyncRoot())
+      lock (inPins.SyncRoot)
       {
         lock (_syncRoot)
         {
@@ -83,7 +83,7 @@ public class ChannelsPinsProvider : IChannelsPinsProvider
         }
       }
 
-      lock (outPins.SyncRoot())
+      lock (outPins.SyncRoot)
       {
         lock (_syncRoot)
         {
@@ -123,7 +123,7 @@ public class ChannelsPinsProvider : IChannelsPinsProvider
       inPins.CollectionChanged -= InPinsOnCollectionChanged;
       outPins.CollectionChanged -= OutPinsOnCollectionChanged;
 
-      lock (inPins.SyncRoot())
+      lock (inPins.SyncRoot)
       {
         lock (_syncRoot)
         {
@@ -132,7 +132,7 @@ public class ChannelsPinsProvider : IChannelsPinsProvider
         }
       }
 
-      lock (outPins.SyncRoot())
+      lock (outPins.SyncRoot)
       {
         lock (_syncRoot)
         {

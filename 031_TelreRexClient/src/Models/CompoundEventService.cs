@@ -31,7 +31,7 @@ public class CompoundEventService : ICompoundEventService, IDisposable
 	{
 		// Only server state changes are forwarded; other property changes of a server raise
 		// nothing.
-		if (e.PropertyName == nameof(Server.ServerState))
+		if (e.PropertyName == nameof(IServer.ServerState))
 			ServerStateChanged?.Invoke(this, EventArgs.Empty);
 	}
 

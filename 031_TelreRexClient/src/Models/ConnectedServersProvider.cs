@@ -78,7 +78,7 @@ public class ConnectedServersProvider : NotifyObject, IConnectedServersProvider,
 
 	private void Server_PropertyChanged(object sender, PropertyChangedEventArgs e)
 	{
-		if (e.PropertyName == nameof(Server.ServerState))
+		if (e.PropertyName == nameof(IServer.ServerState))
 		{
 			// A connected server is added on every state change reporting Connected, so repeated
 			// Connected notifications add it again.

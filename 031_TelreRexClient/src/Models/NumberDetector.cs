@@ -86,7 +86,7 @@ public class WagonNumberDetector : NumberDetector
 {
     public override AnalyticsModule DetectorType { get; } = AnalyticsModules.WagonRecognition;
 
-    public WagonNumberDetector(Type[] analyticsEventTypes) 
+    public WagonNumberDetector(params Type[] analyticsEventTypes) 
         : base(analyticsEventTypes)
     {
     }
@@ -96,7 +96,7 @@ public class LicensePlateDetector : NumberDetector
 {
     public override AnalyticsModule DetectorType { get; } = AnalyticsModules.LicensePlateRecognition;
     
-    public LicensePlateDetector(Type[] analyticsEventTypes) 
+    public LicensePlateDetector(params Type[] analyticsEventTypes) 
         : base(analyticsEventTypes)
     {
     }

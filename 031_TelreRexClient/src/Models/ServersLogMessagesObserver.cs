@@ -111,7 +111,7 @@ public sealed class ServersLogMessagesObserver : IDisposable
 			}
 			// User actions name the camera plainly; other messages add the camera's current IP
 			// address.
-			var getCameraName = logMessage is UserActionLogMessage ? _builder.BuildCamName : _builder.BuildCamNameWithCurrentIpAddress;
+			Func<Marker, string> getCameraName = logMessage is UserActionLogMessage ? _builder.BuildCamName : _builder.BuildCamNameWithCurrentIpAddress;
 			return _builder.BuildDescription(logMessage, getCameraName);
 		}
 

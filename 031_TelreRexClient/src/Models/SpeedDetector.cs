@@ -14,7 +14,7 @@ public class SpeedDetector : ActiveDetectorBase
 {
     public override AnalyticsModule DetectorType { get; } = AnalyticsModules.SpeedDirection;
 
-    public SpeedDetector(Type[] analyticsEventTypes) : base(analyticsEventTypes)
+    public SpeedDetector(params Type[] analyticsEventTypes) : base(analyticsEventTypes)
     {
 
     }

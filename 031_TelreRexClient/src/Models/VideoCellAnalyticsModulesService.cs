@@ -33,7 +33,7 @@ public class VideoCellAnalyticsModulesService : NotifyObject, IVideoCellAnalytic
 
         VideoCellActiveDetector[] Read()
         {
-            return SettingsStorage.Deserialize(SectionName, () => []);
+            return SettingsStorage.Deserialize<VideoCellActiveDetector[]>(SectionName, () => []);
         }
     }
 

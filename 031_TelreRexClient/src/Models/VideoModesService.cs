@@ -6,6 +6,9 @@ using TelreRex.Client.SDK;
 
 namespace TelreRex.Client.Models
 {
+    // The player's stream modes, not the server protocol's VideoStreamMode of namespace TelreRex.
+    using VideoStreamMode = TelreRex.Play.Video.VideoStreamMode;
+
     /// <summary>
     /// Keeps per-camera frame-rate and stream choices in the user profile. Only cameras with a
     /// setting that is not the default are stored.

@@ -5,6 +5,9 @@ using TelreRex.Play.Video;
 
 namespace TelreRex.Client.Models;
 
+// The player's stream modes, not the server protocol's VideoStreamMode of namespace TelreRex.
+using VideoStreamMode = TelreRex.Play.Video.VideoStreamMode;
+
 /// <summary>
 /// Frame-rate and stream choice for one camera. A new source uses all frames and automatic stream
 /// selection, which counts as the default.

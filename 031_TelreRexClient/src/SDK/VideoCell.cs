@@ -9,7 +9,7 @@ namespace TelreRex.Client.SDK;
 /// cell), the glyphs placed on it, and the digital zoom views and the zoom mode last used.
 /// </summary>
 [DataContract(Namespace = "")]
-public class VideoCell : NotifyObject
+public class VideoCell : NotifyObject, IMarked
 {
     [DataMember(Name = nameof(ID))]
     private string _id;

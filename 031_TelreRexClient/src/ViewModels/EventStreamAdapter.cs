@@ -28,7 +28,7 @@ public class EventStreamAdapter : IArchiveEventsStream<AnalyticsEventViewModel>,
         return BaseStream.GetEventsAsync(settings, reporter, cancellationToken)
             .Where(x => EventFilterExtensions.IsEventAcceptable(settings.FilterEvents, x))
             .SelectAwait(async ev =>
-                await AnalyticsEventsFactory.GetEventViewModelAsync(ev, EventContext.ArchiveRestrict, cancellationToken)
+                await AnalyticsEventsFactory.GetEventViewModelAsync(ev, Models.Analytics.EventContext.ArchiveRestrict, cancellationToken)
                     .ConfigureAwait(false));
     }
 

@@ -356,7 +356,7 @@ namespace TelreRex.Client.ViewModels
                     .Select(async s =>
                     {
                         var channels = s.Server!.Channels
-                            .Select(x => x.Marker);
+                            .Select(x => x.Marker).ToArray();
                         // The query covers the whole time range, from 1 second after the Unix
                         // epoch up to DateTime.MaxValue, for all channels of the server.
                         var logQuery = new LogQuery(DateTimeOffset.FromUnixTimeSeconds(1).DateTime, DateTime.MaxValue, channels);

@@ -16,7 +16,7 @@ public class ExportParametersCache
         _exportAudio = true;
     }
 
-    public (DateTime start, DateTime end, bool exportAudio) GetOrDefault(DateTime pos)
+    public (DateTime startTime, DateTime endTime, bool audio) GetOrDefault(DateTime pos)
     {
         // Only a fully saved range is reused; if either end is null, the range restarts at pos,
         // e.g. pos 10:00 with a five-minute default gives 10:00–10:05.

@@ -16,6 +16,7 @@ using TelreRex.Codec.Export;
 using TelreRex.Codec.Interop;
 using TelreRex.Export;
 using TelreRex.Play;
+using WatermarkInfo = TelreRex.Export.WatermarkInfo;
 
 namespace TelreRex.Client.ViewModels;
 
@@ -261,7 +262,7 @@ public class ExportVideoCellsViewModel : ViewModelBase
         }
 
         var source = new ArchiveSourceExportAdapter(
-            channel.Server.Archive.CreateSubscription(_backupChannelService, _serverProvider),
+            channel.Server.Archive.CreateSubscription(_backupChannelService, _serverProvider, true),
             channel.ChannelID, channelName, channel.Server.Name);
 
         // This relies on validation having rejected a null start time; if it did not, reading

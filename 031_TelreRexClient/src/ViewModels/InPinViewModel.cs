@@ -11,6 +11,8 @@ namespace TelreRex.Client.ViewModels
         {
         }
 
+        public new ICameraInPin Pin => (ICameraInPin)base.Pin;
+
         public override bool IsOut => false;
     }
 }

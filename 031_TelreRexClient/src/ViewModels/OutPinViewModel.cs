@@ -11,6 +11,8 @@ namespace TelreRex.Client.ViewModels
     /// </summary>
     public class OutPinViewModel : PinViewModelBase
     {
+        public new ICameraOutPin Pin => (ICameraOutPin)base.Pin;
+
         public OutPinViewModel(ICameraOutPin pin) : base(pin)
         {
             SwitchStateCommand = new Command(SwitchState, () => OutPin.HasControlPermission);

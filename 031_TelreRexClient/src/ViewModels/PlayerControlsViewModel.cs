@@ -12,6 +12,8 @@ using TelreRex.Client.SDK;
 using TelreRex.Enterprise.Domain.Shared;
 using TelreRex.UICommon;
 using TelreRex.UICommon.Collections;
+using TelreRex.Export;
+using TimeRange = TelreRex.Enterprise.Domain.Shared.TimeRange;
 
 namespace TelreRex.Client.ViewModels
 {

@@ -12,7 +12,7 @@ namespace TelreRex.Client.ViewModels;
 /// </summary>
 public class SingleRealtimePlayerViewModel : SinglePlayerBaseViewModel
 {
-    private readonly RealtimeGridController _realtimeGridController;
+    private readonly GridControllerBase<RealTimePlayer, RealtimeProcessing> _realtimeGridController;
 
     public SingleRealtimePlayerViewModel(IViewModelFactory viewModelFactory, IGridControllerFactory gridControllerFactory)
         : base(viewModelFactory)

@@ -29,6 +29,9 @@ using TelreRex.UICommon.Helpers;
 
 namespace TelreRex.Client.ViewModels
 {
+    // The player's stream modes, not the server protocol's VideoStreamMode of namespace TelreRex.
+    using VideoStreamMode = TelreRex.Play.Video.VideoStreamMode;
+
     /// <summary>
     /// Base view model for one video tile. It owns the zoom, rotation and mode state that determine
     /// the requested frame size, and raises RenderParamsChanged when that state changes.

@@ -40,7 +40,7 @@ namespace TelreRex.Client.ViewModels
         }
 
         [NotNull]
-        PtzUserPreferences IPtzSession.DefaultUserPreferences { get; }
+        PtzUserPreferences IPtzSession.DefaultUserPreferences => DefaultUserPreferences;
 
         [NotNull]
         private IZoomPosition Position { get; }
@@ -48,6 +48,18 @@ namespace TelreRex.Client.ViewModels
         public bool IsHorizontalPanSupported { get; }
         public bool IsVerticalPanSupported => Position.IsVerticalPanSupported;
         public bool IsZoomSupported => Position.IsZoomSupported;
+
+        public VirtualPtzSession([NotNull] Marker sourceMarker, [NotNull] IZoomPosition position)
+        {
+            SourceMarker = sourceMarker ?? throw new ArgumentNullException(nameof(sourceMarker));
+            Position = position ?? throw new ArgumentNullException(nameof(position));
+            Diagnostic = new ErrorsContainer();
+            _ptzUserPreferences = DefaultUserPreferences;
+            // The view can always be moved sideways inside the frame.
+            IsHorizontalPanSupported = true;
+            _dispatcherTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(40) };
+            _dispatcherTimer.Tick += OnTick;
+        }
 
         private void OnTick(object sender, EventArgs e)
         {

@@ -114,7 +114,7 @@ namespace TelreRex.Client.ViewModels
                 CanExpandWidget);
             SwitchWidgetEditModeCommand = new Command<IWidgetViewModel>(
                 SwitchWidgetEditMode,
-                commandTag: SecurityCommandsTags.EditWorkspaceCommandTag);
+                tag: SecurityCommandsTags.EditWorkspaceCommandTag);
             SecurityCommandsTags.EditWorkspaceCommandTag.CanExecuteChanged += EditWorkspaceCommandTagOnCanExecuteChanged;
 
             HotKeysCommandsProvider.HotKeyPressed += OnHotKeyPressed;

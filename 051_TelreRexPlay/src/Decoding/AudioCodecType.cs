@@ -17,4 +17,6 @@ public enum AudioCodecType : byte
     AAC = 9,
     MPA = 10,
     Unknown = 255,
+    // The client's microphone recorder (031) names raw samples so.
+    Pcm = PCM,
 }

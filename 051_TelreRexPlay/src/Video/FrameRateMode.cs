@@ -11,7 +11,7 @@ public abstract class FrameRateMode
     /// True when only key frames should be played; the cell and PTZ flags matter only to the Auto
     /// mode.
     /// </summary>
-    public abstract bool IsKeyFrames(bool isVideoCellExpanded, bool isPtzOpen);
+    public abstract bool IsKeyFrames(bool isVideoCellExpanded, bool isPtzOpen = false);
 }
 
 [DataContract(Namespace = "")]

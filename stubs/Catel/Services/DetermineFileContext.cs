@@ -10,4 +10,6 @@ public abstract class DetermineFileContext
     public string InitialDirectory { get; set; }
 
     public bool CheckFileExists { get; set; }
+
+    public string Title { get; set; }
 }

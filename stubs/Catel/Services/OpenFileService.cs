@@ -14,7 +14,8 @@ public class OpenFileService : IOpenFileService
             FileName = context.FileName ?? string.Empty,
             InitialDirectory = context.InitialDirectory ?? string.Empty,
             CheckFileExists = context.CheckFileExists,
-            Multiselect = context.IsMultiSelect
+            Multiselect = context.IsMultiSelect,
+            Title = context.Title
         };
         var result = dialog.ShowDialog() == true;
         return new DetermineOpenFileResult { Result = result, FileName = dialog.FileName, FileNames = dialog.FileNames };

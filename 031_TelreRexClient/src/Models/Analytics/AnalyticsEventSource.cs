@@ -579,12 +579,13 @@ public sealed partial class AnalyticsEventSource : IAnalyticsEventSource
 
         void OptionsSubscription()
         {
-            AppOptions.PropertyChanged += Options_PropertyChanged;
+            // The options that the client registers (its user profile's) tell their changes.
+            if (AppOptions is System.ComponentModel.INotifyPropertyChanged options) options.PropertyChanged += Options_PropertyChanged;
         }
 
         void OptionsUnsubscription()
         {
-            AppOptions.PropertyChanged -= Options_PropertyChanged;
+            if (AppOptions is System.ComponentModel.INotifyPropertyChanged options) options.PropertyChanged -= Options_PropertyChanged;
         }
 
         /// <summary>
@@ -1043,7 +1044,7 @@ public sealed partial class AnalyticsEventSource : IAnalyticsEventSource
                 }
                 else
                 {
-                    subscriptionData.UpdateRemove(destinationChannelsChanged, allAnalytics);
+                    subscriptionData.RemoveAndUntrack(destinationChannelsChanged, allAnalytics);
                 }
 
                 foreach (var id in conditionsIds)

@@ -31,7 +31,7 @@ namespace TelreRex.Client.Models.Analytics
         Task<WagonNumberEventViewModel> CreateWagonEventAsync(WagonNumberEvent wagonEvent, EventContext context,
             CancellationToken cancellationToken);
 
-        Task<FaceDetectedEventViewModel> CreateFaceEventAsync(FaceDetectedEvent faceEvent, EventContext context, CancellationToken cancellationToken);
+        Task<FaceDetectedEventViewModel> CreateFaceEventAsync(FaceDetectedEvent faceEvent, EventContext context, CancellationToken cancellationToken = default);
 
         /// <param name="withPhoto">Нужно ли подгружать фотографию из объекта в архиве</param>
         Task<FaceDetectedEventViewModel> CreateFaceEventAsync(ObjectAppearance appearance, EventContext context, CancellationToken cancellationToken, bool withPhoto = true);
@@ -42,7 +42,7 @@ namespace TelreRex.Client.Models.Analytics
         /// </summary>
         Task<AnalyticsEventViewModel>   GenericEventAsync(AnalyticsEvent @event, EventContext context, CancellationToken cancellationToken);
 
-        Task<AnalyticsEventViewModel>   GetEventViewModelAsync(AnalyticsEvent ev, EventContext context, CancellationToken cancellationToken);
+        Task<AnalyticsEventViewModel>   GetEventViewModelAsync(AnalyticsEvent ev, EventContext context, CancellationToken cancellationToken = default);
         
         Task<CodeEventViewModel>        CreateCodeRecognitionEventAsync(CodeRecognitionEvent codeRecognitionEvent, EventContext context,
             CancellationToken cancellationToken);

@@ -5,7 +5,7 @@ namespace TelreRex.Client.Models
     /// <summary>
     /// Failure when the connection limit is reached; inherits IsErrorPermanent false.
     /// </summary>
-    internal class ConnectionLimitReport : FailureReport
+    public class ConnectionLimitReport : FailureReport
     {
     }
 }
