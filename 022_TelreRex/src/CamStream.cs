@@ -7,6 +7,11 @@ namespace TelreRex {
 		PrimaryVideo = 0,
 		SecondaryVideo,
 		Audio,
-		Detector
+		Detector,
+		// The client's camera-error reporter (031) names the streams so.
+		SubStreamVideo = PrimaryVideo,
+		DedicatedVideo = SecondaryVideo,
+		AudioOnly = Audio,
+		MotionDetector = Detector
 	}
 }

@@ -16,5 +16,13 @@ public enum IPCamError
     FindBoundary_OutOfRange,
     FindBoundary_NotFound,
     ReadContentLenght_OutOfRange,
-    MediaTypeUnknown
+    MediaTypeUnknown,
+    // An HTML answer to a PTZ command.
+    PtzHtmlResponse,
+    // The client's camera-error observer (031) names them so.
+    UnknownError = Unknown,
+    PtzError = Ptz,
+    FindBoundaryOutOfRange = FindBoundary_OutOfRange,
+    FindBoundaryNotFound = FindBoundary_NotFound,
+    ReadContentLengthOutOfRange = ReadContentLenght_OutOfRange
 }

@@ -36,4 +36,14 @@ public static class FrameDataFactory
     {
         return data == null || data.Size == 0;
     }
+
+    /// <summary>
+    /// A copy of the data's bytes.
+    /// </summary>
+    public static byte[] GetSourceBytes(this IFrameData data)
+    {
+        using var stream = new System.IO.MemoryStream(data.Size);
+        data.WriteTo(stream);
+        return stream.ToArray();
+    }
 }

@@ -13,6 +13,10 @@ using TelreRex.Play.Video;
 
 namespace TelreRex.Client.Models
 {
+	// The player's codec names, not the server protocol's ones of namespace TelreRex.
+	using AudioCodecType = TelreRex.Play.Decoding.AudioCodecType;
+	using ImageCodecType = TelreRex.Play.Decoding.ImageCodecType;
+
 	/// <summary>
 	/// Pulls archive messages for one channel and feeds them through a bounded channel to the
 	/// exporter.
@@ -123,13 +127,15 @@ namespace TelreRex.Client.Models
 			{
 				try
 				{
-					var result = await _archiveVideoSource.ReceiveMessageAsync(cancellationToken).ConfigureAwait(false);
+					// The channel's next message, waited for up to a second at a time.
+					var message = await _archiveVideoSource.TryPeekFrameAsync(_channelId, TimeSpan.FromSeconds(1), cancellationToken).ConfigureAwait(false) is null
+						? null : await _archiveVideoSource.TryTakeFrameAsync(_channelId, cancellationToken).ConfigureAwait(false);
 					// Audio is written here and then again below, because ConvertMessage also
 					// converts audio, so each audio frame is written twice.
-					if (result.New is IAudioMessage audioMessage)
+					if (message is IAudioMessage audioMessage)
 						await MessagesWriter.WriteAsync(ConvertMessage(audioMessage), cancellationToken).ConfigureAwait(false);
 
-					var exportMessage = ConvertMessage(result.New);
+					var exportMessage = ConvertMessage(message);
 					if (exportMessage == null)
 						continue;
 

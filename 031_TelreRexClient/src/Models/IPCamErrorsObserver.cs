@@ -8,6 +8,14 @@ using TelreRex.Common;
 
 namespace TelreRex.Client.Models
 {
+    // The client SDK's camera errors (what IIPCameraChannel raises), not the server protocol's ones of namespace TelreRex.
+    using IPCamErrorArgs = TelreRex.Client.SDK.IPCamErrorArgs;
+    using IPCamErrorTimeoutArgs = TelreRex.Client.SDK.IPCamErrorTimeoutArgs;
+    using IPCamErrorIFrameTimeoutArgs = TelreRex.Client.SDK.IPCamErrorIFrameTimeoutArgs;
+    using IPCamErrorBufferOverflowArgs = TelreRex.Client.SDK.IPCamErrorBufferOverflowArgs;
+    using IPCamHtmlResponseErrorArgs = TelreRex.Client.SDK.IPCamHtmlResponseErrorArgs;
+    using IPCamError = TelreRex.Client.SDK.IPCamError;
+
     /// <summary>
     /// Writes camera errors and camera state changes to the events log, keeping one subscription
     /// per channel in the collection.

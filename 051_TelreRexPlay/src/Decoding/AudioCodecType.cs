@@ -19,4 +19,15 @@ public enum AudioCodecType : byte
     Unknown = 255,
     // The client's microphone recorder (031) names raw samples so.
     Pcm = PCM,
+    PCM_LE = PCM,
+    // The export adapter's (031) names: G.711 by its laws, G.726 by its bits a sample.
+    Ulaw = G711U,
+    Alaw = G711A,
+    G726_2 = G726_16k,
+    G726_3 = G726_24k,
+    G726_4 = G726_32k,
+    G726_5 = G726_40k,
+    G722 = 11,
+    G711_MODIFED = 12,
+    Empty = 13,
 }

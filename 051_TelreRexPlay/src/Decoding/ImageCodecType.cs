@@ -21,4 +21,9 @@ public enum ImageCodecType : byte
     // The analytics server's frames that carry only the change against the frame before.
     JpegDiff = 13,
     UncompressedImageDiff = 14,
+    // The export adapter's (031) names: the server's own picture is a JPEG, MPEG-4 its second motion format.
+    Jpeg1 = TelreRexPicture,
+    Jpeg2 = 15,
+    Mjpeg1 = 16,
+    Mjpeg2 = Mpeg4,
 }

@@ -2,11 +2,16 @@ using System;
 using System.Collections.Generic;
 using TelreRex.Client.SDK;
 using TelreRex.Play.Audio;
+using TelreRex.Play;
 using TelreRex.Play.Decoding;
 
 
 
 namespace TelreRex.Client.Models.AudioRecording;
+
+// The client's stream description and the player's codec names, not the server protocol's ones of namespace TelreRex.
+using AudioCodecType = TelreRex.Play.Decoding.AudioCodecType;
+using AudioStreamDescription = TelreRex.Client.SDK.AudioStreamDescription;
 
 /// <summary>
 /// Converts captured audio to the session's codec and splits it into chunks of the session's
