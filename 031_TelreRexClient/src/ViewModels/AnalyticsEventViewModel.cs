@@ -65,6 +65,15 @@ namespace TelreRex.Client.ViewModels
             set => SetProperty(ref _extraPicture, value);
         }
 
+        /// <summary>
+        /// Lets go of the pictures once the event leaves the view that showed it.
+        /// </summary>
+        public void Clear()
+        {
+            Picture = null;
+            ExtraPicture = null;
+        }
+
         public virtual bool WasEdited => false;
 
         /// <summary>
