@@ -6,6 +6,7 @@ using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using System.Collections.Generic;
 using TelreRex.Client.Models.Analytics;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 
 namespace TelreRex.Client.Models;
 
@@ -85,7 +86,7 @@ public class WagonNumberDetector : NumberDetector
 {
     public override AnalyticsModule DetectorType { get; } = AnalyticsModules.WagonRecognition;
 
-    public WagonNumberDetector(Type[] analyticsEventTypes) 
+    public WagonNumberDetector(params Type[] analyticsEventTypes) 
         : base(analyticsEventTypes)
     {
     }
@@ -95,7 +96,7 @@ public class LicensePlateDetector : NumberDetector
 {
     public override AnalyticsModule DetectorType { get; } = AnalyticsModules.LicensePlateRecognition;
     
-    public LicensePlateDetector(Type[] analyticsEventTypes) 
+    public LicensePlateDetector(params Type[] analyticsEventTypes) 
         : base(analyticsEventTypes)
     {
     }

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TelreRex.Client.Models.Analytics;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 
 namespace TelreRex.Client.Models;
 
@@ -13,7 +14,7 @@ public class SpeedDetector : ActiveDetectorBase
 {
     public override AnalyticsModule DetectorType { get; } = AnalyticsModules.SpeedDirection;
 
-    public SpeedDetector(Type[] analyticsEventTypes) : base(analyticsEventTypes)
+    public SpeedDetector(params Type[] analyticsEventTypes) : base(analyticsEventTypes)
     {
 
     }
