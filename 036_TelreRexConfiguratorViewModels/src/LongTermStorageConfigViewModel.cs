@@ -47,10 +47,10 @@ public class LongTermStorageConfigViewModel: ViewModelBase, ISettingsViewModel, 
         private set => SetValue(ModelProperty, value);
     }
     
-    [ViewModelToModel(nameof(Model), nameof(LongTermStorageSettings.UsualStorageCamIndexes), Mode = ViewModelToModelMode.OneWay)]
+    [ViewModelToModel(nameof(Model), nameof(LongTermStorageSettings.UsualCameras), Mode = ViewModelToModelMode.OneWay)]
     public ReadOnlyObservableCollection<int> UsualCameras => GetValue<ReadOnlyObservableCollection<int>>(UsualCamerasProperty);
     
-    [ViewModelToModel(nameof(Model), nameof(LongTermStorageSettings.LongTermStorageCamIndexes), Mode = ViewModelToModelMode.OneWay)]
+    [ViewModelToModel(nameof(Model), nameof(LongTermStorageSettings.LongTermCameras), Mode = ViewModelToModelMode.OneWay)]
     public ReadOnlyObservableCollection<int> LongTermCameras => GetValue<ReadOnlyObservableCollection<int>>(LongTermCamerasProperty);
     
     [ViewModelToModel(nameof(Model), nameof(LongTermStorageSettings.UsualDrivesCount), Mode = ViewModelToModelMode.OneWay)]

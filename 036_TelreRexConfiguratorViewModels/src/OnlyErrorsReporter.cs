@@ -1,6 +1,6 @@
 using System;
 using TelreRex.Configurator.SDK;
-using TelreRex.Configurator.SDK.Models.Channels.VideoChannelStateObserver;
+using static TelreRex.Configurator.SDK.Models.Channels.VideoChannelStateObserver;
 
 namespace TelreRex.Configurator.ViewModels
 {

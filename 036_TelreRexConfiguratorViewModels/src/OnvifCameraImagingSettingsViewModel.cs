@@ -15,6 +15,9 @@ using TelreRex.UICommon;
 
 namespace TelreRex.Configurator.ViewModels
 {
+    // Onvif.Services is the ONVIF contracts' namespace, not TelreRex.Onvif.
+    using Onvif = global::Onvif;
+
     public class OnvifCameraImagingSettingsViewModel : ViewModelBase
     {
         /// <summary>

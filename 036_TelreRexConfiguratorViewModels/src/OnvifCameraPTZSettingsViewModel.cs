@@ -10,7 +10,7 @@ using Catel.Data;
 using Catel.MVVM;
 using GongSolutions.Wpf.DragDrop;
 using TelreRex.Configurator.SDK;
-using TelreRex.Configurator.SDK.Localization;
+using static TelreRex.Configurator.SDK.Localization;
 using TelreRex.Configurator.SDK.Models.Channels;
 using TelreRex.Configurator.SDK.Models.Channels.Settings;
 using TelreRex.Configurator.SDK.Options;

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Net;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using Catel.Data;
 using Catel.MVVM;
 using TelreRex.Configurator.SDK;

@@ -187,6 +187,11 @@ public class VideoServer : ServerBase, IVideoServer
 
 	public ServerTimeZonesSettings GetTimeZonesSettings() => new ServerTimeZonesSettings(_server);
 
+	/// <summary>
+	/// Reports changes of the server's time zones made elsewhere, for the channels' recording modes that use them.
+	/// </summary>
+	public TelreRex.Settings.IPropertyWatcher CreateTimeZonesSettingsWatcher() => TimeZonesSettings.CreateWatcher(_server);
+
 	public CamerasDiscoverySettings GetCamerasDiscoverySettings() => new CamerasDiscoverySettings(_server);
 
 	public IOnvifCamerasDiscoveryService CreateOnvifCamerasDiscoveryService() => _server.CreateOnvifCamerasDiscoveryService();
