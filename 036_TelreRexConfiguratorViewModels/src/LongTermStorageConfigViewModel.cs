@@ -112,8 +112,8 @@ public class LongTermStorageConfigViewModel: ViewModelBase, ISettingsViewModel, 
         MoveDiskToLongTermStorageCommand = new(MoveDiskToLongTermStorage, () => CanIncreaseLongTerm);
         MoveDiskToUsualStorageCommand = new(MoveDiskToUsualStorage, () => CanDecreaseLongTerm);
         
-        MoveCamToLongTermStorageCommand = new(MoveCamToLongTerm, (_) => Model.CanMoveToLongTerm());
-        MoveCamToUsualStorageCommand = new(MoveCamToUsual, (_) => Model.CanMoveToUsual());
+        MoveCamToLongTermStorageCommand = new(MoveCamToLongTerm, (_) => Model.CanMoveToLongTerm(1));
+        MoveCamToUsualStorageCommand = new(MoveCamToUsual, (_) => Model.CanMoveToUsual(1));
         
         // Saves run with the page lifetime token, so closing the view cancels a save still in
         // progress.

@@ -464,7 +464,7 @@ namespace TelreRex.Configurator.ViewModels
 
         public bool IsKeyFramesDesired { get; }
 
-        public RotationMode RotationMode => RotationMode.Normal;
+        public RotationMode RotationMode => RotationMode.Rotate0;
     
         public void BeforeRender(System.Drawing.Size frameSize)
         {

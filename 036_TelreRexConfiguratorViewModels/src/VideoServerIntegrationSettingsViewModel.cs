@@ -89,9 +89,9 @@ namespace TelreRex.Configurator.ViewModels
         public IReadOnlyList<AuthType> AuthTypePossibleValues { get; }
 
         /// <summary>
-        /// The default of Without applies only until the model value is mapped in.
+        /// The default of NoAuth applies only until the model value is mapped in.
         /// </summary>
-        public static readonly PropertyData AuthTypeProperty = RegisterProperty<VideoServerIntegrationSettingsViewModel, AuthType>(x => x.AuthType, () => AuthType.Without);
+        public static readonly PropertyData AuthTypeProperty = RegisterProperty<VideoServerIntegrationSettingsViewModel, AuthType>(x => x.AuthType, () => AuthType.NoAuth);
         [ViewModelToModel(nameof(Model))]
         public AuthType AuthType {
             get => GetValue<AuthType>(AuthTypeProperty);

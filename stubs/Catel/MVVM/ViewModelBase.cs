@@ -12,19 +12,21 @@ using Catel.Data;
 
 namespace Catel.MVVM;
 
-public abstract class ViewModelBase : ModelBase, IViewModel
+public abstract class ViewModelBase : ModelBase, IViewModel, IRelationalViewModel
 {
     private static readonly ConcurrentDictionary<Type, Mapping[]> MappingsByType = new();
     private static int _lastUniqueIdentifier;
 
     private readonly Mapping[] _mappings;
     private readonly Dictionary<string, INotifyPropertyChanged> _observedModels = new();
+    private readonly List<IViewModel> _childViewModels = new();
 
     protected ViewModelBase()
     {
         UniqueIdentifier = Interlocked.Increment(ref _lastUniqueIdentifier);
         _mappings = MappingsByType.GetOrAdd(GetType(), CreateMappings);
         ViewModelCommandManager = new ViewModelCommandManager(this);
+        Validating += AddChildViewModelErrors;
     }
 
     public event AsyncEventHandler<ViewModelClosedEventArgs> ClosedAsync;
@@ -125,6 +127,46 @@ public abstract class ViewModelBase : ModelBase, IViewModel
     protected virtual Task CloseAsync() => Task.CompletedTask;
 
     protected virtual Task OnClosedAsync(bool? result) => Task.CompletedTask;
+
+    #endregion
+
+    #region Child view models
+
+    void IRelationalViewModel.RegisterChildViewModel(IViewModel child)
+    {
+        if (child != null && !_childViewModels.Contains(child))
+        {
+            _childViewModels.Add(child);
+            child.PropertyChanged += OnChildViewModelPropertyChanged;
+        }
+    }
+
+    void IRelationalViewModel.UnregisterChildViewModel(IViewModel child)
+    {
+        if (child != null && _childViewModels.Remove(child))
+        {
+            child.PropertyChanged -= OnChildViewModelPropertyChanged;
+        }
+    }
+
+    /// <summary>
+    /// A child's errors count as the parent's: a change of them validates the parent again.
+    /// </summary>
+    private void OnChildViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
+    {
+        if (e.PropertyName == nameof(HasErrors))
+        {
+            Validate();
+        }
+    }
+
+    private void AddChildViewModelErrors(object sender, ValidationEventArgs e)
+    {
+        foreach (var child in _childViewModels.OfType<ModelBase>().Where(child => child.HasErrors))
+        {
+            e.ValidationContext.Add(new FieldValidationResult(string.Empty, ValidationResultType.Error, ((IDataErrorInfo)child).Error));
+        }
+    }
 
     #endregion
 

@@ -10,7 +10,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels
 	/// Adapts a realtime audio subscription to IAudioProvider; only the packet event is supplied,
 	/// and CreatePipeline is not.
 	/// </summary>
-	public class AudioProvider : IAudioProvider
+	public class AudioProvider : IAudioProvider, IDisposable
 	{
         public event EventHandler<IAudioMessage>? NewAudioPacket;
 
