@@ -241,4 +241,13 @@ public class VideoServer : ServerBase, IVideoServer
 		=> AutomationMacroSettings.GetMacrosListAsync(_server, cancellationToken);
 
 	public void RemoveMacro(int macroId) => AutomationMacroSettings.RemoveMacro(_server, macroId);
+
+	public Task<AutomationMacroSettings> GetMacroSettingsAsync(int macroId, CancellationToken cancellationToken)
+		=> AutomationMacroSettings.CreateAsync(_server, macroId, cancellationToken);
+
+	/// <summary>
+	/// Writes a macro, new or changed, to the server and returns it as the server holds it then.
+	/// </summary>
+	public Task<AutomationMacroSettings> ApplyMacroSettingsAsync(AutomationMacroSettings settings, Action<string> trace, CancellationToken cancellationToken)
+		=> _server.ApplySettingsAsync(settings, trace, false, cancellationToken);
 }
