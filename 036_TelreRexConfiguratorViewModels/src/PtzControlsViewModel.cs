@@ -211,41 +211,41 @@ namespace TelreRex.Configurator.ViewModels
                 _ptzSession.Stop();
             });
 
-            ZoomInStartCommand = new Command(() => Try(() => _ptzSession.ZoomIn(true)),
+            ZoomInStartCommand = new Command(() => Try(() => _ptzSession.ZoomIn()),
                 () => IsZoomSupported);
 
-            ZoomOutStartCommand = new Command(() => Try(() => _ptzSession.ZoomOut(true)),
+            ZoomOutStartCommand = new Command(() => Try(() => _ptzSession.ZoomOut()),
                 () => IsZoomSupported);
 
-            FocusInStartCommand = new Command(() => Try(() => _ptzSession.FocusIn(true)),
+            FocusInStartCommand = new Command(() => Try(() => _ptzSession.FocusIn()),
                 () => IsFocusSupported);
 
-            FocusOutStartCommand = new Command(() => Try(() => _ptzSession.FocusOut(true)),
+            FocusOutStartCommand = new Command(() => Try(() => _ptzSession.FocusOut()),
                 () => IsFocusSupported);
 
-            LeftStartCommand = new Command(() => Try(() => _ptzSession.Left(true)),
+            LeftStartCommand = new Command(() => Try(() => _ptzSession.Left()),
                 () => IsHorizontalPanSupported);
 
-            RightStartCommand = new Command(() => Try(() => _ptzSession.Right(true)),
+            RightStartCommand = new Command(() => Try(() => _ptzSession.Right()),
                 () => IsHorizontalPanSupported);
 
-            UpStartCommand = new Command(() => Try(() => _ptzSession.Up(true)),
+            UpStartCommand = new Command(() => Try(() => _ptzSession.Up()),
                 () => IsVerticalPanSupported);
 
-            DownStartCommand = new Command(() => Try(() => _ptzSession.Down(true)),
+            DownStartCommand = new Command(() => Try(() => _ptzSession.Down()),
                 () => IsVerticalPanSupported);
 
             // Diagonal moves need both axes, so both capability flags must be set.
-            TopLeftStartCommand = new Command(() => Try(() => _ptzSession.TopLeft(true)),
+            TopLeftStartCommand = new Command(() => Try(() => _ptzSession.UpLeft()),
                 () => IsHorizontalPanSupported && IsVerticalPanSupported);
 
-            TopRightStartCommand = new Command(() => Try(() => _ptzSession.TopRight(true)),
+            TopRightStartCommand = new Command(() => Try(() => _ptzSession.UpRight()),
                 () => IsHorizontalPanSupported && IsVerticalPanSupported);
 
-            DownLeftStartCommand = new Command(() => Try(() => _ptzSession.DownLeft(true)),
+            DownLeftStartCommand = new Command(() => Try(() => _ptzSession.DownLeft()),
                 () => IsHorizontalPanSupported && IsVerticalPanSupported);
 
-            DownRightStartCommand = new Command(() => Try(() => _ptzSession.DownRight(true)),
+            DownRightStartCommand = new Command(() => Try(() => _ptzSession.DownRight()),
                 () => IsHorizontalPanSupported && IsVerticalPanSupported);
 
             AutoPanStartCommand = new Command(() => Try(() => _ptzSession.AutoPan(true)),
@@ -393,21 +393,11 @@ namespace TelreRex.Configurator.ViewModels
 
         private async Task SavePosition()
         {
-            // Saving only updates settings when the channel model is an
-            // OnvifConnectionPointSettings. For other models nothing is saved.
-            if (((IVideoChannelSettings)_channel.Settings).Model is OnvifConnectionPointSettings settingsBase)
+            // The camera stores its current position under the preset that the name box or the
+            // position field gives; the list is read again afterwards.
+            if (await DoActionWithCurrentPosition(_ptzSession.SaveCurrentPosition))
             {
-                var id = await _channel.Session.SetPrepositionNamesAsync(
-                    SelectedPrepositionName);
-                // The settings model is rebuilt with the id returned by the camera and then
-                // swapped in through Change, rather than edited in place.
-                var newModel = new OnvifConnectionPointSettings(settingsBase, id);
-                ((IVideoChannelSettings)_channel.Settings).Change(newModel);
-
                 UpdatePrepositions();
-                // The name box is cleared after saving so the same name is not submitted twice,
-                // and CanSavePosition then turns false.
-                SelectedPrepositionName = string.Empty;
             }
         }
 
@@ -435,16 +425,8 @@ namespace TelreRex.Configurator.ViewModels
 
         private async Task RemovePosition()
         {
-            _channel.Session.RemoveCurrentPositionAsync();
-
-            if (((IVideoChannelSettings)_channel.Settings).Model is OnvifConnectionPointSettings settingsBase)
+            if (await DoActionWithCurrentPosition(_ptzSession.RemoveCurrentPosition))
             {
-                // The settings model is rebuilt from the camera's current name list after the
-                // removal.
-                var names = await _channel.Session.GetPrepositionsNames();
-                var newModel = new OnvifConnectionPointSettings(settingsBase, names);
-                ((IVideoChannelSettings)_channel.Settings).Change(newModel);
-
                 UpdatePrepositions();
             }
         }
