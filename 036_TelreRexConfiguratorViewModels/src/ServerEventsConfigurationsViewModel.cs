@@ -157,11 +157,9 @@ public class ServerEventsConfigurationsViewModel : ViewModelBase, ISettingsViewM
         // run after a stop makes a new one.
         _lifetime ??= new CancellationTokenSource();
 
-        var macroUtility =
-            new TelreRex.Configurator.SDK.MacroUtility(_settingsDescriptor.AdditionalCameraNameGetter.ServerName);
         // Macros are fetched before the settings so that the id and name lists are ready when the
         // model appears. A cancelled token ends initialization here, before Model is set.
-        var macroDescriptors = await macroUtility.GetMacroAsync(_lifetime.Token);
+        var macroDescriptors = await _settingsDescriptor.Server.GetMacrosListAsync(_lifetime.Token);
 
         MacrosIds = macroDescriptors.Select(desc => desc.Id).ToArray();
         MacrosNames = macroDescriptors.ToDictionary(desc => desc.Id, desc => desc.Name);
@@ -170,8 +168,8 @@ public class ServerEventsConfigurationsViewModel : ViewModelBase, ISettingsViewM
         // receives ServerChannelsWithInPinsIds as it stands at that moment.
         FillChannelsInfo();
 
-        var viewModel = await ServerEventsSettingsManager.GetSettingsAsync(
-            _settingsDescriptor.Server,
+        var viewModel = await _settingsDescriptor.Server.CreateServerEventsSettingsAsync(
+            new SDK.Models.Servers.VideoServerSettings.Automation.AutomationEventsSettingsReporter(MessageQueue.Enqueue),
             _lifetime.Token);
 
         // Setting Model lets Catel refill the ViewModelToModel properties (the event lists and
@@ -294,7 +292,7 @@ public class ServerEventsConfigurationsViewModel : ViewModelBase, ISettingsViewM
         var pinSettings = new CameraPinEventSettings(
 
             -1,
-            EventBehavior.Sum,
+            EventBehavior.Reset,
             defaultChannelId,
             0,
             true);
@@ -309,9 +307,9 @@ public class ServerEventsConfigurationsViewModel : ViewModelBase, ISettingsViewM
         var cameraEventSettings = new CameraEventSettings(
 
             -1,
-            EventBehavior.Sum,
+            EventBehavior.Reset,
             0,
-            CameraEventType.Detection,
+            CameraEventType.Alarm,
             CameraAnalyticsEventType.Unknown,
             true);
 
@@ -322,9 +320,9 @@ public class ServerEventsConfigurationsViewModel : ViewModelBase, ISettingsViewM
     {
         var timerSettings = new TimerEventSettings(
             -1,
-            EventBehavior.Sum,
+            EventBehavior.Reset,
             DateTime.Now.TimeOfDay,
-            TimerEventPeriod.Everyday);
+            TimerEventPeriod.EachDay);
 
         Model.TimerEvents.Add(timerSettings);
     }
@@ -337,7 +335,7 @@ public class ServerEventsConfigurationsViewModel : ViewModelBase, ISettingsViewM
         var id = Enumerable.Range(0, int.MaxValue).FirstOrDefault(i => Model.UserEvents.All(@event => @event.Id != i));
         var settings = new UserEventSettings(
             -1,
-            EventBehavior.Sum,
+            EventBehavior.Reset,
             id,
             AccessLevel.MaxUserLevel);
 
