@@ -486,7 +486,7 @@ namespace TelreRex.Configurator.ViewModels
 
                 // The old child is closed fire-and-forget; Watch reports a failure instead of
                 // losing it.
-                _ = oldConnectionPointSettingsViewModel
+                oldConnectionPointSettingsViewModel
                     .CancelAndCloseViewModelAsync()
                     .Watch($"{oldConnectionPointSettingsViewModel}.CancelAndCloseViewModelAsync() failed");
             }
