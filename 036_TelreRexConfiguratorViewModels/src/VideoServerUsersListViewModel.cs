@@ -1,0 +1,66 @@
+using Catel.MVVM;
+using TelreRex.Configurator.SDK.Models;
+using TelreRex.Configurator.Services;
+
+namespace TelreRex.Configurator.ViewModels;
+
+/// <summary>
+/// The users of a video server: added, edited and removed through dialogs on the page's dialog host.
+/// </summary>
+public class VideoServerUsersListViewModel : ViewModelBase
+{
+    private readonly IViewModelFactory _viewModelFactory;
+    private readonly IDialogService _dialogService;
+    private readonly CancellationTokenSource _lifetime = new();
+
+    public string DialogHostId => "VideoServerUsersListDialogHostId";
+
+    public IUsersManagement UsersManagement { get; }
+
+    public bool IsRootHasDefaultPassword { get; }
+
+    public TaskCommand AddUserCommand { get; }
+
+    public TaskCommand<IUserDescriptor> EditUserCommand { get; }
+
+    public TaskCommand<IUserDescriptor> RemoveUserCommand { get; }
+
+    public VideoServerUsersListViewModel(VideoServerUsersListDescriptor descriptor, IViewModelFactory viewModelFactory, IDialogService dialogService)
+    {
+        ArgumentNullException.ThrowIfNull(descriptor);
+        _viewModelFactory = viewModelFactory ?? throw new ArgumentNullException(nameof(viewModelFactory));
+        _dialogService = dialogService ?? throw new ArgumentNullException(nameof(dialogService));
+        UsersManagement = descriptor.GetUsersManagement();
+        IsRootHasDefaultPassword = descriptor.IsRootHasDefaultPassword;
+        AddUserCommand = new TaskCommand(ExecuteAddUserAsync);
+        EditUserCommand = new TaskCommand<IUserDescriptor>(ExecuteEditUserAsync, user => user is { IsEmbeddedUser: false });
+        RemoveUserCommand = new TaskCommand<IUserDescriptor>(ExecuteRemoveUserAsync, user => user is { IsEmbeddedUser: false, IsRoot: false });
+    }
+
+    protected override Task CloseAsync()
+    {
+        _lifetime.Cancel();
+        UsersManagement.Dispose();
+        return base.CloseAsync();
+    }
+
+    private async Task ExecuteAddUserAsync()
+    {
+        var dialog = _viewModelFactory.CreateViewModel<AddUserDialogViewModel>(UsersManagement.MaxUserAccessLevel);
+        if (await _dialogService.ShowDialogAsync(dialog, DialogHostId, _lifetime.Token) is true)
+            UsersManagement.AddUser(new NewUserSettings { Name = dialog.Name.Trim(), Password = dialog.Password ?? string.Empty, AccessLevel = dialog.AccessLevel });
+    }
+
+    private async Task ExecuteEditUserAsync(IUserDescriptor user)
+    {
+        var dialog = _viewModelFactory.CreateViewModel<EditUserDialogViewModel>(user.GetUserSettings());
+        await _dialogService.ShowDialogAsync(dialog, DialogHostId, _lifetime.Token);
+    }
+
+    private async Task ExecuteRemoveUserAsync(IUserDescriptor user)
+    {
+        var dialog = _viewModelFactory.CreateViewModel<YesNoDialogViewModel>($"{user.Name}: {Localization.RemoveUserQuestion}");
+        if (await _dialogService.ShowDialogAsync(dialog, DialogHostId, _lifetime.Token) is true)
+            user.RemoveUserAsync(_lifetime.Token);
+    }
+}
