@@ -43,7 +43,7 @@ public sealed class ChannelTileViewModel : NotifyObject {
             {
                 // An error with no message takes its text from Cause, so the tile always has
                 // something to show; this changes the passed object itself.
-                if (value.Status == WorkingStatus.Error && string.IsNullOrEmpty(value.LastErrorMessage))
+                if (value.Status == WorkingStatus.Failed && string.IsNullOrEmpty(value.LastErrorMessage))
                 {
                     value.LastErrorMessage = value.Cause?.ToString();
                 }
