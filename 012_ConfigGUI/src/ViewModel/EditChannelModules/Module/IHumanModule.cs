@@ -1,6 +1,5 @@
 #region
 
-using TelreRex.Infrastructure.Model;
 using JetBrains.Annotations;
 
 using OpenCvSharp;
