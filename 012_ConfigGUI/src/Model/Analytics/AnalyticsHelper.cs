@@ -99,7 +99,7 @@ public static class AnalyticsHelper
             AnalyticsDetectorType.Volume3d => AnaliticsModuleType.Volume3d,
             AnalyticsDetectorType.PoseDetector => AnaliticsModuleType.PoseDetector,
             AnalyticsDetectorType.GestureDetector => AnaliticsModuleType.GestureDetector,
-            AnalyticsDetectorType.ClassCounterDetector => AnaliticsModuleType.ClassCounterDetector,
+            AnalyticsDetectorType.ObjectCounterDetector => AnaliticsModuleType.ClassCounterDetector,
             AnalyticsDetectorType.LoiteringDetector => AnaliticsModuleType.LoiteringDetector,
             AnalyticsDetectorType.ProtectiveEquipmentDetector => AnaliticsModuleType.ProtectiveEquipmentDetector,
             AnalyticsDetectorType.ItemsDetector => AnaliticsModuleType.ItemsDetector,
@@ -113,7 +113,7 @@ public static class AnalyticsHelper
             AnalyticsDetectorType.UploadDetector => AnaliticsModuleType.UploadDetector,
             AnalyticsDetectorType.UploadDetector3D => AnaliticsModuleType.UploadDetector3D,
             AnalyticsDetectorType.RcShiftDetector => AnaliticsModuleType.RcShiftDetector,
-            AnalyticsDetectorType.Unknow => AnaliticsModuleType.Unknow,
+            AnalyticsDetectorType.Unknown => AnaliticsModuleType.Unknow,
             _ => throw new ArgumentOutOfRangeException(nameof(detectorType), detectorType, null)
         };
 
@@ -123,7 +123,7 @@ public static class AnalyticsHelper
     /// to Unknow. Keep both switches covering the same pairs so a round trip returns the starting
     /// value.
     /// </summary>
-    public static AnalyticsDetectorType ConvertBackDetectorsType(AnaliticsModuleType e) =>
+    public static AnalyticsDetectorType ConvertBackDetectorsType(this AnaliticsModuleType e) =>
         e switch
         {
             AnaliticsModuleType.CrossLine => AnalyticsDetectorType.CrossLine,
@@ -169,7 +169,7 @@ public static class AnalyticsHelper
             AnaliticsModuleType.Volume3d => AnalyticsDetectorType.Volume3d,
             AnaliticsModuleType.PoseDetector => AnalyticsDetectorType.PoseDetector,
             AnaliticsModuleType.GestureDetector => AnalyticsDetectorType.GestureDetector,
-            AnaliticsModuleType.ClassCounterDetector => AnalyticsDetectorType.ClassCounterDetector,
+            AnaliticsModuleType.ClassCounterDetector => AnalyticsDetectorType.ObjectCounterDetector,
             AnaliticsModuleType.LoiteringDetector => AnalyticsDetectorType.LoiteringDetector,
             AnaliticsModuleType.ProtectiveEquipmentDetector => AnalyticsDetectorType.ProtectiveEquipmentDetector,
             AnaliticsModuleType.ItemsDetector => AnalyticsDetectorType.ItemsDetector,
@@ -183,7 +183,7 @@ public static class AnalyticsHelper
             AnaliticsModuleType.UploadDetector => AnalyticsDetectorType.UploadDetector,
             AnaliticsModuleType.UploadDetector3D => AnalyticsDetectorType.UploadDetector3D,
             AnaliticsModuleType.RcShiftDetector => AnalyticsDetectorType.RcShiftDetector,
-            AnaliticsModuleType.Unknow => AnalyticsDetectorType.Unknow,
+            AnaliticsModuleType.Unknow => AnalyticsDetectorType.Unknown,
             _ => throw new ArgumentOutOfRangeException(nameof(e), e, null)
         };
 

@@ -67,4 +67,20 @@ public sealed class ServerData : NotifyObject
         get => _licenseCheckingErrors;
         set => RaisePropertyChanged(ref _licenseCheckingErrors, value);
     }
+
+    /// <summary>
+    /// The detectors that the channel editor offers to add to a channel: those of the server's
+    /// licence that its platform runs (the extended list, where the server gives one), only those
+    /// of an external camera for a channel that reads one, and none that the channel already has.
+    /// </summary>
+    public IReadOnlyList<AnalyticsDetectorType> GetSettableDetectorsForChannel(ViewModel.EditChannelModules.ChannelInfo channelInfo)
+    {
+        IEnumerable<AnalyticsDetectorType> detectors = LicenseInfo.ExtendedAvailableDetectors is { Count: > 0 } extended
+            ? extended.Where(d => d.Value.NotSupportingReason == null).Select(d => d.Key)
+            : LicenseInfo.AvailableDetectors.Keys;
+        if (channelInfo.Detectors != null)
+            detectors = detectors.Intersect(channelInfo.Detectors);
+        var configured = channelInfo.AnalyticsChannel.Analytics.Detectors;
+        return detectors.Where(d => !configured.ContainsKey(d)).ToList();
+    }
 }
