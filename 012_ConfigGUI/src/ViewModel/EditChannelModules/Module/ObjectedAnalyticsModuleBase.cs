@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Config.GUI.Contracts;
 using TelreRex.Analytics.SDK.Http;
 using RendaTra;
 using System.Collections.Generic;
@@ -9,9 +8,7 @@ using System.Windows.Controls;
 using Config.GUI.Helpers.Wpf;
 using ConfigGUI.Model;
 using ConfigGUI.Utils;
-using ConfigGUI.ViewModel.EditChannelModules.Module.ModuleParameters.ObjectSizeSetting;
 using TelreRex.Analytics.SDK;
-using TelreRex.Analytics.SDK.Responses;
 using RectangleF = System.Drawing.RectangleF;
 using SizeF = System.Drawing.SizeF;
 
@@ -148,7 +145,7 @@ public abstract class ObjectedAnalyticsModuleBase<TView> : AnalyticsModuleBase<T
             new Point(do1X + MinObjSizeWidth, do1Y),
             new Point(do1X + MinObjSizeWidth, do1Y + MinObjSizeHeight),
             new Point(do1X, do1Y + MinObjSizeHeight)
-        ], false, 4, 4, false, null, LineType: "5 2");
+        ], false, 4, 4, false, null, strokeDashMask: "5 2");
         SetSizeEdit(shapeRule);
     }
 
@@ -175,7 +172,7 @@ public abstract class ObjectedAnalyticsModuleBase<TView> : AnalyticsModuleBase<T
             new Point(do1X + MaxObjSizeWidth, do1Y),
             new Point(do1X + MaxObjSizeWidth, do1Y + MaxObjSizeHeight),
             new Point(do1X, do1Y + MaxObjSizeHeight)
-        ], false, 4, 4, false, null, LineType: "5 2");
+        ], false, 4, 4, false, null, strokeDashMask: "5 2");
         SetSizeEdit(shapeRule);
     }
 

@@ -1,0 +1,61 @@
+using System.Windows.Controls;
+using ConfigGUI.Model.Data;
+using ConfigGUI.View.EditChannelModules.Module;
+using ConfigGUI.ViewModel.Base;
+using TelreRex.Analytics.SDK;
+using AnalyseOptions = ConfigGUI.Model.Data.AnalyseOptions;
+using TelreRex.Analytics.SDK.Http;
+
+namespace ConfigGUI.ViewModel.EditChannelModules.Module;
+
+/// <summary>
+/// The channel's common analysis settings (the "Общие настройки" module): frame rate and scale,
+/// tracking, shadows, lights, region and processor, edited in the channel's AnalyseOptions and
+/// saved with the channel. Its two containers lie over the video in the channel editor
+/// (EditChannel): the detector editors put their figures into PluginContainer, the face size
+/// editors into FacesModulesContainer.
+/// </summary>
+public sealed class AnalyticsModuleCommonViewModel : HttpServiceViewModel<AnalyticsModuleCommon, DataModel>
+{
+    public static ContentControl PluginContainer { get; } = new();
+
+    public static ContentControl FacesModulesContainer { get; } = new();
+
+    public AnalyticsModuleCommonViewModel(AnalyticServiceHttp httpService) : base(httpService)
+    {
+    }
+
+    public ChannelInfo? ChannelInfo { get; private set; }
+
+    public AnalyseOptions? Analyse => ChannelInfo?.AnalyticsChannel.Analytics.Analyse;
+
+    /// <summary>
+    /// The licensed options: neural and 3D tracking and skeleton tracking are offered only where
+    /// the licence holds them.
+    /// </summary>
+    public bool IsNeuroTrackingAvailable => IsAvailable(AnalyticsDetectorOption.NeuroTracking);
+
+    public bool IsNeuroTracking3DAvailable => IsAvailable(AnalyticsDetectorOption.NeuroTracking3D);
+
+    public bool IsSkeletonTrackingAvailable => IsAvailable(AnalyticsDetectorOption.SkeletonTracking);
+
+    public bool IsDynamicModeAvailable => IsAvailable(AnalyticsDetectorOption.DynamicMode);
+
+    private IReadOnlyDictionary<AnalyticsDetectorOption, int> _availableOptions = new Dictionary<AnalyticsDetectorOption, int>();
+
+    private bool IsAvailable(AnalyticsDetectorOption option) => _availableOptions.TryGetValue(option, out var count) && count > 0;
+
+    protected override void OnParameterInitialized()
+    {
+        (ChannelInfo channelInfo, ISaveSettingsProvider saveSettingsProvider, ImageSize _, Dictionary<AnalyticsDetectorOption, int> availableOptions) =
+            ((ChannelInfo, ISaveSettingsProvider, ImageSize, Dictionary<AnalyticsDetectorOption, int>))Parameter!;
+        ChannelInfo = channelInfo;
+        _availableOptions = availableOptions ?? new Dictionary<AnalyticsDetectorOption, int>();
+        saveSettingsProvider.IsSaveBtnEnabled = true;
+        OnPropertyChanged(nameof(Analyse));
+        OnPropertyChanged(nameof(IsNeuroTrackingAvailable));
+        OnPropertyChanged(nameof(IsNeuroTracking3DAvailable));
+        OnPropertyChanged(nameof(IsSkeletonTrackingAvailable));
+        OnPropertyChanged(nameof(IsDynamicModeAvailable));
+    }
+}
