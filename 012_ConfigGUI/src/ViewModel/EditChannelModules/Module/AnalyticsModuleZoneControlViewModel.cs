@@ -11,19 +11,11 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Xml.Serialization;
-using AnalyticsConfigurator.Util;
-using Config.GUI.Annotations;
 using Config.GUI.Helpers.Wpf;
-using Config.GUI.Model;
-using Config.GUI.Resources.Themes;
-using Config.GUI.Services;
 using ConfigGUI.Model;
 using ConfigGUI.Resources.Controls;
-using ConfigGUI.Resources.Themes;
-using ConfigGUI.Resources.Wpf;
 using ConfigGUI.Utils;
 using ConfigGUI.View.EditChannelModules.Module;
-using Language.Language.Localizations;
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 using RendaTra;
@@ -344,19 +336,19 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
             // The new ID is one past the last shape's ID, or 0 if there are no shapes.
             var newId = Shapes.Count != 0 ? Shapes.Last().ID + 1 : 0;
             ShapeRule mView = new ShapeRule(
-                id: newId,
-                title: "Зона анализа",
-                isVisible: true,
-                isEditable: false,
-                isRestricted: false,
-                points: points,
-                isPolygon: true,
-                strokeThickness: 8,
-                minPoints: 3,
-                canBeDeleted: false,
-                tag: null,
-                color: null,
-                strokePattern: "5 2");
+                newId,
+                "Зона анализа",
+                true,
+                false,
+                false,
+                points,
+                true,
+                8,
+                3,
+                false,
+                null,
+                null,
+                "5 2");
 
             Shapes.Add(mView);
         }
@@ -459,23 +451,23 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
             var y = MaxFaceSize > 0.5 ? (1 - MaxFaceSize) / 2 : 0.5f - MaxFaceSize / 2;
 
             ShapeRule shapeMax = new ShapeRule(
-                id: 0,
-                title: "Максимальный размер лица",
-                isVisible: true,
-                isEditable: true,
-                isRestricted: false,
-                points: new[]
+                0,
+                "Максимальный размер лица",
+                true,
+                true,
+                false,
+                new[]
                 {
                     new Point(0.5, 0.5),
                     new Point(0.5, y)
                 },
-                isPolygon: false,
-                strokeThickness: int.MaxValue,
-                minPoints: 3,
-                canBeDeleted: false,
-                tag: null,
-                color: null,
-                strokePattern: "5 2")
+                false,
+                int.MaxValue,
+                3,
+                false,
+                null,
+                null,
+                "5 2")
             {
                 IsEllipse = true
             };
@@ -499,23 +491,23 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
             var y = MinFaceSize > 0.5 ? (1 - MinFaceSize) / 2 : 0.5f - MinFaceSize / 2;
 
             ShapeRule shapeMin = new ShapeRule(
-                id: 1,
-                title: "Минимальный размер лица",
-                isVisible: true,
-                isEditable: true,
-                isRestricted: false,
-                points: new[]
+                1,
+                "Минимальный размер лица",
+                true,
+                true,
+                false,
+                new[]
                 {
                     new Point(0.5, 0.5),
                     new Point(0.5, y)
                 },
-                isPolygon: false,
-                strokeThickness: int.MaxValue,
-                minPoints: 3,
-                canBeDeleted: false,
-                tag: null,
-                color: null,
-                strokePattern: "5 2")
+                false,
+                int.MaxValue,
+                3,
+                false,
+                null,
+                null,
+                "5 2")
             {
                 IsEllipse = true
             };
@@ -634,25 +626,25 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
 
             var newId = Shapes.Count != 0 ? Shapes.Last().ID + 1 : 0;
             ShapeRule mView = new ShapeRule(
-                id: newId,
-                title: "Максимальный размер человека",
-                isVisible: true,
-                isEditable: true,
-                isRestricted: false,
-                points: new[]
+                newId,
+                "Максимальный размер человека",
+                true,
+                true,
+                false,
+                new[]
                 {
                     new Point(x, y),
                     new Point(x + MaxHumanSizeWidth, y),
                     new Point(x + MaxHumanSizeWidth, y + MaxHumanSizeHeight),
                     new Point(x, y + MaxHumanSizeHeight)
                 },
-                isPolygon: false,
-                strokeThickness: int.MaxValue,
-                minPoints: 3,
-                canBeDeleted: false,
-                tag: null,
-                color: null,
-                strokePattern: "5 2");
+                false,
+                int.MaxValue,
+                3,
+                false,
+                null,
+                null,
+                "5 2");
 
             SetSizeEdit(mView);
 
@@ -677,25 +669,25 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
 
             var newId = Shapes.Count != 0 ? Shapes.Last().ID + 1 : 0;
             ShapeRule mView = new ShapeRule(
-                id: newId,
-                title: "Минимальный размер человека",
-                isVisible: true,
-                isEditable: true,
-                isRestricted: false,
-                points: new[]
+                newId,
+                "Минимальный размер человека",
+                true,
+                true,
+                false,
+                new[]
                 {
                     new Point(x, y),
                     new Point(x + MinHumanSizeWidth, y),
                     new Point(x + MinHumanSizeWidth, y + MinHumanSizeHeight),
                     new Point(x, y + MinHumanSizeHeight)
                 },
-                isPolygon: false,
-                strokeThickness: int.MaxValue,
-                minPoints: 3,
-                canBeDeleted: false,
-                tag: null,
-                color: null,
-                strokePattern: "5 2");
+                false,
+                int.MaxValue,
+                3,
+                false,
+                null,
+                null,
+                "5 2");
 
             SetSizeEdit(mView);
 
@@ -802,7 +794,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
             StartObject = Detector.StartObject;
             StartControlTime = (int)Detector.StartControlTime.TotalSeconds;
 
-            if (StartObject == StartObject.Lpr)
+            if (StartObject == StartObject.LPR)
             {
                 MinStartSizeHeader = MinLprHeader;
                 MaxStartSizeHeader = MaxLprHeader;
@@ -927,7 +919,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
         {
             switch (StartObject)
             {
-                case StartObject.All:
+                case StartObject.Default:
                     // With any object as the trigger, both start sizes are reset to zero.
                     OnParameterObjectInitialized(new SizeF(0, 0), new SizeF(0, 0));
                     MinStartSizeHeader = MinObjectHeader;
@@ -935,14 +927,14 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
                     MinStartSizeTooltip = MinObjectToolTip;
                     MaxStartSizeTooltip = MaxObjectToolTip;
                     break;
-                case StartObject.Object:
+                case StartObject.Motion:
                     OnParameterObjectInitialized(new SizeF(0.1f, 0.1f), new SizeF(0.2f, 0.2f));
                     MinStartSizeHeader = MinObjectHeader;
                     MaxStartSizeHeader = MaxObjectHeader;
                     MinStartSizeTooltip = MinObjectToolTip;
                     MaxStartSizeTooltip = MaxObjectToolTip;
                     break;
-                case StartObject.Lpr:
+                case StartObject.LPR:
                     // Plate trigger defaults are 0.04 to 0.08, compared with 0.1 to 0.2 for
                     // objects.
                     OnParameterObjectInitialized(new SizeF(0.04f, 0.04f), new SizeF(0.08f, 0.08f));
