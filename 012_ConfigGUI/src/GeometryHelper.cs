@@ -17,7 +17,7 @@ public static class GeometryHelper
     /// <summary>
     /// Casting double to float can lose precision on large coordinates.
     /// </summary>
-    public static System.Drawing.PointF ToAnalyticsPoint(System.Windows.Point pt)
+    public static System.Drawing.PointF ToAnalyticsPoint(this System.Windows.Point pt)
     {
         return new System.Drawing.PointF((float)pt.X, (float)pt.Y);
     }

@@ -49,7 +49,7 @@ public class ShapeRule : INotifyPropertyChanged
 
     public bool IsRestricted { get; }
 
-    public bool CanBeDeleted { get; }
+    public bool CanBeDeleted { get; set; }
 
     public bool HasMiddlePoints { get; }
 

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using ConfigGUI.Model;
 using ConfigGUI.ViewModel.Base;
-using ConfigGUI.View.Controls;
 using ConfigGUI.View.EditChannelModules.Module;
 using Config.GUI.Helpers.Wpf;
 using TelreRex.Analytics.SDK;

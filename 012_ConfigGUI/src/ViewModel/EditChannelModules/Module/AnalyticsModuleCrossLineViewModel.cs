@@ -135,7 +135,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
             // The new ID is one more than the last shape's ID, not the maximum, so it depends on
             // the order of the shapes.
             int id = Shapes.Count != 0 ? Shapes.Last().ID + 1 : 0;
-            var addedShape = new ShapeRule(id, "Линия пересечения", isRestricted: false, isDashlineLine: false, canBeDeleted: true,
+            var addedShape = new ShapeRule(id, "Линия пересечения", false, false, true,
                 new[] { new Point(doubleOffset, cellSize), new Point(doubleOffset + cellSize, cellSize) }, isCorrectSurround: true);
             Shapes.Add(addedShape);
         }
@@ -204,7 +204,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
             // Classes are taken from the detector only when neuro tracking is on. Otherwise None
             // is shown.
             IsNeuroTrackingEnabled = ChannelInfo!.AnalyticsChannel.Analytics.Analyse.NeuroTracking;
-            Classes = IsNeuroTrackingEnabled ? Detector.Classes : ObjectClassType.None;
+            Classes = IsNeuroTrackingEnabled ? Detector.Classes : ObjectClassType.Unclassified;
             TrespassTypes = new(Enum.GetValues<TrespassType>());
             AvailableClasses = new(KnowObjectClassType.KnowObjectClassTypes);
             // The lines must be copied before InitDetectorSettings, which builds shapes from

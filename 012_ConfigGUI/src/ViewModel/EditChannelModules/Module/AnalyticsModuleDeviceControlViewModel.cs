@@ -159,7 +159,7 @@ public sealed class AnalyticsModuleDeviceControlViewModel : ObjectedAnalyticsMod
 
         int id = Shapes.Count != 0 ? Shapes.Last().ID + 1 : 0;
 
-        var addedShape = new ShapeRule(id, "Зона активности", isRestricted: true, isDashlineLine: false, canBeDeleted: true,
+        var addedShape = new ShapeRule(id, "Зона активности", true, false, true,
             new System.Windows.Point[]
             {
                 new(doubleOffset, doubleOffset),
