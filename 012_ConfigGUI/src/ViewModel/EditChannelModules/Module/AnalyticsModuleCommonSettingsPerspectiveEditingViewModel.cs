@@ -74,7 +74,7 @@ public sealed class AnalyticsModuleCommonSettingsPerspectiveEditingViewModel : A
         // The shape is restricted and cannot be deleted, and it is drawn dashed with 4x4 point
         // handles.
         Shapes.Add(new(id, "Перспектива", true, false, false, analyticsPoints.ToArray(),
-            false, shapeRestrictedPointHeight: 4, shapeRestrictedPointWidth: 4, true, null, null, "5 2"));
+            false, 4, 4, true, null, null, "5 2"));
         // The surface is shown in the shared plugin host, so whichever editor set it last is the
         // one visible.
         AnalyticsModuleCommonViewModel.PluginContainer.Content = _constructorFigure;

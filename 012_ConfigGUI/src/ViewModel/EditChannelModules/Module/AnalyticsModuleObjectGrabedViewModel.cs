@@ -22,7 +22,7 @@ public sealed class AnalyticsModuleObjectGrabedViewModel(AnalyticServiceHttp htt
                                                                                            .Detectors
                                                                                            .First(d => d.Key is
                                                                                            AnalyticsDetectorType.
-                                                                                           OBJECT_REMOVED).Value;
+                                                                                           ObjectRemoved).Value;
 
    public float MinTime
    {

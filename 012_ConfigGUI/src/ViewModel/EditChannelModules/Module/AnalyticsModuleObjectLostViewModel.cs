@@ -21,7 +21,7 @@ public sealed class AnalyticsModuleObjectLostViewModel(AnalyticServiceHttp httpS
                                                                                         .Analytics.Detectors.First(d =>
                                                                                            d.Key
                                                                                          == AnalyticsDetectorType
-                                                                                           .OBJECT_LEFT).Value;
+                                                                                           .ObjectLeft).Value;
 
    public float MinTime
    {
