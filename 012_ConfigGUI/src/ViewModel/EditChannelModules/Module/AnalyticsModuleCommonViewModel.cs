@@ -1,4 +1,6 @@
 using System.Windows.Controls;
+using System.Windows.Input;
+using Config.GUI.Helpers.Wpf;
 using ConfigGUI.Model.Data;
 using ConfigGUI.View.EditChannelModules.Module;
 using ConfigGUI.ViewModel.Base;
@@ -12,7 +14,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module;
 /// The channel's common analysis settings (the "Общие настройки" module): frame rate and scale,
 /// tracking, shadows, lights, region and processor, edited in the channel's AnalyseOptions and
 /// saved with the channel. Its two containers lie over the video in the channel editor
-/// (EditChannel): the detector editors put their figures into PluginContainer, the face size
+/// (EditChannel): the perspective editor and the detector editors put their figures into PluginContainer, the face size
 /// editors into FacesModulesContainer.
 /// </summary>
 public sealed class AnalyticsModuleCommonViewModel : HttpServiceViewModel<AnalyticsModuleCommon, DataModel>
@@ -23,6 +25,46 @@ public sealed class AnalyticsModuleCommonViewModel : HttpServiceViewModel<Analyt
 
     public AnalyticsModuleCommonViewModel(AnalyticServiceHttp httpService) : base(httpService)
     {
+        EditPerspectiveCommand = new CommandHandler(EditPerspective, () => ChannelInfo != null && Editor == null);
+    }
+
+    /// <summary>
+    /// Opens the perspective editor over the video: the camera's perspective as a four-point figure,
+    /// written back into the scene's camera settings when it is applied.
+    /// </summary>
+    public ICommand EditPerspectiveCommand { get; }
+
+    private ISaveSettingsProvider? _saveSettingsProvider;
+    private ImageSize? _imageSize;
+    private AnalyticsModuleCommonSettingsEditingBaseViewModel? _editor;
+
+    /// <summary>
+    /// The overlay editor that is open, shown with its Apply and Cancel commands.
+    /// </summary>
+    public AnalyticsModuleCommonSettingsEditingBaseViewModel? Editor
+    {
+        get => _editor;
+        private set => RaisePropertyChanged(ref _editor, value);
+    }
+
+    private void EditPerspective()
+    {
+        var camera = ChannelInfo!.AnalyticsChannel.Analytics.Scene.Camera;
+        Editor = new AnalyticsModuleCommonSettingsPerspectiveEditingViewModel(camera.Perspective, _imageSize!,
+            _saveSettingsProvider!, CloseEditor, perspective => camera.Perspective = perspective);
+    }
+
+    private void CloseEditor()
+    {
+        Editor?.Dispose();
+        Editor = null;
+        PluginContainer.Content = null;
+    }
+
+    public override void Dispose()
+    {
+        CloseEditor();
+        base.Dispose();
     }
 
     public ChannelInfo? ChannelInfo { get; private set; }
@@ -47,9 +89,11 @@ public sealed class AnalyticsModuleCommonViewModel : HttpServiceViewModel<Analyt
 
     protected override void OnParameterInitialized()
     {
-        (ChannelInfo channelInfo, ISaveSettingsProvider saveSettingsProvider, ImageSize _, Dictionary<AnalyticsDetectorOption, int> availableOptions) =
+        (ChannelInfo channelInfo, ISaveSettingsProvider saveSettingsProvider, ImageSize imageSize, Dictionary<AnalyticsDetectorOption, int> availableOptions) =
             ((ChannelInfo, ISaveSettingsProvider, ImageSize, Dictionary<AnalyticsDetectorOption, int>))Parameter!;
         ChannelInfo = channelInfo;
+        _saveSettingsProvider = saveSettingsProvider;
+        _imageSize = imageSize;
         _availableOptions = availableOptions ?? new Dictionary<AnalyticsDetectorOption, int>();
         saveSettingsProvider.IsSaveBtnEnabled = true;
         OnPropertyChanged(nameof(Analyse));
