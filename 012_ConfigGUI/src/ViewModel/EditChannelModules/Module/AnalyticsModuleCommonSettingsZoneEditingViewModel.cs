@@ -2,19 +2,9 @@ using System;
 using System.Windows.Data;
 using Config.GUI.Helpers.Wpf;
 using ConfigGUI.Resources.Controls;
-using ConfigGUI.ViewModel.Editors;
-using ConfigGUI.ViewModel.EditChannelModules.Module.Args;
-using ConfigGUI.ViewModel.EditChannelModules.Module.Sub;
 using ConfigGUI.Model;
 using ConfigGUI.Model.Data;
-using ConfigGUI.Model.Encoder;
-using ConfigGUI.Model.Rm;
-using ConfigGUI.Model.Rm.Adapter;
-using ConfigGUI.Model.Rm.Buffer;
 using ConfigGUI.Utils;
-using TelreRex.Analytics.Core.Include.Black;
-using TelreRex.Analytics.Core.Include.Faces;
-using Config.GUI.Windows.Editors;
 
 namespace ConfigGUI.ViewModel.EditChannelModules.Module
 {

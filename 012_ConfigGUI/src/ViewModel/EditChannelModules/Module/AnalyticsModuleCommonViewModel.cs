@@ -14,7 +14,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module;
 /// The channel's common analysis settings (the "Общие настройки" module): frame rate and scale,
 /// tracking, shadows, lights, region and processor, edited in the channel's AnalyseOptions and
 /// saved with the channel. Its two containers lie over the video in the channel editor
-/// (EditChannel): the perspective editor and the detector editors put their figures into PluginContainer, the face size
+/// (EditChannel): the zone and perspective editors and the detector editors put their figures into PluginContainer, the face size
 /// editors into FacesModulesContainer.
 /// </summary>
 public sealed class AnalyticsModuleCommonViewModel : HttpServiceViewModel<AnalyticsModuleCommon, DataModel>
@@ -26,7 +26,14 @@ public sealed class AnalyticsModuleCommonViewModel : HttpServiceViewModel<Analyt
     public AnalyticsModuleCommonViewModel(AnalyticServiceHttp httpService) : base(httpService)
     {
         EditPerspectiveCommand = new CommandHandler(EditPerspective, () => ChannelInfo != null && Editor == null);
+        EditZoneCommand = new CommandHandler(EditZone, () => ChannelInfo != null && Editor == null);
     }
+
+    /// <summary>
+    /// Opens the process zone editor over the video: the cells that the detectors analyse, painted
+    /// with a brush and written into the channel's process mask when it is applied.
+    /// </summary>
+    public ICommand EditZoneCommand { get; }
 
     /// <summary>
     /// Opens the perspective editor over the video: the camera's perspective as a four-point figure,
@@ -53,6 +60,9 @@ public sealed class AnalyticsModuleCommonViewModel : HttpServiceViewModel<Analyt
         Editor = new AnalyticsModuleCommonSettingsPerspectiveEditingViewModel(camera.Perspective, _imageSize!,
             _saveSettingsProvider!, CloseEditor, perspective => camera.Perspective = perspective);
     }
+
+    private void EditZone()
+        => Editor = new AnalyticsModuleCommonSettingsZoneEditingViewModel(ChannelInfo!, _imageSize!, _saveSettingsProvider!, CloseEditor);
 
     private void CloseEditor()
     {
