@@ -5,7 +5,7 @@ namespace ConfigGUI.Resources.Dialog;
 /// <summary>
 /// A question with Yes (true) and No (false), shown with MaterialDesignDialogHelper.ShowDialog.
 /// </summary>
-public partial class YesNoSimpleModalDialog : UserControl
+public partial class YesNoSimpleModalDialog : UserControl, IDialogWindow
 {
     public YesNoSimpleModalDialog()
     {
