@@ -10,13 +10,11 @@ using Config.GUI.Helpers.Wpf;
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 using ConfigGUI.Model;
-using ConfigGUI.Model.Communication.HttpService;
 using ConfigGUI.Model.Data;
 using ConfigGUI.Resources.Controls;
 using ConfigGUI.Utils;
 using ConfigGUI.View.EditChannelModules.Module;
 using ConfigGUI.ViewModel.Base;
-using Config.GUI.Communication;
 using JetBrains.Annotations;
 using RendaTra;
 using Point = System.Windows.Point;
@@ -39,7 +37,7 @@ public sealed class AnalyticsModuleFaceViewModel
     /// </summary>
     private FaceDetectorSettings Detector =>
         (FaceDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors
-            .First(d => d.Key == AnalyticsDetectorType.FaceDetector).Value;
+            .First(d => d.Key == AnalyticsDetectorType.Face).Value;
 
     public ImageSize ImageSize
     {

@@ -181,7 +181,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
             // and stays inside it; e.g. MinFaceSize 0.2 gives 0.4, MinFaceSize 0.8 gives 0.1.
             var width = MinFaceSize > 0.5 ? (1 - MinFaceSize) / 2 : 0.5f - MinFaceSize / 2;
             var shapeRuleRect = new ShapeRule(1, "Минимальный размер лица", true, true, false, [new(0.5, 0.5), new(0.5, width)],
-                detectArea: false, maxLinesCount: int.MaxValue, pointsCount: 3, colors: "5 2")
+                hasMiddlePoints: false, maxPointCount: int.MaxValue, minPointCount: 3, strokeDashMask: "5 2")
             {
                 IsEllipse = true,
             };
@@ -200,7 +200,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
             // / 2 = 0.2.
             var width = MaxFaceSize > 0.5 ? (1 - MaxFaceSize) / 2 : 0.5f - MaxFaceSize / 2;
             var shapeRuleRect = new ShapeRule(0, "Максимальный размер лица", true, true, false, [new(0.5, 0.5), new(0.5, width)],
-                detectArea: false, maxLinesCount: int.MaxValue, pointsCount: 3, colors: "5 2")
+                hasMiddlePoints: false, maxPointCount: int.MaxValue, minPointCount: 3, strokeDashMask: "5 2")
             {
                 IsEllipse = true,
             };
@@ -292,7 +292,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
 
             // The detection zone is added to Shapes; InternalApply reads it back as the first
             // shape, so it has to stay first.
-            var line = new ShapeRule(1, "Зона детектирования", true, false, false, [.. poly], true, 8, 3, colors: "5 2");
+            var line = new ShapeRule(1, "Зона детектирования", true, false, false, [.. poly], true, 8, 3, strokeDashMask: "5 2");
             Shapes.Add(line);
         }
 
