@@ -28,6 +28,11 @@ static class AssemblyHelper
         return query;
     }
 
+    /// <summary>
+    /// Loads every assembly of the folder, so that the scans over the loaded assemblies see them.
+    /// </summary>
+    public static void PreloadAssemblies(this AppDomain appDomain, string folderPath) => LoadAllAssembliesInFolder(folderPath);
+
     public static void LoadAllAssembliesInFolder(string folderPath, string searchPattern = "*.dll", ILogger? logger = null)
     {
         if (string.IsNullOrWhiteSpace(folderPath))

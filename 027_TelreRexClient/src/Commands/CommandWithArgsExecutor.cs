@@ -1,4 +1,3 @@
-using TelreRex.Client.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using TelreRex.Client.TraceSystem;
-using TelreRex.Client.TraceSystem.LogTracers;
+using static TelreRex.Client.TraceSystem.LogTracers;
 
 namespace TelreRex.Client.Commands;
 

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Threading;
 using Catel.Data;
 using Catel.MVVM;
-using TelreRex.Client.Display;
 using TelreRex.Client.Models;
 using TelreRex.Client.Models.Analytics;
 using TelreRex.Client.SDK;

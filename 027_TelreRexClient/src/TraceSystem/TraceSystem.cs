@@ -15,6 +15,8 @@ using TelreRex.Logging;
 
 namespace TelreRex.Client.TraceSystem
 {
+    using HotKey = TelreRex.ConsoleWindow.HotKey;
+
     /// <summary>
     /// Owns the logging, the optional console, and memory tracing for the application's lifetime.
     /// </summary>

@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using TelreRex.Client.SDK.Constants;
-using TelreRex.Client.SDK.Transient.Settings;
 
 namespace TelreRex.Client.Views;
 

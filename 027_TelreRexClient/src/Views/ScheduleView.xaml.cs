@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Catel.Services;
 using TelreRex.Client.Controls;
-using TelreRex.Client.SDK.Models;
 
 namespace TelreRex.Client.Views;
 

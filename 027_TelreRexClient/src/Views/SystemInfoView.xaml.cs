@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using TelreRex.Client.SDK.Constants;
 
 namespace TelreRex.Client.Views;
 
