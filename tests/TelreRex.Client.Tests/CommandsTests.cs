@@ -1,0 +1,120 @@
+using Catel.IoC;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
+using TelreRex.Client.Commands;
+using TelreRex.ConsoleWindow;
+using Xunit;
+
+namespace TelreRex.Client.Tests;
+
+/// <summary>
+/// The client's commands as the IPC bridge and the console send them: the manager finds each
+/// executor by its command name and runs it with the line's arguments.
+/// </summary>
+public class CommandsTests
+{
+    private static readonly RecordingConsole Console = new();
+    private static readonly CommandsExecutorManager Manager = CreateManager();
+
+    private static CommandsExecutorManager CreateManager()
+    {
+        var serviceLocator = ServiceLocator.Default;
+        serviceLocator.RegisterInstance<IConsole>(Console);
+        var manager = new CommandsExecutorManager(NullLogger.Instance);
+        serviceLocator.RegisterInstance<ICommandsExecutorManager>(manager);
+        // As RegisterCommands does on Windows (here the client's views cannot be loaded for its scan):
+        // an executor registered under its command name.
+        serviceLocator.RegisterType(typeof(ICommandExecutor), typeof(ConsoleCommandsWithArgs), "write", RegistrationType.Transient, true);
+        return manager;
+    }
+
+    [Fact]
+    public void A_known_command_runs_its_executor_with_the_arguments()
+    {
+        var output = new StringWriter();
+
+        Assert.True(Manager.OnNewCommand("  write \"hello there\"  ", output));
+
+        Assert.Contains(("hello there", LogLevel.Information), Console.Lines);
+    }
+
+    [Fact]
+    public void A_command_missing_its_argument_tells_its_signature_and_does_not_run()
+    {
+        var output = new StringWriter();
+        var before = Console.Lines.Count;
+
+        Manager.OnNewCommand("write", output);
+
+        Assert.Contains("Invalid arguments count. Must be 1, but invoked with 0.", output.ToString());
+        Assert.Contains("Command signature is: write [message]", output.ToString());
+        Assert.Equal(before, Console.Lines.Count);
+    }
+
+    [Fact]
+    public void An_unknown_command_fails()
+    {
+        var output = new StringWriter();
+
+        Assert.False(Manager.OnNewCommand("no_such_command 1", output));
+        Assert.Contains("Unknown command", output.ToString());
+    }
+
+    [Fact]
+    public async Task A_command_sent_over_the_pipe_is_run_and_answered()
+    {
+        using var listener = new PipeCommandsListener();
+        listener.StartListen();
+
+        using var sender = CommandsSender.Create();
+        Assert.True(sender.TryConnect(5000, out var writer));
+        using var reader = new StreamReader(GetPipe(sender));
+        await writer.WriteLineAsync("write from the pipe");
+        await writer.FlushAsync();
+        Assert.Equal("OK", await reader.ReadLineAsync());
+
+        await writer.WriteLineAsync("no_such_command");
+        await writer.FlushAsync();
+        Assert.Equal("Error", await reader.ReadLineAsync());
+
+        Assert.Contains(("from", LogLevel.Information), Console.Lines);
+    }
+
+    private static Stream GetPipe(CommandsSender sender)
+        => (Stream)typeof(CommandsSender).GetField("_pipeClient", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(sender)!;
+
+    private sealed class RecordingConsole : IConsole
+    {
+        public List<(string Text, LogLevel Level)> Lines { get; } = new();
+
+        public event EventHandler<string>? UserCommand;
+
+        public IList<CommandDescription> KnownCommands { get; } = new List<CommandDescription>();
+
+        public string ShowedSource => "test";
+
+        public bool IsShowed => false;
+
+        public bool TopMost { get; set; }
+
+        public void Write(string text, LogLevel logLevel, string source)
+        {
+            lock (Lines)
+            {
+                Lines.Add((text, logLevel));
+            }
+        }
+
+        public void ClearCurrent() { }
+
+        public void ClearAll() { }
+
+        public void Show() { }
+
+        public void Hide() { }
+
+        public ILogger CreateLogger(string categoryName) => NullLogger.Instance;
+
+        public void Dispose() { }
+    }
+}
