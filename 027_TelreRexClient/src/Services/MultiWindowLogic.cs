@@ -19,9 +19,9 @@ namespace TelreRex.Client.Services
         /// Fire-and-forget: the window closes itself after the duration. If the token is cancelled,
         /// the window stays open and closing it is left to the caller.
         /// </summary>
-        public async void OpenOnTimeAsync(TimeSpan duration, Func<TWindow> windowFactory, CancellationToken cancellationToken)
+        public async void OpenOnTimeAsync(TimeSpan duration, Func<TWindow> createWindow, CancellationToken cancellationToken)
         {
-            var window = CreateWindow(windowFactory);
+            var window = CreateWindow(createWindow);
             window.Show();
             try
             {
@@ -44,18 +44,18 @@ namespace TelreRex.Client.Services
             }
         }
 
-        public void OpenWindow(Func<TWindow> windowFactory = null)
+        public void OpenWindow(Func<TWindow> createWindow = null)
         {
-            CreateWindow(windowFactory).Show();
+            CreateWindow(createWindow).Show();
         }
 
-        TWindow CreateWindow(Func<TWindow> windowFactory)
+        TWindow CreateWindow(Func<TWindow> createWindow)
         {
             // Without a factory the parameterless constructor required by the new() constraint is
             // used.
-            windowFactory ??= () => new TWindow();
+            createWindow ??= () => new TWindow();
 
-            var window = windowFactory();
+            var window = createWindow();
             _windows.Add(window);
             window.Closed += Window_Closed;
 

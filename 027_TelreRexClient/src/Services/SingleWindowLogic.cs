@@ -20,16 +20,16 @@ namespace TelreRex.Client.Services
             _onClosed = onClosed;
         }
 
-        public void OpenIfNoWindow(Func<TWindow> windowFactory = null)
+        public void OpenIfNoWindow(Func<TWindow> createWindow = null)
         {
             if(_window != null)
                 return;
 
             // A factory may return null, in which case nothing is shown and a later call tries
             // again.
-            windowFactory ??= () => new TWindow();
+            createWindow ??= () => new TWindow();
 
-            _window = windowFactory();
+            _window = createWindow();
             if (_window != null)
             {
                 _window.Closed += Window_Closed;
@@ -37,6 +37,11 @@ namespace TelreRex.Client.Services
                 // Called after Show, so the callback sees a window that is already visible.
                 _onOpened?.Invoke(_window);
             }
+        }
+
+        public void BringToForeground()
+        {
+            _window?.BringToForeground();
         }
 
         public void Close()

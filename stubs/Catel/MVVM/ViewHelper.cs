@@ -16,4 +16,7 @@ public static class ViewHelper
         view.DataContext = dataContext;
         return view;
     }
+
+    public static TView ConstructViewWithViewModel<TView>(Type viewType, object dataContext) where TView : FrameworkElement
+        => (TView)ConstructViewWithViewModel(viewType, dataContext);
 }
