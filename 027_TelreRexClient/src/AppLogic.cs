@@ -17,7 +17,8 @@ namespace TelreRex.Client;
 /// The user's session, started once the container is built: the application's commands (sign in
 /// again, restart signed in to the enterprise, shut down, system information), the watchers and
 /// observers of the servers, the saved servers added and connected, the tray icon, a surveillance
-/// window on each monitor that had one, the integrations, hot keys and game pad. Ending the session
+/// window on each monitor that had one (then the new version's page and the guarantee confirmation
+/// when due), the integrations, hot keys and game pad. Ending the session
 /// asks the session's users first (BeforeLogout); any of them may refuse.
 /// </summary>
 public sealed class AppLogic : IUserSession
@@ -88,6 +89,8 @@ public sealed class AppLogic : IUserSession
         _parts.Add(trayIcon);
 
         WindowManager.LoadWindows();
+        DependencyResolver.Resolve<IAdService>().ShowAsync().Watch("showing the new version's page");
+        DependencyResolver.Resolve<IGuaranteeConfirmationService>().ShowAsync().Watch("asking to confirm the guarantee");
 
         DependencyResolver.Resolve<IHotKeysManager>();
         _parts.Add(DependencyResolver.Resolve<GamePadFocusController>());
