@@ -29,6 +29,13 @@ namespace TelreRex.Client
 
 		#endregion // Properties
 
+		/// <summary>
+		/// The first format that the settings offer (PNG): the profile's default.
+		/// </summary>
+		public ImageFormat() : this(ImageFileFormat.Png)
+		{
+		}
+
 		public ImageFormat(ImageFileFormat format)
 		{
 			// Only the constructor and loading set Name from Format. Assigning Format later leaves

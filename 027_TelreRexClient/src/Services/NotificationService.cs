@@ -399,7 +399,7 @@ public class NotificationService : INotificationService, IDisposable
             ID = ev.ID,
             Timestamp = ev.Timestamp,
             Region = ev.Region,
-            Recognition = new FaceRecognitionData(personID, 100, matched: true),
+            Recognition = new FaceRecognitionData(personID, 100, attempted: true),
             Frame = ev.Frame,
             Scene = ev.Scene
         };
@@ -454,7 +454,7 @@ public class NotificationService : INotificationService, IDisposable
             NotificationAlignment.TopLeft => Corner.TopLeft,
             NotificationAlignment.BottomRight => Corner.BottomRight,
             NotificationAlignment.BottomLeft => Corner.BottomLeft,
-            NotificationAlignment.Bottom => Corner.BottomCenter,
+            NotificationAlignment.BottomCenter => Corner.BottomCenter,
             _ => Corner.BottomRight,
         };
     }

@@ -14,10 +14,10 @@ namespace TelreRex.Client.Services
 
         TWindow _window;
 
-        public SingleWindowLogic(Action<TWindow> onOpened = null, Action<TWindow> onClosed = null)
+        public SingleWindowLogic(Action<TWindow> onFound = null, Action<TWindow> onNotFound = null)
         {
-            _onOpened = onOpened;
-            _onClosed = onClosed;
+            _onOpened = onFound;
+            _onClosed = onNotFound;
         }
 
         public void OpenIfNoWindow(Func<TWindow> createWindow = null)

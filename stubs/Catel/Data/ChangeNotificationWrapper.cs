@@ -1,5 +1,6 @@
 // Stands in for Catel's Catel.Data.ChangeNotificationWrapper: forwards the changes of a collection and
-// the property changes of its items, following items as they come and go.
+// the property changes of its items, following items as they come and go, or the property changes
+// of a single object.
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -11,6 +12,7 @@ namespace Catel.Data;
 public class ChangeNotificationWrapper
 {
     private readonly INotifyCollectionChanged _collection;
+    private readonly INotifyPropertyChanged _object;
     private readonly HashSet<INotifyPropertyChanged> _items = new();
 
     public ChangeNotificationWrapper(object value)
@@ -25,7 +27,14 @@ public class ChangeNotificationWrapper
         {
             Subscribe(items);
         }
+        else if (value is INotifyPropertyChanged notifying)
+        {
+            _object = notifying;
+            _object.PropertyChanged += OnObjectPropertyChanged;
+        }
     }
+
+    public event PropertyChangedEventHandler PropertyChanged;
 
     public event NotifyCollectionChangedEventHandler CollectionChanged;
 
@@ -33,6 +42,11 @@ public class ChangeNotificationWrapper
 
     public void UnsubscribeFromAllEvents()
     {
+        if (_object != null)
+        {
+            _object.PropertyChanged -= OnObjectPropertyChanged;
+        }
+
         if (_collection != null)
         {
             _collection.CollectionChanged -= OnCollectionChanged;
@@ -45,6 +59,8 @@ public class ChangeNotificationWrapper
 
         _items.Clear();
     }
+
+    private void OnObjectPropertyChanged(object sender, PropertyChangedEventArgs e) => PropertyChanged?.Invoke(sender, e);
 
     private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
