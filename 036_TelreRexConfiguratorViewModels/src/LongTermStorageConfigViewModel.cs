@@ -47,10 +47,10 @@ public class LongTermStorageConfigViewModel: ViewModelBase, ISettingsViewModel, 
         private set => SetValue(ModelProperty, value);
     }
     
-    [ViewModelToModel(nameof(Model), nameof(LongTermStorageSettings.UsualStorageCamIndexes), Mode = ViewModelToModelMode.OneWay)]
+    [ViewModelToModel(nameof(Model), nameof(LongTermStorageSettings.UsualCameras), Mode = ViewModelToModelMode.OneWay)]
     public ReadOnlyObservableCollection<int> UsualCameras => GetValue<ReadOnlyObservableCollection<int>>(UsualCamerasProperty);
     
-    [ViewModelToModel(nameof(Model), nameof(LongTermStorageSettings.LongTermStorageCamIndexes), Mode = ViewModelToModelMode.OneWay)]
+    [ViewModelToModel(nameof(Model), nameof(LongTermStorageSettings.LongTermCameras), Mode = ViewModelToModelMode.OneWay)]
     public ReadOnlyObservableCollection<int> LongTermCameras => GetValue<ReadOnlyObservableCollection<int>>(LongTermCamerasProperty);
     
     [ViewModelToModel(nameof(Model), nameof(LongTermStorageSettings.UsualDrivesCount), Mode = ViewModelToModelMode.OneWay)]
@@ -112,8 +112,8 @@ public class LongTermStorageConfigViewModel: ViewModelBase, ISettingsViewModel, 
         MoveDiskToLongTermStorageCommand = new(MoveDiskToLongTermStorage, () => CanIncreaseLongTerm);
         MoveDiskToUsualStorageCommand = new(MoveDiskToUsualStorage, () => CanDecreaseLongTerm);
         
-        MoveCamToLongTermStorageCommand = new(MoveCamToLongTerm, (_) => Model.CanMoveToLongTerm());
-        MoveCamToUsualStorageCommand = new(MoveCamToUsual, (_) => Model.CanMoveToUsual());
+        MoveCamToLongTermStorageCommand = new(MoveCamToLongTerm, (_) => Model.CanMoveToLongTerm(1));
+        MoveCamToUsualStorageCommand = new(MoveCamToUsual, (_) => Model.CanMoveToUsual(1));
         
         // Saves run with the page lifetime token, so closing the view cancels a save still in
         // progress.

@@ -331,7 +331,7 @@ public class NotificationService : INotificationService, IDisposable
 
         // ConfigureAwait(false) can resume off the UI thread, hence the dispatcher check before
         // touching the notifier.
-        var vm = await AnalyticsEventsFactory.GetEventViewModelAsync(newEvent, EventContext.Realtime, ct).ConfigureAwait(false);
+        var vm = await AnalyticsEventsFactory.GetEventViewModelAsync(newEvent, Models.Analytics.EventContext.Realtime, ct).ConfigureAwait(false);
         if (Dispatcher.CheckAccess())
             AddNotification(vm);
         else
