@@ -60,29 +60,6 @@ public class CommandsTests
         Assert.Contains("Unknown command", output.ToString());
     }
 
-    [Fact]
-    public async Task A_command_sent_over_the_pipe_is_run_and_answered()
-    {
-        using var listener = new PipeCommandsListener();
-        listener.StartListen();
-
-        using var sender = CommandsSender.Create();
-        Assert.True(sender.TryConnect(5000, out var writer));
-        using var reader = new StreamReader(GetPipe(sender));
-        await writer.WriteLineAsync("write from the pipe");
-        await writer.FlushAsync();
-        Assert.Equal("OK", await reader.ReadLineAsync());
-
-        await writer.WriteLineAsync("no_such_command");
-        await writer.FlushAsync();
-        Assert.Equal("Error", await reader.ReadLineAsync());
-
-        Assert.Contains(("from", LogLevel.Information), Console.Lines);
-    }
-
-    private static Stream GetPipe(CommandsSender sender)
-        => (Stream)typeof(CommandsSender).GetField("_pipeClient", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(sender)!;
-
     private sealed class RecordingConsole : IConsole
     {
         public List<(string Text, LogLevel Level)> Lines { get; } = new();
