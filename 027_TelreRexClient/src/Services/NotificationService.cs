@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Threading;
 using Catel.Data;
 using Catel.MVVM;
-using TelreRex.Client.Display;
 using TelreRex.Client.Models;
 using TelreRex.Client.Models.Analytics;
 using TelreRex.Client.SDK;
@@ -332,7 +331,7 @@ public class NotificationService : INotificationService, IDisposable
 
         // ConfigureAwait(false) can resume off the UI thread, hence the dispatcher check before
         // touching the notifier.
-        var vm = await AnalyticsEventsFactory.GetEventViewModelAsync(newEvent, EventContext.Realtime, ct).ConfigureAwait(false);
+        var vm = await AnalyticsEventsFactory.GetEventViewModelAsync(newEvent, Models.Analytics.EventContext.Realtime, ct).ConfigureAwait(false);
         if (Dispatcher.CheckAccess())
             AddNotification(vm);
         else
@@ -400,7 +399,7 @@ public class NotificationService : INotificationService, IDisposable
             ID = ev.ID,
             Timestamp = ev.Timestamp,
             Region = ev.Region,
-            Recognition = new FaceRecognitionData(personID, 100, matched: true),
+            Recognition = new FaceRecognitionData(personID, 100, attempted: true),
             Frame = ev.Frame,
             Scene = ev.Scene
         };
@@ -455,7 +454,7 @@ public class NotificationService : INotificationService, IDisposable
             NotificationAlignment.TopLeft => Corner.TopLeft,
             NotificationAlignment.BottomRight => Corner.BottomRight,
             NotificationAlignment.BottomLeft => Corner.BottomLeft,
-            NotificationAlignment.Bottom => Corner.BottomCenter,
+            NotificationAlignment.BottomCenter => Corner.BottomCenter,
             _ => Corner.BottomRight,
         };
     }

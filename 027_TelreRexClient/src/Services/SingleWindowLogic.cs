@@ -14,22 +14,22 @@ namespace TelreRex.Client.Services
 
         TWindow _window;
 
-        public SingleWindowLogic(Action<TWindow> onOpened = null, Action<TWindow> onClosed = null)
+        public SingleWindowLogic(Action<TWindow> onFound = null, Action<TWindow> onNotFound = null)
         {
-            _onOpened = onOpened;
-            _onClosed = onClosed;
+            _onOpened = onFound;
+            _onClosed = onNotFound;
         }
 
-        public void OpenIfNoWindow(Func<TWindow> windowFactory = null)
+        public void OpenIfNoWindow(Func<TWindow> createWindow = null)
         {
             if(_window != null)
                 return;
 
             // A factory may return null, in which case nothing is shown and a later call tries
             // again.
-            windowFactory ??= () => new TWindow();
+            createWindow ??= () => new TWindow();
 
-            _window = windowFactory();
+            _window = createWindow();
             if (_window != null)
             {
                 _window.Closed += Window_Closed;
@@ -37,6 +37,11 @@ namespace TelreRex.Client.Services
                 // Called after Show, so the callback sees a window that is already visible.
                 _onOpened?.Invoke(_window);
             }
+        }
+
+        public void BringToForeground()
+        {
+            _window?.BringToForeground();
         }
 
         public void Close()
