@@ -113,7 +113,7 @@ public sealed class DominationServerChannel : NotifyObject, IIPCameraChannel, ID
 
 	public IChannelRecordingModeManager CreateRecordingModeManager(Action<string> log) => NullRecordManager.Instance;
 
-	public IChannelAppearanceManager CreateChannelAppearanceManager(Action<string> log) => NullChannelAppearanceManager.Instance;
+	public IChannelAppearanceManager CreateChannelAppearanceManager(Action<string> log) => new ChannelAppearanceManager(Channel, log);
 
 	private void Channel_PropertyChanged(object? sender, PropertyChangedEventArgs e)
 	{

@@ -20,6 +20,13 @@ public class ChannelAppearanceManager : IChannelAppearanceManager, IDisposable
 	/// <inheritdoc />
 	public event EventHandler<ChannelAppearance>? AppearanceChanged;
 
+	// The interface's availability half, which nothing calls: the server keeps the icon alone.
+	public AvailabilityAppearanceDescription AvailabilityAppearance => AvailabilityAppearanceDescription.Available;
+	public bool HasChannelVisibility => true;
+	public bool IsOnlyBackupStreamAvailable => false;
+	public Task SwitchToCompatModeIfNeeded(CancellationToken cancellationToken) => Task.CompletedTask;
+	public Task ShowText(uint seconds, string text, ChannelPlacement placement, ChannelColor color) => throw new NotSupportedException();
+
 	public ChannelAppearanceManager(TelreRexChannel channel, Action<string>? log)
 	{
 		_channel = channel ?? throw new ArgumentNullException(nameof(channel));
