@@ -13,7 +13,7 @@ public static class Packets
 
     // Packet types.
     public const int StringCommand = 0, Reply = 1, Event = 2, Picture = 4, BinaryCommand = 5, DaysList = 37, DayList = 38,
-        PlayerPosition = 12, Jpeg = 13, Log = 14, Macros = 15, MacrosList = 16, EventList = 17, PcmAudio = 31, Onvif = 40, VideoAnalytics = 41, AllSettings = 52, OnvifDiscoveryList = 57;
+        PlayerPosition = 12, Jpeg = 13, Log = 14, Macros = 15, MacrosList = 16, EventList = 17, PcmAudio = 31, Onvif = 40, VideoAnalytics = 41, AllSettings = 52, OnvifDiscoveryList = 57, DiskInfo = 23;
 
     // String command codes.
     public const byte Get = 0, Set = 1, Unset = 3, Delete = 5, Create = 6, Login = 7, Halt = 9, GetImage = 10, Subscribe = 11,
@@ -21,7 +21,7 @@ public static class Packets
 
     // Binary command codes.
     public const byte DaysListCommand = 0, DayListCommand = 1, Filter = 2, Rewind = 3, Play = 4, GetMacros = 5, SetMacros = 6,
-        GetMacrosList = 7, GetEventList = 8, SetEventList = 9, Ack = 13, OnvifTunnel = 18, RealtimeFilter = 23, UpdateLicence = 24, PlayerExport = 30;
+        GetMacrosList = 7, GetEventList = 8, SetEventList = 9, Ack = 13, OnvifTunnel = 18, RealtimeFilter = 23, UpdateLicence = 24, PlayerExport = 30, GetDiskInfo = 15;
 
     public static Encoding Text { get; } = CreateEncoding();
 

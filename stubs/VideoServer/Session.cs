@@ -101,6 +101,20 @@ internal sealed class Session : IDisposable
         }
     }
 
+    /// <summary>
+    /// A 72-byte disk record (size, enabled, total and free MiB, model); the stand-in has one disk.
+    /// </summary>
+    private static byte[] DiskRecord(string model)
+    {
+        var record = new byte[72];
+        BitConverter.GetBytes(record.Length).CopyTo(record, 0);
+        record[8] = 1;
+        BitConverter.GetBytes(1024u).CopyTo(record, 16);
+        BitConverter.GetBytes(512u).CopyTo(record, 20);
+        Packets.Text.GetBytes(model).CopyTo(record, 24);
+        return record;
+    }
+
     private void SendText(int type, string text) => Send(type, Packets.Text.GetBytes(text));
 
     private void SendValue(string key, string value) => SendText(Packets.Reply, $"value {key}={value}");
@@ -353,6 +367,9 @@ internal sealed class Session : IDisposable
                     SetLog((data[1] & 1) != 0);
                     UpdateStream();
                 }
+                break;
+            case Packets.GetDiskInfo:
+                Send(Packets.DiskInfo, Packets.Concat(DiskRecord("stand-in disk"), DiskRecord("storage statistics")));
                 break;
             case Packets.DaysListCommand:
                 Send(Packets.DaysList, Days());
