@@ -107,6 +107,7 @@ public sealed class FileServerChannelInteraction : IChannelInteraction
 		FullMode = BoundedChannelFullMode.Wait,
 	});
 	private readonly MediaExtractor _fileExtractor;
+	private Task _reading = Task.CompletedTask;
 
 	public int ChannelID { get; }
 
@@ -143,7 +144,7 @@ public sealed class FileServerChannelInteraction : IChannelInteraction
 	{
 		// The reading loop runs on the lifetime token, not the connect token, so it stops only
 		// when this object is disposed.
-		_ = Task.Run(() => ReadFileAsync(_lifetime.Token), _lifetime.Token);
+		_reading = Task.Run(() => ReadFileAsync(_lifetime.Token), _lifetime.Token);
 		// The one-millisecond delay only gives the caller's token a chance to cancel before
 		// success is reported.
 		await Task.Delay(1, cancellationToken).ConfigureAwait(false);
@@ -216,8 +217,16 @@ public sealed class FileServerChannelInteraction : IChannelInteraction
 
 	private void Close()
 	{
-		// The lifetime is disposed first so the reading loop stops before the extractor goes away.
+		// The lifetime is disposed first, and the reading loop awaited, so that it stops before the
+		// extractor goes away.
 		_lifetime.Dispose();
+		try
+		{
+			_reading.Wait();
+		}
+		catch (AggregateException)
+		{
+		}
 		try
 		{
 			_fileExtractor.Dispose();
