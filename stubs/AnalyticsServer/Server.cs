@@ -227,6 +227,14 @@ public sealed class Server : IAsyncDisposable
                 UseDetectors = new { Motion = channels }
             }));
         });
+        app.MapGet("/api/server/license/report", () =>
+        {
+            int channels;
+            lock (_sync)
+                channels = _channels.Count;
+            // The licence holds 16 channels (/api/server/license): more is the report's fault.
+            return Json(JObject.FromObject(new { Errors = channels > 16 ? [$"{channels} channels, the licence holds 16"] : Array.Empty<string>() }));
+        });
         app.MapGet("/api/status", () =>
         {
             lock (_sync)
