@@ -1,5 +1,6 @@
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
+using TelreRex.ServerPlugins.Tests;
 using Xunit;
 
 namespace TelreRex.AnalyticsServer.Tests;
@@ -13,7 +14,7 @@ public class AnalyticsServerTests
         Uri address = await standIn.StartAsync();
 
         IServerFactory factory = new AnalyticsServerPlugin().CreateFactory(new Services());
-        var server = await factory.TryCreateServerAsync(Marker.ForServer(factory.Scheme, address.Host, address.Port), new Reporter(), CancellationToken.None);
+        var server = await factory.TryCreateServerAsync(Marker.ForServer(factory.Scheme, address.Host, address.Port), new ServerReporter(), CancellationToken.None);
         var report = await server.ConnectAsync(new ServerConnectionInfo("admin", "secret", ConnectionReportFactory.Instance), CancellationToken.None);
 
         Assert.Equal(ConnectionReportFactory.Instance.CreateSuccess().GetType(), report.GetType());
@@ -24,18 +25,5 @@ public class AnalyticsServerTests
     private sealed class Services : IServiceProvider
     {
         public object? GetService(Type serviceType) => null;
-    }
-
-    private sealed class Reporter : IServerReporter
-    {
-        public IErrorDescriptor? LastError => null;
-        public void OnSecondaryNetworkAdapterError(IServer sender, Exception ex) { }
-        public void OnSettingsChanged(IServer server) { }
-        public void OnConnectionLost(IServer server, Exception exception) { }
-        public void RestrictedByEnterprise(Marker marker) { }
-        public void InvalidMarker(Marker marker) { }
-        public void UnknownServerType(Marker marker) { }
-        public void EnterpriseError(IServer sender, Exception exception) { }
-        public void UnknownError(Marker marker, Exception exception) => throw exception;
     }
 }

@@ -1,6 +1,7 @@
 using System.Drawing;
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
+using TelreRex.ServerPlugins.Tests;
 using VideoServer;
 using Xunit;
 
@@ -19,7 +20,7 @@ public sealed class DominationServerTests : IDisposable
     private async Task<IServer> ConnectAsync()
     {
         IServerFactory factory = new DominationServerPlugin().CreateFactory(new Services());
-        var server = await factory.TryCreateServerAsync(Marker.ForServer(factory.Scheme, "127.0.0.1", _standIn.Port), new Reporter(), Timeout);
+        var server = await factory.TryCreateServerAsync(Marker.ForServer(factory.Scheme, "127.0.0.1", _standIn.Port), new ServerReporter(), Timeout);
         var report = await server!.ConnectAsync(new ServerConnectionInfo("root", "root", ConnectionReportFactory.Instance), Timeout);
         Assert.Equal(ConnectionReportFactory.Instance.CreateSuccess().GetType(), report.GetType());
         return server;
@@ -56,18 +57,5 @@ public sealed class DominationServerTests : IDisposable
         public string Password => "root";
         public TelreRex.Enterprise.Domain.Shared.UserId? UserId => null;
         public object? GetService(Type serviceType) => serviceType == typeof(ICurrentUser) ? this : null;
-    }
-
-    private sealed class Reporter : IServerReporter
-    {
-        public IErrorDescriptor? LastError => null;
-        public void OnSecondaryNetworkAdapterError(IServer sender, Exception ex) { }
-        public void OnSettingsChanged(IServer server) { }
-        public void OnConnectionLost(IServer server, Exception exception) { }
-        public void RestrictedByEnterprise(Marker marker) { }
-        public void InvalidMarker(Marker marker) { }
-        public void UnknownServerType(Marker marker) { }
-        public void EnterpriseError(IServer sender, Exception exception) { }
-        public void UnknownError(Marker marker, Exception exception) => throw exception;
     }
 }

@@ -1,5 +1,6 @@
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
+using TelreRex.ServerPlugins.Tests;
 using UnifiedVideoDevice;
 using Xunit;
 
@@ -16,7 +17,7 @@ public class UnifiedVideoServerTests
         Uri address = await device.StartAsync();
 
         IServerFactory factory = new UnifiedServerPlugin().CreateFactory(null!);
-        var server = await factory.TryCreateServerAsync(Marker.ForServer(factory.Scheme, address.Host, address.Port), new Reporter(), CancellationToken.None);
+        var server = await factory.TryCreateServerAsync(Marker.ForServer(factory.Scheme, address.Host, address.Port), new ServerReporter(), CancellationToken.None);
         var report = await server.ConnectAsync(new ServerConnectionInfo("admin", "secret", ConnectionReportFactory.Instance), CancellationToken.None);
 
         Assert.Equal(ConnectionReportFactory.Instance.CreateSuccess().GetType(), report.GetType());
@@ -26,18 +27,5 @@ public class UnifiedVideoServerTests
         Assert.Equal(new[] { true, false }, channels.Select(c => c.CanRealtimeVideo));
         Assert.Equal(new Uri("rtsp://127.0.0.1:554/live/ch1"), channels[1].LiveSource);
         server.Disconnect();
-    }
-
-    private sealed class Reporter : IServerReporter
-    {
-        public IErrorDescriptor? LastError => null;
-        public void OnSecondaryNetworkAdapterError(IServer sender, Exception ex) { }
-        public void OnSettingsChanged(IServer server) { }
-        public void OnConnectionLost(IServer server, Exception exception) { }
-        public void RestrictedByEnterprise(Marker marker) { }
-        public void InvalidMarker(Marker marker) { }
-        public void UnknownServerType(Marker marker) { }
-        public void EnterpriseError(IServer sender, Exception exception) { }
-        public void UnknownError(Marker marker, Exception exception) => throw exception;
     }
 }
