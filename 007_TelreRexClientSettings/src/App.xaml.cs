@@ -5,6 +5,10 @@ using Catel.MVVM;
 using Catel.Services;
 using LazyCache;
 using MahApps.Metro.Controls;
+using Microsoft.Extensions.Logging;
+using TelreRex.Client;
+using TelreRex.Client.Models;
+using TelreRex.Client.SDK;
 using TelreRex.Client.Localization;
 using TelreRex.ClientSettings.Services;
 using TelreRex.ClientSettings.ViewModels;
@@ -14,6 +18,17 @@ namespace TelreRex.ClientSettings;
 
 public partial class App : Application
 {
+    private SystemSettingsStorage? _systemSettings;
+
+    /// <summary>
+    /// Saves the system settings that were changed (the security users and profiles).
+    /// </summary>
+    protected override void OnExit(ExitEventArgs e)
+    {
+        _systemSettings?.Dispose();
+        base.OnExit(e);
+    }
+
     protected override void OnStartup(StartupEventArgs e)
     {
         base.OnStartup(e);
@@ -24,10 +39,16 @@ public partial class App : Application
         languageService.RegisterLanguageSource(new LanguageResourceSource("TelreRex.ClientSettings", "TelreRex.ClientSettings.Properties", "Resources"));
         Global.Language.Initialize(languageService);
 
-        // The password lies beside the client's system settings (AppInformation.SystemSettingsDirectory).
-        var systemSettingsDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
-            "Torlarex", "Domination Client", "SystemSettings");
-        serviceLocator.RegisterInstance(typeof(IAuthorizationService), new AuthorizationService(Path.Combine(systemSettingsDirectory, "SettingsPassword")));
+        // The password lies beside the client's system settings.
+        var appInformation = new AppInformation();
+        serviceLocator.RegisterInstance(typeof(AppInformation), appInformation);
+        serviceLocator.RegisterInstance(typeof(IAuthorizationService), new AuthorizationService(Path.Combine(appInformation.SystemSettingsDirectory, "SettingsPassword")));
+        var appEventsLog = new AppEventsLog(new LoggerFactory());
+        serviceLocator.RegisterInstance(typeof(IAppEventsLog), appEventsLog);
+        // The security settings hold no widgets, so the storage needs no type resolver.
+        _systemSettings = new SystemSettingsStorage(appInformation, new SettingsStorageReporter(appEventsLog), null);
+        serviceLocator.RegisterInstance(typeof(ISystemSettingsStorage), _systemSettings);
+        serviceLocator.RegisterType<ISecuritySettingsProvider, SecuritySettingsProvider>();
         serviceLocator.RegisterType<IMiscSettingsProvider, MiscSettingsProvider>();
         serviceLocator.RegisterInstance(typeof(IAppCache), new CachingService());
 

@@ -9,6 +9,7 @@ using TelreRex.Client.Models;
 using TelreRex.ClientSettings.Services;
 using TelreRex.ClientSettings.Views;
 using System.Collections.ObjectModel;
+using System.IO;
 
 namespace TelreRex.ClientSettings.ViewModels.Enterprise
 {
