@@ -5,6 +5,7 @@ using Catel.MVVM;
 using Catel.Services;
 using TelreRex.Configurator.SDK;
 using TelreRex.Configurator.SDK.AppHosting;
+using TelreRex.Configurator.SDK.Models.Servers;
 using TelreRex.Configurator.SDK.Services;
 using TelreRex.Configurator.Services;
 using TelreRex.Configurator.UiServices;
@@ -76,6 +77,9 @@ public partial class App : Application, IApp, IAppTerminator
             return;
         }
 
+        // Creates the servers and, before they connect, the observer that moves each one to the address it reports.
+        var videoServers = _serviceLocator.ResolveType<IServersProvider<IVideoServer>>();
+        _serviceLocator.ResolveType<IVideoServerConnectionPointChangingObserver>().ConnectionPointChanged += (_, args) => videoServers.ChangeConnectionPoint(args.Server, args.NewHost, args.NewPort);
         MainWindow = new MainWindow { DataContext = viewModelFactory.CreateViewModel<MainWindowViewModel>() };
         MainWindow.Closed += (_, _) => ((IAppTerminator)this).Shutdown(AppExitCode.UserRequest);
         MainWindow.Show();
