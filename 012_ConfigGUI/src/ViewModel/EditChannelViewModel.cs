@@ -2,7 +2,6 @@
 
 using System.Collections.ObjectModel;
 using ConfigGUI.Model.Analytics;
-using ConfigGUI.Model.Analytics.Serializable;
 using ConfigGUI.Model.Analytics.Validators;
 using ConfigGUI.Model.Data;
 using ConfigGUI.Model.Video;
@@ -80,7 +79,6 @@ using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 using TelreRex.Codec;
 using System;
-using TelreRex.Analytics.SDK.Soap;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
 using System.Diagnostics;
@@ -90,8 +88,9 @@ using System.Windows.Input;
 using System.ComponentModel;
 using ChannelInfo = ConfigGUI.ViewModel.EditChannelModules.ChannelInfo;
 using TelreRexRealtimeController = ConfigGUI.Model.Video.TelreRexRealtimeController;
-using UriExtensions = ConfigGUI.Model.Video.UriExtensions;
+using UriExtensions = TelreRex.Analytics.Core.UriExtensions;
 using ColorCoveralls = TelreRex.Analytics.SDK.ColorCoveralls;
+using ImageSize = ConfigGUI.ViewModel.EditChannelModules.ImageSize;
 
 namespace ConfigGUI.ViewModel
 {
@@ -491,7 +490,7 @@ namespace ConfigGUI.ViewModel
             // whenever IsSource3D is false, whatever the license says.
             if (_modulesSupported3D.Contains(item.ModuleType))
             {
-                item.CauseAnalyticsModuleWarning = IsSource3D() ? CauseAnalyticsModule.None : CauseAnalyticsModule.Camera3d;
+                item.CauseAnalyticsModuleWarning = IsSource3D() ? CauseAnalyticsModule.None : CauseAnalyticsModule.Source3DNotSupported;
             }
             else
             {
@@ -1026,7 +1025,7 @@ namespace ConfigGUI.ViewModel
                         Engine = engine
                     };
                     break;
-                case AnalyticsDetectorType.ClassCounterDetector:
+                case AnalyticsDetectorType.ObjectCounterDetector:
                     detectorSettings = new ClassCounterDetectorSettings
                     {
                         Engine = engine

@@ -15,6 +15,7 @@ using TelreRex.Play.Audio;
 using TelreRex.Play.Libav;
 using TelreRex.Play.Rendering;
 using TelreRex.Play.Video;
+using RasterType = TelreRex.Analytics.Core.Types.RasterImage.RasterType;
 
 namespace ConfigGUI.Model.Video;
 
