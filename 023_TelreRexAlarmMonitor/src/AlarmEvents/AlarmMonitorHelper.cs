@@ -28,7 +28,7 @@ namespace TelreRex.AlarmMonitor.AlarmEvents
         /// </summary>
         /// <param name="analyticsModules">Модули видеоаналитики</param>
         /// <returns>Типы событий</returns>
-        public static List<IAlarmMonitorDeviceEventType> GetSuitableEventTypes(IReadOnlyList<AnalyticsModule> analyticsModules)
+        public static List<IAlarmMonitorDeviceEventType> GetSuitableEventTypes(this IReadOnlyList<AnalyticsModule> analyticsModules)
         {
             // Results are concatenated in module order without removing duplicates, so two modules
             // with the same event type give two entries.

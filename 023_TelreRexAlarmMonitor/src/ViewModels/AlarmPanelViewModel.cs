@@ -266,7 +266,7 @@ namespace TelreRex.AlarmMonitor.ViewModels
 
 			// Only PTZ popup and freeze changes affect how long the alarm channel is held.
 			if ((e.PropertyName != nameof(VideoCellViewModel.PtzPopupOpened)) &&
-				(e.PropertyName != nameof(VideoCellBaseViewModel.IsFreezed))) return;
+				(e.PropertyName != nameof(VideoCellViewModel.IsFreezed))) return;
 			if (AlarmMonitorEventsSubscriber.SelectedProfile == null) return;
 
 			var marker = (videoCellViewModel.Channel as IMarked)?.Marker;

@@ -71,6 +71,15 @@ namespace TelreRex.Client.ViewModels
             OperatorName = operatorName ?? string.Empty;
         }
 
+        /// <summary>
+        /// Adds the history entry of a handling-hub notification; kinds without one are skipped.
+        /// </summary>
+        public void SetHistory(TelreRex.Enterprise.SDK.API.EventsHandlingHub.EventNotification notification)
+        {
+            var action = notification.ToHistoryAction();
+            if (action != null) History.Add(action);
+        }
+
         public void Expired(bool isExpired)
         {
             IsExpired = isExpired;

@@ -48,6 +48,19 @@ namespace TelreRex.Client.ViewModels
             /// <summary>
             /// тревога просрочена 
             /// </summary>
-            Expired
+            Expired,
+
+            /// <summary>
+            /// Вытеснено (040's feed)
+            /// </summary>
+            PushedOut,
+
+            /// <summary>
+            /// Состояние не задано (040's feed)
+            /// </summary>
+            Undefined,
+
+            MarkedAsDouble = MarkedDouble,
+            MarkedAsFalse = MarkedFalse
         }
 }

@@ -262,7 +262,7 @@ namespace TelreRex.VideoPanel.ViewModels
             ClearSpecificVideoPanelCommand = new Command<VideoPanelItemViewModel>(ExecuteClearSpecificVideoPanelCommand, CanExecuteClearSpecificVideoPanelCommand);
 
             OnTextBoxLostFocusCommand = new Command(FixEmptyNameOnSelectedItem);
-            UpdateContextMenuCommands = new Command<WidgetVideoPanelsTreeItemViewModel>(ExecuteUpdateContextMenuCommands);
+            UpdateContextMenuCommands = new Command<WidgetVideoPanelsTreeItemViewModel>(_ => ExecuteUpdateContextMenuCommands());
 
             AddChannelCommand = new Command<IServerChannel>(AddChannel, CanAddChannel, Global.Language.AddToView);
             AddChannelToEventsCommand = new Command<IServerChannel>(AddChannelToEvents, _ => true, Global.Language.AddToView);
@@ -279,7 +279,7 @@ namespace TelreRex.VideoPanel.ViewModels
             _gridController = gridControllerFactory.CreateSwitchingController();
             
             FavoritesViewModel.PropertyChanged += Favorites_PropertyChanged;
-            VideoPanelService.VideoPanels.CollectionChanged += OnVideoPanelsCollectionChanged;
+            ((INotifyCollectionChanged)VideoPanelService.VideoPanels).CollectionChanged += OnVideoPanelsCollectionChanged;
             HotKeysCommandsProvider.HotKeyPressed += OnHotKeyPressed;
             HotKeysCommandsProvider.HotKeyReleased += OnHotKeyReleased;
             
@@ -384,7 +384,7 @@ namespace TelreRex.VideoPanel.ViewModels
 
         protected override void OnModelPropertyChanged(object? sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(WidgetBase.ID))
+            if (e.PropertyName == nameof(VideoPanelWidget.ID))
             {
                 OnSelectedProfileChanged();
             }
@@ -1007,7 +1007,7 @@ namespace TelreRex.VideoPanel.ViewModels
         {
             HotKeysCommandsProvider.HotKeyPressed -= OnHotKeyPressed;
             HotKeysCommandsProvider.HotKeyReleased -= OnHotKeyReleased;
-            VideoPanelService.VideoPanels.CollectionChanged -= OnVideoPanelsCollectionChanged;
+            ((INotifyCollectionChanged)VideoPanelService.VideoPanels).CollectionChanged -= OnVideoPanelsCollectionChanged;
             FavoritesViewModel.PropertyChanged -= Favorites_PropertyChanged;
             FavoritesViewModel.Dispose();
             FixEmptyNameOnSelectedItem();

@@ -1,0 +1,12 @@
+using System;
+
+namespace TelreRex.UICommon
+{
+    public static class ObjectExtensions
+    {
+        /// <summary>
+        /// Calls the action with the value (055's widget: <c>x?.Let(CatelViewModelHelper.Destroy)</c>).
+        /// </summary>
+        public static void Let<T>(this T value, Action<T> action) => action(value);
+    }
+}
