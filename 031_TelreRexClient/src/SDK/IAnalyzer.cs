@@ -4,7 +4,7 @@ namespace TelreRex.Client.SDK;
 /// A channel of an analytics server: it analyses the video of another channel (ExternalSource) with
 /// its modules, set up by its detector settings.
 /// </summary>
-public interface IAnalyzer
+public interface IAnalyzer : IServerChannel
 {
     /// <summary>
     /// The marker of the video channel analysed; null when none is set.

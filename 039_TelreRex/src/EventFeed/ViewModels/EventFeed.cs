@@ -10,6 +10,7 @@ using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Events;
 using TelreRex.Client.SDK.Services.BackgroundTaskService;
 using TelreRex.Client.ViewModels;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 using TelreRex.UICommon;
 
 namespace TelreRex.EventFeed.ViewModels;
