@@ -9,7 +9,7 @@ namespace TelreRex.Client.ViewModels
     /// A code or QR verification event: the recognized text as Number, the dictionary record of
     /// the code, the alarm raised by it and, for QR verification, the verification status.
     /// </summary>
-    public class CodeEventViewModel : ChainingEventViewModel
+    public class CodeEventViewModel : TextEventViewModel
     {
         private CodeInfoViewModel _codeInfo;
         private CodeAlarmViewModel _alarmData;
@@ -23,7 +23,7 @@ namespace TelreRex.Client.ViewModels
         /// <summary>
         /// The recognized text; null for an unrecognized code.
         /// </summary>
-        public string Number => (Event as IRecognizedEvent)?.Text;
+        public override string Number => (Event as IRecognizedEvent)?.Text;
 
         public CodeInfoViewModel CodeInfo
         {
