@@ -13,7 +13,7 @@ public class EventFeedPlugin : IWidgetPlugin
     {
         serviceLocator.RegisterTypeWithTag<ViewModelBase, EventFeedWidgetViewModel>(Descriptor.Tag);
         // Transient, so each resolve gets its own feed instance.
-        serviceLocator.RegisterType<IEventFeed, EventFeed>(RegistrationType.Transient);
+        serviceLocator.RegisterType<IEventFeed, ViewModels.EventFeed>(RegistrationType.Transient);
         // The car number and face recognition plugins register EventControllerFactory too.
         serviceLocator.RegisterType<EventControllerFactory>();
 

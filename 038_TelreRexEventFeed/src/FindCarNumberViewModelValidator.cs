@@ -5,6 +5,7 @@ using TelreRex.Client;
 using TelreRex.Client.Localization;
 using TelreRex.Client.ViewModels;
 using TelreRex.EventFeed.Common.ViewModels;
+using TelreRex.EventFeed.ViewModels;
 
 namespace TelreRex.EventFeed
 {

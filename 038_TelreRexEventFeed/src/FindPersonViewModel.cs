@@ -7,6 +7,7 @@ using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using TelreRex.EventFeed.Common;
 using TelreRex.EventFeed.ViewModels;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 using TelreRex.UICommon;
 
 namespace TelreRex.EventFeed

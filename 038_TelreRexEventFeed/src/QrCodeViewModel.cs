@@ -11,6 +11,7 @@ using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using TelreRex.Client.Models;
 using TelreRex.EventFeed.ViewModels;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 using TelreRex.EventFeed.Common.ViewModels;
 using TelreRex.UICommon;
 
@@ -87,6 +88,18 @@ namespace TelreRex.EventFeed
             var findText = ViewModelFactory.CreateViewModel<FindCodeViewModel>(findTextParameter);
 
             return findText;
+        }
+
+        /// <summary>
+        /// A recognized code has no editor: neither a correction nor a change found by a search
+        /// touches this feed.
+        /// </summary>
+        protected override void EditEvent(CodeEventViewModel @event)
+        {
+        }
+
+        protected override void OnFindEventModified(object sender, CodeEventViewModel ev)
+        {
         }
 
         protected override CodeEventViewModel GetFirstEvent()

@@ -7,6 +7,10 @@ namespace TelreRex.Client.ViewModels
         /// </summary>
         EventView,
         LiveView,
-        ArchiveView
+        ArchiveView,
+        // 038's names for these modes: the event itself, and its recorded video.
+        Default = EventView,
+        VideoView = ArchiveView,
+        OnlyVideo = ArchiveView
     }
 }

@@ -13,9 +13,9 @@ namespace TelreRex.EventFeed.ViewModels
     using Catel.MVVM;
     using Catel.Services;
     using ClientCore;
-    using EventFeed.Common.ViewModels;
+    using TelreRex.EventFeed.Common.ViewModels;
     using EventFeedCore;
-    using EventFeed.FaceRecognition.Helpers;
+    using TelreRex.EventFeed.FaceRecognition.Helpers;
     using TelreRex.UICommon;
     using Client.SDK;
     using Client.Models;
@@ -417,7 +417,7 @@ namespace TelreRex.EventFeed.ViewModels
 {
     using System;
     using System.Windows.Media.Imaging;
-    using EventFeed.FaceRecognition.Helpers;
+    using TelreRex.EventFeed.FaceRecognition.Helpers;
     using TelreRex.Client.SDK;
 
     public class AddedPersonInfoViewModel : NotifyObject
