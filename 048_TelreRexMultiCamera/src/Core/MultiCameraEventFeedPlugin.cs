@@ -1,4 +1,5 @@
 using Catel.IoC;
+using Catel.MVVM;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using TelreRex.ClientCore.Models;
