@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using TelreRex.Client.SDK;
 
 namespace TelreRex.Client.ViewModels
@@ -33,6 +34,21 @@ namespace TelreRex.Client.ViewModels
         public void UpdateConditionInfo(ClassCountingConditionViewModel conditionInfo)
         {
             ConditionInfo = conditionInfo;
+        }
+
+        /// <summary>
+        /// Opens ev, one of this alarm's events; next and previous step through Events.
+        /// </summary>
+        public ExpandEventParameter GetExpandedParameter(AnalyticsEventViewModel ev)
+        {
+            var index = Events.IndexOf(ev);
+            return new ExpandEventParameter(ev,
+                () => Task.FromResult(Events[++index]),
+                () => Task.FromResult(Events[--index]),
+                () => index + 1 < Events.Count,
+                () => index > 0,
+                () => Events.Count,
+                item => index = Events.IndexOf((AnalyticsEventViewModel)item));
         }
 
         public override void Accept(IEventVisitor visitor)

@@ -17,6 +17,7 @@ namespace TelreRex.Client.ViewModels
             // throwing.
             if (model is ClassCountingCondition condition)
             {
+                ClassCountingCondition = condition;
                 // A condition with no channel group shows a fixed placeholder label instead of
                 // null.
                 ChannelGroupName = condition.ChannelGroupName ?? "НЕТ ГРУППЫ";
@@ -31,6 +32,11 @@ namespace TelreRex.Client.ViewModels
 
         #region Properties
         
+        /// <summary>
+        /// The model when it is a counting condition, else null.
+        /// </summary>
+        public ClassCountingCondition ClassCountingCondition { get; }
+
         public string ChannelGroupName { get; }
 
         /// <summary>
@@ -52,6 +58,11 @@ namespace TelreRex.Client.ViewModels
         /// Количество объектов, которое должно быть в кадре, чтобы событие сработало
         /// </summary>
         public int Value { get; }
+
+        /// <summary>
+        /// Chosen for the alarm search (FindClassCountingAlarmEventsViewModel).
+        /// </summary>
+        public bool Selected { get; set; }
 
         #endregion
     }

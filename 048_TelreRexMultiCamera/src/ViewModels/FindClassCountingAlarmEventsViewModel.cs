@@ -18,6 +18,7 @@ namespace TelreRex.MultiCamera.ViewModels
     using Client.SDK;
     using Client.SDK.Events;
     using Client.SDK.Reports;
+    using EventContext = Client.Models.Analytics.EventContext;
     using Client.ViewModels;
     using EventFeed.Common;
     using EventFeed.ViewModels;

@@ -21,12 +21,31 @@ using TelreRex.EventFeed;
 using TelreRex.EventFeed.ViewModels;
 using TelreRex.MultiCamera.Core;
 using TelreRex.UICommon;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 
 namespace TelreRex.MultiCamera.ViewModels
 {
 	public class MultiCameraFeedViewModel : ClassCountingViewModelBase
 	{
-		private readonly Lifetime _lifetime;
+		private readonly Lifetime _lifetime = new Lifetime();
+
+		public MultiCameraFeedViewModel( IEventFeed eventFeed, IViewModelFactory viewModelFactory,
+			IAnalyticsEventsFactory analyticsEventsFactory, IEventsOnMapFactory eventsOnMapFactory, IDialogService dialogService,
+			IServerProvider serverProvider, IClassCountingConditionProvider classCountingConditionProvider )
+			: base( viewModelFactory, analyticsEventsFactory, eventsOnMapFactory )
+		{
+			EventFeed = eventFeed ?? throw new ArgumentNullException( nameof( eventFeed ) );
+			DialogService = dialogService;
+			ServerProvider = serverProvider;
+			ClassCountingConditionProvider = classCountingConditionProvider;
+			Dialogs = new ObservableCollection<ViewModelBase>();
+			AnalyticsEventsListView = ( System.Windows.Data.CollectionView ) System.Windows.Data.CollectionViewSource.GetDefaultView( eventFeed.Events );
+			SelectLastEventCommand = new Command( SelectLastEvent );
+			RemoveEventCommand = new Command<ClassCountingAlarmEventViewModel>( RemoveEvent );
+			ClearCommand = new Command( ClearAllEvents );
+			GetRecentEventsCommand = new Command( GetRecentEvents, HasAnyAnalytics );
+			FindObjectCommand = new Command( FindAnyEvents, HasAnyAnalytics );
+		}
 
 		public static readonly PropertyData EventFeedProperty = RegisterProperty<MultiCameraFeedViewModel, IEventFeed>(
 			x => x.EventFeed);
@@ -153,9 +172,9 @@ namespace TelreRex.MultiCamera.ViewModels
 		protected override Task InitializeAsync()
 		{
 			Events.ObjectTypesChanged += Events_TypesChanged;
-			ClassCountingConditionProvider.AllConditions.CollectionChanged += OnCollectionChanged;
+			((INotifyCollectionChanged)ClassCountingConditionProvider.AllConditions).CollectionChanged += OnCollectionChanged;
 			ObjectsFilterViewModel.InitializeAllFilters( EventFeed.RealtimeFilter, Events.GetObjectTypesInCollection() );
-			Events.CollectionChanged += Events_CollectionChanged;
+			((INotifyCollectionChanged)Events).CollectionChanged += Events_CollectionChanged;
 			UpdateAnalyticsConnected();
 			return base.InitializeAsync();
 		}
@@ -420,9 +439,9 @@ namespace TelreRex.MultiCamera.ViewModels
 		{
 			// Handlers are detached here to mirror InitializeAsync, so the long-lived provider and
 			// collections do not keep this view model alive.
-			Events.CollectionChanged -= Events_CollectionChanged;
+			((INotifyCollectionChanged)Events).CollectionChanged -= Events_CollectionChanged;
 			Events.ObjectTypesChanged -= Events_TypesChanged;
-			ClassCountingConditionProvider.AllConditions.CollectionChanged -= OnCollectionChanged;
+			((INotifyCollectionChanged)ClassCountingConditionProvider.AllConditions).CollectionChanged -= OnCollectionChanged;
 
 			AnalyticsEventsListView.Filter = null;
 			// Dialogs are closed newest-first. A snapshot is iterated because PopDialog removes

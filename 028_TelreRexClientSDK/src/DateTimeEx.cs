@@ -1,6 +1,6 @@
-namespace TelreRex.AnalyticsServer.Reports;
+namespace TelreRex.Client.SDK;
 
-internal static class DateTimeEx
+public static class DateTimeEx
 {
     /// <summary>
     /// The same clock time with no kind: the analytics server reads the times of a request as they
