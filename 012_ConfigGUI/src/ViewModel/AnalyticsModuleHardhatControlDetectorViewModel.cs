@@ -1,10 +1,10 @@
 using Config.GUI.Helpers.Wpf;
 using ConfigGUI.Model;
 using ConfigGUI.Properties;
-using ConfigGUI.Service.Dialog;
 using ConfigGUI.View.EditChannelModules.Module;
 using ConfigGUI.ViewModel.Base;
 using ConfigGUI.ViewModel.EditChannelModules;
+using ChannelInfo = ConfigGUI.ViewModel.EditChannelModules.ChannelInfo;
 using ConfigGUI.ViewModel.EditChannelModules.Module;
 using MahApps.Metro.IconPacks;
 using Microsoft.Extensions.Logging;

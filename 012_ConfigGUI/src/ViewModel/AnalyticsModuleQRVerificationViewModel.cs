@@ -6,11 +6,12 @@ using ConfigGUI.Model;
 using ConfigGUI.View.EditChannelModules.Module;
 using ConfigGUI.ViewModel.Base;
 using ConfigGUI.ViewModel.EditChannelModules;
+using ChannelInfo = ConfigGUI.ViewModel.EditChannelModules.ChannelInfo;
 using ConfigGUI.ViewModel.EditChannelModules.Module;
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 using RendaTra;
-using static ConfigGUI.Model.GeometryHelper;
+using static ConfigGUI.GeometryHelper;
 
 namespace ConfigGUI.ViewModel;
 

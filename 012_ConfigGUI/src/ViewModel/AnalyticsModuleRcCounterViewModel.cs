@@ -7,11 +7,12 @@ using Config.GUI.Helpers.Wpf;
 using ConfigGUI.Model;
 using ConfigGUI.View.EditChannelModules.Module;
 using ConfigGUI.ViewModel.EditChannelModules;
+using ChannelInfo = ConfigGUI.ViewModel.EditChannelModules.ChannelInfo;
 using ConfigGUI.ViewModel.EditChannelModules.Module;
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 using RendaTra;
-using static ConfigGUI.Model.GeometryHelper;
+using static ConfigGUI.GeometryHelper;
 
 namespace ConfigGUI.ViewModel;
 

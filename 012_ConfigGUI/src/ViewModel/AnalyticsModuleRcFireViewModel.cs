@@ -11,6 +11,7 @@ using ConfigGUI.Utils;
 using ConfigGUI.View.EditChannelModules.Module;
 using ConfigGUI.ViewModel.Base;
 using ConfigGUI.ViewModel.EditChannelModules;
+using ChannelInfo = ConfigGUI.ViewModel.EditChannelModules.ChannelInfo;
 using ConfigGUI.ViewModel.EditChannelModules.Module;
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;

@@ -6,6 +6,7 @@ using ConfigGUI.Utils;
 using ConfigGUI.View.EditChannelModules.Module;
 using ConfigGUI.ViewModel.Base;
 using ConfigGUI.ViewModel.EditChannelModules;
+using ChannelInfo = ConfigGUI.ViewModel.EditChannelModules.ChannelInfo;
 using ConfigGUI.ViewModel.EditChannelModules.Module;
 using System;
 using System.Collections.Generic;
@@ -15,7 +16,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using TelreRex.Analytics.SDK;
-using TelreRex.Analytics.SDK.Helpers;
 using TelreRex.Analytics.SDK.Http;
 using RendaTra;
 

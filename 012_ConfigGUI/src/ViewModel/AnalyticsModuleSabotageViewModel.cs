@@ -3,6 +3,7 @@ using ConfigGUI.Model.Data;
 using ConfigGUI.View.EditChannelModules.Module;
 using ConfigGUI.ViewModel.Base;
 using ConfigGUI.ViewModel.EditChannelModules;
+using ChannelInfo = ConfigGUI.ViewModel.EditChannelModules.ChannelInfo;
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 using System;

@@ -5,6 +5,7 @@ using TelreRex.Analytics.SDK.Http;
 using ConfigGUI.Model.Data;
 using ConfigGUI.ViewModel.Base;
 using ConfigGUI.ViewModel.EditChannelModules;
+using ChannelInfo = ConfigGUI.ViewModel.EditChannelModules.ChannelInfo;
 namespace ConfigGUI.ViewModel;
 
 /// <summary>

@@ -14,6 +14,7 @@ using ConfigGUI.Model.Data;
 using ConfigGUI.View.EditChannelModules.Module;
 using ConfigGUI.ViewModel.Base;
 using ConfigGUI.ViewModel.EditChannelModules;
+using ChannelInfo = ConfigGUI.ViewModel.EditChannelModules.ChannelInfo;
 using ConfigGUI.ViewModel.EditChannelModules.Module;
 using Newtonsoft.Json;
 using TelreRex.Analytics.SDK;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ConfigGUI.Model.Data;
 using TelreRex.Analytics.SDK;
+using AnalyticsSettings = ConfigGUI.Model.Data.AnalyticsSettings;
 
 namespace ConfigGUI.Model.Analytics.Validators;
 

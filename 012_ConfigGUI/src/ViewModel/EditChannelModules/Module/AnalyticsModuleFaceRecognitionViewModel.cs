@@ -5,7 +5,6 @@ using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 using ConfigGUI.View.EditChannelModules.Module;
 using ConfigGUI.ViewModel.Base;
-using Config.GUI.Communication;
 using JetBrains.Annotations;
 using ConfigGUI.Model.Data;
 using ConfigGUI.Utils;

@@ -6,7 +6,6 @@ using Config.GUI.Helpers.Wpf;
 using ConfigGUI.Model;
 using ConfigGUI.Services;
 using ConfigGUI.View.EditChannelModules.Module;
-using ConfigGUI.ViewModel.EditChannelModules.DetectorReaction;
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 

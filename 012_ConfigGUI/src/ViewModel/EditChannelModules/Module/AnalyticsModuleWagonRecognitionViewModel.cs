@@ -11,7 +11,6 @@ using ConfigGUI.Model;
 using ConfigGUI.Model.Data;
 using ConfigGUI.View.EditChannelModules.Module;
 using ConfigGUI.ViewModel.Base;
-using ConfigGUI.ViewModel.EditChannelModules.AnalyticModule;
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 using RendaTra;
