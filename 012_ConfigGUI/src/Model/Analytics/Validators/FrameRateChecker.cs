@@ -21,7 +21,7 @@ namespace ConfigGUI.Model.Analytics.Validators
             {
                 var (frame, frameNumber) = x.Value();
 
-                // With (FpsDivider, 4): FpsDivider with 3 fails, FpsDivider with 4 passes, and any
+                // With (UseFps, 4): UseFps with 3 fails, UseFps with 4 passes, and any
                 // other mode passes regardless of the number.
                 if (frame == CheckValue.Item1 && frameNumber < CheckValue.Item2)
                     return false;

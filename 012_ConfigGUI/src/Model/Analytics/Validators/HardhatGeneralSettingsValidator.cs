@@ -7,7 +7,7 @@ namespace ConfigGUI.Model.Analytics.Validators
         public HardhatGeneralSettingsValidator(AnalyticsSettings sceneSettings) : base(sceneSettings)
         {
             // Angle view, normal field of view, speed and motion at most the given levels, and
-            // with FpsDivider at least 4.
+            // with a fixed rate of at least 4 fps.
             Checkers =
             [
                 new CameraViewEqualChecker(() => AnalyticsSettings.Scene.Camera.CameraViewAngle,
@@ -20,7 +20,7 @@ namespace ConfigGUI.Model.Analytics.Validators
                     SceneMotion.SeveralObjects),
                 new FrameRateChecker(() =>
                 (AnalyticsSettings.Analyse.AnalysisFrameRate, AnalyticsSettings.Analyse.FrameNumber),
-                (AnalysisFrameRate.FpsDivider, 4))
+                (AnalysisFrameRate.UseFps, 4))
             ];
 
         }

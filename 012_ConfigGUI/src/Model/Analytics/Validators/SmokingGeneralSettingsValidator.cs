@@ -6,8 +6,8 @@ namespace ConfigGUI.Model.Analytics.Validators
     {
         public SmokingGeneralSettingsValidator(AnalyticsSettings sceneSettings) : base(sceneSettings)
         {
-            // Same as hard hat except the view only excludes Overhead and FpsDivider needs at
-            // least 3.
+            // Same as hard hat except the view only excludes Overhead and a fixed rate needs at
+            // least 3 fps.
             Checkers =
             [
                 new CameraViewNotEqualChecker(() => AnalyticsSettings.Scene.Camera.CameraViewAngle,
@@ -20,7 +20,7 @@ namespace ConfigGUI.Model.Analytics.Validators
                     SceneMotion.SeveralObjects),
                 new FrameRateChecker(() =>
                 (AnalyticsSettings.Analyse.AnalysisFrameRate, AnalyticsSettings.Analyse.FrameNumber),
-                (AnalysisFrameRate.FpsDivider, 3))
+                (AnalysisFrameRate.UseFps, 3))
             ];
 
         }
