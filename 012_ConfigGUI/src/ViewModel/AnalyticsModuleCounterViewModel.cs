@@ -196,7 +196,7 @@ public sealed class AnalyticsModuleCounterViewModel : AnalyticsModuleBase<Analyt
         base.OnParameterInitialized();
         IsNeuroTrackingEnabled = ChannelInfo.AnalyticsChannel.Analytics.Analyse.NeuroTracking;
         // Without neural tracking the class filter is shown as None, whatever the detector holds.
-        Classes = IsNeuroTrackingEnabled ? Detector.Classes : ObjectClassType.None;
+        Classes = IsNeuroTrackingEnabled ? Detector.Classes : ObjectClassType.Unclassified;
         // Line shapes must come from the stored counter line before InitDetectorSettings runs,
         // which reads _detectorLines.
         _detectorLines = [Detector.CounterLine];

@@ -467,7 +467,7 @@ public sealed class AnalyticsModuleHardhatControlDetectorViewModel : HttpService
                 new Point(x + MaxObjWidth, y + MaxObjHeight),
                 new Point(x, y + MaxObjHeight)
             ],
-            minAllowedPointsCount: 4, maxAllowedPointsCount: 4));
+            minPointCount: 4, maxPointCount: 4));
     }
 
     private void EditMinObjectSize()
@@ -498,8 +498,8 @@ public sealed class AnalyticsModuleHardhatControlDetectorViewModel : HttpService
                 new Point(x + MinObjWidth, y + MinObjHeight),
                 new Point(x, y + MinObjHeight)
             ],
-            minAllowedPointsCount: 4,
-            maxAllowedPointsCount: 4));
+            minPointCount: 4,
+            maxPointCount: 4));
     }
 
     private void ApplyEditMaxObjectSize()

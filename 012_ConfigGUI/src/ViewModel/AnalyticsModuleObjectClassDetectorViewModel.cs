@@ -170,13 +170,13 @@ namespace ConfigGUI.ViewModel
             
             // An empty class set is replaced with Person in the detector itself before it is read
             // below.
-            if(Detector.Classes == ObjectClassType.None)
-                Detector.Classes = ObjectClassType.Person;
+            if(Detector.Classes == ObjectClassType.Unclassified)
+                Detector.Classes = ObjectClassType.Human;
             
             IsNeuroTrackingEnabled = ChannelInfo.AnalyticsChannel.Analytics.Analyse.NeuroTracking;
             // With neural tracking off, the bound value is None; the handler in OnPropertyChanged
             // then turns it back into Person.
-            Classes = IsNeuroTrackingEnabled ? Detector.Classes : ObjectClassType.None;
+            Classes = IsNeuroTrackingEnabled ? Detector.Classes : ObjectClassType.Unclassified;
 
             MinObjWidth = Detector.MinSize.Width;
             MinObjHeight = Detector.MinSize.Height;
@@ -281,8 +281,8 @@ namespace ConfigGUI.ViewModel
                 case nameof(Classes):
                     // None is never stored; setting Classes here re-enters this handler once with
                     // Person.
-                    if(Classes == ObjectClassType.None)
-                        Classes = ObjectClassType.Person;
+                    if(Classes == ObjectClassType.Unclassified)
+                        Classes = ObjectClassType.Human;
                     Detector.Classes = Classes;
                     break;
                 // The two edit modes exclude each other, so each mode change re-evaluates the
@@ -386,7 +386,7 @@ namespace ConfigGUI.ViewModel
             
             // New id is one past the last shape, or 0 when the list is empty.
             var id = Shapes.Count > 0 ? Shapes.Last().ID + 1 : 0;
-            var obj = new ShapeRule(id, "Максимальный размер объекта", isRestricted: true, canBeDeleted: true, hasInverseArea:false,
+            var obj = new ShapeRule(id, "Максимальный размер объекта", isPolygon: true, isRestricted: true, canBeDeleted: true, points:
                 new[] { new Point(start, end), new Point(start + MaxObjWidth, end), new Point(start + MaxObjWidth, end + MaxObjHeight), 
                 new Point(start, end + MaxObjHeight) });
             
@@ -409,7 +409,7 @@ namespace ConfigGUI.ViewModel
             var end = (1 - MinObjHeight) / 2;
 
             var id = Shapes.Count > 0 ? Shapes.Last().ID + 1 : 0;
-            var obj = new ShapeRule(id, "Минимальный размер объекта", isRestricted: true, canBeDeleted: true, hasInverseArea:false,
+            var obj = new ShapeRule(id, "Минимальный размер объекта", isPolygon: true, isRestricted: true, canBeDeleted: true, points:
                 new[] { new Point(start, end), new Point(start + MinObjWidth, end), new Point(start + MinObjWidth, end + MinObjHeight), 
                 new Point(start, end + MinObjHeight) });
            

@@ -96,7 +96,7 @@ public sealed class AnalyticsModuleQRVerificationViewModel : HttpServiceViewMode
     /// assume the detector is present.
     /// </summary>
     private QRVerifierSettings Detector => ChannelInfo.AnalyticsChannel.Analytics.Detectors
-            .First(d => d.Key == AnalyticsDetectorType.QRVerifier) is var d
+            .First(d => d.Key == AnalyticsDetectorType.QRVerification) is var d
         ? (QRVerifierSettings)d.Value
         : null;
     private  System.Windows.Controls.ContentControl PluginContainer => AnalyticsModuleCommonViewModel.PluginContainer;

@@ -25,7 +25,7 @@ public sealed class AnalyticsModuleRcCounterViewModel : ObjectedAnalyticsModuleB
     /// First throws when no remainder counter entry exists, so the null branch is never reached.
     /// </summary>
     public override RcCounterDetectorSettings Detector => ChannelInfo.AnalyticsChannel.Analytics.Detectors
-            .First(d => d.Key == AnalyticsDetectorType.RemainderCounter) is var d
+            .First(d => d.Key == AnalyticsDetectorType.RcCounter) is var d
         ? (RcCounterDetectorSettings)d.Value
         : null;
 

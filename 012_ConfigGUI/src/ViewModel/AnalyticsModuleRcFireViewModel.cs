@@ -40,7 +40,7 @@ public sealed class AnalyticsModuleRcFireViewModel : HttpServiceViewModel<Analyt
 
   private RcFireDetectorSettings Detector =>
     (RcFireDetectorSettings)ChannelInfo.AnalyticsChannel
-      .Analytics.Detectors.First(d => d.Key == AnalyticsDetectorType.FireDetector).Value;
+      .Analytics.Detectors.First(d => d.Key == AnalyticsDetectorType.RcFire).Value;
 
   public float Sensitivity
   {

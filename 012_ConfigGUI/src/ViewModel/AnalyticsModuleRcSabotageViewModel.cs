@@ -25,7 +25,7 @@ public sealed class AnalyticsModuleRcSabotageViewModel : HttpServiceViewModel<An
 
   private RcSabotageDetectorSettings Detector =>
     (RcSabotageDetectorSettings)ChannelInfo.AnalyticsChannel
-      .Analytics.Detectors.First(d => d.Key == AnalyticsDetectorType.SabotageDetector).Value;
+      .Analytics.Detectors.First(d => d.Key == AnalyticsDetectorType.RcSabotage).Value;
 
   public bool IsUnfocusDetecting
   {
@@ -89,7 +89,7 @@ public sealed class AnalyticsModuleRcSabotageViewModel : HttpServiceViewModel<An
   {
     (ChannelInfo, _saveSettingsProvider, _) = ((ChannelInfo, ISaveSettingsProvider, ImageSize))Parameter;
 
-    IsUnfocusDetecting = Detector.Kind.HasFlag(SabotageKind.Unfocusing);
+    IsUnfocusDetecting = Detector.Kind.HasFlag(SabotageKind.Unfocus);
     IsFlashDetecting = Detector.Kind.HasFlag(SabotageKind.Flash);
     IsDarkDetecting = Detector.Kind.HasFlag(SabotageKind.Dark);
     Sensitivity = Detector.Sensitivity;
@@ -147,7 +147,7 @@ public sealed class AnalyticsModuleRcSabotageViewModel : HttpServiceViewModel<An
   {
     sabotageKind = SabotageKind.None;
     if (isUnfocusDetecting)
-      sabotageKind |= SabotageKind.Unfocusing;
+      sabotageKind |= SabotageKind.Unfocus;
     if (isFlashDetecting)
       sabotageKind |= SabotageKind.Flash;
     if (isDarkDetecting)

@@ -37,7 +37,7 @@ public sealed class AnalyticsModuleRcSmokeViewModel : HttpServiceViewModel<Analy
     /// </summary>
     private RcSmokeDetectorSettings Detector =>
         (RcSmokeDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors
-            .First(d => d.Key == AnalyticsDetectorType.RCSmoke).Value;
+            .First(d => d.Key == AnalyticsDetectorType.RcSmoke).Value;
 
     public float Sensitivity
     {

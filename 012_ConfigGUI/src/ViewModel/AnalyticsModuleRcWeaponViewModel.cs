@@ -325,7 +325,7 @@ namespace ConfigGUI.ViewModel
                     new(leftTopX + MaxObjWidth, leftTopY + MaxObjHeight),
                     new(leftTopX, leftTopY + MaxObjHeight),
                 ], false, 4, 4,
-                dashPattern: "5 2");
+                strokeDashMask: "5 2");
 
             Shapes.Add(maxObjShape);
         }
@@ -351,7 +351,7 @@ namespace ConfigGUI.ViewModel
                         new(leftTopX + MinObjWidth, leftTopY),
                         new(leftTopX + MinObjWidth, leftTopY + MinObjHeight),
                         new(leftTopX, leftTopY + MinObjHeight),
-                    ], false, 4, 4, dashPattern: "5 2")
+                    ], false, 4, 4, strokeDashMask: "5 2")
                 ;
 
             Shapes.Add(minObjShape);

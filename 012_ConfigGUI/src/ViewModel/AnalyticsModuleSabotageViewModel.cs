@@ -73,9 +73,9 @@ public sealed class AnalyticsModuleSabotageViewModel :
         _saveSettingsProvider = saveSettingsProvider;
 
         SabotageKind kind = Detector.Kind;
-        IsUnfocusDetecting = kind.HasFlag(SabotageKind.FrameUnfocus);
-        IsFlashDetecting = kind.HasFlag(SabotageKind.FrameFlash);
-        IsDarkDetecting = kind.HasFlag(SabotageKind.FrameDark);
+        IsUnfocusDetecting = kind.HasFlag(SabotageKind.Unfocus);
+        IsFlashDetecting = kind.HasFlag(SabotageKind.Flash);
+        IsDarkDetecting = kind.HasFlag(SabotageKind.Dark);
         Sensitivity = Detector.Sensitivity;
         ReactionTime = Detector.ReactionTime;
 
@@ -121,9 +121,9 @@ public sealed class AnalyticsModuleSabotageViewModel :
     private static SabotageKind CreateKind(bool isUnfocusDetecting, bool isFlashDetecting, bool isDarkDetecting)
     {
         SabotageKind kind = SabotageKind.None;
-        if (isUnfocusDetecting) kind |= SabotageKind.FrameUnfocus;
-        if (isFlashDetecting) kind |= SabotageKind.FrameFlash;
-        if (isDarkDetecting) kind |= SabotageKind.FrameDark;
+        if (isUnfocusDetecting) kind |= SabotageKind.Unfocus;
+        if (isFlashDetecting) kind |= SabotageKind.Flash;
+        if (isDarkDetecting) kind |= SabotageKind.Dark;
         
         return kind;
     }

@@ -34,7 +34,7 @@ public sealed class AnalyticsModuleSafetyDetectorViewModel : ObjectedAnalyticsMo
     /// Throws if the channel has no safety detector entry.
     /// </summary>
     public override SafetyDetectorSettings Detector => 
-        (SafetyDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors.First(d => d.Key == AnalyticsDetectorType.SafetyDetector).Value;
+        (SafetyDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors.First(d => d.Key == AnalyticsDetectorType.SafetyControl).Value;
     
     public ObservableCollection<BodyPart> AvailableBodyParts 
         { get => _availableBodyParts; private init => RaisePropertyChanged(ref _availableBodyParts, value);}

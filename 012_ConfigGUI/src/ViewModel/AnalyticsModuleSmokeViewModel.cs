@@ -21,7 +21,7 @@ public sealed class AnalyticsModuleSmokeViewModel : HttpServiceViewModel<Analyti
     private ChannelInfo ChannelInfo { get; set; } = null!;
     
     private SmokeDetectorSettings Detector => 
-        (SmokeDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors.First(d => d.Key == AnalyticsDetectorType.SmokeDetector).Value;
+        (SmokeDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors.First(d => d.Key == AnalyticsDetectorType.Smoke).Value;
 
     public float Sensitivity
     {

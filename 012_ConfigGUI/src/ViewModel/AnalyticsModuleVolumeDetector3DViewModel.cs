@@ -38,7 +38,7 @@ public sealed class AnalyticsModuleVolumeDetector3DViewModel : ObjectedAnalytics
     /// First throws if the channel has no VolumeDetector3D entry, so this is only usable on
     /// channels that carry that detector.
     /// </summary>
-    public override VolumeDetectorSettings3D Detector => (VolumeDetectorSettings3D)ChannelInfo.AnalyticsChannel.Analytics.Detectors.First(d => d.Key == AnalyticsDetectorType.VolumeDetector3D).Value;
+    public override VolumeDetectorSettings3D Detector => (VolumeDetectorSettings3D)ChannelInfo.AnalyticsChannel.Analytics.Detectors.First(d => d.Key == AnalyticsDetectorType.Volume3d).Value;
 
     public DistanceUnitViewModel MinHeight
     {

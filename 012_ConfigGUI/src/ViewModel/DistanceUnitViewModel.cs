@@ -20,6 +20,9 @@ namespace ConfigGUI.ViewModel
 	/// </summary>
 	public class DistanceUnitViewModel : UnitBaseVM
 	{
+		private DistanceUnit _selectedDistanceUnit;
+		private float _millimeters;
+
 		public DistanceUnit SelectedDistanceUnit
 		{
 			get => _selectedDistanceUnit;

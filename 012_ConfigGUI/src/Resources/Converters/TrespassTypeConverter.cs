@@ -16,13 +16,13 @@ namespace ConfigGUI.Resources.Converters
             if (value is TrespassType type)
                 switch (type)
                 {
-                    case TrespassType.Contact:
+                    case TrespassType.Touch:
                         return "КАСАНИЕ";
                     case TrespassType.Cross:
                         return Cross;
-                    case TrespassType.CompleteObject:
+                    case TrespassType.Full:
                         return "ОБЪЕКТ ПОЛНОСТЬЮ";
-                    case TrespassType.ByTime:
+                    case TrespassType.Stay:
                         return "ПО ВРЕМЕНИ";
                 }
 

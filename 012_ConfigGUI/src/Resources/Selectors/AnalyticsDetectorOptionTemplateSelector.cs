@@ -56,8 +56,8 @@ namespace ConfigGUI.Resources.Selectors
 			{
 				AnalyticsDetectorOption.NeuroTracking => NeuroTrackingTemplate,
 				AnalyticsDetectorOption.NeuroTracking3D => NeuroTracking3DTemplate,
-				AnalyticsDetectorOption.Dynamic => DynamicModeTemplate,
-				AnalyticsDetectorOption.Skeleton => SkeletonTrackingTemplate,
+				AnalyticsDetectorOption.DynamicMode => DynamicModeTemplate,
+				AnalyticsDetectorOption.SkeletonTracking => SkeletonTrackingTemplate,
 				_ => EmptyTemplate,
 			};
 		}

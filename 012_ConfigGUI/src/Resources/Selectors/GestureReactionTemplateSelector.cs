@@ -73,7 +73,7 @@ namespace ConfigGUI.Resources.Selectors
 					ReactionKind.Help => GestureEventHelpTemplate,
 					ReactionKind.Medical => GestureEventMedicalTemplate,
 					ReactionKind.SOS => GestureEventSOSTemplate,
-					ReactionKind.Crisis => GestureEventDangerTemplate,
+					ReactionKind.Danger => GestureEventDangerTemplate,
 					ReactionKind.Trouble => GestureEventTroubleTemplate,
 					ReactionKind.Fire => GestureEventFireTemplate,
 					_ => EmptyTemplate,

@@ -376,7 +376,7 @@ public sealed class AnalyticsModuleAutoPlateCoreViewModel : ObjectedAnalyticsMod
         {
             // A group that is not selected can only be ticked when the server licence lists the
             // option with a count above zero. A selected group stays enabled.
-            RussiaGroupIsEnabled = Model.Data.ActiveServer.Data.LicenseInfo.AvailableOptions.TryGetValue(AnalyticsDetectorOption.RussiaLicensePlates, out int active) 
+            RussiaGroupIsEnabled = Model.Data.ActiveServer.Data.LicenseInfo.AvailableOptions.TryGetValue(AnalyticsDetectorOption.RussiaGroupOption, out int active) 
                                    && active > 0;
 
             // Russia is switched on automatically whenever it is licensed, unlike the other
@@ -387,22 +387,22 @@ public sealed class AnalyticsModuleAutoPlateCoreViewModel : ObjectedAnalyticsMod
 
         IsAmericaGroup = CountryGroups.HasFlag(CountryGroups.America);
         if(!IsAmericaGroup)
-            AmericaGroupIsEnabled = Model.Data.ActiveServer.Data.LicenseInfo.AvailableOptions.TryGetValue(AnalyticsDetectorOption.AmericaLicensePlates, out int americaActive) 
+            AmericaGroupIsEnabled = Model.Data.ActiveServer.Data.LicenseInfo.AvailableOptions.TryGetValue(AnalyticsDetectorOption.AmericaGroupOption, out int americaActive) 
                                 && americaActive > 0;
 
         IsEuropaGroup = CountryGroups.HasFlag(CountryGroups.Europa);
         if (!IsEuropaGroup)
-            EuropaGroupIsEnabled = Model.Data.ActiveServer.Data.LicenseInfo.AvailableOptions.TryGetValue(AnalyticsDetectorOption.EuropaLicensePlates, out int europaActive)
+            EuropaGroupIsEnabled = Model.Data.ActiveServer.Data.LicenseInfo.AvailableOptions.TryGetValue(AnalyticsDetectorOption.EuropeGroupOption, out int europaActive)
                                               && europaActive > 0;
 
         IsCisGroup = CountryGroups.HasFlag(CountryGroups.Cis);
         if (!IsCisGroup)
-            CisGroupIsEnabled = Model.Data.ActiveServer.Data.LicenseInfo.AvailableOptions.TryGetValue(AnalyticsDetectorOption.CisLicensePlates, out int cisActive) 
+            CisGroupIsEnabled = Model.Data.ActiveServer.Data.LicenseInfo.AvailableOptions.TryGetValue(AnalyticsDetectorOption.CisGroupOption, out int cisActive) 
                                 && cisActive > 0;
 
         IsAsiaGroup = CountryGroups.HasFlag(CountryGroups.Asia);
         if(!IsAsiaGroup)
-            AsiaGroupIsEnabled = Model.Data.ActiveServer.Data.LicenseInfo.AvailableOptions.TryGetValue(AnalyticsDetectorOption.AsiaLicensePlates, out int asiaActive) 
+            AsiaGroupIsEnabled = Model.Data.ActiveServer.Data.LicenseInfo.AvailableOptions.TryGetValue(AnalyticsDetectorOption.AsiaGroupOption, out int asiaActive) 
                                 && asiaActive > 0;
 
         // The ROI shape is added only after all detector values are loaded.

@@ -21,7 +21,7 @@ internal class AnalyticsModuleMultiObjectCounterViewModel : ObjectedAnalyticsMod
     /// </summary>
     public override ClassCounterDetectorSettings Detector =>
         (ClassCounterDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors
-            .First(d => d.Key == AnalyticsDetectorType.AnalyticsDetectorTypeMultiObjectClassCounter).Value;
+            .First(d => d.Key == AnalyticsDetectorType.ObjectCounterDetector).Value;
 
     private bool _useNeuroTrackingEnabled;
     public bool UseNeuroTrackingEnabled

@@ -32,7 +32,7 @@ internal class AnalyticsModuleRcClassCounterDetectorViewModel : ObjectedAnalytic
     /// </summary>
     public override RcClassCounterDetectorSettings Detector =>
         (RcClassCounterDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors
-            .First(d => d.Key == AnalyticsDetectorType.AnalyticsDetectorRcClassCounter).Value;
+            .First(d => d.Key == AnalyticsDetectorType.RcClassCounterDetector).Value;
 
     public ObservableCollection<LimitClassObjectViewModel> Limits
     {

@@ -27,7 +27,7 @@ public class AnalyticsModuleRcShiftDetectorViewModel : AnalyticsModuleBase<Analy
     /// Throws if the channel has no camera-shift detector entry.
     /// </summary>
     public override RcShiftDetectorSettings Detector => (RcShiftDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors
-        .First(d => d.Key == AnalyticsDetectorType.RC_SHIFT_DETECTOR).Value;
+        .First(d => d.Key == AnalyticsDetectorType.RcShiftDetector).Value;
 
     public int AccTime
     {

@@ -21,7 +21,7 @@ public sealed class AnalyticsModuleWagonPlateCoreViewModel
     public override WagonPlateCoreDetectorSettings Detector =>
         (WagonPlateCoreDetectorSettings)ChannelInfo
             .AnalyticsChannel.Analytics.Detectors.First(d =>
-                d.Key == AnalyticsDetectorType.WagonPlateCoreType).Value;
+                d.Key == AnalyticsDetectorType.WagonPlateCore).Value;
 
     public AnalyticsModuleWagonPlateCoreViewModel(AnalyticServiceHttp httpService) : base(
         httpService)

@@ -29,7 +29,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
         /// detector.
         /// </summary>
         private WagonRecognitionDetectorSettings Detector => (WagonRecognitionDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors
-            .First(d => d.Key == AnalyticsDetectorType.NumberRecognition).Value;
+            .First(d => d.Key == AnalyticsDetectorType.WagonRecognition).Value;
 
         private ContentControl PluginContainer => AnalyticsModuleCommonViewModel.PluginContainer;
 

@@ -8,7 +8,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module;
 /// </summary>
 public static class ColorHelper
 {
-    public static System.Drawing.Color MediaToDrawingColor(Color color)
+    public static System.Drawing.Color MediaToDrawingColor(this Color color)
     {
         return System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
     }

@@ -199,12 +199,12 @@ public class ColorShapeViewModel : NotifyObject
 
     private static ShapeFigure ConvertShape(Shape shape)
     {
-        // Only Triangle, Rectangle and Ellipse are mapped. Any other SDK shape throws during
+        // Only Triangle, Quadrangle and Circle are mapped. Any other SDK shape throws during
         // construction.
         return shape switch
         {
-            TelreRex.Analytics.SDK.Shape.Triangle => ShapeFigure.Triangle, TelreRex.Analytics.SDK.Shape.Rectangle => ShapeFigure.Quadrangle,
-            TelreRex.Analytics.SDK.Shape.Ellipse => ShapeFigure.Circle,
+            TelreRex.Analytics.SDK.Shape.Triangle => ShapeFigure.Triangle, TelreRex.Analytics.SDK.Shape.Quadrangle => ShapeFigure.Quadrangle,
+            TelreRex.Analytics.SDK.Shape.Circle => ShapeFigure.Circle,
             _ => throw new ArgumentOutOfRangeException(nameof(shape), shape, null)
         };
     }
