@@ -27,7 +27,7 @@ public static class GeometryHelper
         return new System.Drawing.PointF((float)pt.X, (float)pt.Y);
     }
 
-    public static System.Drawing.SizeF ToAnalyticsSize(this double width, double height)
+    public static System.Drawing.SizeF ToAnalyticsSize(double width, double height)
     {
         return new System.Drawing.SizeF((float)width, (float)height);
     }

@@ -338,7 +338,7 @@ public sealed class AnalyticsModuleRcSmokeViewModel : HttpServiceViewModel<Analy
         var rule = _constructorFigure.Shapes.First(sh => sh is { IsPolygon: true, IsRestricted: true, CanBeDeleted: false });
         MaxObjHeight = rule.GetRestrictedHeight();
         MaxObjWidth = rule.GetRestrictedWidth();
-        Detector.MaxSize = MaxObjWidth.ToAnalyticsSize(MaxObjHeight);
+        Detector.MaxSize = GeometryHelper.ToAnalyticsSize(MaxObjWidth, MaxObjHeight);
         // Keeps min no larger than max, compared by height. Both dimensions are copied. For
         // example, a new max of 0.3x0.2 against a min of 0.25x0.25 sets the min to 0.3x0.2 as
         // well.
@@ -346,7 +346,7 @@ public sealed class AnalyticsModuleRcSmokeViewModel : HttpServiceViewModel<Analy
         {
             MinObjHeight = MaxObjHeight;
             MinObjWidth = MaxObjWidth;
-            Detector.MinSize = MinObjWidth.ToAnalyticsSize(MinObjHeight);
+            Detector.MinSize = GeometryHelper.ToAnalyticsSize(MinObjWidth, MinObjHeight);
         }
 
         // Applying ends the edit the same way Cancel does: it removes the rectangle and re-enables
@@ -360,13 +360,13 @@ public sealed class AnalyticsModuleRcSmokeViewModel : HttpServiceViewModel<Analy
         var rule = _constructorFigure.Shapes.First(sh => sh is { IsPolygon: true, IsRestricted: true, CanBeDeleted: false });
         MinObjHeight = rule.GetRestrictedHeight();
         MinObjWidth = rule.GetRestrictedWidth();
-        Detector.MinSize = MinObjWidth.ToAnalyticsSize(MinObjHeight);
+        Detector.MinSize = GeometryHelper.ToAnalyticsSize(MinObjWidth, MinObjHeight);
         // Mirror of the max rule: a taller min raises the max to the same width and height.
         if (MinObjHeight > MaxObjHeight)
         {
             MaxObjHeight = MinObjHeight;
             MaxObjWidth = MinObjWidth;
-            Detector.MaxSize = MaxObjWidth.ToAnalyticsSize(MaxObjHeight);
+            Detector.MaxSize = GeometryHelper.ToAnalyticsSize(MaxObjWidth, MaxObjHeight);
         }
 
         CancelEditMinObjectSize();

@@ -29,8 +29,8 @@ public class EditCodesSettingsViewModel : HttpServiceViewModel<EditCodesSettings
     /// </summary>
     public static readonly ObservableCollection<ItemRule> CodeRules =
     [
-        new("Код из любой выбранной группы", ObjectsToGroupRelationType.In),
-        new("Код, не принадлежащий выбранным группам", ObjectsToGroupRelationType.NotIn)
+        new("Код из любой выбранной группы", ObjectsToGroupRelationType.ObjectInAnySets),
+        new("Код, не принадлежащий выбранным группам", ObjectsToGroupRelationType.ObjectNotInAnySets)
     ];
 
     public ICommand AddCodeCommand { get; }
