@@ -115,11 +115,17 @@ public sealed class AnalyticsModuleRcCounterViewModel : ObjectedAnalyticsModuleB
         if (_constructorFigure == null) return;
         _detectorLines = Shapes.Select(s => new Polyline
         {
-            Points = [.. s.Points.Select(ToAnalyticsPoint)]
+            Points = [.. s.Points.Select(p => p.ToAnalyticsPoint())]
         }).ToList();
 
-        // Only the first shape becomes the counter line; First throws if no shape was drawn.
-        Detector.CounterLine = _detectorLines.ToList().First();
+        // Only the first shape becomes the counter line; First throws if no shape was drawn. The
+        // line is set only when the settings are made, so a new copy goes into the channel.
+        var d = Detector;
+        ChannelInfo.AnalyticsChannel.Analytics.Detectors[AnalyticsDetectorType.RcCounter] = new RcCounterDetectorSettings
+        {
+            Engine = d.Engine, Sensitivity = d.Sensitivity, CounterLine = _detectorLines.ToList().First(),
+            Classes = d.Classes, Roi = d.Roi, MinSize = d.MinSize, MaxSize = d.MaxSize
+        };
     }
 
     protected override void InitDetectorSettings()
