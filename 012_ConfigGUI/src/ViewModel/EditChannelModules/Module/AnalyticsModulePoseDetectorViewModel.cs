@@ -28,7 +28,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
         /// First throws if the channel has no Pose detector entry. Every property that touches
         /// Detector depends on that entry existing.
         /// </summary>
-        public override PoseDetectorSettings Detector => (PoseDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors.First(d => d.Key == AnalyticsDetectorType.Pose).Value;
+        public override PoseDetectorSettings Detector => (PoseDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors.First(d => d.Key == AnalyticsDetectorType.PoseDetector).Value;
 
         public float Threshold
         {
@@ -52,11 +52,11 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
                 // stays selected.
                 if (value)
                 {
-                    PersonPose |= PersonPose.Stands;
+                    PersonPose |= PersonPose.Standing;
                 }
                 else if (IsLying || IsSquatting)
                 {
-                    PersonPose &= ~PersonPose.Stands;
+                    PersonPose &= ~PersonPose.Standing;
                 }
                 else
                 {
@@ -75,11 +75,11 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
                 // Same rule as IsStanding: unchecking the last remaining pose is ignored.
                 if (value)
                 {
-                    PersonPose |= PersonPose.Squats;
+                    PersonPose |= PersonPose.Squatting;
                 }
                 else if (IsStanding || IsLying)
                 {
-                    PersonPose &= ~PersonPose.Squats;
+                    PersonPose &= ~PersonPose.Squatting;
                 }
                 else
                 {
@@ -98,11 +98,11 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
                 // Same rule as IsStanding: unchecking the last remaining pose is ignored.
                 if (value)
                 {
-                    PersonPose |= PersonPose.Lies;
+                    PersonPose |= PersonPose.Lying;
                 }
                 else if (IsStanding || IsSquatting)
                 {
-                    PersonPose &= ~PersonPose.Lies;
+                    PersonPose &= ~PersonPose.Lying;
                 }
                 else
                 {
@@ -155,7 +155,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
                 case nameof(IsStanding) or 
                      nameof(IsLying) or 
                      nameof(IsSquatting):
-                    Detector.Poses = PersonPose;
+                    SetPoses(PersonPose, Detector.ReactionTime);
                     break;
 
                 case nameof(ReactionTime):
@@ -179,7 +179,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
                         ReactionTimeSeconds = seconds.Value;
                     }
 
-                    Detector.ReactionTime = TimeSpan.FromSeconds(ReactionTimeSeconds);
+                    SetPoses(Detector.Poses, TimeSpan.FromSeconds(ReactionTimeSeconds));
                     break;
             }
         }
@@ -203,9 +203,9 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
 
             // These setters raise change notifications, so Detector.Poses is rewritten with the
             // value just read.
-            IsStanding = (PersonPose & PersonPose.Stands) != 0;
-            IsSquatting = (PersonPose & PersonPose.Squats) != 0;
-            IsLying = (PersonPose & PersonPose.Lies) != 0;
+            IsStanding = (PersonPose & PersonPose.Standing) != 0;
+            IsSquatting = (PersonPose & PersonPose.Squatting) != 0;
+            IsLying = (PersonPose & PersonPose.Lying) != 0;
 
             OnParameterObjectInitialized(Detector.MinHumanSize, Detector.MaxHumanSize);
             IsSkeletonTrackingEnabled = ChannelInfo.AnalyticsChannel.Analytics.Analyse.SkeletonTracking;
@@ -229,9 +229,22 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
 
             Shapes = _constructorFigure.Shapes;
             Detector.Threshold = Threshold;
-            Detector.Poses = PersonPose;
-            Detector.ReactionTime = TimeSpan.FromSeconds(ReactionTimeSeconds);
+            SetPoses(PersonPose, TimeSpan.FromSeconds(ReactionTimeSeconds));
             Detector.Sensitivity = Sensitivity;
+        }
+
+        /// <summary>
+        /// The poses and the reaction time are set only when the settings are made, so a new copy
+        /// goes into the channel.
+        /// </summary>
+        private void SetPoses(PersonPose poses, TimeSpan reactionTime)
+        {
+            var d = Detector;
+            ChannelInfo.AnalyticsChannel.Analytics.Detectors[AnalyticsDetectorType.PoseDetector] = new PoseDetectorSettings
+            {
+                Engine = d.Engine, Sensitivity = d.Sensitivity, Classifier = d.Classifier, MinHumanSize = d.MinHumanSize,
+                MaxHumanSize = d.MaxHumanSize, Poses = poses, Threshold = d.Threshold, ReactionTime = reactionTime
+            };
         }
 
         public AnalyticsModulePoseDetectorViewModel(AnalyticServiceHttp httpService) : base(httpService)
