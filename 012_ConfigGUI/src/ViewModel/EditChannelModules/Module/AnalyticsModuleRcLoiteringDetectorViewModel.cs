@@ -1,4 +1,3 @@
-using System.Drawing;
 using ConfigGUI.View.EditChannelModules.Module;
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
@@ -6,50 +5,10 @@ using TelreRex.Analytics.SDK.Http;
 namespace ConfigGUI.ViewModel.EditChannelModules.Module;
 
 /// <summary>
-/// The RockChip loitering detector: its sensitivity, how long a person may stay, and the zones it watches. Its settings
-/// are set only when made, so each change puts a new copy into the channel.
+/// The RockChip loitering detector: its sensitivity, how long a person may stay, and its zones.
 /// </summary>
 public sealed class AnalyticsModuleRcLoiteringDetectorViewModel(AnalyticServiceHttp httpService)
-    : ZonesAnalyticsModuleBase<AnalyticsModuleRcLoiteringDetectorView>(httpService)
+    : LoiteringAnalyticsModuleBase<AnalyticsModuleRcLoiteringDetectorView, RcLoiteringDetectorSettings>(httpService)
 {
-    private double _reactionTimeSeconds;
-
-    public override RcLoiteringDetectorSettings Detector => (RcLoiteringDetectorSettings)ChannelInfo.AnalyticsChannel
-        .Analytics.Detectors[AnalyticsDetectorType.RcLoiteringDetector];
-
-    public double ReactionTimeSeconds
-    {
-        get => _reactionTimeSeconds;
-        set => RaisePropertyChanged(ref _reactionTimeSeconds, value);
-    }
-
-    protected override string ZoneName => "Зона праздношатания";
-
-    protected override IEnumerable<IEnumerable<PointF>> Figures => Detector.Areas.Select(a => a.Points);
-
-    protected override void OnParameterInitialized()
-    {
-        base.OnParameterInitialized();
-        ReactionTimeSeconds = Detector.ReactionTime.TotalSeconds;
-    }
-
-    protected override void OnPropertyChanged(string? propertyName = null)
-    {
-        base.OnPropertyChanged(propertyName);
-        if (propertyName == nameof(ReactionTimeSeconds))
-            Replace(Detector.Areas, TimeSpan.FromSeconds(ReactionTimeSeconds));
-    }
-
-    protected override void SetFigures(IReadOnlyList<PointF[]> figures)
-        => Replace(figures.Select(f => new Polygon { Points = f }).ToList(), Detector.ReactionTime);
-
-    private void Replace(IReadOnlyList<Polygon> areas, TimeSpan reactionTime)
-    {
-        var d = Detector;
-        ChannelInfo.AnalyticsChannel.Analytics.Detectors[AnalyticsDetectorType.RcLoiteringDetector] = new RcLoiteringDetectorSettings
-        {
-            Engine = d.Engine, Sensitivity = d.Sensitivity, MinHumanSize = d.MinHumanSize,
-            MaxHumanSize = d.MaxHumanSize, ReactionTime = reactionTime, Areas = areas
-        };
-    }
+    protected override AnalyticsDetectorType DetectorType => AnalyticsDetectorType.RcLoiteringDetector;
 }
