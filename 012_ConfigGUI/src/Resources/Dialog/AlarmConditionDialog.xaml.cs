@@ -45,7 +45,7 @@ public partial class AlarmConditionDialog : UserControl, INotifyPropertyChanged
     public string ConditionName
     {
         get => _conditionName;
-        set => Set(ref _conditionName, value?.Trim() ?? string.Empty, nameof(ConditionName), nameof(IsValid));
+        set => Set(ref _conditionName, value ?? string.Empty, nameof(ConditionName), nameof(IsValid));
     }
 
     public string? Description
@@ -75,7 +75,7 @@ public partial class AlarmConditionDialog : UserControl, INotifyPropertyChanged
         set => Set(ref _channelRule, ChannelRules.FirstOrDefault(r => r.Type == value.Type) ?? value, nameof(ChannelRule));
     }
 
-    public bool IsValid => ConditionName.Length > 0 && !_existingRuleNames.Contains(ConditionName);
+    public bool IsValid => ConditionName.Trim().Length > 0 && !_existingRuleNames.Contains(ConditionName);
 
     public event PropertyChangedEventHandler? PropertyChanged;
 
