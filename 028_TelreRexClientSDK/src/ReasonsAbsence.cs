@@ -13,4 +13,9 @@ public enum ReasonsAbsence : int {
     Respectful,
     [Description("Неуважительная")]
     Disrespectful,
+    // 050's names for the same values
+    Uncertain = None,
+    NN = None,
+    ValidReason = Respectful,
+    InvalidReason = Disrespectful,
 }

@@ -6,5 +6,10 @@ public enum SessionStatus : byte {
     Running = 1,
     Processed = 2,
     WithMissing = 4,
-    All = 8
+    All = 8,
+    // 050's names: the server filter takes All for any session, Processed for checked sessions
+    // and WithMissing for sessions whose missing persons are still under control.
+    Any = All,
+    HasControl = WithMissing,
+    Checked = Processed
 }

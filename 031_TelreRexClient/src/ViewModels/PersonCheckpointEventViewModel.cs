@@ -55,6 +55,32 @@ namespace TelreRex.Client.ViewModels
             PersonData = person;
         }
 
+        private FaceDetectedEventViewModel _faceDetectedViewModel;
+
+        /// <summary>
+        /// The recognition that showed the person (loaded by its trace id when the person is opened).
+        /// </summary>
+        public FaceDetectedEventViewModel FaceDetectedViewModel
+        {
+            get => _faceDetectedViewModel;
+            set => SetProperty(ref _faceDetectedViewModel, value);
+        }
+
+        /// <summary>
+        /// The operator's correction, saved on the server: the absence's reason and note; the person
+        /// counts as processed from now on.
+        /// </summary>
+        public void ProcessManual(string description, ReasonsAbsence reasonsAbsence, DateTime lastDateChange)
+        {
+            CheckpointEvent.Description = description;
+            CheckpointEvent.ReasonsAbsence = reasonsAbsence;
+            CheckpointEvent.LastDateChange = lastDateChange;
+            CheckpointEvent.Processed = true;
+            OnPropertyChanged(nameof(Description));
+            OnPropertyChanged(nameof(ReasonsAbsence));
+            OnPropertyChanged(nameof(Processed));
+        }
+
         public override void Accept(IEventVisitor visitor)
         {
             visitor.Visit(this);

@@ -8,7 +8,14 @@ namespace TelreRex.Client.ViewModels
         /// </summary>
         Processed = 0,
         Running = 1,
-        WithMissing = 2
+        WithMissing = 2,
+
+        // 050's search filter names: a session with missing persons still has unprocessed ones;
+        // Any (any session) is new, after the stored values; Off and On are the filter's two states.
+        NotProcessed = WithMissing,
+        Any = 3,
+        Off = NotProcessed,
+        On = Processed
 
 
 

@@ -13,6 +13,7 @@ using Catel.Data;
 using Catel.MVVM;
 
 using TelreRex.Client;
+using TelreRex.Client.Localization;
 using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.Models;
 using TelreRex.Client.Models.Analytics;
@@ -26,6 +27,7 @@ using TelreRex.PersonCheckpoint.Core;
 using TelreRex.UICommon;
 
 using static TelreRex.Client.SDK.MarkedExtensions;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 
 namespace TelreRex.PersonCheckpoint.ViewModels
 {

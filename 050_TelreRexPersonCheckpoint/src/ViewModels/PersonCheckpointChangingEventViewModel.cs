@@ -12,6 +12,7 @@ using TelreRex.Client.SDK.Reports;
 using TelreRex.UICommon;
 using Catel.MVVM;
 using Catel.Windows.Threading;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 
 namespace TelreRex.PersonCheckpoint.ViewModels;
 

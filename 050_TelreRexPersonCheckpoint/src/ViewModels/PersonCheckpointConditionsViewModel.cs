@@ -212,7 +212,7 @@ public class PersonCheckpointConditionsViewModel : ViewModelBase
       var cond = new PersonCheckpointsSettings(Guid.NewGuid().ToString("N"))
       {
          Range = new TimeRange(TimeSpan.FromHours(9),TimeSpan.FromHours(9.5)),
-         DaysOfWeek = unchecked((DaysOfWeek)-1),
+         DaysOfWeek = unchecked((DaysOfWeek)(-1)),
          Marker =  channel.UniqueMarker,
          Server = server
       };

@@ -5,6 +5,7 @@ using Catel.MVVM;
 using TelreRex.Client.ViewModels;
 using TelreRex.EventFeed.ViewModels;
 using TelreRex.PersonCheckpoint.Core;
+using TelreRex.UICommon;
 
 namespace TelreRex.PersonCheckpoint.ViewModels
 {

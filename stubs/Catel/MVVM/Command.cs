@@ -15,6 +15,11 @@ public class Command : CommandBase
         _canExecute = canExecute;
     }
 
+    public Command(Action execute, object securityCommandsTag)
+        : this(execute, null, securityCommandsTag)
+    {
+    }
+
     protected override bool CanExecuteCore(object parameter) => _canExecute?.Invoke() ?? true;
 
     protected override void ExecuteCore(object parameter) => _execute();

@@ -1,6 +1,7 @@
 // Stands in for Catel's Catel.Windows.Threading.DispatcherExtensions: runs at once on the dispatcher's
 // thread, else through the dispatcher.
 using System;
+using System.Threading.Tasks;
 using System.Windows.Threading;
 
 namespace Catel.Windows.Threading;
@@ -31,15 +32,17 @@ public static class DispatcherExtensions
         }
     }
 
-    public static void BeginInvokeIfRequired(this Dispatcher dispatcher, Delegate method, params object[] args)
+    /// <summary>
+    /// The task ends when the method has run.
+    /// </summary>
+    public static Task BeginInvokeIfRequired(this Dispatcher dispatcher, Delegate method, params object[] args)
     {
         if (dispatcher.CheckAccess())
         {
             method.DynamicInvoke(args);
+            return Task.CompletedTask;
         }
-        else
-        {
-            dispatcher.BeginInvoke(method, args);
-        }
+
+        return dispatcher.BeginInvoke(method, args).Task;
     }
 }
