@@ -5,9 +5,13 @@ namespace TelreRex;
 
 /// <summary>
 /// Base of the models that tell their bindings about changed properties.
+/// Serializable (its handlers left out), so that the stored data contracts built on it (widgets, their
+/// settings) serialize.
 /// </summary>
+[Serializable]
 public abstract class NotifyObject : INotifyPropertyChanged
 {
+    [field: NonSerialized]
     public event PropertyChangedEventHandler? PropertyChanged;
 
     protected virtual void OnPropertyChanged([CallerMemberName] string? propertyName = null)
