@@ -7,9 +7,9 @@ public enum SessionStatus : byte {
     Processed = 2,
     WithMissing = 4,
     All = 8,
-    // 050's names: the server filter takes All for any session, Processed for checked sessions
-    // and WithMissing for sessions whose missing persons are still under control.
+    // 050's names: the server filter takes All for any session, Processed for checked sessions;
+    // still under control are the running sessions and those with missing persons.
     Any = All,
-    HasControl = WithMissing,
+    HasControl = Running | WithMissing,
     Checked = Processed
 }

@@ -52,7 +52,7 @@ public class PersonCheckpointTests
 
         // The search sends these through the analytics plug-in, which casts them to the server's flags.
         Assert.Equal(ServerSessionStatus.Processed, (ServerSessionStatus)(byte)SessionStatus.Checked);
-        Assert.Equal(ServerSessionStatus.WithMissing, (ServerSessionStatus)(byte)SessionStatus.HasControl);
+        Assert.Equal(ServerSessionStatus.Running | ServerSessionStatus.WithMissing, (ServerSessionStatus)(byte)SessionStatus.HasControl);
         Assert.Equal(ServerSessionStatus.All, (ServerSessionStatus)(byte)SessionStatus.Any);
     }
 
