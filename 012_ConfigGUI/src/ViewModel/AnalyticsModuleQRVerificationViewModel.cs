@@ -6,11 +6,12 @@ using ConfigGUI.Model;
 using ConfigGUI.View.EditChannelModules.Module;
 using ConfigGUI.ViewModel.Base;
 using ConfigGUI.ViewModel.EditChannelModules;
+using ChannelInfo = ConfigGUI.ViewModel.EditChannelModules.ChannelInfo;
 using ConfigGUI.ViewModel.EditChannelModules.Module;
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 using RendaTra;
-using static ConfigGUI.Model.GeometryHelper;
+using static ConfigGUI.GeometryHelper;
 
 namespace ConfigGUI.ViewModel;
 
@@ -95,7 +96,7 @@ public sealed class AnalyticsModuleQRVerificationViewModel : HttpServiceViewMode
     /// assume the detector is present.
     /// </summary>
     private QRVerifierSettings Detector => ChannelInfo.AnalyticsChannel.Analytics.Detectors
-            .First(d => d.Key == AnalyticsDetectorType.QRVerifier) is var d
+            .First(d => d.Key == AnalyticsDetectorType.QRVerification) is var d
         ? (QRVerifierSettings)d.Value
         : null;
     private  System.Windows.Controls.ContentControl PluginContainer => AnalyticsModuleCommonViewModel.PluginContainer;

@@ -7,11 +7,12 @@ using Config.GUI.Helpers.Wpf;
 using ConfigGUI.Model;
 using ConfigGUI.View.EditChannelModules.Module;
 using ConfigGUI.ViewModel.EditChannelModules;
+using ChannelInfo = ConfigGUI.ViewModel.EditChannelModules.ChannelInfo;
 using ConfigGUI.ViewModel.EditChannelModules.Module;
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 using RendaTra;
-using static ConfigGUI.Model.GeometryHelper;
+using static ConfigGUI.GeometryHelper;
 
 namespace ConfigGUI.ViewModel;
 
@@ -24,7 +25,7 @@ public sealed class AnalyticsModuleRcCounterViewModel : ObjectedAnalyticsModuleB
     /// First throws when no remainder counter entry exists, so the null branch is never reached.
     /// </summary>
     public override RcCounterDetectorSettings Detector => ChannelInfo.AnalyticsChannel.Analytics.Detectors
-            .First(d => d.Key == AnalyticsDetectorType.RemainderCounter) is var d
+            .First(d => d.Key == AnalyticsDetectorType.RcCounter) is var d
         ? (RcCounterDetectorSettings)d.Value
         : null;
 
@@ -114,11 +115,17 @@ public sealed class AnalyticsModuleRcCounterViewModel : ObjectedAnalyticsModuleB
         if (_constructorFigure == null) return;
         _detectorLines = Shapes.Select(s => new Polyline
         {
-            Points = [.. s.Points.Select(ToAnalyticsPoint)]
+            Points = [.. s.Points.Select(p => p.ToAnalyticsPoint())]
         }).ToList();
 
-        // Only the first shape becomes the counter line; First throws if no shape was drawn.
-        Detector.CounterLine = _detectorLines.ToList().First();
+        // Only the first shape becomes the counter line; First throws if no shape was drawn. The
+        // line is set only when the settings are made, so a new copy goes into the channel.
+        var d = Detector;
+        ChannelInfo.AnalyticsChannel.Analytics.Detectors[AnalyticsDetectorType.RcCounter] = new RcCounterDetectorSettings
+        {
+            Engine = d.Engine, Sensitivity = d.Sensitivity, CounterLine = _detectorLines.ToList().First(),
+            Classes = d.Classes, Roi = d.Roi, MinSize = d.MinSize, MaxSize = d.MaxSize
+        };
     }
 
     protected override void InitDetectorSettings()

@@ -11,6 +11,7 @@ using ConfigGUI.Utils;
 using ConfigGUI.View.EditChannelModules.Module;
 using ConfigGUI.ViewModel.Base;
 using ConfigGUI.ViewModel.EditChannelModules;
+using ChannelInfo = ConfigGUI.ViewModel.EditChannelModules.ChannelInfo;
 using ConfigGUI.ViewModel.EditChannelModules.Module;
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
@@ -39,7 +40,7 @@ public sealed class AnalyticsModuleRcFireViewModel : HttpServiceViewModel<Analyt
 
   private RcFireDetectorSettings Detector =>
     (RcFireDetectorSettings)ChannelInfo.AnalyticsChannel
-      .Analytics.Detectors.First(d => d.Key == AnalyticsDetectorType.FireDetector).Value;
+      .Analytics.Detectors.First(d => d.Key == AnalyticsDetectorType.RcFire).Value;
 
   public float Sensitivity
   {

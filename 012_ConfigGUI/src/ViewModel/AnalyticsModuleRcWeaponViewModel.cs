@@ -6,6 +6,7 @@ using ConfigGUI.Utils;
 using ConfigGUI.View.EditChannelModules.Module;
 using ConfigGUI.ViewModel.Base;
 using ConfigGUI.ViewModel.EditChannelModules;
+using ChannelInfo = ConfigGUI.ViewModel.EditChannelModules.ChannelInfo;
 using ConfigGUI.ViewModel.EditChannelModules.Module;
 using System;
 using System.Collections.Generic;
@@ -15,7 +16,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using TelreRex.Analytics.SDK;
-using TelreRex.Analytics.SDK.Helpers;
 using TelreRex.Analytics.SDK.Http;
 using RendaTra;
 
@@ -325,7 +325,7 @@ namespace ConfigGUI.ViewModel
                     new(leftTopX + MaxObjWidth, leftTopY + MaxObjHeight),
                     new(leftTopX, leftTopY + MaxObjHeight),
                 ], false, 4, 4,
-                dashPattern: "5 2");
+                strokeDashMask: "5 2");
 
             Shapes.Add(maxObjShape);
         }
@@ -351,7 +351,7 @@ namespace ConfigGUI.ViewModel
                         new(leftTopX + MinObjWidth, leftTopY),
                         new(leftTopX + MinObjWidth, leftTopY + MinObjHeight),
                         new(leftTopX, leftTopY + MinObjHeight),
-                    ], false, 4, 4, dashPattern: "5 2")
+                    ], false, 4, 4, strokeDashMask: "5 2")
                 ;
 
             Shapes.Add(minObjShape);

@@ -6,7 +6,6 @@ using Config.GUI.Helpers.Wpf;
 using ConfigGUI.Model;
 using ConfigGUI.Services;
 using ConfigGUI.View.EditChannelModules.Module;
-using ConfigGUI.ViewModel.EditChannelModules.DetectorReaction;
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 
@@ -22,7 +21,7 @@ internal class AnalyticsModuleMultiObjectCounterViewModel : ObjectedAnalyticsMod
     /// </summary>
     public override ClassCounterDetectorSettings Detector =>
         (ClassCounterDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors
-            .First(d => d.Key == AnalyticsDetectorType.AnalyticsDetectorTypeMultiObjectClassCounter).Value;
+            .First(d => d.Key == AnalyticsDetectorType.ObjectCounterDetector).Value;
 
     private bool _useNeuroTrackingEnabled;
     public bool UseNeuroTrackingEnabled
