@@ -26,12 +26,19 @@ public class VideoServerUsersListViewModel : ViewModelBase
     public TaskCommand<IUserDescriptor> RemoveUserCommand { get; }
 
     public VideoServerUsersListViewModel(VideoServerUsersListDescriptor descriptor, IViewModelFactory viewModelFactory, IDialogService dialogService)
+        : this((descriptor ?? throw new ArgumentNullException(nameof(descriptor))).GetUsersManagement(), descriptor.IsRootHasDefaultPassword, viewModelFactory, dialogService)
     {
-        ArgumentNullException.ThrowIfNull(descriptor);
+    }
+
+    /// <summary>
+    /// The users of one server, or of several servers at once.
+    /// </summary>
+    protected VideoServerUsersListViewModel(IUsersManagement usersManagement, bool isRootHasDefaultPassword, IViewModelFactory viewModelFactory, IDialogService dialogService)
+    {
         _viewModelFactory = viewModelFactory ?? throw new ArgumentNullException(nameof(viewModelFactory));
         _dialogService = dialogService ?? throw new ArgumentNullException(nameof(dialogService));
-        UsersManagement = descriptor.GetUsersManagement();
-        IsRootHasDefaultPassword = descriptor.IsRootHasDefaultPassword;
+        UsersManagement = usersManagement;
+        IsRootHasDefaultPassword = isRootHasDefaultPassword;
         AddUserCommand = new TaskCommand(ExecuteAddUserAsync);
         EditUserCommand = new TaskCommand<IUserDescriptor>(ExecuteEditUserAsync, user => user is { IsEmbeddedUser: false });
         RemoveUserCommand = new TaskCommand<IUserDescriptor>(ExecuteRemoveUserAsync, user => user is { IsEmbeddedUser: false, IsRoot: false });
