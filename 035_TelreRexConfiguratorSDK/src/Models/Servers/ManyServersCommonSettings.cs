@@ -366,7 +366,9 @@ public class ManyServersCommonSettings : NotifyObject, IServersCommonSettings
 	public async Task SaveAsync(Action<string>? trace, CancellationToken cancellationToken, bool suppressReconnection = false)
 	{
 		// All servers save at once, so a failure on one does not stop the others from being sent.
-		await Task.WhenAll(_allSettings.Select(s => s.SaveAsync(trace, cancellationToken, suppressReconnection))).ConfigureAwait(false);
+		// Only the settings changed here are saved: a server's common settings hold its time
+		// settings too, and saving them unchanged would write the old NTP address and offset back.
+		await Task.WhenAll(_allSettings.Where(s => s.HasUnsavedChanges).Select(s => s.SaveAsync(trace, cancellationToken, suppressReconnection))).ConfigureAwait(false);
 
 		// Both flags are cleared only after every server has saved. If any save throws, WhenAll
 		// passes the exception on and the flags keep their old values.
