@@ -23,7 +23,7 @@ namespace TelreRex.Configurator.ViewModels;
 /// <summary>
 /// The main window: the tree of video servers with their channels, the configurator of the nodes
 /// selected in it (none, one, or several of a kind), and the commands that add, find, remove and sort
-/// servers and connect the enterprise server. The first step of a shortcut selects its channel here.
+/// servers and connect the enterprise server. The first step of a shortcut selects its channel's server here.
 /// </summary>
 public class MainWindowViewModel : ViewModelBase, IShortcutNode
 {
@@ -135,7 +135,8 @@ public class MainWindowViewModel : ViewModelBase, IShortcutNode
     }
 
     /// <summary>
-    /// Shortcut data is a channel: only its node is selected then, and its server node expanded.
+    /// Shortcut data is a channel: only its server's node is selected then, and expanded, so that the
+    /// server's configurator opens for the shortcut's next steps (its security page for the channel).
     /// </summary>
     public bool SelectShortcut(object? shortcutData = null)
     {
@@ -151,7 +152,7 @@ public class MainWindowViewModel : ViewModelBase, IShortcutNode
             foreach (var node in SelectedItemsViewModels.ToArray())
                 node.IsSelected = false;
             serverNode.IsExpanded = true;
-            channelNode.IsSelected = true;
+            serverNode.IsSelected = true;
             return true;
         }
 
