@@ -15,6 +15,8 @@ namespace TelreRex.Reports
         public void RegisterDependencies(IServiceLocator serviceLocator)
         {
             serviceLocator.RegisterTypeWithTag<ViewModelBase, ReportsWidgetViewModel>(Descriptor.Tag);
+            // One set of heat-map display choices for all heat-map reports while the client runs.
+            serviceLocator.RegisterType<HeatMaps.HeatMapPresentationParams>(RegistrationType.Singleton);
 
             WidgetTemplates.Instance.AddHeaderTemplate<ReportsWidgetViewModel, Views.ReportsHeaderView>();
             WidgetTemplates.Instance.AddContentTemplate<ReportsWidgetViewModel, Views.ReportsView>();

@@ -7,7 +7,6 @@ using Catel.MVVM;
 using System.Collections.ObjectModel;
 using System.Linq;
 using TelreRex.Client;
-using TelreRex.Client.Exceptions;
 using TelreRex.Client.Models.Security;
 using TelreRex.Reports.PeopleCounter.ViewModels;
 using TelreRex.Reports.DeviceActivity.Views;

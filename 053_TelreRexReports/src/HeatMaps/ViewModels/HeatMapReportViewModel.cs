@@ -400,7 +400,7 @@ namespace TelreRex.Reports.HeatMaps.ViewModels
       }
       // Even a channel that is not a duplicate is added only if CanAddChannelInUserListNoAdam
       // accepts it.
-      if (CanAddChannelInUserListNoAdam(channel))
+      if (channel.CanAddChannelInUserListNoAdam())
       {
         var channelForSearching = new ChannelForSearching(channel.Marker, channel.Name);
         Channels.Add(channelForSearching);

@@ -1,6 +1,5 @@
 using System.Windows;
 using Catel.Windows.Controls;
-using TelreRex.UICommon.ListsContainers;
 
 namespace TelreRex.Reports.HeatMaps.Views;
 

@@ -6,17 +6,10 @@ using LiveCharts;
 using LiveCharts.Defaults;
 using LiveCharts.Wpf;
 using TelreRex.Client.SDK;
-using TelreRex.Common.Controls.Helpers;
-using TelreRex.Reports.PeopleCounter.Services;
-using TelreRex.UICommon.Models;
-using TelreRex.UICommon.Plugins;
 using System.Collections.Concurrent;
-using XmlNotification = TelreRex.ClientCore.Models.XmlNotifications.Notification;
-using TelreRex.Common.Extensions;
 using System.Linq;
 using System.Windows.Media;
 using System.Collections.Generic;
-using TelreRex.Reports.PeopleCounter.Models;
 
 namespace TelreRex.Reports.PeopleCounter.ViewModels
 {

@@ -9,7 +9,6 @@ using TelreRex.Client.ViewModels;
 using TelreRex.Reports.ViewModels;
 using TelreRex.Reports.ViewModels.Base;
 using TelreRex.UICommon;
-using TelreRex.UICommon.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

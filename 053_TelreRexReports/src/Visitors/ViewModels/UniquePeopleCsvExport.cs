@@ -1,3 +1,4 @@
+using System.IO;
 using System.Text;
 using TelreRex.Client;
 using TelreRex.Client.SDK.Reports;

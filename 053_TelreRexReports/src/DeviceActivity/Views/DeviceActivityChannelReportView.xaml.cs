@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace TelreRex.Reports.DeviceActivity.Views;
+
+public partial class DeviceActivityChannelReportView : UserControl
+{
+    public DeviceActivityChannelReportView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace TelreRex.Reports.PeopleCounter.Views;
+
+public partial class PrintableReportChartsView : UserControl
+{
+    public PrintableReportChartsView()
+    {
+        InitializeComponent();
+    }
+}
