@@ -17,6 +17,7 @@ namespace TelreRex.Reports
             serviceLocator.RegisterTypeWithTag<ViewModelBase, ReportsWidgetViewModel>(Descriptor.Tag);
             // One set of heat-map display choices for all heat-map reports while the client runs.
             serviceLocator.RegisterType<HeatMaps.HeatMapPresentationParams>(RegistrationType.Singleton);
+            serviceLocator.RegisterType<PeopleCounter.ICounterReportSaveSettingsService, PeopleCounter.CounterReportSaveSettingsService>(RegistrationType.Transient);
 
             WidgetTemplates.Instance.AddHeaderTemplate<ReportsWidgetViewModel, Views.ReportsHeaderView>();
             WidgetTemplates.Instance.AddContentTemplate<ReportsWidgetViewModel, Views.ReportsView>();

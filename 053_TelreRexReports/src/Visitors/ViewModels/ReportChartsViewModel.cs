@@ -171,6 +171,32 @@ public class ReportChartsViewModel : ViewModelBase
     private Gender[] Genders { get; }
     private IReadOnlyList<VisitorsChannelReport> Statistics { get; set; }
 
+    /// <summary>
+    /// Builds the charts of one report reply at once; the export commands follow the export right.
+    /// </summary>
+    public ReportChartsViewModel(StatisticProcessor statisticProcessor, ExportReportService exportReportService, IAppOptions appOptions,
+        AgeRange[] ageRanges, Gender[] genders, Emotion[] emotions)
+    {
+        StatisticProcessor = statisticProcessor ?? throw new ArgumentNullException(nameof(statisticProcessor));
+        ExportReportService = exportReportService ?? throw new ArgumentNullException(nameof(exportReportService));
+        AppOptions = appOptions ?? throw new ArgumentNullException(nameof(appOptions));
+        AgeRanges = ageRanges;
+        Genders = genders;
+        Emotions = emotions;
+        PrintView = new PrintableReportChartsView();
+        CameraGeneralStats = new ObservableCollection<GeneralChartProperties>();
+        CameraGenderStats = new ObservableCollection<PieChartProperties>();
+        CameraAgeStats = new ObservableCollection<PieChartProperties>();
+        CameraEmotionStats = new ObservableCollection<PieChartProperties>();
+        ExportReportCommands = new ObservableCollection<NamingCommand>
+        {
+            new(ExportReportCsv, null, SecurityCommandsTags.ExportVideoCommandTag) { Name = "CSV" },
+            new(ExportReportImage, null, SecurityCommandsTags.ExportVideoCommandTag) { Name = "Изображение" },
+        };
+        SecurityCommandsTags.ExportVideoCommandTag.CanExecuteChanged += ExportCommandTagOnCanExecuteChanged;
+        BuildStatistics();
+    }
+
     protected override void OnPropertyChanged(AdvancedPropertyChangedEventArgs e)
     {
         base.OnPropertyChanged(e);
