@@ -55,7 +55,7 @@ namespace TelreRex.UICommon
         private INotifyCollectionChanged SourceNotifyCollection => _source as INotifyCollectionChanged;
 
         public SynchronizedObservableCollection(IEnumerable<TSource> source,
-            Func<TSource, T> factory, Action<T> deleted, Catel.Services.IDispatcherService dispatcherService = null)
+            Func<TSource, T> factory, Action<T> deleted = null, Catel.Services.IDispatcherService dispatcherService = null)
             : base(source.Select(factory))
         {
             _source = source ?? throw new ArgumentNullException("source");

@@ -15,5 +15,7 @@ public enum ServerState : byte {
     Online = Connected,
     // The condition providers (031) wait for an analytics server that has loaded its channels.
     Running = ChannelsLoaded,
-    Stopped = Disconnected
+    Stopped = Disconnected,
+    // 049's placeholder servers of pins show as connecting.
+    StartingUp = Connecting
 }

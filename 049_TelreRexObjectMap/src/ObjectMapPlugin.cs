@@ -17,6 +17,7 @@ namespace TelreRex.ObjectMap
         public void RegisterDependencies(IServiceLocator serviceLocator)
         {
             serviceLocator.RegisterTypeWithTag<ViewModelBase, ObjectMapWidgetViewModel>(Descriptor.Tag);
+            serviceLocator.RegisterType<IObjectMapProvider, ObjectMapProvider>();
             // Runs before the client's own registration, which only fills in its stub when none is set.
             serviceLocator.RegisterType<IEventsOnMapFactory, EventsOnMapFactory>();
 

@@ -21,6 +21,9 @@ namespace TelreRex.ObjectMap
         [DataMember(Name = "CardSize")]
         private double _cardSize = 150;
 
+        [DataMember(Name = "DeviceListWidth")]
+        private double _deviceListWidth = 250;
+
         [DataMember(Name = "ExpandedFoldersID")]
         private ObservableCollection<string> _expandedFoldersID = new();
 
@@ -49,6 +52,15 @@ namespace TelreRex.ObjectMap
         {
             get => _cardSize;
             set => SetProperty(ref _cardSize, value);
+        }
+
+        /// <summary>
+        /// Width of the editor's list of cameras and pins.
+        /// </summary>
+        public double DeviceListWidth
+        {
+            get => _deviceListWidth;
+            set => SetProperty(ref _deviceListWidth, value);
         }
 
         public ObservableCollection<string> ExpandedFoldersID => _expandedFoldersID;

@@ -33,7 +33,7 @@ public class EventsOnMapFactory : IEventsOnMapFactory, IDisposable
         ViewModelFactory = viewModelFactory ?? throw new ArgumentNullException("viewModelFactory");
         ObjectMapProvider = objectMapProvider ?? throw new ArgumentNullException("objectMapProvider");
         // The handler stays attached to the provider's Maps until Dispose runs.
-        ObjectMapProvider.Maps.CollectionChanged += OnCollectionChanged;
+        ((INotifyCollectionChanged)ObjectMapProvider.Maps).CollectionChanged += OnCollectionChanged;
         IsAvailable = CanCreate();
         IsAvailableChanged?.Invoke(this, EventArgs.Empty);
     }
@@ -71,6 +71,6 @@ public class EventsOnMapFactory : IEventsOnMapFactory, IDisposable
 
     public void Dispose()
     {
-        ObjectMapProvider.Maps.CollectionChanged -= OnCollectionChanged;
+        ((INotifyCollectionChanged)ObjectMapProvider.Maps).CollectionChanged -= OnCollectionChanged;
     }
 }

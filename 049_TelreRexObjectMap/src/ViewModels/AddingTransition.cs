@@ -9,7 +9,6 @@ using TelreRex.ClientCore;
 using TelreRex.Play;
 using GongSolutions.Wpf.DragDrop.Utilities;
 using TelreRex.Client.Controls;
-using TelreRexClient.Localization.Messages;
 using System.Windows;
 using TelreRex.Client.Controls.TreeView;
 using Catel.Logging;

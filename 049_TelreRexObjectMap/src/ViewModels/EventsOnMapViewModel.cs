@@ -18,7 +18,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using IDispatcherService = TelreRex.UICommon.IDispatcherService;
+using IDispatcherService = Catel.Services.IDispatcherService;
 
 namespace TelreRex.ObjectMap.ViewModels
 {

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows;
 using GongSolutions.Wpf.DragDrop;
-using TelreRex.ObjectMap.ViewModels.Elements;
 
 namespace TelreRex.ObjectMap.ViewModels
 {

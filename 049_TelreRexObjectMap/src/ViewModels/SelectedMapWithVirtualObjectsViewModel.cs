@@ -9,7 +9,6 @@ using TelreRex.UICommon;
 using ClientResources = TelreRex.Client.Localization.Global;
 using System.Windows.Controls;
 using Catel.Logging;
-using TelreRexClient.Localization.Messages;
 using TelreRex.ClientCore;
 
 namespace TelreRex.ObjectMap.ViewModels

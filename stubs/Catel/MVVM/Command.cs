@@ -3,7 +3,7 @@ using System;
 
 namespace Catel.MVVM;
 
-public class Command : CommandBase
+public class Command : Command<object, object>
 {
     private readonly Action _execute;
     private readonly Func<bool> _canExecute;

@@ -15,6 +15,11 @@ public class Command<TExecuteParameter> : CommandBase
         _canExecute = canExecute;
     }
 
+    public Command(Action execute, Func<bool> canExecute = null, object tag = null)
+        : this(_ => execute(), canExecute == null ? null : _ => canExecute(), tag)
+    {
+    }
+
     protected override bool CanExecuteCore(object parameter) => _canExecute?.Invoke(ToParameter<TExecuteParameter>(parameter)) ?? true;
 
     protected override void ExecuteCore(object parameter) => _execute(ToParameter<TExecuteParameter>(parameter));

@@ -1,0 +1,47 @@
+using System.Windows;
+using Catel.Data;
+using Catel.MVVM;
+
+namespace TelreRex.ObjectMap.ViewModels
+{
+	/// <summary>
+	/// View model of an element on a map: the element and the pixel size of the map's picture that
+	/// its relative position is laid out on.
+	/// </summary>
+	public abstract class ObjectMapElementViewModel : ViewModelBase
+	{
+		/// <summary>
+		/// The element's relative position; derived view models map it to their model.
+		/// </summary>
+		public static readonly PropertyData PositionProperty = RegisterProperty<Point>("Position");
+
+		public static readonly PropertyData ImageWidthProperty = RegisterProperty<ObjectMapElementViewModel, int>(x => x.ImageWidth);
+
+		public static readonly PropertyData ImageHeightProperty = RegisterProperty<ObjectMapElementViewModel, int>(x => x.ImageHeight);
+
+		protected ObjectMapElementViewModel(IObjectMapElement element)
+		{
+			Element = element ?? throw new ArgumentNullException(nameof(element));
+		}
+
+		public IObjectMapElement Element { get; }
+
+		public int ImageWidth
+		{
+			get => GetValue<int>(ImageWidthProperty);
+			private set => SetValue(ImageWidthProperty, value);
+		}
+
+		public int ImageHeight
+		{
+			get => GetValue<int>(ImageHeightProperty);
+			private set => SetValue(ImageHeightProperty, value);
+		}
+
+		public void InitializeFromImage(int width, int height)
+		{
+			ImageWidth = width;
+			ImageHeight = height;
+		}
+	}
+}
