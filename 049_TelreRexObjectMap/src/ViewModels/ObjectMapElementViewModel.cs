@@ -1,3 +1,5 @@
+using System.ComponentModel;
+using System.Threading.Tasks;
 using System.Windows;
 using Catel.Data;
 using Catel.MVVM;
@@ -38,10 +40,44 @@ namespace TelreRex.ObjectMap.ViewModels
 			private set => SetValue(ImageHeightProperty, value);
 		}
 
+		/// <summary>
+		/// Where the map view places the element, in pixels of the map's picture.
+		/// </summary>
+		public double Left => Element.Position.X * ImageWidth;
+
+		public double Top => Element.Position.Y * ImageHeight;
+
 		public void InitializeFromImage(int width, int height)
 		{
 			ImageWidth = width;
 			ImageHeight = height;
+			RaisePlacementChanged();
+		}
+
+		protected override Task InitializeAsync()
+		{
+			if (Element is INotifyPropertyChanged element)
+				element.PropertyChanged += OnElementPropertyChanged;
+			return base.InitializeAsync();
+		}
+
+		protected override Task CloseAsync()
+		{
+			if (Element is INotifyPropertyChanged element)
+				element.PropertyChanged -= OnElementPropertyChanged;
+			return base.CloseAsync();
+		}
+
+		private void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == nameof(IObjectMapElement.Position))
+				RaisePlacementChanged();
+		}
+
+		private void RaisePlacementChanged()
+		{
+			RaisePropertyChanged(nameof(Left));
+			RaisePropertyChanged(nameof(Top));
 		}
 	}
 }
