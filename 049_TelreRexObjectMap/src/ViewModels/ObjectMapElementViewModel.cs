@@ -24,6 +24,30 @@ namespace TelreRex.ObjectMap.ViewModels
 		protected ObjectMapElementViewModel(IObjectMapElement element)
 		{
 			Element = element ?? throw new ArgumentNullException(nameof(element));
+			MoveCommand = new Command<Point>(Move);
+			SetScaleCommand = new Command<double>(factor => Element.Scale *= factor);
+			AngleDragCommand = new Command<double>(angle => Element.Angle = angle * 180 / Math.PI);
+		}
+
+		/// <summary>
+		/// Moves the element by a drag's change, in pixels of the map's picture.
+		/// </summary>
+		public Command<Point> MoveCommand { get; }
+
+		/// <summary>
+		/// Multiplies the element's scale (the corner thumbs of the editor).
+		/// </summary>
+		public Command<double> SetScaleCommand { get; }
+
+		/// <summary>
+		/// Turns the element to the angle, in radians, of the rotation thumb.
+		/// </summary>
+		public Command<double> AngleDragCommand { get; }
+
+		private void Move(Point change)
+		{
+			if (ImageWidth > 0 && ImageHeight > 0)
+				Element.MoveToRelativePosition(new Point(Element.Position.X + change.X / ImageWidth, Element.Position.Y + change.Y / ImageHeight));
 		}
 
 		public IObjectMapElement Element { get; }

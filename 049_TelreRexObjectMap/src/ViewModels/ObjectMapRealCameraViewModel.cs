@@ -51,7 +51,7 @@ namespace TelreRex.ObjectMap.ViewModels
 		private void Update()
 		{
 			SetChannel(_channelsProvider.FindAnyChannel(Camera.Marker));
-			IsServerConnect = _channel?.Server.ServerState == ServerState.Online;
+			IsServerConnect = _channel?.Server.ServerState is ServerState.Connected or ServerState.ChannelsLoaded;
 			IsEnabled = _channel?.IsEnabled == true;
 			IsNoSignal = _channel?.IsNoSignal == true;
 			AnalyticsModule = _channelsProvider.AllChannels
