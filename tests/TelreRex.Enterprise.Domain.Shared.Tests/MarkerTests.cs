@@ -63,4 +63,29 @@ public class MarkerTests
         Assert.Equal(camera, pin.CropToCameraMarker());
         Assert.Throws<ArgumentException>(() => Marker.ForCameraPin(camera.CropToServerMarker(), true, 0));
     }
+
+    [System.Runtime.Serialization.DataContract]
+    private sealed class Saved
+    {
+        [System.Runtime.Serialization.DataMember]
+        public Marker[] Markers = [];
+    }
+
+    [Fact]
+    public void MarkersKeptInSettingsReadBackEqual()
+    {
+        // As the client's settings storage and 049's map export write a camera's or pin's marker.
+        var camera = Marker.ForCamera(Marker.ForServer("telrerex", "Video-01.local", 7000), 3);
+        var saved = new Saved { Markers = [Marker.ForCameraPin(camera, false, 2), camera.CropToServerMarker(), Marker.Empty] };
+        var serializer = new System.Runtime.Serialization.DataContractSerializer(typeof(Saved));
+        using var stream = new MemoryStream();
+
+        serializer.WriteObject(stream, saved);
+        stream.Position = 0;
+        var read = (Saved)serializer.ReadObject(stream)!;
+
+        Assert.Equal(saved.Markers, read.Markers);
+        Assert.True(read.Markers[0].TryParseCameraPinMarker(out var channel, out var isIn, out var index));
+        Assert.Equal((3, false, 2), (channel, isIn, index));
+    }
 }

@@ -1,17 +1,24 @@
+using System.Runtime.Serialization;
+
 namespace TelreRex.Client.SDK;
 
 /// <summary>
 /// Address of a server, or of a camera or camera pin on it: "type://host:port/cams/3" for camera 3,
 /// ".../cams/3/in/1" for its input pin 1. The type and host compare without case, as in a URI; the
-/// text form is what show_camera sends and parses back with System.Uri.
+/// text form is what show_camera sends and parses back with System.Uri. Settings and exports
+/// (DataContract) keep a marker as that text form.
 /// </summary>
+[DataContract(Namespace = "", Name = "Marker")]
 public sealed class Marker : IEquatable<Marker>
 {
     private const string Cameras = "cams";
     private const string InPin = "in";
     private const string OutPin = "out";
 
-    private readonly string[] _path;
+    private string[] _path;
+
+    [DataMember(Name = "Value")]
+    private string? _value;
 
     private Marker(string? serverType, string? host, int? port, string[] path)
     {
@@ -35,19 +42,19 @@ public sealed class Marker : IEquatable<Marker>
     /// <summary>
     /// The scheme: "telrerex" and "nvid" for video servers, "nva" and "nvaid" for analytics servers.
     /// </summary>
-    public string? ServerType { get; }
+    public string? ServerType { get; private set; }
 
     /// <summary>
     /// Lower case, as System.Uri gives it.
     /// </summary>
-    public string? Host { get; }
+    public string? Host { get; private set; }
 
     /// <summary>
     /// The host as it was given, with its case kept.
     /// </summary>
-    public string? OriginalHost { get; }
+    public string? OriginalHost { get; private set; }
 
-    public int? Port { get; }
+    public int? Port { get; private set; }
 
     public static Marker ForServer(string serverType, string host, int? port = null)
     {
@@ -135,6 +142,35 @@ public sealed class Marker : IEquatable<Marker>
     public static bool operator ==(Marker? left, Marker? right) => left?.Equals(right) ?? right is null;
 
     public static bool operator !=(Marker? left, Marker? right) => !(left == right);
+
+    [OnSerializing]
+    private void OnSerializing(StreamingContext context) => _value = ToString();
+
+    /// <summary>
+    /// Reads the text form back: "type://host:port/path", or "" for Empty.
+    /// </summary>
+    [OnDeserialized]
+    private void OnDeserialized(StreamingContext context)
+    {
+        _path = [];
+        if (string.IsNullOrEmpty(_value))
+            return;
+        var schemeEnd = _value.IndexOf("://", StringComparison.Ordinal);
+        ServerType = _value[..schemeEnd].ToLowerInvariant();
+        var rest = _value[(schemeEnd + 3)..];
+        var pathStart = rest.IndexOf('/');
+        var authority = pathStart < 0 ? rest : rest[..pathStart];
+        var portStart = authority.LastIndexOf(':');
+        if (portStart >= 0 && TryParseIndex(authority[(portStart + 1)..], out var port))
+        {
+            Port = port;
+            authority = authority[..portStart];
+        }
+        OriginalHost = authority.Length == 0 ? null : authority;
+        Host = OriginalHost?.ToLowerInvariant();
+        if (pathStart >= 0)
+            _path = rest[(pathStart + 1)..].Split('/');
+    }
 
     private static bool TryParseIndex(string text, out int index)
         => int.TryParse(text, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out index);
