@@ -1,16 +1,9 @@
-using System.Windows.Media;
-
 namespace TelreRex.ObjectMap
 {
 	/// <summary>
-	/// Choices that the map editor offers for the elements' colours.
+	/// Settings of the map views that a selected map offers; its callers read no member yet.
 	/// </summary>
 	public class ObjectMapsSettings
 	{
-		public IReadOnlyList<SolidColorBrush> Colors { get; } =
-		[
-			Brushes.White, Brushes.Black, Brushes.Gray, Brushes.Red, Brushes.Orange, Brushes.Yellow,
-			Brushes.Green, Brushes.DodgerBlue, Brushes.Blue, Brushes.Purple
-		];
 	}
 }
