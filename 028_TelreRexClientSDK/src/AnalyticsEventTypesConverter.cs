@@ -16,6 +16,6 @@ public static class AnalyticsEventTypesConverter
         throw new ArgumentOutOfRangeException(nameof(eventType), "Unknown event type!");
     }
 
-    public static IReadOnlyList<Type> ToEventTypes(IReadOnlyList<string> eventNames) =>
+    public static IReadOnlyList<Type> ToEventTypes(this IReadOnlyList<string> eventNames) =>
         eventNames.Where(NameToType.ContainsKey).Select(name => NameToType[name]).ToList();
 }

@@ -9,5 +9,7 @@ public enum Gender
     Undefined = Unknown,
     Unspecified = Unknown,
     Male,
-    Female
+    Female,
+    Man = Male,
+    Women = Female
 }

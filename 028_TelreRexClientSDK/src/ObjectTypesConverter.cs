@@ -50,7 +50,7 @@ namespace TelreRex.Client.SDK
 		/// Unknown names are dropped silently, so the result can be shorter than the input, and
 		/// empty when no name is known.
 		/// </summary>
-		public static IReadOnlyList<Type> ToObjectTypes(IReadOnlyList<string> objectTypeNames)
+		public static IReadOnlyList<Type> ToObjectTypes(this IReadOnlyList<string> objectTypeNames)
 		{
 			var list = new List<Type>(objectTypeNames.Count);
 			foreach (var objectTypeName in objectTypeNames)

@@ -7,7 +7,7 @@ namespace TelreRex.Client.SDK;
 /// channel, null while there is none.
 /// </summary>
 [DataContract(Namespace = "")]
-public class TrackedAnalyticsChannel : NotifyObject, IChannelPresentation
+public class TrackedAnalyticsChannel : NotifyObject, IChannelPresentation, IMarked
 {
     [DataMember(Name = "Marker")]
     private Marker _marker;

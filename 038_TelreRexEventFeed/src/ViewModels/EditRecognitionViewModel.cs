@@ -283,7 +283,7 @@ namespace TelreRex.EventFeed.ViewModels
 
 			try
 			{
-				ObjectSearchResponse response = await faceRecognition.FindSimilarPersonsAsync(request, cancellationToken);
+				ObjectAppearanceResponse response = await faceRecognition.FindSimilarPersonsAsync(request, cancellationToken);
 				var recognitions = response.Appearances
 					.Where(x => x.Recognition != null)
 					.Select(x => x.Recognition)

@@ -17,6 +17,7 @@ using TelreRex.Client.SDK.Reports;
 using TelreRex.Client.ViewModels;
 using TelreRex.Common;
 using TelreRex.UICommon;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 
 namespace TelreRex.EventFeed.ViewModels;
 
@@ -159,6 +160,33 @@ public class EventFeedViewModel : ViewModelBase
     public Command ShowEventsOnMapCommand { get; }
 
     public CollectionView AnalyticsEventsListView { get; }
+
+    public EventFeedViewModel(IEventFeed eventFeed, IViewModelFactory viewModelFactory, IDialogService dialogService,
+        IAnalyticsLinkService analyticsLinkService, IAnalyticsEventsFactory analyticsEventsFactory,
+        IEventsOnMapFactory eventsOnMapFactory)
+    {
+        EventFeed = eventFeed ?? throw new ArgumentNullException(nameof(eventFeed));
+        ViewModelFactory = viewModelFactory ?? throw new ArgumentNullException(nameof(viewModelFactory));
+        DialogService = dialogService ?? throw new ArgumentNullException(nameof(dialogService));
+        AnalyticsLinkService = analyticsLinkService ?? throw new ArgumentNullException(nameof(analyticsLinkService));
+        AnalyticsEventsFactory = analyticsEventsFactory ?? throw new ArgumentNullException(nameof(analyticsEventsFactory));
+        EventsOnMapFactory = eventsOnMapFactory ?? throw new ArgumentNullException(nameof(eventsOnMapFactory));
+        _lifetime = new Lifetime();
+
+        AnalyticsEventsListView = (CollectionView) CollectionViewSource.GetDefaultView(eventFeed.Events);
+
+        ClearCommand = new Command(Clear);
+        ExpandEventCommand = new Command<AnalyticsEventViewModel>(ExpandEvent);
+        RemoveEventCommand = new Command<AnalyticsEventViewModel>(RemoveEvent);
+        SaveEventCommand = new Command<AnalyticsEventViewModel>(ev => EventFeed.SaveEvent(ev), _ => true, SecurityCommandsTags.ExportSnapshotCommandTag);
+        SaveGifEventCommand = new Command<AnalyticsEventViewModel>(ev => EventFeed.SaveGifEvent(ev), _ => true, SecurityCommandsTags.ExportSnapshotCommandTag);
+        GetRecentEventsCommand = new Command(GetRecentEvents);
+        ShowEventsOnMapCommand = new Command(ShowEventsOnMap);
+
+        // CloseAsync detaches both.
+        AnalyticsLinkService.IsAnalyzingChanged += AnalyticsLinkService_IsAnalyzingChanged;
+        SecurityCommandsTags.ExportSnapshotCommandTag.CanExecuteChanged += SnapshotCommandTagOnCanExecuteChanged;
+    }
 
     private void ShowEventsOnMap()
     {

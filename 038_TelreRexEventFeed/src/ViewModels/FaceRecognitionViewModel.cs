@@ -16,6 +16,7 @@ using TelreRex.Client.Models.Security;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using TelreRex.UICommon;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 
 namespace TelreRex.EventFeed.ViewModels
 {
@@ -680,7 +681,7 @@ namespace TelreRex.EventFeed.ViewModels
         {
             // Handlers attached in InitializeAsync and the constructor are removed here, because
             // the event sources can outlive this view model.
-            Events.CollectionChanged -= Events_CollectionChanged;
+            ((System.Collections.Specialized.INotifyCollectionChanged)Events).CollectionChanged -= Events_CollectionChanged;
             SecurityCommandsTags.ExportSnapshotCommandTag.CanExecuteChanged -= SnapshotCommandTagOnCanExecuteChanged;
             EventsOnMapFactory.IsAvailableChanged -= EventsOnMapFactoryOnIsAvailableChanged;
             if (ExpandedEventViewModel != null)
@@ -725,7 +726,7 @@ namespace TelreRex.EventFeed.ViewModels
             // handler.
             IsEventsOnMapViewAccessible = EventsOnMapFactory.IsAvailable;
 
-            Events.CollectionChanged += Events_CollectionChanged;
+            ((System.Collections.Specialized.INotifyCollectionChanged)Events).CollectionChanged += Events_CollectionChanged;
             EventsOnMapFactory.IsAvailableChanged += EventsOnMapFactoryOnIsAvailableChanged;
             return base.InitializeAsync();
         }
@@ -805,7 +806,7 @@ namespace TelreRex.EventFeed.ViewModels
                 // ConfigureAwait(true) keeps AddEvent on the captured context, which matters
                 // because Events backs a WPF CollectionView that is bound to the UI.
                 var face = await AnalyticsEventsFactory.CreateFaceEventAsync(appearance, 
-                    EventContext.ArchiveRestrict, cancellationToken, setNotify: true).ConfigureAwait(true);
+                    EventContext.ArchiveRestrict, cancellationToken, withPhoto: true).ConfigureAwait(true);
                 if (face != null)
                 {
                     FaceRecognition.AddEvent(face);
