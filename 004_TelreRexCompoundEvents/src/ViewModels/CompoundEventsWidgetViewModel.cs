@@ -44,7 +44,7 @@ public class CompoundEventsWidgetViewModel : WidgetViewModelBase<CompoundEventsW
 
     private void ShowSettings()
     {
-        CurrentViewModel = ViewModelFactory.CreateViewModel<EventFeedSettingsViewModel>(EventFeed);
+        CurrentViewModel = ViewModelFactory.CreateViewModel<CompoundEventsSettingsViewModel>(EventFeed);
     }
 
     protected override Task CloseAsync()

@@ -1,11 +1,14 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
 
 namespace TelreRex;
 
 /// <summary>
 /// Base of the models that tell their bindings about changed properties.
+/// The saved settings and widgets derive from it, so it is a data contract (without members) too.
 /// </summary>
+[DataContract]
 public abstract class NotifyObject : INotifyPropertyChanged
 {
     public event PropertyChangedEventHandler? PropertyChanged;
