@@ -29,12 +29,12 @@ public class EditNumberRequest
     public string Number { get; set; }
 
     public MoveDirection MoveDirection { get; set; }
+
+    public RecognitionState? State { get; set; }
 }
 
 public class EditCarNumberRequest : EditNumberRequest
 {
-    public RecognitionState? State { get; set; }
-
     public string Country { get; set; }
 }
 

@@ -38,6 +38,8 @@ public class CarModel(string id, string brand, string model)
 
     public string Model { get; } = model;
 
+    public string Readable => string.Join(" ", new[] { Brand, Model }.Where(x => !string.IsNullOrEmpty(x)));
+
     public override string ToString() => $"{Brand} {Model}";
 }
 

@@ -15,3 +15,6 @@ public sealed class RightMoveDirection : MoveDirection;
 public sealed class TowardMoveDirection : MoveDirection;
 
 public sealed class BackwardMoveDirection : MoveDirection;
+
+// A search filter's "any direction" entry; a search sends no direction for it.
+public sealed class AnyMoveDirection : MoveDirection;

@@ -18,6 +18,9 @@ public class CarNumberPlugin : IWidgetPlugin
     {
         serviceLocator.RegisterTypeWithTag<ViewModelBase, CarNumberWidgetViewModel>(Descriptor.Tag);
         serviceLocator.RegisterType<EventControllerFactory>();
+        // The plate feed reads its alarms through the car recognitions of its channels.
+        serviceLocator.RegisterType<ICarAlarmEventAssistant>((typeFactory, _) =>
+            new CarAlarmAssistant(serviceLocator.ResolveType<ICarRecognitionService>().GetActiveRecognizers));
         WidgetTemplates.Instance.AddHeaderTemplate<CarNumberWidgetViewModel, CarNumberHeaderView>();
         WidgetTemplates.Instance.AddContentTemplate<CarNumberWidgetViewModel, CarNumberWidgetView>();
     }

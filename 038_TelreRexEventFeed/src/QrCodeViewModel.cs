@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Catel.Data;
+using Catel.MVVM;
 using TelreRex.Client;
 using TelreRex.Client.Models.Analytics;
 using TelreRex.Client.Localization;
@@ -61,6 +62,23 @@ namespace TelreRex.EventFeed
         private IAlarmEventAssistant AlarmEventAssistant { get; }
 
         #endregion      
+
+        public QrCodeViewModel(IEventFeed numberRecognition, IViewModelFactory viewModelFactory, IDialogService dialogService,
+            IAppOptions appOptions, IAnalyticsLinkService analyticsLinkService, IAnalyticsEventsFactory analyticsEventsFactory,
+            IEventsOnMapFactory eventsOnMapFactory, ICodeRecognitionService codeRecognitionService, ICovidVerificationService covidVerificationService)
+            : base(numberRecognition, viewModelFactory, dialogService, appOptions, analyticsLinkService, analyticsEventsFactory, eventsOnMapFactory)
+        {
+            CodeRecognitionService = codeRecognitionService ?? throw new ArgumentNullException(nameof(codeRecognitionService));
+            CovidVerificationService = covidVerificationService ?? throw new ArgumentNullException(nameof(covidVerificationService));
+            var widget = (QrCodeWidget)EventFeed.Widget;
+            IsVerificationMode = widget.IsQrVerificationMode;
+            OnlyAlarmCodes = widget.OnlyAlarmCodes;
+            // A verification feed reads its codes and alarms from the certificate verification,
+            // the other from code recognition.
+            AlarmEventAssistant = IsVerificationMode
+                ? new CovidAssistant(CovidVerificationService.GetActiveRecognizers)
+                : new CodeAssistant(CodeRecognitionService.GetActiveRecognizers);
+        }
                 
         #region Overrides        
 

@@ -8,6 +8,11 @@ namespace TelreRex.UICommon.Helpers;
 public static class ColorHelper
 {
     /// <summary>
+    /// The colour of a new item (opaque grey).
+    /// </summary>
+    public const uint DefaultColor = 0xFF9E9E9E;
+
+    /// <summary>
     /// The colours a user may give a channel's icon; the first, no colour, is the default.
     /// </summary>
     public static IReadOnlyList<SolidColorBrush> Colors { get; } = new[]

@@ -22,6 +22,12 @@ namespace TelreRex.EventFeed.ViewModels;
 /// </summary>
 public class AddNewCarViewModel : WaitableViewModel<AddNumberResult>
 {
+    /// <summary>
+    /// The short form of the registrations below: a property of this class and its default value.
+    /// </summary>
+    private static PropertyData RegisterProperty<TValue>(System.Linq.Expressions.Expression<Func<AddNewCarViewModel, TValue>> propertyExpression, TValue defaultValue = default)
+        => RegisterProperty<AddNewCarViewModel, TValue>(propertyExpression, (object)defaultValue);
+
     public static readonly PropertyData ErrorProperty = RegisterProperty<AddNewCarViewModel, string>(x => x.Error, defaultValue: string.Empty);
     public static readonly PropertyData NumberProperty = RegisterProperty(x => x.Number);
     public static readonly PropertyData CountryProperty = RegisterProperty(x => x.Country);

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using TelreRex.Client.SDK;
+using TelreRex.UICommon;
 
 namespace TelreRex.EventFeed.ViewModels;
 

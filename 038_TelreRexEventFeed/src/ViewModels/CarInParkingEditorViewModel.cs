@@ -120,11 +120,11 @@ public class CarInParkingEditorViewModel : EditorViewModel<ChangeParkingRequest,
             // Opening always sends the plate with country code "RU". Closing identifies the stay
             // by ID and server marker instead of the plate.
             var carNumber = new CarNumber(Number, "RU");
-            return new OpenParkingTicketRequest(carNumber, Timestamp, SelectedParking, SelectedChannel!);
+            return new OpenParkingTicketRequest(carNumber, Timestamp, SelectedParking.GetID(), SelectedChannel!.Channel);
         }
         else
         {
-            return new CloseParkingTicketRequest(ParkingEvent.ID, ParkingEvent.ServerMarker!, Timestamp, SelectedChannel!);
+            return new CloseParkingTicketRequest(ParkingEvent.ID, ParkingEvent.ServerMarker!, Timestamp, SelectedChannel!.Channel);
         }
     }
 

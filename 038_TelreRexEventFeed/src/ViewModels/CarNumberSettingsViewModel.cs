@@ -12,6 +12,7 @@ using GongSolutions.Wpf.DragDrop;
 using Microsoft.Extensions.Logging;
 using TelreRex.Client.Controls;
 using TelreRex.Client.Localization;
+using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -8,7 +9,9 @@ using Catel.IoC;
 using Catel.MVVM;
 using TelreRex.Client.Models;
 using TelreRex.Client.Models.Analytics;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 using TelreRex.Client.SDK;
+using ParkingAssistant = TelreRex.Client.SDK.ParkingAssistant;
 using TelreRex.Client.ViewModels;
 using TelreRex.Common;
 using TelreRex.EventFeed.Common.ViewModels;
@@ -22,9 +25,19 @@ namespace TelreRex.EventFeed.ViewModels
 	/// </summary>
 	public class CarNumberViewModel : NumberViewModel<CarNumberEventViewModel>
 	{
-		public CarNumberViewModel(string widgetId)
-			: base(widgetId)
+		public CarNumberViewModel(IEventFeed eventFeed,
+			IViewModelFactory viewModelFactory,
+			IDialogService dialogService,
+			Client.IAppOptions appOptions,
+			IAnalyticsLinkService analyticsLinkService,
+			IAnalyticsEventsFactory analyticsEventsFactory,
+			IEventsOnMapFactory eventsOnMapFactory)
+			: base(eventFeed, viewModelFactory, dialogService, appOptions, analyticsLinkService, analyticsEventsFactory, eventsOnMapFactory)
 		{
+			// A plate camera sees a car come toward it or move away; the search also offers "any".
+			CertainMoveDirections = new ObservableCollection<MoveDirection> { new TowardMoveDirection(), new BackwardMoveDirection(), new UnknownMoveDirection() };
+			AvailableMoveDirections = new ObservableCollection<MoveDirection>(CertainMoveDirections.Prepend(new AnyMoveDirection()));
+
 			AddCarFromEventCommand = new TaskCommand<CarNumberEventViewModel>(AddNewCarAsync, CanAddCarFromEvent);
 			AddCarCommand = new TaskCommand<CarNumberEventViewModel>(AddNewCarAsync, CanAddCar);
 			FindParkingCommand = new Command<CarNumberEventViewModel>(ev => TaskWatcher.Watch(FindParkingAsync(ev), "Find parking failed!"));
@@ -36,13 +49,12 @@ namespace TelreRex.EventFeed.ViewModels
 		}
 
 		/// <summary>
-		/// Services are resolved on every access and registered through the factory when missing,
-		/// so they can be null until one is available.
+		/// Services are resolved on every access from those that the client registers.
 		/// </summary>
-		private ICarRecognitionService? CarRecognitionService => ServiceLocator.Default.TryResolveAndRegister(() => CarRecognitionService, EventFeedServiceFactory);
-		private IParkingService? ParkingService => ServiceLocator.Default.TryResolveAndRegister(() => ParkingService, EventFeedServiceFactory);
-		private IRepeatedPassageService? RepeatedPassageService => ServiceLocator.Default.TryResolveAndRegister(() => RepeatedPassageService, EventFeedServiceFactory);
-		private Client.SDK.ICarsDictionaryService? CarsDictionaryService => ServiceLocator.Default.TryResolveAndRegister(() => CarsDictionaryService, EventFeedServiceFactory);
+		private ICarRecognitionService? CarRecognitionService => ServiceLocator.Default.ResolveType<ICarRecognitionService>();
+		private IParkingService? ParkingService => ServiceLocator.Default.ResolveType<IParkingService>();
+		private IRepeatedPassageService? RepeatedPassageService => ServiceLocator.Default.ResolveType<IRepeatedPassageService>();
+		private Client.SDK.ICarsDictionaryService? CarsDictionaryService => ServiceLocator.Default.ResolveType<Client.SDK.ICarsDictionaryService>();
 
 		public TaskCommand<CarNumberEventViewModel> AddCarFromEventCommand { get; }
 

@@ -13,6 +13,7 @@ using TelreRex.Client.Controls;
 using TelreRex.Client.Localization;
 using TelreRex.Client.Models;
 using TelreRex.Client.Models.Analytics;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using TelreRex.ClientCore.ViewModels;

@@ -10,6 +10,7 @@ using Catel.Data;
 using TelreRex.Client;
 using TelreRex.Client.Localization;
 using TelreRex.Client.Models.Analytics;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 using TelreRex.Client.Models.Security;
 using Catel.MVVM;
 using TelreRex.Client.ViewModels;
@@ -27,6 +28,21 @@ namespace TelreRex.EventFeed.ViewModels;
 public class FindCodeViewModel : Common.ViewModels.FindTextEventViewModel<CodeEventViewModel>
 {
     #region Конструктор видимый
+
+    public FindCodeViewModel(FindCodeParameter findCodeParameter, IViewModelFactory viewModelFactory, ICodeRecognitionService codeRecognitionService,
+        IAnalyticsEventsFactory analyticsEventsFactory, ExportReportService exportReportService)
+        : base(findCodeParameter, viewModelFactory, analyticsEventsFactory)
+    {
+        CodeRecognitionService = codeRecognitionService ?? throw new ArgumentNullException(nameof(codeRecognitionService));
+        ExportReportService = exportReportService ?? throw new ArgumentNullException(nameof(exportReportService));
+        SelectedChannels = new ObservableCollection<SelectableChannel>();
+        SelectedConditions = new ObservableCollection<SelectableAlarmCondition>();
+        SaveEventsCommand = new Command(SaveEvents, tag: SecurityCommandsTags.ExportReportCommandTag);
+        SelectChannelCommand = new Command<SelectableChannel>(SelectChannel);
+        SelectConditionCommand = new Command<SelectableAlarmCondition>(SelectCondition);
+        // CloseAsync removes the handler again.
+        SecurityCommandsTags.ExportReportCommandTag.CanExecuteChanged += ExportReportCommandTag_CanExecuteChanged;
+    }
 
     public override event EventHandler<CodeEventViewModel?>? EventModified;
 

@@ -123,10 +123,11 @@ public abstract class FindNumberViewModel<TNumberEvent> : FindTextEventViewModel
     private async Task EditEventAsync(TNumberEvent @event)
     {
         // ConfigureAwait(false) means EventModified may be raised off the UI thread.
-        var editResult = await NumberEventEditorViewModel.EditEventAsync(@event).ConfigureAwait(false);
+        NumberEventEditorViewModel = CreateEventEditorViewModel(new EditNumberParameter<TNumberEvent> { TextEvent = @event, AvailableDirections = CertainMoveDirections });
+        var editResult = await NumberEventEditorViewModel.Completion.ConfigureAwait(false);
         // Subscribers hear about the event only when the edit was confirmed; a cancelled edit
         // raises nothing.
-        if (editResult == EditTextResult.Confirmed)
+        if (editResult is not null)
         {
             EventModified?.Invoke(this, @event);
         }

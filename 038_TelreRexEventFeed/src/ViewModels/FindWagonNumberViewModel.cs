@@ -10,6 +10,7 @@ using Catel.MVVM;
 using TelreRex.Client;
 using static TelreRex.Client.Localization.Global;
 using TelreRex.Client.Models.Analytics;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using TelreRex.EventFeed.Common;

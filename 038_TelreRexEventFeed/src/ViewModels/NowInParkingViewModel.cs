@@ -3,6 +3,7 @@ using TelreRex.Client.Localization;
 using TelreRex.Client.Models.Analytics;
 using TelreRex.Client.Models.BackgroundTaskService;
 using TelreRex.Client.SDK;
+using ParkingAssistant = TelreRex.Client.SDK.ParkingAssistant;
 using TelreRex.Client.ViewModels;
 using TelreRex.EventFeed.Common;
 using System.Collections.Generic;

@@ -6,6 +6,7 @@ using Catel.Logging;
 using Catel.MVVM;
 using TelreRex.Client;
 using TelreRex.Client.Models.Analytics;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 using TelreRex.Client.Models.BackgroundTaskService;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Events;
@@ -14,7 +15,7 @@ using TelreRex.Client.ViewModels;
 using TelreRex.ClientCore.ViewModels;
 using TelreRex.UICommon;
 using TelreRex.Client.Models.Security;
-using ParkingAssistant = TelreRex.Client.SDK.ParkingAssistant;
+using ParkingAssistant = TelreRex.Client.ViewModels.ParkingAssistant;
 
 namespace TelreRex.EventFeed.ViewModels;
 

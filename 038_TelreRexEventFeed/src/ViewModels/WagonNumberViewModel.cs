@@ -9,6 +9,7 @@ using Microsoft.Extensions.Logging.Abstractions;
 using TelreRex.Client;
 using TelreRex.Client.Models;
 using TelreRex.Client.Models.Analytics;
+using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using TelreRex.EventFeed.Common.ViewModels;

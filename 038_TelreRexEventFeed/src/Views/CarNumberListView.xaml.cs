@@ -145,7 +145,7 @@ public partial class CarNumberListView : NumberListViewBaseControl
         return false;
     }
 
-    private static bool ModelContains(AddCarModel? carModel, string text)
+    private static bool ModelContains(CarModel? carModel, string text)
     {
         // A null model yields null, and the comparison with true turns that into false.
         return carModel?.Readable.ContainsIgnoreCase(text) == true;

@@ -1,6 +1,7 @@
 // Stands in for Catel's Catel.MVVM.TaskCommand: runs an asynchronous delegate, and cannot run again
 // while a run is going on.
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Catel.MVVM;
@@ -14,6 +15,14 @@ public class TaskCommand : CommandBase
         : this(_ => execute(), canExecute == null ? null : _ => canExecute(), tag)
     {
         ArgumentNullException.ThrowIfNull(execute);
+    }
+
+    /// <summary>
+    /// A delegate that takes a cancellation token; no caller cancels a run, so it gets none.
+    /// </summary>
+    public TaskCommand(Func<CancellationToken, Task> execute, Func<bool> canExecute = null, object tag = null)
+        : this(() => execute(CancellationToken.None), canExecute, tag)
+    {
     }
 
     protected TaskCommand(Func<object, Task> execute, Func<object, bool> canExecute, object tag)

@@ -1,5 +1,6 @@
 // Stands in for Catel's Catel.MVVM.TaskCommand<TExecuteParameter>.
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Catel.MVVM;
@@ -10,5 +11,10 @@ public class TaskCommand<TExecuteParameter> : TaskCommand
         : base(p => execute(ToParameter<TExecuteParameter>(p)), canExecute == null ? null : p => canExecute(ToParameter<TExecuteParameter>(p)), tag)
     {
         ArgumentNullException.ThrowIfNull(execute);
+    }
+
+    public TaskCommand(Func<TExecuteParameter, CancellationToken, Task> execute, Func<TExecuteParameter, bool> canExecute = null, object tag = null)
+        : this(p => execute(p, CancellationToken.None), canExecute, tag)
+    {
     }
 }

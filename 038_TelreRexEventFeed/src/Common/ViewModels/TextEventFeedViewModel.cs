@@ -106,7 +106,7 @@ public abstract class TextEventFeedViewModel<TTextEvent> : ViewModelBase
         ShowEventsOnMapCommand =
             new Command(ShowEventsOnMap, () => IsEventsOnMapViewAccessible && HasAnyAnalytics());
 
-        Events.CollectionChanged += Events_CollectionChanged;
+        ((INotifyCollectionChanged)Events).CollectionChanged += Events_CollectionChanged;
         AnalyticsLinkService.IsAnalyzingChanged += AnalyticsLinkService_IsAnalyzingChanged;
         EventsOnMapFactory.IsAvailableChanged += EventsOnMapFactoryOnIsAvailableChanged;
         IsEventsOnMapViewAccessible = EventsOnMapFactory.IsAvailable;
@@ -605,7 +605,7 @@ public abstract class TextEventFeedViewModel<TTextEvent> : ViewModelBase
     protected override Task CloseAsync()
     {
         AnalyticsEventsListView.GroupDescriptions?.Clear();
-        Events.CollectionChanged -= Events_CollectionChanged;
+        ((INotifyCollectionChanged)Events).CollectionChanged -= Events_CollectionChanged;
         EventsOnMapFactory.IsAvailableChanged -= EventsOnMapFactoryOnIsAvailableChanged;
         AnalyticsLinkService.IsAnalyzingChanged -= AnalyticsLinkService_IsAnalyzingChanged;
         SecurityCommandsTags.ExportSnapshotCommandTag.CanExecuteChanged -= SnapshotCommandTagOnCanExecuteChanged;
