@@ -125,6 +125,7 @@ public abstract class FindNumberViewModel<TNumberEvent> : FindTextEventViewModel
         // ConfigureAwait(false) means EventModified may be raised off the UI thread.
         NumberEventEditorViewModel = CreateEventEditorViewModel(new EditNumberParameter<TNumberEvent> { TextEvent = @event, AvailableDirections = CertainMoveDirections });
         var editResult = await NumberEventEditorViewModel.Completion.ConfigureAwait(false);
+        NumberEventEditorViewModel = null;
         // Subscribers hear about the event only when the edit was confirmed; a cancelled edit
         // raises nothing.
         if (editResult is not null)
