@@ -1,16 +1,17 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using System.Runtime.Serialization;
 
 namespace TelreRex;
 
 /// <summary>
 /// Base of the models that tell their bindings about changed properties.
-/// The saved settings and widgets derive from it, so it is a data contract (without members) too.
+/// Serializable (its handlers left out), so that the stored data contracts built on it (widgets, their
+/// settings) serialize.
 /// </summary>
-[DataContract]
+[Serializable]
 public abstract class NotifyObject : INotifyPropertyChanged
 {
+    [field: NonSerialized]
     public event PropertyChangedEventHandler? PropertyChanged;
 
     protected virtual void OnPropertyChanged([CallerMemberName] string? propertyName = null)
