@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Runtime.Serialization;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using TelreRex.EventFeed.ViewModels;
@@ -87,5 +88,22 @@ public class CarNumberFeedTests
         var stays = await service.FindAsync(new FindParkingEventsRequest(), CancellationToken.None);
 
         Assert.Equal(["shared", "now", "left"], stays.Select(x => x.ID));
+    }
+
+    [Fact]
+    public void ASavedPlateWidgetAsksAgainForTheEventTypesOfItsToggles()
+    {
+        var widget = new CarNumberWidget { IsParkingEnabled = true, IsRulesEnabled = true, ShowNotFound = false };
+        var serializer = new DataContractSerializer(typeof(CarNumberWidget));
+        using var stream = new MemoryStream();
+        serializer.WriteObject(stream, widget);
+        stream.Position = 0;
+
+        var loaded = (CarNumberWidget)serializer.ReadObject(stream)!;
+
+        Assert.True(loaded.IsParkingEnabled && loaded.IsRulesEnabled && !loaded.ShowNotFound);
+        Assert.Equal(
+            new[] { typeof(CarNumberRecognizedEvent), typeof(ParkingEnterEvent), typeof(ParkingExitEvent), typeof(CarAlarmEvent), typeof(CarNumberUnrecognizedEvent) },
+            loaded.EventTypes);
     }
 }
