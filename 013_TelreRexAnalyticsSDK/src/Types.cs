@@ -15,7 +15,8 @@ namespace TelreRex.Analytics.SDK
         H264,
         H265,
         JpegDiff,
-        UncompressedImageDiff
+        UncompressedImageDiff,
+        AV1
     }
 
     /// <summary>

@@ -266,4 +266,18 @@ public class ImagesSource : VideoSourceBase, IFileSource
         using var mat = Cv2.ImDecode(virtualData3D, ImreadModes.Unchanged);
         return mat.CreateRasterImageFromBGR24(rasterType);
     }
+
+    /// <summary>
+    /// ConfigGUI's (012) form, in the raster names of Types.RasterImage: a three-byte colour sample
+    /// in the order that the name gives.
+    /// </summary>
+    public static RasterImage.RasterImage CreateVirtualSample(byte[] virtualData3D, global::TelreRex.Analytics.Core.Types.RasterImage.RasterType rasterType)
+    {
+        using var mat = Cv2.ImDecode(virtualData3D, ImreadModes.Color);
+        if (rasterType == global::TelreRex.Analytics.Core.Types.RasterImage.RasterType.RGB24)
+            Cv2.CvtColor(mat, mat, ColorConversionCodes.BGR2RGB);
+        else if (rasterType != global::TelreRex.Analytics.Core.Types.RasterImage.RasterType.BGR24)
+            throw new ArgumentOutOfRangeException(nameof(rasterType), rasterType, null);
+        return mat.CreateRasterImageFromBGR24(RasterImage.RasterType.Bgr24);
+    }
 }

@@ -25,4 +25,7 @@ public static class RbspConversion
 
         return result.AsSpan(0, length);
     }
+
+    // The form ConfigGUI's (012) depth frames call.
+    public static byte[] Decode(byte[] buffer) => Decode(buffer.AsSpan()).ToArray();
 }

@@ -16,6 +16,19 @@ namespace TelreRex {
 		G722 = 10,
 		G729 = 11,
 		AAC = 12,
-		MPA = 13
+		MPA = 13,
+		// ConfigGUI's (012) names.
+		Unknown = Generic,
+		G711uLaw = G711ULaw,
+		G726 = G726_32kbps,
+		Raw = PCM,
+		MPEG1Layer2 = MPA,
+		ACC = AAC,
+		ADPCM = 14,
+		MPEG1Layer3 = 15,
+		MPEG2Layer3 = 16,
+		DTS = 17,
+		WMA = 18,
+		MPEG4AAC = 19
 	}
 }

@@ -9,5 +9,10 @@ namespace TelreRex {
 		Mpeg4 = 3,
 		H264 = 4,
 		H265 = 5,
+		// ConfigGUI's (012) names: the server's own picture is a JPEG.
+		Jpeg = TelreRexPicture,
+		Unknown = 6,
+		Hevc = 7,
+		AV1 = 8,
 	}
 }

@@ -639,6 +639,11 @@ public class TelreRexChannel : NotifyObject
     [PublicAPI]
     public bool IsPtz => IsIpPtz || IsAnalogPtz;
 
+    /// <summary>
+    /// A depth camera (Femto or the 3D camera) whose stream carries depth frames (ConfigGUI's player).
+    /// </summary>
+    public bool Is3DChannel() => MediaType is (int)IPCamMediaType.CubeFemto or (int)IPCamMediaType.ItTechCamera3D;
+
     bool IsIpPtz
     {
         get => _isIpPtz;

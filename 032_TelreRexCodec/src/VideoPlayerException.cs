@@ -14,6 +14,9 @@ namespace TelreRex.Codec
             DecodePacket = 4,
             EndFile = 5,
             InvalidData = 6,
+            // ConfigGUI's (012) names: a file the demuxer finds no video in, and one whose timestamps it can't follow.
+            FILE_APPEAR_NOT_TO_BE_A_VIDEO = InvalidData,
+            FILE_TIMESTAMPS_ARE_BROKEN = 7,
         }
 
         public VideoPlayerException.FileCodeError Error { get; }

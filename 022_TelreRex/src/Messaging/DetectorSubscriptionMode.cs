@@ -7,6 +7,8 @@ namespace TelreRex.Messaging
 	{
 		WithoutImage,
 		WithSubstreamImage,
-		WithMainstreamImage
+		WithMainstreamImage,
+		// ConfigGUI's (012) name: the notifications with their zones and depth data, without image.
+		SetZones = WithoutImage
 	}
 }

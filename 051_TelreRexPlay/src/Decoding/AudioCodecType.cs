@@ -30,4 +30,15 @@ public enum AudioCodecType : byte
     G722 = 11,
     G711_MODIFED = 12,
     Empty = 13,
+    // ConfigGUI's (012) names: MPEG audio of each layer, G.726 at its common 32 kbit/s.
+    G711ULaw = G711U,
+    G726 = G726_32k,
+    Raw = PCM,
+    Mpeg1Layer2 = MPA,
+    Mpeg1Layer3 = MPA,
+    Mpeg2Layer3 = MPA,
+    ACC = AAC,
+    MPEG4AAC = AAC,
+    ADPCM = 14,
+    WMA = 15,
 }

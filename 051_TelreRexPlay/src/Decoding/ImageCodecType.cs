@@ -26,4 +26,9 @@ public enum ImageCodecType : byte
     Jpeg2 = 15,
     Mjpeg1 = 16,
     Mjpeg2 = Mpeg4,
+    // ConfigGUI's (012) names.
+    Hevc = H265,
+    Depth = TelreRexDepthPicture,
+    Unknown = 17,
+    AV1 = 18,
 }

@@ -4,7 +4,6 @@ using System.Windows.Threading;
 using System.Threading;
 using System.Threading.Tasks;
 using JetBrains.Annotations;
-using ConfigGUI.Model.Utility;
 using TelreRex.Analytics.Core;
 using TelreRex.Analytics.Core.Configuration;
 using TelreRex.Analytics.Core.Types.RasterImage;

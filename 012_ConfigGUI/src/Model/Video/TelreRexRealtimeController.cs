@@ -23,6 +23,8 @@ using PixelFormat = System.Windows.Media.PixelFormat;
 using ConfigGUI.Utils;
 using Buffer = System.Buffer;
 using ConfigGUI.Services;
+using TelreRex.UICommon;
+using AacDecode = TelreRex.Exporter.Codec.MediaDecoder.AacContainerPacketParser;
 
 namespace ConfigGUI.Model.Video
 {

@@ -9,6 +9,8 @@ public enum RasterType : int
     NV21,
 
     RGB24,
+    // ConfigGUI's (012) name.
+    Rgb24 = RGB24,
 
     YUYV422,
     /// <summary>
