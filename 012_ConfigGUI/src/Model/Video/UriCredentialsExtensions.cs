@@ -8,4 +8,8 @@ public static class UriCredentialsExtensions
 {
     public static void GetUsernamePassword(this Uri uri, out string username, out string password) =>
         (username, password) = TelreRex.Analytics.Core.UriExtensions.GetUsernamePassword(uri);
+
+    public static string GetUsername(this Uri uri) => TelreRex.Analytics.Core.UriExtensions.GetUsername(uri);
+
+    public static string GetPassword(this Uri uri) => TelreRex.Analytics.Core.UriExtensions.GetPassword(uri);
 }

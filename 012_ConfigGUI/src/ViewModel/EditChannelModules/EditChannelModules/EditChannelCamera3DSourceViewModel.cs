@@ -125,7 +125,8 @@ public class EditChannelCamera3DSourceViewModel : HttpServiceViewModel<EditChann
     protected override void OnParameterInitialized()
     {
         var (channelInfo, saveSettingsProvider, changeSource, selectedChanelChanged, changeDebugMode,  
-            videoController, visualConnector, (debugModeController, _, _)) = Parameter;
+            videoController, visualConnector, (debugModeController, _, _)) =
+            ((ChannelInfo, ISaveSettingsProvider, Action, Action<bool>, Action<bool>, IVideoControllerManager, IVisualConnector, (IDebugModeController, ServerConnectManager, Action<bool>)))Parameter;
 
         ChannelInfo = channelInfo;
         

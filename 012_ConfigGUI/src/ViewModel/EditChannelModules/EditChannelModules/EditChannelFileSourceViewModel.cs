@@ -220,7 +220,8 @@ public class EditChannelFileSourceViewModel : HttpServiceViewModel<EditChannelFi
     protected override void OnParameterInitialized()
     {
         var (channelInfo, saveSettingsProvider, changeSource, selectedChanelChanged, changeDebugMode,
-            videoController, visualConnector, (debugModeController, _, _)) = Parameter;
+            videoController, visualConnector, (debugModeController, _, _)) =
+            ((ChannelInfo, ISaveSettingsProvider, Action, Action<bool>, Action<bool>, IVideoControllerManager, IVisualConnector, (IDebugModeController, ServerConnectManager, Action<bool>)))Parameter;
 
         ChannelInfo = channelInfo;
         _saveSettingsProvider = saveSettingsProvider;

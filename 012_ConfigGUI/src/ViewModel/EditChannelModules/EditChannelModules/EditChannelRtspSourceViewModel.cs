@@ -8,6 +8,7 @@ using ConfigGUI.ViewModel.Base;
 using Config.GUI.Helpers.Wpf;
 using JetBrains.Annotations;
 using TelreRex.Analytics.SDK.Http;
+using TelreRex.UICommon;
 
 namespace ConfigGUI.ViewModel.EditChannelModules.EditChannelModules
 {

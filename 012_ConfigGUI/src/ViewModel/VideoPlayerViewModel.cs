@@ -1,0 +1,237 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Media;
+using Config.GUI.Helpers.Wpf;
+using ConfigGUI.Model;
+using ConfigGUI.Model.Data;
+using ConfigGUI.Model.Video;
+using ConfigGUI.ViewModel.EditChannelModules;
+using TelreRex.Analytics.SDK;
+
+namespace ConfigGUI.ViewModel;
+
+/// <summary>
+/// The channel editor's player. Initialize builds the controller that the source's scheme names
+/// (the video server's live stream, a video file), VisualConnector shows its frames with the
+/// channel's analysis zone over them, and the source editors restart it on each new source.
+/// </summary>
+public sealed class VideoPlayerViewModel : NotifyObject, IVideoControllerManager, IDebugModeController, IDisposable
+{
+    private readonly AnalyticsChannel _channel;
+    private readonly ServerConnectManager _serverConnectManager;
+    private readonly ObservableCollection<IDrawable> _drawables = new();
+    private RealtimeControllerBase? _videoRealtimeController;
+    private bool _useSubstream;
+    private bool _isPause = true;
+    private bool _isDebugModeActive;
+    private bool _noAccessToVideo;
+    private bool _needToDisplayZone;
+    private bool _isZoomActive;
+    private bool? _is3DLayer;
+
+    public VideoPlayerViewModel(AnalyticsChannel channel, ServerData serverData, ServerConnectManager serverConnectManager,
+        Bearer? bearer, Version version, bool isArm)
+    {
+        _channel = channel;
+        _serverConnectManager = serverConnectManager;
+        VisualConnector = new VisualConnector(new CompositeDrawable(_drawables));
+        VisualConnector.PropertyChanged += VisualConnector_PropertyChanged;
+        ZoomActivateCommand = new CommandHandler(() => IsZoomActive = !IsZoomActive);
+    }
+
+    /// <summary>
+    /// Raised when the source turns out to carry depth (a 3D camera behind the video server) or
+    /// stops carrying it; the editor then rebuilds its 3D menus.
+    /// </summary>
+    public event Action<bool>? NotifyRequest3DLayer;
+
+    public VisualConnector VisualConnector { get; }
+
+    /// <summary>
+    /// The size of the frames shown; the detector editors draw their figures at that size.
+    /// </summary>
+    public ImageSize ActualImageSize { get; } = new(0, 0);
+
+    public ICommand ZoomActivateCommand { get; }
+
+    public bool IsZoomActive
+    {
+        get => _isZoomActive;
+        set => RaisePropertyChanged(ref _isZoomActive, value);
+    }
+
+    public RealtimeControllerBase? VideoRealtimeController
+    {
+        get => _videoRealtimeController;
+        private set => RaisePropertyChanged(ref _videoRealtimeController, value);
+    }
+
+    /// <summary>
+    /// True while the source being edited differs from the one saved on the server.
+    /// </summary>
+    public bool IsSourceChanged { get; set; }
+
+    public bool IsDebugModeActive
+    {
+        get => _isDebugModeActive;
+        set => RaisePropertyChanged(ref _isDebugModeActive, value);
+    }
+
+    /// <summary>
+    /// The analytics server's processed stream is what the debug mode shows; the player then
+    /// leaves the source alone.
+    /// </summary>
+    public bool WebSocketStreamUse => IsDebugModeActive;
+
+    /// <summary>
+    /// Null while no controller plays; otherwise whether its stream is open.
+    /// </summary>
+    public bool? DominationVideoConnected => VideoRealtimeController?.IsOpen;
+
+    public bool NoAccessToVideo
+    {
+        get => _noAccessToVideo;
+        set => RaisePropertyChanged(ref _noAccessToVideo, value);
+    }
+
+    /// <summary>
+    /// Unpausing starts the controller's video the first time.
+    /// </summary>
+    public bool IsPause
+    {
+        get => _isPause;
+        set
+        {
+            if (!RaisePropertyChanged(ref _isPause, value) || VideoRealtimeController is not { } controller)
+                return;
+            if (!value && !controller.IsOpen)
+                controller.ProcessVideo();
+            controller.Pause = value;
+        }
+    }
+
+    /// <summary>
+    /// A scheme without a controller here (the archive, image folders, the 3D camera, RTSP, an
+    /// external source) leaves the player empty.
+    /// </summary>
+    public void Initialize(Uri source)
+    {
+        StopPlayer();
+        NoAccessToVideo = false;
+        RealtimeControllerBase? controller = source.Scheme switch
+        {
+            "telrerex" => new TelreRexRealtimeController(source, VisualConnector, _serverConnectManager)
+            {
+                Notify3DState = TryUpdate3DState
+            },
+            "file" => new TelreRexFileController(source, VisualConnector),
+            _ => null,
+        };
+        if (controller != null)
+            controller.UseSubstream = _useSubstream;
+        VideoRealtimeController = controller;
+    }
+
+    public void SetSubStream(bool useSecondStream)
+    {
+        _useSubstream = useSecondStream;
+        if (VideoRealtimeController != null)
+            VideoRealtimeController.UseSubstream = useSecondStream;
+    }
+
+    public void TryUpdate3DState(bool state)
+    {
+        if (_is3DLayer == state)
+            return;
+        _is3DLayer = state;
+        NotifyRequest3DLayer?.Invoke(state);
+    }
+
+    /// <summary>
+    /// Plays the channel's saved source, if it has one.
+    /// </summary>
+    public void StartPlayer()
+    {
+        if (WebSocketStreamUse || !Uri.TryCreate(_channel.Source, UriKind.Absolute, out var source))
+            return;
+        Initialize(source);
+        IsPause = false;
+    }
+
+    public void StopPlayer()
+    {
+        var controller = VideoRealtimeController;
+        if (controller == null)
+            return;
+        VideoRealtimeController = null;
+        _isPause = true;
+        controller.Dispose();
+        VisualConnector.StopMainVideo();
+    }
+
+    public Task<IReadOnlyList<IAutomationAction>> GetUserEventsAsync(CancellationToken cancellationToken) =>
+        VideoRealtimeController?.GetUserEventsAsync(cancellationToken)
+        ?? Task.FromResult<IReadOnlyList<IAutomationAction>>(Array.Empty<IAutomationAction>());
+
+    /// <summary>
+    /// The source editors report whether the chosen source is the saved one.
+    /// </summary>
+    public void SelectedChannelChangedCallback(bool isSavedSource) => IsSourceChanged = !isSavedSource;
+
+    public void TrySetNeedToDisplayZone(bool needToDisplayZone) => _needToDisplayZone = needToDisplayZone;
+
+    /// <summary>
+    /// Shades the cells of the frame that the channel's general settings leave out of the
+    /// analysis, while a detector editor is open.
+    /// </summary>
+    public void SetAnalysisZone()
+    {
+        _drawables.Clear();
+        var mask = _channel.Analytics?.General?.ProcessMask;
+        if (_needToDisplayZone && mask != null)
+            _drawables.Add(new ProcessMaskDrawable(mask));
+        VisualConnector.Drawables.Invalidate();
+    }
+
+    public void Dispose()
+    {
+        StopPlayer();
+        VisualConnector.PropertyChanged -= VisualConnector_PropertyChanged;
+    }
+
+    private void VisualConnector_PropertyChanged(object? sender, PropertyChangedEventArgs e)
+    {
+        if (e.PropertyName is nameof(VisualConnector.MainFrameWidth) or nameof(VisualConnector.MainFrameHeight))
+        {
+            ActualImageSize.Width = VisualConnector.MainFrameWidth;
+            ActualImageSize.Height = VisualConnector.MainFrameHeight;
+        }
+    }
+
+    /// <summary>
+    /// The mask's first index runs across the frame and its second down it (as MaskUtils has it); a
+    /// zero cell is not analysed.
+    /// </summary>
+    private sealed class ProcessMaskDrawable : IDrawable
+    {
+        private static readonly System.Windows.Media.Brush Shade = new SolidColorBrush(System.Windows.Media.Color.FromArgb(96, 0, 0, 0));
+        private readonly byte[,] _mask;
+
+        public ProcessMaskDrawable(byte[,] mask) => _mask = mask;
+
+        public event EventHandler? ReDraw;
+
+        public void Render(DrawingContext dc, SizeF size, DpiScale dpiScale)
+        {
+            int columns = _mask.GetLength(0), rows = _mask.GetLength(1);
+            double cellWidth = size.Width / columns, cellHeight = size.Height / rows;
+            for (var row = 0; row < rows; row++)
+                for (var column = 0; column < columns; column++)
+                    if (_mask[column, row] == 0)
+                        dc.DrawRectangle(Shade, null, new Rect(column * cellWidth, row * cellHeight, cellWidth, cellHeight));
+        }
+    }
+}
