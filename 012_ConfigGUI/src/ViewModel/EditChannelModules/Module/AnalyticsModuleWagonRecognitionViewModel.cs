@@ -11,7 +11,6 @@ using ConfigGUI.Model;
 using ConfigGUI.Model.Data;
 using ConfigGUI.View.EditChannelModules.Module;
 using ConfigGUI.ViewModel.Base;
-using ConfigGUI.ViewModel.EditChannelModules.AnalyticModule;
 using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 using RendaTra;
@@ -30,7 +29,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
         /// detector.
         /// </summary>
         private WagonRecognitionDetectorSettings Detector => (WagonRecognitionDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors
-            .First(d => d.Key == AnalyticsDetectorType.NumberRecognition).Value;
+            .First(d => d.Key == AnalyticsDetectorType.WagonRecognition).Value;
 
         private ContentControl PluginContainer => AnalyticsModuleCommonViewModel.PluginContainer;
 
