@@ -102,8 +102,6 @@ namespace TelreRex {
 		PoseDetected = 69,
 		DepthMapOneFrame = 70,
 		DepthMapAccumulatedFrames = 71,
-		// ConfigGUI's (012) name: the depth frame of a 3D camera.
-		Depth = DepthMapOneFrame,
 		NoGlassesDetected = 72,
 		NoRespiratorDetected = 73,
 		NoGlovesDetected = 74,

@@ -260,7 +260,7 @@ namespace ConfigGUI.Model.Video
         {
             // Only depth events are used. Their ExtraData is cast to DepthData, and any other type
             // throws.
-            if (packet.EventType == AnalyticsEventType.Depth)
+            if (packet.EventType == AnalyticsEventType.DepthMapOneFrame)
             {
                 var m = new DepthVideoMessage((DepthData)packet.ExtraData, packet, true);
                 Enqueue(m);
