@@ -26,6 +26,7 @@ public sealed class VideoPlayerViewModel : NotifyObject, IVideoControllerManager
     private RealtimeControllerBase? _videoRealtimeController;
     private bool _useSubstream;
     private bool _isPause = true;
+    private bool _isPlaying;
     private bool _isDebugModeActive;
     private bool _noAccessToVideo;
     private bool _needToDisplayZone;
@@ -98,7 +99,7 @@ public sealed class VideoPlayerViewModel : NotifyObject, IVideoControllerManager
     }
 
     /// <summary>
-    /// Unpausing starts the controller's video the first time.
+    /// The first unpause after Initialize starts the controller's video.
     /// </summary>
     public bool IsPause
     {
@@ -107,8 +108,11 @@ public sealed class VideoPlayerViewModel : NotifyObject, IVideoControllerManager
         {
             if (!RaisePropertyChanged(ref _isPause, value) || VideoRealtimeController is not { } controller)
                 return;
-            if (!value && !controller.IsOpen)
+            if (!value && !_isPlaying)
+            {
+                _isPlaying = true;
                 controller.ProcessVideo();
+            }
             controller.Pause = value;
         }
     }
@@ -163,11 +167,12 @@ public sealed class VideoPlayerViewModel : NotifyObject, IVideoControllerManager
 
     public void StopPlayer()
     {
+        _isPause = true;
+        _isPlaying = false;
         var controller = VideoRealtimeController;
         if (controller == null)
             return;
         VideoRealtimeController = null;
-        _isPause = true;
         controller.Dispose();
         VisualConnector.StopMainVideo();
     }
