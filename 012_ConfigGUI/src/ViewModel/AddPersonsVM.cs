@@ -1,9 +1,9 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using ConfigGUI.Services.PersonAdding;
+
 using ConfigGUI.ViewModel.Base;
-using TelreRex.Analytics.SDK.Models;
+
 using RendaTra;
 
 

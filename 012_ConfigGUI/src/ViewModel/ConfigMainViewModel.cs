@@ -27,6 +27,7 @@ public sealed partial class ConfigMainViewModel : HttpServiceViewModel<ConfigMai
             () => Open<LicenseCheckingReportView, LicenseCheckingReportViewModel>(),
             () => IsSupported(ServerFeatures.IsLicenseCheckingReportSupported));
         ServerManageCommand = new CommandHandler(() => Open<ServerManage, ServerManageViewModel>());
+        StorageSettingsCommand = new CommandHandler(() => Open<StorageSettingsView, StorageSettingsViewModel>());
         AddServiceMigrationsCommand();
         AboutCommand = new CommandHandler(() => Open<AboutView, AboutViewModel>());
     }
@@ -41,6 +42,7 @@ public sealed partial class ConfigMainViewModel : HttpServiceViewModel<ConfigMai
     public ICommand ServerStatusCommand { get; }
     public ICommand LicenseCheckingReportCommand { get; }
     public ICommand ServerManageCommand { get; }
+    public ICommand StorageSettingsCommand { get; }
     public ICommand? ServiceMigrationsCommand { get; private set; }
     public ICommand AboutCommand { get; }
 

@@ -202,7 +202,7 @@ public class HttpUploadPersonsViewModel : ViewModelBase
 					// The photo is dropped from the returned person before it is wrapped for the
 					// existing-persons list.
 					successPerson.AddedPerson.Photo = null;
-					var newPersonVm = new PersonDataVM(successPerson.AddedPerson, AvailableGroups, enableEditMode: false);
+					var newPersonVm = new PersonDataVM(successPerson.AddedPerson, AvailableGroups, withPhoto: false);
 					ExistPersons.Add(newPersonVm);
 				}
 			}

@@ -23,6 +23,7 @@ using ConfigGUI.Resources.Dialog;
 using ConfigGUI.Utils;
 using System.Windows.Media;
 using RendaTra;
+using TelreRex;
 
 namespace ConfigGUI.ViewModel;
 

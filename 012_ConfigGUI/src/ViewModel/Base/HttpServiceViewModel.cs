@@ -56,14 +56,7 @@ public abstract class HttpServiceViewModel<TView, TModel> : NavigationViewModel<
     /// <summary>
     /// The text shown for a failed request.
     /// </summary>
-    protected static string DescribeError(Exception exception) => exception switch
-    {
-        NotAuthException => "Ошибка авторизации: неверный логин или пароль",
-        HttpTimeoutException => "Сервер не ответил вовремя",
-        ConnectFailureException => "Нет соединения с сервером",
-        HttpApiException => "Ошибка обработки запроса на сервере",
-        _ => "Ошибка соединения с сервером"
-    };
+    protected static string DescribeError(Exception exception) => HttpHelper.RecognizeConnectError(exception);
 
     /// <summary>
     /// The server's refusal of the Kafka settings is left to the caller, which shows its text.
@@ -199,4 +192,16 @@ public abstract class HttpServiceViewModel<TView, TModel> : NavigationViewModel<
 
     protected Task<IReadOnlyList<PersonGroup>?> GetAllGroupListAsync(Uri serviceUri, CancellationToken cancellationToken = default)
         => RequestAsync(() => _httpService.FaceRecognition.GetAllGroupsAsync(Parameters(serviceUri), cancellationToken));
+
+    protected Task<bool> DeletePerson(Uri serviceUri, ModifyObjectRequest request)
+        => RequestAsync(() => _httpService.FaceRecognition.DeletePersonAsync(request, Parameters(serviceUri), CancellationToken.None));
+
+    protected Task<bool> RestorePerson(Uri serviceUri, ModifyObjectRequest request)
+        => RequestAsync(() => _httpService.FaceRecognition.RestorePersonAsync(request, Parameters(serviceUri), CancellationToken.None));
+
+    protected Task<bool> UpdateGroupList(Uri serviceUri, IReadOnlyList<PersonGroup> groups)
+        => RequestAsync(() => _httpService.FaceRecognition.SetAllGroupsAsync(groups, Parameters(serviceUri), CancellationToken.None));
+
+    protected Task<bool> UpdateStorageSettingsAsync(Uri serviceUri, StorageSettings storageSettings)
+        => RequestAsync(() => _httpService.Storage.UpdateStorageSettingsAsync(storageSettings, Parameters(serviceUri), CancellationToken.None));
 }

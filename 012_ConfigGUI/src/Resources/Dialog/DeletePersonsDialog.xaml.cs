@@ -1,0 +1,52 @@
+using System.Collections.ObjectModel;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using ConfigGUI.ViewModel;
+using ConfigGUI.ViewModel.Base;
+using MaterialDesignThemes.Wpf;
+
+namespace ConfigGUI.Resources.Dialog;
+
+/// <summary>
+/// Удаление персон: sends each chosen person to the server, marks the ones it accepted and closes with
+/// true when any of them changed (the caller then refreshes its list).
+/// </summary>
+public partial class DeletePersonsDialog : UserControl, IDialogWindow
+{
+    private readonly IPersonUploader _uploader;
+    private readonly ObservableCollection<PersonDataVM> _persons;
+
+    public DeletePersonsDialog(IPersonUploader uploader, ObservableCollection<PersonDataVM> selectedPersons, ObservableCollection<PersonDataVM> persons)
+    {
+        _uploader = uploader;
+        SelectedPersons = selectedPersons;
+        _persons = persons;
+        InitializeComponent();
+        DataContext = this;
+        Loaded += OnLoaded;
+    }
+
+    public ObservableCollection<PersonDataVM> SelectedPersons { get; }
+
+    public ObservableCollection<string> Messages { get; } = new();
+
+    private async void OnLoaded(object sender, RoutedEventArgs e)
+    {
+        Loaded -= OnLoaded;
+        var changed = false;
+        foreach (var person in SelectedPersons)
+        {
+            if (person.IsDeleted == true || !_persons.Contains(person))
+                continue;
+            var status = await _uploader.DeleteAsync(person.GetPersonData(), CancellationToken.None);
+            if (status is SuccessDeleteStatus)
+            {
+                person.IsDeleted = true;
+                changed = true;
+            }
+            Messages.Add($"{person.SurName} {person.Name}: {status.Message}");
+        }
+        DialogHost.CloseDialogCommand.Execute(changed, this);
+    }
+}

@@ -1,0 +1,6 @@
+namespace ConfigGUI.ViewModel;
+
+public interface IDeleteStatus
+{
+    string Message { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace ConfigGUI.ViewModel;
+
+public interface IRestoreStatus
+{
+    string Message { get; set; }
+}
