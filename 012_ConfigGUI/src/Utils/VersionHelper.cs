@@ -10,7 +10,7 @@ public static class VersionHelper
     /// <summary>
     /// A missing or unreadable version counts as 0.0, which has no feature.
     /// </summary>
-    public static Version GetVersion(string? apiVersion)
+    public static Version GetVersion(this string? apiVersion)
         => Version.TryParse(apiVersion, out var version) ? version : new Version(0, 0);
 
     public static bool IsSupport(ServerData serverData, Func<Version, bool> feature)

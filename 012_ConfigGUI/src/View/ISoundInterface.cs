@@ -13,7 +13,7 @@ public interface ISoundInterface
 
     void AddSample(float value);
     /// <summary>
-    /// Takes a decode step number together with the raw frame bytes it belongs to.
+    /// Takes a decoded audio frame's sample rate together with its 16-bit samples.
     /// </summary>
-    void AddDecodeMessage((int step, byte[] frameBuffer) valueTuple);
+    void AddDecodeMessage((int sampleRate, byte[] samples) valueTuple);
 }

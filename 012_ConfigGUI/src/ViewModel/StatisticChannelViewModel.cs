@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 using ConfigGUI.Model.Data;
-using ConfigGUI.Model.Statistic;
 using ConfigGUI.Utils;
 using ConfigGUI.View;
 using ConfigGUI.ViewModel.Base;

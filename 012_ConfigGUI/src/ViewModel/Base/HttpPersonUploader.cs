@@ -54,7 +54,8 @@ namespace ConfigGUI.ViewModel.Base
             }
             catch (Exception ex)
             {
-                return new FailDeleteStatus { Message = (await FailAsync(ex, cancellationToken)).Message };
+                await FailAsync(ex, cancellationToken);
+                return new FailDeleteStatus { Message = HttpHelper.RecognizeConnectError(ex) };
             }
         }
 
@@ -69,7 +70,8 @@ namespace ConfigGUI.ViewModel.Base
             }
             catch (Exception ex)
             {
-                return new FailRestoreStatus { Message = (await FailAsync(ex, cancellationToken)).Message };
+                await FailAsync(ex, cancellationToken);
+                return new FailRestoreStatus { Message = HttpHelper.RecognizeConnectError(ex) };
             }
         }
 
@@ -77,7 +79,7 @@ namespace ConfigGUI.ViewModel.Base
         {
             if (ex is HttpApiException apiException && IsAuthenticationException(apiException))
                 await TryReconnectAsync(cancellationToken);
-            return new FailStatus { Message = ex.Message, Exception = ex };
+            return new FailStatus { Exception = ex };
         }
     }
 }
