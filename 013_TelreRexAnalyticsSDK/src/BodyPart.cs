@@ -21,5 +21,9 @@ public enum BodyPart
     [Description("Руки")]
     Hands = LeftHand | RightHand,
     [Description("Ноги")]
-    Legs = LeftLeg | RightLeg
+    Legs = LeftLeg | RightLeg,
+    [Description("Плечи")]
+    Shoulders = 1 << 6,
+    [Description("Пояс")]
+    Waist = 1 << 7
 }

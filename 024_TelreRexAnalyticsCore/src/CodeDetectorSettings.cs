@@ -38,13 +38,32 @@ namespace TelreRex.Analytics.SDK
     }
 
     /// <summary>
-    /// Adds nothing and inherits all code-detector defaults. The explicit base() is what C# would
-    /// call anyway.
+    /// Inherits all code-detector defaults and adds the objects that carry the codes and the
+    /// alarm for a code that stays unrecognized.
     /// </summary>
     public class QRDetectorSettings : CodeDetectorSettings
     {
+        public ObjectClassType Targets { get; set; }
+        private SizeF _minTargetSize;
+        public SizeF MinTargetSize
+        {
+            get => _minTargetSize;
+            set => _minTargetSize = CheckMinMaxSizeFFitting(value);
+        }
+        private SizeF _maxTargetSize;
+        public SizeF MaxTargetSize
+        {
+            get => _maxTargetSize;
+            set => _maxTargetSize = CheckMinMaxSizeFFitting(value);
+        }
+        public bool DetectUnrecognized { get; set; }
+        public TimeSpan UnrecognizedTime { get; set; }
+
         public QRDetectorSettings() : base()
         {
+            MinTargetSize = new SizeF(0.2f, 0.2f);
+            MaxTargetSize = new SizeF(0.4f, 0.4f);
+            UnrecognizedTime = TimeSpan.FromSeconds(1);
         }
     }
 }

@@ -13,16 +13,21 @@ namespace TelreRex.Analytics.SDK
             set => _threshold = CheckMinMaxFloatFitting(value);
         }
         public bool EstimateParameters { get; set; }
+        public bool EstimateAge { get; set; }
+        public bool EstimateGender { get; set; }
+        public bool EstimateEmotions { get; set; }
         public bool EstimateLiveness { get; set; }
         public bool DetectMask { get; set; }
 
         /// <summary>
-        /// Only Threshold is validated; the three flags are plain switches.
+        /// Only Threshold is validated; the flags are plain switches.
         /// </summary>
         public FaceRecognizerSettings()
         {
             Threshold = 0.5f;
             EstimateParameters = true;
+            EstimateAge = true;
+            EstimateGender = true;
             EstimateLiveness = false;
             DetectMask = false;
         }

@@ -20,6 +20,9 @@ namespace TelreRex.Analytics.SDK
             set => _maxObjectSize = CheckMinMaxSizeFFitting(value);
         }
         public Color ObjectColor { get; set; }
+        public ColorAlgorithm Algorithm { get; set; }
+        public DataLimits Total { get; set; }
+        public IReadOnlyList<ObjectShapeData> Shapes { get; set; }
 
         public ObjectDetectorSettings()
         {
@@ -28,6 +31,8 @@ namespace TelreRex.Analytics.SDK
             MinObjectSize = new SizeF(0.05f, 0.05f);
             MaxObjectSize = new SizeF(0.5f, 0.5f);
             ObjectColor = Color.Blue;
+            Total = new DataLimits();
+            Shapes = Array.Empty<ObjectShapeData>();
         }
     }
 }

@@ -23,7 +23,7 @@ public class PlateDetectorSettings : DetectorSettings
         set => _maxPlateSize = DetectorSettings.CheckMinMaxSizeFFitting(value);
     }
 
-    public PlateKind Kinds { get; init; }
+    public PlateKind? Kinds { get; init; }
     public int Classifier { get; init; }
 
     private float _threshold;

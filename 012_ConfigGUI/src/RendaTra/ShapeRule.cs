@@ -61,6 +61,11 @@ public class ShapeRule : INotifyPropertyChanged
 
     public bool IsEllipse { get; init; }
 
+    /// <summary>
+    /// A line that goes on from another figure's end; never an anchor zone.
+    /// </summary>
+    public bool ContinueLine { get; init; }
+
     public string Tooltip { get; }
 
     public Color Color { get; }

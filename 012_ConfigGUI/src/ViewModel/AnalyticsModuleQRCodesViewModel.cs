@@ -283,9 +283,9 @@ public sealed class AnalyticsModuleQRCodesViewModel : HttpServiceViewModel<Analy
         MaxTargetWidth = Detector.MaxTargetSize.Width;
         MaxTargetHeight = Detector.MaxTargetSize.Height;
         IsNeuroTrackingEnabled = ChannelInfo.AnalyticsChannel.Analytics.Analyse.NeuroTracking;
-        // Without neuro tracking the target classes are shown as Any, whatever the detector
+        // Without neuro tracking the target classes are shown as Unclassified (any), whatever the detector
         // stores.
-        Targets = IsNeuroTrackingEnabled ? Detector.Targets : ObjectClassType.Any;
+        Targets = IsNeuroTrackingEnabled ? Detector.Targets : ObjectClassType.Unclassified;
         DetectUnrecognized = Detector.DetectUnrecognized;
         UnrecognizedTime = Detector.UnrecognizedTime;
         _saveSettingsProvider.SaveSettings += SaveSettingsProviderOnSaveSettings;

@@ -97,7 +97,7 @@ public sealed class AnalyticsModuleSafetyDetectorViewModel : ObjectedAnalyticsMo
         {
             // None is ignored, so the property keeps its previous value instead of clearing every
             // part.
-            if(value != BodyPart.None)
+            if(value != BodyPart.NoPart)
                 RaisePropertyChanged(ref _bodyParts, value);
         }
     }
@@ -182,14 +182,14 @@ public sealed class AnalyticsModuleSafetyDetectorViewModel : ObjectedAnalyticsMo
         Detector.SafetyZones = Shapes.OfType<SafetyShapeRule>().Select(s =>
         {
             var poly = new Polygon();
-            poly.Points = s.Points.Select(Model.GeometryHelper.ToAnalyticsPoint).ToArray();
+            poly.Points = s.Points.Select(GeometryHelper.ToAnalyticsPoint).ToArray();
             return poly;
         }).ToArray();
       
         Detector.MotionZones = Shapes.OfType<MotionShapeRule>().Select(s =>
         {
             var poly = new Polygon();
-            poly.Points = s.Points.Select(Model.GeometryHelper.ToAnalyticsPoint).ToArray();
+            poly.Points = s.Points.Select(GeometryHelper.ToAnalyticsPoint).ToArray();
             return poly;
         }).ToArray();
 

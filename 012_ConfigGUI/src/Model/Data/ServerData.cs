@@ -83,4 +83,10 @@ public sealed class ServerData : NotifyObject
         var configured = channelInfo.AnalyticsChannel.Analytics.Detectors;
         return detectors.Where(d => !configured.ContainsKey(d)).ToList();
     }
+
+    /// <summary>
+    /// The options that a channel's detectors may switch on: those that the server's licence holds.
+    /// </summary>
+    public IReadOnlyList<AnalyticsDetectorOption> GetAvailableDetectorOptions(ViewModel.EditChannelModules.ChannelInfo channelInfo)
+        => LicenseInfo.AvailableOptions.Where(o => o.Value > 0).Select(o => o.Key).ToList();
 }

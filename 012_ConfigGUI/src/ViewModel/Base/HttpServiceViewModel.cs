@@ -176,6 +176,9 @@ public abstract class HttpServiceViewModel<TView, TModel> : NavigationViewModel<
     protected Task<bool> DeleteAnalyticsChannelAsync(Uri serviceUri, int channelId)
         => RequestAsync(() => _httpService.Channels.DeleteAnalyticsChannelAsync(channelId, Parameters(serviceUri), CancellationToken.None));
 
+    protected Task<bool> ResetAnchorsVectorsAsync(Uri serviceUri, int channelId)
+        => RequestAsync(() => _httpService.Channels.ResetAnchorsVectors(channelId, Parameters(serviceUri), CancellationToken.None));
+
     protected Task<bool> DeleteMultipleAnalyticsChannelAsync(Uri serviceUri, IReadOnlyList<int> channelIds)
         => RequestAsync(() => _httpService.Channels.DeleteMultipleAnalyticsChannelAsync(channelIds, Parameters(serviceUri), CancellationToken.None));
 

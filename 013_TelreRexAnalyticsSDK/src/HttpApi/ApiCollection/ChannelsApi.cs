@@ -218,5 +218,8 @@ namespace TelreRex.Analytics.SDK.HttpApi.ApiCollection
             string apiRoute = BaseRoute + channelId + "/anchors";
             return _httpMethods.JsonPostWithoutContentAsync<bool>(apiRoute, RequestParameters, JsonSerializerSettings, cancellationToken);
         }
+
+        public Task<bool> ResetAnchorsVectors(int channelId, RequestParameters parameters, CancellationToken cancellationToken)
+            => _httpMethods.JsonPostWithoutContentAsync<bool>(BaseRoute + channelId + "/anchors", parameters, JsonSerializerSettings, cancellationToken);
     }
 }

@@ -268,6 +268,12 @@ public abstract class AnalyticsModuleBase<TView> : HttpServiceViewModel<TView, D
     }
 
     /// <summary>
+    /// Asks the active server to take the channel's anchors anew.
+    /// </summary>
+    protected Task<bool> ResetAnchorsVectors(int channelId)
+        => ResetAnchorsVectorsAsync(GetServerUri(Model.Data.ActiveServer.Data), channelId);
+
+    /// <summary>
     /// Отмена
     /// </summary>
     protected virtual void Cancel()

@@ -26,7 +26,7 @@ public class AnalyticsModuleFaceRecognitionViewModel(AnalyticServiceHttp httpSer
     /// </summary>
     private FaceRecognizerSettings Detector =>
         (FaceRecognizerSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors
-            .First(d => d.Key == AnalyticsDetectorType.FaceRecognizer).Value;
+            .First(d => d.Key == AnalyticsDetectorType.FaceRecognition).Value;
 
     public ChannelInfo ChannelInfo { get; set; }
 
@@ -127,8 +127,8 @@ public class AnalyticsModuleFaceRecognitionViewModel(AnalyticServiceHttp httpSer
         _saveSettingsProvider.IsSaveBtnEnabled = true;
         
         var availabe = Model.Data.ActiveServer.Data.GetAvailableDetectorOptions(ChannelInfo);
-        CanLivenessDetection = availabe.Contains(AnalyticsDetectorOption.LivenessDetection);
-        CanDetectMask = availabe.Contains(AnalyticsDetectorOption.DetectMask);
+        CanLivenessDetection = availabe.Contains(AnalyticsDetectorOption.FaceLivenessDetection);
+        CanDetectMask = availabe.Contains(AnalyticsDetectorOption.FaceRecognitionMaskDetection);
         
         Sensitivity = Detector.Sensitivity;
         Threshold = Detector.Threshold;

@@ -30,7 +30,7 @@ public sealed class AnalyticsModuleObjectViewModel
 
    public override ObjectDetectorSettings Detector => (ObjectDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics
                                                        .Detectors.First(d => d.Key
-                                                                          == AnalyticsDetectorType.OBJECT).Value;
+                                                                          == AnalyticsDetectorType.Object).Value;
 
    public ObservableCollection<ColorShapeViewModel> ColorObjects
    {

@@ -235,7 +235,7 @@ public class AnalyticsModulePlateControlViewModel
     /// </summary>
     public static IEnumerable<PlateKind> AvailablePlateKinds => new List<PlateKind>
     {
-        PlateKind.Car, PlateKind.Bike
+        PlateKind.RusOneline, PlateKind.RusTwolines
     };
 
     public bool DetectDirection
@@ -414,16 +414,16 @@ public class AnalyticsModulePlateControlViewModel
         MaxObjHeight = Detector.MaxTargetSize.Height;
 
         IsNeuroTrackingEnabled = ChannelInfo.AnalyticsChannel.Analytics.Analyse.NeuroTracking;
-        // With neuro tracking off, assigning None here is also written to Detector.Targets.
-        Targets = IsNeuroTrackingEnabled ? Detector.Targets : ObjectClassType.None;
+        // With neuro tracking off, assigning Unclassified here is also written to Detector.Targets.
+        Targets = IsNeuroTrackingEnabled ? Detector.Targets : ObjectClassType.Unclassified;
 
         DetectNotfound = Detector.DetectNotfound;
         NotFoundSeconds = Detector.NotfoundTime.TotalSeconds;
         DetectDirection = Detector.DetectDirection;
 
-        // A missing kind becomes Car, and through SetTargetPlateKinds that is written back to the
+        // A missing kind becomes RusOneline, and through SetTargetPlateKinds that is written back to the
         // detector.
-        TargetPlateKinds = Detector.Kinds ?? PlateKind.Car;
+        TargetPlateKinds = Detector.Kinds ?? PlateKind.RusOneline;
 
         _saveSettingsProvider.SaveSettings += SaveSettingsProviderOnSaveSettings;
         
@@ -535,34 +535,50 @@ public class AnalyticsModulePlateControlViewModel
                 RaiseEditSizeCommands();
                 break;
             case nameof(Targets):
-                Detector.Targets = Targets;
+                CopyDetector(targets: Targets);
                 break;
             case nameof(DetectNotfound):
-                Detector.DetectNotfound = DetectNotfound;
+                CopyDetector(detectNotfound: DetectNotfound);
                 break;
             case nameof(NotFoundSeconds):
                 // Reassigning the rounded value raises this case again. For example, 2.46 becomes
                 // 2.5 and is stored as a 2.5 s TimeSpan.
                 NotFoundSeconds = Math.Round(NotFoundSeconds, 1);
-                Detector.NotfoundTime = TimeSpan.FromSeconds(NotFoundSeconds);
+                CopyDetector(notfoundTime: TimeSpan.FromSeconds(NotFoundSeconds));
                 break;
             case nameof(TargetPlateKinds):
                 SetTargetPlateKinds();
                 break;
             case nameof(DetectDirection):
-                Detector.DetectDirection = DetectDirection;
+                CopyDetector(detectDirection: DetectDirection);
                 break;
         }
     }
 
     private void SetTargetPlateKinds()
     {
-        // Unknown is not stored while the detector already holds a kind; the held kind is put back
+        // Default is not stored while the detector already holds a kind; the held kind is put back
         // instead. Reassigning raises the change again before the write below.
-        if(TargetPlateKinds == PlateKind.Unknown && Detector.Kinds.HasValue)
+        if(TargetPlateKinds == PlateKind.Default && Detector.Kinds.HasValue)
             TargetPlateKinds = Detector.Kinds.Value;
         
-        Detector.Kinds = TargetPlateKinds;
+        CopyDetector(kinds: TargetPlateKinds);
+    }
+
+    /// <summary>
+    /// These settings are set only when made, so a change puts a new copy into the channel.
+    /// </summary>
+    private void CopyDetector(ObjectClassType? targets = null, bool? detectNotfound = null, TimeSpan? notfoundTime = null,
+        bool? detectDirection = null, PlateKind? kinds = null)
+    {
+        var d = Detector;
+        ChannelInfo.AnalyticsChannel.Analytics.Detectors[AnalyticsDetectorType.Plate] = new PlateDetectorSettings
+        {
+            Engine = d.Engine, Sensitivity = d.Sensitivity, MinPlateSize = d.MinPlateSize, MaxPlateSize = d.MaxPlateSize,
+            Kinds = kinds ?? d.Kinds, Classifier = d.Classifier, Threshold = d.Threshold, Targets = targets ?? d.Targets,
+            MinTargetSize = d.MinTargetSize, MaxTargetSize = d.MaxTargetSize, DetectNotfound = detectNotfound ?? d.DetectNotfound,
+            NotfoundTime = notfoundTime ?? d.NotfoundTime, DetectDirection = detectDirection ?? d.DetectDirection
+        };
     }
 
     private void ApplyEditMaxObjSize()
