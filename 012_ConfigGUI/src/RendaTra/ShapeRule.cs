@@ -66,6 +66,11 @@ public class ShapeRule : INotifyPropertyChanged
     /// </summary>
     public bool ContinueLine { get; init; }
 
+    /// <summary>
+    /// The length of a rule line from its first to its last point, in fractions of the frame.
+    /// </summary>
+    public double GetRuleLIneLength() => (_points[^1] - _points[0]).Length;
+
     public string Tooltip { get; }
 
     public Color Color { get; }

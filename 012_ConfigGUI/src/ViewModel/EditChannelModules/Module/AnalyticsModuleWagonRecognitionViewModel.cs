@@ -244,12 +244,12 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
             float top = (1 - MaxDigitHeight) / 2;
             // The new ID is one past the last shape's ID, or 0 when the collection is empty.
             int id = Shapes.Count != 0 ? Shapes.Last().ID + 1 : 0;
-            ShapeRule line = new ShapeRule(id, "Максимальный размер цифр", false, altGround: false, side: false, points: new Point[]
+            ShapeRule line = new ShapeRule(id, "Максимальный размер цифр", false, isRestricted: false, canBeDeleted: false, points: new Point[]
             {
                 new Point(right, top),
                 new Point(right, top + MaxDigitHeight)
-            }, onLine: false, pointsNumberMax: 2, cross: 3, inArea: false, averageVector: null,
-            fiiActualColor: null, linePattern: "5 2")
+            }, hasMiddlePoints: false, maxPointCount: 2, minPointCount: 3, isCorrectSurround: false, tooltip: null,
+            color: null, strokeDashMask: "5 2")
             { LineType = LineType.RuleLine };
             Shapes.Add(line);
 
@@ -262,12 +262,12 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
             // Same centring as the maximum line: a height of 0.1 gives top 0.45 and bottom 0.55.
             float top = (1 - MinDigitHeight) / 2;
             int id = Shapes.Count != 0 ? Shapes.Last().ID + 1 : 0;
-            ShapeRule line = new ShapeRule(id, "Минимальный размер цифр", false, altGround: false, side: false, points: new Point[]
+            ShapeRule line = new ShapeRule(id, "Минимальный размер цифр", false, isRestricted: false, canBeDeleted: false, points: new Point[]
             {
                 new Point(right, top),
                 new Point(right, top + MinDigitHeight)
-            }, onLine: false, pointsNumberMax: 2, cross: 3, inArea: false, averageVector: null,
-            fiiActualColor: null, linePattern: "5 2")
+            }, hasMiddlePoints: false, maxPointCount: 2, minPointCount: 3, isCorrectSurround: false, tooltip: null,
+            color: null, strokeDashMask: "5 2")
             { LineType = LineType.RuleLine };
             Shapes.Add(line);
         }
@@ -275,14 +275,14 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
         private void AddArea()
         {
             int id = Shapes.Count != 0 ? Shapes.Last().ID + 1 : 0;
-            ShapeRule shapeRule = new ShapeRule(id, "Зона детектирования", true, altGround: true, side: false, points: new Point[]
+            ShapeRule shapeRule = new ShapeRule(id, "Зона детектирования", true, isRestricted: true, canBeDeleted: false, points: new Point[]
             {
                 new Point(Rectangle.X, Rectangle.Y),
                 new Point(Rectangle.X+ Rectangle.Width, Rectangle.Y),
                 new Point(Rectangle.X+ Rectangle.Width, Rectangle.Y+ Rectangle.Height),
                 new Point(Rectangle.X, Rectangle.Y+ Rectangle.Height)
-            }, onLine: false, pointsNumberMax: int.MaxValue, cross: 3, inArea: false, averageVector: null,
-            fiiActualColor: null, linePattern: "5 2");
+            }, hasMiddlePoints: false, maxPointCount: int.MaxValue, minPointCount: 3, isCorrectSurround: false, tooltip: null,
+            color: null, strokeDashMask: "5 2");
             Shapes.Add(shapeRule);
         }
 
