@@ -11,6 +11,7 @@ namespace TelreRex.Analytics.SDK
         /// </summary>
         Auto = 0,
         CameraRate = 1,
-        UseFps = 2
+        UseFps = 2,
+        Half = 3
     }
 }

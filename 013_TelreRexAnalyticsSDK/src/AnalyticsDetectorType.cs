@@ -270,6 +270,9 @@ public enum AnalyticsDetectorType
     [Description("Детектор смещения 3.0")]
     [SettingsLink(typeof(RcShiftDetectorSettings))]
     RcShiftDetector = 56,
+
+    [Description("Парковка")]
+    VehiclesParking = 57,
         
     /// <summary>
     /// 255 stays apart from the contiguous range so that new codes never collide with it.

@@ -21,6 +21,8 @@ public class RoomControlDetectorSettings : DetectorSettings
 
     public TimeSpan MinimumTime { get; set; } = TimeSpan.FromSeconds(120.0);
 
+    public TimeSpan ReactionTime { get; set; }
+
     public SizeF MinObjectSize
     {
         get => _minObjectSize;

@@ -325,7 +325,9 @@ namespace TelreRex.Analytics.SDK
         [Description("Вверх-вправо")] RightTop = 0x09,
         [Description("Вниз-вправо")] RightBottom = 0x0A,
         Up = 0x01,
-        Down = 0x02
+        Down = 0x02,
+        [Description("По часовой стрелке")] ClockWise = 0x0B,
+        [Description("Против часовой стрелки")] Counterclockwise = 0x0C
     }
     
     public enum QrVerificationStatus
@@ -471,6 +473,7 @@ namespace TelreRex.Analytics.SDK
         Default = 0,
         Motion = 1,
         LPR = 2,
+        FaceDetected = 4,
     }
     
     [JsonConverter(typeof(TolerantEnumConverter))]

@@ -340,14 +340,14 @@ public sealed class AnalyzeSettingsViewModel :
         if (info.Analytics.Analyse.SkeletonTracking)
             collection.Add(TelreRex.Analytics.SDK.AnalyticsDetectorOption.SkeletonTracking);
 
-        if (info.Analytics.Detectors.TryGetValue(TelreRex.Analytics.SDK.AnalyticsDetectorType.LocalFaceRecognizer, out var det1) &&
+        if (info.Analytics.Detectors.TryGetValue(TelreRex.Analytics.SDK.AnalyticsDetectorType.FaceRecognition, out var det1) &&
             det1 is TelreRex.Analytics.SDK.FaceRecognizerSettings det1Options)
         {
             if(det1Options.EstimateLiveness)
-                collection.Add(TelreRex.Analytics.SDK.AnalyticsDetectorOption.AntiSpoofing);
+                collection.Add(TelreRex.Analytics.SDK.AnalyticsDetectorOption.FaceLivenessDetection);
 
             if (det1Options.DetectMask)
-                collection.Add(TelreRex.Analytics.SDK.AnalyticsDetectorOption.Masking);
+                collection.Add(TelreRex.Analytics.SDK.AnalyticsDetectorOption.FaceRecognitionMaskDetection);
         }
 
         return collection;
@@ -715,8 +715,8 @@ public sealed class AnalyzeSettingsViewModel :
                 new(chName.Trim())
                 {
                     ProcessorType = _isArm
-                        ? TelreRex.Analytics.SDK.ProcessorSourceType.Vaapi
-                        : TelreRex.Analytics.SDK.ProcessorSourceType.Default,
+                        ? TelreRex.Analytics.SDK.ProcessorSourceType.Rockchip
+                        : TelreRex.Analytics.SDK.ProcessorSourceType.None,
                 };
 
             // ARM servers get defaults that lean on hardware decoding and a halved analysis frame
@@ -812,8 +812,8 @@ public sealed class AnalyzeSettingsViewModel :
             Source = channel.Uri,
 
             ProcessorType = _isArm
-                ? TelreRex.Analytics.SDK.ProcessorSourceType.Vaapi
-                : TelreRex.Analytics.SDK.ProcessorSourceType.Default,
+                ? TelreRex.Analytics.SDK.ProcessorSourceType.Rockchip
+                : TelreRex.Analytics.SDK.ProcessorSourceType.None,
         };
 
         // Called before the channel is stored in the array, so the stored channel already has its

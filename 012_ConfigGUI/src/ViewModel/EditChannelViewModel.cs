@@ -91,6 +91,8 @@ using TelreRexRealtimeController = ConfigGUI.Model.Video.TelreRexRealtimeControl
 using UriExtensions = TelreRex.Analytics.Core.UriExtensions;
 using ColorCoveralls = TelreRex.Analytics.SDK.ColorCoveralls;
 using ImageSize = ConfigGUI.ViewModel.EditChannelModules.ImageSize;
+using Channel = TelreRex.Analytics.SDK.Channel;
+using PostProcessingSettings = ConfigGUI.Model.Data.PostProcessingSettings;
 
 namespace ConfigGUI.ViewModel
 {
@@ -397,7 +399,7 @@ namespace ConfigGUI.ViewModel
             // The Services area is kept only while at least one plate-related detector remains:
             // LicensePlateRecognition, Plate or AutoPlate.
             bool isServices = analyticsChannel.Analytics.Detectors.Any(x =>
-                x.Key is AnalyticsDetectorType.LicensePlateRecognition or AnalyticsDetectorType.Plate or AnalyticsDetectorType.AutoPlate);
+                x.Key is AnalyticsDetectorType.LicensePlateRecognition or AnalyticsDetectorType.Plate or AnalyticsDetectorType.AutoPlateCore);
 
             //Убираем модуль сервисов, если удаленный модуль был LPR
             if (!isServices)
@@ -544,8 +546,8 @@ namespace ConfigGUI.ViewModel
         {
             return reasons switch
             {
-                NotSupportingDetectorReasons.Platform => CauseAnalyticsModule.PlatformNotSupported,
-                NotSupportingDetectorReasons.Processor => CauseAnalyticsModule.ProcessorNotSupported,
+                NotSupportingDetectorReasons.PlatformIsNotSupported => CauseAnalyticsModule.PlatformNotSupported,
+                NotSupportingDetectorReasons.ProccessorNotSupported => CauseAnalyticsModule.ProcessorNotSupported,
                 _ => CauseAnalyticsModule.None
             };
         }
@@ -942,7 +944,7 @@ namespace ConfigGUI.ViewModel
                         MaxStartSize = new SizeF(0, 0)
                     };
                     break;
-                case AnalyticsDetectorType.QrCode:
+                case AnalyticsDetectorType.QRCodes:
                     detectorSettings = new QRDetectorSettings()
                     {
                         Engine = engine
@@ -967,7 +969,7 @@ namespace ConfigGUI.ViewModel
                         Engine = engine
                     };
                     break;
-                case AnalyticsDetectorType.ObjectClass:
+                case AnalyticsDetectorType.ObjectClassDetector:
                     detectorSettings = new ObjectClassDetectorSettings()
                     {
                         Engine = engine
@@ -985,7 +987,7 @@ namespace ConfigGUI.ViewModel
                         Engine = engine
                     };
                     break;
-                case AnalyticsDetectorType.QrVerification:
+                case AnalyticsDetectorType.QRVerification:
                     detectorSettings = new QRVerifierSettings()
                     {
                         Engine = engine
@@ -1074,13 +1076,13 @@ namespace ConfigGUI.ViewModel
                         Engine = engine
                     };
                     break;
-                case AnalyticsDetectorType.AutoPlate:
+                case AnalyticsDetectorType.AutoPlateCore:
                     detectorSettings = new AutoPlateCoreDetectorSettings
                     {
                         Engine = engine
                     };
                     break;
-                case AnalyticsDetectorType.WagonPlate:
+                case AnalyticsDetectorType.WagonPlateCore:
                     detectorSettings = new WagonPlateCoreDetectorSettings
                     {
                         Engine = engine
@@ -1111,13 +1113,13 @@ namespace ConfigGUI.ViewModel
                         Engine = engine,
                     };
                     break;
-                case AnalyticsDetectorType.RcClassCounter:
+                case AnalyticsDetectorType.RcClassCounterDetector:
                     detectorSettings = new ClassCounterDetectorSettingsRc
                     {
                         Engine = engine,
                     };
                     break;
-                case AnalyticsDetectorType.RcShift:
+                case AnalyticsDetectorType.RcShiftDetector:
                     detectorSettings = new RcShiftDetectorSettings
                     {
                         Engine = engine,
@@ -1223,7 +1225,7 @@ namespace ConfigGUI.ViewModel
         {
             //Проверяем нужно ли добавить модуль "Сервисы"
             if (!_channelInfo.AnalyticsChannel.Analytics.Detectors.Any(x =>
-                    x.Key is AnalyticsDetectorType.LicensePlateRecognition or AnalyticsDetectorType.Plate or AnalyticsDetectorType.AutoPlate))
+                    x.Key is AnalyticsDetectorType.LicensePlateRecognition or AnalyticsDetectorType.Plate or AnalyticsDetectorType.AutoPlateCore))
                 return;
 
             //Добавляем модуль "Сервисы" если он отсутствует
@@ -1744,7 +1746,7 @@ namespace ConfigGUI.ViewModel
                 // Case guards are tried in order. A stopped stream, a channel disabled in the
                 // saved snapshot, or a null status all mean not connected. Only when all three
                 // pass does a status change mean connected.
-                case nameof(vm.ChannelStatus) when VideoPlayer.VisualConnector.MainStatus.Type == ChannelStatusType.Stopped:
+                case nameof(vm.ChannelStatus) when VideoPlayer.VisualConnector.MainStatus.Type == ConnectionStatusType.CameraTurnOff:
                 case nameof(vm.ChannelStatus) when !_channelInfo.AnalyticsChannel.GetChannelOriginal().IsEnabled:
                 case nameof(vm.ChannelStatus) when vm?.ChannelStatus == null:
                 {
@@ -2015,10 +2017,10 @@ namespace ConfigGUI.ViewModel
                     switch (detectorsValue.Value)
                     {
                         case INeurotrackedDetectorSettings detectorSettings:
-                            detectorSettings.Classes = ObjectClassType.None;
+                            detectorSettings.Classes = ObjectClassType.Unclassified;
                             break;
                         case INeurotrackedTargetDetectorSettings neurotrackSettings:
-                            neurotrackSettings.Targets = ObjectClassType.None;
+                            neurotrackSettings.Targets = ObjectClassType.Unclassified;
                             break;
                         case INeurousedDetectorSettings neuroSettings:
                             neuroSettings.UseNeuro = false;

@@ -24,5 +24,5 @@ public class ServerInfoComparer : IComparer<ServerData>, ICustomSorter
     /// <inheritdoc />
     public ListSortDirection SortDirection { get; set; }
 
-    private readonly EditChannelSourceViewModel.HostComparer _hcm = new();
+    private readonly HostComparer _hcm = new();
 }

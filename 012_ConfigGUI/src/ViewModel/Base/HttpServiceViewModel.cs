@@ -50,6 +50,8 @@ public abstract class HttpServiceViewModel<TView, TModel> : NavigationViewModel<
 
     public static ServerUser GetServerUser(ServerData serverData) => new(serverData.Login, serverData.Password);
 
+    public static bool IsArmArchitecture(ServerData serverData) => serverData.IsArm;
+
     private RequestParameters Parameters(Uri serviceUri)
         => _httpService.RequestParameters.With(parameters => parameters.ServerAddress = serviceUri);
 
@@ -114,6 +116,9 @@ public abstract class HttpServiceViewModel<TView, TModel> : NavigationViewModel<
     /// </summary>
     protected async Task<PerformanceStatus?> GetPerformanceStatusAsync(Uri serviceUri, CancellationToken cancellationToken)
         => await RequestAsync<PerformanceStatus?>(async () => await _httpService.Status.GetPerformanceStatusAsync(Parameters(serviceUri), cancellationToken));
+
+    protected Task<IReadOnlyList<ChannelsGroup>?> GetChannelsGroupsAsync(Uri serviceUri)
+        => RequestAsync(() => _httpService.ChannelsGroups.ReadAllDescriptionsAsync(Parameters(serviceUri), CancellationToken.None));
 
     protected Task<AccessSettings?> GetGroupAsync(Uri serviceUri)
         => RequestAsync(() => _httpService.Access.GetAccessSettingsAsync(Parameters(serviceUri), CancellationToken.None));

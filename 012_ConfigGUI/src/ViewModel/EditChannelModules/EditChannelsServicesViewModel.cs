@@ -89,17 +89,17 @@ namespace ConfigGUI.ViewModel.EditChannelModules
 
         public ObservableCollection<MovingDirection> AvailableDirections { get; } = new ObservableCollection<MovingDirection>
         {
-            MovingDirection.Undefined,
-            MovingDirection.LeftToRight,
-            MovingDirection.RightToLeft
+            MovingDirection.Unknown,
+            MovingDirection.Right,
+            MovingDirection.Left
         };
 
-        private static MovingDirection Undefined { get; } = MovingDirection.Undefined;
+        private static MovingDirection Undefined { get; } = MovingDirection.Unknown;
 
         public EditChannelsServicesViewModel(
             AnalyticServiceHttp httpService) : base(httpService)
         {
-            InitializeParkingCommand = new RendaTra.RelayCommand(InitializeParking);
+            InitializeParkingCommand = new RelayCommand(InitializeParking);
         }
 
         public bool CanUseRelatedDirection { get; private set; }
@@ -127,10 +127,10 @@ namespace ConfigGUI.ViewModel.EditChannelModules
             {
                 AvailableDirections.Add(MovingDirection.ClockWise);
                 AvailableDirections.Add(MovingDirection.Counterclockwise);
-                AvailableDirections.Add(MovingDirection.Closer);
-                AvailableDirections.Add(MovingDirection.BottomUp);
-                AvailableDirections.Add(MovingDirection.TopDown);
-                AvailableDirections.Add(MovingDirection.Away);
+                AvailableDirections.Add(MovingDirection.Toward);
+                AvailableDirections.Add(MovingDirection.Up);
+                AvailableDirections.Add(MovingDirection.Down);
+                AvailableDirections.Add(MovingDirection.Backward);
             }
 
             // The base call runs after AvailableDirections is complete, so everything it triggers
@@ -218,8 +218,8 @@ namespace ConfigGUI.ViewModel.EditChannelModules
                     // Any toggle creates the settings if they are missing. The model's Count and
                     // Interval are then copied back, so the values shown are those of the settings
                     // object.
-                    _channel.PostProcessingSettings.RepeatedPassage ??= new RepeatedPassageSettings();
-                    _channel.PostProcessingSettings.RepeatedPassage.IsEnabled = IsRepeatedPassageEnabled;
+                    _channel.PostProcessingSettings.RepeatedPassage ??= new RepeatedPassageSettings(false, 0, TimeSpan.Zero);
+                    _channel.PostProcessingSettings.RepeatedPassage = _channel.PostProcessingSettings.RepeatedPassage with { IsEnabled = IsRepeatedPassageEnabled };
                     SetRepeatedPassageProperties(_channel.PostProcessingSettings.RepeatedPassage);
                     break;
                 case nameof(RepeatedPassageCount):
@@ -227,12 +227,12 @@ namespace ConfigGUI.ViewModel.EditChannelModules
                     // before that are not stored.
                     if (_channel.PostProcessingSettings.RepeatedPassage is null)
                         return;
-                    _channel.PostProcessingSettings.RepeatedPassage.Count = RepeatedPassageCount;
+                    _channel.PostProcessingSettings.RepeatedPassage = _channel.PostProcessingSettings.RepeatedPassage with { Count = RepeatedPassageCount };
                     break;
                 case nameof(RepeatedPassageInterval):
                     if (_channel.PostProcessingSettings.RepeatedPassage is null)
                         return;
-                    _channel.PostProcessingSettings.RepeatedPassage.Interval = RepeatedPassageInterval;
+                    _channel.PostProcessingSettings.RepeatedPassage = _channel.PostProcessingSettings.RepeatedPassage with { Interval = RepeatedPassageInterval };
                     break;
                 case nameof(SelectedParking):
                     if (_channel.PostProcessingSettings.Parking is null)
@@ -242,7 +242,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules
                     // is stored as a null ParkingID.
                     _channel.PostProcessingSettings.Parking.ParkingID = SelectedParking == DefaultParkingGroup
                         ? null
-                        : SelectedParking.ID;
+                        : Guid.Parse(SelectedParking.ID);
                     break;
             }
         }
@@ -269,13 +269,13 @@ namespace ConfigGUI.ViewModel.EditChannelModules
             {
                 MovingDirection.ClockWise => MovingDirection.Counterclockwise,
                 MovingDirection.Counterclockwise => MovingDirection.ClockWise,
-                MovingDirection.RightToLeft => MovingDirection.LeftToRight,
-                MovingDirection.LeftToRight => MovingDirection.RightToLeft,
-                MovingDirection.Closer => MovingDirection.Away,
-                MovingDirection.BottomUp => MovingDirection.TopDown,
-                MovingDirection.TopDown => MovingDirection.BottomUp,
-                MovingDirection.Away => MovingDirection.Closer,
-                _ => MovingDirection.Undefined
+                MovingDirection.Left => MovingDirection.Right,
+                MovingDirection.Right => MovingDirection.Left,
+                MovingDirection.Toward => MovingDirection.Backward,
+                MovingDirection.Up => MovingDirection.Down,
+                MovingDirection.Down => MovingDirection.Up,
+                MovingDirection.Backward => MovingDirection.Toward,
+                _ => MovingDirection.Unknown
             };
         }
 
@@ -333,7 +333,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules
 
             // If the stored ParkingID is not among the returned groups, the default group is
             // selected. The SelectedParking handler then writes null back to ParkingID.
-            SelectedParking = ParkingGroups.FirstOrDefault(x => x.ID == settings.ParkingID) ?? DefaultParkingGroup;
+            SelectedParking = ParkingGroups.FirstOrDefault(x => x.ID == settings.ParkingID.ToString()) ?? DefaultParkingGroup;
         }
     }
     

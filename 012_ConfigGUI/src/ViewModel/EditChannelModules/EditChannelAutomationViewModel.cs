@@ -1,0 +1,116 @@
+using System.Collections.ObjectModel;
+using System.Windows.Input;
+using Config.GUI.Helpers.Wpf;
+using ConfigGUI.Model;
+using ConfigGUI.Model.Data;
+using ConfigGUI.Model.Video;
+using ConfigGUI.View.EditChannelModules;
+using ConfigGUI.ViewModel.Base;
+using AnalyticsDetectorType = TelreRex.Analytics.SDK.AnalyticsDetectorType;
+using TelreRex.Analytics.SDK.Http;
+using AutomationSettings = ConfigGUI.Model.AutomationSettings;
+
+namespace ConfigGUI.ViewModel.EditChannelModules;
+
+/// <summary>
+/// The channel's automation: a list of rules, each a trigger (an event of one of the channel's
+/// detectors) and an action (a user event of the video server, raised through its macro). The
+/// rules are the channel's ChannelAutomationSettings, which the editor's save converts and sends.
+/// </summary>
+public sealed class EditChannelAutomationViewModel : HttpServiceViewModel<EditChannelAutomation, DataModel>
+{
+    private readonly CancellationTokenSource _cancellation = new();
+    private AnalyticsChannel _channel = null!;
+    private IReadOnlyList<IAutomationAction> _userEvents = [];
+
+    public EditChannelAutomationViewModel(AnalyticServiceHttp httpService) : base(httpService)
+    {
+        AddRuleCommand = new CommandHandler(AddRule);
+        RemoveRuleCommand = new CommandWithOneParameterHandler<AutomationSettings>(rule => Rules.Remove(rule));
+    }
+
+    public ObservableCollection<AutomationSettings> Rules => _channel.ChannelAutomationSettings.AutomationSettings;
+
+    public ICommand AddRuleCommand { get; }
+
+    public ICommand RemoveRuleCommand { get; }
+
+    protected override async void OnParameterInitialized()
+    {
+        base.OnParameterInitialized();
+        (_channel, IVideoControllerManager videoController, _, _, _) =
+            ((AnalyticsChannel, IVideoControllerManager, IVisualConnector, ISaveSettingsProvider, Action))Parameter!;
+        OnPropertyChanged(nameof(Rules));
+
+        foreach (var rule in Rules)
+            FillTriggers(rule);
+
+        try
+        {
+            _userEvents = await videoController.GetUserEventsAsync(_cancellation.Token);
+        }
+        catch (OperationCanceledException)
+        {
+            return;
+        }
+        catch (Exception exception)
+        {
+            ConnectError = DescribeError(exception);
+        }
+
+        foreach (var rule in Rules)
+            FillActions(rule);
+    }
+
+    public override void Dispose()
+    {
+        _cancellation.Cancel();
+        base.Dispose();
+    }
+
+    private void AddRule()
+    {
+        var rule = new AutomationSettings();
+        FillTriggers(rule);
+        FillActions(rule);
+        Rules.Add(rule);
+    }
+
+    /// <summary>
+    /// The triggers that the channel's detectors raise, each event type once; the rule's own
+    /// trigger stands in the list in place of the new one of its type, so that it stays selected.
+    /// </summary>
+    private void FillTriggers(AutomationSettings rule)
+    {
+        rule.AvailableTriggers.Clear();
+        var triggers = _channel.Analytics.Detectors.Keys
+            .SelectMany(DetectorTriggers)
+            .Prepend(rule.Trigger)
+            .OfType<IAutomationTrigger>()
+            .Distinct(new AutomationTriggerByEventTypeEqualityComparer());
+        foreach (var trigger in triggers)
+            rule.AvailableTriggers.Add(trigger);
+    }
+
+    private void FillActions(AutomationSettings rule)
+    {
+        rule.AvailableActions.Clear();
+        foreach (var action in _userEvents)
+            rule.AvailableActions.Add(rule.Action != null && rule.Action.IsTheSame(action) ? rule.Action : action);
+    }
+
+    /// <summary>
+    /// A detector kind that the trigger list does not know raises no trigger here.
+    /// </summary>
+    private static IEnumerable<IAutomationTrigger> DetectorTriggers(AnalyticsDetectorType type)
+    {
+        try
+        {
+            return AnalyticsEventTrigger.GetAnalyticsEventTrigger(type);
+        }
+        catch (ArgumentOutOfRangeException)
+        {
+            return [];
+        }
+    }
+}
