@@ -11,7 +11,6 @@ namespace TelreRex.Analytics.SDK
         /// </summary>
         Auto = 0,
         CameraRate = 1,
-        UseFps = 2,
-        Half = 3
+        UseFps = 2
     }
 }

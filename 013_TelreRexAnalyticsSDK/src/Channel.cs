@@ -38,7 +38,7 @@ public partial class Channel
 
     public Guid[] ChannelsGroupsIds { get; set; }
 
-    public ChannelAutomationSettings Automation { get; set; }
+    public ChannelAutomationSettings Automation { get; set; } = new();
 
     public PostProcessingSettings PostProcessing { get; set; }
 

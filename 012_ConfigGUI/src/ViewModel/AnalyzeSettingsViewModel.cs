@@ -719,12 +719,12 @@ public sealed class AnalyzeSettingsViewModel :
                         : TelreRex.Analytics.SDK.ProcessorSourceType.None,
                 };
 
-            // ARM servers get defaults that lean on hardware decoding and a halved analysis frame
-            // rate.
+            // ARM servers get defaults that lean on hardware decoding and a fixed analysis rate of
+            // 14 frames per second.
             if (_isArm)
             {
                 sdkChannel.Analytics.Analyse.NeuroTracking = true;
-                sdkChannel.Analytics.Analyse.FrameRate = TelreRex.Analytics.SDK.AnalysisFrameRate.Half;
+                sdkChannel.Analytics.Analyse.FrameRate = TelreRex.Analytics.SDK.AnalysisFrameRate.UseFps;
                 sdkChannel.Analytics.Analyse.FrameNumber = 14;
             }
 
