@@ -7,6 +7,11 @@ using ConfigGUI.Model.Video;
 using ConfigGUI.View.EditChannelModules;
 using ConfigGUI.ViewModel.Base;
 using AnalyticsDetectorType = TelreRex.Analytics.SDK.AnalyticsDetectorType;
+using CrossLineDetectorSettings = TelreRex.Analytics.SDK.CrossLineDetectorSettings;
+using IntrusionDetectorSettings = TelreRex.Analytics.SDK.IntrusionDetectorSettings;
+using RcCrossLineDetectorSettings = TelreRex.Analytics.SDK.RcCrossLineDetectorSettings;
+using RcIntrusionDetectorSettings = TelreRex.Analytics.SDK.RcIntrusionDetectorSettings;
+using ZoneControlDetectorSettings = TelreRex.Analytics.SDK.ZoneControlDetectorSettings;
 using TelreRex.Analytics.SDK.Http;
 using AutomationSettings = ConfigGUI.Model.AutomationSettings;
 
@@ -89,7 +94,42 @@ public sealed class EditChannelAutomationViewModel : HttpServiceViewModel<EditCh
             .OfType<IAutomationTrigger>()
             .Distinct(new AutomationTriggerByEventTypeEqualityComparer());
         foreach (var trigger in triggers)
+        {
+            FillShapeChoices(trigger);
             rule.AvailableTriggers.Add(trigger);
+        }
+    }
+
+    /// <summary>
+    /// A line, area or zone trigger chooses one of the detector's lines, areas or its zone,
+    /// numbered from 1 as the save converts them; the trigger's own choice stays selected.
+    /// </summary>
+    private void FillShapeChoices(IAutomationTrigger trigger)
+    {
+        Func<int, IAnalyticsEventTriggerSettings>? create = trigger switch
+        {
+            LineCrossedTrigger => index => new LineCrossedSettings(index),
+            IntrusionTrigger => index => new IntrusionSettings(index),
+            ZoneActiveTrigger => index => new ZoneActiveSettings(index),
+            ZoneInactiveTrigger => index => new ZoneInactiveSettings(index),
+            _ => null
+        };
+        if (create == null || trigger.AvailableSettings.IsFilled) return;
+
+        int count = _channel.Analytics.Detectors.Values.Sum(detector => (trigger, detector) switch
+        {
+            (LineCrossedTrigger, CrossLineDetectorSettings lines) => lines.Lines?.Count ?? 0,
+            (LineCrossedTrigger, RcCrossLineDetectorSettings lines) => lines.Lines?.Count ?? 0,
+            (IntrusionTrigger, IntrusionDetectorSettings areas) => areas.Areas?.Count ?? 0,
+            (IntrusionTrigger, RcIntrusionDetectorSettings areas) => areas.Areas?.Count ?? 0,
+            (ZoneActivityTrigger, ZoneControlDetectorSettings) => 1,
+            _ => 0
+        });
+        int selected = trigger.CurrentSetting?.Index ?? 0;
+        trigger.AvailableSettings.FillWith(Enumerable.Range(1, count)
+            .Select(index => index == selected ? trigger.CurrentSetting! : create(index)));
+        if (selected < 1 || selected > count)
+            trigger.CurrentSetting = trigger.AvailableSettings.FirstOrDefault()!;
     }
 
     private void FillActions(AutomationSettings rule)
