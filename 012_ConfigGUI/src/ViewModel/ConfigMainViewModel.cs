@@ -19,6 +19,7 @@ public sealed partial class ConfigMainViewModel : HttpServiceViewModel<ConfigMai
     public ConfigMainViewModel(AnalyticServiceHttp httpService)
         : base(httpService)
     {
+        AnalyzeSettingsCommand = new CommandHandler(() => Open<AnalyzeSettings, AnalyzeSettingsViewModel>());
         CommonServerSettingsCommand = new CommandHandler(() => Open<CommonServerSettings, CommonServerSettingsViewModel>());
         AccessSettingsCommand = new CommandHandler(() => Open<View.AccessSettings, AccessSettingsViewModel>());
         IntegrationsCommand = new CommandHandler(() => Open<Integrations, IntegrationViewModel>());
@@ -36,6 +37,7 @@ public sealed partial class ConfigMainViewModel : HttpServiceViewModel<ConfigMai
 
     public ServerData Server => Model.Data.ActiveServer!.Data;
 
+    public ICommand AnalyzeSettingsCommand { get; }
     public ICommand CommonServerSettingsCommand { get; }
     public ICommand AccessSettingsCommand { get; }
     public ICommand IntegrationsCommand { get; }

@@ -54,5 +54,9 @@ public sealed class EditChannelSourceViewModel : HttpServiceViewModel<EditChanne
         DebugModeController = context.DebugModeController;
         ServerConnectManager = context.ServerConnectManager;
         SourceSchemeType = ChannelInfo.AnalyticsChannel.GetSourceSchemeType();
+        // The scheme's editor reports the channel's source through ChangeSource when it opens; while
+        // its host stays out, the owner reports the saved source, so that the editor's analysis,
+        // automation and groups areas appear.
+        context.ChangeSource();
     }
 }
