@@ -27,6 +27,7 @@ public sealed class EditChannelAutomationViewModel : HttpServiceViewModel<EditCh
     private readonly CancellationTokenSource _cancellation = new();
     private AnalyticsChannel _channel = null!;
     private IReadOnlyList<IAutomationAction> _userEvents = [];
+    private ObservableCollection<AutomationSettings> _rules = [];
 
     public EditChannelAutomationViewModel(AnalyticServiceHttp httpService) : base(httpService)
     {
@@ -34,7 +35,7 @@ public sealed class EditChannelAutomationViewModel : HttpServiceViewModel<EditCh
         RemoveRuleCommand = new CommandWithOneParameterHandler<AutomationSettings>(rule => Rules.Remove(rule));
     }
 
-    public ObservableCollection<AutomationSettings> Rules => _channel.ChannelAutomationSettings.AutomationSettings;
+    public ObservableCollection<AutomationSettings> Rules => _rules;
 
     public ICommand AddRuleCommand { get; }
 
@@ -45,6 +46,7 @@ public sealed class EditChannelAutomationViewModel : HttpServiceViewModel<EditCh
         base.OnParameterInitialized();
         (_channel, IVideoControllerManager videoController, _, _, _) =
             ((AnalyticsChannel, IVideoControllerManager, IVisualConnector, ISaveSettingsProvider, Action))Parameter!;
+        _rules = _channel.ChannelAutomationSettings.AutomationSettings;
         OnPropertyChanged(nameof(Rules));
 
         foreach (var rule in Rules)
