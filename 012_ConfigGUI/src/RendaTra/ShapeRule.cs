@@ -61,6 +61,16 @@ public class ShapeRule : INotifyPropertyChanged
 
     public bool IsEllipse { get; init; }
 
+    /// <summary>
+    /// A line that goes on from another figure's end; never an anchor zone.
+    /// </summary>
+    public bool ContinueLine { get; init; }
+
+    /// <summary>
+    /// The length of a rule line from its first to its last point, in fractions of the frame.
+    /// </summary>
+    public double GetRuleLIneLength() => (_points[^1] - _points[0]).Length;
+
     public string Tooltip { get; }
 
     public Color Color { get; }
