@@ -13,7 +13,7 @@ public interface ISoundInterface
 
     void AddSample(float value);
     /// <summary>
-    /// Takes a decoded audio frame's sample rate together with its 16-bit samples.
+    /// Takes a block of decoded sound: its sample rate and its 16-bit samples.
     /// </summary>
     void AddDecodeMessage((int sampleRate, byte[] samples) valueTuple);
 }

@@ -5,6 +5,7 @@ using TelreRex.Analytics.SDK.Http;
 using ConfigGUI.Model.Data;
 using ConfigGUI.ViewModel.Base;
 using ConfigGUI.ViewModel.EditChannelModules;
+using ChannelInfo = ConfigGUI.ViewModel.EditChannelModules.ChannelInfo;
 namespace ConfigGUI.ViewModel;
 
 /// <summary>
@@ -20,7 +21,7 @@ public sealed class AnalyticsModuleSmokeViewModel : HttpServiceViewModel<Analyti
     private ChannelInfo ChannelInfo { get; set; } = null!;
     
     private SmokeDetectorSettings Detector => 
-        (SmokeDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors.First(d => d.Key == AnalyticsDetectorType.SmokeDetector).Value;
+        (SmokeDetectorSettings)ChannelInfo.AnalyticsChannel.Analytics.Detectors.First(d => d.Key == AnalyticsDetectorType.Smoke).Value;
 
     public float Sensitivity
     {

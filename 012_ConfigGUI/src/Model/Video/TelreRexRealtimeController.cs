@@ -23,6 +23,8 @@ using PixelFormat = System.Windows.Media.PixelFormat;
 using ConfigGUI.Utils;
 using Buffer = System.Buffer;
 using ConfigGUI.Services;
+using TelreRex.UICommon;
+using AacDecode = TelreRex.Exporter.Codec.MediaDecoder.AacContainerPacketParser;
 
 namespace ConfigGUI.Model.Video
 {
@@ -258,7 +260,7 @@ namespace ConfigGUI.Model.Video
         {
             // Only depth events are used. Their ExtraData is cast to DepthData, and any other type
             // throws.
-            if (packet.EventType == AnalyticsEventType.Depth)
+            if (packet.EventType == AnalyticsEventType.DepthMapOneFrame)
             {
                 var m = new DepthVideoMessage((DepthData)packet.ExtraData, packet, true);
                 Enqueue(m);
