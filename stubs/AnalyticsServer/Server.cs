@@ -1,7 +1,7 @@
 // Stand-in for the analytics server that TelreRex.Analytics.SDK talks to, not the server itself: its
 // HTTP API on 127.0.0.1 with a free port, everything held in memory. Logins are checked against the
-// users of its access settings and answered with tokens; channels, storage, access, cars, persons and
-// parkings are stored as the client sends them, Kafka settings once one of their brokers answers;
+// users of its access settings and answered with tokens; channels, storage, access, cars, persons,
+// parkings and the gesture and class-counting alarm rules are stored as the client sends them, Kafka settings once one of their brokers answers;
 // searches filter the events it was given by time and count; its event stream, detector-test and
 // settings websockets push what it is told to publish; it serves UPnP descriptions for discovery. No
 // analytics runs here.
@@ -78,6 +78,7 @@ public sealed class Server : IAsyncDisposable
         MapServer(_app);
         MapChannels(_app);
         MapStores(_app);
+        MapRules(_app);
         MapAreas(_app);
         MapStreams(_app);
         _app.MapGet("/discovery/{file}", (string file) => Descriptions.TryGetValue(file, out var model)
@@ -434,6 +435,44 @@ public sealed class Server : IAsyncDisposable
                     }))
                 });
         });
+    }
+
+    /// <summary>
+    /// The alarm rules of gestures and of class counting: each is stored as the client sends it, under a new id when it is
+    /// created; the list answers each rule's id, name and description.
+    /// </summary>
+    private void MapRules(WebApplication app)
+    {
+        foreach (var route in new[] { "/api/gesture/conditions/", "/api/classcounting/conditions/" })
+        {
+            var rules = new Dictionary<string, JObject>();
+            app.MapGet(route, () =>
+            {
+                lock (_sync)
+                    return Json(new JArray(rules.Values.Select(r => new JObject { ["Id"] = r["Id"], ["Name"] = r["Name"], ["Description"] = r["Description"] })));
+            });
+            app.MapGet(route + "{id}", (string id) => { lock (_sync) return rules.TryGetValue(id, out var rule) ? Json(rule) : Results.NotFound(); });
+            app.MapPost(route, async (HttpRequest request) =>
+            {
+                var rule = await ReadAsync(request);
+                rule["Id"] = Guid.NewGuid().ToString();
+                lock (_sync)
+                    rules[rule["Id"]!.Value<string>()!] = rule;
+                return Json(rule);
+            });
+            app.MapPut(route + "{id}", async (string id, HttpRequest request) =>
+            {
+                var rule = await ReadAsync(request);
+                lock (_sync)
+                {
+                    if (!rules.ContainsKey(id))
+                        return Results.NotFound();
+                    rules[id] = rule;
+                }
+                return Results.Ok();
+            });
+            app.MapDelete(route + "{id}", (string id) => { lock (_sync) return rules.Remove(id) ? Results.Ok() : Results.NotFound(); });
+        }
     }
 
     private List<JObject> Events(string store) => _events.TryGetValue(store, out var list) ? list : new List<JObject>();

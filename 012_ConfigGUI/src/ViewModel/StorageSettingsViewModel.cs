@@ -10,7 +10,7 @@ namespace ConfigGUI.ViewModel;
 
 /// <summary>
 /// The active server's database: its connection (checked and saved on the server) and the way to
-/// the face database, which comes back here. Back goes to the server's page.
+/// the face database and the alarm rules for codes, gestures and class counting, which come back here. Back goes to the server's page.
 /// </summary>
 public sealed class StorageSettingsViewModel : HttpServiceViewModel<StorageSettingsView, DataModel>
 {
@@ -24,6 +24,9 @@ public sealed class StorageSettingsViewModel : HttpServiceViewModel<StorageSetti
             Dispose();
             NavigationManager.NavigateTo<PersonStorageSettings, PersonStorageSettingsViewModel, DataModel>(Model, ViewContainer, _httpService);
         });
+        CodesCommand = new CommandHandler(() => NavigationManager.NavigateTo<EditCodesSettingsView, EditCodesSettingsViewModel, DataModel>(Model, ViewContainer, _httpService));
+        GesturesCommand = new CommandHandler(() => NavigationManager.NavigateTo<EditGesturesSettingsView, EditGesturesSettingsViewModel, DataModel>(Model, ViewContainer, _httpService));
+        ClassCountingCommand = new CommandHandler(() => NavigationManager.NavigateTo<EditClassCountingSettingsView, EditClassCountingSettingsViewModel, DataModel>(Model, ViewContainer, _httpService));
     }
 
     private ServerData Server => Model.Data.ActiveServer!.Data;
@@ -33,6 +36,9 @@ public sealed class StorageSettingsViewModel : HttpServiceViewModel<StorageSetti
     public ICommand CheckConnectionCommand { get; }
     public ICommand SaveChangesCommand { get; }
     public ICommand PersonStorageCommand { get; }
+    public ICommand CodesCommand { get; }
+    public ICommand GesturesCommand { get; }
+    public ICommand ClassCountingCommand { get; }
 
     protected override void OnModelInitalized()
     {
