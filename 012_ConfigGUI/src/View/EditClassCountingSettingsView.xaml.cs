@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace ConfigGUI.View;
 
 /// <summary>
-/// ClassCounting alarm rules (EditClassCountingSettingsViewModel): its settings and commands; the zones and lines are drawn over the video.
+/// ClassCounting alarm rules (EditClassCountingSettingsViewModel): its rules and groups, with their add, edit and delete commands.
 /// </summary>
 public partial class EditClassCountingSettingsView : UserControl
 {

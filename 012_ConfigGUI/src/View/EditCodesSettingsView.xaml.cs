@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace ConfigGUI.View;
 
 /// <summary>
-/// Codes alarm rules (EditCodesSettingsViewModel): its settings and commands; the zones and lines are drawn over the video.
+/// Codes alarm rules (EditCodesSettingsViewModel): its rules and groups, with their add, edit and delete commands.
 /// </summary>
 public partial class EditCodesSettingsView : UserControl
 {

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace ConfigGUI.View;
 
 /// <summary>
-/// Gestures alarm rules (EditGesturesSettingsViewModel): its settings and commands; the zones and lines are drawn over the video.
+/// Gestures alarm rules (EditGesturesSettingsViewModel): its rules and groups, with their add, edit and delete commands.
 /// </summary>
 public partial class EditGesturesSettingsView : UserControl
 {
