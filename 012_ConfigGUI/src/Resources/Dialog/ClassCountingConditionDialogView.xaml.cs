@@ -37,6 +37,8 @@ public partial class ClassCountingConditionDialogView : UserControl, INotifyProp
         ReactionTime = condition.ReactionTime;
         SelectedRuleType = condition.ConditionType;
         SelectedGroup = channelsGroups.FirstOrDefault(g => g.Id == condition.Group?.Id);
+        // The view is bound already: every binding reads the rule's values again.
+        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
     }
 
     public IReadOnlyList<EnumerationMember> ClassTypes { get; } =

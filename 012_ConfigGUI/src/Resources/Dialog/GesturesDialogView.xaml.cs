@@ -42,6 +42,8 @@ public partial class GesturesDialogView : UserControl, INotifyPropertyChanged
             group.IsChecked = condition.ChannelGroups.Any(item => item.Id == group.ChannelsGroup.Id);
         foreach (var group in CheckablePersonGroups)
             group.IsChecked = condition.PersonGroups.Any(item => item.ID == group.PersonGroup.Id);
+        // The view is bound already: every binding reads the rule's values again.
+        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
     }
 
     public IReadOnlyList<EnumerationMember> Gestures { get; } =
