@@ -24,9 +24,9 @@ public sealed class StorageSettingsViewModel : HttpServiceViewModel<StorageSetti
             Dispose();
             NavigationManager.NavigateTo<PersonStorageSettings, PersonStorageSettingsViewModel, DataModel>(Model, ViewContainer, _httpService);
         });
-        CodesCommand = new CommandHandler(() => NavigationManager.NavigateTo<EditCodesSettingsView, EditCodesSettingsViewModel, DataModel>(Model, ViewContainer, _httpService));
-        GesturesCommand = new CommandHandler(() => NavigationManager.NavigateTo<EditGesturesSettingsView, EditGesturesSettingsViewModel, DataModel>(Model, ViewContainer, _httpService));
-        ClassCountingCommand = new CommandHandler(() => NavigationManager.NavigateTo<EditClassCountingSettingsView, EditClassCountingSettingsViewModel, DataModel>(Model, ViewContainer, _httpService));
+        CodesCommand = new CommandHandler(Open<EditCodesSettingsView, EditCodesSettingsViewModel>);
+        GesturesCommand = new CommandHandler(Open<EditGesturesSettingsView, EditGesturesSettingsViewModel>);
+        ClassCountingCommand = new CommandHandler(Open<EditClassCountingSettingsView, EditClassCountingSettingsViewModel>);
     }
 
     private ServerData Server => Model.Data.ActiveServer!.Data;
@@ -74,6 +74,14 @@ public sealed class StorageSettingsViewModel : HttpServiceViewModel<StorageSetti
         else if (string.IsNullOrWhiteSpace(ConnectError))
             ConnectError = "Ошибка обработки данных";
         IsConnect = false;
+    }
+
+    private void Open<TView, TViewModel>()
+        where TView : System.Windows.FrameworkElement, new()
+        where TViewModel : ViewModelFullBase<TView, DataModel>
+    {
+        Dispose();
+        NavigationManager.NavigateTo<TView, TViewModel, DataModel>(Model, ViewContainer, _httpService);
     }
 
     protected override void Back()
