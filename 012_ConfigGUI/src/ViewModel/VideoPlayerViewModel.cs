@@ -15,13 +15,15 @@ namespace ConfigGUI.ViewModel;
 
 /// <summary>
 /// The channel editor's player. Initialize builds the controller that the source's scheme names
-/// (the video server's live stream, a video file), VisualConnector shows its frames with the
+/// (the video server's live stream, a video file, an image folder, a 3D camera), VisualConnector shows its frames with the
 /// channel's analysis zone over them, and the source editors restart it on each new source.
 /// </summary>
 public sealed class VideoPlayerViewModel : NotifyObject, IVideoControllerManager, IDebugModeController, IDisposable
 {
     private readonly AnalyticsChannel _channel;
     private readonly ServerConnectManager _serverConnectManager;
+    private readonly System.Windows.Threading.Dispatcher _dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+    private readonly bool _isArm;
     private readonly ObservableCollection<IDrawable> _drawables = new();
     private RealtimeControllerBase? _videoRealtimeController;
     private bool _useSubstream;
@@ -38,6 +40,7 @@ public sealed class VideoPlayerViewModel : NotifyObject, IVideoControllerManager
     {
         _channel = channel;
         _serverConnectManager = serverConnectManager;
+        _isArm = isArm;
         VisualConnector = new VisualConnector(new CompositeDrawable(_drawables));
         VisualConnector.PropertyChanged += VisualConnector_PropertyChanged;
         ZoomActivateCommand = new CommandHandler(() => IsZoomActive = !IsZoomActive);
@@ -118,7 +121,7 @@ public sealed class VideoPlayerViewModel : NotifyObject, IVideoControllerManager
     }
 
     /// <summary>
-    /// A scheme without a controller here (the archive, image folders, the 3D camera, RTSP, an
+    /// A scheme without a controller here (the archive, RTSP, an
     /// external source) leaves the player empty.
     /// </summary>
     public void Initialize(Uri source)
@@ -132,6 +135,9 @@ public sealed class VideoPlayerViewModel : NotifyObject, IVideoControllerManager
                 Notify3DState = TryUpdate3DState
             },
             "file" => new TelreRexFileController(source, VisualConnector),
+            "images" => new ImagesFolderController(source, VisualConnector, _dispatcher),
+            "images3d" => new Images3DFolderController(source, VisualConnector, _dispatcher, _isArm),
+            "camera3d" => new Camera3DVideoController(source, VisualConnector, _dispatcher),
             _ => null,
         };
         if (controller != null)

@@ -21,6 +21,7 @@ using TelreRex.Analytics.Sources.TelreRex;
 using TelreRex.Codec;
 using OpenCvSharp;
 using Size = System.Windows.Size;
+using RasterType = TelreRex.Analytics.Core.RasterType;
 
 namespace ConfigGUI.Model.Video;
 
@@ -40,7 +41,7 @@ public class Camera3DVideoController : RealtimeControllerBase, I3DVideoControlle
     /// <summary>
     /// Очередь с кадрами к отображению.
     /// </summary>
-    private Channel<VideoFrame> Frames = Channel.CreateBounded<VideoFrame>( new BoundedChannelOptions( 100 )
+    private Channel<VideoFrame> Frames = System.Threading.Channels.Channel.CreateBounded<VideoFrame>( new BoundedChannelOptions( 100 )
     {
         AllowSynchronousContinuations = false,
         SingleReader = true,
@@ -62,7 +63,7 @@ public class Camera3DVideoController : RealtimeControllerBase, I3DVideoControlle
         {
             ChangeStatus( ConnectionStatusType.Connecting, "ПОДКЛЮЧЕНИЕ К 3D КАМЕРЕ" );
             _dispatcher = dispatcher;
-            _cameraSource = new Camera3DSource( SourceSection.Create( source.ToString(), ProcessorSource.Type3DCamera ) )
+            _cameraSource = new Camera3DSource( new SourceSection { Uri = source.ToString() } )
             {
                 Logger = NullLogger.Instance
             };
@@ -112,10 +113,10 @@ public class Camera3DVideoController : RealtimeControllerBase, I3DVideoControlle
                     var image = SelectRaster( frame );
                     // Frames that are not RGB24 are converted into a reused cache. A frame that
                     // fails to convert is skipped.
-                    var rgb24 = image.RasterType == RasterType.Rgb24
+                    var rgb24 = image.RasterType == RasterType.Bgr24
                         ? image
                         : _yuvConverter.TryConvert( image, image.Width, image.Height, out _rgb24ImageCache,
-                            RasterType.Rgb24, false )
+                            RasterType.Bgr24, false )
                             ? _rgb24ImageCache
                             : null;
 
@@ -128,7 +129,7 @@ public class Camera3DVideoController : RealtimeControllerBase, I3DVideoControlle
                     {
                         _visualLayer.MainImage = BitmapSource.Create( rgb24.Width, rgb24.Height, TargetDpi,
                             TargetDpi, System.Windows.Media.PixelFormats.Bgr24, null, rgb24.DataPtr,
-                            rgb24.Size, rgb24.Stride0 );
+                            rgb24.Size0, rgb24.Stride0 );
                         _visualLayer.MainFrameHeight = image.Height;
                         _visualLayer.MainFrameWidth = image.Width;
                         _visualLayer.UpdateTimeProperties( frame.Timestamp );

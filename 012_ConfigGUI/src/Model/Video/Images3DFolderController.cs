@@ -8,6 +8,7 @@ using TelreRex.Analytics.Core;
 using TelreRex.Analytics.Core.Configuration;
 using TelreRex.Analytics.Core.Types.RasterImage;
 using TelreRex.Analytics.Sources;
+using RasterType = TelreRex.Analytics.Core.Types.RasterImage.RasterType;
 
 namespace ConfigGUI.Model.Video;
 
@@ -28,7 +29,7 @@ public class Images3DFolderController : ImagesFolderController, I3DVideoControll
 
     protected override ImagesSource CreateImageSource(Uri source)
     {
-        return new Images3DSource(SourceSection.Create(source.ToString(), ProcessorSource.Cache));
+        return new Images3DSource(new SourceSection { Uri = source.ToString() });
     }
 
     /// <summary>

@@ -16,6 +16,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using BitmapSource = System.Windows.Media.Imaging.BitmapSource;
 using System.Windows.Threading;
+using RasterType = TelreRex.Analytics.Core.RasterType;
 
 #pragma warning disable CS0067
 
@@ -137,7 +138,7 @@ public class ImagesFolderController : RealtimeControllerBase
                 ProcessResult processResult = await ProcessDepth(image);
                 // Non-Rgb24 rasters are converted into _rgb24ImageCache, which is reused across
                 // frames.
-                RasterImage? rgb24 = image?.RasterType == RasterType.Rgb24 ? image : (_yuvConverter.TryConvert(image, image.Width, image.Height, out _rgb24ImageCache, RasterType.Rgb24) ? _rgb24ImageCache : null);
+                RasterImage? rgb24 = image?.RasterType == RasterType.Bgr24 ? image : (_yuvConverter.TryConvert(image, image.Width, image.Height, out _rgb24ImageCache, RasterType.Bgr24) ? _rgb24ImageCache : null);
                 if (rgb24 is null) continue;
                 
                 // The bitmap is built on the UI thread. Invoke blocks, so the raster buffer is not
@@ -146,7 +147,7 @@ public class ImagesFolderController : RealtimeControllerBase
                 {
                     _visualLayer.MainImage = BitmapSource.Create(rgb24.Width, rgb24.Height,
                         TargetDpi, TargetDpi, DPixelFormats.Bgr24, null,
-                        rgb24.DataPtr, rgb24.Size, rgb24.Stride0);
+                        rgb24.DataPtr, rgb24.Size0, rgb24.Stride0);
                     _visualLayer.MainFrameHeight = image!.Height;
                     _visualLayer.MainFrameWidth = image.Width;
                     _visualLayer.UpdateTimeProperties(frame.Timestamp);
@@ -184,7 +185,7 @@ public class ImagesFolderController : RealtimeControllerBase
 
     protected virtual ImagesSource CreateImageSource(Uri source)
     {
-        return new ImagesSource(SourceSection.Create(source.ToString(), ProcessorSource.Cache));
+        return new ImagesSource(new SourceSection { Uri = source.ToString() });
     }
 
     /// <summary>
