@@ -270,6 +270,29 @@ public enum AnalyticsDetectorType
     [Description("Детектор смещения 3.0")]
     [SettingsLink(typeof(RcShiftDetectorSettings))]
     RcShiftDetector = 56,
+
+    // The detectors of an external smart camera, under the names that the analytics core reads
+    // from a channel's external source settings.
+    [Description("Подсчёт объектов")]
+    ClassCounting = 57,
+
+    [Description("Детектор огня")]
+    FireDetector = 58,
+
+    [Description("Вторжение в зону")]
+    IntrusionZone = 59,
+
+    [Description("Классификатор объектов")]
+    ObjClassifierDetector = 60,
+
+    [Description("Распознавание автомобильных номеров")]
+    RcPlateDetector = 61,
+
+    [Description("Детектор дыма")]
+    SmokeDetector = 62,
+
+    [Description("Детектор оружия")]
+    RcWeaponDetector = 63,
         
     /// <summary>
     /// 255 stays apart from the contiguous range so that new codes never collide with it.

@@ -45,4 +45,6 @@ public partial class Channel
     public ReactionOnPinStateSettings ReactionOnPinState { get; set; }
 
     public ProcessorSourceType ProcessorType { get; set; }
+
+    public ExternalSourceSettings ExternalSourceSettings { get; set; }
 }

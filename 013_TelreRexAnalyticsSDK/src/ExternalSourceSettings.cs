@@ -5,6 +5,8 @@ namespace TelreRex.Analytics.SDK
 {
     public class ExternalSourceSettings
     {
+        // The analytics core reads it as SourceType.
+        [JsonProperty("SourceType")]
         public EventSourceType EventSourceType { get; set; }
 
         [JsonProperty("Modules")]

@@ -135,6 +135,9 @@ public sealed class AnalyticsChannel : NotifyObject
     /// the snapshot.
     /// </summary>
     [JsonProperty]
+    public ExternalSourceSettings? ExternalSourceSettings { get; set; } = new();
+
+    [JsonProperty]
     public WorkingStatusInfo? Status
     {
         get => _status;
@@ -321,6 +324,7 @@ public sealed class AnalyticsChannel : NotifyObject
         // A disabled or missing pin reaction is sent as null, so the server drops it rather than
         // storing a disabled entry.
         channel.ReactionOnPinState = ReactionOnPinState is { IsEnabled: true } ? ReactionOnPinState.Convert() : null;
+        channel.ExternalSourceSettings = ExternalSourceSettings;
 
         // Post-processing is sent only when at least one of Parking or RepeatedPassage is present.
         // Otherwise channel.PostProcessing stays null.

@@ -72,6 +72,7 @@ public sealed class AnalyticsServer
         channel.ChannelAutomationSettings = new ChannelAutomationSettings(channelData.Automation!);
         channel.PostProcessingSettings = new PostProcessingSettings(channelData.PostProcessing!);
         channel.ReactionOnPinState = new ReactionOnPinStateSettings(channelData.ReactionOnPinState);
+        channel.ExternalSourceSettings = channelData.ExternalSourceSettings ?? new();
         channel.VirtualTestId = channelData.VirtualTest?.Id ?? string.Empty;
         channel.VirtualTestDest = channelData.VirtualTest?.Dest ?? System.Drawing.RectangleF.Empty;
         channel.ChannelsGroupsIds = channelData.ChannelsGroupsIds ?? [];

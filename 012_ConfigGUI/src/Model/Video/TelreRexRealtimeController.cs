@@ -150,6 +150,11 @@ namespace ConfigGUI.Model.Video
             _useSubstream = useSubstream;
         }
 
+        /// <summary>
+        /// The address and credentials that the source URI gives.
+        /// </summary>
+        public CameraConnectionSettings GetCameraSetting() => new(_host, _port, _username, _password);
+
         private void Server_NewMedia(object sender, MediaPacket packet)
         {
         }
