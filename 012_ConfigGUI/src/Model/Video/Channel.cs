@@ -27,5 +27,11 @@ public sealed class Channel : NotifyObject
 
     public ObservableCollection<Pin> OutPins { get; set; } = new();
 
+    /// <summary>
+    /// A 3D camera's media types, as the video server's TelreRexChannel.Is3DChannel reads them
+    /// (CubeFemto, ItTechCamera3D).
+    /// </summary>
+    public bool Is3DChannel() => MediaType is 90 or 92;
+
     public override string ToString() => Name;
 }

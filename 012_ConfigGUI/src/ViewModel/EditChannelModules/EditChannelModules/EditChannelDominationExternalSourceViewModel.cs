@@ -1,8 +1,7 @@
-using ConfigGUI.Friendly;
 using ConfigGUI.Helpers;
 using ConfigGUI.Model.Data;
 using ConfigGUI.Model.Video;
-using ConfigGUI.Model.Video.RealtimeControllerBase;
+using static ConfigGUI.Model.Video.RealtimeControllerBase;
 using ConfigGUI.Services;
 using ConfigGUI.View.EditChannelModules.ChannelSource;
 using ConfigGUI.ViewModel.Base;
@@ -22,16 +21,16 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using Config.GUI.Controls;
 using Config.GUI.Helpers.Wpf;
-using ConfigGUI.Friendly.Channel;
-using ConfigGUI.Model.Video.Controllers;
 using ConfigGUI.Utils;
 using ConfigGUI.View.EditChannelModules.ChannelSource;
 using ConfigGUI.ViewModel;
 using ConfigGUI.ViewModel.Base;
 using TelreRex.Analytics.SDK.Http;
 using DataModel = ConfigGUI.Model.Data.DataModel;
+using Channel = ConfigGUI.Model.Video.Channel;
+using ReactionOnPinStateSettings = ConfigGUI.Model.Data.ReactionOnPinStateSettings;
+using TelreRex.UICommon;
 
 namespace ConfigGUI.ViewModel.EditChannelModules.EditChannelModules;
 

@@ -1,0 +1,9 @@
+namespace ConfigGUI.Resources.Controls;
+
+/// <summary>
+/// An editable combo box that narrows its items to the typed text: the client's FilterComboBox
+/// (009), linked into ConfigGUI, under the name ConfigGUI's views use.
+/// </summary>
+public class FilterComboBox : TelreRex.Client.Controls.FilterComboBox
+{
+}
