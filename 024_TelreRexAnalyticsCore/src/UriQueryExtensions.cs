@@ -14,6 +14,9 @@ namespace TelreRex.Analytics.Core
         public static DateTime ReadDateTime(this Uri uri, string name, DateTime defaultValue = default)
             => DateTime.TryParse(Read(uri, name), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out var value) ? value : defaultValue;
 
+        public static int ReadInteger(this Uri uri, string name, int defaultValue = default)
+            => int.TryParse(Read(uri, name), NumberStyles.Integer, CultureInfo.InvariantCulture, out var value) ? value : defaultValue;
+
         public static bool ReadBool(this Uri uri, string name, bool defaultValue = false)
             => bool.TryParse(Read(uri, name), out var value) ? value : defaultValue;
 

@@ -14,8 +14,8 @@ using Config.GUI.Helpers.Wpf;
 using TelreRex;
 using TelreRex.Analytics.SDK.Http;
 using TelreRex.Discovery;
-using TelreRex.Transport;
-using TelreRex.Transport.Messages;
+using static TelreRex.Analytics.Core.UriQueryExtensions;
+using TelreRex.UICommon;
 using Newtonsoft.Json;
 using Action = System.Action;
 
@@ -795,7 +795,7 @@ public sealed class EditChannelArchiveServerSourceViewModel : HttpServiceViewMod
     private static int GetServerIndexInsert(IList<FoundServer> foundServers, FoundServer server)
     {
         int i = 0;
-        var cmp = new EditChannelSourceViewModel.HostComparer();
+        var cmp = new HostComparer();
         for (int index = 0; index < foundServers.Count; index++)
         {
             var result = cmp.Compare(foundServers[index].Host, server.Host);
