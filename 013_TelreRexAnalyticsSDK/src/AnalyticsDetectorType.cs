@@ -274,25 +274,25 @@ public enum AnalyticsDetectorType
     // The detectors of an external smart camera, under the names that the analytics core reads
     // from a channel's external source settings.
     [Description("Подсчёт объектов")]
-    ClassCounting = 57,
+    ClassCounting = 58,
 
     [Description("Детектор огня")]
-    FireDetector = 58,
+    FireDetector = 59,
 
     [Description("Вторжение в зону")]
-    IntrusionZone = 59,
+    IntrusionZone = 60,
 
     [Description("Классификатор объектов")]
-    ObjClassifierDetector = 60,
+    ObjClassifierDetector = 61,
 
     [Description("Распознавание автомобильных номеров")]
-    RcPlateDetector = 61,
+    RcPlateDetector = 62,
 
     [Description("Детектор дыма")]
-    SmokeDetector = 62,
+    SmokeDetector = 63,
 
     [Description("Детектор оружия")]
-    RcWeaponDetector = 63,
+    RcWeaponDetector = 64,
         
     /// <summary>
     /// 255 stays apart from the contiguous range so that new codes never collide with it.
