@@ -271,6 +271,9 @@ public enum AnalyticsDetectorType
     [SettingsLink(typeof(RcShiftDetectorSettings))]
     RcShiftDetector = 56,
 
+    [Description("Парковка")]
+    VehiclesParking = 57,
+
     // The detectors of an external smart camera, under the names that the analytics core reads
     // from a channel's external source settings.
     [Description("Подсчёт объектов")]
