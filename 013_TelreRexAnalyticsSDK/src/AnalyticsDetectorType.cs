@@ -273,6 +273,29 @@ public enum AnalyticsDetectorType
 
     [Description("Парковка")]
     VehiclesParking = 57,
+
+    // The detectors of an external smart camera, under the names that the analytics core reads
+    // from a channel's external source settings.
+    [Description("Подсчёт объектов")]
+    ClassCounting = 58,
+
+    [Description("Детектор огня")]
+    FireDetector = 59,
+
+    [Description("Вторжение в зону")]
+    IntrusionZone = 60,
+
+    [Description("Классификатор объектов")]
+    ObjClassifierDetector = 61,
+
+    [Description("Распознавание автомобильных номеров")]
+    RcPlateDetector = 62,
+
+    [Description("Детектор дыма")]
+    SmokeDetector = 63,
+
+    [Description("Детектор оружия")]
+    RcWeaponDetector = 64,
         
     /// <summary>
     /// 255 stays apart from the contiguous range so that new codes never collide with it.
