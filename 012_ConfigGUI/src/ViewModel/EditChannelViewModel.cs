@@ -1807,6 +1807,7 @@ namespace ConfigGUI.ViewModel
                 case SourceSchemeType.Images3D:
                     break;
                 case SourceSchemeType.Camera3d:
+                case SourceSchemeType.External:
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -1949,6 +1950,7 @@ namespace ConfigGUI.ViewModel
                         await Save(ValidateFileSource);
                         break;
                     case SourceSchemeType.Rtsp:
+                    case SourceSchemeType.External:
                         await Save(ValidateSourceWithAccount);
                         break;
                     case SourceSchemeType.Camera3d:

@@ -36,6 +36,8 @@ namespace ConfigGUI.ViewModel.EditChannelModules
                         return SourceSchemeType.Camera3d;
                     case "rtsp":
                         return SourceSchemeType.Rtsp;
+                    case "onvif":
+                        return SourceSchemeType.External;
                 }
                 // Caught below; an unknown scheme falls back to Realtime like any other failure.
                 throw new Exception("Unknown source type!");

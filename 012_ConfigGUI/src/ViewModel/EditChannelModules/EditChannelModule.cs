@@ -47,6 +47,8 @@ public enum SourceSchemeType : byte
     [Description("3D Камера")] Camera3d,
 
     [Description("RTSP")] Rtsp,
+
+    [Description("Внешняя камера")] External,
 }
 
 /// <summary>

@@ -1,4 +1,3 @@
-using ConfigGUI.HttpClients;
 using ConfigGUI.Model.Video;
 using ConfigGUI.Services;
 using ConfigGUI.View.EditChannelModules.ChannelSource;
@@ -137,13 +136,13 @@ internal sealed class EditChannelSourceViewHost
         SourceSchemeType sourceSchemeType,
         bool preserveConfiguredSource)
     {
-        // External sources are always switched to gRPC events. If there are no external settings,
+        // External sources are always switched to the camera's events. If there are no external settings,
         // that step is skipped.
         if (sourceSchemeType == SourceSchemeType.External)
         {
             if (_owner.ChannelInfo.AnalyticsChannel.ExternalSourceSettings != null)
                 _owner.ChannelInfo.AnalyticsChannel.ExternalSourceSettings.EventSourceType =
-                    EventSourceType.Grpc;
+                    EventSourceType.Camera;
         }
 
         _owner.ChannelInfo.AnalyticsChannel.Source = ResolveSource(

@@ -10,11 +10,13 @@ namespace ConfigGUI.ViewModel.EditChannelModules;
 /// <summary>
 /// The channel editor's source area: the channel and the player's services that the source
 /// editors work with, and the channel's source scheme. The editor of each scheme is opened in
-/// View.SourceContainer by EditChannelSourceViewHost, which stays out of the build (README).
+/// View.SourceContainer by EditChannelSourceViewHost, which swaps it when the scheme changes.
 /// </summary>
 public sealed class EditChannelSourceViewModel : HttpServiceViewModel<EditChannelSource, DataModel>
 {
     private SourceSchemeType _sourceSchemeType;
+    private EditChannelSourceViewHost _host;
+    private bool _isDebugModeAvailable;
 
     public EditChannelSourceViewModel(AnalyticServiceHttp httpService) : base(httpService)
     {
@@ -25,8 +27,28 @@ public sealed class EditChannelSourceViewModel : HttpServiceViewModel<EditChanne
     public SourceSchemeType SourceSchemeType
     {
         get => _sourceSchemeType;
-        set => RaisePropertyChanged(ref _sourceSchemeType, value);
+        set
+        {
+            if (RaisePropertyChanged(ref _sourceSchemeType, value))
+                _host?.HandleSourceSchemeChanged();
+        }
     }
+
+    /// <summary>
+    /// The scheme's editor that the host shows.
+    /// </summary>
+    public ViewModelBase CurrentSourceViewModel => _host?.CurrentViewModel;
+
+    /// <summary>
+    /// The current editor's report whether the analytics server's debug stream can be shown.
+    /// </summary>
+    public bool IsDebugModeAvailable
+    {
+        get => _isDebugModeAvailable;
+        private set => RaisePropertyChanged(ref _isDebugModeAvailable, value);
+    }
+
+    public void SetDebugModeAvailability(bool isAvailable) => IsDebugModeAvailable = isAvailable;
 
     public ChannelInfo ChannelInfo { get; private set; } = null!;
 
@@ -53,10 +75,19 @@ public sealed class EditChannelSourceViewModel : HttpServiceViewModel<EditChanne
         ImageSize = context.ImageSize;
         DebugModeController = context.DebugModeController;
         ServerConnectManager = context.ServerConnectManager;
-        SourceSchemeType = ChannelInfo.AnalyticsChannel.GetSourceSchemeType();
-        // The scheme's editor reports the channel's source through ChangeSource when it opens; while
-        // its host stays out, the owner reports the saved source, so that the editor's analysis,
-        // automation and groups areas appear.
-        context.ChangeSource();
+        _host = new EditChannelSourceViewHost(this, _httpService, SaveSettingsProviderInternal, context.ChangeSource,
+            context.SelectedChannelChanged, SetDebugModeAvailability, VideoController, VisualConnector, DebugModeController,
+            ServerConnectManager, SetTestingEnabled, "Источник не установлен");
+        _host.Initialize();
+    }
+
+    private void SetTestingEnabled(bool isEnabled)
+    {
+    }
+
+    public override void Dispose()
+    {
+        _host?.Dispose();
+        base.Dispose();
     }
 }
