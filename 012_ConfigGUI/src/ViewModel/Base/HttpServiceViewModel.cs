@@ -52,7 +52,7 @@ public abstract class HttpServiceViewModel<TView, TModel> : NavigationViewModel<
 
     public static bool IsArmArchitecture(ServerData serverData) => serverData.IsArm;
 
-    private RequestParameters Parameters(Uri serviceUri)
+    protected RequestParameters Parameters(Uri serviceUri)
         => _httpService.RequestParameters.With(parameters => parameters.ServerAddress = serviceUri);
 
     /// <summary>

@@ -2,7 +2,9 @@ using ConfigGUI.Model.Data;
 using ConfigGUI.Model.Video;
 using ConfigGUI.Services;
 using ConfigGUI.View.EditChannelModules;
+using ConfigGUI.Utils;
 using ConfigGUI.ViewModel.Base;
+using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 
 namespace ConfigGUI.ViewModel.EditChannelModules;
@@ -50,6 +52,24 @@ public sealed class EditChannelSourceViewModel : HttpServiceViewModel<EditChanne
 
     public void SetDebugModeAvailability(bool isAvailable) => IsDebugModeAvailable = isAvailable;
 
+    /// <summary>
+    /// The virtual tests of the analytics server: the test replaces the channel's video while the
+    /// channel runs in debug mode.
+    /// </summary>
+    public VirtualTestsViewModel VirtualTests { get; private set; } = null!;
+
+    public ServerData ActiveServerData => Model.Data.ActiveServer!.Data;
+
+    public Version GetVersion() => ActiveServerData.ServerInfo.ApiVersion.GetVersion();
+
+    public Uri GetVirtualTestsServerUri(ServerData serverData) => GetServerUri(serverData);
+
+    public Task<IReadOnlyList<VirtualTestInfo>> LoadVirtualTestsAsync(Uri serverUri, CancellationToken cancellationToken)
+        => _httpService.Server.GetServerVirtualTestsAsync(Parameters(serverUri), cancellationToken);
+
+    public Task<VirtualTestSampleImage> LoadVirtualTestSampleAsync(Uri serverUri, string testId, CancellationToken cancellationToken)
+        => _httpService.Server.GetVirtualTestSampleAsync(testId, Parameters(serverUri), cancellationToken);
+
     public ChannelInfo ChannelInfo { get; private set; } = null!;
 
     public IVideoControllerManager VideoController { get; private set; } = null!;
@@ -75,19 +95,27 @@ public sealed class EditChannelSourceViewModel : HttpServiceViewModel<EditChanne
         ImageSize = context.ImageSize;
         DebugModeController = context.DebugModeController;
         ServerConnectManager = context.ServerConnectManager;
+        VirtualTests = new VirtualTestsViewModel(this);
+        SaveSettingsProviderInternal.SaveSettings += VirtualTests.HandleSaveSettings;
+        ImageSize.SizeChanged += VirtualTests.HandleImageSizeChanged;
         _host = new EditChannelSourceViewHost(this, _httpService, SaveSettingsProviderInternal, context.ChangeSource,
             context.SelectedChannelChanged, SetDebugModeAvailability, VideoController, VisualConnector, DebugModeController,
             ServerConnectManager, SetTestingEnabled, "Источник не установлен");
         _host.Initialize();
+        VirtualTests.InitializeFromChannelInfo();
     }
 
-    private void SetTestingEnabled(bool isEnabled)
-    {
-    }
+    private void SetTestingEnabled(bool isEnabled) => VirtualTests.SetTestingEnabled(isEnabled);
 
     public override void Dispose()
     {
         _host?.Dispose();
+        if (VirtualTests != null)
+        {
+            SaveSettingsProviderInternal.SaveSettings -= VirtualTests.HandleSaveSettings;
+            ImageSize.SizeChanged -= VirtualTests.HandleImageSizeChanged;
+            VirtualTests.Dispose();
+        }
         base.Dispose();
     }
 }

@@ -13,6 +13,7 @@ using ConfigGUI.ViewModel.Base;
 using ConfigGUI.ViewModel.EditChannelModules.EditChannelModules;
 using ConfigGUI.ViewModel.EditChannelModules.Module;
 using Config.GUI.Helpers.Wpf;
+using TelreRex.UICommon;
 
 namespace ConfigGUI.ViewModel.EditChannelModules
 {
@@ -546,13 +547,13 @@ namespace ConfigGUI.ViewModel.EditChannelModules
                 => new ShapeRule(
                     1,
                     BoundsShapeName,
-                    isVisible: true,
-                    isFillable: true,
-                    isEditable: false,
+                    isPolygon: true,
+                    isRestricted: true,
+                    canBeDeleted: false,
                     points.ToArray(),
-                    closed: false,
-                    thickness: 4,
-                    size: 4,
+                    hasMiddlePoints: false,
+                    maxPointCount: 4,
+                    minPointCount: 4,
                     false,
                     null,
                     null,
