@@ -229,6 +229,7 @@ public sealed class EditChannelRealtimeServerSourceViewModel : HttpServiceViewMo
             else
             {
                 _saveSettingsProvider.ErrorSaveText ??= "Нет подключения к серверу";
+                SelectedChannel = null;
             }
         }
         finally
