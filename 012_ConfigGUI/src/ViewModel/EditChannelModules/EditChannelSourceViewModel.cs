@@ -2,7 +2,9 @@ using ConfigGUI.Model.Data;
 using ConfigGUI.Model.Video;
 using ConfigGUI.Services;
 using ConfigGUI.View.EditChannelModules;
+using ConfigGUI.Utils;
 using ConfigGUI.ViewModel.Base;
+using TelreRex.Analytics.SDK;
 using TelreRex.Analytics.SDK.Http;
 
 namespace ConfigGUI.ViewModel.EditChannelModules;
@@ -10,11 +12,13 @@ namespace ConfigGUI.ViewModel.EditChannelModules;
 /// <summary>
 /// The channel editor's source area: the channel and the player's services that the source
 /// editors work with, and the channel's source scheme. The editor of each scheme is opened in
-/// View.SourceContainer by EditChannelSourceViewHost, which stays out of the build (README).
+/// View.SourceContainer by EditChannelSourceViewHost, which swaps it when the scheme changes.
 /// </summary>
 public sealed class EditChannelSourceViewModel : HttpServiceViewModel<EditChannelSource, DataModel>
 {
     private SourceSchemeType _sourceSchemeType;
+    private EditChannelSourceViewHost _host;
+    private bool _isDebugModeAvailable;
 
     public EditChannelSourceViewModel(AnalyticServiceHttp httpService) : base(httpService)
     {
@@ -25,8 +29,46 @@ public sealed class EditChannelSourceViewModel : HttpServiceViewModel<EditChanne
     public SourceSchemeType SourceSchemeType
     {
         get => _sourceSchemeType;
-        set => RaisePropertyChanged(ref _sourceSchemeType, value);
+        set
+        {
+            if (RaisePropertyChanged(ref _sourceSchemeType, value))
+                _host?.HandleSourceSchemeChanged();
+        }
     }
+
+    /// <summary>
+    /// The scheme's editor that the host shows.
+    /// </summary>
+    public ViewModelBase CurrentSourceViewModel => _host?.CurrentViewModel;
+
+    /// <summary>
+    /// The current editor's report whether the analytics server's debug stream can be shown.
+    /// </summary>
+    public bool IsDebugModeAvailable
+    {
+        get => _isDebugModeAvailable;
+        private set => RaisePropertyChanged(ref _isDebugModeAvailable, value);
+    }
+
+    public void SetDebugModeAvailability(bool isAvailable) => IsDebugModeAvailable = isAvailable;
+
+    /// <summary>
+    /// The virtual tests of the analytics server: the test replaces the channel's video while the
+    /// channel runs in debug mode.
+    /// </summary>
+    public VirtualTestsViewModel VirtualTests { get; private set; } = null!;
+
+    public ServerData ActiveServerData => Model.Data.ActiveServer!.Data;
+
+    public Version GetVersion() => ActiveServerData.ServerInfo.ApiVersion.GetVersion();
+
+    public Uri GetVirtualTestsServerUri(ServerData serverData) => GetServerUri(serverData);
+
+    public Task<IReadOnlyList<VirtualTestInfo>> LoadVirtualTestsAsync(Uri serverUri, CancellationToken cancellationToken)
+        => _httpService.Server.GetServerVirtualTestsAsync(Parameters(serverUri), cancellationToken);
+
+    public Task<VirtualTestSampleImage> LoadVirtualTestSampleAsync(Uri serverUri, string testId, CancellationToken cancellationToken)
+        => _httpService.Server.GetVirtualTestSampleAsync(testId, Parameters(serverUri), cancellationToken);
 
     public ChannelInfo ChannelInfo { get; private set; } = null!;
 
@@ -53,10 +95,27 @@ public sealed class EditChannelSourceViewModel : HttpServiceViewModel<EditChanne
         ImageSize = context.ImageSize;
         DebugModeController = context.DebugModeController;
         ServerConnectManager = context.ServerConnectManager;
-        SourceSchemeType = ChannelInfo.AnalyticsChannel.GetSourceSchemeType();
-        // The scheme's editor reports the channel's source through ChangeSource when it opens; while
-        // its host stays out, the owner reports the saved source, so that the editor's analysis,
-        // automation and groups areas appear.
-        context.ChangeSource();
+        VirtualTests = new VirtualTestsViewModel(this);
+        SaveSettingsProviderInternal.SaveSettings += VirtualTests.HandleSaveSettings;
+        ImageSize.SizeChanged += VirtualTests.HandleImageSizeChanged;
+        _host = new EditChannelSourceViewHost(this, _httpService, SaveSettingsProviderInternal, context.ChangeSource,
+            context.SelectedChannelChanged, SetDebugModeAvailability, VideoController, VisualConnector, DebugModeController,
+            ServerConnectManager, SetTestingEnabled, "Источник не установлен");
+        _host.Initialize();
+        VirtualTests.InitializeFromChannelInfo();
+    }
+
+    private void SetTestingEnabled(bool isEnabled) => VirtualTests.SetTestingEnabled(isEnabled);
+
+    public override void Dispose()
+    {
+        _host?.Dispose();
+        if (VirtualTests != null)
+        {
+            SaveSettingsProviderInternal.SaveSettings -= VirtualTests.HandleSaveSettings;
+            ImageSize.SizeChanged -= VirtualTests.HandleImageSizeChanged;
+            VirtualTests.Dispose();
+        }
+        base.Dispose();
     }
 }
