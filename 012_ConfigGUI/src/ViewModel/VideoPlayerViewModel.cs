@@ -22,6 +22,9 @@ public sealed class VideoPlayerViewModel : NotifyObject, IVideoControllerManager
 {
     private readonly AnalyticsChannel _channel;
     private readonly ServerConnectManager _serverConnectManager;
+    private readonly ServerData _serverData;
+    private readonly Bearer? _bearer;
+    private readonly Version _version;
     private readonly System.Windows.Threading.Dispatcher _dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
     private readonly bool _isArm;
     private readonly ObservableCollection<IDrawable> _drawables = new();
@@ -40,6 +43,9 @@ public sealed class VideoPlayerViewModel : NotifyObject, IVideoControllerManager
     {
         _channel = channel;
         _serverConnectManager = serverConnectManager;
+        _serverData = serverData;
+        _bearer = bearer;
+        _version = version;
         _isArm = isArm;
         VisualConnector = new VisualConnector(new CompositeDrawable(_drawables));
         VisualConnector.PropertyChanged += VisualConnector_PropertyChanged;
@@ -81,7 +87,18 @@ public sealed class VideoPlayerViewModel : NotifyObject, IVideoControllerManager
     public bool IsDebugModeActive
     {
         get => _isDebugModeActive;
-        set => RaisePropertyChanged(ref _isDebugModeActive, value);
+        set
+        {
+            if (!RaisePropertyChanged(ref _isDebugModeActive, value))
+                return;
+            if (value)
+                StartDebugStream();
+            else
+            {
+                StopPlayer();
+                StartPlayer();
+            }
+        }
     }
 
     /// <summary>
@@ -168,6 +185,21 @@ public sealed class VideoPlayerViewModel : NotifyObject, IVideoControllerManager
         if (WebSocketStreamUse || !Uri.TryCreate(_channel.Source, UriKind.Absolute, out var source))
             return;
         Initialize(source);
+        IsPause = false;
+    }
+
+    /// <summary>
+    /// Plays the channel's processed stream from the analytics server; newer servers take the
+    /// bearer token on the socket, older ones the server's login.
+    /// </summary>
+    private void StartDebugStream()
+    {
+        StopPlayer();
+        var serverUri = new UriBuilder(Uri.UriSchemeHttp, _serverData.Host, (int)_serverData.Port).Uri;
+        var reader = _bearer != null && _version.IsWebSocketByJwtSupported()
+            ? new WebSocketReader(serverUri, _bearer)
+            : new WebSocketReader(serverUri, new ServerUser(_serverData.Login, _serverData.Password));
+        VideoRealtimeController = new AnalyticsWebSocketController(reader, _channel.Index, VisualConnector);
         IsPause = false;
     }
 
