@@ -1,12 +1,15 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
+using System.Windows.Threading;
 using CommunityToolkit.Mvvm.Input;
 using TelreRex.Analytics.SetupBootstrap.ActionPlans;
 using TelreRex.Analytics.SetupBootstrap.BundlePackages;
 using TelreRex.Analytics.SetupBootstrap.Controls;
 using TelreRex.Analytics.SetupBootstrap.Models;
 using TelreRex.Analytics.SetupBootstrap.ViewModels;
+using TelreRex.Analytics.SetupBootstrap.Views;
 using TelreRex.Analytics.SetupBootstrap.WizardSteps;
 using WixToolset.Mba.Core;
 
@@ -17,31 +20,49 @@ namespace TelreRex.Analytics.SetupBootstrap
     /// what is installed it shows the initializing page; then the licence agreement for a new
     /// install, or the choice to modify, repair or remove an existing one; then the overview of the
     /// packages, after which the engine plans and applies the action; then the finish page, or the
-    /// error page when the engine failed.
+    /// error page when the engine failed. Run shows them in one window on its own dispatcher.
     /// </summary>
-    public class SetupBootstrapperApplication : BootstrapperApplication
+    public class SetupBootstrapperApplication : BootstrapperApplication, INotifyPropertyChanged
     {
         private readonly BootstrapperApplicationModel _model;
         private IStep _step;
         private IPlan _plan;
         private string _errorMessage;
         private int _status;
+        private Dispatcher _dispatcher;
+        private SetupWindow _window;
+        private PageViewModelBase _currentPage;
 
         public SetupBootstrapperApplication(IEngine engine)
             : base(engine)
         {
             _model = new BootstrapperApplicationModel(engine);
-            NextCommand = new RelayCommand(Next, () => _step.CanGoNext);
+            NextCommand = new RelayCommand(Next, () => _step?.CanGoNext == true);
         }
 
-        public PageViewModelBase CurrentPage { get; private set; }
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public PageViewModelBase CurrentPage
+        {
+            get => _currentPage;
+            private set
+            {
+                _currentPage = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CurrentPage)));
+            }
+        }
 
         public RelayCommand NextCommand { get; }
 
         public override void Run()
         {
+            _dispatcher = Dispatcher.CurrentDispatcher;
+            _window = new SetupWindow { DataContext = this };
+            _window.Closed += (_, _) => _dispatcher.InvokeShutdown();
             Show(new InstallInitializingStep());
+            _window.Show();
             Engine.Detect();
+            Dispatcher.Run();
         }
 
         public override void OnDetectPackageComplete(string displayName, PackageState state)
@@ -99,9 +120,11 @@ namespace TelreRex.Analytics.SetupBootstrap
                     if (finish.ShowAppAfterInstall)
                         Process.Start(new ProcessStartInfo(_model.GetStringVariableEngine("LAUNCHTARGET")) { UseShellExecute = true });
                     Engine.Quit(_status);
+                    _window?.Close();
                     break;
                 case InstallErrorStep:
                     Engine.Quit(_status);
+                    _window?.Close();
                     break;
             }
         }
@@ -123,6 +146,12 @@ namespace TelreRex.Analytics.SetupBootstrap
 
         private void Show(IStep step)
         {
+            // The engine tells of its progress on a thread of its own; the pages live on the window's.
+            if (_dispatcher != null && !_dispatcher.CheckAccess())
+            {
+                _dispatcher.Invoke(() => Show(step));
+                return;
+            }
             _step = step;
             CurrentPage = step switch
             {
