@@ -51,7 +51,7 @@ public class ImagesSource : VideoSourceBase, IFileSource
     private ChannelWriter<VideoFrame> ChannelWriter => _queueVideoFrame.Writer;
 
     private CancellationTokenSource _closeCancellationToken = new();
-    private int _lastReadFrameId = 0;
+    private int _lastReadFrameId = -1;
     
     
     public ImagesSource([NotNull] SourceSection sourceConfiguration) : base(sourceConfiguration.Uri, sourceConfiguration.Uri)
@@ -135,6 +135,7 @@ public class ImagesSource : VideoSourceBase, IFileSource
         return Directory.GetFiles(path)
             .Where(file => SupportedExtensions.Any(file.ToLower().EndsWith))
             .Where(AcceptedFile)
+            .Order(StringComparer.Ordinal)
             .ToList();
     }
 

@@ -42,7 +42,7 @@ public sealed class LibavFileSource : VideoSourceBase, IFileSource
         }
         catch (Exception)
         {
-            // On open failure _videoFilePlayer stays null, so later calls throw.
+            // On open failure _videoFilePlayer stays null: a query finds the stream ended, a seek throws.
             IsOpen = false;
             return;
         }
@@ -179,7 +179,7 @@ public sealed class LibavFileSource : VideoSourceBase, IFileSource
     
     private void Close()
     {
-        _videoFilePlayer.Dispose();
+        _videoFilePlayer?.Dispose();
     }
     public override void Dispose() => Close();
 }

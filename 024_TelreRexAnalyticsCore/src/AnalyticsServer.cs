@@ -136,11 +136,22 @@ namespace TelreRex.Analytics.Core
             pipeline.ExpiresAt = _configurationManager.ServerInformation.ExpiresAt;
             pipeline.IsLicenseViolated = _licenseCheckingReport.HasAnyError;
 
+            IDisposable link;
+            try
+            {
+                link = _messageBus.Link(pipeline.Configure(channel));
+            }
+            catch (Exception e)
+            {
+                // A channel that can't be configured is left out; the others still start.
+                _loggerFactory.CreateLogger<AnalyticsServer>().LogError(e, "Channel {Channel} can't be configured.", channelID);
+                pipeline.Dispose();
+                return;
+            }
+
             // A new array is built instead of mutating the existing one, so code enumerating the
             // previous list sees a stable snapshot.
             _pipelines = _pipelines.Append(pipeline).ToArray();
-
-            IDisposable link = _messageBus.Link(pipeline.Configure(channel));
 
             _links[pipeline] = link;
 

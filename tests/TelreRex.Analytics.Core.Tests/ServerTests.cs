@@ -48,6 +48,23 @@ public sealed class ServerTests : IDisposable
     }
 
     [Fact]
+    public void A_channel_that_cannot_be_configured_leaves_the_others_running()
+    {
+        _ = _server.RunAsync();
+        var bad = Channels.OfFrames(1000);
+        bad.Source.Uri = "fiel://x";
+
+        // The loaded configuration comes as a change after the start, as in the start's service.
+        _configuration.TryUpdate(new ServerConfig
+        {
+            Channels = new Dictionary<int, Channel> { [1] = bad, [2] = Channels.OfFrames(1000), [3] = Channels.OfFrames(1000) },
+        });
+
+        Assert.Equal(2, _server.ActiveChannels);
+        // Dispose, as at the host's stop, then stops the two (see Dispose below).
+    }
+
+    [Fact]
     public async Task Statistics_report_each_channel_and_its_health()
     {
         _ = _server.RunAsync();

@@ -10,19 +10,31 @@ public class VideoSourceTests
     public void A_folder_of_pictures_plays_in_name_order_with_a_jpeg_of_each()
     {
         var folder = Media.NewFolder();
-        Media.Make(Media.Pattern(3), Path.Combine(folder, "%03d.png"));
+        // Written out of name order, each picture as wide as its name says.
+        foreach (var width in new[] { 48, 16, 64, 32 })
+            Media.Make($"-f lavfi -i color=size={width}x16 -frames:v 1", Path.Combine(folder, $"{width:D3}.png"));
         using var source = Open("images://" + folder);
         var ended = false;
         ((IFileSource)source).StreamEnded += _ => ended = true;
 
-        var frames = Plugins.Read(source, 3);
+        var frames = Plugins.Read(source, 4);
 
-        Assert.Equal(new[] { 0, 1, 2 }, frames.Select(f => f.ID));
-        Assert.All(frames, f => Assert.Equal((160, 120), (f.Raster.Width, f.Raster.Height)));
+        Assert.Equal(new[] { 0, 1, 2, 3 }, frames.Select(f => f.ID));
+        Assert.Equal(new[] { 16, 32, 48, 64 }, frames.Select(f => f.Raster.Width));
         Assert.Equal(new byte[] { 0xFF, 0xD8 }, frames[0].SourceImage!.Data.Take(2));
         Assert.Equal(TimeSpan.FromMilliseconds(25), frames[1].Timestamp - frames[0].Timestamp);
         Assert.Null(source.QueryFrame());
         Assert.True(ended);
+    }
+
+    [Fact]
+    public void A_folder_of_one_picture_gives_its_frame()
+    {
+        var folder = Media.NewFolder();
+        Media.Make(Media.Pattern(1), Path.Combine(folder, "0.png"));
+        using var source = Open("images://" + folder);
+
+        Assert.Single(Plugins.Read(source, 1));
     }
 
     [Fact]
@@ -76,7 +88,8 @@ public class VideoSourceTests
         var missing = Path.Combine(Media.NewFolder(), "none.mp4");
 
         Assert.IsType<FileNotFoundException>(Assert.ThrowsAny<Exception>(() => Open("file://" + missing)).InnerException);
-        Assert.False(Open("filecv://" + missing).IsOpen);
+        using var unopened = Open("filecv://" + missing);
+        Assert.False(unopened.IsOpen);
     }
 
     [Fact]

@@ -37,7 +37,7 @@ namespace TelreRex.Analytics.Core.Protection
                 var errors = new StringBuilder();
                 License = new ServerInformation(handle.ToString(), file.MaxChannelsCount, file.MaxExternalChannelsCount,
                     DemoLicenseReader.GetModules(file.Modules, errors), DemoLicenseReader.GetOptions(file.Options, errors),
-                    DemoLicenseReader.GetReports(file.Reports, errors), null, LicenseType.Hasp);
+                    DemoLicenseReader.GetReports(file.Reports, errors), file.Expiration, LicenseType.Hasp);
             }
             finally
             {
