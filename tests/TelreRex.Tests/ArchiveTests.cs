@@ -44,4 +44,23 @@ public class ArchiveTests
         archive.Close();
         server.Close();
     }
+
+    [Fact]
+    public async Task A_channel_s_days_list_skips_the_days_on_which_only_another_channel_recorded()
+    {
+        using var standIn = new StandIn();
+        var server = await standIn.ConnectAsync();
+        var archive = new TelreRexArchiveSubscription(server.Archive, isExport: false);
+        await archive.ConnectAsync(StandIn.Timeout);
+        var day = new DateTime(2025, 3, 4);
+        var settings = new PlaybackSettings(archive) { Position = day.AddHours(10) };
+        settings.Channels[0].IsPlayRecord = settings.Channels[1].IsPlayRecord = true;
+        await archive.ApplyPlaybackSettingsAsync(settings, StandIn.Timeout);
+
+        var days = await archive.Records.GetRecordsAsync(0, new TimeRange(day, day.AddDays(1).AddHours(23)), RecordsDetalization.DaysList, StandIn.Timeout);
+
+        Assert.Equal(day, Assert.Single(days).BeginTime);
+        archive.Close();
+        server.Close();
+    }
 }

@@ -227,6 +227,12 @@ internal class RecordsMap : IArchiveRecords
             task = _daysListTask.Task;
         }
         await _acquireDays(channelID, cancellationToken).ConfigureAwait(false);
+        // The subscription sends nothing when the days held already answer its filter: no answer
+        // will come, so there is nothing to wait for.
+        if (_daysListReceived)
+        {
+            return;
+        }
         // The awaited request only sends; completion comes when UpdateDaysList sets the result.
         await task.ConfigureAwait(false);
     }
