@@ -211,8 +211,10 @@ internal static class TelreRexSettingsReflector
 
 				obj = desc.GetValue(obj);
 				// Users and preset tours are created on demand, so setting a missing index adds an
-				// entry even if later segments fail.
-				obj = ((TelreRexUsersCollection)obj!).GetOrCreateUser(idx);
+				// entry even if later segments fail; removing a key of a missing user (one already
+				// dropped when its "enabled" went) finds nothing.
+				var users = (TelreRexUsersCollection)obj!;
+				obj = setValue == (SetValueHandler)ResetProperty ? users.GetUserByIndex(idx) : users.GetOrCreateUser(idx);
 			}
             else if (desc.PropertyType == typeof(PresetToursPropertiesCollection))
 			{

@@ -97,7 +97,8 @@ public sealed class ServerData
     public int Level(int user) => int.Parse(Get($"security.user.[{user}].accesslevel") ?? "0", CultureInfo.InvariantCulture);
 
     /// <summary>
-    /// Adds a user; returns the keys written.
+    /// Adds a user; returns the keys written, the user's `enabled` after its other keys (a client
+    /// takes a new user's id and login when it turns enabled).
     /// </summary>
     public IReadOnlyList<string> AddUser(string login, string password, int level)
     {
@@ -113,6 +114,7 @@ public sealed class ServerData
             Set("security.maxuserid", id.ToString(CultureInfo.InvariantCulture));
             Set("security.users", (index + 1).ToString(CultureInfo.InvariantCulture));
             return _settings.Keys.Where(k => k.StartsWith($"security.user.[{index}].", StringComparison.Ordinal))
+                .OrderBy(k => k.EndsWith(".enabled", StringComparison.Ordinal))
                 .Append("security.maxuserid").Append("security.users").ToList();
         }
     }
