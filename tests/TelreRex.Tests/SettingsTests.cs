@@ -67,7 +67,7 @@ public class SettingsTests
         await server.ApplySettingsAsync(events, null, false, StandIn.Timeout);
 
         var macros = await AutomationMacroSettings.GetMacrosListAsync(server, StandIn.Timeout);
-        Assert.Equal(7, Assert.Single(macros).Id);
+        Assert.Equal((7, "Night"), (Assert.Single(macros).Id, macros[0].Name));
         Assert.Equal(macro, await AutomationMacroSettings.CreateAsync(server, 7, StandIn.Timeout));
         Assert.Equal(events, await AutomationEventsSettings.CreateAsync(server, reporter, StandIn.Timeout));
 

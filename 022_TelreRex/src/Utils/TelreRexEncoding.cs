@@ -19,7 +19,14 @@ internal static class TelreRexEncoding
 
     public static Encoding Encoding1251 { get; }
 
-    public static string GetString1251(byte[] data, int index, int count) => Encoding1251.GetString(data, index, count);
+    /// <summary>
+    /// The text of the bytes, up to the first zero byte (a counted terminator) if there is one.
+    /// </summary>
+    public static string GetString1251(byte[] data, int index, int count)
+    {
+        var end = Array.IndexOf(data, (byte)0, index, count);
+        return Encoding1251.GetString(data, index, end < 0 ? count : end - index);
+    }
 
     public static string ReencodeTo1251(string value) => Reencode(value, Instance, Encoding1251);
 
