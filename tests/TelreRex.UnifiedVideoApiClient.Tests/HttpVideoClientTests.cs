@@ -106,6 +106,17 @@ public class HttpVideoClientTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task DownloadWithAWrongPasswordIsRefusedAndLeavesNoFile()
+    {
+        using var client = Connect("wrong");
+
+        var error = await Assert.ThrowsAsync<HttpRequestException>(() => client.DownloadArchiveAsync(1, RecordStart, RecordStart.AddMinutes(1), _outDirectory));
+
+        Assert.Equal(HttpStatusCode.Unauthorized, error.StatusCode);
+        Assert.Empty(Directory.GetFiles(_outDirectory));
+    }
+
+    [Fact]
     public async Task EmptyRangeGivesNoFramesAndLeavesNoFile()
     {
         using var client = Connect();

@@ -136,6 +136,7 @@ public static class HttpClientExtensions
     {
         using HttpResponseMessage response = await client
             .GetAsync(url, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
+        response.EnsureSuccessStatusCode();
 
         await using Stream downloadStream = await response.Content
             .ReadAsStreamAsync(cancellationToken);
