@@ -24,7 +24,8 @@ namespace TelreRex.UnifiedVideoServer
 
         /// <summary>
         /// Returns null rather than throwing when either request fails, after recording the error;
-        /// callers must treat null as "server unavailable".
+        /// callers must treat null as "server unavailable". A refused login (401) is thrown, for
+        /// ConnectAsync to report the credentials.
         /// </summary>
         public override async Task<ServerStatus> GetStatusAsync(CancellationToken cancellationToken)
         {
@@ -36,11 +37,9 @@ namespace TelreRex.UnifiedVideoServer
 
                 return new ServerStatus(serverInfo, cameras);
             }
-            catch (Exception ex)
+            catch (Exception ex) when (ex is not System.Net.Http.HttpRequestException { StatusCode: System.Net.HttpStatusCode.Unauthorized })
             {
-                // Every failure, including cancellation and bad credentials, is logged as an
-                // unknown error here, so ConnectAsync's specific catch blocks never see them from
-                // this call.
+                // Every other failure, cancellation included, is logged as an unknown error here.
                 _connectionErrors.AddUnknownError(ex);
             }
 

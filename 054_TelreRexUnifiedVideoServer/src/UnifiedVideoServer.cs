@@ -29,7 +29,7 @@ namespace TelreRex.UnifiedVideoServer
             Marker = marker ?? throw new ArgumentNullException(nameof(marker));
             // Placeholder identity built from Uuid before connecting; ConstructServer rebuilds it
             // once the serial number is known.
-            UniqueMarker = Marker.ForServer("uvsid", Uuid, 0);
+            UniqueMarker = Marker.ForServer(UnifiedServerPlugin.UniqueSchemeName, Uuid, 0);
 
             var host = Marker.Host;
             // Falls back to 7004 when the marker has no port.
@@ -173,7 +173,7 @@ namespace TelreRex.UnifiedVideoServer
             // value.
             Port = (uint)ServerUri.Port;
             Version = VersionEx.Parse(info.SerialNumber);
-            UniqueMarker = Marker.ForServer("uvsid", Uuid, (ushort)0);
+            UniqueMarker = Marker.ForServer(UnifiedServerPlugin.UniqueSchemeName, Uuid, (ushort)0);
         }
     }
 }
