@@ -34,10 +34,10 @@ public sealed class FileServer : ServerBase
 		ServerState = ServerState.Connecting;
 		var host = Marker.Host;
 		var connectionReportFactory = info.ConnectionReportFactory;
-		// An unusable file is reported as invalid credentials; Channels and state are left
-		// untouched, so the server stays in Connecting.
+		// An unusable file is reported as invalid credentials, and the server is disconnected.
 		if (!CheckHasFile(host))
 		{
+			ServerState = ServerState.Disconnected;
 			return Task.FromResult(connectionReportFactory.CreateInvalidCredential());
 		}
 

@@ -41,7 +41,7 @@ public class ServerDiscovery : IServerDiscovery
 		{
 			Marker = Marker.ForServer(FileServerPlugin.SchemeName, filePath, 0),
 			UniqueMarker = Marker.ForServer(FileServerPlugin.SchemeName, filePath, 0),
-			Uuid = filePath.GetHashCode().ToString("X"),
+			Uuid = BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(filePath))).ToString("X"),
 			Name = "File server " + filePath,
 		});
 	}
