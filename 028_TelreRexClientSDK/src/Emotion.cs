@@ -13,9 +13,10 @@ public enum Emotion
     Sadness,
     Surprise,
     Anger,
-    Annoyance,
-    // The client's emotion names (031's EmotionType).
+    // The client's emotion names (031's EmotionType; FaceEstimationViewModel's Annoyance, which it
+    // names "Недовольный" as EmotionType names Angry).
     Happy = Happiness,
     Sad = Sadness,
-    Angry = Anger
+    Angry = Anger,
+    Annoyance = Anger
 }
