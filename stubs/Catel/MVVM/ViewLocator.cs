@@ -1,6 +1,7 @@
 // Stands in for Catel's Catel.MVVM.ViewLocator: finds the view by the naming convention, "ViewModels" in
-// the namespace becoming "Views" and the "ViewModel" suffix becoming "View", "Window", "Control" or
-// nothing, in any loaded assembly.
+// the namespace becoming "Views" or "Controls" (the client's controls stand in TelreRex.Client.Controls,
+// also for the view models of TelreRex.Client.ViewModels' sub-namespaces) and the "ViewModel" suffix
+// becoming "View", "Window", "Control" or nothing, in any loaded assembly.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -19,8 +20,10 @@ public class ViewLocator : IViewLocator
     {
         var name = viewModelType.Name.Split('`')[0];
         var baseName = name.EndsWith("ViewModel", StringComparison.Ordinal) ? name[..^"ViewModel".Length] : name;
-        var namespaces = new[] { viewModelType.Namespace?.Replace("ViewModels", "Views"), viewModelType.Namespace }.Distinct();
-        var candidates = namespaces.SelectMany(ns => Suffixes.Select(suffix => $"{ns}.{baseName}{suffix}"))
+        var ns = viewModelType.Namespace ?? "";
+        var root = ns.Contains(".ViewModels") ? ns[..ns.IndexOf(".ViewModels", StringComparison.Ordinal)] : ns;
+        var namespaces = new[] { ns.Replace("ViewModels", "Views"), ns.Replace("ViewModels", "Controls"), ns, root + ".Controls" }.Distinct();
+        var candidates = namespaces.SelectMany(n => Suffixes.Select(suffix => $"{n}.{baseName}{suffix}"))
             .Where(candidate => candidate != viewModelType.FullName).ToArray();
         var types = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
         {
