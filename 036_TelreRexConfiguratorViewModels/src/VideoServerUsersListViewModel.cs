@@ -44,10 +44,12 @@ public class VideoServerUsersListViewModel : ViewModelBase
         RemoveUserCommand = new TaskCommand<IUserDescriptor>(ExecuteRemoveUserAsync, user => user is { IsEmbeddedUser: false, IsRoot: false });
     }
 
+    /// <summary>
+    /// The users list of one server is the server's, kept for its connection: it stays undisposed.
+    /// </summary>
     protected override Task CloseAsync()
     {
         _lifetime.Cancel();
-        UsersManagement.Dispose();
         return base.CloseAsync();
     }
 

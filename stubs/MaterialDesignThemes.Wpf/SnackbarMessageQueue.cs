@@ -12,18 +12,18 @@ public class SnackbarMessageQueue : ISnackbarMessageQueue, IDisposable
 {
     private static readonly TimeSpan MessageDuration = TimeSpan.FromSeconds(3);
 
-    private readonly Dispatcher _dispatcher = Application.Current?.Dispatcher ?? Dispatcher.CurrentDispatcher;
     private readonly Queue<object> _pending = new();
-    private readonly List<Snackbar> _snackbars = new();
-    private readonly DispatcherTimer _timer;
+    private List<Snackbar> _snackbars;
+    private Dispatcher _dispatcher;
+    private DispatcherTimer _timer;
     private Snackbar _showing;
     private bool _disposed;
 
-    public SnackbarMessageQueue()
-    {
-        _timer = new DispatcherTimer(MessageDuration, DispatcherPriority.Normal, (_, _) => HideCurrent(), _dispatcher);
-        _timer.Stop();
-    }
+    /// <summary>
+    /// The application's dispatcher, taken when the queue is first used: a queue that a view model
+    /// makes needs no dispatcher (nor WPF) until a snackbar shows it.
+    /// </summary>
+    private Dispatcher QueueDispatcher => _dispatcher ??= Application.Current?.Dispatcher ?? Dispatcher.CurrentDispatcher;
 
     /// <summary>
     /// May be called from any thread; a disposed queue drops the message.
@@ -50,6 +50,7 @@ public class SnackbarMessageQueue : ISnackbarMessageQueue, IDisposable
 
     internal void Register(Snackbar snackbar) => OnDispatcher(() =>
     {
+        _snackbars ??= new();
         _snackbars.Remove(snackbar);
         _snackbars.Add(snackbar);
         ShowNext();
@@ -57,24 +58,25 @@ public class SnackbarMessageQueue : ISnackbarMessageQueue, IDisposable
 
     internal void Unregister(Snackbar snackbar) => OnDispatcher(() =>
     {
-        _snackbars.Remove(snackbar);
+        _snackbars?.Remove(snackbar);
         if (_showing == snackbar)
             HideCurrent();
     });
 
     private void ShowNext()
     {
-        if (_disposed || _showing != null || _pending.Count == 0 || _snackbars.Count == 0)
+        if (_disposed || _showing != null || _pending.Count == 0 || _snackbars is not { Count: > 0 })
             return;
 
         _showing = _snackbars.Last();
         _showing.Show(_pending.Dequeue());
+        _timer ??= new DispatcherTimer(MessageDuration, DispatcherPriority.Normal, (_, _) => HideCurrent(), QueueDispatcher);
         _timer.Start();
     }
 
     private void HideCurrent()
     {
-        _timer.Stop();
+        _timer?.Stop();
         _showing?.Hide();
         _showing = null;
         ShowNext();
@@ -82,9 +84,9 @@ public class SnackbarMessageQueue : ISnackbarMessageQueue, IDisposable
 
     private void OnDispatcher(Action action)
     {
-        if (_dispatcher.CheckAccess())
+        if (QueueDispatcher.CheckAccess())
             action();
         else
-            _dispatcher.BeginInvoke(action);
+            QueueDispatcher.BeginInvoke(action);
     }
 }

@@ -235,10 +235,16 @@ public abstract class ModelBase : INotifyPropertyChanged, INotifyDataErrorInfo, 
 
     /// <summary>
     /// Runs the type's own field rules, those of its ValidateModel validators and those that the
-    /// Validating handlers add, and raises the changes of the error list.
+    /// Validating handlers add, and raises the changes of the error list; nothing while validations
+    /// are suspended.
     /// </summary>
     public void Validate(bool force = false)
     {
+        if (_suspendedValidations > 0)
+        {
+            return;
+        }
+
         var context = new ValidationContext();
         Validating?.Invoke(this, new ValidationEventArgs(context));
 

@@ -40,7 +40,19 @@ public abstract class CommandBase : ICatelCommand
 
     protected abstract void ExecuteCore(object parameter);
 
+    /// <summary>
+    /// Without handlers there is nothing to raise, and no dispatcher (nor WPF) is asked for.
+    /// </summary>
     public void RaiseCanExecuteChanged()
+    {
+        if (CanExecuteChanged != null)
+        {
+            RaiseOnDispatcher();
+        }
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private void RaiseOnDispatcher()
     {
         var dispatcher = Application.Current?.Dispatcher;
         if (dispatcher == null || dispatcher.CheckAccess())

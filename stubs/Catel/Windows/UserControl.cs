@@ -2,7 +2,7 @@
 // view model, initialized when the control loads. As in Catel, a control whose view model is found by
 // the naming convention (namespace "Views" becoming "ViewModels", the "View", "Control" or "Window"
 // suffix becoming "ViewModel", in any loaded assembly) makes that view model when its data context is
-// not one already.
+// not one already, and closes it when it unloads, the control taking its inherited data context again.
 using System.Linq;
 using System.Windows;
 using Catel.IoC;
@@ -12,9 +12,12 @@ namespace Catel.Windows.Controls;
 
 public class UserControl : System.Windows.Controls.UserControl
 {
+    private IViewModel _createdViewModel;
+
     public UserControl()
     {
         Loaded += OnLoaded;
+        Unloaded += OnUnloaded;
     }
 
     public static bool DefaultSkipSearchingForInfoBarMessageControlValue { get; set; }
@@ -30,12 +33,22 @@ public class UserControl : System.Windows.Controls.UserControl
         if (ResolveViewModelType() is { } viewModelType && !viewModelType.IsInstanceOfType(DataContext))
         {
             var factory = (IViewModelFactory)ServiceLocator.Default.ResolveType(typeof(IViewModelFactory));
-            DataContext = factory.CreateViewModel(viewModelType, DataContext);
+            DataContext = _createdViewModel = factory.CreateViewModel(viewModelType, DataContext);
         }
 
         if (ViewModel is { IsInitialized: false, IsClosed: false } viewModel)
         {
             await viewModel.InitializeViewModelAsync();
+        }
+    }
+
+    private async void OnUnloaded(object sender, RoutedEventArgs e)
+    {
+        if (_createdViewModel is { } viewModel)
+        {
+            _createdViewModel = null;
+            ClearValue(DataContextProperty);
+            await viewModel.CloseViewModelAsync(null);
         }
     }
 
