@@ -26,15 +26,15 @@ namespace TelreRex.Configurator.Views.Misc
 
         private static readonly DependencyProperty CapacityProperty =
             DependencyProperty.Register(nameof(Capacity), typeof(int), typeof(VideoServerAdapterStatisticSimpleView),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(0));
 
         private static readonly DependencyProperty InStatisticProperty =
             DependencyProperty.Register(nameof(InStatistic), typeof(int), typeof(VideoServerAdapterStatisticSimpleView),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(0));
 
         private static readonly DependencyProperty OutStatisticProperty =
             DependencyProperty.Register(nameof(OutStatistic), typeof(int), typeof(VideoServerAdapterStatisticSimpleView),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(0));
 
         /// <summary>
         /// Defaults to true, so the incoming figure shows unless a binding turns it off.

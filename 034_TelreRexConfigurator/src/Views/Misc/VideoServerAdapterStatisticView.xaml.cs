@@ -26,15 +26,15 @@ namespace TelreRex.Configurator.Views.Misc
 
         private static readonly DependencyProperty CapacityProperty =
             DependencyProperty.Register(nameof(Capacity), typeof(int), typeof(VideoServerAdapterStatisticView),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(0));
 
         private static readonly DependencyProperty InStatisticProperty =
             DependencyProperty.Register(nameof(InStatistic), typeof(int), typeof(VideoServerAdapterStatisticView),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(0));
 
         private static readonly DependencyProperty OutStatisticProperty =
             DependencyProperty.Register(nameof(OutStatistic), typeof(int), typeof(VideoServerAdapterStatisticView),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(0));
 
         /// <summary>
         /// In and out figures both default to visible and can be hidden one at a time.
