@@ -38,11 +38,14 @@ public sealed class Server(string login, string password) : IAsyncDisposable
     public List<VerifyPoint> Points { get; } = [];
     public Dictionary<uint, int> DeviceWaitSeconds { get; } = [];
 
-    public async Task<Uri> StartAsync()
+    /// <summary>
+    /// Starts on the port given, or on a free one.
+    /// </summary>
+    public async Task<Uri> StartAsync(int port = 0)
     {
         var builder = WebApplication.CreateSlimBuilder();
         builder.Logging.ClearProviders();
-        builder.WebHost.UseKestrel(kestrel => kestrel.Listen(IPAddress.Loopback, 0));
+        builder.WebHost.UseKestrel(kestrel => kestrel.Listen(IPAddress.Loopback, port));
         _app = builder.Build();
         _app.UseWebSockets();
         _app.Use(async (context, next) =>

@@ -61,6 +61,9 @@ public abstract class ServiceTests : IAsyncLifetime
         }.ToJsonString());
         _factory = new WebApplicationFactory<Program>().WithWebHostBuilder(builder => builder.UseContentRoot(ContentRoot));
         Client = _factory.CreateClient();
+        // Logged in to the access-control server once its socket has opened the point's template.
+        if (ConfiguredPercoPassword == PercoPassword)
+            await EventuallyAsync(() => Task.FromResult(Perco.IsOpened(5)));
     }
 
     public async Task DisposeAsync()

@@ -17,7 +17,6 @@ public class SettingsTests : ServiceTests
 
         using var added = await Client.PostAsJsonAsync($"api/v1/settings/analyticsServers/{Host}", new { verifyPointId = 2, channelIndex = 0 });
         Assert.Equal(HttpStatusCode.OK, added.StatusCode);
-        await EventuallyAsync(async () => (await PairsAsync()).Count == 2);
         Assert.Contains("\"VerifyPointId\": 2", await File.ReadAllTextAsync(Path.Combine(ContentRoot, "appsettings.json")));
 
         using var deleted = await Client.DeleteAsync($"api/v1/settings/analyticsServers/{Host}/1");
@@ -104,6 +103,17 @@ public class SettingsTests : ServiceTests
 
         await Perco.DisposeAsync();
         Assert.Equal(HttpStatusCode.BadRequest, (await Client.GetAsync("api/v1/perco/verification/points")).StatusCode);
+    }
+
+    [Fact]
+    public async Task The_service_logs_in_again_to_an_access_control_server_that_restarted()
+    {
+        await LoginAsync();
+        await Perco.DisposeAsync();
+        await using var restarted = new PercoWebServer.Server(PercoLogin, PercoPassword);
+        await restarted.StartAsync(PercoUri.Port);
+
+        Assert.Equal(HttpStatusCode.OK, (await Client.GetAsync("api/v1/perco/verification/points")).StatusCode);
     }
 
     private async Task<JsonObject> SettingsAsync() => (await Client.GetFromJsonAsync<JsonObject>("api/v1/settings"))!;

@@ -33,9 +33,14 @@ namespace TelreRex.Integrations.PercoWeb.Services
         public string CurrentToken { get; private set; }
 
         /// <summary>
-        /// Completes once the service has logged in to the access-control server.
+        /// Completes once the service has logged in to the access-control server, with the token of
+        /// its latest login.
         /// </summary>
-        public Task<string> WaitForAuthenticationAsync(CancellationToken cancellationToken) => _authentication.Task.WaitAsync(cancellationToken);
+        public async Task<string> WaitForAuthenticationAsync(CancellationToken cancellationToken)
+        {
+            await _authentication.Task.WaitAsync(cancellationToken);
+            return CurrentToken;
+        }
 
         /// <summary>
         /// Logs in when the service starts, and again every ten seconds until the server lets it in.
@@ -54,7 +59,7 @@ namespace TelreRex.Integrations.PercoWeb.Services
             uint total = 1;
             for (uint page = 1; page <= total; page++)
             {
-                var staff = await _httpClient.GetFromJsonAsync<Table>($"{endPoint}&rows=50&page={page}", cancellationToken);
+                var staff = await GetFromJsonAsync<Table>($"{endPoint}&rows=50&page={page}", percoWebServerConnectionReporter, cancellationToken);
 
                 // A null body ends the whole sequence, so later pages are not requested.
                 if (staff == null) yield break;
@@ -108,8 +113,8 @@ namespace TelreRex.Integrations.PercoWeb.Services
 
             // Permissions are requested only after all staff pages have been read; visitors follow
             // only when UsersVisitorListGet is present.
-            var permissions = await _httpClient.GetFromJsonAsync<Permissions>(
-            "api/users/operators/permissions", cancellationToken);
+            var permissions = await GetFromJsonAsync<Permissions>(
+            "api/users/operators/permissions", percoWebServerConnectionReporter, cancellationToken);
 
             if (permissions?.UsersVisitorListGet == null)
                 yield break;
@@ -124,7 +129,7 @@ namespace TelreRex.Integrations.PercoWeb.Services
             // and null means failure.
             try
             {
-                var verifyPoints = await _httpClient.GetFromJsonAsync<IReadOnlyList<VerifyPoint>>("api/verify/points/list", cancellationToken);
+                var verifyPoints = await GetFromJsonAsync<IReadOnlyList<VerifyPoint>>("api/verify/points/list", percoWebServerConnectionErrors, cancellationToken);
                 return verifyPoints;
             }
             catch (Exception ex)
@@ -141,7 +146,7 @@ namespace TelreRex.Integrations.PercoWeb.Services
         {
             try
             {
-                return await _httpClient.GetFromJsonAsync<IReadOnlyList<VerifyPointInternal>>("api/verify/points/list", cancellationToken);
+                return await GetFromJsonAsync<IReadOnlyList<VerifyPointInternal>>("api/verify/points/list", percoWebServerConnectionReporter, cancellationToken);
             }
             catch (Exception ex)
             {
@@ -154,7 +159,7 @@ namespace TelreRex.Integrations.PercoWeb.Services
         {
             try
             {
-                var cars = await _httpClient.GetFromJsonAsync<IReadOnlyList<Car>>($"api/users/car/{userId}", cancellationToken);
+                var cars = await GetFromJsonAsync<IReadOnlyList<Car>>($"api/users/car/{userId}", percoWebServerConnectionErrors, cancellationToken);
                 return cars;
             }
             catch (Exception ex)
@@ -168,7 +173,7 @@ namespace TelreRex.Integrations.PercoWeb.Services
         {
             try
             {
-                var schema = await _httpClient.GetFromJsonAsync<DeviceSchema>($"api/devices/{deviceId}/schema", cancellationToken);
+                var schema = await GetFromJsonAsync<DeviceSchema>($"api/devices/{deviceId}/schema", percoWebServerConnectionReporter, cancellationToken);
                 return schema;
             }
             catch (Exception ex)
@@ -211,6 +216,24 @@ namespace TelreRex.Integrations.PercoWeb.Services
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// A refused token (the server restarted, the token expired) logs in again, and the request
+        /// is made once more.
+        /// </summary>
+        private async Task<T?> GetFromJsonAsync<T>(string requestUri, IPercoWebServerConnectionReporter percoWebServerConnectionReporter, CancellationToken cancellationToken)
+        {
+            try
+            {
+                return await _httpClient.GetFromJsonAsync<T>(requestUri, cancellationToken);
+            }
+            catch (HttpRequestException exception) when (exception.StatusCode == HttpStatusCode.Unauthorized)
+            {
+                if (!await AuthAsync(percoWebServerConnectionReporter, cancellationToken))
+                    throw;
+            }
+            return await _httpClient.GetFromJsonAsync<T>(requestUri, cancellationToken);
         }
 
         /// <summary>

@@ -10,6 +10,13 @@ public interface IPercoWebSdkService
     Task<string> WaitForAuthenticationAsync(CancellationToken cancellationToken);
 
     /// <summary>
+    /// A false result means authentication failed, with details going to the reporter.
+    /// </summary>
+    Task<bool> AuthAsync(
+        IPercoWebServerConnectionReporter percoWebServerConnectionReporter,
+        CancellationToken cancellationToken);
+
+    /// <summary>
     /// Persons arrive as an async stream, so each one can be handled before the whole set is
     /// fetched.
     /// </summary>

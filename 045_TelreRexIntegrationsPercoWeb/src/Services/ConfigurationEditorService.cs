@@ -71,6 +71,12 @@ public class ConfigurationEditorService : IConfigurationEditorService, IDisposab
                 }
 
                 var saveResult = await _configurationRoot.SaveConfigurationAsync(configuration, "appsettings.json", _jsonSerializerOptions, cancellationToken);
+                // Read back at once, so the next edit starts from this one, not from the value the
+                // file watcher reloads only later.
+                if (saveResult)
+                {
+                    _configurationRoot.Reload();
+                }
                 return saveResult;
             }
             catch (UnauthorizedAccessException)

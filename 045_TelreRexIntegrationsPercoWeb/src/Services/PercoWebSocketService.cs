@@ -15,7 +15,7 @@ namespace TelreRex.Integrations.PercoWeb.Services;
 /// (path "ws"), authenticates with its token, subscribes to verify events and opens verification
 /// on the templates of the points that have a binding. Each verify request of such a point is
 /// checked as a person or car and answered with verify_confirm: the user's id allows, none denies.
-/// A broken connection is made again after ten seconds.
+/// A broken connection is made again after ten seconds; a refused token is renewed first.
 /// </summary>
 public class PercoWebSocketService(
     IPercoWebSdkService percoWebSdkService,
@@ -64,6 +64,7 @@ public class PercoWebSocketService(
         if ((await ReceiveAsync(socket, cancellationToken))?.Error is { } error)
         {
             reporter.WebSocketError(error);
+            await percoWebSdkService.AuthAsync(reporter, cancellationToken);
             return;
         }
         await SendAsync(socket, new WsSubscribeChannelEnvelope(WsChannel.SysServer), cancellationToken);
