@@ -1,10 +1,11 @@
 // Stand-in for the access-control server that the integration service (045) talks to, not the
-// server itself: its HTTP API and its WebSocket on 127.0.0.1 with a free port, everything held in
-// memory. A login with the user and password it was made with is answered with a token, which every
-// other call must carry. It pages its staff and visitors, serves their photos as base64 data URLs,
-// lists its verify points, users' cars and devices' wait times. On its socket ("ws") a client
-// authenticates with that token and subscribes; RequestVerifyAsync then sends a verify event for a
-// point whose template the client opened and returns the client's verify_confirm.
+// server itself: its HTTP API and its WebSocket on 127.0.0.1 (on the port given or a free one),
+// everything held in memory. A login with the user and password it was made with is answered with a
+// token, which every other call must carry. It pages its staff and visitors, serves their photos as
+// base64 data URLs, lists its verify points, users' cars and devices' wait times. On its socket
+// ("ws") a client authenticates with that token and subscribes; RequestVerifyAsync then sends a
+// verify event for a point whose template the client opened and returns the client's
+// verify_confirm.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.WebSockets;
@@ -14,6 +15,7 @@ using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 namespace PercoWebServer;
@@ -120,9 +122,11 @@ public sealed class Server(string login, string password) : IAsyncDisposable
         var entry = (socket, new HashSet<uint>());
         lock (_sockets)
             _sockets.Add(entry);
+        // Ends with the server too, so that stopping it does not wait for its clients to close.
+        using var aborted = CancellationTokenSource.CreateLinkedTokenSource(context.RequestAborted, _app!.Lifetime.ApplicationStopping);
         try
         {
-            while (await ReceiveAsync(socket, context.RequestAborted) is { } message)
+            while (await ReceiveAsync(socket, aborted.Token) is { } message)
             {
                 var command = message["message"]?["Cmd"]?.GetValue<string>();
                 if (command == "verify_open")
@@ -167,6 +171,11 @@ public sealed class Server(string login, string password) : IAsyncDisposable
         });
         return await confirm.Task.WaitAsync(timeout);
     }
+
+    /// <summary>
+    /// Completes once the server is stopped (Ctrl+C, SIGTERM).
+    /// </summary>
+    public Task WaitForShutdownAsync() => _app!.WaitForShutdownAsync();
 
     /// <summary>
     /// Whether a client has opened verification on the template.
