@@ -81,9 +81,9 @@ public class BridgeTests
         await using var server = new NamedPipeServerStream(PipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
         var command = AnswerOneCommandAsync(server, "OK");
 
-        var run = await RunBridgeAsync("show_camera", "-h", "127.0.0.1", "-p", "7001", "-c", "3", "-l", "1;2", "-a", "-t", "2024-05-06T07:08:09", "--timeout", "100");
+        var run = await RunBridgeAsync("show_camera", "-h", "127.0.0.1", "-p", "7001", "-c", "3", "-l", "10,20,640,480", "-a", "-t", "2024-05-06T07:08:09", "--timeout", "100");
 
-        Assert.Equal("show_camera m:\"telrerex://127.0.0.1:7001/cams/3\" l:\"1;2\" a:\"2024-05-06T07:08:09.0000000\" o:\"100\"", await command);
+        Assert.Equal("show_camera m:\"telrerex://127.0.0.1:7001/cams/3\" l:\"10,20,640,480\" a:\"2024-05-06T07:08:09.0000000\" o:\"100\"", await command);
         Assert.Equal(ExitCodeOf(ErrorCode.Success), run.ExitCode);
     }
 
