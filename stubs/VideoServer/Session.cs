@@ -538,12 +538,16 @@ internal sealed class Session : IDisposable
             Send(Packets.PcmAudio, Packets.Concat(Packets.MediaHeader(_keyFrame, channel, Packets.TimeIndex(now)), new byte[320]));
     }
 
-    private void SendFrame(int channel, DateTime time)
+    /// <summary>
+    /// A JPEG frame; live frames carry the speed 25 (frames a second), playback frames 0 (no
+    /// key-frame offset).
+    /// </summary>
+    private void SendFrame(int channel, DateTime time, byte speed = 25)
     {
         if (Data.Frames.Count == 0)
             return;
         var index = Interlocked.Increment(ref _keyFrame);
-        Send(Packets.Jpeg, Packets.Concat(Packets.MediaHeader(index, channel, Packets.TimeIndex(time)), Data.Frames[index % Data.Frames.Count]));
+        Send(Packets.Jpeg, Packets.Concat(Packets.MediaHeader(index, channel, Packets.TimeIndex(time), speed), Data.Frames[index % Data.Frames.Count]));
     }
 
     /// <summary>
@@ -622,7 +626,7 @@ internal sealed class Session : IDisposable
                 if (_position < next)
                     _position = next;
                 foreach (var record in records.Where(r => r.Begin <= _position))
-                    SendFrame(record.Channel, _position);
+                    SendFrame(record.Channel, _position, 0);
                 SendPosition(Packets.TimeIndex(_position));
                 _position = _position.AddSeconds(1);
                 await Task.Delay(10);

@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Http.Json;
+using System.Net.Sockets;
 using System.Text.Json;
 using Xunit;
 
@@ -33,10 +34,10 @@ public sealed class ExportJobTests : IDisposable
         var download = await _client.GetAsync($"/api/jobs/{id}/download");
         Assert.Equal("video/mp4", download.Content.Headers.ContentType?.MediaType);
         Assert.Equal(await File.ReadAllBytesAsync(path), await download.Content.ReadAsByteArrayAsync());
-        // The stand-in plays a frame a second: every one of the 11 in the period is there.
+        // The stand-in plays a frame a second: the 11 in the period are there, and none after it.
         var (codec, packets) = ExporterHost.ProbeVideo(path);
         Assert.Equal("mjpeg", codec);
-        Assert.InRange(packets, 11, 60);
+        Assert.Equal(11, packets);
     }
 
     [Fact]
@@ -50,7 +51,18 @@ public sealed class ExportJobTests : IDisposable
         Assert.Equal("completed", (await ExporterHost.WaitForAsync(_client, id, "completed", "failed")).GetProperty("status").GetString());
         var (codec, packets) = ExporterHost.ProbeVideo(path);
         Assert.Equal("hevc", codec);
-        Assert.InRange(packets, 11, 60);
+        Assert.Equal(11, packets);
+    }
+
+    [Fact]
+    public async Task JobWhoseEndIsBeforeItsStartFindsNoFrames()
+    {
+        var created = await _client.PostAsJsonAsync("/api/jobs", ExporterHost.Request(_server, -5, Path.Combine(_folder, "none.mp4")));
+        var id = (await created.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("job_id").GetString()!;
+
+        var job = await ExporterHost.WaitForAsync(_client, id, "completed", "failed");
+        Assert.Equal("failed", job.GetProperty("status").GetString());
+        Assert.Equal("No frames for the selected period", job.GetProperty("errors")[0].GetProperty("message").GetString());
     }
 
     [Fact]
@@ -108,6 +120,30 @@ public sealed class ExportJobTests : IDisposable
         Assert.Equal("ArchiveConnection", error.GetProperty("block").GetString());
         Assert.Equal("connectionFailed", error.GetProperty("code").GetString());
         Assert.False(File.Exists(Path.Combine(_folder, "refused.mp4")));
+    }
+
+    [Fact]
+    public async Task PlatformJobWhoseApprovalFailsEndsAsAConnectionError()
+    {
+        // Nothing listens where the platform should be, so it approves no login.
+        var closed = new TcpListener(IPAddress.Loopback, 0);
+        closed.Start();
+        var platform = $"http://127.0.0.1:{((IPEndPoint)closed.LocalEndpoint).Port}";
+        closed.Stop();
+        var source = new
+        {
+            type_connection = "platform", host = "127.0.0.1", port = _server.Port, channel = 0, inn = "1234567890",
+            platform_url = platform, platform_jwt = "jwt",
+            start_position = VideoServerHost.RecordStart, end_position = VideoServerHost.RecordStart.AddSeconds(10)
+        };
+        var created = await _client.PostAsJsonAsync("/api/v2/jobs", new { source, output = new { path = Path.Combine(_folder, "platform.mp4") } });
+        var id = (await created.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("job_id").GetString()!;
+
+        var job = await ExporterHost.WaitForAsync(_client, id, "completed", "failed");
+        Assert.Equal("failed", job.GetProperty("status").GetString());
+        var error = job.GetProperty("errors")[0];
+        Assert.Equal("ArchiveConnection", error.GetProperty("block").GetString());
+        Assert.Equal("connectionFailed", error.GetProperty("code").GetString());
     }
 
     [Fact]

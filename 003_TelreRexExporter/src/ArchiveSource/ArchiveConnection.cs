@@ -192,7 +192,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
 
     /// <summary>
     /// Connection approved through the middleware. The approval callback runs fire-and-forget, and
-    /// a null session or an error closes the server connection.
+    /// a null session or an error closes the server connection and ends the pending login.
     /// </summary>
     public static async Task<ArchiveConnection> ConnectAsync(ILogger logger, MiddlewareClient middlewareClient,
         string host, ushort port, string inn, int channelId, DateTime startPosition, DateTime endPosition,
@@ -206,6 +206,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         // The stub grants every permission, so permission checks on the server object never block
         // playback.
         var permissions = new PermissionSubscriptionStub();
+        var refused = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
         var server = new EnterpriseApprovedServer(host, port, id, () => true,
             (sender, token, cancelToken) => _ = Task.Run(async () =>
             {
@@ -217,6 +218,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
                     if (session == null)
                     {
                         sender.Close();
+                        refused.Cancel();
                     }
                 }
                 catch (OperationCanceledException)
@@ -226,13 +228,19 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
                 {
                     logger.LogError(e, "Failed connect video server");
                     sender.Close();
+                    refused.Cancel();
                 }
             }, cancelToken), permissions);
 
-        await server.ConnectAsync(cancellationToken);
+        try
+        {
+            await server.ConnectAsync(refused.Token);
+        }
+        catch (OperationCanceledException) when (!cancellationToken.IsCancellationRequested)
+        {
+        }
 
-        // Approval can close the connection during ConnectAsync without throwing, so the state is
-        // checked here.
+        // A refused approval ends ConnectAsync without connecting, so the state is checked here.
         if (!server.IsConnected)
         {
             throw new PipelineBlockException(nameof(ArchiveConnection),
@@ -296,7 +304,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         var hasFrames = false;
 
         // Stop is sent only once, when the server position passes the end. After that, the loop
-        // hands on what is queued, then flushes and exits.
+        // hands on what is queued up to the end, then flushes and exits.
         while (!cancellationToken.IsCancellationRequested)
         {
             if (!_hasStopBeenSent && _archiveSub.CurrentPosition > _endPosition)
@@ -337,6 +345,13 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
 
             if (TryDequeue(out var message))
             {
+                // What the server plays past the end (before Stop takes effect, or from a later
+                // record when the period has none) is not handed on.
+                if (message.Timestamp > _endPosition)
+                {
+                    continue;
+                }
+
                 hasFrames = true;
 
                 if (message is VideoMessage video)

@@ -213,6 +213,13 @@ public sealed class Fmp4MuxerEngine : TargetBlockBase<MediaPacket>, IPipelineSin
             data->dts = data->pts;
         }
 
+        // A video sample without a duration, last in its fragment, would never be shown: it lasts
+        // one frame at the source's rate.
+        if (index == 0 && data->duration <= 0)
+        {
+            data->duration = (long)(TimeSpan.TicksPerSecond / _source.AvgFps);
+        }
+
         ffmpeg.av_packet_rescale_ts(data, MediaPacket.TicksTimeBase, FFmpegAbi.TimeBase(_streams[index]));
         // MP4 wants each track's times strictly rising.
         var lastDts = _lastDts[index];
