@@ -279,9 +279,10 @@ namespace TelreRex.Export
             if (!streamsPropertiesDetected)
                 return false;
             
+            // The replay has pushed this message too, so the caller does not push it again.
             InitContextAndPushBuffer(streamsProperties);
 
-            return true;
+            return false;
         }
 
         private void InitContextAndPushBuffer(StreamsProperties streamsProperties)

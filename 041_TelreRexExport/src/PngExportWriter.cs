@@ -308,6 +308,11 @@ internal class PngExportWriter : IDisposable
                         };
                     });
 
+                    // The depth decoder's picture is BGR24: red and blue change places.
+                    var pixels = new Span<byte>(currentFrame.Data.ToPointer(), currentFrame.Size);
+                    for (var i = 0; i < pixels.Length; i += 3)
+                        (pixels[i], pixels[i + 2]) = (pixels[i + 2], pixels[i]);
+
                     var encoder = GetEncoderByFrame(currentFrame);
                     if (!encoder.Push(currentFrame.Data, currentFrame.Size))
                     {

@@ -30,7 +30,8 @@ public class ExportTests
     [Fact]
     public async Task ClipIsExportedWithItsAudioAndTimestampSubtitles()
     {
-        var video = ExportSource.Video(2);
+        // Three seconds recorded, two asked for: the frames from 0 to 2 s, each written once.
+        var video = ExportSource.Video(3);
         // A second of 16-bit big-endian samples at 8 kHz in tenths, from the first frame on.
         var audio = Enumerable.Range(0, 10).Select(i => new ExportAudioMessage
         {
@@ -45,6 +46,7 @@ public class ExportTests
         var file = Assert.IsType<SuccessExportTaskResult>(result).File.FullName;
         Assert.Equal(".mkv", Path.GetExtension(file));
         Assert.Equal(["codec_name=h264", "codec_name=pcm_s16le", "codec_name=subrip"], Media.Probe(file, "stream=codec_name"));
+        Assert.Equal(["nb_read_packets=51"], Media.Probe(file, "stream=nb_read_packets -count_packets -select_streams v"));
         var duration = double.Parse(Media.Probe(file, "format=duration")[0].Split('=')[1], CultureInfo.InvariantCulture);
         Assert.InRange(duration, 1.9, 2.1);
     }
