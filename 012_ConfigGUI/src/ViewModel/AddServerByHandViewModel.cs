@@ -122,6 +122,7 @@ public sealed class AddServerByHandViewModel : NavigationViewModel<AddServerByHa
         _analyticsServer.Data.Host     = Host;
         _analyticsServer.Data.Login    = Login;
         _analyticsServer.Data.Password = Password;
+        Model.Save();
     }
     
     protected override void OnPropertyChanged(string? propertyName = null)

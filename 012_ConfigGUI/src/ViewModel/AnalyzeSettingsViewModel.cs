@@ -126,7 +126,7 @@ public sealed class AnalyzeSettingsViewModel :
         Initialize();
     }
 
-    private void Initialize()
+    private async void Initialize()
     {
         Model.Data.ServerData serverData = Model.Data.ActiveServer.Data;
         Model.Data.ActiveServer.LicenseInfoUpdated += ActiveServerOnLicenseInfoUpdated;
@@ -134,11 +134,14 @@ public sealed class AnalyzeSettingsViewModel :
         // The channel limit is cached here and refreshed only when the server reports new licence
         // info.
         _maxChannelCount = serverData.LicenseInfo.MaxChannelsCount;
-
-        SetupView();
-        CheckMaxChannel();
-
         _isArm = IsArmArchitecture(Model.Data.ActiveServer.Data);
+
+        // The server list read only each channel's name and index; the tiles show its settings.
+        IsAction = true;
+        if (await LoadChannelsAsync().ConfigureAwait(true))
+            SetupView();
+        IsAction = false;
+        CheckMaxChannel();
 
         _timer.Interval = 30000;
         _timer.Enabled = true;
@@ -174,39 +177,9 @@ public sealed class AnalyzeSettingsViewModel :
 
         IsAction = true;
 
-        var server = Model.Data.ActiveServer;
-        var serverData = server.Data;
-        var serverUri = GetServerUri(serverData);
         try
         {
-            // ConfigureAwait(true) keeps each continuation on the context that started the
-            // handler. Errors from the helpers surface through ConnectError rather than
-            // exceptions, so it is checked after every call.
-            var channels = await GetChannelsInfoAsync(_httpService, serverUri).ConfigureAwait(true);
-            if(!string.IsNullOrWhiteSpace(ConnectError))
-                return;
-
-            server.CreateChannelsData(channels, _isArm);
-            if(ConnectError is not null)
-                return;
-
-            // One channel fetch and one status fetch per channel, one after another, so a refresh
-            // takes time in proportion to the number of channels. The first reported error stops
-            // the loop, leaving later channels with their previous data.
-            foreach (var channel in server.Data.AnalyticsChannels)
-            {
-                var id = channel.Index;
-                var channelData = await GetAnalyticsChannelAsync(serverUri, id).ConfigureAwait(true);
-                var apiVersion = Utils.VersionHelper.GetVersion(serverData.ServerInfo.ApiVersion);
-                var status = await GetServerStatusAsync(serverUri, apiVersion).ConfigureAwait(true);
-
-                if (!string.IsNullOrWhiteSpace(ConnectError))
-                    return;
-
-                server.UpdateChannelData(channelData, status, id);
-            }
-
-            if(ConnectError is not null)
+            if (!await LoadChannelsAsync().ConfigureAwait(true))
                 return;
 
             // System.Timers.Timer raises Elapsed on a thread-pool thread, so the tile rebuild,
@@ -224,6 +197,46 @@ public sealed class AnalyzeSettingsViewModel :
         {
             IsAction = false;
         }
+    }
+
+    /// <summary>
+    /// Reads the channel list and then each channel with the server's status into the model. False
+    /// when a request failed (ConnectError tells which).
+    /// </summary>
+    private async System.Threading.Tasks.Task<bool> LoadChannelsAsync()
+    {
+        var server = Model.Data.ActiveServer;
+        var serverData = server.Data;
+        var serverUri = GetServerUri(serverData);
+
+        // ConfigureAwait(true) keeps each continuation on the context that started the
+        // handler. Errors from the helpers surface through ConnectError rather than
+        // exceptions, so it is checked after every call.
+        var channels = await GetChannelsInfoAsync(_httpService, serverUri).ConfigureAwait(true);
+        if(!string.IsNullOrWhiteSpace(ConnectError))
+            return false;
+
+        server.CreateChannelsData(channels, _isArm);
+        if(ConnectError is not null)
+            return false;
+
+        // One channel fetch and one status fetch per channel, one after another, so a refresh
+        // takes time in proportion to the number of channels. The first reported error stops
+        // the loop, leaving later channels with their previous data.
+        foreach (var channel in server.Data.AnalyticsChannels)
+        {
+            var id = channel.Index;
+            var channelData = await GetAnalyticsChannelAsync(serverUri, id).ConfigureAwait(true);
+            var apiVersion = Utils.VersionHelper.GetVersion(serverData.ServerInfo.ApiVersion);
+            var status = await GetServerStatusAsync(serverUri, apiVersion).ConfigureAwait(true);
+
+            if (!string.IsNullOrWhiteSpace(ConnectError))
+                return false;
+
+            server.UpdateChannelData(channelData, status, id);
+        }
+
+        return ConnectError is null;
     }
 
     /// <summary>
