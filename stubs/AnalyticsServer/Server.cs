@@ -1,10 +1,12 @@
 // Stand-in for the analytics server that TelreRex.Analytics.SDK talks to, not the server itself: its
 // HTTP API on 127.0.0.1 with a free port, everything held in memory. Logins are checked against the
-// users of its access settings and answered with tokens; channels, storage, access, cars, persons,
-// parkings and the gesture and class-counting alarm rules are stored as the client sends them, Kafka settings once one of their brokers answers;
-// searches filter the events it was given by time and count; its event stream, detector-test and
-// settings websockets push what it is told to publish; it serves UPnP descriptions for discovery. No
-// analytics runs here.
+// users of its access settings and answered with tokens; channels, storage, access, integrations, cars,
+// persons and their groups, parkings and parking groups, codes and code groups, and the code, gesture and
+// class-counting alarm rules are stored as the client sends them, Kafka settings once one of their brokers
+// answers; a database connection is checked by connecting to it; the face-template migration runs over
+// the persons stored; searches filter the events it was given by time and count; its event stream,
+// detector-test and settings websockets push what it is told to publish; it serves UPnP descriptions
+// for discovery. No analytics runs here.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.WebSockets;
@@ -13,6 +15,7 @@ using System.Threading.Channels;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -37,6 +40,25 @@ public sealed class Server : IAsyncDisposable
     private JObject _access;
     private JObject _storage = new();
     private JObject _kafka = JObject.FromObject(new { IsEnabled = false, Url = "", Topic = "" });
+    private readonly Dictionary<string, JToken> _integrations = new()
+    {
+        ["/api/integrations/"] = JObject.FromObject(new { IsEnabled = false }),
+        ["/api/integrations/licenseServer"] = new JObject { ["Url"] = null, ["Password"] = null },
+        ["/api/integrations/alprCorelicenseServer"] = JObject.FromObject(new { Host = "", Port = 0 })
+    };
+    private readonly Dictionary<string, JObject> _channelsGroups = new();
+    private readonly Dictionary<string, JObject> _codes = new();
+    private readonly Dictionary<string, JObject> _codesGroups = new();
+    private readonly HashSet<(string Code, string Group)> _codeMembers = new();
+    private readonly Dictionary<string, JObject> _parkingGroups = new();
+    private JArray _personGroups = new();
+    private readonly JObject _migration = new()
+    {
+        ["id"] = "face-method-template-migration", ["status"] = "NotStarted", ["is_available"] = true,
+        ["description"] = "Face templates rebuilt from the persons' photos by the new method", ["progress"] = 0,
+        ["total_count"] = 0, ["success_count"] = 0, ["failed_count"] = 0, ["failed_objects"] = new JArray()
+    };
+    private CancellationTokenSource? _migrationRun;
     private WebApplication? _app;
     private CancellationTokenSource _streamCuts = new();
 
@@ -52,15 +74,31 @@ public sealed class Server : IAsyncDisposable
     public List<int> MacrosRun { get; } = new();
 
     /// <summary>
+    /// Persons a face-template migration can take: this long for each.
+    /// </summary>
+    public TimeSpan MigrationStep { get; init; } = TimeSpan.FromSeconds(1);
+
+    /// <summary>
+    /// Persons the face base can hold (api/face/license).
+    /// </summary>
+    public int MaxPersons { get; init; } = 1000;
+
+    /// <summary>
     /// UPnP descriptions served under /discovery/, by file name: the model name each one reports.
     /// </summary>
     public ConcurrentDictionary<string, string> Descriptions { get; } = new();
 
-    public async Task<Uri> StartAsync()
+    /// <summary>
+    /// Listens at the given address (http://host:port), by default on 127.0.0.1 at a free port.
+    /// </summary>
+    public async Task<Uri> StartAsync(string? url = null)
     {
         WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
         builder.Logging.ClearProviders();
-        builder.WebHost.UseKestrel(kestrel => kestrel.Listen(IPAddress.Loopback, 0));
+        if (url == null)
+            builder.WebHost.UseKestrel(kestrel => kestrel.Listen(IPAddress.Loopback, 0));
+        else
+            builder.WebHost.UseUrls(url);
         _app = builder.Build();
         _app.UseWebSockets();
         _app.Use(async (context, next) =>
@@ -80,6 +118,8 @@ public sealed class Server : IAsyncDisposable
         MapStores(_app);
         MapRules(_app);
         MapAreas(_app);
+        MapFaceBase(_app);
+        MapMigrations(_app);
         MapStreams(_app);
         _app.MapGet("/discovery/{file}", (string file) => Descriptions.TryGetValue(file, out var model)
             ? Results.Text(Description(model), "text/xml")
@@ -138,6 +178,17 @@ public sealed class Server : IAsyncDisposable
         lock (_sync)
             foreach (var test in _detectorTests.Where(t => t.Channel == channel))
                 test.Frames.Writer.TryWrite((frame.ToString(Formatting.None), image));
+    }
+
+    /// <summary>
+    /// Stores a channels group, as the server's administration makes them; the clients only read them.
+    /// </summary>
+    public string AddChannelsGroup(string name, string? description = null)
+    {
+        var id = Guid.NewGuid().ToString();
+        lock (_sync)
+            _channelsGroups[id] = new JObject { ["Id"] = id, ["Name"] = name, ["Description"] = description };
+        return id;
     }
 
     /// <summary>
@@ -206,7 +257,7 @@ public sealed class Server : IAsyncDisposable
     {
         app.MapGet("/api/server", () => Json(JObject.FromObject(new
         {
-            Name, ServerID, Version = ApiVersion, ApiVersion, IsArm = false, OsPlatform = "Linux", IsServiceMode = false
+            Name, ServerID, Version = ApiVersion, ApiVersion, IsArm = false, OsPlatform = "Linux", IsServiceMode = MigrationRuns
         })));
         app.MapPut("/api/server/update", async (HttpRequest request) =>
         {
@@ -248,6 +299,12 @@ public sealed class Server : IAsyncDisposable
                         ["WorkingStatusInfo"] = WorkingStatus(c.Value)
                     }))
                 });
+        });
+        // Performance is judged on the channels it processes: none enabled, nothing to judge.
+        app.MapGet("/api/status/performance", () =>
+        {
+            lock (_sync)
+                return Json(new JValue(_channels.Values.Any(c => c["IsEnabled"]?.Value<bool>() == true) ? "Excellent" : "None"));
         });
         app.MapPost("/api/commands/restart", () => Restart());
         app.MapGet("/api/commands/restart", () => Restart());
@@ -342,6 +399,42 @@ public sealed class Server : IAsyncDisposable
         });
         app.MapPost("/api/channels/enable/{id:int}", (int id) => Enable(id, true));
         app.MapPost("/api/channels/{id:int}/disable", (int id) => Enable(id, false));
+        app.MapPost("/api/channels/multiple/enable", async (HttpRequest request) => ForChannels(await ReadIdsAsync(request), id => _channels[id]["IsEnabled"] = true));
+        app.MapPost("/api/channels/multiple/disable", async (HttpRequest request) => ForChannels(await ReadIdsAsync(request), id => _channels[id]["IsEnabled"] = false));
+        app.MapPost("/api/channels/multiple/delete", async (HttpRequest request) => ForChannels(await ReadIdsAsync(request), id => _channels.Remove(id)));
+        // Each channel is copied under the next free index; the answer is the copies' indexes.
+        app.MapPost("/api/channels/multiple/copy", async (HttpRequest request) =>
+        {
+            var copies = new JArray();
+            var result = ForChannels(await ReadIdsAsync(request), id =>
+            {
+                var copy = _channels.Keys.Max() + 1;
+                _channels[copy] = (JObject)_channels[id].DeepClone();
+                copies.Add(copy);
+            });
+            return copies.Count > 0 ? Json(copies) : result;
+        });
+    }
+
+    private static async Task<List<int>> ReadIdsAsync(HttpRequest request)
+    {
+        using var reader = new StreamReader(request.Body);
+        return JArray.Parse(await reader.ReadToEndAsync()).Values<int>().ToList();
+    }
+
+    /// <summary>
+    /// Does the change to every channel asked for, or to none when one of them is not there.
+    /// </summary>
+    private IResult ForChannels(List<int> ids, Action<int> change)
+    {
+        lock (_sync)
+        {
+            if (ids.Count == 0 || !ids.All(_channels.ContainsKey))
+                return Results.NotFound();
+            ids.ForEach(change);
+        }
+        NotifySettings("ChannelsServerSettingsResponse");
+        return Results.Ok();
     }
 
     private IResult Enable(int id, bool enabled)
@@ -367,6 +460,24 @@ public sealed class Server : IAsyncDisposable
             NotifySettings("ServerSettingsResponse");
             return Results.Ok();
         });
+        // The database is checked by connecting to its host and port within the time given; the
+        // answer is nothing, or the exception that the connection ended with.
+        app.MapPut("/api/storage/check", async (HttpRequest request) =>
+        {
+            var check = await ReadAsync(request);
+            var connection = check["StorageConnectionSettings"];
+            using var client = new System.Net.Sockets.TcpClient();
+            try
+            {
+                var timeOut = TimeSpan.TryParse(check["TimeOut"]?.Value<string>(), out var t) ? t : TimeSpan.FromSeconds(10);
+                await client.ConnectAsync(connection?["Host"]?.Value<string>() ?? "", connection?["Port"]?.Value<int>() ?? 0).WaitAsync(timeOut);
+                return Results.Ok();
+            }
+            catch (Exception exception) when (exception is System.Net.Sockets.SocketException or TimeoutException or ArgumentException)
+            {
+                return Results.Text(JsonConvert.SerializeObject(exception), "application/json");
+            }
+        });
         app.MapGet("/api/access", () => { lock (_sync) return Json(_access); });
         app.MapPut("/api/access", async (HttpRequest request) =>
         {
@@ -379,6 +490,17 @@ public sealed class Server : IAsyncDisposable
             return Results.Ok();
         });
         app.MapPost("/api/access/key", () => Json(new JValue(Convert.ToBase64String(Guid.NewGuid().ToByteArray()))));
+        foreach (var route in _integrations.Keys.ToList())
+        {
+            app.MapGet(route, () => { lock (_sync) return Json(_integrations[route]); });
+            app.MapPost(route, async (HttpRequest request) =>
+            {
+                var settings = await ReadAsync(request);
+                lock (_sync)
+                    _integrations[route] = settings;
+                return Json(settings);
+            });
+        }
         app.MapGet("/api/integrations/kafka", () => { lock (_sync) return Json(_kafka); });
         app.MapPost("/api/integrations/kafka", async (HttpRequest request) =>
         {
@@ -438,41 +560,92 @@ public sealed class Server : IAsyncDisposable
     }
 
     /// <summary>
-    /// The alarm rules of gestures and of class counting: each is stored as the client sends it, under a new id when it is
-    /// created; the list answers each rule's id, name and description.
+    /// The alarm rules of gestures, class counting and codes, the codes and their groups: each is stored
+    /// as the client sends it, under a new id when it is created; the list answers each one's id, name
+    /// and description (and a code's value). A code belongs to the groups that list it, as a group holds
+    /// the codes that name it: each side reads the other's members.
     /// </summary>
     private void MapRules(WebApplication app)
     {
-        foreach (var route in new[] { "/api/gesture/conditions/", "/api/classcounting/conditions/" })
+        string[] described = ["Id", "Name", "Description"];
+        foreach (var route in new[] { "/api/gesture/conditions/", "/api/classcounting/conditions/", "/api/code/conditions/" })
+            MapCrud(app, route, new Dictionary<string, JObject>(), described);
+        MapCrud(app, "/api/code/codes/", _codes, ["Id", "Name", "CodeValue", "Description"],
+            code => Related(code, "CodesGroups", _codesGroups, described, m => m.Code, m => m.Group),
+            (id, code) => Relate(id, code?["CodesGroups"], m => m.Code, g => (id, g)));
+        MapCrud(app, "/api/code/groups/", _codesGroups, described,
+            group => Related(group, "Codes", _codes, ["Id", "Name", "CodeValue", "Description"], m => m.Group, m => m.Code),
+            (id, group) => Relate(id, group?["Codes"], m => m.Group, c => (c, id)));
+        app.MapGet("/api/channelsgroups/", () => { lock (_sync) return Json(new JArray(_channelsGroups.Values)); });
+        app.MapGet("/api/channelsgroups/{id}", (string id) => { lock (_sync) return _channelsGroups.TryGetValue(id, out var group) ? Json(group) : Results.NotFound(); });
+    }
+
+    private void MapCrud(WebApplication app, string route, Dictionary<string, JObject> items, string[] listed,
+        Func<JObject, JObject>? read = null, Action<string, JObject?>? written = null)
+    {
+        app.MapGet(route, () =>
         {
-            var rules = new Dictionary<string, JObject>();
-            app.MapGet(route, () =>
+            lock (_sync)
+                return Json(new JArray(items.Values.Select(r => new JObject(listed.Select(key => new JProperty(key, r[key]))))));
+        });
+        app.MapGet(route + "{id}", (string id) => { lock (_sync) return items.TryGetValue(id, out var item) ? Json(read?.Invoke(item) ?? item) : Results.NotFound(); });
+        app.MapPost(route, async (HttpRequest request) =>
+        {
+            var item = await ReadAsync(request);
+            var id = Guid.NewGuid().ToString();
+            item["Id"] = id;
+            lock (_sync)
             {
-                lock (_sync)
-                    return Json(new JArray(rules.Values.Select(r => new JObject { ["Id"] = r["Id"], ["Name"] = r["Name"], ["Description"] = r["Description"] })));
-            });
-            app.MapGet(route + "{id}", (string id) => { lock (_sync) return rules.TryGetValue(id, out var rule) ? Json(rule) : Results.NotFound(); });
-            app.MapPost(route, async (HttpRequest request) =>
+                written?.Invoke(id, item);
+                items[id] = item;
+                return Json(read?.Invoke(item) ?? item);
+            }
+        });
+        app.MapPut(route + "{id}", async (string id, HttpRequest request) =>
+        {
+            var item = await ReadAsync(request);
+            item["Id"] = id;
+            lock (_sync)
             {
-                var rule = await ReadAsync(request);
-                rule["Id"] = Guid.NewGuid().ToString();
-                lock (_sync)
-                    rules[rule["Id"]!.Value<string>()!] = rule;
-                return Json(rule);
-            });
-            app.MapPut(route + "{id}", async (string id, HttpRequest request) =>
+                if (!items.ContainsKey(id))
+                    return Results.NotFound();
+                written?.Invoke(id, item);
+                items[id] = item;
+            }
+            return Results.Ok();
+        });
+        app.MapDelete(route + "{id}", (string id) =>
+        {
+            lock (_sync)
             {
-                var rule = await ReadAsync(request);
-                lock (_sync)
-                {
-                    if (!rules.ContainsKey(id))
-                        return Results.NotFound();
-                    rules[id] = rule;
-                }
-                return Results.Ok();
-            });
-            app.MapDelete(route + "{id}", (string id) => { lock (_sync) return rules.Remove(id) ? Results.Ok() : Results.NotFound(); });
-        }
+                written?.Invoke(id, null);
+                return items.Remove(id) ? Results.Ok() : Results.NotFound();
+            }
+        });
+    }
+
+    /// <summary>
+    /// The item with its members of the other side, each described by the keys listed.
+    /// </summary>
+    private JObject Related(JObject item, string name, Dictionary<string, JObject> others, string[] listed,
+        Func<(string Code, string Group), string> self, Func<(string Code, string Group), string> other)
+    {
+        var copy = (JObject)item.DeepClone();
+        copy[name] = new JArray(_codeMembers.Where(m => self(m) == item["Id"]!.Value<string>() && others.ContainsKey(other(m)))
+            .Select(m => new JObject(listed.Select(key => new JProperty(key, others[other(m)][key])))));
+        return copy;
+    }
+
+    /// <summary>
+    /// The item's members become those it lists (none once it is deleted); the list is kept as
+    /// memberships, not in the item.
+    /// </summary>
+    private void Relate(string id, JToken? members, Func<(string Code, string Group), string> self, Func<string, (string, string)> member)
+    {
+        _codeMembers.RemoveWhere(m => self(m) == id);
+        foreach (var other in members?.Select(m => m["Id"]?.Value<string>()).OfType<string>() ?? [])
+            _codeMembers.Add(member(other));
+        (members?.Parent as JProperty)?.Remove();
     }
 
     private List<JObject> Events(string store) => _events.TryGetValue(store, out var list) ? list : new List<JObject>();
@@ -516,6 +689,31 @@ public sealed class Server : IAsyncDisposable
             var parkings = (await ReadAsync(request))["parkings"]?.Values<string>().ToList();
             lock (_sync)
                 return Json(new JArray(_activeParkings.Where(p => parkings == null || parkings.Count == 0 || parkings.Contains(p["parking"]?.Value<string>()))));
+        });
+        app.MapGet("/api/parking/group", () => { lock (_sync) return Json(new JArray(_parkingGroups.Values)); });
+        app.MapPost("/api/parking/group/add", async (HttpRequest request) =>
+        {
+            var group = new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = (await ReadAsync(request))["name"] };
+            lock (_sync)
+                _parkingGroups[group["id"]!.Value<string>()!] = group;
+            return Json(group);
+        });
+        app.MapPost("/api/parking/group/modify", async (HttpRequest request) =>
+        {
+            var modify = await ReadAsync(request);
+            lock (_sync)
+            {
+                if (!_parkingGroups.TryGetValue(modify["id"]?.Value<string>() ?? "", out var group))
+                    return Results.NotFound();
+                group["name"] = modify["modify"]?["name"];
+                return Json(group);
+            }
+        });
+        app.MapPost("/api/parking/group/delete", async (HttpRequest request) =>
+        {
+            var id = (await ReadAsync(request))["id"]?.Value<string>() ?? "";
+            lock (_sync)
+                return _parkingGroups.Remove(id) ? Results.Ok() : Results.NotFound();
         });
         app.MapPost("/api/auto/cars/add", async (HttpRequest request) =>
         {
@@ -563,6 +761,171 @@ public sealed class Server : IAsyncDisposable
                 return Json(true);
             }
         });
+    }
+
+    /// <summary>
+    /// The face base beside adding and reading one person: its licence, every person (photos only
+    /// when asked for), persons by id, the groups (a new list replaces the old, and persons keep only
+    /// the groups that stay), an edit (the photo only when it is to be replaced), and a person deleted
+    /// or restored, which stays in the base marked as deleted.
+    /// </summary>
+    private void MapFaceBase(WebApplication app)
+    {
+        app.MapGet("/api/face/license", () => Json(new JObject { ["maxpersons"] = MaxPersons, ["islicenseexpired"] = false }));
+        app.MapGet("/api/face/persons", (HttpRequest request) =>
+        {
+            bool withPhoto = string.Equals(request.Query["need_photo"], "true", StringComparison.OrdinalIgnoreCase);
+            lock (_sync)
+                return Json(new JArray(_persons.Values.Select(p => WithPhoto(p, withPhoto))));
+        });
+        app.MapPost("/api/face/persons/", async (HttpRequest request) =>
+        {
+            using var reader = new StreamReader(request.Body);
+            var ids = JArray.Parse(await reader.ReadToEndAsync()).Values<string>();
+            lock (_sync)
+                return Json(new JArray(ids.Where(id => id != null && _persons.ContainsKey(id)).Select(id => _persons[id!])));
+        });
+        app.MapGet("/api/face/groups", () => { lock (_sync) return Json(_personGroups); });
+        app.MapPost("/api/face/groups", async (HttpRequest request) =>
+        {
+            using var reader = new StreamReader(request.Body);
+            var groups = JArray.Parse(await reader.ReadToEndAsync());
+            lock (_sync)
+            {
+                _personGroups = groups;
+                foreach (var person in _persons.Values.Where(p => p["groups"] is JArray))
+                    person["groups"] = new JArray(person["groups"]!.Select(g => groups.FirstOrDefault(n => JToken.DeepEquals(n["id"], g["id"]))).OfType<JToken>());
+            }
+            return Results.Ok();
+        });
+        app.MapPost("/api/face/editperson", async (HttpRequest request) =>
+        {
+            var edit = await ReadAsync(request);
+            bool updatePhoto = string.Equals(request.Query["updatePhoto"], "true", StringComparison.OrdinalIgnoreCase);
+            lock (_sync)
+            {
+                if (!_persons.TryGetValue(edit["id"]?.Value<string>() ?? "", out var person))
+                    return Results.NotFound();
+                if (_persons.Values.Any(p => p != person && new[] { "lastname", "firstname", "middlename", "birthdate" }.All(k => JToken.DeepEquals(p[k], edit[k]))))
+                    return Results.Json(new { code = "PersonAlreadyExist", description = "The person is already in the base" }, statusCode: 409);
+                if (!updatePhoto)
+                    edit["photo"] = person["photo"];
+                edit["added"] = person["added"];
+                edit["deleted"] = person["deleted"];
+                _persons[person["id"]!.Value<string>()!] = edit;
+                return Json(edit);
+            }
+        });
+        app.MapPost("/api/face/deleteperson", async (HttpRequest request) => MarkDeleted(await ReadAsync(request), true));
+        app.MapPost("/api/face/restoreperson", async (HttpRequest request) => MarkDeleted(await ReadAsync(request), false));
+    }
+
+    private static JObject WithPhoto(JObject person, bool withPhoto)
+    {
+        if (withPhoto)
+            return person;
+        var copy = (JObject)person.DeepClone();
+        copy.Remove("photo");
+        return copy;
+    }
+
+    private IResult MarkDeleted(JObject request, bool deleted)
+    {
+        lock (_sync)
+        {
+            if (!_persons.TryGetValue(request["object"]?.Value<string>() ?? "", out var person))
+                return Results.NotFound();
+            person["deleted"] = deleted;
+            return Results.Ok();
+        }
+    }
+
+    private bool MigrationRuns { get { lock (_sync) return _migration["status"]!.Value<string>() == "InProgress"; } }
+
+    /// <summary>
+    /// Its one migration, the face templates: run, it takes the persons one by one (MigrationStep
+    /// each); a person with a photo gets a template again, one without is a failed object of the
+    /// report, and the migration ends with errors. The server is in service mode while it runs; a cancel stops it where it is.
+    /// </summary>
+    private void MapMigrations(WebApplication app)
+    {
+        const string route = "/api/migrations/face-method-template-migration";
+        app.MapGet("/api/migrations/", () => { lock (_sync) return Json(new JArray(Described(_migration, "progress", "failed_objects"))); });
+        app.MapGet(route + "/status", () => { lock (_sync) return Json(Described(_migration, "is_available", "last_update", "failed_objects")); });
+        app.MapGet(route + "/report", () => { lock (_sync) return Json(Described(_migration, "progress")); });
+        app.MapPost(route, () =>
+        {
+            List<JObject> persons;
+            var run = new CancellationTokenSource();
+            lock (_sync)
+            {
+                if (MigrationRuns)
+                    return Results.Conflict();
+                persons = _persons.Values.ToList();
+                _migrationRun = run;
+                foreach (var (key, value) in new (string, JToken)[] { ("status", "InProgress"), ("is_available", false), ("progress", 0),
+                    ("total_count", persons.Count), ("success_count", 0), ("failed_count", 0), ("failed_objects", new JArray()), ("last_update", DateTime.UtcNow) })
+                    _migration[key] = value;
+            }
+            _ = Task.Run(async () =>
+            {
+                try
+                {
+                    foreach (var person in persons)
+                    {
+                        await Task.Delay(MigrationStep, run.Token);
+                        lock (_sync)
+                        {
+                            bool moved = person["photo"] is { Type: JTokenType.String } photo && photo.Value<string>() != "";
+                            _migration[moved ? "success_count" : "failed_count"] = _migration[moved ? "success_count" : "failed_count"]!.Value<int>() + 1;
+                            if (!moved)
+                                ((JArray)_migration["failed_objects"]!).Add(new JObject
+                                {
+                                    ["id"] = Guid.NewGuid(), ["object_type"] = "PersonObjectMigrationFailed", ["person_object_id"] = person["id"]
+                                });
+                            _migration["progress"] = 100 * (_migration["success_count"]!.Value<int>() + _migration["failed_count"]!.Value<int>()) / persons.Count;
+                        }
+                    }
+                    EndMigration(false);
+                }
+                catch (OperationCanceledException)
+                {
+                    EndMigration(true);
+                }
+            });
+            return Results.Ok();
+        });
+        app.MapDelete(route, () =>
+        {
+            lock (_sync)
+            {
+                if (!MigrationRuns)
+                    return Results.NotFound();
+                _migrationRun!.Cancel();
+                return Results.Ok();
+            }
+        });
+    }
+
+    private void EndMigration(bool cancelled)
+    {
+        lock (_sync)
+        {
+            var status = cancelled ? "Cancelled" : _migration["failed_count"]!.Value<int>() > 0 ? "CompletedWithErrors" : "Completed";
+            _migration["status"] = status;
+            _migration["is_available"] = status != "Completed";
+            if (!cancelled)
+                _migration["progress"] = 100;
+            _migration["last_update"] = DateTime.UtcNow;
+        }
+    }
+
+    private static JObject Described(JObject item, params string[] without)
+    {
+        var copy = (JObject)item.DeepClone();
+        foreach (var key in without)
+            copy.Remove(key);
+        return copy;
     }
 
     private void MapStreams(WebApplication app)
@@ -698,6 +1061,11 @@ public sealed class Server : IAsyncDisposable
 
     private static IResult Json(object value) =>
         Results.Text(value is JToken token ? token.ToString(Formatting.None) : JsonConvert.SerializeObject(value), "application/json");
+
+    /// <summary>
+    /// Completes once the process is told to stop (Ctrl+C, SIGTERM).
+    /// </summary>
+    public Task WaitForShutdownAsync() => _app!.WaitForShutdownAsync();
 
     public async ValueTask DisposeAsync()
     {
