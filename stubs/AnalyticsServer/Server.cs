@@ -120,6 +120,7 @@ public sealed class Server : IAsyncDisposable
         MapAreas(_app);
         MapFaceBase(_app);
         MapMigrations(_app);
+        MapReports(_app);
         MapStreams(_app);
         _app.MapGet("/discovery/{file}", (string file) => Descriptions.TryGetValue(file, out var model)
             ? Results.Text(Description(model), "text/xml")
@@ -129,7 +130,8 @@ public sealed class Server : IAsyncDisposable
     }
 
     /// <summary>
-    /// Stores an event the server "detected" in one of its event stores: events, qr or wagons.
+    /// Stores an event the server "detected" in one of its event stores: events, qr or wagons, or a
+    /// face appearance (its marker, start, end and recognised person) in faces.
     /// </summary>
     public void AddEvent(string store, JObject ev)
     {
@@ -926,6 +928,168 @@ public sealed class Server : IAsyncDisposable
         foreach (var key in without)
             copy.Remove(key);
         return copy;
+    }
+
+    /// <summary>
+    /// The reports, worked out from the stored events of the channel asked for: people counted in and
+    /// out in each interval; each zone's active periods (between its ZoneActive and ZoneInactive
+    /// events) within the days and hours asked for, with the hours it was active and not; a heat map of
+    /// the events' region centres in each period; and the face appearances on the cameras asked for,
+    /// counted in each interval, persons of excluded groups apart.
+    /// </summary>
+    private void MapReports(WebApplication app)
+    {
+        app.MapPost("/api/events/report/counter/", async (HttpRequest request) =>
+        {
+            var report = await ReadAsync(request);
+            var (from, to, step) = (Date(report["DateTimeFrom"]), Date(report["DateTimeTo"]), TimeSpan.Parse(report["Interval"]!.Value<string>()!));
+            var events = ChannelEvents(report["ChannelID"]);
+            var results = new JArray();
+            for (var t = from; t < to && step > TimeSpan.Zero; t += step)
+                results.Add(new JObject
+                {
+                    ["IntervalFrom"] = t, ["IntervalTo"] = t + step,
+                    ["IntervalInCount"] = events.Count(e => (string?)e["event"] == "CounterIn" && Date(e["timestamp"]) >= t && Date(e["timestamp"]) < t + step),
+                    ["IntervalOutCount"] = events.Count(e => (string?)e["event"] == "CounterOut" && Date(e["timestamp"]) >= t && Date(e["timestamp"]) < t + step)
+                });
+            return Json(new JObject { ["Request"] = report, ["Results"] = results });
+        });
+        app.MapPost("/api/events/report/device/", async (HttpRequest request) =>
+        {
+            var report = await ReadAsync(request);
+            var (from, to) = (Date(report["StartDate"]), Date(report["EndDate"]));
+            var slots = Slots(report, from, to).ToList();
+            var intervals = new JArray();
+            var zones = new JArray();
+            foreach (var zone in ChannelEvents(report["ChannelID"]).Where(e => e["zone"] != null).GroupBy(e => e["zone"]!.Value<int>()))
+            {
+                var changes = zone.OrderBy(e => Date(e["timestamp"])).ToList();
+                double active = 0;
+                foreach (var (start, end) in slots)
+                    for (var i = 0; i < changes.Count; i++)
+                    {
+                        if ((string?)changes[i]["event"] != "ZoneActive")
+                            continue;
+                        var a = Max(Date(changes[i]["timestamp"]), start);
+                        var b = Min(i + 1 < changes.Count ? Date(changes[i + 1]["timestamp"]) : to, end);
+                        if (a >= b)
+                            continue;
+                        intervals.Add(new JObject { ["StartDateTime"] = a, ["EndDateTime"] = b, ["Activity"] = 1.0, ["ZoneId"] = zone.Key });
+                        active += (b - a).TotalHours;
+                    }
+                zones.Add(new JObject { ["Id"] = zone.Key, ["Active"] = active, ["NonActive"] = slots.Sum(s => (s.End - s.Start).TotalHours) - active });
+            }
+            return Json(new JObject { ["Intervals"] = intervals, ["ZonesActivities"] = zones });
+        });
+        app.MapPost("/api/events/report/heatmap/", async (HttpRequest request) =>
+        {
+            const int size = 32;
+            var report = await ReadAsync(request);
+            var (from, to, step) = (Date(report["StartDate"]), Date(report["EndDate"]), TimeSpan.Parse(report["Period"]!.Value<string>()!));
+            var events = ChannelEvents(report["ChannelID"]);
+            var results = new JArray();
+            for (var t = from; t < to && step > TimeSpan.Zero; t += step)
+            {
+                var inPeriod = events.Where(e => Date(e["timestamp"]) >= t && Date(e["timestamp"]) < t + step).ToList();
+                var interval = new JObject { ["StartDateTime"] = t, ["EndDateTime"] = t + step, ["IgnoredByRequest"] = !Slots(report, t, t + step).Any(), ["IsNoData"] = inPeriod.Count == 0 };
+                if (inPeriod.Count > 0)
+                {
+                    var data = new float[size * size];
+                    // A region is {"Location": "x, y", "Size": "w, h"}, in parts of the frame.
+                    foreach (var region in inPeriod.Select(e => e["region"]).OfType<JObject>())
+                    {
+                        var (at, extent) = (Pair(region["Location"]), Pair(region["Size"]));
+                        data[Math.Clamp((int)((at[1] + extent[1] / 2) * size), 0, size - 1) * size + Math.Clamp((int)((at[0] + extent[0] / 2) * size), 0, size - 1)]++;
+                    }
+                    using var packed = new MemoryStream();
+                    using (var deflate = new System.IO.Compression.DeflateStream(packed, System.IO.Compression.CompressionMode.Compress))
+                        deflate.Write(System.Runtime.InteropServices.MemoryMarshal.AsBytes(data.AsSpan()));
+                    interval["IntensityMatrix"] = new JObject { ["Data"] = Convert.ToBase64String(packed.ToArray()), ["Width"] = size, ["Height"] = size };
+                }
+                results.Add(interval);
+            }
+            return Json(new JObject { ["Request"] = report, ["Results"] = results });
+        });
+        app.MapPost("/api/face/report/unique", async (HttpRequest request) =>
+        {
+            var report = await ReadAsync(request);
+            var (from, to, step) = (Date(report["start"]), Date(report["end"]), TimeSpan.Parse(report["interval"]!.Value<string>()!));
+            var markers = report["markers"]?.Values<string>().ToHashSet() ?? [];
+            List<(JObject Appearance, string Person, bool Excluded)> seen;
+            lock (_sync)
+                seen = Events("faces").Where(f => markers.Contains((string?)f["marker"]) && Date(f["start"]) >= from && Date(f["start"]) < to)
+                    .OrderBy(f => Date(f["start"]))
+                    .Select(f => (f, (string?)f["recognition"]?["id"] ?? (string)f["id"]!, Excluded(report["groups"], (string?)f["recognition"]?["id"])))
+                    .ToList();
+            var intervals = new JArray();
+            for (var t = from; t < to && step > TimeSpan.Zero; t += step)
+            {
+                var inInterval = seen.Where(f => Date(f.Appearance["start"]) >= t && Date(f.Appearance["start"]) < t + step).ToList();
+                intervals.Add(new JObject
+                {
+                    ["start"] = t, ["end"] = t + step,
+                    ["total_persons"] = inInterval.Count(f => !f.Excluded), ["unique_persons"] = inInterval.Where(f => !f.Excluded).Select(f => f.Person).Distinct().Count(),
+                    ["excluded_total_persons"] = inInterval.Count(f => f.Excluded), ["excluded_unique_persons"] = inInterval.Where(f => f.Excluded).Select(f => f.Person).Distinct().Count()
+                });
+            }
+            var answer = new JObject { ["markers"] = report["markers"], ["start"] = from, ["end"] = to, ["interval"] = report["interval"], ["intervals"] = intervals };
+            if (report["detailed"]?.Value<bool>() == true)
+                answer["detailed"] = new JObject
+                {
+                    ["appearances"] = new JArray(seen.Select((f, i) =>
+                    {
+                        var appearance = (JObject)f.Appearance.DeepClone();
+                        appearance["unique_report"] = new JObject { ["unique"] = seen.FindIndex(o => o.Person == f.Person) == i, ["excluded"] = f.Excluded };
+                        return appearance;
+                    }))
+                };
+            return Json(answer);
+        });
+    }
+
+    private static DateTime Date(JToken? token) => token?.Type == JTokenType.Date ? token.Value<DateTime>() : DateTime.Parse(token!.Value<string>()!, System.Globalization.CultureInfo.InvariantCulture);
+
+    private static float[] Pair(JToken? value) =>
+        value!.Value<string>()!.Split(',').Select(v => float.Parse(v.Trim(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+
+    private static DateTime Min(DateTime a, DateTime b) => a < b ? a : b;
+
+    private static DateTime Max(DateTime a, DateTime b) => a > b ? a : b;
+
+    private List<JObject> ChannelEvents(JToken? channel)
+    {
+        lock (_sync)
+            return Events("events").Where(e => e["channel"]?.ToString() == channel?.ToString()).ToList();
+    }
+
+    /// <summary>
+    /// The parts of [from, to) that fall on the days of the week and between the times of day asked for.
+    /// </summary>
+    private static IEnumerable<(DateTime Start, DateTime End)> Slots(JObject request, DateTime from, DateTime to)
+    {
+        var days = request["DaysOfWeek"]?.ToString() ?? "All";
+        var (dayStart, dayEnd) = (TimeSpan.Parse(request["StartTimeOfDay"]?.Value<string>() ?? "00:00:00"), TimeSpan.Parse(request["EndTimeOfDay"]?.Value<string>() ?? "1.00:00:00"));
+        for (var day = from.Date; day < to; day = day.AddDays(1))
+        {
+            if (days != "All" && (int.TryParse(days, out var bits) ? (bits >> (int)day.DayOfWeek & 1) == 0 : !days.Contains(day.DayOfWeek.ToString())))
+                continue;
+            var (start, end) = (Max(day + dayStart, from), Min(day + (dayEnd == TimeSpan.Zero ? TimeSpan.FromDays(1) : dayEnd), to));
+            if (start < end)
+                yield return (start, end);
+        }
+    }
+
+    /// <summary>
+    /// A recognised person is left out when one of their groups is excluded, or none is included.
+    /// </summary>
+    private bool Excluded(JToken? groups, string? person)
+    {
+        lock (_sync)
+        {
+            var of = person != null && _persons.TryGetValue(person, out var p) ? p["groups"]?.Select(g => (string?)g["id"]).ToList() ?? [] : [];
+            return groups?["exclude"]?.Values<string>().Any(of.Contains) == true
+                || groups?["include"] is JArray { Count: > 0 } include && !include.Values<string>().Any(of.Contains);
+        }
     }
 
     private void MapStreams(WebApplication app)
