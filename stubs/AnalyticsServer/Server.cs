@@ -1,10 +1,11 @@
 // Stand-in for the analytics server that TelreRex.Analytics.SDK talks to, not the server itself: its
-// HTTP API on 127.0.0.1 with a free port, everything held in memory. Logins are checked against the
-// users of its access settings and answered with tokens; channels, storage, access, integrations, cars,
-// persons and their groups, parkings and parking groups, codes and code groups, and the code, gesture and
-// class-counting alarm rules are stored as the client sends them, Kafka settings once one of their brokers
-// answers; a database connection is checked by connecting to it; the face-template migration runs over
-// the persons stored; searches filter the events it was given by time and count; its event stream,
+// HTTP API on 127.0.0.1 with a free port (or at the URL its start is given), everything held in
+// memory. Logins are checked against the users of its access settings and answered with tokens;
+// channels, storage, access, integrations, cars, persons and their groups, parkings and parking groups,
+// codes and code groups, and the code, gesture and class-counting alarm rules are stored as the client
+// sends them, Kafka settings once one of their brokers answers; a database connection is checked by
+// connecting to it; the face-template migration runs over the persons stored; searches filter the
+// events it was given by time and count, and its reports are worked out from them; its event stream,
 // detector-test and settings websockets push what it is told to publish; it serves UPnP descriptions
 // for discovery. No analytics runs here.
 using System.Collections.Concurrent;
