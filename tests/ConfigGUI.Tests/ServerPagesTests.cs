@@ -135,7 +135,8 @@ public class ServerPagesTests
         var (http, _) = await ConnectAsync(uri);
         var gate = stand.AddChannelsGroup("Ворота");
 
-        Assert.Equal((gate, "Ворота"), Assert.Single(await http.ChannelsGroups.ReadAllDescriptionsAsync(CancellationToken.None)) is var g ? (g.Id, g.Name) : default);
+        var group = Assert.Single(await http.ChannelsGroups.ReadAllDescriptionsAsync(CancellationToken.None));
+        Assert.Equal((gate, "Ворота"), (group.Id, group.Name));
         var parkings = new ParkingGroupManipulation(http, uri);
         var parking = (await parkings.UploadAsync(new AddParkingGroup { Name = "Двор" }, CancellationToken.None))!;
         await parkings.UpdateAsync(new ModifyParkingGroup { ID = parking.ID, Modify = new AddParkingGroup { Name = "Гараж" } }, CancellationToken.None);
