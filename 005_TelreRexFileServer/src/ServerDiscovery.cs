@@ -15,7 +15,8 @@ public class ServerDiscovery : IServerDiscovery
 
 	public Task DiscoverAsync(TimeSpan discoveryTime, CancellationToken cancellationToken)
 	{
-		foreach (var filePath in Directory.EnumerateFiles(DirectoryPath))
+		// A missing folder holds no files: nothing is found, and the other plug-ins' discoveries go on.
+		foreach (var filePath in Directory.Exists(DirectoryPath) ? Directory.EnumerateFiles(DirectoryPath) : [])
 		{
 			// Cancellation stops the scan between files; servers already reported stay reported.
 			if (cancellationToken.IsCancellationRequested)

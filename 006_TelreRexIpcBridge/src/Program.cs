@@ -80,10 +80,7 @@ internal static class Program
         using var cts = new CancellationTokenSource(Timeout);
         var cancellationToken = cts.Token;
 
-        // Lets a caller pass a literal backslash-r-backslash-n on the command line to get a real
-        // line break.
-        var text = options.MessageText.Replace("\\r\\n", "\r\n");
-        var command = "pop_message \"" + text + "\"";
+        var command = "pop_message \"" + options.MessageText + "\"";
 
         var ret = await SendPipeCommand(options.ServerName, command, cancellationToken).ConfigureAwait(false);
 

@@ -521,7 +521,7 @@ public partial class App : Application
 
         serviceLocator.RegisterType<EventFormatter>();
 
-        serviceLocator.RegisterType<ServerConnectorReporter>();
+        serviceLocator.RegisterType<IServerConnectorReporter, ServerConnectorReporter>();
         serviceLocator.RegisterType<IServerReporter, ServerReporter>(RegistrationType.Singleton);
         serviceLocator.RegisterType<IServerConnectorFactory, DefaultServerConnectorFactory>(RegistrationType.Singleton);
         serviceLocator.RegisterType<DataContractResolver, TypeResolver>(RegistrationType.Singleton);

@@ -3,6 +3,7 @@ using Microsoft.Extensions.Logging;
 using TelreRex.Logging;
 
 using System.Reflection;
+using System.Runtime.Loader;
 
 namespace TelreRex.Client;
 
@@ -48,8 +49,11 @@ static class AssemblyHelper
             try
             {
                 // Files that are not .NET assemblies, or cannot be loaded, are skipped quietly;
-                // other failures are logged when a logger is given.
-                Assembly.LoadFile(fileName);
+                // other failures are logged when a logger is given. Into the default context, once:
+                // an assembly already loaded (the program and what it references) is not loaded again.
+                var name = AssemblyName.GetAssemblyName(fileName).Name;
+                if (!AppDomain.CurrentDomain.GetAssemblies().Any(a => a.GetName().Name == name))
+                    AssemblyLoadContext.Default.LoadFromAssemblyPath(fileName);
             }
             catch (FileLoadException)
             {

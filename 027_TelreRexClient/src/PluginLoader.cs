@@ -14,12 +14,7 @@ internal sealed class PluginLoader
     {
         AssemblyHelper.LoadAllAssembliesInFolder(AppContext.BaseDirectory);
 
-        // An assembly that is both referenced and loaded from its file stands twice in the domain:
-        // its plug-in is taken once.
-        ServerPlugins = AssemblyHelper.GetAllImplementingInterface<IServerPlugin>()
-            .GroupBy(type => type.FullName)
-            .Select(group => group.First())
-            .ToArray();
+        ServerPlugins = AssemblyHelper.GetAllImplementingInterface<IServerPlugin>().ToArray();
     }
 
     public static IServerPlugin GetExport(Type pluginType) => (IServerPlugin)Activator.CreateInstance(pluginType)!;

@@ -17,12 +17,13 @@ internal class PipeCommandsListener : ICommandsListener
     public PipeCommandsListener()
     {
         NamedPipeName = GetPipeName();
-        // Resolved on the first command, not at construction.
+        // Resolved on the first command after sign-in, not at construction; a failed resolve is
+        // not kept, so a command that came before sign-in does not break the later ones.
         CommandsExecutor = new Lazy<ICommandsExecutorManager>(() =>
         {
             var levService = this.GetDependencyResolver().Resolve<ICommandsExecutorManager>();
             return levService;
-        });
+        }, LazyThreadSafetyMode.PublicationOnly);
     }
 
     /// <summary>

@@ -19,6 +19,8 @@ public class PopMessageCommand : CommandWithArgsExecutor
         DispatcherService = dispatcherService ?? throw new ArgumentNullException(nameof(dispatcherService));
     }
 
+    protected override int NeededCommandArgsCount => 1;
+
     /// <summary>
     /// Nothing is written to textWriter; the pop-up appears later on the dispatcher thread.
     /// </summary>

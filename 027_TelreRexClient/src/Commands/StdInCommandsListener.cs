@@ -19,7 +19,7 @@ internal class StdInCommandsListener : ICommandsListener
         // Resolution is deferred until the first line arrives, so the executor manager does not
         // need to be registered when this listener is built.
         CommandsExecutor = new Lazy<ICommandsExecutorManager>(() => this.GetDependencyResolver()
-            .Resolve<ICommandsExecutorManager>());
+            .Resolve<ICommandsExecutorManager>(), LazyThreadSafetyMode.PublicationOnly);
     }
     
     public void StartListen()

@@ -9,7 +9,7 @@ namespace TelreRex.Client.Localization
   /// Reports the results of server connection attempts, and picks the short template when the
   /// server has no name.
   /// </summary>
-  public class ServerConnectorReporter
+  public class ServerConnectorReporter : IServerConnectorReporter
   {
     private IAppEventsLog AppEventsLog { get;  }
     public ServerConnectorReporter(IAppEventsLog appEventsLog)
