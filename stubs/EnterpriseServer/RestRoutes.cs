@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
 using TelreRex.Enterprise.Domain.Shared;
+using TelreRex.Enterprise.Domain.Shared.EventsHandling;
 using TelreRex.Enterprise.Domain.Shared.Security;
 using TelreRex.Enterprise.SDK.API;
 using TelreRex.Enterprise.SDK.Core;
@@ -313,6 +314,54 @@ public static class RestRoutes
                 && (r.Start is null || a.Timestamp >= r.Start.Value.ToUniversalTime()) && (r.End is null || a.Timestamp <= r.End.Value.ToUniversalTime())
                 && (r.Filters.Count == 0 || r.Filters.Any(f => f.GetType().Name == a.GetType().Name + "Filter")))
             .ToList()));
+
+        // The servers the signed-in user reaches: video servers it may connect to, analytics servers it has a role on.
+        user.MapGet("/AvailableVideoServers", (HttpContext c) => Caller(c, store) is { } caller
+            ? Results.Json(store.Locked(() => store.VideoServers.Where(s => s.Password is not null).ToList())
+                .Where(s => store.GetPermissions(caller, s.Id).Server.CanConnect)
+                .Select(s => new VideoServerDescription(s.Id, s.Address, null!, s.Title)).ToList())
+            : NotFound("User"));
+        user.MapGet("/AvailableAnalyticsServers", (HttpContext c) => Caller(c, store) is { } caller
+            ? Results.Json(store.Locked(() => store.AnalyticsServers
+                .Where(s => store.AnalyticsPermissions.GetValueOrDefault((caller.Role, s.Id)) != AnalyticsServerPermissions.None).ToList()))
+            : NotFound("User"));
+        // A user with a role on an analytics server gets it with a token for that server.
+        user.MapPost("/AnalyticsServerAuth", (HttpContext c, string serverId) =>
+        {
+            var caller = Caller(c, store);
+            if (caller is null || !AnalyticsServerId.TryCreate(serverId, out var id) || !store.Locked(() => store.AnalyticsServers.Any(s => s.Id == id)))
+                return NotFound($"Analytics server {serverId}");
+            var role = store.Locked(() => store.AnalyticsPermissions.GetValueOrDefault((caller.Role, id)));
+            return role == AnalyticsServerPermissions.None
+                ? Error(StatusCodes.Status403Forbidden, $"{caller.Name} has no role on {serverId}")
+                : Results.Json(new AnalyticsServerAuthenticationApi.AcquireAccessResult(id, role, tokens.Issue(caller.Id.ToString(), caller.Name, role.ToString())));
+        });
+
+        // Alarm event handling: a to-do list, and what operators did with an event.
+        user.MapGet("/EventsHandlingConfig/toDoLists/{id:guid}", (Guid id) =>
+            store.Locked(() => store.ToDoLists.GetValueOrDefault(new ToDoListId(id))) is { } list ? Results.Json(list) : NotFound($"To-do list {id}"));
+        user.MapGet("/EventsHandlingHistory/{id:guid}", (Guid id) => store.Locked(() => store.Events.GetValueOrDefault(new HandlingEventId(id))) is { } @event
+            ? Results.Json(new EventsHandlingHistoryApi.EventHistory(new HandlingEventId(id), store.Locked(() => @event.States
+                .Select(s => new EventsHandlingHistoryApi.HistoryActionBase(s.Kind, s.TimeStamp, s.Operator, s.OperatorComment)).ToList())))
+            : NotFound($"Event {id}"));
+
+        // What the backup servers recorded for reserved channels: in a period, nearest to a time (one a channel), the days.
+        user.MapGet("/ChannelsReserving/history", (string serverId, uint[] c, DateTime start, DateTime end) => store.GetReservingHistory(serverId, c)
+            .Where(r => r.RangeOnReservedServer.Start < end && r.RangeOnReservedServer.End > start).ToList());
+        user.MapGet("/ChannelsReserving/history/nearby", (string serverId, uint[] c, DateTime time) => store.GetReservingHistory(serverId, c)
+            .GroupBy(r => r.ReservedChannel)
+            .Select(g => g.MinBy(r => time < r.RangeOnReservedServer.Start ? r.RangeOnReservedServer.Start - time
+                : time > r.RangeOnReservedServer.End ? time - r.RangeOnReservedServer.End : TimeSpan.Zero)!).ToList());
+        user.MapGet("/ChannelsReserving/historyDays", (string serverId, uint[] c) => store.GetReservingHistory(serverId, c)
+            .GroupBy(r => r.ReservedChannel)
+            .Select(g => new DaysOfChannelHistory(g.Key, g.SelectMany(r => Enumerable.Range(0, (r.RangeOnReservedServer.End.Date - r.RangeOnReservedServer.Start.Date).Days + 1)
+                .Select(i => r.RangeOnReservedServer.Start.Date.AddDays(i))).Distinct().Order().ToList())).ToList());
+
+        // A video server's own user ids, named as the enterprise names them; ids it does not know are left out.
+        admin.MapGet("/Users/NamesMatching", (string videoServerId, uint[] ids) => !VideoServerId.TryCreate(videoServerId, out var server)
+            ? NotFound($"Video server {videoServerId}")
+            : Results.Json(store.Locked(() => ids.Where(i => store.InternalUserIds.ContainsKey((server, i)))
+                .ToDictionary(i => i, i => store.Users.First(u => u.Id == store.InternalUserIds[(server, i)]).Name))));
 
         user.MapGet("/EventsSubscription/client", (HttpContext c, int keepAliveInterval, Notifications notifications)
             => notifications.StreamAsync(c, keepAliveInterval));

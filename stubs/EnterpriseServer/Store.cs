@@ -64,6 +64,17 @@ public sealed class Store
     public readonly List<ChannelsReservingApi.ReservingChannelConfig> ReservingChannels = [];
     public readonly List<UserActionsApi.UserAction> UserActions = [];
     public readonly Dictionary<HandlingEventId, AlarmEvent> Events = [];
+    public readonly List<AnalyticsServerDescription> AnalyticsServers = [];
+    public readonly Dictionary<(RoleId, AnalyticsServerId), AnalyticsServerPermissions> AnalyticsPermissions = [];
+    public readonly Dictionary<ToDoListId, EventsHandlingConfigApi.ToDoList> ToDoLists = [];
+    /// <summary>
+    /// What the backup servers recorded in place of reserved channels, as the video servers report it.
+    /// </summary>
+    public readonly List<ChannelReservingRecord> ReservingHistory = [];
+    /// <summary>
+    /// The enterprise users that a video server knows by its own user ids.
+    /// </summary>
+    public readonly Dictionary<(VideoServerId, uint), UserId> InternalUserIds = [];
     private readonly List<Action<EventsHandlingHub.HandlingEventDTO>> _eventListeners = [];
 
     /// <summary>
@@ -124,6 +135,9 @@ public sealed class Store
     public ServerPermissions GetPermissions(User user, VideoServerId serverId)
         => Locked(() => Permissions.GetValueOrDefault((user.Role, serverId)))
            ?? new ServerPermissions(TelreRex.Enterprise.Domain.Shared.Security.Permissions.Empty, TelreRex.Enterprise.Domain.Shared.Security.Permissions.Empty, [], AccessLevel.ZeroLevel, 0);
+
+    public List<ChannelReservingRecord> GetReservingHistory(string serverId, IReadOnlyCollection<uint> channels) => Locked(() =>
+        ReservingHistory.Where(r => r.ReservedChannel.ServerId.ToString() == serverId && channels.Contains(r.ReservedChannel.Index)).ToList());
 
     public void AddUserAction(UserActionsApi.UserAction action)
     {

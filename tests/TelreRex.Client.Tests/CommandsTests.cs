@@ -1,3 +1,5 @@
+using System.IO.Pipes;
+using System.Reflection;
 using Catel.IoC;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -21,7 +23,6 @@ public class CommandsTests
         var serviceLocator = ServiceLocator.Default;
         serviceLocator.RegisterInstance<IConsole>(Console);
         var manager = new CommandsExecutorManager(NullLogger.Instance);
-        serviceLocator.RegisterInstance<ICommandsExecutorManager>(manager);
         // As RegisterCommands does on Windows (here the client's views cannot be loaded for its scan):
         // an executor registered under its command name.
         serviceLocator.RegisterType(typeof(ICommandExecutor), typeof(ConsoleCommandsWithArgs), "write", RegistrationType.Transient, true);
@@ -58,6 +59,31 @@ public class CommandsTests
 
         Assert.False(Manager.OnNewCommand("no_such_command 1", output));
         Assert.Contains("Unknown command", output.ToString());
+    }
+
+    [Fact]
+    public async Task The_pipe_answers_after_sign_in_though_a_command_came_before()
+    {
+        using var listener = new PipeCommandsListener();
+        // The client's pipe name, made unique so that no other test's pipe meets it.
+        var pipeName = "TelreRex.Client_" + Guid.NewGuid().ToString("N");
+        typeof(PipeCommandsListener).GetField("<NamedPipeName>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(listener, pipeName);
+        listener.StartListen();
+        await using var client = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut);
+        await client.ConnectAsync(10000);
+        var writer = new StreamWriter(client) { AutoFlush = true };
+        var reader = new StreamReader(client);
+
+        // Before sign-in App has not registered the executors' manager: the command fails unanswered.
+        await writer.WriteLineAsync("no_such_command");
+        var early = reader.ReadLineAsync();
+        await Task.Delay(1000);
+        Assert.False(early.IsCompleted);
+
+        ServiceLocator.Default.RegisterInstance<ICommandsExecutorManager>(new CommandsExecutorManager(NullLogger.Instance));
+        await writer.WriteLineAsync("no_such_command");
+
+        Assert.Equal("Error", await early.WaitAsync(TimeSpan.FromSeconds(10)));
     }
 
     private sealed class RecordingConsole : IConsole

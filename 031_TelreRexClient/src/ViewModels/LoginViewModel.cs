@@ -5,6 +5,8 @@ using Catel.MVVM;
 using Microsoft.Extensions.Logging;
 using TelreRex.Client.Models;
 using TelreRex.Client.Services;
+using TelreRex.Client.Utils;
+using TelreRex.ClientCore.Localization;
 
 namespace TelreRex.Client.ViewModels
 {
@@ -12,6 +14,7 @@ namespace TelreRex.Client.ViewModels
     /// The sign-in form: the method (local profile, enterprise server by address, or the enterprise
     /// server of the Windows domain user), the login and password or the server's address, and
     /// whether to remember them. A local sign-in logs in at once; an enterprise one saves the data
+    /// (for "Auto" the Windows user and the server that the domain names for them, no password)
     /// and has the client sign in again to the enterprise server (ReloginEnterprise).
     /// </summary>
     [ValidateModel(typeof(LoginViewModelValidator))]
@@ -30,7 +33,8 @@ namespace TelreRex.Client.ViewModels
             CommandManager = commandManager ?? throw new ArgumentNullException(nameof(commandManager));
             if (loggerFactory == null) throw new ArgumentNullException(nameof(loggerFactory));
 
-            AuthenticationMethods = AuthenticationMethod.DetectAvailableMethods(loggerFactory.CreateLogger<LoginViewModel>());
+            Logger = loggerFactory.CreateLogger<LoginViewModel>();
+            AuthenticationMethods = AuthenticationMethod.DetectAvailableMethods(Logger);
             Login = AuthenticationService.LoginName ?? string.Empty;
             if (AuthenticationService.EnterpriseServerAddress != null)
             {
@@ -44,6 +48,8 @@ namespace TelreRex.Client.ViewModels
         private IAuthenticationService AuthenticationService { get; }
 
         private ICommandManager CommandManager { get; }
+
+        private ILogger Logger { get; }
 
         public IReadOnlyList<AuthenticationMethod> AuthenticationMethods { get; }
 
@@ -93,7 +99,11 @@ namespace TelreRex.Client.ViewModels
             }
             else if (method == AuthenticationMethod.EnterpriseAuto)
             {
-                CommandManager.ExecuteCommand(AppCommands.ReloginEnterprise);
+                if (WorkingWithActiveDirectory.TryGetEnterpriseServerAddress(Environment.UserName, new WorkingWithActiveDirectoryReporter(Logger), out var address))
+                {
+                    AuthenticationService.LoginManualEnterprise(Environment.UserName, null, address, false);
+                    CommandManager.ExecuteCommand(AppCommands.ReloginEnterprise);
+                }
             }
             else
             {
