@@ -93,9 +93,10 @@ public class BridgeTests
         await using var server = new NamedPipeServerStream(PipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
         var command = AnswerOneCommandAsync(server, "Error");
 
-        var run = await RunBridgeAsync("send_message", "-t", "camera 3 lost");
+        // A typed \r\n goes as typed, in the one line of the command: the client makes it a line break.
+        var run = await RunBridgeAsync("send_message", "-t", @"camera 3 lost\r\nat the gate");
 
-        Assert.Equal("pop_message \"camera 3 lost\"", await command);
+        Assert.Equal(@"pop_message ""camera 3 lost\r\nat the gate""", await command);
         Assert.Equal(ExitCodeOf(ErrorCode.ErrorInResponse), run.ExitCode);
     }
 }
