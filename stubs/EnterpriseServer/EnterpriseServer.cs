@@ -6,6 +6,7 @@
 // events) is handed in by the methods of Store, as an administrator or a device would.
 using System.Text.Json.Serialization;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
+using Microsoft.AspNetCore.Authentication.Negotiate;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
@@ -63,7 +64,7 @@ public sealed class EnterpriseServer : IAsyncDisposable
                     return Task.CompletedTask;
                 }
             };
-        });
+        }).AddNegotiate(); // the Windows user's sign-in (Auth/domainMember): Kerberos or NTLM
         builder.Services.AddAuthorizationBuilder()
             .AddPolicy(Tokens.AdminRole, p => p.RequireClaim(Tokens.RoleClaim, Tokens.AdminRole));
         builder.Services.AddSingleton<IUserIdProvider, SubjectUserIdProvider>();

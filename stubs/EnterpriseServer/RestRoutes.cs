@@ -1,6 +1,8 @@
 // Part of the enterprise server stand-in (see EnterpriseServer.cs): the REST routes that the SDK's
 // API classes call. Errors come back as a JSON list of messages, as the SDK reads them.
 using System.Security.Claims;
+using Microsoft.AspNetCore.Authentication.Negotiate;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
@@ -41,6 +43,15 @@ public static class RestRoutes
                 ? Error(StatusCodes.Status401Unauthorized, "Wrong login or password")
                 : Results.Json(tokens.Issue(found.Id.ToString(), found.Name, found.IsAdmin ? Tokens.AdminRole : ""));
         });
+        // A user who signs in through the domain (UseAuthServer), by the Windows identity that Negotiate proved.
+        api.MapPost("/Auth/domainMember", (HttpContext context) =>
+        {
+            var name = UserName.Parse(context.User.Identity!.Name!);
+            var found = store.Locked(() => store.Users.FirstOrDefault(u => u.UseAuthServer == true && UserName.Parse(u.Name).IsApproximatelyEqual(name)));
+            return found is null
+                ? Error(StatusCodes.Status401Unauthorized, $"{name} does not sign in through the domain")
+                : Results.Json(tokens.Issue(found.Id.ToString(), found.Name, found.IsAdmin ? Tokens.AdminRole : ""));
+        }).RequireAuthorization(new AuthorizeAttribute { AuthenticationSchemes = NegotiateDefaults.AuthenticationScheme });
         api.MapPost("/Auth/refresh-token", (HttpContext context) => Results.Json(tokens.Issue(
             context.User.FindFirstValue(Tokens.SubjectClaim)!, context.User.FindFirstValue(Tokens.NameClaim)!,
             context.User.FindFirstValue(Tokens.RoleClaim) ?? ""))).RequireAuthorization();
