@@ -39,6 +39,28 @@ public class ServerProviderTests
         Assert.Null(factories.TryCreateServerAsync(Marker.ForServer("nva", "host", 1), null!, CancellationToken.None));
     }
 
+    [Fact]
+    public async Task Finding_servers_finds_those_of_every_plugin_though_the_file_plugins_folder_is_missing()
+    {
+        var found = new List<string>();
+        var provider = new ServerDiscoveryProvider([new TelreRex.FileServer.FileServerPlugin().CreateDiscovery(null!), new TestDiscovery()]);
+
+        await provider.FindServersAsync((_, server) => found.Add(server.Name), CancellationToken.None);
+
+        Assert.Equal(["video server"], found);
+    }
+
+    private sealed class TestDiscovery : IServerDiscovery
+    {
+        public event EventHandler<DiscoveredServer>? ServerDiscovered;
+
+        public Task DiscoverAsync(TimeSpan discoveryTime, CancellationToken cancellationToken)
+        {
+            ServerDiscovered?.Invoke(this, new DiscoveredServer { Name = "video server" });
+            return Task.CompletedTask;
+        }
+    }
+
     private sealed class TestFactory(string scheme, int sortOrder) : IServerFactory
     {
         public int Created { get; private set; }
