@@ -1,4 +1,3 @@
-using Catel.IoC;
 using Catel.MVVM;
 using Microsoft.Extensions.Logging;
 using TelreRex.Client.Localization;
