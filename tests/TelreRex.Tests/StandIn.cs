@@ -27,16 +27,29 @@ internal sealed class StandIn : IDisposable
     }
 
     /// <summary>
-    /// Waits until the condition holds, for at most ten seconds.
+    /// Waits until the condition holds, for at most ten seconds. A collection that the connection's
+    /// thread changes while the condition reads it is read again.
     /// </summary>
     public static async Task WaitFor(Func<bool> condition)
     {
         var deadline = DateTime.UtcNow.AddSeconds(10);
-        while (!condition())
+        while (!Holds(condition))
         {
             if (DateTime.UtcNow > deadline)
                 throw new TimeoutException();
             await Task.Delay(20);
+        }
+    }
+
+    private static bool Holds(Func<bool> condition)
+    {
+        try
+        {
+            return condition();
+        }
+        catch (InvalidOperationException)
+        {
+            return false;
         }
     }
 
