@@ -30,6 +30,7 @@ public static class DragDrop
     private static Point _pressedAt;
     private static DragInfo _dragging;
     private static DropTargetAdorner _adorner;
+    private static readonly IDragSource DefaultDragHandler = new DefaultDragHandler();
 
     public static bool GetIsDragSource(UIElement target) => (bool)target.GetValue(IsDragSourceProperty);
 
@@ -95,8 +96,9 @@ public static class DragDrop
     private static void SourceOnMouseUp(object sender, MouseButtonEventArgs e) => _pressed = null;
 
     /// <summary>
-    /// A press that moves past the system's drag distance asks the drag handler for the data and
-    /// runs the drag; the handler hears how it ended.
+    /// A press that moves past the system's drag distance asks the drag handler (the default one,
+    /// which drags the pressed item, where the source names none) for the data and runs the drag;
+    /// the handler hears how it ended.
     /// </summary>
     private static void SourceOnMouseMove(object sender, MouseEventArgs e)
     {
@@ -111,10 +113,7 @@ public static class DragDrop
 
         var dragInfo = _pressed;
         _pressed = null;
-        var handler = GetDragHandler(source);
-        if (handler == null)
-            return;
-
+        var handler = GetDragHandler(source) ?? DefaultDragHandler;
         try
         {
             if (!handler.CanStartDrag(dragInfo))
@@ -177,7 +176,7 @@ public static class DragDrop
             {
                 handler.Drop(dropInfo);
                 if (_dragging != null)
-                    GetDragHandler(_dragging.VisualSource)?.Dropped(dropInfo);
+                    (GetDragHandler(_dragging.VisualSource) ?? DefaultDragHandler).Dropped(dropInfo);
             }
         }
 
