@@ -74,16 +74,16 @@ public class CommandsTests
         var writer = new StreamWriter(client) { AutoFlush = true };
         var reader = new StreamReader(client);
 
-        // Before sign-in App has not registered the executors' manager: the command fails unanswered.
-        await writer.WriteLineAsync("no_such_command");
-        var early = reader.ReadLineAsync();
-        await Task.Delay(1000);
-        Assert.False(early.IsCompleted);
+        // Before sign-in App has not registered the executors' manager: the command fails.
+        await writer.WriteLineAsync("write \"early\"");
+        Assert.Equal("Error", await reader.ReadLineAsync().WaitAsync(TimeSpan.FromSeconds(10)));
 
+        Assert.NotNull(Manager);
         ServiceLocator.Default.RegisterInstance<ICommandsExecutorManager>(new CommandsExecutorManager(NullLogger.Instance));
-        await writer.WriteLineAsync("no_such_command");
+        await writer.WriteLineAsync("write \"after sign-in\"");
 
-        Assert.Equal("Error", await early.WaitAsync(TimeSpan.FromSeconds(10)));
+        Assert.Equal("OK", await reader.ReadLineAsync().WaitAsync(TimeSpan.FromSeconds(10)));
+        Assert.Contains(("after sign-in", LogLevel.Information), Console.Lines);
     }
 
     private sealed class RecordingConsole : IConsole

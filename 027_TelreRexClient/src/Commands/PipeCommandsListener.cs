@@ -83,8 +83,10 @@ internal class PipeCommandsListener : ICommandsListener
                     }
                     catch (Exception err)
                     {
-                        // An error on one line is traced and reading continues.
+                        // An error on one line (a command before sign-in, when no executor is
+                        // registered yet) is traced and answered "Error", and reading continues.
                         Trace.TraceError(err.ToString());
+                        await SendAsync(server, "Error", cancellationToken).ConfigureAwait(false);
                     }
                 }
             }
