@@ -419,11 +419,7 @@ public sealed class Server : IAsyncDisposable
         });
     }
 
-    private static async Task<List<int>> ReadIdsAsync(HttpRequest request)
-    {
-        using var reader = new StreamReader(request.Body);
-        return JArray.Parse(await reader.ReadToEndAsync()).Values<int>().ToList();
-    }
+    private static async Task<List<int>> ReadIdsAsync(HttpRequest request) => (await ReadArrayAsync(request)).Values<int>().ToList();
 
     /// <summary>
     /// Does the change to every channel asked for, or to none when one of them is not there.
@@ -783,16 +779,14 @@ public sealed class Server : IAsyncDisposable
         });
         app.MapPost("/api/face/persons/", async (HttpRequest request) =>
         {
-            using var reader = new StreamReader(request.Body);
-            var ids = JArray.Parse(await reader.ReadToEndAsync()).Values<string>();
+            var ids = (await ReadArrayAsync(request)).Values<string>();
             lock (_sync)
                 return Json(new JArray(ids.Where(id => id != null && _persons.ContainsKey(id)).Select(id => _persons[id!])));
         });
         app.MapGet("/api/face/groups", () => { lock (_sync) return Json(_personGroups); });
         app.MapPost("/api/face/groups", async (HttpRequest request) =>
         {
-            using var reader = new StreamReader(request.Body);
-            var groups = JArray.Parse(await reader.ReadToEndAsync());
+            var groups = await ReadArrayAsync(request);
             lock (_sync)
             {
                 _personGroups = groups;
@@ -1222,6 +1216,12 @@ public sealed class Server : IAsyncDisposable
         using var reader = new StreamReader(request.Body);
         var text = await reader.ReadToEndAsync();
         return string.IsNullOrWhiteSpace(text) ? new JObject() : JObject.Parse(text);
+    }
+
+    private static async Task<JArray> ReadArrayAsync(HttpRequest request)
+    {
+        using var reader = new StreamReader(request.Body);
+        return JArray.Parse(await reader.ReadToEndAsync());
     }
 
     private static IResult Json(object value) =>

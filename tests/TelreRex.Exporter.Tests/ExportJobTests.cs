@@ -114,11 +114,7 @@ public sealed class ExportJobTests : IDisposable
         var created = await _client.PostAsJsonAsync("/api/v2/jobs", request);
         var id = (await created.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("job_id").GetString()!;
 
-        var job = await ExporterHost.WaitForAsync(_client, id, "completed", "failed");
-        Assert.Equal("failed", job.GetProperty("status").GetString());
-        var error = job.GetProperty("errors")[0];
-        Assert.Equal("ArchiveConnection", error.GetProperty("block").GetString());
-        Assert.Equal("connectionFailed", error.GetProperty("code").GetString());
+        await AssertFailsToConnectAsync(id);
         Assert.False(File.Exists(Path.Combine(_folder, "refused.mp4")));
     }
 
@@ -139,6 +135,11 @@ public sealed class ExportJobTests : IDisposable
         var created = await _client.PostAsJsonAsync("/api/v2/jobs", new { source, output = new { path = Path.Combine(_folder, "platform.mp4") } });
         var id = (await created.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("job_id").GetString()!;
 
+        await AssertFailsToConnectAsync(id);
+    }
+
+    private async Task AssertFailsToConnectAsync(string id)
+    {
         var job = await ExporterHost.WaitForAsync(_client, id, "completed", "failed");
         Assert.Equal("failed", job.GetProperty("status").GetString());
         var error = job.GetProperty("errors")[0];
