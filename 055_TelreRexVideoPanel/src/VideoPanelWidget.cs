@@ -14,6 +14,8 @@ namespace TelreRex.VideoPanel
     {
         private static readonly TimeSpan DefaultShowTime = TimeSpan.FromSeconds(10);
 
+        private const double DefaultListWidth = 300;
+
         private WidgetDescriptor _descriptor = new VideoPanelWidgetDescriptor();
 
         [DataMember(Name = "ID")]
@@ -31,6 +33,12 @@ namespace TelreRex.VideoPanel
         [DataMember(Name = "ShowTimes")]
         private Dictionary<string, TimeSpan> _showTimes = new();
 
+        [DataMember(Name = "ViewsListWidth")]
+        private double _viewsListWidth = DefaultListWidth;
+
+        [DataMember(Name = "DeviceListWidth")]
+        private double _deviceListWidth = DefaultListWidth;
+
         public VideoPanelWidget()
         {
             _favoritesList.CollectionChanged += OnFavoritesChanged;
@@ -44,6 +52,9 @@ namespace TelreRex.VideoPanel
             _favoritesList ??= new ObservableCollection<string>();
             _showTimes ??= new Dictionary<string, TimeSpan>();
             _favoritesList.CollectionChanged += OnFavoritesChanged;
+            // A missing or zero width from stored data would collapse the list, so it falls back to the default.
+            if (double.IsNaN(_viewsListWidth) || Math.Abs(_viewsListWidth) < double.Epsilon) _viewsListWidth = DefaultListWidth;
+            if (double.IsNaN(_deviceListWidth) || Math.Abs(_deviceListWidth) < double.Epsilon) _deviceListWidth = DefaultListWidth;
         }
 
         public override WidgetDescriptor Descriptor => _descriptor;
@@ -60,6 +71,18 @@ namespace TelreRex.VideoPanel
         {
             get => _playing;
             set => SetProperty(ref _playing, value);
+        }
+
+        public double ViewsListWidth
+        {
+            get => _viewsListWidth;
+            set => SetProperty(ref _viewsListWidth, value);
+        }
+
+        public double DeviceListWidth
+        {
+            get => _deviceListWidth;
+            set => SetProperty(ref _deviceListWidth, value);
         }
 
         /// <summary>
