@@ -13,6 +13,7 @@ using TelreRex.Client;
 using TelreRex.Client.Controls;
 using TelreRex.Client.Models;
 using TelreRex.Client.Models.Analytics;
+using TelreRex.Client.Models.Security;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Events;
 using TelreRex.Client.SDK.Reports;
@@ -45,6 +46,7 @@ namespace TelreRex.MultiCamera.ViewModels
 			ClearCommand = new Command( ClearAllEvents );
 			GetRecentEventsCommand = new Command( GetRecentEvents, HasAnyAnalytics );
 			FindObjectCommand = new Command( FindAnyEvents, HasAnyAnalytics );
+			SaveEventCommand = new Command<AnalyticsEventViewModel>( ev => EventFeed.SaveEvent( ev ), _ => true, SecurityCommandsTags.ExportSnapshotCommandTag );
 		}
 
 		public static readonly PropertyData EventFeedProperty = RegisterProperty<MultiCameraFeedViewModel, IEventFeed>(
