@@ -14,6 +14,10 @@ public interface IStorageRecords: INotifyCollectionChanged, IDisposable
 {
     IReadOnlyList<ChecksContributor> Sources { get; }
     IReadOnlyObservableCollection<RecordChecksGroup> Groups { get; }
+    /// <summary>
+    /// The record intervals in order, following their changes (what a timeline draws).
+    /// </summary>
+    ISortedReadOnlyObservableCollection<RecordInterval> Records { get; }
 }
 
 /// <summary>

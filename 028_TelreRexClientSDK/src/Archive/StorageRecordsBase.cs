@@ -23,6 +23,20 @@ public abstract class StorageRecordsBase : IStorageRecords, IDisposable
 
     public IReadOnlyObservableCollection<RecordChecksGroup> Groups { get; } = new AdvancedObservableCollection<RecordChecksGroup>();
 
+    private readonly AdvancedObservableCollection<RecordInterval> _records = new();
+
+    /// <summary>
+    /// Read anew from GetSnapshot here and at each change.
+    /// </summary>
+    public ISortedReadOnlyObservableCollection<RecordInterval> Records
+    {
+        get
+        {
+            UpdateRecords();
+            return new SortedReadOnlyObservableCollection<RecordInterval>(_records, _records.SyncRoot);
+        }
+    }
+
     /// <summary>
     /// The intervals as they are now.
     /// </summary>
@@ -32,8 +46,17 @@ public abstract class StorageRecordsBase : IStorageRecords, IDisposable
     {
     }
 
-    protected void OnRecordsChanged() =>
+    protected void OnRecordsChanged()
+    {
+        UpdateRecords();
         CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+    }
+
+    private void UpdateRecords()
+    {
+        lock (_records.SyncRoot)
+            _records.SetItems(GetSnapshot());
+    }
 }
 
 /// <summary>

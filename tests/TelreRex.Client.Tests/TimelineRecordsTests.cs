@@ -1,0 +1,83 @@
+using System.ComponentModel;
+using Catel.MVVM;
+using Catel.Services;
+using TelreRex.Client.Models;
+using TelreRex.Client.Models.Security;
+using TelreRex.Client.SDK;
+using TelreRex.Client.SDK.Archive;
+using TelreRex.Client.ViewModels;
+using TelreRex.UICommon.Collections;
+using Xunit;
+using TimeRange = TelreRex.Enterprise.Domain.Shared.TimeRange;
+
+namespace TelreRex.Client.Tests;
+
+/// <summary>
+/// The archive cell's timeline draws its player controls' TimelineRecords.Records, read when the
+/// controls take new records (their range) and followed in between.
+/// </summary>
+public class TimelineRecordsTests
+{
+    [Fact]
+    public async Task Records_added_to_the_players_source_appear_in_what_the_timeline_reads()
+    {
+        var source = new SummarizedRecordsSource(new ErrorsContainer());
+        var controls = new PlayerControlsViewModel(new Player(source), null!, new DispatcherService(), new ViewModelFactory(null!), new Security());
+        var rangeRead = new TaskCompletionSource();
+        controls.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(controls.TimelineRecords)) rangeRead.TrySetResult(); };
+        await rangeRead.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        var timeline = controls.TimelineRecords!.Records;
+        Assert.Empty(timeline);
+
+        var record = new RecordInterval(DateTime.Now.AddHours(-1), DateTime.Now.AddMinutes(-50), RecordingContent.Motion);
+        source.Add(new ChannelRecords(record));
+
+        Assert.Equal([record], timeline);
+    }
+
+    private sealed class ChannelRecords(RecordInterval record) : IRecordsSource
+    {
+        public bool IsConnected => true;
+        public IDiagnostic Diagnostic { get; } = new ErrorsContainer();
+        public IReadOnlyObservableCollection<DateTime> Days { get; } = new AdvancedObservableCollection<DateTime>();
+        public IStorageRecords GetRecordsObservable(TimeRange range) => new StorageRecords(range, [record]);
+        public Task<IReadOnlyList<RecordInterval>> GetRecordsSnapshotAsync(TimeRange range, CancellationToken cancellationToken) => Task.FromResult<IReadOnlyList<RecordInterval>>([record]);
+        public Task<bool> HasRecordsAtAsync(DateTime time, CancellationToken cancellationToken) => Task.FromResult(true);
+        public void Dispose() { }
+    }
+
+    private sealed class Player(IRecordsSource records) : IPlayerModel
+    {
+        public event PropertyChangedEventHandler? PropertyChanged { add { } remove { } }
+        public DateTime Position => DateTime.MinValue;
+        public float Speed => 1;
+        public int SkipSeconds => -1;
+        public bool IsAlarmPlaying => false;
+        public bool CanAlarmPlay => false;
+        public bool IsPlaying => false;
+        public bool IsForwardDirection => true;
+        public IRecordsSource RecordsSource => records;
+        public void SetSkipSeconds(int skipSecondsValue) { }
+        public void SetSpeed(float speed) { }
+        public void SetAlarmPlaying(bool value) { }
+        public void ResetPosition() { }
+        public void RewindToPosition(DateTime position) { }
+        public void Play() { }
+        public void PlayBackward() { }
+        public void Pause() { }
+        public void FrameBackward() { }
+        public void FrameForward() { }
+    }
+
+    private sealed class Security : ISecurityService
+    {
+        public bool CanExportSnapshots => true;
+        public bool CanExportVideo => true;
+        public bool CanExportReport => true;
+        public bool CanEditProfile => true;
+        public bool CanLogin => true;
+        public bool NeedWatermark => false;
+        public bool BlockTabConnections => false;
+        public void Dispose() { }
+    }
+}
