@@ -1,4 +1,6 @@
+using System;
 using System.Windows.Controls;
+using TelreRex.Client.ViewModels;
 
 namespace TelreRex.Client.Controls
 {
@@ -8,11 +10,17 @@ namespace TelreRex.Client.Controls
 	public partial class PopupExportControl : UserControl
 	{
 		/// <summary>
-		/// Only loads the markup; this file adds no logic of its own.
+		/// Only loads the markup.
 		/// </summary>
 		public PopupExportControl()
 		{
 			InitializeComponent();
 		}
+
+		/// <summary>
+		/// The cell makes its export panel each time the popup opens.
+		/// </summary>
+		private void Popup_OnOpened(object sender, EventArgs e) =>
+			((ArchiveVideoCellViewModel)DataContext).SetExportPanelCommand.Execute(null);
 	}
 }

@@ -966,6 +966,8 @@ public abstract class VideoPanelBaseViewModel : ViewModelBase
         // Each archive cell gets its own command, which opens the backup panel on this panel
         // rather than inside the cell.
         viewModel.ShowBackupCommand = new Command<ShowBackupArgs>(ShowBackup);
+        // Its close empties the cell, as the live cell's does.
+        viewModel.CloseButtonClickCommand = new Command(() => RemoveCell(viewModel));
         return viewModel;
     }
 
