@@ -61,6 +61,15 @@ public class BackupArchiveViewModel : ViewModelBase
 
         // Holds validation errors for this view model, starting empty.
         _errors = new ErrorsContainer();
+
+        // The backup channel's archive cell, on an archive grid of its own, at the start of the range;
+        // its close closes the panel. A channel not found leaves the cell empty.
+        var channel = _serverProvider.TryFindServer(_channelId.ServerId)?.Channels.ElementAtOrDefault((int)_channelId.Index);
+        _archiveGrid = _gridControllerFactory.CreateArchiveController();
+        CellViewModel = _viewModelFactory.CreateViewModel<ArchiveVideoCellViewModel>(new VideoCell(channel?.Marker));
+        CellViewModel.CloseButtonClickCommand = new Command(_closeAction);
+        _archiveGrid.SetCellsAsync([CellViewModel]);
+        _archiveGrid.SetArchivePosition(_range.Start);
     }
 
     /// <summary>
