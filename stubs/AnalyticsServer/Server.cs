@@ -402,6 +402,14 @@ public sealed class Server : IAsyncDisposable
         });
         app.MapPost("/api/channels/enable/{id:int}", (int id) => Enable(id, true));
         app.MapPost("/api/channels/{id:int}/disable", (int id) => Enable(id, false));
+        app.MapPost("/api/channels/disableall", () =>
+        {
+            lock (_sync)
+                foreach (var channel in _channels.Values)
+                    channel["IsEnabled"] = false;
+            NotifySettings("ChannelsServerSettingsResponse");
+            return Json(true);
+        });
         app.MapPost("/api/channels/multiple/enable", async (HttpRequest request) => ForChannels(await ReadIdsAsync(request), id => _channels[id]["IsEnabled"] = true));
         app.MapPost("/api/channels/multiple/disable", async (HttpRequest request) => ForChannels(await ReadIdsAsync(request), id => _channels[id]["IsEnabled"] = false));
         app.MapPost("/api/channels/multiple/delete", async (HttpRequest request) => ForChannels(await ReadIdsAsync(request), id => _channels.Remove(id)));

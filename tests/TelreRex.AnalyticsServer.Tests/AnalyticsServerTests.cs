@@ -22,6 +22,27 @@ public class AnalyticsServerTests
         server.Disconnect();
     }
 
+    [Fact]
+    public async Task Activating_one_channel_as_the_object_map_does_leaves_exactly_that_channel_on()
+    {
+        await using var standIn = new global::AnalyticsServer.Server("admin", "secret");
+        Uri address = await standIn.StartAsync();
+        using var http = new HttpClient { BaseAddress = address };
+        http.DefaultRequestHeaders.Authorization = new("Basic", Convert.ToBase64String("admin:secret"u8.ToArray()));
+        foreach (var name in new[] { "Въезд", "Выезд" })
+            (await http.PostAsync("api/channels/", new StringContent($"{{\"Name\":\"{name}\",\"IsEnabled\":true}}", System.Text.Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+
+        IServerFactory factory = new AnalyticsServerPlugin().CreateFactory(new Services());
+        var server = await factory.TryCreateServerAsync(Marker.ForServer(factory.Scheme, address.Host, address.Port), new ServerReporter(), CancellationToken.None);
+        await server.ConnectAsync(new ServerConnectionInfo("admin", "secret", ConnectionReportFactory.Instance), CancellationToken.None);
+        var chosen = server.Channels.Max(c => c.ChannelID);
+        await server.Analytics.MacrosExecutor.ActivateOneChannelAsync(chosen, CancellationToken.None);
+
+        Assert.Equal(2, server.Channels.Count());
+        Assert.All(server.Channels.Cast<AnalyticsChannel>(), c => Assert.Equal(c.ChannelID == chosen, c.IsEnabled));
+        server.Disconnect();
+    }
+
     private sealed class Services : IServiceProvider
     {
         public object? GetService(Type serviceType) => null;
