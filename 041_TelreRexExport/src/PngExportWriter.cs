@@ -107,7 +107,6 @@ internal class PngExportWriter : IDisposable
     private int _indexFrame = 0;
 
     private readonly List<PngEncoder> _pngEncoders = new();
-    private readonly Queue<VideoPngFrame> _videoPngFramesBuffer = new();
     private readonly SyncItemsQueue<VideoPngFrame, AnalyticsPngFrame>
         _framesBuffer = new();
 
@@ -123,24 +122,6 @@ internal class PngExportWriter : IDisposable
 
     public void Close()
     {
-        // Each video frame is held until its successor is known so its index can be corrected; at
-        // close the last one has no successor and is adjusted on its own.
-        while (_videoPngFramesBuffer.Count > 0)
-        {
-            if (_videoPngFramesBuffer.Count > 1)
-            {
-                var item = FixIndexVideoFrame();
-
-                _framesBuffer.Enqueue(item);
-            }
-            else
-            {
-                var item = _videoPngFramesBuffer.Dequeue();
-                item.DeltaFrameIndex--;
-                _framesBuffer.Enqueue(item);
-            }
-        }
-
         // Forced matching drains everything it can pair; any leftover items are discarded.
         while (_framesBuffer.Count > 1)
         {
@@ -227,19 +208,13 @@ internal class PngExportWriter : IDisposable
         // The raw buffer is released only after encoding, because the encoder reads from it.
         currenFrame.Dispose();
 
-        _videoPngFramesBuffer.Enqueue(new VideoPngFrame(packet.data, packet.size)
+        // The decoder hands each picture back for its own packet, so it keeps the message's indices.
+        _framesBuffer.Enqueue(new VideoPngFrame(packet.data, packet.size)
         {
             KeyFrameIndex = video.KeyFrameIdx,
             DeltaFrameIndex = video.DeltaFrameIndex,
             Timestamp = video.Timestamp
         });
-
-        if (_videoPngFramesBuffer.Count > 1)
-        {
-            var item = FixIndexVideoFrame();
-
-            _framesBuffer.Enqueue(item);
-        }
     }
 
     private PngEncoder GetEncoderByFrame(DecodedImageRgb24 frame)
@@ -248,30 +223,6 @@ internal class PngExportWriter : IDisposable
         return _pngEncoders.First(x =>
             x.Width == frame.Width && x.Height == frame.Height &&
             x.Format == frame.PixelFormat);
-    }
-
-    /// <summary>
-    /// Dequeues the oldest buffered frame and shifts its delta index down by one when the next
-    /// frame continues the same group. When the next frame opens a new group at delta 0, that frame
-    /// takes over the older frame's indices.
-    /// </summary>
-    private VideoPngFrame FixIndexVideoFrame()
-    {
-        var item = _videoPngFramesBuffer.Dequeue();
-        var head = _videoPngFramesBuffer.Peek();
-        if (head.KeyFrameIndex > item.KeyFrameIndex &&
-            head.DeltaFrameIndex == 0)
-        {
-            head.DeltaFrameIndex = item.DeltaFrameIndex;
-            head.KeyFrameIndex = item.KeyFrameIndex;
-            item.DeltaFrameIndex--;
-        }
-        else if (head.KeyFrameIndex == item.KeyFrameIndex)
-        {
-            item.DeltaFrameIndex--;
-        }
-
-        return item;
     }
 
     public unsafe void PushVideoAnalytics(IExportVideoAnalyticsMessage analytics)

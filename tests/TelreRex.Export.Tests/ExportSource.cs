@@ -66,15 +66,15 @@ internal sealed class ExportSource : IExportSource
     }
 
     /// <summary>
-    /// The depth frame paired with a video frame: an 8x4 picture of one distance, escaped as it
-    /// travels in the stream.
+    /// The depth frame paired with a video frame: a picture of one distance, four rows high,
+    /// escaped as it travels in the stream.
     /// </summary>
-    public static ExportVideoAnalyticsMessage Depth(ExportVideoMessage video)
+    public static ExportVideoAnalyticsMessage Depth(ExportVideoMessage video, int width)
     {
         using var compressed = new MemoryStream();
         using (var zlib = new ZLibStream(compressed, CompressionLevel.Optimal, true))
-            zlib.Write(Enumerable.Repeat(new byte[] { 0xDC, 0x05 }, 8 * 4).SelectMany(x => x).ToArray());
-        var raw = DepthFrameData.InternalUuid.Concat(BitConverter.GetBytes(7)).Concat(BitConverter.GetBytes(8))
+            zlib.Write(Enumerable.Repeat(new byte[] { 0xDC, 0x05 }, width * 4).SelectMany(x => x).ToArray());
+        var raw = DepthFrameData.InternalUuid.Concat(BitConverter.GetBytes(7)).Concat(BitConverter.GetBytes(width))
             .Concat(BitConverter.GetBytes(4)).Concat(compressed.ToArray());
         var escaped = new List<byte>();
         var zeros = 0;

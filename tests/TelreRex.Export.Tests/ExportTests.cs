@@ -52,19 +52,24 @@ public class ExportTests
     }
 
     [Fact]
-    public async Task PngExportWritesEachVideoFrameWithItsDepthFrame()
+    public async Task PngExportWritesEachVideoFrameFromTheKeyFrameOnWithItsDepthFrame()
     {
         var video = ExportSource.Video(1);
 
-        var result = await ExportAsync(Info(1, png: true), video.SelectMany(v => new IExportMessage[] { v, ExportSource.Depth(v) }));
+        // Frame i's depth frame is i + 1 pixels wide, so that each pair tells whose depth it holds.
+        var result = await ExportAsync(Info(1, png: true), video.SelectMany((v, i) => new IExportMessage[] { v, ExportSource.Depth(v, i + 1) }));
 
         var folder = Assert.IsType<SuccessExportTaskResult>(result).File.FullName;
         var files = Directory.GetFiles(folder).Select(Path.GetFileName).Order().ToArray();
-        Assert.Equal(2 * (video.Count - 1), files.Length);
+        Assert.Equal(2 * video.Count, files.Length);
         Assert.Equal(["height=120", "width=160"], Media.Probe(Path.Combine(folder, files[0]), "stream=width,height"));
-        Assert.Equal(["height=4", "width=8"], Media.Probe(Path.Combine(folder, files[1]), "stream=width,height"));
-        Assert.StartsWith("000000_20240501_100000_", files[0]);
-        Assert.Equal(files[0].Replace(".png", "d.png"), files[1]);
+        for (var i = 0; i < video.Count; i++)
+        {
+            Assert.Equal($"{i:D6}_20240501_100000_{40 * i:D3}.png", files[2 * i]);
+            Assert.Equal(files[2 * i].Replace(".png", "d.png"), files[2 * i + 1]);
+            // A PNG's width stands big-endian at byte 16, in its header chunk.
+            Assert.Equal(i + 1, System.Buffers.Binary.BinaryPrimitives.ReadInt32BigEndian(File.ReadAllBytes(Path.Combine(folder, files[2 * i + 1])).AsSpan(16)));
+        }
     }
 
     [Fact]
