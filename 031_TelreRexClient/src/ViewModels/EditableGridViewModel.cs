@@ -98,6 +98,11 @@ namespace TelreRex.Client.ViewModels
 
     private Workspace Workspace { get; }
 
+    /// <summary>
+    /// The widget that this pane holds; null for a split pane.
+    /// </summary>
+    public Widget? Widget => Workspace.GetWidget(Split);
+
     public Command RemoveWidgetCommand { get; }
 
     private IWidgetService WidgetService { get; }
@@ -136,7 +141,10 @@ namespace TelreRex.Client.ViewModels
       _isManuallyChanged = false;
 
       Split.Changed += Split_Changed;
+      Workspace.Widgets.CollectionChanged += Widgets_CollectionChanged;
     }
+
+    private void Widgets_CollectionChanged(object? sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) => RaisePropertyChanged(nameof(Widget));
 
     private void Split_Changed(object? sender, GridSplitChangedArgs e)
     {
@@ -369,6 +377,7 @@ namespace TelreRex.Client.ViewModels
       // Unsubscribe first, so a Changed event raised during teardown no longer updates this pane.
       // Then destroy both children recursively.
       Split.Changed -= Split_Changed;
+      Workspace.Widgets.CollectionChanged -= Widgets_CollectionChanged;
       CloseChild1();
       CloseChild2();
       return base.CloseAsync();
