@@ -118,18 +118,25 @@ public sealed class TestWidgetPlugin : IWidgetPlugin
 {
     public WidgetDescriptor Descriptor { get; } = new TestWidgetDescriptor();
 
-    public Type PluginViewModelType => typeof(object);
+    public Type PluginViewModelType => typeof(TestWidgetViewModel);
 
     public int Priority => 0;
 
     public void RegisterDependencies(IServiceLocator serviceLocator) { }
 
-    private sealed class TestWidgetDescriptor() : WidgetDescriptor("test", "test", "test")
+    internal sealed class TestWidgetDescriptor() : WidgetDescriptor("test", "test", "test")
     {
-        public override Type WidgetType => typeof(object);
+        public override Type WidgetType => typeof(TestWidget);
 
         public override string IconName => "test";
 
-        public override Widget CreateWidget() => throw new NotSupportedException();
+        public override Widget CreateWidget() => new TestWidget();
     }
 }
+
+public sealed class TestWidget : Widget
+{
+    public override WidgetDescriptor Descriptor { get; } = new TestWidgetPlugin.TestWidgetDescriptor();
+}
+
+public sealed class TestWidgetViewModel(TestWidget widget) : TelreRex.Client.ViewModels.WidgetViewModelBase<TestWidget>(widget);
