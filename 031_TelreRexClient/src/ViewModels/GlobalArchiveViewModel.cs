@@ -270,9 +270,9 @@ namespace TelreRex.Client.ViewModels
                 // The presentation view model must be rebuilt before SelectedArchiveIndex is
                 // updated, so anything reacting to the index change already sees the new
                 // SelectedArchiveView.
+                OnArchiveVideoPanelSelected();
                 if (SelectedArchiveVideoPanel != null)
                 {
-                    OnArchiveVideoPanelSelected();
                     SelectedArchiveIndex = ArchiveVideoPanels.IndexOf(SelectedArchiveVideoPanel);
                 }
                 // The clear-availability handler moves from the old panel's Cells to the new one,
