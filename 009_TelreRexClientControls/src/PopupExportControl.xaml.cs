@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 using System.Windows.Controls;
 using TelreRex.Client.ViewModels;
 
@@ -21,6 +22,6 @@ namespace TelreRex.Client.Controls
 		/// The cell makes its export panel each time the popup opens.
 		/// </summary>
 		private void Popup_OnOpened(object sender, EventArgs e) =>
-			((ArchiveVideoCellViewModel)DataContext).SetExportPanelCommand.Execute(null);
+			((ArchiveVideoCellViewModel)((FrameworkElement)sender).DataContext).SetExportPanelCommand.Execute(null);
 	}
 }
