@@ -38,6 +38,7 @@ public class MainWindowViewModel : ViewModelBase, IShortcutNode
     private readonly IEnterpriseControlService _enterpriseControlService;
     private readonly IDataModel<ISession> _sessionModel;
     private readonly CancellationTokenSource _lifetime = new();
+    private readonly HashSet<ITreeNodeViewModel> _tracked = new();
 
     /// <summary>
     /// One node per video server, in the provider's order.
@@ -161,6 +162,8 @@ public class MainWindowViewModel : ViewModelBase, IShortcutNode
 
     private void Track(ITreeNodeViewModel node)
     {
+        if (!_tracked.Add(node))
+            return;
         node.PropertyChanged += OnNodePropertyChanged;
         ((INotifyCollectionChanged)node.Children).CollectionChanged += OnNodesChanged;
         foreach (var child in node.Children)
@@ -171,6 +174,8 @@ public class MainWindowViewModel : ViewModelBase, IShortcutNode
 
     private void Untrack(ITreeNodeViewModel node)
     {
+        if (!_tracked.Remove(node))
+            return;
         node.PropertyChanged -= OnNodePropertyChanged;
         ((INotifyCollectionChanged)node.Children).CollectionChanged -= OnNodesChanged;
         foreach (var child in node.Children)
@@ -182,9 +187,12 @@ public class MainWindowViewModel : ViewModelBase, IShortcutNode
     {
         if (e.Action == NotifyCollectionChangedAction.Reset)
         {
-            // A reset gives no old items: selected nodes no longer in the tree are dropped.
-            foreach (var node in SelectedItemsViewModels.Where(node => !IsInTree(node)).ToArray())
-                Select(node, false);
+            // A reset gives no items: the nodes no longer in the tree are dropped, and those of the
+            // collection that are new to it are tracked.
+            foreach (var node in _tracked.Where(node => !IsInTree(node)).ToArray())
+                Untrack(node);
+            foreach (var node in (IEnumerable<ITreeNodeViewModel>)sender!)
+                Track(node);
         }
 
         foreach (var node in e.OldItems?.OfType<ITreeNodeViewModel>() ?? [])
