@@ -58,6 +58,19 @@ public class ServerPagesTests
         await StandIn.WaitFor(() => page.UsersManagement.Users.All(user => user.Name != "guest"));
     }
 
+    [Fact]
+    public async Task A_server_renamed_on_its_common_settings_page_takes_the_new_name()
+    {
+        using var standIn = new StandIn();
+        var server = (await RecordingModeTests.ConnectAsync(standIn))[0].Server;
+        using var settings = new VideoServerCommonSettingsDescriptor(server).Create();
+
+        settings.Name = "Entrance";
+        await settings.SaveAsync(null, StandIn.Timeout);
+
+        await StandIn.WaitFor(() => server.Name == "Entrance");
+    }
+
     private sealed class Trace : ITraceSystem
     {
         public ReadOnlyObservableCollection<string> Messages { get; } = new([]);
