@@ -135,7 +135,8 @@ namespace TelreRex.Configurator.ViewModels
 				return false;
 			}
 
-			SelectedSettingIndex = index;
+			// The tab control follows SelectedSetting, as the security page's own shortcut does.
+			SelectedSetting = targetSettings;
 
 			return true;
 		}
