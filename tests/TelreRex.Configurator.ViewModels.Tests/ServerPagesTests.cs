@@ -3,6 +3,7 @@ using Catel.IoC;
 using Catel.MVVM;
 using TelreRex.Configurator.Services;
 using TelreRex.ConfiguratorCore.Services;
+using TelreRex.Settings.Automation;
 using TelreRex.Tests;
 using Xunit;
 
@@ -69,6 +70,23 @@ public class ServerPagesTests
         await settings.SaveAsync(null, StandIn.Timeout);
 
         await StandIn.WaitFor(() => server.Name == "Entrance");
+    }
+
+    [Fact]
+    public async Task A_macro_of_two_steps_is_saved_with_each_step_s_channel()
+    {
+        using var standIn = new StandIn();
+        var server = (SDK.Models.Servers.VideoServer)(await RecordingModeTests.ConnectAsync(standIn))[0].Server;
+        // The dialog service hands the dialog its close, which takes the macro as the server holds it.
+        var dialog = new EditMacroDialogViewModel(new EditMacroDialogViewModel.ConstructorArgs(0, true, server), new Trace()) { Name = "Night", CloseDialog = _ => { } };
+        dialog.AddStepCommand.Execute(EditMacroDialogViewModel.StepKind.RaiseAlarm);
+        dialog.AddStepCommand.Execute(EditMacroDialogViewModel.StepKind.SetRecordSpeed);
+        ((CameraMacroCommandBaseViewModel)dialog.Commands[1]).ChannelId = dialog.ChannelIds[1];
+
+        await dialog.OkCommand.ExecuteAsync();
+
+        var saved = await server.GetMacroSettingsAsync(0, StandIn.Timeout);
+        Assert.Equal(dialog.ChannelIds.Take(2), saved.Commands.Cast<CameraMacroCommandBase>().Select(step => step.ChannelId));
     }
 
     private sealed class Trace : ITraceSystem
