@@ -135,8 +135,7 @@ namespace TelreRex.Configurator.ViewModels
 				return false;
 			}
 
-			// The tab control follows SelectedSetting, as the security page's own shortcut does.
-			SelectedSetting = targetSettings;
+			SelectedSettingIndex = index;
 
 			return true;
 		}
