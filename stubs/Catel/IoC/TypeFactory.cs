@@ -1,5 +1,8 @@
-// Stands in for Catel's Catel.IoC.TypeFactory: constructor injection from a service locator.
+// Stands in for Catel's Catel.IoC.TypeFactory: constructor injection from a service locator; as in
+// Catel (CanResolveNonAbstractTypesWithoutRegistration), a parameter of an unregistered class that is
+// not abstract gets an instance made the same way.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
@@ -9,13 +12,20 @@ public class TypeFactory : ITypeFactory
 {
     private readonly ServiceLocator _serviceLocator;
 
+    /// <summary>
+    /// The unregistered classes being made on this thread: none is made again for its own parameters.
+    /// </summary>
+    [ThreadStatic]
+    private static HashSet<Type> _typesInConstruction;
+
     internal TypeFactory(ServiceLocator serviceLocator) => _serviceLocator = serviceLocator;
 
     public object CreateInstance(Type typeToConstruct) => CreateInstanceWithParametersAndAutoCompletion(typeToConstruct);
 
     /// <summary>
     /// Takes the public constructor with the most parameters whose first parameters accept the
-    /// given values and whose other parameters the locator can resolve.
+    /// given values and whose other parameters the locator can resolve or, being classes that are not
+    /// abstract, can be made.
     /// </summary>
     public object CreateInstanceWithParametersAndAutoCompletion(Type typeToConstruct, params object[] parameters)
     {
@@ -62,12 +72,36 @@ public class TypeFactory : ITypeFactory
             {
                 arguments[i] = parameter.DefaultValue;
             }
-            else
+            else if (!TryCreateUnregistered(parameter.ParameterType, out arguments[i]))
             {
                 return null;
             }
         }
 
         return arguments;
+    }
+
+    private bool TryCreateUnregistered(Type type, out object instance)
+    {
+        instance = null;
+        _typesInConstruction ??= new HashSet<Type>();
+        if (!type.IsClass || type.IsAbstract || type == typeof(string) || !_typesInConstruction.Add(type))
+        {
+            return false;
+        }
+
+        try
+        {
+            instance = CreateInstance(type);
+            return true;
+        }
+        catch (InvalidOperationException)
+        {
+            return false;
+        }
+        finally
+        {
+            _typesInConstruction.Remove(type);
+        }
     }
 }

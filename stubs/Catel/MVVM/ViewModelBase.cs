@@ -1,5 +1,6 @@
 // Stands in for Catel's Catel.MVVM.ViewModelBase: the view-model life cycle (initialize, cancel, close)
-// and the mapping of [ViewModelToModel] properties to the properties of the [Model] properties.
+// and the mapping of [ViewModelToModel] properties to the properties of the [Model] properties; as in
+// Catel, every property change of a [Model] object reaches OnModelPropertyChanged.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -15,9 +16,11 @@ namespace Catel.MVVM;
 public abstract class ViewModelBase : ModelBase, IViewModel, IRelationalViewModel
 {
     private static readonly ConcurrentDictionary<Type, Mapping[]> MappingsByType = new();
+    private static readonly ConcurrentDictionary<Type, string[]> ModelsByType = new();
     private static int _lastUniqueIdentifier;
 
     private readonly Mapping[] _mappings;
+    private readonly string[] _models;
     private readonly Dictionary<string, INotifyPropertyChanged> _observedModels = new();
     private readonly List<IViewModel> _childViewModels = new();
 
@@ -25,6 +28,7 @@ public abstract class ViewModelBase : ModelBase, IViewModel, IRelationalViewMode
     {
         UniqueIdentifier = Interlocked.Increment(ref _lastUniqueIdentifier);
         _mappings = MappingsByType.GetOrAdd(GetType(), CreateMappings);
+        _models = ModelsByType.GetOrAdd(GetType(), type => ModelNames(type).Union(_mappings.Select(m => m.Model)).ToArray());
         ViewModelCommandManager = new ViewModelCommandManager(this);
         Validating += AddChildViewModelErrors;
     }
@@ -185,10 +189,14 @@ public abstract class ViewModelBase : ModelBase, IViewModel, IRelationalViewMode
             .Where(model => model != null && model != this)
             .ToArray();
 
+    private static string[] ModelNames(Type type)
+        => type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .Where(p => p.IsDefined(typeof(ModelAttribute), true)).Select(p => p.Name).Distinct().ToArray();
+
     private static Mapping[] CreateMappings(Type type)
     {
         var properties = type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        var models = properties.Where(p => p.IsDefined(typeof(ModelAttribute), true)).Select(p => p.Name).Distinct().ToArray();
+        var models = ModelNames(type);
         var defaultModel = models.Length == 1 ? models[0] : "Model";
         return properties
             .Select(p => (Property: p, Attribute: p.GetCustomAttribute<ViewModelToModelAttribute>(true)))
@@ -204,9 +212,9 @@ public abstract class ViewModelBase : ModelBase, IViewModel, IRelationalViewMode
 
     protected override void OnPropertyChanged(AdvancedPropertyChangedEventArgs e)
     {
-        if (_mappings.Length > 0 && !string.IsNullOrEmpty(e.PropertyName))
+        if (_models.Length > 0 && !string.IsNullOrEmpty(e.PropertyName))
         {
-            if (_mappings.Any(m => m.Model == e.PropertyName))
+            if (_models.Contains(e.PropertyName))
             {
                 ObserveModel(e.PropertyName, e.NewValue);
                 foreach (var mapping in _mappings.Where(m => m.Model == e.PropertyName))
