@@ -181,6 +181,7 @@ public class VisitorsReportViewModel : BaseReportViewModel, IDropTarget
             Genders = AllGenders,
             Detail = true,
             Channels = Channels.Select(x => x.Channel).Where(x => x is not null).ToList(),
+            ExcludeGroups = [],
         };
 
         ErrorMessage = null;

@@ -1,0 +1,110 @@
+using System.Collections.ObjectModel;
+using System.Reflection;
+using Catel.IoC;
+using Catel.MVVM;
+using Newtonsoft.Json.Linq;
+using TelreRex.Analytics.SDK;
+using TelreRex.Analytics.SDK.Http;
+using TelreRex.AnalyticsServer;
+using TelreRex.Client;
+using TelreRex.Client.Models;
+using TelreRex.Client.SDK;
+using TelreRex.Client.SDK.Events;
+using TelreRex.Client.SDK.Services.BackgroundTaskService;
+using TelreRex.ClientCore.Helpers;
+using TelreRex.Reports.HeatMaps.ViewModels;
+using TelreRex.Reports.PeopleCounter;
+using TelreRex.Reports.ViewModels;
+using TelreRex.Reports.Visitors;
+using TelreRex.ServerPlugins.Tests;
+using TelreRex.UICommon;
+using Xunit;
+
+namespace TelreRex.Reports.Tests;
+
+/// <summary>
+/// The reports widget as the client shows it: each report's view model made by Catel's view-model
+/// factory from the client's services, and a report asked of the analytics server (its stand-in)
+/// through the analytics plug-in (026).
+/// </summary>
+public class ReportsWidgetTests
+{
+    private static readonly DateTime Day = new(2026, 3, 2);
+
+    [Fact]
+    public async Task TheReportsAreMadeFromTheClientsServicesAndTheHeatMapCountsWhereTheEventsWere()
+    {
+        await using var standIn = new global::AnalyticsServer.Server("admin", "secret");
+        var address = await standIn.StartAsync();
+        var http = await AnalyticServiceHttp.CreateAsync(new RequestParameters { ServerAddress = address, Timeout = TimeSpan.FromSeconds(10), User = AnonymousUser.User }, default);
+        await http.JwtAuthPostAsync(http.RequestParameters.With(p => p.User = new Analytics.SDK.ServerUser("admin", "secret")), default);
+        await http.Channels.CreateAnalyticsChannelAsync(new Analytics.SDK.Channel("Зал") { Uri = "rtsp://camera/live", IsEnabled = true }, default);
+        var index = Assert.Single(await http.Channels.GetAnalyticsChannelsInfoAsync(default)).Index;
+        var region = new JObject { ["Location"] = "0.5, 0", ["Size"] = "0.5, 0.5" };
+        standIn.AddEvent("events", new JObject { ["event"] = "HumanDetected", ["channel"] = index, ["region"] = region, ["timestamp"] = Day.AddHours(10) });
+        var factory = new AnalyticsServerPlugin().CreateFactory(new ServiceProvider());
+        var server = (await factory.TryCreateServerAsync(Marker.ForServer(factory.Scheme, address.Host, address.Port), new ServerReporter(), default))!;
+        await server.ConnectAsync(new ServerConnectionInfo("admin", "secret", ConnectionReportFactory.Instance), default);
+
+        var locator = new ServiceLocator();
+        locator.RegisterType<IViewModelFactory, ViewModelFactory>();
+        locator.RegisterInstance<IUserSettingsStorage>(new StubUserSettingsStorage(null!));
+        locator.RegisterInstance<IChannelsProvider>(new Channels(server.Channels));
+        locator.RegisterInstance(Unused<IAppOptions>());
+        locator.RegisterInstance(Unused<IBackgroundTaskService>());
+        // App's, ClientCore's Loader's and the plug-in's lines
+        locator.RegisterType<ExportReportService>();
+        locator.RegisterType<HeatMaps.HeatMapPresentationParams>(RegistrationType.Singleton);
+        locator.RegisterType<IAnalyticsLinkService, AnalyticsLinkService>(RegistrationType.Singleton);
+        locator.RegisterType<IChannelPresentationWatcher, ChannelPresentationWatcher>(RegistrationType.Transient);
+        locator.RegisterType<ICounterReportSaveSettingsService, CounterReportSaveSettingsService>(RegistrationType.Transient);
+        new VisitorsReportServiceContainer().RegisterServices(locator);
+        var widget = (ReportsWidgetViewModel)locator.ResolveType<IViewModelFactory>().CreateViewModel(typeof(ReportsWidgetViewModel), new ReportsWidget());
+        await widget.InitializeViewModelAsync();
+
+        // The device-activity report's view model makes the channel tree's at once, which needs WPF.
+        foreach (var report in widget.Reports.Where(r => r is not ViewModels.DeviceActivityReport))
+        {
+            widget.SelectedReport = report;
+            Assert.IsType(report.MainViewModelType, widget.CurrentViewModel);
+        }
+
+        var heatMap = Assert.IsType<HeatMapReportViewModel>(widget.CurrentViewModel);
+        var channel = Assert.Single(server.Channels);
+        heatMap.Channels.Add(new ChannelForSearching(channel.Marker, channel.Name));
+        // The stand-in ends a report at the end date's midnight.
+        heatMap.SelectedDateRange = new DateRange(Day, Day.AddDays(1));
+        heatMap.FormReportCommand.Execute(null);
+        for (var wait = 0; heatMap.CurrentReportModel is not { IsSearchInProgress: false } && wait < 500; wait++)
+            await Task.Delay(20);
+
+        var data = Assert.Single(heatMap.CurrentReportModel.ChannelReports).ResultData;
+        // The event's region centre, three quarters across and a quarter down.
+        Assert.Equal(1f, data.GetData()[data.Height / 4 * data.Width + data.Width * 3 / 4]);
+        Assert.Equal(1f, data.GetData().Sum());
+        server.Disconnect();
+    }
+
+    private static T Unused<T>() where T : class => DispatchProxy.Create<T, UnusedService>();
+
+    public class UnusedService : DispatchProxy
+    {
+        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => throw new NotSupportedException(targetMethod?.Name);
+    }
+
+    private sealed class Channels(IEnumerable<IServerChannel> channels) : IChannelsProvider
+    {
+        public ReadOnlyObservableCollection<IServerChannel> AllChannels { get; } = new([.. channels]);
+
+        public ReadOnlyObservableCollection<IServerChannel> EnabledChannels => AllChannels;
+
+        public IServerChannel? FindAnyChannel(Marker marker) => AllChannels.FirstOrDefault(c => c.Marker == marker);
+
+        public IServerChannel? FindEnabledChannel(Marker marker) => FindAnyChannel(marker);
+    }
+
+    private sealed class ServiceProvider : IServiceProvider
+    {
+        public object? GetService(Type serviceType) => null;
+    }
+}
