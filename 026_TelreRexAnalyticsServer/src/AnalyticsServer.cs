@@ -42,6 +42,8 @@ namespace TelreRex.AnalyticsServer
 
             Reporter = reporter ?? throw new ArgumentNullException(nameof(reporter));
             HttpService = AnalyticServiceHttp.Create();
+            // The calls that take no parameters (the device-activity report) go to this server.
+            HttpService.RequestParameters.ServerAddress = ServerUri;
 
             _connectionErrors = new ConnectionErrors(ErrorsContainer);
             _licenseErrors = new LicenseErrors(ErrorsContainer);

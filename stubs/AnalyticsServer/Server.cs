@@ -936,8 +936,9 @@ public sealed class Server : IAsyncDisposable
     /// <summary>
     /// The reports, worked out from the stored events of the channel asked for: people counted in and
     /// out in each interval; each zone's active periods (between its ZoneActive and ZoneInactive
-    /// events) within the days and hours asked for, with the hours it was active and not; a heat map of
-    /// the events' region centres in each period; and the face appearances on the cameras asked for,
+    /// events) within the days (the end date's whole) and hours asked for, with the hours it was active
+    /// and not; a heat map of the events' region centres in each period of those days; and the face
+    /// appearances on the cameras asked for,
     /// counted in each interval, persons of excluded groups apart.
     /// </summary>
     private void MapReports(WebApplication app)
@@ -960,7 +961,7 @@ public sealed class Server : IAsyncDisposable
         app.MapPost("/api/events/report/device/", async (HttpRequest request) =>
         {
             var report = await ReadAsync(request);
-            var (from, to) = (Date(report["StartDate"]), Date(report["EndDate"]));
+            var (from, to) = (Date(report["StartDate"]), Date(report["EndDate"]).Date.AddDays(1));
             var slots = Slots(report, from, to).ToList();
             var intervals = new JArray();
             var zones = new JArray();
@@ -988,7 +989,7 @@ public sealed class Server : IAsyncDisposable
         {
             const int size = 32;
             var report = await ReadAsync(request);
-            var (from, to, step) = (Date(report["StartDate"]), Date(report["EndDate"]), TimeSpan.Parse(report["Period"]!.Value<string>()!));
+            var (from, to, step) = (Date(report["StartDate"]), Date(report["EndDate"]).Date.AddDays(1), TimeSpan.Parse(report["Period"]!.Value<string>()!));
             var events = ChannelEvents(report["ChannelID"]);
             var results = new JArray();
             for (var t = from; t < to && step > TimeSpan.Zero; t += step)

@@ -42,6 +42,8 @@ public class ReportsWidgetTests
         var index = Assert.Single(await http.Channels.GetAnalyticsChannelsInfoAsync(default)).Index;
         var region = new JObject { ["Location"] = "0.5, 0", ["Size"] = "0.5, 0.5" };
         standIn.AddEvent("events", new JObject { ["event"] = "HumanDetected", ["channel"] = index, ["region"] = region, ["timestamp"] = Day.AddHours(10) });
+        standIn.AddEvent("events", new JObject { ["event"] = "ZoneActive", ["channel"] = index, ["zone"] = 1, ["timestamp"] = Day.AddHours(10) });
+        standIn.AddEvent("events", new JObject { ["event"] = "ZoneInactive", ["channel"] = index, ["zone"] = 1, ["timestamp"] = Day.AddHours(12) });
         var factory = new AnalyticsServerPlugin().CreateFactory(new ServiceProvider());
         var server = (await factory.TryCreateServerAsync(Marker.ForServer(factory.Scheme, address.Host, address.Port), new ServerReporter(), default))!;
         await server.ConnectAsync(new ServerConnectionInfo("admin", "secret", ConnectionReportFactory.Instance), default);
@@ -72,8 +74,7 @@ public class ReportsWidgetTests
         var heatMap = Assert.IsType<HeatMapReportViewModel>(widget.CurrentViewModel);
         var channel = Assert.Single(server.Channels);
         heatMap.Channels.Add(new ChannelForSearching(channel.Marker, channel.Name));
-        // The stand-in ends a report at the end date's midnight.
-        heatMap.SelectedDateRange = new DateRange(Day, Day.AddDays(1));
+        heatMap.SelectedDateRange = new DateRange(Day, Day);
         heatMap.FormReportCommand.Execute(null);
         for (var wait = 0; heatMap.CurrentReportModel is not { IsSearchInProgress: false } && wait < 500; wait++)
             await Task.Delay(20);
@@ -82,6 +83,11 @@ public class ReportsWidgetTests
         // The event's region centre, three quarters across and a quarter down.
         Assert.Equal(1f, data.GetData()[data.Height / 4 * data.Width + data.Width * 3 / 4]);
         Assert.Equal(1f, data.GetData().Sum());
+
+        // The device-activity report of one day, asked as its view model does.
+        var activity = await new DeviceActivity.DeviceActivityRequestSender(locator.ResolveType<IAnalyticsLinkService>())
+            .GetDeviceActivityReportModelAsync(new Client.SDK.Reports.DeviceActivityReportRequest(Day, Day, TimeSpan.Zero, TimeSpan.Zero, UICommon.DaysOfWeek.Anyday, [channel]), default);
+        Assert.Equal(2, Assert.Single(Assert.Single(activity.ChannelsReports).ZonesActivities).Active);
         server.Disconnect();
     }
 
