@@ -1,6 +1,7 @@
 // Stands in for Catel's Catel.IoC.TypeFactory: constructor injection from a service locator; as in
 // Catel (CanResolveNonAbstractTypesWithoutRegistration), a parameter of an unregistered class that is
-// not abstract gets an instance made the same way.
+// not abstract gets an instance made the same way, where no constructor is served by the registered
+// services alone.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,26 +25,29 @@ public class TypeFactory : ITypeFactory
 
     /// <summary>
     /// Takes the public constructor with the most parameters whose first parameters accept the
-    /// given values and whose other parameters the locator can resolve or, being classes that are not
-    /// abstract, can be made.
+    /// given values and whose other parameters the locator can resolve; failing that, the one whose
+    /// other parameters are also classes that are not abstract and can be made.
     /// </summary>
     public object CreateInstanceWithParametersAndAutoCompletion(Type typeToConstruct, params object[] parameters)
     {
         parameters ??= Array.Empty<object>();
-        var constructors = typeToConstruct.GetConstructors().OrderByDescending(c => c.GetParameters().Length);
-        foreach (var constructor in constructors)
+        var constructors = typeToConstruct.GetConstructors().OrderByDescending(c => c.GetParameters().Length).ToArray();
+        foreach (var makeUnregistered in new[] { false, true })
         {
-            var arguments = TryGetArguments(constructor.GetParameters(), parameters);
-            if (arguments != null)
+            foreach (var constructor in constructors)
             {
-                return constructor.Invoke(arguments);
+                var arguments = TryGetArguments(constructor.GetParameters(), parameters, makeUnregistered);
+                if (arguments != null)
+                {
+                    return constructor.Invoke(arguments);
+                }
             }
         }
 
         throw new InvalidOperationException($"No constructor of '{typeToConstruct}' can be called with the given parameters and the registered services");
     }
 
-    private object[] TryGetArguments(ParameterInfo[] constructorParameters, object[] parameters)
+    private object[] TryGetArguments(ParameterInfo[] constructorParameters, object[] parameters, bool makeUnregistered)
     {
         if (constructorParameters.Length < parameters.Length)
         {
@@ -72,7 +76,7 @@ public class TypeFactory : ITypeFactory
             {
                 arguments[i] = parameter.DefaultValue;
             }
-            else if (!TryCreateUnregistered(parameter.ParameterType, out arguments[i]))
+            else if (!makeUnregistered || !TryCreateUnregistered(parameter.ParameterType, out arguments[i]))
             {
                 return null;
             }
