@@ -125,12 +125,16 @@ public sealed class SurveillanceViewModel : ViewModelBase
         Workspace.IsSuspended = GlobalArchive != null;
     }
 
-    protected override async Task CloseAsync()
+    /// <summary>
+    /// The window cancels its view model when it closes (MahAppsWindow): what it shows is closed then.
+    /// </summary>
+    protected override async Task<bool> CancelAsync()
     {
         SecurityCommandsTags.EditWorkspaceCommandTag.CanExecuteChanged -= EditWorkspaceCommandTagOnCanExecuteChanged;
         if (GlobalArchive is { } globalArchive)
             await globalArchive.CloseViewModelAsync(null);
         await BackgroundTasks.CloseViewModelAsync(null);
-        await base.CloseAsync();
+        await Workspace.CloseViewModelAsync(null);
+        return true;
     }
 }

@@ -313,13 +313,11 @@ namespace TelreRex.Client.ViewModels
 
 		private void SetExportPanel()
 		{
-			// Holds CloseExportPanel back until the panel is fully built; Resume is skipped on the
-			// early return below, so the waiter depends on how AcceptWaiting handles a suspend
-			// with no matching resume.
-			AcceptWaiting.Suspend();
 			// _channel может стать null в процессе
 			if (Channel?.Server?.Archive == null)
 				return;
+			// Holds CloseExportPanel back until the panel is fully built.
+			AcceptWaiting.Suspend();
 			ExportViewModel = ViewModelFactory.CreateViewModel<ExportVideoCellsViewModel>();
 			ExportViewModel.SetChannels(new[]
 			{

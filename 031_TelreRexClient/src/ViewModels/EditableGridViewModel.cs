@@ -343,7 +343,8 @@ namespace TelreRex.Client.ViewModels
           {
             WorkspaceWithGridSplit workspaceWithGridSplit = new(Workspace, Child1);
             // A new child view model shares this pane's workspace and services. Setting Child1 to
-            // null destroys the existing child view model instead.
+            // null destroys the existing child view model instead; a replaced one is destroyed too.
+            CloseChild1();
             Child1Vm = new EditableGridViewModel(workspaceWithGridSplit, WidgetService, DialogService, ViewModelFactory, AppOptions);
           }
           else
@@ -355,6 +356,7 @@ namespace TelreRex.Client.ViewModels
           if (Child2 != null)
           {
             WorkspaceWithGridSplit workspaceWithGridSplit = new(Workspace, Child2);
+            CloseChild2();
             Child2Vm = new EditableGridViewModel(workspaceWithGridSplit, WidgetService, DialogService, ViewModelFactory, AppOptions);
           }
           else

@@ -966,8 +966,8 @@ public abstract class VideoPanelBaseViewModel : ViewModelBase
         // Each archive cell gets its own command, which opens the backup panel on this panel
         // rather than inside the cell.
         viewModel.ShowBackupCommand = new Command<ShowBackupArgs>(ShowBackup);
-        // Its close empties the cell, as the live cell's does.
-        viewModel.CloseButtonClickCommand = new Command(() => RemoveCell(viewModel));
+        // Its close empties the cell in edit mode, as the live cell's does.
+        viewModel.CloseButtonClickCommand = new Command(() => { if (CanRemoveCell(viewModel)) RemoveCell(viewModel); });
         return viewModel;
     }
 
@@ -986,7 +986,9 @@ public abstract class VideoPanelBaseViewModel : ViewModelBase
     private void CloseBackup()
     {
         // Closing is started without waiting; the property is cleared at once so the view drops
-        // the panel.
+        // the panel, and its cell if it was expanded.
+        if (ExpandedCell == BackupArchiveViewModel?.CellViewModel)
+            ExpandedCell = null;
         this.BackupArchiveViewModel?.CancelAndCloseViewModelAsync();
         this.BackupArchiveViewModel = null;
     }

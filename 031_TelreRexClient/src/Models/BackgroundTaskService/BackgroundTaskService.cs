@@ -37,6 +37,8 @@ namespace TelreRex.Client.Models.BackgroundTaskService
             Counter = new BgTaskCounter(_tasks);
 
             Tasks = new ReadOnlyObservableCollection<BackgroundTask>(_tasks);
+            // A task stopped on a pool thread leaves the list there; the views' bindings take the lock.
+            System.Windows.Data.BindingOperations.EnableCollectionSynchronization(_tasks, _locker);
 
             _userSession.BeforeLogout += UserSession_BeforeLogout;
             _userSession.AfterLogout += UserSession_AfterLogout;
