@@ -5,7 +5,7 @@ using Catel.MVVM;
 using DependencyProperty = System.Windows.DependencyProperty;
 using Math = System.Math;
 using Thumb = System.Windows.Controls.Primitives.Thumb;
-using UserControl = System.Windows.Controls.UserControl;
+using UserControl = Catel.Windows.Controls.UserControl;
 
 namespace TelreRex.ObjectMap.Views;
 

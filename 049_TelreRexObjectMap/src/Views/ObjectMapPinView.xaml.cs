@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Catel.MVVM;
 using DependencyProperty = System.Windows.DependencyProperty;
-using UserControl = System.Windows.Controls.UserControl;
+using UserControl = Catel.Windows.Controls.UserControl;
 
 namespace TelreRex.ObjectMap.Views;
 
