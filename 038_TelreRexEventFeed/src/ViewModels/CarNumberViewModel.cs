@@ -194,7 +194,7 @@ namespace TelreRex.EventFeed.ViewModels
 
 		private Task CreateFindParkingViewModelAsync()
 		{
-			return CreateDialogAsync<FindParkingViewModel, bool>(null);
+			return CreateDialogAsync<FindParkingViewModel, bool>(EventFeed);
 		}
 
 		private Task CreateNowInParkingViewModelAsync()

@@ -57,14 +57,14 @@ public class FindParkingViewModel : ParkingSearchViewModel
     protected override string ReportName { get; } = Global.Language.ParkingReport;
 
     public FindParkingViewModel(
+        IEventFeed carEventFeed,
         ICarRecognitionService carRecognitionService,
         IParkingService parkingService,
         IAnalyticsEventsFactory analyticsEventsFactory,
         ViewModelFactory viewModelFactory,
         IAppOptions appOptions,
         BackgroundTaskService backgroundTaskService,
-        ExportReportService exportReportService,
-        IEventFeed carEventFeed)
+        ExportReportService exportReportService)
         : base(
         carRecognitionService,
         parkingService,
