@@ -11,7 +11,8 @@ public enum SourceTypeAnalytics {
     None,
     Manual,
     Record,
-    RealtimeLive,
+    // The event feeds' realtime events are the analytics servers' (039's EventFeed).
+    RealtimeLive = Analytics,
     // The channel provider (031) reads the camera's own events as the archive's.
     Archive = Camera
 }
