@@ -1,0 +1,73 @@
+using System.Collections.ObjectModel;
+using System.Text;
+using Catel.Services;
+using Microsoft.Extensions.Logging.Abstractions;
+using Newtonsoft.Json.Linq;
+using TelreRex.Client;
+using TelreRex.Client.Models;
+using TelreRex.Client.Models.Analytics;
+using TelreRex.Client.SDK;
+using TelreRex.Client.SDK.Services.BackgroundTaskService;
+using TelreRex.EventFeed.ViewModels;
+using Xunit;
+using Handlers = System.Collections.Generic.Dictionary<string, System.Func<object?[], object?>>;
+
+namespace TelreRex.EventFeed.Tests;
+
+/// <summary>
+/// The plate widget's feed as the client makes it, with one channel of the analytics server added
+/// (the settings view's channel tree), against the server's stand-in: a plate read there reaches the
+/// feed, up to the view model that decodes its pictures (WPF).
+/// </summary>
+public class PlateFeedTests
+{
+    [Fact]
+    public async Task APlateReadOnTheAddedChannelOfTheAnalyticsServerReachesThePlateFeed()
+    {
+        await using var standIn = new global::AnalyticsServer.Server("admin", "secret");
+        var address = await standIn.StartAsync();
+        using var http = new HttpClient { BaseAddress = address };
+        var login = await http.PostAsync("api/auth", Json("{\"UserName\":\"admin\",\"UserPassword\":\"secret\"}"));
+        http.DefaultRequestHeaders.Add("Authorization", "Bearer " + JObject.Parse(await login.Content.ReadAsStringAsync())["token"]);
+        (await http.PostAsync("api/channels/", Json("{\"Name\":\"gate\",\"IsEnabled\":true,\"Uri\":\"rtsp://127.0.0.1/gate\"}"))).EnsureSuccessStatusCode();
+        var plugin = new TelreRex.AnalyticsServer.AnalyticsServerPlugin().CreateFactory(new NoServices());
+        var server = (await plugin.TryCreateServerAsync(Marker.ForServer(plugin.Scheme, address.Host, address.Port), new TelreRex.ServerPlugins.Tests.ServerReporter(), default)!)!;
+        await server.ConnectAsync(new ServerConnectionInfo("admin", "secret", ConnectionReportFactory.Instance), default);
+        var servers = Fake<IServerProvider>.Of(new Handlers { ["get_Servers"] = _ => new ReadOnlyObservableCollection<IServer>([server]) });
+        var channels = new ChannelsProvider(servers, Fake<IDispatcherService>.Of(new Handlers { ["BeginInvoke"] = a => { ((Action)a[0]!)(); return null; } }));
+        var links = new AnalyticsLinkService(channels);
+        var options = Fake<IAppOptions>.Of(new Handlers { ["get_IncludeTestEvents"] = _ => false });
+        var source = new AnalyticsEventSource(links, servers, channels, Fake<INotificationService>.Of(new Handlers { ["NotifyAsync"] = _ => Task.CompletedTask }),
+            new AppEventsLog(NullLoggerFactory.Instance), options);
+        var storage = Fake<IUserSettingsStorage>.Of(new Handlers { ["add_BeforeSave"] = _ => null, ["remove_BeforeSave"] = _ => null, ["Deserialize"] = a => ((Delegate)a[1]!).DynamicInvoke() });
+        var reached = new TaskCompletionSource<CarNumberEvent>();
+        var events = Fake<IAnalyticsEventsFactory>.Of(new Handlers { ["GetEventViewModelAsync"] = a => { reached.TrySetResult((CarNumberEvent)a[0]!); return Task.FromException<Client.ViewModels.AnalyticsEventViewModel>(new NotSupportedException("WPF")); } });
+        // made on the UI thread, whose context the feed keeps
+        var context = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+        var feed = new ViewModels.EventFeed(source, new AnalyticsChannelProvider(new ChannelPresentationWatcher(channels, links)), links, storage, options,
+            Fake<IBackgroundTaskService>.Of(new Handlers()), events, new ScheduleOptions(storage));
+        SynchronizationContext.SetSynchronizationContext(context);
+        feed.Initialize(new CarNumberWidget());
+
+        feed.AddChannel(channels.AllChannels.Single());
+        // "plate 0 A123BC77" on the stand-in's input, until the feed's event stream is open
+        for (var i = 0; i < 50 && !reached.Task.IsCompleted; i++)
+        {
+            standIn.PublishEvent("analytics", new JObject { ["id"] = Guid.NewGuid().ToString(), ["channel"] = 0, ["timestamp"] = DateTime.UtcNow, ["event"] = "LicensePlateRecognition", ["number"] = "A123BC77" });
+            await Task.WhenAny(reached.Task, Task.Delay(200));
+        }
+
+        var plate = await reached.Task.WaitAsync(TimeSpan.FromSeconds(1));
+        Assert.Equal(("A123BC77", channels.AllChannels.Single().Marker), (plate.Number, plate.Source));
+        feed.Dispose();
+        server.Disconnect();
+    }
+
+    private static StringContent Json(string body) => new(body, Encoding.UTF8, "application/json");
+
+    private sealed class NoServices : IServiceProvider
+    {
+        public object? GetService(Type serviceType) => null;
+    }
+}
