@@ -1,7 +1,7 @@
 // Stand-in for the analytics server that TelreRex.Analytics.SDK talks to, not the server itself: its
 // HTTP API on 127.0.0.1 with a free port (or at the URL its start is given), everything held in
 // memory. Logins are checked against the users of its access settings and answered with tokens;
-// channels, storage, access, integrations, cars, persons and their groups, parkings and parking groups,
+// channels, storage, access, integrations, cars, persons and their groups, parkings (searched by car park, number, country and entry time) and parking groups,
 // codes and code groups, and the code, gesture and class-counting alarm rules are stored as the client
 // sends them, Kafka settings once one of their brokers answers; a database connection is checked by
 // connecting to it; the face-template migration runs over the persons stored; searches filter the
@@ -34,6 +34,7 @@ public sealed class Server : IAsyncDisposable
     private readonly Dictionary<string, JObject> _cars = new();
     private readonly Dictionary<string, JObject> _persons = new();
     private readonly List<JObject> _activeParkings = new();
+    private readonly List<JObject> _parkingEvents = new();
     private readonly List<Channel<byte[]>> _streams = new();
     private readonly List<(int Channel, Channel<(string Json, byte[] Image)> Frames)> _detectorTests = new();
     private readonly List<Channel<string>> _settingsSockets = new();
@@ -672,6 +673,7 @@ public sealed class Server : IAsyncDisposable
                     ["parking"] = open["parking"], ["number"] = open["number"], ["country"] = open["country"], ["enter"] = open["enter"]
                 };
                 _activeParkings.Add(parking);
+                _parkingEvents.Add(parking);
                 return Json(parking);
             }
         });
@@ -688,6 +690,7 @@ public sealed class Server : IAsyncDisposable
                 closed["event"] = "exit_parking";
                 closed["timestamp"] = DateTime.UtcNow;
                 closed["exit"] = close["exit"];
+                _parkingEvents[_parkingEvents.IndexOf(parking)] = closed;
                 return Json(closed);
             }
         });
@@ -696,6 +699,31 @@ public sealed class Server : IAsyncDisposable
             var parkings = (await ReadAsync(request))["parkings"]?.Values<string>().ToList();
             lock (_sync)
                 return Json(new JArray(_activeParkings.Where(p => parkings == null || parkings.Count == 0 || parkings.Contains(p["parking"]?.Value<string>()))));
+        });
+        // The parkings (each stays one event, its exit replacing its entry) found by car park, number,
+        // country and the time of entry, then read by their ids.
+        app.MapPost("/api/parking/events/find", async (HttpRequest request) =>
+        {
+            var find = await ReadAsync(request);
+            var (parkings, numbers) = (find["parkings"]?.Values<string>().ToList(), find["numbers"]?.Values<string>().ToList());
+            lock (_sync)
+            {
+                var found = _parkingEvents.Where(p => (parkings is not { Count: > 0 } || parkings.Contains(p["parking"]?.Value<string>()))
+                        && (numbers is not { Count: > 0 } || numbers.Contains(p["number"]?.Value<string>(), StringComparer.OrdinalIgnoreCase))
+                        && (find["country"] is null or { Type: JTokenType.Null } || JToken.DeepEquals(p["country"], find["country"]))
+                        && (find["start"] is null || Date(p["enter"]?["timestamp"] ?? p["timestamp"]) >= Date(find["start"]))
+                        && (find["end"] is null || Date(p["enter"]?["timestamp"] ?? p["timestamp"]) <= Date(find["end"])))
+                    .OrderBy(p => Date(p["enter"]?["timestamp"] ?? p["timestamp"])).ToList();
+                if (find["descending"]?.Value<bool>() == true)
+                    found.Reverse();
+                return Json(new JObject { ["parkings"] = new JArray(found.Take(find["count"]?.Value<int>() ?? int.MaxValue).Select(p => p["id"])) });
+            }
+        });
+        app.MapPost("/api/parking/events", async (HttpRequest request) =>
+        {
+            var ids = (await ReadAsync(request))["parkings"]?.Values<string>().ToList() ?? [];
+            lock (_sync)
+                return Json(new JObject { ["parkings"] = new JArray(_parkingEvents.Where(p => ids.Contains(p["id"]?.Value<string>()))) });
         });
         app.MapGet("/api/parking/group", () => { lock (_sync) return Json(new JArray(_parkingGroups.Values)); });
         app.MapPost("/api/parking/group/add", async (HttpRequest request) =>
