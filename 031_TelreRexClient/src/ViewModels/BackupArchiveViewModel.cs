@@ -62,7 +62,7 @@ public class BackupArchiveViewModel : ViewModelBase
         // Holds validation errors for this view model, starting empty.
         _errors = new ErrorsContainer();
 
-        // The backup channel's archive cell, on an archive grid of its own, at the start of the range;
+        // The backup channel's archive cell, on an archive grid of its own, played from the start of the range;
         // its close closes the panel. A channel not found leaves the cell empty.
         var channel = _serverProvider.TryFindServer(_channelId.ServerId)?.Channels.ElementAtOrDefault((int)_channelId.Index);
         _archiveGrid = _gridControllerFactory.CreateArchiveController();
@@ -70,6 +70,7 @@ public class BackupArchiveViewModel : ViewModelBase
         CellViewModel.CloseButtonClickCommand = new Command(_closeAction);
         _archiveGrid.SetCellsAsync([CellViewModel]);
         _archiveGrid.SetArchivePosition(_range.Start);
+        _archiveGrid.MainPlayer.Play();
     }
 
     /// <summary>
