@@ -2,7 +2,7 @@ namespace TelreRex.Configurator.Views;
 
 /// <summary>
 /// PTZ controls of a channel: directions, zoom, focus, auto-pan, positions and the way to their
-/// speed settings; shown for PtzControlsViewModel and OnvifPtzControlsViewModel alike.
+/// speed settings; shown for PtzControlsViewModel (App.xaml gives OnvifPtzControlsViewModel its own template).
 /// </summary>
 public partial class PtzControlsView
 {
