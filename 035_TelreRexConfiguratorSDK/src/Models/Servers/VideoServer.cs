@@ -25,6 +25,7 @@ public class VideoServer : ServerBase, IVideoServer
 	private EthernetAdaptersStates _ethernetAdaptersStates;
 	private IDisksInfo _diskStates;
 	private UsersManagement _usersManagement;
+	private TelreRexServerSettings _settings;
 
 	public override event Action Connected;
 
@@ -132,10 +133,10 @@ public class VideoServer : ServerBase, IVideoServer
 
 	private void OnConnected()
 	{
-		// The name follows the connection's caption, as a rename on the common settings page changes it;
-		// a disconnect replaces the connection's settings, so the handler ends with it.
-		_server.Settings.PropertyChanged += SettingsOnPropertyChanged;
-		Name = _server.Settings.Caption;
+		// The name follows the connection's caption, as a rename on the common settings page changes it.
+		_settings = _server.Settings;
+		_settings.PropertyChanged += SettingsOnPropertyChanged;
+		Name = _settings.Caption;
 		DisplayVersion = _server.DisplayVersion;
 		NoNet = _server.Settings.NoNet;
 		IsRootHasDefaultPassword = Credentials?.Login == "root" && Credentials.Password == DefaultConstants.DefaultPassword;
@@ -154,8 +155,13 @@ public class VideoServer : ServerBase, IVideoServer
 			Name = ((TelreRexServerSettings)sender).Caption;
 	}
 
+	/// <summary>
+	/// Also ends a ChangeConnectionPoint or Dispose of a connected server, which close the connection.
+	/// </summary>
 	private void ServerOnDisconnected(object sender, DisconnectedEventArgs e)
 	{
+		if (_settings != null)
+			_settings.PropertyChanged -= SettingsOnPropertyChanged;
 		foreach (var channel in _videoChannels)
 			channel.Dispose();
 		_videoChannels.Clear();
