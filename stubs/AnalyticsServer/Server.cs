@@ -323,19 +323,27 @@ public sealed class Server : IAsyncDisposable
         foreach (var broker in brokers.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
         {
             var colon = broker.LastIndexOf(':');
-            if (colon < 0 || !int.TryParse(broker[(colon + 1)..], out var port))
-                continue;
-            using var client = new System.Net.Sockets.TcpClient();
-            try
-            {
-                await client.ConnectAsync(broker[..colon], port).WaitAsync(TimeSpan.FromSeconds(2));
+            if (colon >= 0 && int.TryParse(broker[(colon + 1)..], out var port) && await ConnectAsync(broker[..colon], port, TimeSpan.FromSeconds(2)) == null)
                 return true;
-            }
-            catch (Exception exception) when (exception is System.Net.Sockets.SocketException or TimeoutException)
-            {
-            }
         }
         return false;
+    }
+
+    /// <summary>
+    /// Connects to host:port within the time given: null, or the exception that the connection ended with.
+    /// </summary>
+    private static async Task<Exception?> ConnectAsync(string host, int port, TimeSpan timeOut)
+    {
+        using var client = new System.Net.Sockets.TcpClient();
+        try
+        {
+            await client.ConnectAsync(host, port).WaitAsync(timeOut);
+            return null;
+        }
+        catch (Exception exception) when (exception is System.Net.Sockets.SocketException or TimeoutException or ArgumentException)
+        {
+            return exception;
+        }
     }
 
     private IResult Restart()
@@ -474,17 +482,10 @@ public sealed class Server : IAsyncDisposable
         {
             var check = await ReadAsync(request);
             var connection = check["StorageConnectionSettings"];
-            using var client = new System.Net.Sockets.TcpClient();
-            try
-            {
-                var timeOut = TimeSpan.TryParse(check["TimeOut"]?.Value<string>(), out var t) ? t : TimeSpan.FromSeconds(10);
-                await client.ConnectAsync(connection?["Host"]?.Value<string>() ?? "", connection?["Port"]?.Value<int>() ?? 0).WaitAsync(timeOut);
-                return Results.Ok();
-            }
-            catch (Exception exception) when (exception is System.Net.Sockets.SocketException or TimeoutException or ArgumentException)
-            {
-                return Results.Text(JsonConvert.SerializeObject(exception), "application/json");
-            }
+            var timeOut = TimeSpan.TryParse(check["TimeOut"]?.Value<string>(), out var t) ? t : TimeSpan.FromSeconds(10);
+            return await ConnectAsync(connection?["Host"]?.Value<string>() ?? "", connection?["Port"]?.Value<int>() ?? 0, timeOut) is { } exception
+                ? Json(exception)
+                : Results.Ok();
         });
         app.MapGet("/api/access", () => { lock (_sync) return Json(_access); });
         app.MapPut("/api/access", async (HttpRequest request) =>
