@@ -557,13 +557,7 @@ public sealed class Server : IAsyncDisposable
             lock (_sync)
                 return Json(new JObject
                 {
-                    ["events"] = new JArray(Events(store).Where(e => ids.Contains(e["id"]?.Value<string>())).Select(e =>
-                    {
-                        var copy = (JObject)e.DeepClone();
-                        if (!withImages)
-                            copy.Remove("stored_image");
-                        return copy;
-                    }))
+                    ["events"] = new JArray(Events(store).Where(e => ids.Contains(e["id"]?.Value<string>())).Select(e => withImages ? e : Described(e, "stored_image")))
                 });
         });
     }
@@ -812,7 +806,7 @@ public sealed class Server : IAsyncDisposable
         {
             bool withPhoto = string.Equals(request.Query["need_photo"], "true", StringComparison.OrdinalIgnoreCase);
             lock (_sync)
-                return Json(new JArray(_persons.Values.Select(p => WithPhoto(p, withPhoto))));
+                return Json(new JArray(_persons.Values.Select(p => withPhoto ? p : Described(p, "photo"))));
         });
         app.MapPost("/api/face/persons/", async (HttpRequest request) =>
         {
@@ -852,15 +846,6 @@ public sealed class Server : IAsyncDisposable
         });
         app.MapPost("/api/face/deleteperson", async (HttpRequest request) => MarkDeleted(await ReadAsync(request), true));
         app.MapPost("/api/face/restoreperson", async (HttpRequest request) => MarkDeleted(await ReadAsync(request), false));
-    }
-
-    private static JObject WithPhoto(JObject person, bool withPhoto)
-    {
-        if (withPhoto)
-            return person;
-        var copy = (JObject)person.DeepClone();
-        copy.Remove("photo");
-        return copy;
     }
 
     private IResult MarkDeleted(JObject request, bool deleted)
