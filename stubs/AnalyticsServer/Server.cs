@@ -768,8 +768,8 @@ public sealed class Server : IAsyncDisposable
             var person = await ReadAsync(request);
             lock (_sync)
             {
-                if (_persons.Values.Any(p => new[] { "lastname", "firstname", "middlename", "birthdate" }.All(k => JToken.DeepEquals(p[k], person[k]))))
-                    return Results.Json(new { code = "PersonAlreadyExist", description = "The person is already in the base" }, statusCode: 409);
+                if (AlreadyInBase(person, null) is { } conflict)
+                    return conflict;
                 person["id"] = Guid.NewGuid().ToString();
                 person["added"] = DateTime.UtcNow;
                 _persons[person["id"]!.Value<string>()!] = person;
@@ -834,8 +834,8 @@ public sealed class Server : IAsyncDisposable
             {
                 if (!_persons.TryGetValue(edit["id"]?.Value<string>() ?? "", out var person))
                     return Results.NotFound();
-                if (_persons.Values.Any(p => p != person && new[] { "lastname", "firstname", "middlename", "birthdate" }.All(k => JToken.DeepEquals(p[k], edit[k]))))
-                    return Results.Json(new { code = "PersonAlreadyExist", description = "The person is already in the base" }, statusCode: 409);
+                if (AlreadyInBase(edit, person) is { } conflict)
+                    return conflict;
                 if (!updatePhoto)
                     edit["photo"] = person["photo"];
                 edit["added"] = person["added"];
@@ -847,6 +847,14 @@ public sealed class Server : IAsyncDisposable
         app.MapPost("/api/face/deleteperson", async (HttpRequest request) => MarkDeleted(await ReadAsync(request), true));
         app.MapPost("/api/face/restoreperson", async (HttpRequest request) => MarkDeleted(await ReadAsync(request), false));
     }
+
+    /// <summary>
+    /// A person of the same names and birth date as another one in the base (but the one it edits) is refused.
+    /// </summary>
+    private IResult? AlreadyInBase(JObject person, JObject? edited) =>
+        _persons.Values.Any(p => p != edited && new[] { "lastname", "firstname", "middlename", "birthdate" }.All(k => JToken.DeepEquals(p[k], person[k])))
+            ? Results.Json(new { code = "PersonAlreadyExist", description = "The person is already in the base" }, statusCode: 409)
+            : null;
 
     private IResult MarkDeleted(JObject request, bool deleted)
     {
