@@ -537,17 +537,8 @@ public sealed class Server : IAsyncDisposable
         app.MapPost(route.TrimEnd('/') + "/find", async (HttpRequest request) =>
         {
             var find = await ReadAsync(request);
-            var start = find["start"]?.Type == JTokenType.Date ? find["start"]!.Value<DateTime>() : DateTime.MinValue;
-            var end = find["end"]?.Type == JTokenType.Date ? find["end"]!.Value<DateTime>() : DateTime.MaxValue;
-            IEnumerable<JObject> found;
             lock (_sync)
-                found = Events(store).Where(e => e["timestamp"]!.Value<DateTime>() is var t && t >= start && t <= end)
-                    .OrderBy(e => e["timestamp"]!.Value<DateTime>()).ToList();
-            if (find["descending"]?.Type == JTokenType.Boolean && find["descending"]!.Value<bool>())
-                found = found.Reverse();
-            if (find["count"]?.Type == JTokenType.Integer)
-                found = found.Take(find["count"]!.Value<int>());
-            return Json(new JObject { ["events"] = new JArray(found.Select(e => e["id"])) });
+                return Json(new JObject { ["events"] = new JArray(Found(Events(store), find, e => e["timestamp"]!.Value<DateTime>()).Select(e => e["id"])) });
         });
         app.MapPost(route, async (HttpRequest request) =>
         {
@@ -651,6 +642,21 @@ public sealed class Server : IAsyncDisposable
         (members?.Parent as JProperty)?.Remove();
     }
 
+    /// <summary>
+    /// The items whose time is within the find's [start, end], in time order or reversed, at most count of them.
+    /// </summary>
+    private static IEnumerable<JObject> Found(IEnumerable<JObject> items, JObject find, Func<JObject, DateTime> time)
+    {
+        var start = find["start"]?.Type == JTokenType.Date ? find["start"]!.Value<DateTime>() : DateTime.MinValue;
+        var end = find["end"]?.Type == JTokenType.Date ? find["end"]!.Value<DateTime>() : DateTime.MaxValue;
+        IEnumerable<JObject> found = items.Where(e => time(e) is var t && t >= start && t <= end).OrderBy(time).ToList();
+        if (find["descending"]?.Type == JTokenType.Boolean && find["descending"]!.Value<bool>())
+            found = found.Reverse();
+        if (find["count"]?.Type == JTokenType.Integer)
+            found = found.Take(find["count"]!.Value<int>());
+        return found;
+    }
+
     private List<JObject> Events(string store) => _events.TryGetValue(store, out var list) ? list : new List<JObject>();
 
     private void MapAreas(WebApplication app)
@@ -703,15 +709,10 @@ public sealed class Server : IAsyncDisposable
             var (parkings, numbers) = (find["parkings"]?.Values<string>().ToList(), find["numbers"]?.Values<string>().ToList());
             lock (_sync)
             {
-                var found = _parkingEvents.Where(p => (parkings is not { Count: > 0 } || parkings.Contains(p["parking"]?.Value<string>()))
-                        && (numbers is not { Count: > 0 } || numbers.Contains(p["number"]?.Value<string>(), StringComparer.OrdinalIgnoreCase))
-                        && (find["country"] is null or { Type: JTokenType.Null } || JToken.DeepEquals(p["country"], find["country"]))
-                        && (find["start"] is null || Date(p["enter"]?["timestamp"] ?? p["timestamp"]) >= Date(find["start"]))
-                        && (find["end"] is null || Date(p["enter"]?["timestamp"] ?? p["timestamp"]) <= Date(find["end"])))
-                    .OrderBy(p => Date(p["enter"]?["timestamp"] ?? p["timestamp"])).ToList();
-                if (find["descending"]?.Value<bool>() == true)
-                    found.Reverse();
-                return Json(new JObject { ["parkings"] = new JArray(found.Take(find["count"]?.Value<int>() ?? int.MaxValue).Select(p => p["id"])) });
+                var asked = _parkingEvents.Where(p => (parkings is not { Count: > 0 } || parkings.Contains(p["parking"]?.Value<string>()))
+                    && (numbers is not { Count: > 0 } || numbers.Contains(p["number"]?.Value<string>(), StringComparer.OrdinalIgnoreCase))
+                    && (find["country"] is null or { Type: JTokenType.Null } || JToken.DeepEquals(p["country"], find["country"])));
+                return Json(new JObject { ["parkings"] = new JArray(Found(asked, find, p => Date(p["enter"]?["timestamp"] ?? p["timestamp"])).Select(p => p["id"])) });
             }
         });
         app.MapPost("/api/parking/events", async (HttpRequest request) =>
