@@ -976,8 +976,8 @@ public sealed class Server : IAsyncDisposable
                 results.Add(new JObject
                 {
                     ["IntervalFrom"] = t, ["IntervalTo"] = t + step,
-                    ["IntervalInCount"] = events.Count(e => (string?)e["event"] == "CounterIn" && Date(e["timestamp"]) >= t && Date(e["timestamp"]) < t + step),
-                    ["IntervalOutCount"] = events.Count(e => (string?)e["event"] == "CounterOut" && Date(e["timestamp"]) >= t && Date(e["timestamp"]) < t + step)
+                    ["IntervalInCount"] = events.Count(e => (string?)e["event"] == "CounterIn" && Within(e["timestamp"], t, t + step)),
+                    ["IntervalOutCount"] = events.Count(e => (string?)e["event"] == "CounterOut" && Within(e["timestamp"], t, t + step))
                 });
             return Json(new JObject { ["Request"] = report, ["Results"] = results });
         });
@@ -1017,7 +1017,7 @@ public sealed class Server : IAsyncDisposable
             var results = new JArray();
             for (var t = from; t < to && step > TimeSpan.Zero; t += step)
             {
-                var inPeriod = events.Where(e => Date(e["timestamp"]) >= t && Date(e["timestamp"]) < t + step).ToList();
+                var inPeriod = events.Where(e => Within(e["timestamp"], t, t + step)).ToList();
                 var interval = new JObject { ["StartDateTime"] = t, ["EndDateTime"] = t + step, ["IgnoredByRequest"] = !Slots(report, t, t + step).Any(), ["IsNoData"] = inPeriod.Count == 0 };
                 if (inPeriod.Count > 0)
                 {
@@ -1044,14 +1044,14 @@ public sealed class Server : IAsyncDisposable
             var markers = report["markers"]?.Values<string>().ToHashSet() ?? [];
             List<(JObject Appearance, string Person, bool Excluded)> seen;
             lock (_sync)
-                seen = Events("faces").Where(f => markers.Contains((string?)f["marker"]) && Date(f["start"]) >= from && Date(f["start"]) < to)
+                seen = Events("faces").Where(f => markers.Contains((string?)f["marker"]) && Within(f["start"], from, to))
                     .OrderBy(f => Date(f["start"]))
                     .Select(f => (f, (string?)f["recognition"]?["id"] ?? (string)f["id"]!, Excluded(report["groups"], (string?)f["recognition"]?["id"])))
                     .ToList();
             var intervals = new JArray();
             for (var t = from; t < to && step > TimeSpan.Zero; t += step)
             {
-                var inInterval = seen.Where(f => Date(f.Appearance["start"]) >= t && Date(f.Appearance["start"]) < t + step).ToList();
+                var inInterval = seen.Where(f => Within(f.Appearance["start"], t, t + step)).ToList();
                 intervals.Add(new JObject
                 {
                     ["start"] = t, ["end"] = t + step,
@@ -1075,6 +1075,8 @@ public sealed class Server : IAsyncDisposable
     }
 
     private static DateTime Date(JToken? token) => token?.Type == JTokenType.Date ? token.Value<DateTime>() : DateTime.Parse(token!.Value<string>()!, System.Globalization.CultureInfo.InvariantCulture);
+
+    private static bool Within(JToken? time, DateTime start, DateTime end) => Date(time) is var at && at >= start && at < end;
 
     private static float[] Pair(JToken? value) =>
         value!.Value<string>()!.Split(',').Select(v => float.Parse(v.Trim(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
