@@ -561,14 +561,14 @@ public sealed class Server : IAsyncDisposable
     /// </summary>
     private void MapRules(WebApplication app)
     {
-        string[] described = ["Id", "Name", "Description"];
+        string[] described = ["Id", "Name", "Description"], codeDescribed = ["Id", "Name", "CodeValue", "Description"];
         foreach (var route in new[] { "/api/gesture/conditions/", "/api/classcounting/conditions/", "/api/code/conditions/" })
             MapCrud(app, route, new Dictionary<string, JObject>(), described);
-        MapCrud(app, "/api/code/codes/", _codes, ["Id", "Name", "CodeValue", "Description"],
+        MapCrud(app, "/api/code/codes/", _codes, codeDescribed,
             code => Related(code, "CodesGroups", _codesGroups, described, m => m.Code, m => m.Group),
             (id, code) => Relate(id, code?["CodesGroups"], m => m.Code, g => (id, g)));
         MapCrud(app, "/api/code/groups/", _codesGroups, described,
-            group => Related(group, "Codes", _codes, ["Id", "Name", "CodeValue", "Description"], m => m.Group, m => m.Code),
+            group => Related(group, "Codes", _codes, codeDescribed, m => m.Group, m => m.Code),
             (id, group) => Relate(id, group?["Codes"], m => m.Group, c => (c, id)));
         app.MapGet("/api/channelsgroups/", () => { lock (_sync) return Json(new JArray(_channelsGroups.Values)); });
         app.MapGet("/api/channelsgroups/{id}", (string id) => { lock (_sync) return _channelsGroups.TryGetValue(id, out var group) ? Json(group) : Results.NotFound(); });
@@ -580,7 +580,7 @@ public sealed class Server : IAsyncDisposable
         app.MapGet(route, () =>
         {
             lock (_sync)
-                return Json(new JArray(items.Values.Select(r => new JObject(listed.Select(key => new JProperty(key, r[key]))))));
+                return Json(new JArray(items.Values.Select(r => Listed(r, listed))));
         });
         app.MapGet(route + "{id}", (string id) => { lock (_sync) return items.TryGetValue(id, out var item) ? Json(read?.Invoke(item) ?? item) : Results.NotFound(); });
         app.MapPost(route, async (HttpRequest request) =>
@@ -626,9 +626,11 @@ public sealed class Server : IAsyncDisposable
     {
         var copy = (JObject)item.DeepClone();
         copy[name] = new JArray(_codeMembers.Where(m => self(m) == item["Id"]!.Value<string>() && others.ContainsKey(other(m)))
-            .Select(m => new JObject(listed.Select(key => new JProperty(key, others[other(m)][key])))));
+            .Select(m => Listed(others[other(m)], listed)));
         return copy;
     }
+
+    private static JObject Listed(JObject item, string[] keys) => new(keys.Select(key => new JProperty(key, item[key])));
 
     /// <summary>
     /// The item's members become those it lists (none once it is deleted); the list is kept as
