@@ -22,7 +22,7 @@ public class ViewLocator : IViewLocator
         var baseName = name.EndsWith("ViewModel", StringComparison.Ordinal) ? name[..^"ViewModel".Length] : name;
         var ns = viewModelType.Namespace ?? "";
         var root = ns.Contains(".ViewModels") ? ns[..ns.IndexOf(".ViewModels", StringComparison.Ordinal)] : ns;
-        var namespaces = new[] { ns.Replace("ViewModels", "Views"), ns.Replace("ViewModels", "Controls"), ns, root + ".Controls" }.Distinct();
+        var namespaces = new[] { ns.Replace("ViewModels", "Views"), ns, root + ".Controls" }.Distinct();
         var candidates = namespaces.SelectMany(n => Suffixes.Select(suffix => $"{n}.{baseName}{suffix}"))
             .Where(candidate => candidate != viewModelType.FullName).ToArray();
         var types = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
