@@ -36,21 +36,17 @@ public static class RestRoutes
         var admin = api.MapGroup("").RequireAuthorization(Tokens.AdminRole);
 
         // Authentication
-        api.MapPost("/Auth/login", (AuthenticationApi.Credentials credentials) =>
-        {
-            var found = store.Locked(() => store.Users.FirstOrDefault(u => u.Name == credentials.Login && u.Password == credentials.Password));
-            return found is null
-                ? Error(StatusCodes.Status401Unauthorized, "Wrong login or password")
-                : Results.Json(tokens.Issue(found.Id.ToString(), found.Name, found.IsAdmin ? Tokens.AdminRole : ""));
-        });
+        IResult SignIn(Store.User? found, string refusal) => found is null
+            ? Error(StatusCodes.Status401Unauthorized, refusal)
+            : Results.Json(tokens.Issue(found.Id.ToString(), found.Name, found.IsAdmin ? Tokens.AdminRole : ""));
+        api.MapPost("/Auth/login", (AuthenticationApi.Credentials credentials) => SignIn(
+            store.Locked(() => store.Users.FirstOrDefault(u => u.Name == credentials.Login && u.Password == credentials.Password)), "Wrong login or password"));
         // A user who signs in through the domain (UseAuthServer), by the Windows identity that Negotiate proved.
         api.MapPost("/Auth/domainMember", (HttpContext context) =>
         {
             var name = UserName.Parse(context.User.Identity!.Name!);
-            var found = store.Locked(() => store.Users.FirstOrDefault(u => u.UseAuthServer == true && UserName.Parse(u.Name).IsApproximatelyEqual(name)));
-            return found is null
-                ? Error(StatusCodes.Status401Unauthorized, $"{name} does not sign in through the domain")
-                : Results.Json(tokens.Issue(found.Id.ToString(), found.Name, found.IsAdmin ? Tokens.AdminRole : ""));
+            return SignIn(store.Locked(() => store.Users.FirstOrDefault(u => u.UseAuthServer == true && UserName.Parse(u.Name).IsApproximatelyEqual(name))),
+                $"{name} does not sign in through the domain");
         }).RequireAuthorization(new AuthorizeAttribute { AuthenticationSchemes = NegotiateDefaults.AuthenticationScheme });
         api.MapPost("/Auth/refresh-token", (HttpContext context) => Results.Json(tokens.Issue(
             context.User.FindFirstValue(Tokens.SubjectClaim)!, context.User.FindFirstValue(Tokens.NameClaim)!,
