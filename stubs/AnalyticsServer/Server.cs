@@ -323,19 +323,27 @@ public sealed class Server : IAsyncDisposable
         foreach (var broker in brokers.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
         {
             var colon = broker.LastIndexOf(':');
-            if (colon < 0 || !int.TryParse(broker[(colon + 1)..], out var port))
-                continue;
-            using var client = new System.Net.Sockets.TcpClient();
-            try
-            {
-                await client.ConnectAsync(broker[..colon], port).WaitAsync(TimeSpan.FromSeconds(2));
+            if (colon >= 0 && int.TryParse(broker[(colon + 1)..], out var port) && await ConnectAsync(broker[..colon], port, TimeSpan.FromSeconds(2)) == null)
                 return true;
-            }
-            catch (Exception exception) when (exception is System.Net.Sockets.SocketException or TimeoutException)
-            {
-            }
         }
         return false;
+    }
+
+    /// <summary>
+    /// Connects to host:port within the time given: null, or the exception that the connection ended with.
+    /// </summary>
+    private static async Task<Exception?> ConnectAsync(string host, int port, TimeSpan timeOut)
+    {
+        using var client = new System.Net.Sockets.TcpClient();
+        try
+        {
+            await client.ConnectAsync(host, port).WaitAsync(timeOut);
+            return null;
+        }
+        catch (Exception exception) when (exception is System.Net.Sockets.SocketException or TimeoutException or ArgumentException)
+        {
+            return exception;
+        }
     }
 
     private IResult Restart()
@@ -474,17 +482,10 @@ public sealed class Server : IAsyncDisposable
         {
             var check = await ReadAsync(request);
             var connection = check["StorageConnectionSettings"];
-            using var client = new System.Net.Sockets.TcpClient();
-            try
-            {
-                var timeOut = TimeSpan.TryParse(check["TimeOut"]?.Value<string>(), out var t) ? t : TimeSpan.FromSeconds(10);
-                await client.ConnectAsync(connection?["Host"]?.Value<string>() ?? "", connection?["Port"]?.Value<int>() ?? 0).WaitAsync(timeOut);
-                return Results.Ok();
-            }
-            catch (Exception exception) when (exception is System.Net.Sockets.SocketException or TimeoutException or ArgumentException)
-            {
-                return Results.Text(JsonConvert.SerializeObject(exception), "application/json");
-            }
+            var timeOut = TimeSpan.TryParse(check["TimeOut"]?.Value<string>(), out var t) ? t : TimeSpan.FromSeconds(10);
+            return await ConnectAsync(connection?["Host"]?.Value<string>() ?? "", connection?["Port"]?.Value<int>() ?? 0, timeOut) is { } exception
+                ? Json(exception)
+                : Results.Ok();
         });
         app.MapGet("/api/access", () => { lock (_sync) return Json(_access); });
         app.MapPut("/api/access", async (HttpRequest request) =>
@@ -536,17 +537,8 @@ public sealed class Server : IAsyncDisposable
         app.MapPost(route.TrimEnd('/') + "/find", async (HttpRequest request) =>
         {
             var find = await ReadAsync(request);
-            var start = find["start"]?.Type == JTokenType.Date ? find["start"]!.Value<DateTime>() : DateTime.MinValue;
-            var end = find["end"]?.Type == JTokenType.Date ? find["end"]!.Value<DateTime>() : DateTime.MaxValue;
-            IEnumerable<JObject> found;
             lock (_sync)
-                found = Events(store).Where(e => e["timestamp"]!.Value<DateTime>() is var t && t >= start && t <= end)
-                    .OrderBy(e => e["timestamp"]!.Value<DateTime>()).ToList();
-            if (find["descending"]?.Type == JTokenType.Boolean && find["descending"]!.Value<bool>())
-                found = found.Reverse();
-            if (find["count"]?.Type == JTokenType.Integer)
-                found = found.Take(find["count"]!.Value<int>());
-            return Json(new JObject { ["events"] = new JArray(found.Select(e => e["id"])) });
+                return Json(new JObject { ["events"] = new JArray(Found(Events(store), find, e => e["timestamp"]!.Value<DateTime>()).Select(e => e["id"])) });
         });
         app.MapPost(route, async (HttpRequest request) =>
         {
@@ -556,13 +548,7 @@ public sealed class Server : IAsyncDisposable
             lock (_sync)
                 return Json(new JObject
                 {
-                    ["events"] = new JArray(Events(store).Where(e => ids.Contains(e["id"]?.Value<string>())).Select(e =>
-                    {
-                        var copy = (JObject)e.DeepClone();
-                        if (!withImages)
-                            copy.Remove("stored_image");
-                        return copy;
-                    }))
+                    ["events"] = new JArray(Events(store).Where(e => ids.Contains(e["id"]?.Value<string>())).Select(e => withImages ? e : Described(e, "stored_image")))
                 });
         });
     }
@@ -575,14 +561,14 @@ public sealed class Server : IAsyncDisposable
     /// </summary>
     private void MapRules(WebApplication app)
     {
-        string[] described = ["Id", "Name", "Description"];
+        string[] described = ["Id", "Name", "Description"], codeDescribed = ["Id", "Name", "CodeValue", "Description"];
         foreach (var route in new[] { "/api/gesture/conditions/", "/api/classcounting/conditions/", "/api/code/conditions/" })
             MapCrud(app, route, new Dictionary<string, JObject>(), described);
-        MapCrud(app, "/api/code/codes/", _codes, ["Id", "Name", "CodeValue", "Description"],
+        MapCrud(app, "/api/code/codes/", _codes, codeDescribed,
             code => Related(code, "CodesGroups", _codesGroups, described, m => m.Code, m => m.Group),
             (id, code) => Relate(id, code?["CodesGroups"], m => m.Code, g => (id, g)));
         MapCrud(app, "/api/code/groups/", _codesGroups, described,
-            group => Related(group, "Codes", _codes, ["Id", "Name", "CodeValue", "Description"], m => m.Group, m => m.Code),
+            group => Related(group, "Codes", _codes, codeDescribed, m => m.Group, m => m.Code),
             (id, group) => Relate(id, group?["Codes"], m => m.Group, c => (c, id)));
         app.MapGet("/api/channelsgroups/", () => { lock (_sync) return Json(new JArray(_channelsGroups.Values)); });
         app.MapGet("/api/channelsgroups/{id}", (string id) => { lock (_sync) return _channelsGroups.TryGetValue(id, out var group) ? Json(group) : Results.NotFound(); });
@@ -594,7 +580,7 @@ public sealed class Server : IAsyncDisposable
         app.MapGet(route, () =>
         {
             lock (_sync)
-                return Json(new JArray(items.Values.Select(r => new JObject(listed.Select(key => new JProperty(key, r[key]))))));
+                return Json(new JArray(items.Values.Select(r => Listed(r, listed))));
         });
         app.MapGet(route + "{id}", (string id) => { lock (_sync) return items.TryGetValue(id, out var item) ? Json(read?.Invoke(item) ?? item) : Results.NotFound(); });
         app.MapPost(route, async (HttpRequest request) =>
@@ -640,9 +626,11 @@ public sealed class Server : IAsyncDisposable
     {
         var copy = (JObject)item.DeepClone();
         copy[name] = new JArray(_codeMembers.Where(m => self(m) == item["Id"]!.Value<string>() && others.ContainsKey(other(m)))
-            .Select(m => new JObject(listed.Select(key => new JProperty(key, others[other(m)][key])))));
+            .Select(m => Listed(others[other(m)], listed)));
         return copy;
     }
+
+    private static JObject Listed(JObject item, string[] keys) => new(keys.Select(key => new JProperty(key, item[key])));
 
     /// <summary>
     /// The item's members become those it lists (none once it is deleted); the list is kept as
@@ -654,6 +642,21 @@ public sealed class Server : IAsyncDisposable
         foreach (var other in members?.Select(m => m["Id"]?.Value<string>()).OfType<string>() ?? [])
             _codeMembers.Add(member(other));
         (members?.Parent as JProperty)?.Remove();
+    }
+
+    /// <summary>
+    /// The items whose time is within the find's [start, end], in time order or reversed, at most count of them.
+    /// </summary>
+    private static IEnumerable<JObject> Found(IEnumerable<JObject> items, JObject find, Func<JObject, DateTime> time)
+    {
+        var start = find["start"]?.Type == JTokenType.Date ? find["start"]!.Value<DateTime>() : DateTime.MinValue;
+        var end = find["end"]?.Type == JTokenType.Date ? find["end"]!.Value<DateTime>() : DateTime.MaxValue;
+        IEnumerable<JObject> found = items.Where(e => time(e) is var t && t >= start && t <= end).OrderBy(time).ToList();
+        if (find["descending"]?.Type == JTokenType.Boolean && find["descending"]!.Value<bool>())
+            found = found.Reverse();
+        if (find["count"]?.Type == JTokenType.Integer)
+            found = found.Take(find["count"]!.Value<int>());
+        return found;
     }
 
     private List<JObject> Events(string store) => _events.TryGetValue(store, out var list) ? list : new List<JObject>();
@@ -708,15 +711,10 @@ public sealed class Server : IAsyncDisposable
             var (parkings, numbers) = (find["parkings"]?.Values<string>().ToList(), find["numbers"]?.Values<string>().ToList());
             lock (_sync)
             {
-                var found = _parkingEvents.Where(p => (parkings is not { Count: > 0 } || parkings.Contains(p["parking"]?.Value<string>()))
-                        && (numbers is not { Count: > 0 } || numbers.Contains(p["number"]?.Value<string>(), StringComparer.OrdinalIgnoreCase))
-                        && (find["country"] is null or { Type: JTokenType.Null } || JToken.DeepEquals(p["country"], find["country"]))
-                        && (find["start"] is null || Date(p["enter"]?["timestamp"] ?? p["timestamp"]) >= Date(find["start"]))
-                        && (find["end"] is null || Date(p["enter"]?["timestamp"] ?? p["timestamp"]) <= Date(find["end"])))
-                    .OrderBy(p => Date(p["enter"]?["timestamp"] ?? p["timestamp"])).ToList();
-                if (find["descending"]?.Value<bool>() == true)
-                    found.Reverse();
-                return Json(new JObject { ["parkings"] = new JArray(found.Take(find["count"]?.Value<int>() ?? int.MaxValue).Select(p => p["id"])) });
+                var asked = _parkingEvents.Where(p => (parkings is not { Count: > 0 } || parkings.Contains(p["parking"]?.Value<string>()))
+                    && (numbers is not { Count: > 0 } || numbers.Contains(p["number"]?.Value<string>(), StringComparer.OrdinalIgnoreCase))
+                    && (find["country"] is null or { Type: JTokenType.Null } || JToken.DeepEquals(p["country"], find["country"])));
+                return Json(new JObject { ["parkings"] = new JArray(Found(asked, find, p => Date(p["enter"]?["timestamp"] ?? p["timestamp"])).Select(p => p["id"])) });
             }
         });
         app.MapPost("/api/parking/events", async (HttpRequest request) =>
@@ -773,8 +771,8 @@ public sealed class Server : IAsyncDisposable
             var person = await ReadAsync(request);
             lock (_sync)
             {
-                if (_persons.Values.Any(p => new[] { "lastname", "firstname", "middlename", "birthdate" }.All(k => JToken.DeepEquals(p[k], person[k]))))
-                    return Results.Json(new { code = "PersonAlreadyExist", description = "The person is already in the base" }, statusCode: 409);
+                if (AlreadyInBase(person, null) is { } conflict)
+                    return conflict;
                 person["id"] = Guid.NewGuid().ToString();
                 person["added"] = DateTime.UtcNow;
                 _persons[person["id"]!.Value<string>()!] = person;
@@ -811,7 +809,7 @@ public sealed class Server : IAsyncDisposable
         {
             bool withPhoto = string.Equals(request.Query["need_photo"], "true", StringComparison.OrdinalIgnoreCase);
             lock (_sync)
-                return Json(new JArray(_persons.Values.Select(p => WithPhoto(p, withPhoto))));
+                return Json(new JArray(_persons.Values.Select(p => withPhoto ? p : Described(p, "photo"))));
         });
         app.MapPost("/api/face/persons/", async (HttpRequest request) =>
         {
@@ -839,8 +837,8 @@ public sealed class Server : IAsyncDisposable
             {
                 if (!_persons.TryGetValue(edit["id"]?.Value<string>() ?? "", out var person))
                     return Results.NotFound();
-                if (_persons.Values.Any(p => p != person && new[] { "lastname", "firstname", "middlename", "birthdate" }.All(k => JToken.DeepEquals(p[k], edit[k]))))
-                    return Results.Json(new { code = "PersonAlreadyExist", description = "The person is already in the base" }, statusCode: 409);
+                if (AlreadyInBase(edit, person) is { } conflict)
+                    return conflict;
                 if (!updatePhoto)
                     edit["photo"] = person["photo"];
                 edit["added"] = person["added"];
@@ -853,14 +851,13 @@ public sealed class Server : IAsyncDisposable
         app.MapPost("/api/face/restoreperson", async (HttpRequest request) => MarkDeleted(await ReadAsync(request), false));
     }
 
-    private static JObject WithPhoto(JObject person, bool withPhoto)
-    {
-        if (withPhoto)
-            return person;
-        var copy = (JObject)person.DeepClone();
-        copy.Remove("photo");
-        return copy;
-    }
+    /// <summary>
+    /// A person of the same names and birth date as another one in the base (but the one it edits) is refused.
+    /// </summary>
+    private IResult? AlreadyInBase(JObject person, JObject? edited) =>
+        _persons.Values.Any(p => p != edited && new[] { "lastname", "firstname", "middlename", "birthdate" }.All(k => JToken.DeepEquals(p[k], person[k])))
+            ? Results.Json(new { code = "PersonAlreadyExist", description = "The person is already in the base" }, statusCode: 409)
+            : null;
 
     private IResult MarkDeleted(JObject request, bool deleted)
     {
@@ -981,8 +978,8 @@ public sealed class Server : IAsyncDisposable
                 results.Add(new JObject
                 {
                     ["IntervalFrom"] = t, ["IntervalTo"] = t + step,
-                    ["IntervalInCount"] = events.Count(e => (string?)e["event"] == "CounterIn" && Date(e["timestamp"]) >= t && Date(e["timestamp"]) < t + step),
-                    ["IntervalOutCount"] = events.Count(e => (string?)e["event"] == "CounterOut" && Date(e["timestamp"]) >= t && Date(e["timestamp"]) < t + step)
+                    ["IntervalInCount"] = events.Count(e => (string?)e["event"] == "CounterIn" && Within(e["timestamp"], t, t + step)),
+                    ["IntervalOutCount"] = events.Count(e => (string?)e["event"] == "CounterOut" && Within(e["timestamp"], t, t + step))
                 });
             return Json(new JObject { ["Request"] = report, ["Results"] = results });
         });
@@ -1022,7 +1019,7 @@ public sealed class Server : IAsyncDisposable
             var results = new JArray();
             for (var t = from; t < to && step > TimeSpan.Zero; t += step)
             {
-                var inPeriod = events.Where(e => Date(e["timestamp"]) >= t && Date(e["timestamp"]) < t + step).ToList();
+                var inPeriod = events.Where(e => Within(e["timestamp"], t, t + step)).ToList();
                 var interval = new JObject { ["StartDateTime"] = t, ["EndDateTime"] = t + step, ["IgnoredByRequest"] = !Slots(report, t, t + step).Any(), ["IsNoData"] = inPeriod.Count == 0 };
                 if (inPeriod.Count > 0)
                 {
@@ -1049,14 +1046,14 @@ public sealed class Server : IAsyncDisposable
             var markers = report["markers"]?.Values<string>().ToHashSet() ?? [];
             List<(JObject Appearance, string Person, bool Excluded)> seen;
             lock (_sync)
-                seen = Events("faces").Where(f => markers.Contains((string?)f["marker"]) && Date(f["start"]) >= from && Date(f["start"]) < to)
+                seen = Events("faces").Where(f => markers.Contains((string?)f["marker"]) && Within(f["start"], from, to))
                     .OrderBy(f => Date(f["start"]))
                     .Select(f => (f, (string?)f["recognition"]?["id"] ?? (string)f["id"]!, Excluded(report["groups"], (string?)f["recognition"]?["id"])))
                     .ToList();
             var intervals = new JArray();
             for (var t = from; t < to && step > TimeSpan.Zero; t += step)
             {
-                var inInterval = seen.Where(f => Date(f.Appearance["start"]) >= t && Date(f.Appearance["start"]) < t + step).ToList();
+                var inInterval = seen.Where(f => Within(f.Appearance["start"], t, t + step)).ToList();
                 intervals.Add(new JObject
                 {
                     ["start"] = t, ["end"] = t + step,
@@ -1080,6 +1077,8 @@ public sealed class Server : IAsyncDisposable
     }
 
     private static DateTime Date(JToken? token) => token?.Type == JTokenType.Date ? token.Value<DateTime>() : DateTime.Parse(token!.Value<string>()!, System.Globalization.CultureInfo.InvariantCulture);
+
+    private static bool Within(JToken? time, DateTime start, DateTime end) => Date(time) is var at && at >= start && at < end;
 
     private static float[] Pair(JToken? value) =>
         value!.Value<string>()!.Split(',').Select(v => float.Parse(v.Trim(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
