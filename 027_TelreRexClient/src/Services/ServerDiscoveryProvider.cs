@@ -26,8 +26,7 @@ public sealed class ServerDiscoveryProvider : IServerDiscoveryProvider
 
         try
         {
-            // Each discovery in a task of its own: one that fails, even at its call, stops no other.
-            await Task.WhenAll(Discoveries.Select(d => Task.Run(() => d.DiscoverAsync(DiscoveryTimeout, cancellationToken)))).ConfigureAwait(true);
+            await Task.WhenAll(Discoveries.Select(d => d.DiscoverAsync(DiscoveryTimeout, cancellationToken))).ConfigureAwait(true);
         }
         finally
         {
