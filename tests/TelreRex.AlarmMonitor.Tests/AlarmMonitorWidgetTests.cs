@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using System.Reflection;
 using Catel.IoC;
 using Catel.MVVM;
 using Catel.Services;
@@ -10,6 +9,7 @@ using TelreRex.Client.Models;
 using TelreRex.Client.Models.Sound;
 using TelreRex.Client.SDK;
 using TelreRex.ClientCore.Helpers;
+using TelreRex.EventFeed.Tests;
 using Xunit;
 
 namespace TelreRex.AlarmMonitor.Tests;
@@ -29,7 +29,7 @@ public class AlarmMonitorWidgetTests
         var locator = new ServiceLocator();
         locator.RegisterType<IViewModelFactory, ViewModelFactory>();
         locator.RegisterInstance<IUserSettingsStorage>(new StubUserSettingsStorage(new[] { entrance, store }));
-        locator.RegisterInstance<IChannelsProvider>(new Channels());
+        locator.RegisterInstance(Fake<IChannelsProvider>.Of(new Dictionary<string, Func<object?[], object?>> { ["get_EnabledChannels"] = _ => new ReadOnlyObservableCollection<IServerChannel>([]) }));
         locator.RegisterInstance(Unused<IEventSource>());
         locator.RegisterInstance(Unused<IChannelsPinsProvider>());
         locator.RegisterInstance(Unused<ISoundDescriptionManager>());
@@ -52,21 +52,5 @@ public class AlarmMonitorWidgetTests
         Assert.Equal((store.ProfileID, store), (widget.Widget.SelectedProfileID, widget.SelectedProfile));
     }
 
-    private static T Unused<T>() where T : class => DispatchProxy.Create<T, UnusedService>();
-
-    public class UnusedService : DispatchProxy
-    {
-        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => throw new NotSupportedException(targetMethod?.Name);
-    }
-
-    private sealed class Channels : IChannelsProvider
-    {
-        public ReadOnlyObservableCollection<IServerChannel> AllChannels { get; } = new([]);
-
-        public ReadOnlyObservableCollection<IServerChannel> EnabledChannels => AllChannels;
-
-        public IServerChannel? FindAnyChannel(Marker marker) => null;
-
-        public IServerChannel? FindEnabledChannel(Marker marker) => null;
-    }
+    private static T Unused<T>() where T : class => Fake<T>.Of(new Dictionary<string, Func<object?[], object?>>());
 }

@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using System.Text;
 using Catel.Services;
 using Microsoft.Extensions.Logging.Abstractions;
 using Newtonsoft.Json.Linq;
@@ -9,6 +8,7 @@ using TelreRex.Client.Models.Analytics;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Services.BackgroundTaskService;
 using TelreRex.EventFeed.ViewModels;
+using TelreRex.ServerPlugins.Tests;
 using Xunit;
 using Handlers = System.Collections.Generic.Dictionary<string, System.Func<object?[], object?>>;
 
@@ -25,14 +25,7 @@ public class PlateFeedTests
     public async Task APlateReadOnTheAddedChannelOfTheAnalyticsServerReachesThePlateFeed()
     {
         await using var standIn = new global::AnalyticsServer.Server("admin", "secret");
-        var address = await standIn.StartAsync();
-        using var http = new HttpClient { BaseAddress = address };
-        var login = await http.PostAsync("api/auth", Json("{\"UserName\":\"admin\",\"UserPassword\":\"secret\"}"));
-        http.DefaultRequestHeaders.Add("Authorization", "Bearer " + JObject.Parse(await login.Content.ReadAsStringAsync())["token"]);
-        (await http.PostAsync("api/channels/", Json("{\"Name\":\"gate\",\"IsEnabled\":true,\"Uri\":\"rtsp://127.0.0.1/gate\"}"))).EnsureSuccessStatusCode();
-        var plugin = new TelreRex.AnalyticsServer.AnalyticsServerPlugin().CreateFactory(new NoServices());
-        var server = (await plugin.TryCreateServerAsync(Marker.ForServer(plugin.Scheme, address.Host, address.Port), new TelreRex.ServerPlugins.Tests.ServerReporter(), default)!)!;
-        await server.ConnectAsync(new ServerConnectionInfo("admin", "secret", ConnectionReportFactory.Instance), default);
+        var server = await AnalyticsStandIn.ConnectWithChannelsAsync(standIn, "gate");
         var servers = Fake<IServerProvider>.Of(new Handlers { ["get_Servers"] = _ => new ReadOnlyObservableCollection<IServer>([server]) });
         var channels = new ChannelsProvider(servers, Fake<IDispatcherService>.Of(new Handlers { ["BeginInvoke"] = a => { ((Action)a[0]!)(); return null; } }));
         var links = new AnalyticsLinkService(channels);
@@ -62,12 +55,5 @@ public class PlateFeedTests
         Assert.Equal(("A123BC77", channels.AllChannels.Single().Marker), (plate.Number, plate.Source));
         feed.Dispose();
         server.Disconnect();
-    }
-
-    private static StringContent Json(string body) => new(body, Encoding.UTF8, "application/json");
-
-    private sealed class NoServices : IServiceProvider
-    {
-        public object? GetService(Type serviceType) => null;
     }
 }

@@ -1,17 +1,14 @@
 using System.Collections.ObjectModel;
-using System.Reflection;
 using Catel.IoC;
 using Catel.MVVM;
 using Newtonsoft.Json.Linq;
-using TelreRex.Analytics.SDK;
-using TelreRex.Analytics.SDK.Http;
-using TelreRex.AnalyticsServer;
 using TelreRex.Client;
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Events;
 using TelreRex.Client.SDK.Services.BackgroundTaskService;
 using TelreRex.ClientCore.Helpers;
+using TelreRex.EventFeed.Tests;
 using TelreRex.Reports.HeatMaps.ViewModels;
 using TelreRex.Reports.PeopleCounter;
 using TelreRex.Reports.ViewModels;
@@ -35,18 +32,13 @@ public class ReportsWidgetTests
     public async Task TheReportsAreMadeFromTheClientsServicesAndTheHeatMapCountsWhereTheEventsWere()
     {
         await using var standIn = new global::AnalyticsServer.Server("admin", "secret");
-        var address = await standIn.StartAsync();
-        var http = await AnalyticServiceHttp.CreateAsync(new RequestParameters { ServerAddress = address, Timeout = TimeSpan.FromSeconds(10), User = AnonymousUser.User }, default);
-        await http.JwtAuthPostAsync(http.RequestParameters.With(p => p.User = new Analytics.SDK.ServerUser("admin", "secret")), default);
-        await http.Channels.CreateAnalyticsChannelAsync(new Analytics.SDK.Channel("Зал") { Uri = "rtsp://camera/live", IsEnabled = true }, default);
-        var index = Assert.Single(await http.Channels.GetAnalyticsChannelsInfoAsync(default)).Index;
+        var server = await AnalyticsStandIn.ConnectWithChannelsAsync(standIn, "Зал");
+        var channel = Assert.Single(server.Channels);
+        var index = channel.ChannelID;
         var region = new JObject { ["Location"] = "0.5, 0", ["Size"] = "0.5, 0.5" };
         standIn.AddEvent("events", new JObject { ["event"] = "HumanDetected", ["channel"] = index, ["region"] = region, ["timestamp"] = Day.AddHours(10) });
         standIn.AddEvent("events", new JObject { ["event"] = "ZoneActive", ["channel"] = index, ["zone"] = 1, ["timestamp"] = Day.AddHours(10) });
         standIn.AddEvent("events", new JObject { ["event"] = "ZoneInactive", ["channel"] = index, ["zone"] = 1, ["timestamp"] = Day.AddHours(12) });
-        var factory = new AnalyticsServerPlugin().CreateFactory(new ServiceProvider());
-        var server = (await factory.TryCreateServerAsync(Marker.ForServer(factory.Scheme, address.Host, address.Port), new ServerReporter(), default))!;
-        await server.ConnectAsync(new ServerConnectionInfo("admin", "secret", ConnectionReportFactory.Instance), default);
 
         var locator = new ServiceLocator();
         locator.RegisterType<IViewModelFactory, ViewModelFactory>();
@@ -72,7 +64,6 @@ public class ReportsWidgetTests
         }
 
         var heatMap = Assert.IsType<HeatMapReportViewModel>(widget.CurrentViewModel);
-        var channel = Assert.Single(server.Channels);
         heatMap.Channels.Add(new ChannelForSearching(channel.Marker, channel.Name));
         heatMap.SelectedDateRange = new DateRange(Day, Day);
         heatMap.FormReportCommand.Execute(null);
@@ -91,14 +82,9 @@ public class ReportsWidgetTests
         server.Disconnect();
     }
 
-    private static T Unused<T>() where T : class => DispatchProxy.Create<T, UnusedService>();
+    private static T Unused<T>() where T : class => Fake<T>.Of(new Dictionary<string, Func<object?[], object?>>());
 
-    public class UnusedService : DispatchProxy
-    {
-        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => throw new NotSupportedException(targetMethod?.Name);
-    }
-
-    private sealed class Channels(IEnumerable<IServerChannel> channels) : IChannelsProvider
+    internal sealed class Channels(IEnumerable<IServerChannel> channels) : IChannelsProvider
     {
         public ReadOnlyObservableCollection<IServerChannel> AllChannels { get; } = new([.. channels]);
 
@@ -107,10 +93,5 @@ public class ReportsWidgetTests
         public IServerChannel? FindAnyChannel(Marker marker) => AllChannels.FirstOrDefault(c => c.Marker == marker);
 
         public IServerChannel? FindEnabledChannel(Marker marker) => FindAnyChannel(marker);
-    }
-
-    private sealed class ServiceProvider : IServiceProvider
-    {
-        public object? GetService(Type serviceType) => null;
     }
 }

@@ -1,7 +1,6 @@
-using System.Collections.ObjectModel;
-using System.Reflection;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Reports;
+using TelreRex.EventFeed.Tests;
 using TelreRex.Reports.Visitors;
 using Xunit;
 
@@ -12,6 +11,14 @@ public class StatisticProcessorTests
     private static readonly Marker Server = Marker.ForServer("domination", "127.0.0.1");
     private static readonly Marker Camera = Marker.ForCamera(Server, 0);
     private static readonly DateTime Start = new(2024, 3, 1, 10, 0, 0);
+
+    /// <summary>
+    /// A camera that answers only its markers and name.
+    /// </summary>
+    private static readonly IServerChannel Channel = Fake<IServerChannel>.Of(new Dictionary<string, Func<object?[], object?>>
+    {
+        ["get_Marker"] = _ => Camera, ["get_UniqueMarker"] = _ => Camera, ["get_Name"] = _ => "Вход",
+    });
 
     [Fact]
     public void CountsEachHourOfTheReportAndItsGendersOverUniqueVisitors()
@@ -30,7 +37,7 @@ public class StatisticProcessorTests
             ],
         };
 
-        var report = Assert.Single(new StatisticProcessor(new Channels(), response).Process(genders: [Gender.Male, Gender.Female]));
+        var report = Assert.Single(new StatisticProcessor(new ReportsWidgetTests.Channels([Channel]), response).Process(genders: [Gender.Male, Gender.Female]));
 
         Assert.True(report.IsEstimate);
         Assert.Equal([Start, Start.AddHours(1)], report.Result.Select(x => x.Time));
@@ -49,36 +56,4 @@ public class StatisticProcessorTests
         Unique = new UniqueReportProperties { IsUnique = unique, IsInExclusionList = excluded },
         Estimation = new FaceEstimationData { Age = 30, Gender = gender, Emotion = Emotion.Neutral },
     };
-
-    private sealed class Channels : IChannelsProvider
-    {
-        private readonly IServerChannel _channel = ChannelProxy.Create(Camera);
-
-        public ReadOnlyObservableCollection<IServerChannel> AllChannels => new([_channel]);
-        public ReadOnlyObservableCollection<IServerChannel> EnabledChannels => AllChannels;
-        public IServerChannel? FindAnyChannel(Marker marker) => marker == Camera ? _channel : null;
-        public IServerChannel? FindEnabledChannel(Marker marker) => FindAnyChannel(marker);
-    }
-
-    /// <summary>
-    /// A camera that answers only its markers and name.
-    /// </summary>
-    public class ChannelProxy : DispatchProxy
-    {
-        private Marker _marker = null!;
-
-        public static IServerChannel Create(Marker marker)
-        {
-            var channel = Create<IServerChannel, ChannelProxy>();
-            ((ChannelProxy)(object)channel)._marker = marker;
-            return channel;
-        }
-
-        protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => targetMethod?.Name switch
-        {
-            "get_Marker" or "get_UniqueMarker" => _marker,
-            "get_Name" => "Вход",
-            _ => null,
-        };
-    }
 }
