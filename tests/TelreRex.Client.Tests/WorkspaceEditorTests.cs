@@ -1,9 +1,9 @@
-using System.Reflection;
 using Catel.IoC;
 using Catel.MVVM;
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
+using TelreRex.EventFeed.Tests;
 using Xunit;
 
 namespace TelreRex.Client.Tests;
@@ -23,7 +23,7 @@ public class WorkspaceEditorTests
         var locator = new ServiceLocator();
         locator.RegisterInstance<IViewModelFactory>(new ViewModelFactory(locator.ResolveType<ITypeFactory>()));
         locator.RegisterInstance<IWidgetFactory>(new Plugins());
-        locator.RegisterInstance(Idle.Of<IHotKeysCommandsProvider>());
+        locator.RegisterInstance(Fake<IHotKeysCommandsProvider>.Of(new Dictionary<string, Func<object?[], object?>> { ["add_HotKeyPressed"] = _ => null, ["add_HotKeyReleased"] = _ => null }));
         var workspace = new Workspace("Main", new WorkspaceLayout(GridSplit.CreateUnsplit()), []);
         var workspaceViewModel = locator.ResolveType<IViewModelFactory>().CreateViewModel<WorkspaceViewModel>(workspace);
         var dragged = new TestWidgetPlugin().Descriptor;
@@ -51,16 +51,5 @@ public class WorkspaceEditorTests
         public Type? GetViewModelType(WidgetDescriptor descriptor) => WidgetPlugins.Single(p => p.Descriptor.Tag == descriptor.Tag).PluginViewModelType;
 
         public Widget CreateWidget(string widgetTag) => throw new NotSupportedException();
-    }
-
-    /// <summary>
-    /// A service that the path holds but does not call: each call answers its type's default.
-    /// </summary>
-    public class Idle : DispatchProxy
-    {
-        public static T Of<T>() where T : class => Create<T, Idle>();
-
-        protected override object? Invoke(MethodInfo? method, object?[]? args)
-            => method!.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
     }
 }
