@@ -38,7 +38,7 @@ namespace TelreRex.Client.Models.BackgroundTaskService
 
             Tasks = new ReadOnlyObservableCollection<BackgroundTask>(_tasks);
             // A task stopped on a pool thread leaves the list there; the views' bindings take the lock.
-            System.Windows.Data.BindingOperations.EnableCollectionSynchronization(_tasks, _locker);
+            System.Windows.Data.BindingOperations.EnableCollectionSynchronization(Tasks, _locker);
 
             _userSession.BeforeLogout += UserSession_BeforeLogout;
             _userSession.AfterLogout += UserSession_AfterLogout;
