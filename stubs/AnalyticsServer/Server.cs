@@ -371,7 +371,8 @@ public sealed class Server : IAsyncDisposable
                     ["Name"] = c.Value["Name"],
                     ["IsEnabled"] = c.Value["IsEnabled"],
                     ["Source"] = c.Value["Uri"],
-                    ["Status"] = WorkingStatus(c.Value)
+                    ["Status"] = WorkingStatus(c.Value),
+                    ["Detectors"] = new JArray(c.Value.SelectTokens("Analytics.Detectors[*].DetectorType"))
                 })));
         });
         app.MapPost("/api/channels/", async (HttpRequest request) =>

@@ -11,8 +11,8 @@ namespace TelreRex.ServerPlugins.Tests;
 internal static class AnalyticsStandIn
 {
     /// <summary>
-    /// The stand-in started with enabled channels of these names, each with a camera's address, and
-    /// the plug-in's server connected to it.
+    /// The stand-in started with enabled channels of these names, each with a camera's address and a
+    /// plate detector, and the plug-in's server connected to it.
     /// </summary>
     public static async Task<IServer> ConnectWithChannelsAsync(global::AnalyticsServer.Server standIn, params string[] names)
     {
@@ -20,7 +20,7 @@ internal static class AnalyticsStandIn
         using var http = new HttpClient { BaseAddress = address };
         http.DefaultRequestHeaders.Authorization = new("Basic", Convert.ToBase64String("admin:secret"u8.ToArray()));
         foreach (var name in names)
-            (await http.PostAsync("api/channels/", new StringContent($"{{\"Name\":\"{name}\",\"IsEnabled\":true,\"Uri\":\"rtsp://127.0.0.1/{name}\"}}", System.Text.Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+            (await http.PostAsync("api/channels/", new StringContent($"{{\"Name\":\"{name}\",\"IsEnabled\":true,\"Uri\":\"rtsp://127.0.0.1/{name}\",\"Analytics\":{{\"Detectors\":[{{\"DetectorType\":\"Plate\"}}]}}}}", System.Text.Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
         IServerFactory factory = new AnalyticsServerPlugin().CreateFactory(new Services());
         var server = await factory.TryCreateServerAsync(Marker.ForServer(factory.Scheme, address.Host, address.Port), new ServerReporter(), CancellationToken.None);
         await server.ConnectAsync(new ServerConnectionInfo("admin", "secret", ConnectionReportFactory.Instance), CancellationToken.None);

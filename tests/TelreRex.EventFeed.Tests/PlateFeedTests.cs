@@ -15,8 +15,8 @@ using Handlers = System.Collections.Generic.Dictionary<string, System.Func<objec
 namespace TelreRex.EventFeed.Tests;
 
 /// <summary>
-/// The plate widget's feed as the client makes it, with one channel of the analytics server added
-/// (the settings view's channel tree), against the server's stand-in: a plate read there reaches the
+/// The plate widget's feed as the client makes it, with the analytics server's plate channel added
+/// (the settings' "Add all"), against the server's stand-in: a plate read there reaches the
 /// feed, up to the view model that decodes its pictures (WPF).
 /// </summary>
 public class PlateFeedTests
@@ -43,7 +43,10 @@ public class PlateFeedTests
         SynchronizationContext.SetSynchronizationContext(context);
         feed.Initialize(new CarNumberWidget());
 
-        feed.AddChannel(channels.AllChannels.Single());
+        // the settings' "Add all" (CarNumberSettingsViewModel, a WPF type): each of its modules in turn
+        foreach (var module in new AnalyticsModule[] { AnalyticsModules.LicensePlateRecognition, AnalyticsModules.NeuroLicensePlateRecognition })
+            feed.AddAnalyticsChannelsByType(module);
+        Assert.Equal(channels.AllChannels.Single(), Assert.Single(feed.Channels).Channel);
         // "plate 0 A123BC77" on the stand-in's input, until the feed's event stream is open
         for (var i = 0; i < 50 && !reached.Task.IsCompleted; i++)
         {
