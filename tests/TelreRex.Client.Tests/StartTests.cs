@@ -139,4 +139,7 @@ public sealed class TestWidget : Widget
     public override WidgetDescriptor Descriptor { get; } = new TestWidgetPlugin.TestWidgetDescriptor();
 }
 
-public sealed class TestWidgetViewModel(TestWidget widget) : TelreRex.Client.ViewModels.WidgetViewModelBase<TestWidget>(widget);
+public sealed class TestWidgetViewModel(TestWidget widget) : TelreRex.Client.ViewModels.WidgetViewModelBase<TestWidget>(widget)
+{
+    public override bool Focusable => true;
+}

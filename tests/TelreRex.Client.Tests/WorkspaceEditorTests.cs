@@ -44,7 +44,7 @@ public class WorkspaceEditorTests
     /// The plug-ins that App's WidgetFactory finds, of those that load here: the client's own assembly
     /// does not load whole without the desktop framework, so a scan misses its empty widget.
     /// </summary>
-    private sealed class Plugins : IWidgetFactory
+    internal sealed class Plugins : IWidgetFactory
     {
         public IReadOnlyList<IWidgetPlugin> WidgetPlugins { get; } = [new EmptyWidgetPlugin(), new TestWidgetPlugin()];
 

@@ -273,6 +273,10 @@ namespace TelreRex.AlarmMonitor.ViewModels
             {
                 OnIsEditModeChanged();
             }
+            else if (e.PropertyName == nameof(IsWindowActive) && AlarmVideoPanelViewModel != null)
+            {
+                AlarmVideoPanelViewModel.IsWindowActive = IsWindowActive;
+            }
             else if (e.PropertyName == nameof(SelectedProfile) &&
                      SelectedProfile != null &&
                      SelectedProfile.ProfileID != Widget.SelectedProfileID)
@@ -353,6 +357,7 @@ namespace TelreRex.AlarmMonitor.ViewModels
                 AlarmVideoPanelViewModel = ViewModelFactory.CreateViewModel<AlarmPanelViewModel>(panel);
 
                 AlarmVideoPanelViewModel.Init(_alarmMonitor, AlarmMonitorEventsSubscriber);
+                AlarmVideoPanelViewModel.IsWindowActive = IsWindowActive;
 
                 CurrentViewModel = AlarmVideoPanelViewModel;
 
@@ -418,6 +423,7 @@ namespace TelreRex.AlarmMonitor.ViewModels
             AlarmVideoPanelViewModel = ViewModelFactory.CreateViewModel<AlarmPanelViewModel>(panel);
 
             AlarmVideoPanelViewModel.Init(_alarmMonitor, AlarmMonitorEventsSubscriber);
+            AlarmVideoPanelViewModel.IsWindowActive = IsWindowActive;
         }
     }
 }

@@ -25,6 +25,9 @@ public partial class SurveillanceWindow : MahAppsWindow
             hotKeysManager.RemoveProvider(keyboard);
             keyboard.Dispose();
         };
+        // The workspace, its widgets, panels and cells take the hot keys only while this window is active.
+        Activated += (_, _) => ((SurveillanceViewModel)DataContext).Workspace.IsWindowActive = true;
+        Deactivated += (_, _) => ((SurveillanceViewModel)DataContext).Workspace.IsWindowActive = false;
     }
 
     /// <summary>

@@ -31,6 +31,11 @@ namespace TelreRex.Client.ViewModels
         bool IsFocused { get; set; }
 
         /// <summary>
+        /// Hot keys act only while the widget's window is active; the workspace hands it on.
+        /// </summary>
+        bool IsWindowActive { get; set; }
+
+        /// <summary>
         /// Можно ли виджету фукусировать клавиатуру.
         /// Ставится в false, когда пользователь эдитирует настройки виджета, чтобы он не 
         /// воспринимал клаву, как клик по виджету.

@@ -518,6 +518,13 @@ public abstract class VideoPanelBaseViewModel : ViewModelBase
             UpdateCellIsExpanded(e.NewValue as VideoCellBaseViewModel);
             RaisePropertyChanged(nameof(ExpandedCellIndex));
         }
+        else if (e.PropertyName == nameof(IsWindowActive))
+        {
+            foreach (VideoCellBaseViewModel cell in Cells)
+            {
+                cell.IsWindowActive = IsWindowActive;
+            }
+        }
         else if (e.PropertyName == nameof(SelectedVideoCell))
         {
             // Every selection change recomputes the toolbar flags, so they always describe the
@@ -641,6 +648,10 @@ public abstract class VideoPanelBaseViewModel : ViewModelBase
         // enumerated twice.
         VideoCell[] videoCells = newVideoCells as VideoCell[] ?? newVideoCells.ToArray();
         IReadOnlyList<VideoCellBaseViewModel> result = CreateVideoCellsViewModels(videoCells);
+        foreach (VideoCellBaseViewModel cell in result)
+        {
+            cell.IsWindowActive = IsWindowActive;
+        }
         // Stub view models for empty cells are created and returned but never reported in
         // CellViewModelsCreated.
         RaiseVideoCellsCreated(result.Where(IsNotCellEmpty).ToArray());

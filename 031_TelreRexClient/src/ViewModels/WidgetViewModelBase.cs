@@ -20,6 +20,7 @@ namespace TelreRex.Client.ViewModels
         public static readonly PropertyData IsInEditModeProperty = RegisterProperty<WidgetViewModelBase<TWidget>, bool>(x => x.IsInEditMode);
         public static readonly PropertyData IsSuspendedProperty = RegisterProperty<WidgetViewModelBase<TWidget>, bool>(x => x.IsSuspended);
         public static readonly PropertyData IsFocusedProperty = RegisterProperty<WidgetViewModelBase<TWidget>, bool>(x => x.IsFocused);
+        public static readonly PropertyData IsWindowActiveProperty = RegisterProperty<WidgetViewModelBase<TWidget>, bool>(x => x.IsWindowActive);
 
         /// <summary>
         /// Инициализирует экземпляр класса <see cref="WidgetViewModelBase{TWidget}"/>
@@ -71,6 +72,15 @@ namespace TelreRex.Client.ViewModels
         {
             get => GetValue<bool>(IsFocusedProperty);
             set => SetValue(IsFocusedProperty, value);
+        }
+
+        /// <summary>
+        /// Активно ли окно виджета
+        /// </summary>
+        public bool IsWindowActive
+        {
+            get => GetValue<bool>(IsWindowActiveProperty);
+            set => SetValue(IsWindowActiveProperty, value);
         }
 
         /// <summary>

@@ -190,6 +190,9 @@ namespace TelreRex.Client.ViewModels
                 UpdateIsSuspended();
             else if (e.PropertyName == nameof(ExpandedIndex))
                 UpdateIsSuspended();
+            else if (e.PropertyName == nameof(IsWindowActive))
+                foreach (var widget in WidgetViewModels)
+                    widget.IsWindowActive = IsWindowActive;
         }
 
         /// <summary>
@@ -233,7 +236,9 @@ namespace TelreRex.Client.ViewModels
         {
             var vmType = WidgetFactory.GetViewModelType(widget.Descriptor);
 
-            return (IWidgetViewModel)ViewModelFactory.CreateViewModel(vmType, widget);
+            var viewModel = (IWidgetViewModel)ViewModelFactory.CreateViewModel(vmType, widget);
+            viewModel.IsWindowActive = IsWindowActive;
+            return viewModel;
         }
 
         private void DeleteWidgetViewModel(IViewModel viewModel)

@@ -89,12 +89,6 @@ namespace TelreRex.VideoPanel.ViewModels
             set { SetValue(CanPlayProperty, value); }
         }
 
-        public bool IsWindowActive
-        {
-            get { return GetValue<bool>(IsWindowActiveProperty); }
-            set { SetValue(IsWindowActiveProperty, value); }
-        }
-
         [ViewModelToModel("Widget", "ViewsListWidth")]
         public double ViewsListWidth
         {
@@ -992,6 +986,7 @@ namespace TelreRex.VideoPanel.ViewModels
         {
             SelectedVideoPanelVm = panelVm;
             SelectedVideoPanelVm.IsInEditMode = IsInEditMode;
+            SelectedVideoPanelVm.IsWindowActive = IsWindowActive;
             _gridController.SetCellsAsync(SelectedVideoPanelVm.Cells);
             StartDecode(SelectedVideoPanelVm);
             SelectedVideoPanelVm.PropertyChanged += SelectedVideoPanel_PropertyChanged;
@@ -1056,6 +1051,10 @@ namespace TelreRex.VideoPanel.ViewModels
             {
                 FixEmptyNameOnSelectedItem();
                 OnIsInEditModeChanged();
+            }
+            else if (e.PropertyName == nameof(IsWindowActive) && SelectedVideoPanelVm is not null)
+            {
+                SelectedVideoPanelVm.IsWindowActive = IsWindowActive;
             }
             else if (e.PropertyName == nameof(IsViewsListOpened))
             {
@@ -1536,8 +1535,6 @@ namespace TelreRex.VideoPanel.ViewModels
             typeof(bool), false);
         
         public static readonly PropertyData AppOptionsProperty = RegisterProperty(nameof(AppOptions), typeof(IAppOptions), null);
-        
-        public static readonly PropertyData IsWindowActiveProperty = RegisterProperty(nameof(IsWindowActive), typeof(bool), false);
         
         #endregion
 

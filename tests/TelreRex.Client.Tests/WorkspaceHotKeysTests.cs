@@ -1,0 +1,49 @@
+using Catel.IoC;
+using Catel.MVVM;
+using Catel.Services;
+using Microsoft.Extensions.Logging.Abstractions;
+using TelreRex.Client.HotKey;
+using TelreRex.Client.Models;
+using TelreRex.Client.SDK;
+using TelreRex.Client.ViewModels;
+using TelreRex.EventFeed.Tests;
+using Xunit;
+
+namespace TelreRex.Client.Tests;
+
+/// <summary>
+/// The main window's workspace under App's hot keys manager: the activation that SurveillanceWindow
+/// hands to the workspace (WPF's Activated and Deactivated do not run here) lets its next-widget key
+/// move the focus.
+/// </summary>
+public class WorkspaceHotKeysTests
+{
+    [Fact]
+    public void The_next_widget_key_moves_the_focus_only_while_the_window_is_active()
+    {
+        var dispatcher = Fake<IDispatcherService>.Of(new Dictionary<string, Func<object?[], object?>> { ["BeginInvoke"] = a => { ((Action)a[0]!)(); return null; } });
+        var hotKeys = new HotKeysManager(Fake<IHotKeysMapService>.Of(new Dictionary<string, Func<object?[], object?>>()), NullLoggerFactory.Instance, dispatcher);
+        var locator = new ServiceLocator();
+        locator.RegisterInstance<IViewModelFactory>(new ViewModelFactory(locator.ResolveType<ITypeFactory>()));
+        locator.RegisterInstance<IWidgetFactory>(new WorkspaceEditorTests.Plugins());
+        locator.RegisterInstance<IHotKeysCommandsProvider>(hotKeys);
+        var test = new TestWidgetPlugin().Descriptor;
+        var workspace = new Workspace("Main", new WorkspaceLayout(GridSplit.CreateUnsplit()), [test.CreateWidget()]);
+        var workspaceViewModel = locator.ResolveType<IViewModelFactory>().CreateViewModel<WorkspaceViewModel>(workspace);
+        var next = new HotKeyBinding { CommandName = HotKeys.NextWidget };
+
+        hotKeys.RaiseHotKeyPressed(next);
+        Assert.False(workspaceViewModel.WidgetViewModels.Single().IsFocused);
+
+        workspaceViewModel.IsWindowActive = true;
+        // a widget added while the window is active takes its activation too
+        workspace.AddToRight(test, workspace.Layout.Split.GetLeaves().Single());
+        hotKeys.RaiseHotKeyPressed(next);
+        Assert.Equal([false, true], workspaceViewModel.WidgetViewModels.Select(w => w.IsFocused));
+        Assert.All(workspaceViewModel.WidgetViewModels, w => Assert.True(w.IsWindowActive));
+
+        workspaceViewModel.IsWindowActive = false;
+        hotKeys.RaiseHotKeyPressed(next);
+        Assert.Equal([false, true], workspaceViewModel.WidgetViewModels.Select(w => w.IsFocused));
+    }
+}
