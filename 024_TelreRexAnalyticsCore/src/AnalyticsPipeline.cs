@@ -29,6 +29,7 @@ namespace TelreRex.Analytics.Core
         private readonly CancellationTokenSource _lifetime = new();
         private readonly CompositeDisposable _disposables = new();
         private IPropagatorBlock<VideoFrame, FrameResult> _dataflow;
+        private Task _run = Task.CompletedTask;
 
         public AnalyticsPipeline(IVideoSourceService videoSourceService, ILoggerFactory loggerFactory,
             IPipelineComponentFactory componentFactory)
@@ -88,7 +89,7 @@ namespace TelreRex.Analytics.Core
 
         public Task RunAsync()
         {
-            return Task.Run(async () =>
+            return _run = Task.Run(async () =>
             {
                 var token = _lifetime.Token;
                 try
@@ -137,6 +138,8 @@ namespace TelreRex.Analytics.Core
         public void Dispose()
         {
             _lifetime.Cancel();
+            // The source is freed only once the frame loop, which may be inside QueryFrame, has ended.
+            _run.Wait();
             _videoSourceService.Remove(AnalyticsChannelID);
             _disposables.Dispose();
             _lifetime.Dispose();

@@ -50,4 +50,23 @@ public class PipelineTests
 
         Assert.Empty(consumer.Messages);
     }
+
+    [Fact]
+    public async Task Disposing_frees_the_source_only_after_its_QueryFrame_returns()
+    {
+        var (pipeline, _) = CreatePipeline();
+        var channel = Channels.OfFrames(0);
+        channel.Source.Uri = "blocking://1";
+        pipeline.Configure(channel);
+        var source = (BlockingFakeSource)pipeline.MediaSource;
+        _ = pipeline.RunAsync();
+        Assert.True(source.Entered.Wait(TimeSpan.FromSeconds(10)));
+
+        var disposing = Task.Run(pipeline.Dispose);
+        await Task.Delay(200);
+        source.Release.Set();
+        await disposing.WaitAsync(TimeSpan.FromSeconds(10));
+
+        Assert.False(source.DisposedInsideQuery);
+    }
 }

@@ -5,7 +5,7 @@ using DetectorSettings = TelreRex.Analytics.SDK.DetectorSettings;
 namespace TelreRex.Analytics.Core.Tests;
 
 // The plug-ins that the server finds by name among the loaded assemblies (014's in the server):
-// a source of a few blank frames (named so that the statistics read it as a source), a processor that reports motion on every frame, and the image
+// a source of a few blank frames (named so that the statistics read it as a source), a source that blocks in QueryFrame, a processor that reports motion on every frame, and the image
 // converter and visualizer that every pipe asks for.
 
 [UriVideoSource("testframes")]
@@ -36,6 +36,40 @@ public sealed class CountingFakeSource : IVideoSource
     public void Configure(VideoSourcePreferences preferences) { }
     public void ConfigureAutomation(ChannelAutomationSettings channelAutomation) { }
     public void Dispose() { }
+}
+
+/// <summary>
+/// A source whose QueryFrame blocks until it is let go, and which tells whether it was disposed inside that call.
+/// </summary>
+[UriVideoSource("blocking")]
+public sealed class BlockingFakeSource : IVideoSource
+{
+    private volatile bool _inside;
+
+    public BlockingFakeSource(Uri uri) => ConnectionPoint = uri.ToString();
+
+    public ManualResetEventSlim Entered { get; } = new();
+    public ManualResetEventSlim Release { get; } = new();
+    public bool DisposedInsideQuery { get; private set; }
+
+    public string ConnectionPoint { get; }
+    public string UniqueLocation => ConnectionPoint;
+    public bool IsOpen => true;
+    public VideoSourceStatistics Statistics { get; } = new(TimeSpan.FromSeconds(5));
+    public ILogger Logger { get; set; }
+
+    public VideoFrame QueryFrame()
+    {
+        _inside = true;
+        Entered.Set();
+        Release.Wait();
+        _inside = false;
+        return null;
+    }
+
+    public void Configure(VideoSourcePreferences preferences) { }
+    public void ConfigureAutomation(ChannelAutomationSettings channelAutomation) { }
+    public void Dispose() => DisposedInsideQuery |= _inside;
 }
 
 [AnalyticsProcessor("TestEngine")]
