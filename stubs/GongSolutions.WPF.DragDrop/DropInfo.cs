@@ -37,13 +37,17 @@ internal sealed class DropInfo : IDropInfo
         TargetCollection = owner.ItemsSource ?? owner.Items;
 
         // Along the panel's direction: the first half is before the item, the second after, and
-        // the middle half is its centre as well.
+        // the middle half is its centre as well. A tree item is measured by its header, without
+        // the expanded items below it.
         var horizontal = VisualTreeHelper.GetParent(container) is StackPanel { Orientation: Orientation.Horizontal }
             or VirtualizingStackPanel { Orientation: Orientation.Horizontal }
             or WrapPanel { Orientation: Orientation.Horizontal };
-        var position = e.GetPosition(container);
+        var row = container is TreeViewItem treeItem && treeItem.Template?.FindName("PART_Header", treeItem) is UIElement header
+            ? header
+            : container;
+        var position = e.GetPosition(row);
         var offset = horizontal ? position.X : position.Y;
-        var length = horizontal ? container.RenderSize.Width : container.RenderSize.Height;
+        var length = horizontal ? row.RenderSize.Width : row.RenderSize.Height;
 
         InsertPosition = offset < length / 2 ? RelativeInsertPosition.BeforeTargetItem : RelativeInsertPosition.AfterTargetItem;
         if (offset > length / 4 && offset < length * 3 / 4)

@@ -18,4 +18,13 @@ public partial class VideoPanelWidgetView
         if (DataContext is VideoPanelWidgetViewModel viewModel)
             viewModel.SelectedTreeViewItem = e.NewValue as WidgetVideoPanelsTreeItemViewModel;
     }
+
+    /// <summary>
+    /// A name left empty in the name box gets a unique one when the box loses focus.
+    /// </summary>
+    private void OnNameLostFocus(object sender, RoutedEventArgs e)
+    {
+        if (DataContext is VideoPanelWidgetViewModel viewModel)
+            viewModel.OnTextBoxLostFocusCommand.Execute(null);
+    }
 }
