@@ -165,7 +165,7 @@ public partial class CarNumberListView : NumberListViewBaseControl
 
         if (o is CarNumberEventViewModel carNumber)
         {
-            if (carNumber.Country.Alpha2Name.ContainsIgnoreCase(filter))
+            if (carNumber.Country?.Alpha2Name.ContainsIgnoreCase(filter) == true)
             {
                 return true;
             }
