@@ -13,7 +13,7 @@ public class CommandWithOneParameterHandler<T> : ICommand
 
     public CommandWithOneParameterHandler(Action<T> action, Func<T, bool>? canExecute = null)
     {
-        _action = action ?? throw new ArgumentNullException(nameof(action));
+        _action = action;
         _canExecute = canExecute;
     }
 
