@@ -10,8 +10,8 @@ namespace GongSolutions.Wpf.DragDrop.DragFilters;
 public static class DragStartFilter
 {
     /// <summary>
-    /// False for a press on a scroll bar or in a text field, which the press belongs to.
+    /// False for a press on a scroll bar, a thumb or in a text field, which the press belongs to.
     /// </summary>
     public static bool CanStartDrag(DependencyObject pressed)
-        => pressed != null && !pressed.GetSelfAndVisualAncestors().Any(d => d is ScrollBar or TextBoxBase or PasswordBox);
+        => pressed != null && !pressed.GetSelfAndVisualAncestors().Any(d => d is ScrollBar or Thumb or TextBoxBase or PasswordBox);
 }
