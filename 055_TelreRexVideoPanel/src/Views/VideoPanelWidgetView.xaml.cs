@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls;
 using TelreRex.VideoPanel.ViewModels;
 
 namespace TelreRex.VideoPanel.Views;
@@ -26,5 +27,14 @@ public partial class VideoPanelWidgetView
     {
         if (DataContext is VideoPanelWidgetViewModel viewModel)
             viewModel.OnTextBoxLostFocusCommand.Execute(null);
+    }
+
+    /// <summary>
+    /// A tree item's menu, as it opens, has the widget's view model refresh its commands for the item.
+    /// </summary>
+    private void OnTreeItemMenuOpened(object sender, RoutedEventArgs e)
+    {
+        if (DataContext is VideoPanelWidgetViewModel viewModel && sender is ContextMenu { PlacementTarget: FrameworkElement { DataContext: WidgetVideoPanelsTreeItemViewModel item } })
+            viewModel.UpdateContextMenuCommands.Execute(item);
     }
 }
