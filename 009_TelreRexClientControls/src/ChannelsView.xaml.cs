@@ -1,4 +1,7 @@
+using System.Windows;
 using System.Windows.Controls;
+using TelreRex.Client.ViewModels;
+using TelreRex.Client.VirtualTree.ViewCollections;
 
 namespace TelreRex.Client.Controls
 {
@@ -10,6 +13,21 @@ namespace TelreRex.Client.Controls
         public ChannelsView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// A channel row's tooltip has the view model play the row's channel; other rows, and a channel
+        /// the view model shows no player for (disabled, no live video), show none.
+        /// </summary>
+        private void OnRowToolTipOpening(object sender, ToolTipEventArgs e)
+        {
+            if (sender is FrameworkElement { DataContext: IValueDecorator<object> { Value: TreeChannelViewModel row } } && DataContext is ChannelsViewModel viewModel)
+            {
+                viewModel.TooltipOpenCommand.Execute(row.Channel);
+                e.Handled = viewModel.SinglePlayerViewModel == null;
+            }
+            else
+                e.Handled = true;
         }
     }
 }
