@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using TelreRex.Client.Controls.TreeView;
 
 namespace TelreRex.ObjectMap.Views
 {
@@ -428,6 +429,25 @@ namespace TelreRex.ObjectMap.Views
         private void UIElement_OnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             SetPositionOnAdorner(e);
+        }
+
+        /// <summary>
+        /// A folder of the maps tree opened or closed is kept in the widget's open folders. The
+        /// event rises through the folders above it, which are left as they are. Without the list
+        /// (before the view model starts, or once it closes and every folder shuts) nothing is kept.
+        /// </summary>
+        private void TreeItem_OnExpanded(object sender, RoutedEventArgs e)
+        {
+            if (e.OriginalSource == sender && ((FrameworkElement)sender).DataContext is TreeFolder folder
+                && DataContext is ViewModels.ObjectMapViewModel { ExpandedFoldersID: not null } viewModel)
+                viewModel.ExpandFolderCommand.Execute(folder);
+        }
+
+        private void TreeItem_OnCollapsed(object sender, RoutedEventArgs e)
+        {
+            if (e.OriginalSource == sender && ((FrameworkElement)sender).DataContext is TreeFolder folder
+                && DataContext is ViewModels.ObjectMapViewModel { ExpandedFoldersID: not null } viewModel)
+                viewModel.CollapseFolderCommand.Execute(folder);
         }
 
         #region Adorner change
