@@ -21,6 +21,10 @@ public partial class ObjectMapTransitionView : UserControl
             "MoveCommand", typeof(Command<Point>),
             typeof(ObjectMapTransitionView));
 
+    public static readonly DependencyProperty SelectMapCommandProperty = DependencyProperty.Register(
+        nameof(SelectMapCommand), typeof(Command<ObjectMapTransition>),
+        typeof(ObjectMapTransitionView));
+
     public static readonly DependencyProperty IsEditModeProperty = DependencyProperty.Register(
         nameof(IsEditMode), typeof(bool),
         typeof(ObjectMapTransitionView));
@@ -50,6 +54,16 @@ public partial class ObjectMapTransitionView : UserControl
     {
         private get => (Command<Point>)GetValue(MoveCommandProperty);
         set => SetValue(MoveCommandProperty, value);
+    }
+
+    /// <summary>
+    /// The viewer's or the events' command that leads to the transition's map; a click runs it
+    /// with the transition. Not given in the editor, where the transition is moved.
+    /// </summary>
+    public Command<ObjectMapTransition>? SelectMapCommand
+    {
+        get => (Command<ObjectMapTransition>)GetValue(SelectMapCommandProperty);
+        set => SetValue(SelectMapCommandProperty, value);
     }
 
     public bool IsEditMode
