@@ -422,6 +422,7 @@ public sealed class AnalyticsModuleRcFireViewModel : HttpServiceViewModel<Analyt
       AnalyzeAreaEditorViewModel.Dispose();
       AnalyzeAreaEditorViewModel = null;
     }
+    AnalyticsModuleCommonViewModel.PluginContainer.Content = _constructorFigure;
   }
 
   /// <summary>

@@ -397,6 +397,7 @@ public sealed class AnalyticsModuleRcSmokeViewModel : HttpServiceViewModel<Analy
             AnalyzeAreaEditorViewModel.Dispose();
             AnalyzeAreaEditorViewModel = null;
         }
+        AnalyticsModuleCommonViewModel.PluginContainer.Content = _constructorFigure;
     }
 
     private bool _isDisposed;

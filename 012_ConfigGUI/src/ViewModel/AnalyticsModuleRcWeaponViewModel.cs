@@ -427,6 +427,7 @@ namespace ConfigGUI.ViewModel
                 AnalyzeAreaEditorViewModel.Dispose();
                 AnalyzeAreaEditorViewModel = null;
             }
+            AnalyticsModuleCommonViewModel.PluginContainer.Content = _constructorFigure;
         }
 
         private bool _isDisposed;
