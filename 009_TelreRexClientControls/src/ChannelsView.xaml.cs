@@ -1,5 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
+using GongSolutions.Wpf.DragDrop;
+using TelreRex.Client.Helpers;
+using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using TelreRex.Client.VirtualTree.ViewCollections;
 
@@ -13,6 +16,7 @@ namespace TelreRex.Client.Controls
         public ChannelsView()
         {
             InitializeComponent();
+            GongSolutions.Wpf.DragDrop.DragDrop.SetDragHandler(Channels, new ChannelDragSource());
         }
 
         /// <summary>
@@ -28,6 +32,18 @@ namespace TelreRex.Client.Controls
             }
             else
                 e.Handled = true;
+        }
+
+        /// <summary>
+        /// A channel row drags its channel, which the channel drop targets (video panels, alarm rules, feeds'
+        /// settings, reports) take as a copy (the tree itself takes no channel back); the other rows start no drag.
+        /// </summary>
+        private sealed class ChannelDragSource : DragSourceBase<IServerChannel>
+        {
+            protected override bool CanStartDrag(IDragInfo dragInfo) => CreateDragDataTemplated(dragInfo) != null;
+
+            protected override IServerChannel CreateDragDataTemplated(IDragInfo dragInfo)
+                => (dragInfo.SourceItem as IValueDecorator<object>)?.Value is TreeChannelViewModel row ? row.Channel : null;
         }
     }
 }
