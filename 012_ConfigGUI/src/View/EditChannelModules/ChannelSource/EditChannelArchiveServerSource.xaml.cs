@@ -1,4 +1,3 @@
-using System.Windows;
 using System.Windows.Controls;
 
 using ConfigGUI.ViewModel.EditChannelModules.EditChannelModules;
@@ -10,47 +9,20 @@ namespace ConfigGUI.View.EditChannelModules.ChannelSource;
 /// </summary>
 public partial class EditChannelArchiveServerSource : UserControl
 {
-    private TextBox? _subscribedTextBox;
-
     public EditChannelArchiveServerSource()
     {
         InitializeComponent();
     }
 
     /// <summary>
-    /// A retyped server address drops the connection to the old server, so its source is not saved
-    /// under the new address.
+    /// The editable box's text changes bubble up from its inner TextBox. A server address the user
+    /// retypes (the box has the keyboard focus) drops the connection to the old server, so its source
+    /// is not saved under the new address; the address the view model writes while the source loads
+    /// does not.
     /// </summary>
-    private void TextBoxOnTextChanged(object sender, TextChangedEventArgs e)
+    private void FoundServersComboBox_OnTextChanged(object sender, TextChangedEventArgs e)
     {
-        if (DataContext is EditChannelArchiveServerSourceViewModel dataContext
-            && dataContext.FoundServerTextChangedCommand.CanExecute(null))
+        if (FoundServersComboBox.IsKeyboardFocusWithin && DataContext is EditChannelArchiveServerSourceViewModel dataContext)
             dataContext.FoundServerTextChangedCommand.Execute(null);
-    }
-
-    /// <summary>
-    /// GotFocus bubbles up from the editable ComboBox's inner TextBox, which arrives as
-    /// OriginalSource. Only the user's typing is followed: the address the view model writes into
-    /// the box while the source loads comes before any focus.
-    /// </summary>
-    private void FoundServersComboBox_OnGotFocus(object sender, RoutedEventArgs e)
-    {
-        if (_subscribedTextBox == null && e.OriginalSource is TextBox textBox)
-        {
-            _subscribedTextBox = textBox;
-            _subscribedTextBox.TextChanged += TextBoxOnTextChanged;
-        }
-    }
-
-    private void FoundServersComboBox_OnLostFocus(object sender, RoutedEventArgs e) => Unsubscribe();
-
-    private void FoundServersComboBox_OnUnloaded(object sender, RoutedEventArgs e) => Unsubscribe();
-
-    private void Unsubscribe()
-    {
-        if (_subscribedTextBox == null)
-            return;
-        _subscribedTextBox.TextChanged -= TextBoxOnTextChanged;
-        _subscribedTextBox = null;
     }
 }
