@@ -216,10 +216,8 @@ public partial class ObjectMapCameraView : UserControl
 
         var x = e.HorizontalChange + thumbCenter.X;
         var y = e.VerticalChange + thumbCenter.Y;
-        var hypot = Math.Sqrt(x * x + y * y);
-        // Asin yields only -π/2 to π/2, so a point below the center gives the same angle as its
-        // mirror above. A thumb exactly at the center gives 0/0 and NaN.
-        var angle = Math.Asin(x / hypot);
+        // The angle from straight up, clockwise, over the whole turn (0 while the thumb is at the center).
+        var angle = Math.Atan2(x, -y);
         if (AngleDragCommand == null)
             return;
         if (AngleDragCommand.CanExecute(angle))
