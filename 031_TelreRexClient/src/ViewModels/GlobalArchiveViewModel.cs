@@ -271,6 +271,7 @@ namespace TelreRex.Client.ViewModels
                 // updated, so anything reacting to the index change already sees the new
                 // SelectedArchiveView.
                 OnArchiveVideoPanelSelected();
+                UpdateSelectedMapName();
                 if (SelectedArchiveVideoPanel != null)
                 {
                     SelectedArchiveIndex = ArchiveVideoPanels.IndexOf(SelectedArchiveVideoPanel);
