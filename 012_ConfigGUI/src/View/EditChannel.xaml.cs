@@ -6,13 +6,15 @@ namespace ConfigGUI.View;
 /// <summary>
 /// The channel editor (EditChannelViewModel): the menu of its areas and detector modules, the
 /// video with the detector figures drawn over it (the shared containers of
-/// AnalyticsModuleCommonViewModel), and Container, where the selected area's editor opens.
+/// AnalyticsModuleCommonViewModel), and Container, where the selected area's editor opens. A click
+/// on the frame picks a colour for the colour row whose "Выбор цвета" is on (FrameColorPick).
 /// </summary>
 public partial class EditChannel : UserControl
 {
     public EditChannel()
     {
         InitializeComponent();
+        FrameImage.MouseLeftButtonDown += FrameColorPick.OnFrameClick;
         Loaded += (_, _) =>
         {
             Host(PluginHost, AnalyticsModuleCommonViewModel.PluginContainer);
