@@ -66,6 +66,7 @@ public sealed class AnalyticsModuleHeatmapViewModel : ObjectedAnalyticsModuleBas
 
     protected override void OnParameterInitialized()
     {
+        base.OnParameterInitialized();
         // The casts truncate. For example, a 90.5 minute period shows as 90, and writing it back
         // stores 90 minutes.
         StorageLevel = (int)Detector.StorePeriod.TotalMinutes;
