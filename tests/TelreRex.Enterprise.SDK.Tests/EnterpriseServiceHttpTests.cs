@@ -94,6 +94,51 @@ public sealed class EnterpriseServiceHttpTests
         Assert.Equal(["Необходима аутентификация"], time.Errors);
     }
 
+    /// <summary>
+    /// Signs in, then puts a new server on the same port: it signs with a new key, so it refuses the
+    /// token that the SDK holds.
+    /// </summary>
+    private static async Task<(EnterpriseServiceHttp Http, Server Server, string Token)> LoginToARestartedServerAsync()
+    {
+        var server = await Server.StartAsync(TimeSpan.FromMinutes(5));
+        server.Store.AddUser("admin", "secret", isAdmin: true);
+        var http = await LoginAsync(server, "admin", "secret");
+        Assert.True(http.TryGetCurrentToken(out var token));
+        await server.DisposeAsync();
+        server = await Server.StartAsync(TimeSpan.FromMinutes(5), server.Address.Port);
+        server.Store.AddUser("admin", "secret", isAdmin: true);
+        return (http, server, token);
+    }
+
+    [Fact]
+    public async Task A_call_refused_with_401_makes_the_SDK_sign_in_again()
+    {
+        var (http, server, first) = await LoginToARestartedServerAsync();
+        await using (server)
+        using (http)
+        {
+            Assert.Equal(HttpStatusCode.Unauthorized, (await http.StatusApi.GetTime(CancellationToken.None)).StatusCode);
+
+            await WaitUntil(() => http.TryGetCurrentToken(out var token) && token != first, TimeSpan.FromSeconds(20));
+            Assert.True((await http.StatusApi.GetTime(CancellationToken.None)).Success);
+        }
+    }
+
+    [Fact]
+    public async Task Streams_refused_with_401_fail_with_the_status_each_time()
+    {
+        var (http, server, _) = await LoginToARestartedServerAsync();
+        await using (server)
+        using (http)
+        {
+            for (var i = 0; i < 3; i++)
+            {
+                var error = await Assert.ThrowsAsync<HttpRequestException>(() => http.EventsSubscriptionApi.StreamForClientAsync(10, CancellationToken.None));
+                Assert.Equal(HttpStatusCode.Unauthorized, error.StatusCode);
+            }
+        }
+    }
+
     [Fact]
     public async Task Calls_fail_with_a_connection_error_once_the_server_is_gone()
     {

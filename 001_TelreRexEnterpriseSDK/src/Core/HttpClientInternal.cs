@@ -80,15 +80,25 @@ internal sealed class HttpClientInternal : IDisposable
     {
         try
         {
-            return await _httpClient.GetStreamAsync(uri, cancellationToken);
+            using var streamRequest = new HttpRequestMessage(HttpMethod.Get, uri);
+            streamRequest.Headers.Authorization = CreateAuthorization();
+            var response = await _httpClient.SendAsync(streamRequest, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
+            if (response.IsSuccessStatusCode is false)
+            {
+                var message = $"{(int)response.StatusCode} {response.ReasonPhrase}";
+                response.Dispose();
+                throw new HttpRequestException(message, null, response.StatusCode);
+            }
+
+            return await response.Content.ReadAsStreamAsync(cancellationToken);
         }
         catch (HttpRequestException exception)
         {
             if (exception.StatusCode is HttpStatusCode.Unauthorized)
             {
                 // A 401 wakes the refresh loop. The semaphore has a maximum count of 1, so a
-                // second release before the loop consumes the first throws SemaphoreFullException.
-                _refreshTokenWaitEvent.Release();
+                // second signal before the loop consumes the first is dropped.
+                SignalRefresh();
             }
 
             _logger.LogError(exception, exception.Message);
@@ -240,7 +250,6 @@ internal sealed class HttpClientInternal : IDisposable
                         && TryReadExpireInterval(refreshedToken, out var tokenExpirationTimeout, reporter))
                     {
                         _currentToken = refreshedToken;
-                        _httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", refreshedToken);
                         interval = tokenExpirationTimeout;
                         index = 0;
                     }
@@ -350,6 +359,7 @@ internal sealed class HttpClientInternal : IDisposable
             Content = httpContent,
         };
         httpRequestMessage.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue(_applicationJson));
+        httpRequestMessage.Headers.Authorization = CreateAuthorization();
         try
         {
             using var responseMessage = await _httpClient.SendAsync(httpRequestMessage, cancellationToken);
@@ -379,6 +389,11 @@ internal sealed class HttpClientInternal : IDisposable
                 return WebRequiredResult<TResponse>.OnSuccess(result, responseMessage.StatusCode);
             }
 
+            if (responseMessage.StatusCode is HttpStatusCode.Unauthorized)
+            {
+                SignalRefresh();
+            }
+
             errors.AddRange(await ConvertResponseToListErrorAsync(responseMessage, httpMethod, uri, cancellationToken));
             return WebRequiredResult<TResponse>.OnFailure(errors, responseMessage.StatusCode);
         }
@@ -388,7 +403,7 @@ internal sealed class HttpClientInternal : IDisposable
             // fires only when an exception carries that status.
             if (exception is HttpRequestException { StatusCode: HttpStatusCode.Unauthorized })
             {
-                _refreshTokenWaitEvent.Release();
+                SignalRefresh();
             }
 
             errors.Add(AnalysisException(exception));
@@ -488,6 +503,24 @@ internal sealed class HttpClientInternal : IDisposable
             default:
                 _logger.LogError(exception, Resource.ErrorRequestForUser);
                 return Resource.ErrorRequestForUser;
+        }
+    }
+
+    private AuthenticationHeaderValue? CreateAuthorization()
+    {
+        var token = _currentToken;
+        return token is null ? null : new AuthenticationHeaderValue("Bearer", token);
+    }
+
+    private void SignalRefresh()
+    {
+        try
+        {
+            _refreshTokenWaitEvent.Release();
+        }
+        catch (SemaphoreFullException)
+        {
+            // A signal is already pending for the refresh loop.
         }
     }
 
