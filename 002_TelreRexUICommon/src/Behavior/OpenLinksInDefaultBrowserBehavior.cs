@@ -44,7 +44,7 @@ public class OpenLinksInDefaultBrowserBehavior : Behavior<WebBrowser>
     private void OnNavigating(object sender, System.Windows.Navigation.NavigatingCancelEventArgs e)
     {
         // With IgnoreLocalFiles set, file URIs load in the embedded browser as usual.
-        if (IgnoreLocalFiles && e.Uri.IsFile)
+        if (IgnoreLocalFiles && e.Uri != null && e.Uri.IsAbsoluteUri && e.Uri.IsFile)
         {
             return;
         }
