@@ -103,9 +103,13 @@ namespace TelreRex.UICommon.Behavior
                 && (IsRealtime || IsArchive))
                 SetSize();
             // A new event may have different content dimensions, so the size is cleared and the
-            // cached ratio dropped.
+            // cached ratio dropped, then recalculated while in realtime or archive mode.
             if (e.Property == EventIDProperty)
+            {
                 ResetSize();
+                if (IsRealtime || IsArchive)
+                    SetSize();
+            }
         }
 
         private void CalculateRatio()
