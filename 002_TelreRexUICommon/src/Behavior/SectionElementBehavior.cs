@@ -62,7 +62,8 @@ public class SectionElementBehavior : BehaviorBase<FrameworkElement>
 
     private static void IsActivatedPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-        if ((bool) e.NewValue == false) SetSelectedSection(d, 0);
+        if ((bool) e.NewValue == false && d is SectionElementBehavior behavior && behavior.AssociatedObject != null)
+            SetSelectedSection(behavior.AssociatedObject, 0);
     }
 
     protected override void Initialize()
