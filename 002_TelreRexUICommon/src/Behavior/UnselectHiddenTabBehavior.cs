@@ -74,12 +74,22 @@ public class UnselectHiddenTabBehavior : Behavior<TabControl>
             int currentIndex = AssociatedObject.SelectedIndex;
             int itemsCount = itemCollection.Count;
 
-            // Steps one place and wraps: with 4 tabs, index 3 moves to 0. The tab it lands on is
-            // not checked for visibility.
-            int newIndex = currentIndex + 1;
-            if (newIndex >= itemsCount)
+            // Steps forward and wraps: with 4 tabs, index 3 moves to 0. Tabs that are not
+            // Visible are stepped over.
+            int newIndex = currentIndex;
+            for (int step = 1; step < itemsCount; step++)
             {
-                newIndex -= itemsCount;
+                int candidate = currentIndex + step;
+                if (candidate >= itemsCount)
+                {
+                    candidate -= itemsCount;
+                }
+
+                if (itemCollection[candidate] is not TabItem tab || tab.Visibility == Visibility.Visible)
+                {
+                    newIndex = candidate;
+                    break;
+                }
             }
 
             AssociatedObject.SelectedIndex = newIndex;
