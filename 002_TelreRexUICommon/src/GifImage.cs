@@ -86,9 +86,9 @@ namespace TelreRex.UICommon
             // With null or empty Frames the timer keeps ticking but the image is left as it is.
             if (Frames is not { Count: > 0 }) return;
             
-            // The index runs up to Count before it resets. With 3 frames the order is
-            // 0,1,2,2(clamped),0, so the last frame is held for two intervals.
-            if (_currentIndex >= Frames.Count + 1)
+            // The index resets once it reaches Count. With 3 frames the order is
+            // 0,1,2,0, so each frame is held for one interval.
+            if (_currentIndex >= Frames.Count)
                 _currentIndex = 0;
             var i = Math.Min(_currentIndex, Frames.Count - 1);
             Source = Frames[i];
