@@ -42,6 +42,7 @@ namespace TelreRex.UICommon
                 catch (Exception e)
                 {
                     Trace.WriteLine(e);
+                    await Task.Delay(TimeSpan.FromSeconds(1), token);
                 }
             }
             // ReSharper disable once FunctionNeverReturns
