@@ -109,6 +109,8 @@ internal sealed class ArchiveConnectionFactory
 		}
 		catch (Exception ex)
 		{
+			source.Dispose();
+
 			// Caller cancellation surfaces as OperationCanceledException; every other failure,
 			// including the 10-second timeout, becomes a generic exception without the inner
 			// cause.
