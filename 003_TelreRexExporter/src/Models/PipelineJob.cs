@@ -76,19 +76,27 @@ internal class PipelineJob : BaseJob
                            request.Source.EndPosition
                        ) + ".mp4";
 
-        var sessionProvider =
-            new ExportSessionProvider(_uploadService, new UploadRequest(request.Output?.Url, fileName, uploadSessionParameters));
-        // The session is opened before the pipeline is built, so any later failure must abort it
-        // via AbortSessionAsync.
-        await sessionProvider.OpenNextAsync(cts);
-        _sessionProvider = sessionProvider;
+        try
+        {
+            var sessionProvider =
+                new ExportSessionProvider(_uploadService, new UploadRequest(request.Output?.Url, fileName, uploadSessionParameters));
+            // The session is opened before the pipeline is built, so any later failure must abort it
+            // via AbortSessionAsync.
+            await sessionProvider.OpenNextAsync(cts);
+            _sessionProvider = sessionProvider;
 
-        // A range of 10:00 to 10:05 gives a duration of 5 minutes, which the muxer receives.
-        var duration = request.Source.EndPosition - request.Source.StartPosition;
+            // A range of 10:00 to 10:05 gives a duration of 5 minutes, which the muxer receives.
+            var duration = request.Source.EndPosition - request.Source.StartPosition;
 
-        return request.Watermark is not null
-            ? BuildTranscodingPipeline(demuxer, sourceConfig, duration, request, loggerFactory)
-            : BuildCopyPipeline(demuxer, sourceConfig, duration, loggerFactory);
+            return request.Watermark is not null
+                ? BuildTranscodingPipeline(demuxer, sourceConfig, duration, request, loggerFactory)
+                : BuildCopyPipeline(demuxer, sourceConfig, duration, loggerFactory);
+        }
+        catch
+        {
+            demuxer.Dispose();
+            throw;
+        }
     }
 
     private Pipeline BuildTranscodingPipeline(
