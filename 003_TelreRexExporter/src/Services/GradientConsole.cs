@@ -113,16 +113,8 @@ public static class GradientConsole
 
     private static void WriteAsciiGradient(string text)
     {
-        // Ignores the text and colours: prints one shade block per character, from space to full
-        // block.
-        char[] chars = [' ', '░', '▒', '▓', '█'];
-        for (int i = 0; i < text.Length; i++)
-        {
-            float t = text.Length == 1 ? 0 : i / (float)(text.Length - 1);
-            // For 5 shades and 11 characters, position 5 gives t = 0.5 and index 2.
-            int idx = (int)Math.Round(Interpolate(0, chars.Length - 1, t));
-            Console.Write(chars[idx]);
-        }
+        // Ignores the colours: prints the text as plain output.
+        Console.Write(text);
 
         // Only this fallback ends the line; the coloured writers leave the cursor on the same
         // line.
