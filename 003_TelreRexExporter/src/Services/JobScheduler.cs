@@ -26,6 +26,7 @@ internal class JobScheduler : BackgroundService, IJobScheduler
     /// </summary>
     private readonly TimeSpan _timeOutClear = TimeSpan.FromSeconds(60f);
     private Timer? _cleanupTimer;
+    private int _inlineJobsRunning;
     private readonly IUploadServiceFactory _uploadServiceFactory;
 
     public event EventHandler<IJobExporter>? JobCreated;
@@ -130,8 +131,8 @@ internal class JobScheduler : BackgroundService, IJobScheduler
     }
 
     /// <summary>
-    /// Runs the job inline and never adds it to the job dictionary, so TryGetJob, TryCancelJob and
-    /// cleanup never see it.
+    /// Runs the job inline and never adds it to the job dictionary, so TryGetJob and TryCancelJob
+    /// never see it; cleanup is held off by a counter while it runs.
     /// </summary>
     public async Task<IJobExporter> RunJobAsync(RunJobRequest request, CancellationToken stoppingToken)
     {
@@ -140,6 +141,7 @@ internal class JobScheduler : BackgroundService, IJobScheduler
         _logger.LogInformation("Job {JobId} created", job.Id);
 
         await _semaphore.WaitAsync(stoppingToken);
+        Interlocked.Increment(ref _inlineJobsRunning);
 
         try
         {
@@ -147,6 +149,7 @@ internal class JobScheduler : BackgroundService, IJobScheduler
         }
         finally
         {
+            Interlocked.Decrement(ref _inlineJobsRunning);
             _semaphore.Release();
             _logger.LogInformation("Job {JobId} finished as '{Status}'", job.Id, job.Status);
         }
@@ -159,7 +162,7 @@ internal class JobScheduler : BackgroundService, IJobScheduler
         try
         {
             // A running job may still hold a hardware device, so cleanup is skipped entirely.
-            if (_jobs.Values.Any(job => job.Status == JobStatus.Running))
+            if (Volatile.Read(ref _inlineJobsRunning) > 0 || _jobs.Values.Any(job => job.Status == JobStatus.Running))
             {
                 return;
             }
