@@ -62,32 +62,38 @@ internal class ServerSentEventSender
 
         }, null, TimeSpan.FromMilliseconds(500), TimeSpan.FromMilliseconds(500));
         
-        while (!cancellationToken.IsCancellationRequested)
+        try
         {
-            IJobExporter? job;
-            try
+            while (!cancellationToken.IsCancellationRequested)
             {
-                // A client disconnect cancels the token, which makes ReadAsync throw instead of
-                // returning.
-                job = await _channel.Reader.ReadAsync(cancellationToken);
+                IJobExporter? job;
+                try
+                {
+                    // A client disconnect cancels the token, which makes ReadAsync throw instead of
+                    // returning.
+                    job = await _channel.Reader.ReadAsync(cancellationToken);
+                }
+                catch (OperationCanceledException)
+                {
+                    // Leave the loop so the handlers below are detached.
+                    break;
+                }
+                
+                // The client sees the job id as the event id and is told to wait 1 second before
+                // reconnecting.
+                yield return new System.Net.ServerSentEvents.SseItem<JobResponseV1>(job.ToResponseV1(), "jobEvent")
+                {
+                    EventId = job.Id.ToString(), 
+                    ReconnectionInterval = TimeSpan.FromSeconds(1)
+                };
             }
-            catch (OperationCanceledException)
-            {
-                // Leave the loop so the handlers below are detached.
-                break;
-            }
-            
-            // The client sees the job id as the event id and is told to wait 1 second before
-            // reconnecting.
-            yield return new System.Net.ServerSentEvents.SseItem<JobResponseV1>(job.ToResponseV1(), "jobEvent")
-            {
-                EventId = job.Id.ToString(), 
-                ReconnectionInterval = TimeSpan.FromSeconds(1)
-            };
         }
-        // Detach so finished streams stop feeding the channel.
-        _scheduler.JobCreated -= SchedulerOnJobCreated;
-        _scheduler.JobCompleted -= SchedulerOnJobCompleted;
+        finally
+        {
+            // Detach so finished streams stop feeding the channel.
+            _scheduler.JobCreated -= SchedulerOnJobCreated;
+            _scheduler.JobCompleted -= SchedulerOnJobCompleted;
+        }
     }
     
     public async IAsyncEnumerable<System.Net.ServerSentEvents.SseItem<JobResponseV2>> GenerateEventsV2Async(
@@ -108,25 +114,31 @@ internal class ServerSentEventSender
 
         }, null, TimeSpan.FromMilliseconds(500), TimeSpan.FromMilliseconds(500));
         
-        while (!cancellationToken.IsCancellationRequested)
+        try
         {
-            IJobExporter? job;
-            try
+            while (!cancellationToken.IsCancellationRequested)
             {
-                job = await _channel.Reader.ReadAsync(cancellationToken);
+                IJobExporter? job;
+                try
+                {
+                    job = await _channel.Reader.ReadAsync(cancellationToken);
+                }
+                catch (OperationCanceledException)
+                {
+                    break;
+                }
+                
+                yield return new System.Net.ServerSentEvents.SseItem<JobResponseV2>(job.ToResponseV2(), "jobEvent")
+                {
+                    EventId = job.Id.ToString(), 
+                    ReconnectionInterval = TimeSpan.FromSeconds(1)
+                };
             }
-            catch (OperationCanceledException)
-            {
-                break;
-            }
-            
-            yield return new System.Net.ServerSentEvents.SseItem<JobResponseV2>(job.ToResponseV2(), "jobEvent")
-            {
-                EventId = job.Id.ToString(), 
-                ReconnectionInterval = TimeSpan.FromSeconds(1)
-            };
         }
-        _scheduler.JobCreated -= SchedulerOnJobCreated;
-        _scheduler.JobCompleted -= SchedulerOnJobCompleted;
+        finally
+        {
+            _scheduler.JobCreated -= SchedulerOnJobCreated;
+            _scheduler.JobCompleted -= SchedulerOnJobCompleted;
+        }
     }
 }
