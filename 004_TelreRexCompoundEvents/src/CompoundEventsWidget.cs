@@ -109,6 +109,11 @@ public class CompoundEventsWidget : Widget, IFeedWidget
             _conditions = new ObservableCollection<TrackedAnalyticsCondition>();
         }
 
+        if (Columns == null)
+        {
+            Columns = new ObservableCollection<ColumnSetting>();
+        }
+
         // A saved workspace without DeviceListWidth loads as 0 here rather than 300, so 0 and NaN
         // are both reset to 300.
         if (double.IsNaN(DeviceListWidth) || Math.Abs(DeviceListWidth) < double.Epsilon)

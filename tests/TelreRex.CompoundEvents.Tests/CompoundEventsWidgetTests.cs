@@ -1,3 +1,5 @@
+using System.Runtime.Serialization;
+using System.Xml;
 using TelreRex.Client.SDK;
 using Xunit;
 
@@ -19,6 +21,18 @@ public class CompoundEventsWidgetTests
         Assert.True(widget.CanAddEvent(GestureEvent("wave")));
         Assert.False(widget.CanAddEvent(GestureEvent("fall")));
         Assert.False(widget.CanAddEvent(new FaceDetectedEvent(Marker.Empty, Marker.Empty)));
+    }
+
+    [Fact]
+    public void AWorkspaceSavedWithoutColumnsLoadsWithAnEmptyColumnList()
+    {
+        var serializer = new DataContractSerializer(typeof(CompoundEventsWidget));
+        using var reader = XmlReader.Create(new StringReader("<CompoundEventsWidget><MaxEventCount>20</MaxEventCount></CompoundEventsWidget>"));
+
+        var loaded = (CompoundEventsWidget)serializer.ReadObject(reader)!;
+
+        Assert.Equal(20, loaded.MaxEventCount);
+        Assert.Empty(loaded.Columns);
     }
 
     private static GestureConditionEvent GestureEvent(string conditionId) => new(Marker.Empty, Marker.Empty)
