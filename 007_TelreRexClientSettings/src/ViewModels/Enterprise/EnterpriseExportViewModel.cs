@@ -260,7 +260,7 @@ namespace TelreRex.ClientSettings.ViewModels.Enterprise
                 Filter = $"Profile File|*{extension}",
                 FileName = defaultName + extension,
                 InitialDirectory = _appInformation.UserSettingsDirectory,
-                CheckFileExists = true
+                CheckFileExists = false
             }).ConfigureAwait(false);
 
             // Returns null when the user cancels, which callers treat as abort.
