@@ -119,9 +119,10 @@ internal class ImportExportViewModel:ViewModelBase
     /// </summary>
     private async Task LoadProfileAsync()
     {
-        // Set only once a target path is known, so the finally block unlocks only a file this
-        // method may have locked.
+        // The finally block unlocks destPath only once this method has locked it.
         var destPath = string.Empty;
+        var locked = false;
+        var replace = false;
 
         try
         {
@@ -167,13 +168,13 @@ internal class ImportExportViewModel:ViewModelBase
                     return;
                 }
 
-                // The old profile is deleted before copying because CopyUserProfile never
-                // overwrites an existing file.
-                UserSettingsStorage.DeleteUserProfile(CurrentDirectory, newName);
+                // The old profile is overwritten only when the copy runs, because CopyUserProfile
+                // never overwrites an existing file.
+                replace = true;
             }
 
             // Keeps asking until the lock is released or the user gives up. If the user cancels,
-            // the finally block still unlocks the path.
+            // nothing is unlocked.
             while (SincFile.CheckFileLock(destPath))
             {
                 if (!await ShowConfirmDialogAsync(this, "Замена профиля", "Файл профиля " + newName +
@@ -184,8 +185,16 @@ internal class ImportExportViewModel:ViewModelBase
             }
         
             SincFile.LockFile(destPath);
+            locked = true;
 
-            CopyUserProfile(sourcePath, destPath);
+            if (replace)
+            {
+                File.Copy(sourcePath, destPath, true);
+            }
+            else
+            {
+                CopyUserProfile(sourcePath, destPath);
+            }
 
             UpdateAvailableProfiles(CurrentDirectory); 
         }
@@ -195,7 +204,7 @@ internal class ImportExportViewModel:ViewModelBase
         }
         finally
         {
-            if (!string.IsNullOrEmpty(destPath))
+            if (locked)
             {
                 SincFile.UnlockFile(destPath);
             }
@@ -255,7 +264,7 @@ internal class ImportExportViewModel:ViewModelBase
                 return;
             }
 
-            CopyUserProfile(sourcePath, destPath);
+            File.Copy(sourcePath, destPath, true);
 
             // The list is refreshed because the chosen destination may be inside CurrentDirectory.
             UpdateAvailableProfiles(CurrentDirectory);
