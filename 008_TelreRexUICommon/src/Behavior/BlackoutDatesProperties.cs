@@ -212,14 +212,20 @@ public class BlackoutDatesProperties
     private static DateTime GetClosestDateToNow(IEnumerable<CalendarDateRange> blackoutRange)
     {
         // If now is blacked out, the start of that blackout minus one second is returned, the last
-        // instant of the preceding valid day; otherwise now itself is returned.
-        var nowIndex = blackoutRange.FirstOrDefault(x =>
-            CalendarDateRangeHelper.ContainsInDays(x, DateTime.Now))?.Start ?? DateTime.Now;
+        // instant of the preceding valid day; if that blackout starts at the minimum date, the day
+        // after its end is returned instead; otherwise now itself is returned.
+        var nowRange = blackoutRange.FirstOrDefault(x =>
+            CalendarDateRangeHelper.ContainsInDays(x, DateTime.Now));
+        var nowIndex = nowRange?.Start ?? DateTime.Now;
 
         if (nowIndex != DateTime.MinValue)
         {
             // To prevent entering blackout cycle
             nowIndex = nowIndex.AddSeconds(-1);
+        }
+        else if (nowRange is not null && nowRange.End.Date != DateTime.MaxValue.Date)
+        {
+            nowIndex = nowRange.End.Date.AddDays(1);
         }
         
         return nowIndex;
