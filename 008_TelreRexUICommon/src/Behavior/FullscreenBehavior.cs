@@ -50,6 +50,11 @@ public class FullscreenBehavior : Behavior<MetroWindow>
 
     private void OnIsFullscreenChanged(DependencyPropertyChangedEventArgs e)
     {
+        if (AssociatedObject == null)
+        {
+            return;
+        }
+
         if (IsFullscreen)
         {
             // The state is saved before maximizing, so leaving fullscreen can return the window to
@@ -88,6 +93,11 @@ public class FullscreenBehavior : Behavior<MetroWindow>
         if (AssociatedObject != null)
         {
             AssociatedObject.SourceInitialized += OnSourceInitialized;
+
+            if (IsFullscreen)
+            {
+                OnIsFullscreenChanged(new DependencyPropertyChangedEventArgs(IsFullscreenProperty, false, true));
+            }
         }
     }
 
