@@ -80,6 +80,7 @@ public partial class TimeRangeSelector : UserControl
         Slider.UpperValueChanged += SliderOnValueChanged;
 
         Unloaded += OnUnloaded;
+        Loaded += OnLoaded;
     }
 
     private string GetToolTipForValue(double value)
@@ -91,14 +92,23 @@ public partial class TimeRangeSelector : UserControl
     }
 
     /// <summary>
-    /// Unhooks the slider events; a control that is loaded again after this no longer updates
-    /// SelectedTimeRange from the slider.
+    /// Unhooks the slider events; they are hooked again when the control is loaded again.
     /// </summary>
     private void OnUnloaded(object sender, RoutedEventArgs e)
     {
         Unloaded -= OnUnloaded;
         Slider.LowerValueChanged -= SliderOnValueChanged;
         Slider.UpperValueChanged -= SliderOnValueChanged;
+    }
+
+    private void OnLoaded(object sender, RoutedEventArgs e)
+    {
+        Unloaded -= OnUnloaded;
+        Unloaded += OnUnloaded;
+        Slider.LowerValueChanged -= SliderOnValueChanged;
+        Slider.LowerValueChanged += SliderOnValueChanged;
+        Slider.UpperValueChanged -= SliderOnValueChanged;
+        Slider.UpperValueChanged += SliderOnValueChanged;
     }
 
     private void SliderOnValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
@@ -130,10 +140,18 @@ public partial class TimeRangeSelector : UserControl
     private void InitializeControl()
     {
         var stepSeconds = Step.TotalSeconds;
-        // A zero Step passes validation but makes this division infinite.
+        // Validation rejects a zero Step, so this division stays finite.
         var totalSteps = MaxTime.TotalSeconds / stepSeconds;
-        Slider.Minimum = 0;
-        Slider.Maximum = totalSteps;
+        try
+        {
+            _ignoreSliderChanges = true;
+            Slider.Minimum = 0;
+            Slider.Maximum = totalSteps;
+        }
+        finally
+        {
+            _ignoreSliderChanges = false;
+        }
 
         SetTimeRange(SelectedTimeRange);
 
@@ -193,7 +211,7 @@ public partial class TimeRangeSelector : UserControl
     {
         var newValue = (TimeSpan) value;
         
-        if (newValue < MinTime || newValue > MaxTime)
+        if (newValue <= MinTime || newValue > MaxTime)
         {
             return false;
         }
@@ -251,7 +269,7 @@ public partial class TimeRangeSelector : UserControl
     {
         var newValue = (TimeSpan) value;
         
-        if (newValue < MinTime || newValue > MaxTime)
+        if (newValue <= MinTime || newValue > MaxTime)
         {
             return false;
         }
