@@ -140,7 +140,7 @@ private void Incc_CollectionChanged(object sender, NotifyCollectionChangedEventA
 		case NotifyCollectionChangedAction.Add:
 	{
 		FrameworkElement container;
-		if (this._deleted.TryGetValue(e.NewItems[0], out container))
+		if (e.NewItems[0] != null && this._deleted.TryGetValue(e.NewItems[0], out container))
 		{
 			this._deleted.Remove(e.NewItems[0]);
 		}
@@ -160,7 +160,8 @@ private void Incc_CollectionChanged(object sender, NotifyCollectionChangedEventA
 			// The cache key is the DataContext, which ConfigureItemContainer set to the item
 			// itself.
 			var container = (FrameworkElement)this.Panel.Children[e.OldStartingIndex];
-			this._deleted.Add(container.DataContext, container);
+			if (container.DataContext != null)
+				this._deleted[container.DataContext] = container;
 			this.Panel.Children.RemoveAt(e.OldStartingIndex);
 			// The cache is emptied at Loaded priority. An Add raised in the same burst, such as a
 			// remove followed by an insert, still finds the element.
