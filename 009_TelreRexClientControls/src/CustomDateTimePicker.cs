@@ -13,7 +13,7 @@ namespace TelreRex.Client.Controls {
 
 		protected override string GetValueForTextBox()
 		{
-			_fullDateTime = SelectedDateTime?.ToString();
+			_fullDateTime = SelectedDateTime?.ToString(SpecificCultureInfo);
 			return SelectedDateTime?.ToString("D", CultureInfo.CurrentCulture);
 		}
 
@@ -23,8 +23,10 @@ namespace TelreRex.Client.Controls {
 				return;
 
 			// If parsing fails, the selection is cleared and the text box is rewritten.
-			if (DateTime.TryParse(_fullDateTime, SpecificCultureInfo, DateTimeStyles.None, out var valueResult))
+			if (DateTime.TryParse(textBox.Text, CultureInfo.CurrentCulture, DateTimeStyles.None, out var valueResult))
 			{
+				if (DateTime.TryParse(_fullDateTime, SpecificCultureInfo, DateTimeStyles.None, out var previous))
+					valueResult = valueResult.Date + previous.TimeOfDay;
 				SetCurrentValue(SelectedDateTimeProperty, valueResult);
 				SetCurrentValue(DisplayDateProperty, valueResult);
 			}
