@@ -327,14 +327,14 @@ public class DataGridColumnVisibilityBehavior : Behavior<DataGrid>
 			return;
 		}
 
-		// ToDictionary throws on duplicate or null Ids.
-		var settings = this.ColumnsSettings.ToDictionary(p => p.Id);
+		// ToDictionary throws on duplicate Ids. Entries without an Id are skipped.
+		var settings = this.ColumnsSettings.Where(p => p.Id != null).ToDictionary(p => p.Id);
 		var index = this.AssociatedObject.Columns.Count;
 
 		foreach (var column in this.AssociatedObject.Columns)
 		{
 			var id = GetId(column);
-			if (settings.TryGetValue(id, out ColumnSetting setting))
+			if (id != null && settings.TryGetValue(id, out ColumnSetting setting))
 			{
 				// An out-of-range Index leaves the column untouched, applying neither the stored
 				// settings nor the defaults.
@@ -359,10 +359,10 @@ public class DataGridColumnVisibilityBehavior : Behavior<DataGrid>
 	{
 		if (this.ColumnsSettings == null)
 		{
-			// Assigning a new collection raises ColumnsSettingsPropertyChanged while it is still
-			// empty. That load gives every column its defaults before the loop fills the
-			// collection.
-			this.ColumnsSettings = [];
+			// The new collection is filled before it is assigned, so the load raised by
+			// ColumnsSettingsPropertyChanged applies the current column state.
+			this.ColumnsSettings = new ObservableCollection<ColumnSetting>(this.AssociatedObject.Columns.Select(GetColumnSettings));
+			return;
 		}
 		else
 		{
