@@ -29,7 +29,7 @@ namespace TelreRex.Client.Controls
 
         #region Filter Property
 
-        public static readonly DependencyProperty FilterProperty = DependencyProperty.Register("FilterEvents",
+        public static readonly DependencyProperty FilterProperty = DependencyProperty.Register("Filter",
             typeof(Func<string, string, bool>), typeof(FilterComboBox), new PropertyMetadata(DefaultFilter()));
 
         public Func<string, string, bool> Filter
