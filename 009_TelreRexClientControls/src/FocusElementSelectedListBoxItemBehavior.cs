@@ -81,13 +81,13 @@ namespace TelreRex.Client.Controls
         {
             if (e.Property.Name == nameof(Joystick))
             {
-                // Subscribes when a joystick is first assigned and unsubscribes when it is
-                // cleared.
-                if (e.NewValue is not null && e.OldValue is null)
+                // Subscribes to the newly assigned joystick and unsubscribes from the previous
+                // one.
+                if (e.NewValue is not null)
                 {
                     ((IJoystick)e.NewValue).ButtonPressed += FocusElementSelectedListBoxItemBehavior_ButtonPressed;
                 }
-                if (e.NewValue is null && e.OldValue is not null)
+                if (e.OldValue is not null)
                 {
                     ((IJoystick)e.OldValue).ButtonPressed -= FocusElementSelectedListBoxItemBehavior_ButtonPressed;
                 }
