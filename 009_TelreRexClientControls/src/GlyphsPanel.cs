@@ -33,8 +33,8 @@ namespace TelreRex.Client.Controls
                 width = availableSize.Width;
             }
 
-            // Infinity is not a valid ItemWidth, so an unconstrained single child yields 0.
-            ItemWidth = double.IsPositiveInfinity(width) ? 0 : width;
+            // Infinity is not a valid ItemWidth, so an unconstrained single child keeps its own width.
+            ItemWidth = double.IsPositiveInfinity(width) ? InternalChildren.Cast<UIElement>().Max(item => item.DesiredSize.Width) : width;
 
             return base.MeasureOverride(availableSize);
         }
