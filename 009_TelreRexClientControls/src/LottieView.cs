@@ -46,6 +46,14 @@ public class LottieView : LottieSharp.WPF.LottieAnimationView
     private void OnLoaded(object sender, RoutedEventArgs e)
     {
         Interlocked.Increment(ref _parallelCount);
+        Unloaded -= OnUnloaded;
+        Unloaded += OnUnloaded;
+
+        if (_delayedAction == null)
+        {
+            _delayedAction = new DelayedAction(AnimationControl, TimeSpan.FromMilliseconds(DelayMs));
+            _delayedAction.Invoke();
+        }
     }
 
     protected override void OnInitialized(EventArgs e)
