@@ -51,7 +51,7 @@ namespace TelreRex.Client.Controls
                 child.Measure(new Size(Round(availableSize.Width*zoomFactor), double.PositiveInfinity));
             }
 
-            DesiredMaxWidth = availableSize.Height*zoomFactor;
+            DesiredMaxWidth = Round(availableSize.Width*zoomFactor);
             // An infinite or zero available height reports the stacked height instead.
             var height2 = double.IsPositiveInfinity(availableSize.Height) || (availableSize.Height == 0) ? totalHeight : availableSize.Height;
             return new Size(maxWidth, height2);
