@@ -137,7 +137,7 @@ public class TicksCollection : IReadOnlyList<DateTime>
         TimeSpan.FromSeconds(5),
         TimeSpan.FromSeconds(1),
         TimeSpan.FromMilliseconds(500),
-        TimeSpan.FromSeconds(100)
+        TimeSpan.FromMilliseconds(100)
     };
     /// <summary>
     /// Field initializers run before the static constructor, so Diffs is filled before it is sorted
