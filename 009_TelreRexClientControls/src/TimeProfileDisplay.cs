@@ -53,12 +53,27 @@ public partial class TimeProfileDisplay
         FillLabels();
 
         Unloaded += OnUnloaded;
+        Loaded += OnLoaded;
+    }
+
+    private void OnLoaded(object sender, RoutedEventArgs e)
+    {
+        Unloaded -= OnUnloaded;
+        Unloaded += OnUnloaded;
+        if (TimeProfiles is not { } collection) { return; }
+        _handler?.Dispose();
+        _handler = new(collection,
+            x => OnTimeProfileAdded(x),
+            x => OnTimeProfileRemoved(x));
+        ProfilesUnsubscribe(collection);
+        ProfilesSubscribe(collection);
+        DrawProfiles();
     }
 
     private void OnUnloaded(object sender, RoutedEventArgs e)
     {
         Unloaded -= OnUnloaded;
-        // The subscription removes itself, so this handler runs once per instance.
+        // The subscription removes itself and is restored on the next load.
         _handler?.Dispose();
     }
 
