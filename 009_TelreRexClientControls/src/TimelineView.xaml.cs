@@ -371,7 +371,7 @@ namespace TelreRex.Client.Controls
             try
             {
                 var mousePoint = e.GetTouchPoint(this).Position;
-                var numLines = CurrentIntervalInfo.Split(Environment.NewLine, StringSplitOptions.None).Length + 1;
+                var numLines = (CurrentIntervalInfo ?? string.Empty).Split(Environment.NewLine, StringSplitOptions.None).Length + 1;
                 UpdateMousePosition(mousePoint, numLines);
                 var delta = CurrentMouseOverValue - ValueFromPoint(mousePoint);
                 ViewRange = (ViewRange.Item1 + delta, ViewRange.Item2 + delta);
