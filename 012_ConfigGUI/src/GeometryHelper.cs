@@ -88,10 +88,9 @@ public static class GeometryHelper
             int k = 0; // для обработки горизонтали
             for (int l = 0; l < dim1; l++)
             {
-                // Only the first two columns of each block are written; the others keep zero
-                // unless partitionSize is 2. For example, a 50x50 grid gives a block of 2 and
-                // fills completely.
-                for (int m = 0; m < 2; m++) // магия
+                // Every column of the block is written. For example, a 50x50 grid gives a block
+                // of 2 and a 20x20 grid gives a block of 5.
+                for (int m = 0; m < partitionSize; m++) // магия
                 {
                     zone[i, k + m] = cellGridZoneMask[j, l];
                 }
