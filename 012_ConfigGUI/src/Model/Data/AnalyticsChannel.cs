@@ -403,10 +403,16 @@ public sealed class AnalyticsChannel : NotifyObject
         if (string.IsNullOrEmpty(userInfo))
             return uri;
         var passwordStartIndex = userInfo.IndexOf(':');
+        if (passwordStartIndex < 0)
+            passwordStartIndex = userInfo.Length;
         var passwordLength = userInfo.Length - passwordStartIndex;
         var oldPassword = userInfo.Substring(passwordStartIndex, passwordLength);
-        // string.Replace acts on the whole URI text, not only on the user info section.
-        var newUri = uri.Replace(oldPassword, ':' + newPassword);
+        // Only the user info section of the URI text is rewritten.
+        var userInfoStart = uri.IndexOf(userInfo + "@", StringComparison.Ordinal);
+        if (userInfoStart < 0)
+            return uri;
+        var newUri = uri.Remove(userInfoStart + passwordStartIndex, oldPassword.Length)
+            .Insert(userInfoStart + passwordStartIndex, ':' + newPassword);
         return newUri;
     }
 }
