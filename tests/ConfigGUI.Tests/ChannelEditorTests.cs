@@ -85,4 +85,20 @@ public class ChannelEditorTests
         Assert.True(loaded.Trigger!.IsTheSame(trigger));
         Assert.True(loaded.Action!.IsTheSame(action));
     }
+
+    /// <summary>
+    /// Job 4: a zone-active rule whose zone is not chosen yet is left out of the save, as the other
+    /// zone rules are, and the channel's other rules are still saved.
+    /// </summary>
+    [Fact]
+    public void AZoneActiveRuleWithNoZoneChosenIsLeftOutOfTheSave()
+    {
+        var fire = AnalyticsEventTrigger.GetAnalyticsEventTrigger(Sdk.AnalyticsDetectorType.Fire).Single();
+        var settings = new Model.Data.ChannelAutomationSettings(new Sdk.ChannelAutomationSettings());
+        settings.AutomationSettings.Add(new AutomationSettings { Trigger = fire, Action = new RaiseEventAction { ID = 7, Name = "Сирена" } });
+        settings.AutomationSettings.Add(new AutomationSettings { Trigger = new ZoneActiveTrigger(1) { CurrentSetting = null }, Action = new RaiseEventAction { ID = 8, Name = "Свет" } });
+
+        var saved = Assert.Single(settings.Convert().AutomationSettings);
+        Assert.IsType<Sdk.FireDetectedTrigger>(saved.Trigger);
+    }
 }

@@ -375,6 +375,7 @@ namespace ConfigGUI.Model.Data
                 EventTriggerType.FaceRecognition => false,
                 EventTriggerType.LicensePlateRecognition => false,
                 EventTriggerType.ZoneInactive => false,
+                EventTriggerType.ZoneActive => false,
                 EventTriggerType.WagonRecognized => false,
                 _ => true
             };
