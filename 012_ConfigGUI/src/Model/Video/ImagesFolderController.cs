@@ -53,6 +53,7 @@ public class ImagesFolderController : RealtimeControllerBase
     /// </summary>
     private readonly ManualResetEventSlim _pauseChangedEvent = new(true);
     private readonly CancellationTokenSource _lifetime = new();
+    private Task _loop = Task.CompletedTask;
 
     private int _disposed;
     private bool _pause;
@@ -102,7 +103,7 @@ public class ImagesFolderController : RealtimeControllerBase
     /// <summary>
     /// Fire-and-forget. The loop runs until Dispose cancels _lifetime or an error ends it.
     /// </summary>
-    public override void ProcessVideo() => Task.Run(OutputRoutine);
+    public override void ProcessVideo() => _loop = Task.Run(OutputRoutine);
 
     protected virtual Task<ProcessResult> ProcessDepth(RasterImage image)
     {
@@ -199,11 +200,14 @@ public class ImagesFolderController : RealtimeControllerBase
         // Interlocked makes Dispose run once even when called concurrently.
         if (Interlocked.Exchange(ref _disposed, 1) != 0) return;
         
-        // Cancelling first lets a paused or waiting loop exit.
+        // Cancelling first lets a paused or waiting loop exit; resources are released once it has ended.
         _lifetime.Cancel();
-        _lifetime.Dispose();
-        _pauseChangedEvent.Dispose();
-        ImageSource?.Dispose();
+        _loop.ContinueWith(_ =>
+        {
+            _lifetime.Dispose();
+            _pauseChangedEvent.Dispose();
+            ImageSource?.Dispose();
+        });
         base.Dispose();
     }
 }
