@@ -20,6 +20,7 @@ class MultiDecoderService(Action<Mat> onDecodeCallBack) : IDecoderService<Bgra>,
     /// </summary>
     private volatile bool _isDisposed = false;
     private IVideoDecoder? _streamDecoder;
+    private readonly object _sync = new();
 
     /// <summary>
     /// A decoder for the same codec is kept, so DecoderParameters of later frames are ignored.
@@ -40,25 +41,31 @@ class MultiDecoderService(Action<Mat> onDecodeCallBack) : IDecoderService<Bgra>,
     /// </summary>
     public bool Process(IVideoMessage frame, Bgra result)
     {
-        if (_isDisposed) return false;
-        CodecType codec = frame.ImageCodecType.ToCodecType();
-        InitializeDecoder(codec, frame.DecoderParameters);
-        bool decodePacket = _streamDecoder.Decode(frame.Data);
-        if (!decodePacket) return false;
-        
-        bool getData = _streamDecoder.GetData(result);
-        if (!getData) return false;
+        lock (_sync)
+        {
+            if (_isDisposed) return false;
+            CodecType codec = frame.ImageCodecType.ToCodecType();
+            InitializeDecoder(codec, frame.DecoderParameters);
+            bool decodePacket = _streamDecoder.Decode(frame.Data);
+            if (!decodePacket) return false;
 
-        return true;
+            bool getData = _streamDecoder.GetData(result);
+            if (!getData) return false;
+
+            return true;
+        }
     }
 
     public void Dispose()
     {
-        _isDisposed = true;
-        if (_streamDecoder is not null)
+        lock (_sync)
         {
-            _streamDecoder.Dispose();
-            _streamDecoder = null;
+            _isDisposed = true;
+            if (_streamDecoder is not null)
+            {
+                _streamDecoder.Dispose();
+                _streamDecoder = null;
+            }
         }
     }
 
