@@ -254,7 +254,7 @@ public abstract class RealtimeControllerBase : ITelreRexRealtimeController, IDis
 
         // Only one of the pair is returned. The other one's native buffer is freed at once so it
         // does not leak.
-        if ( DisplayDepth3d )
+        if ( DisplayDepth3d && image2 != null )
         {
             ClearVideoMessage( image );
             return image2;
