@@ -264,7 +264,7 @@ namespace ConfigGUI.Model.Video
                     {
                         if(!_isProcess)
                             break;
-                        _eventPause.Wait();
+                        _eventPause.Wait(_cts.Token);
                         long timestamp;
                         long duration;
                         try
@@ -371,7 +371,7 @@ namespace ConfigGUI.Model.Video
 
                         if(!_isProcess)
                             break;
-                        _eventPause.Wait();
+                        _eventPause.Wait(_cts.Token);
 
                         // The frame is disposed right after Send returns. Send is synchronous, so
                         // the bitmap copy has already finished.
