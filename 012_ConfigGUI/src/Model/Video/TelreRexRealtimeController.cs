@@ -57,6 +57,7 @@ namespace ConfigGUI.Model.Video
         private string _password;
         private int _channelID;
         private AudioPipelineBase _audioPipeline;
+        private Action _audioUnsubscribe;
 
         public override event EventHandler<IAudioMessage> NewAudioPacket;
         public override event EventHandler ConnectionFailed;
@@ -222,6 +223,10 @@ namespace ConfigGUI.Model.Video
 
         private void Unsubscribe()
         {
+            var audioUnsubscribe = _audioUnsubscribe;
+            _audioUnsubscribe = null;
+            audioUnsubscribe?.Invoke();
+
             if (_sub != null)
             {
                 _sub.NewMedia -= Sub_NewMedia;
@@ -435,6 +440,11 @@ namespace ConfigGUI.Model.Video
 
                 var subscriber = _sub.ParentChannel.SubscribeAudio();
                 subscriber.NewMedia += Sub_NewMedia;
+                _audioUnsubscribe = () =>
+                {
+                    subscriber.NewMedia -= Sub_NewMedia;
+                    subscriber.Close();
+                };
                 subscriber.ConnectAsync(CancellationToken.None);
 
                 // Set before connecting so that the first connection already uses the chosen
