@@ -169,11 +169,14 @@ public partial class ConstructorFigure
                 s.Height = ActualHeight;
             }
         }
+
+        if ((e.Property == ActualWidthProperty || e.Property == ActualHeightProperty) && Shapes != null)
+            AddShapeRules(Shapes.Where(r => !AllObjects.OfType<MyShape>().Any(p => p.Shape == r)).ToList());
     }
 
     /// <summary>
-    /// A rule is skipped while either actual size is zero. The size handlers above only resize
-    /// shapes that already exist.
+    /// A rule is skipped while either actual size is zero. The size handlers above resize existing
+    /// shapes and add the rules that were skipped.
     /// </summary>
     private void AddShapeRules(IEnumerable<ShapeRule> newValue)
     {
@@ -239,8 +242,15 @@ public partial class ConstructorFigure
                     }
                 }
                 break;
-            // Reset leaves AllObjects unchanged.
+            // Reset clears AllObjects.
             case NotifyCollectionChangedAction.Reset:
+                foreach (var myShape in AllObjects.OfType<MyShape>().ToList())
+                {
+                    myShape.GeometryPoints.CollectionChanged -= GeometryPointsOnCollectionChanged;
+                    myShape.DeleteMeEvent -= DeleteShape;
+                    myShape.PointsChanged -= OnPointsChanged;
+                }
+                AllObjects.Clear();
                 break;
             default:
                 throw new ArgumentOutOfRangeException();
