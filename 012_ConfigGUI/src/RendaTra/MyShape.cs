@@ -378,6 +378,8 @@ namespace RendaTra
 					}
 
 				_arranging = false;
+				if (GeometryPoints != null && GeometryPoints.Count > 0)
+					Bounds = CalcBounds(GeometryPoints);
 			}
 			else if (e.Property == HeightProperty)
 			{
@@ -392,6 +394,8 @@ namespace RendaTra
 					}
 
 				_arranging = false;
+				if (GeometryPoints != null && GeometryPoints.Count > 0)
+					Bounds = CalcBounds(GeometryPoints);
 			}
 			else if (e.Property == GeometryPointsProperty && Shape.IsPolygon)
 			{
