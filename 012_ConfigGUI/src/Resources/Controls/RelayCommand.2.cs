@@ -108,8 +108,12 @@ namespace ConfigGUI.Resources.Controls
             {
                 return _canExecute(default);
             }
-            // A parameter of another type throws here. Unlike Execute, CanExecute converts
-            // nothing.
+            // A parameter of another type that implements IConvertible is converted as in
+            // Execute. Other mismatched types throw here.
+            if (parameter != null && parameter.GetType() != typeof(T) && parameter is IConvertible)
+            {
+                parameter = Convert.ChangeType(parameter, typeof(T), null);
+            }
             return _canExecute((T)parameter);
         }
 
