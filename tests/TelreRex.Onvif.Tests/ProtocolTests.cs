@@ -82,4 +82,20 @@ public class ProtocolTests
         // Panasonic 850: the frame ends with ETX.
         Assert.EndsWith("03", new Panas850(1).command_pantilt(6, 4));
     }
+
+    [Fact]
+    public void TheLoginDigestIsDatedInTheGregorianCalendarWhateverTheCulture()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("th-TH");
+        try
+        {
+            var header = Proxy<object>.BuildSecurityHeader(new System.Net.NetworkCredential("admin", "admin"), new System.DateTime(2024, 5, 6, 7, 8, 9, 10, DateTimeKind.Utc));
+            Assert.Equal("2024-05-06T07:08:09.010Z", header.Descendants().Single(e => e.Name.LocalName == "Created").Value);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Security.Cryptography;
@@ -63,7 +64,7 @@ namespace ConfigGUI.Services {
             // "Acme X1".
             var name = FirstNonEmpty(scopes.Name, Combine(deviceInformation.Manufacturer, deviceInformation.Model), deviceInformation.Model, deviceInformation.SerialNumber);
             var hardware = FirstNonEmpty(scopes.Hardware, Combine(deviceInformation.Manufacturer, deviceInformation.Model), deviceInformation.HardwareId, deviceInformation.FirmwareVersion);
-            if (string.IsNullOrWhiteSpace(name) && string.IsNullOrWhiteSpace(hardware) && string.IsNullOrWhiteSpace(scopes.Location) && string.IsNullOrWhiteSpace(serviceAddress)) {
+            if (string.IsNullOrWhiteSpace(name) && string.IsNullOrWhiteSpace(hardware) && string.IsNullOrWhiteSpace(scopes.Location) && servicesResponse is null) {
                 Log($"Direct ONVIF response from {endpoint} did not contain usable device information.");
                 return null;
             }
@@ -130,7 +131,7 @@ namespace ConfigGUI.Services {
             // This is UTC with millisecond precision and a Z suffix, for example
             // 2024-01-01T12:00:00.000Z. The exact string is both hashed and placed in wsu:Created,
             // so it is produced once and reused.
-            var created = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+            var created = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
             var createdBytes = Encoding.UTF8.GetBytes(created);
             var passwordBytes = Encoding.UTF8.GetBytes(password ?? string.Empty);
 

@@ -110,7 +110,7 @@ namespace Onvif
         internal static XElement BuildSecurityHeader(NetworkCredential account, DateTime created)
         {
             byte[] nonce = RandomNumberGenerator.GetBytes(16);
-            string createdText = created.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+            string createdText = created.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture);
             byte[] createdBytes = Encoding.UTF8.GetBytes(createdText);
             byte[] password = Encoding.UTF8.GetBytes(account.Password ?? string.Empty);
             byte[] digest = SHA1.HashData(nonce.Concat(createdBytes).Concat(password).ToArray());
