@@ -11,7 +11,7 @@ namespace ConfigGUI.View.EditChannelModules.ChannelSource;
 public partial class EditChannelDominationExternalSource : UserControl
 {
     /// <summary>
-    /// Set by the first text change and never reset, so later focus events stop subscribing.
+    /// Set by the first text change and reset when focus is lost, so the next focus subscribes again.
     /// </summary>
     private bool _handlerAttached;
     private TextBox? _subscribedTextBox;
@@ -62,6 +62,7 @@ public partial class EditChannelDominationExternalSource : UserControl
     {
         if (_subscribedTextBox != null)
             _subscribedTextBox.TextChanged -= TextBoxOnTextChanged;
+        _handlerAttached = false;
     }
 
     private void FoundServersComboBox_OnUnloaded(object sender, RoutedEventArgs e)
