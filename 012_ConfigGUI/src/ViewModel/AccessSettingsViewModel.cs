@@ -413,11 +413,11 @@ public sealed class AccessSettingsViewModel : HttpServiceViewModel<View.AccessSe
         else
         {
           var group = GroupItems.First(g => g.Role == GroupRole.Admin);
-          // First throws if the Administrators group is empty. "First" follows Users' insertion
-          // order, not the sorted view.
-          var first = group.Users.First();
+          // An empty Administrators group gives null. "First" follows the same order as the sorted
+          // view, which puts "admin" first.
+          var first = group.Users.OrderByDescending(u => u.IsAdmin).FirstOrDefault();
 
-          if (!first.IsAdmin)
+          if (first == null || !first.IsAdmin)
             ConnectError = "В группе 'Администраторы' первый пользователь должен иметь имя 'admin'";
         }
       }
