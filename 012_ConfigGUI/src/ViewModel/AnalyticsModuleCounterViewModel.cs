@@ -100,9 +100,9 @@ public sealed class AnalyticsModuleCounterViewModel : AnalyticsModuleBase<Analyt
     {
         IsEditAverageManSizeMode = false;
         SaveSettingsProvider.IsSaveBtnEnabled = true;
-        // Index 1 is assumed to be the size rectangle added by EditAverageManSize, sitting after
-        // the single counting line at index 0.
-        Shapes.RemoveAt(1);
+        // The last item is the size rectangle added by EditAverageManSize, sitting after any
+        // counting line.
+        Shapes.RemoveAt(Shapes.Count - 1);
     }
     
     private void ApplyEditAverageManSize()
@@ -111,7 +111,7 @@ public sealed class AnalyticsModuleCounterViewModel : AnalyticsModuleBase<Analyt
         // edit before it is read.
         _constructorFigure.UpdateRules();
 
-        var rule = Shapes[1];
+        var rule = Shapes[Shapes.Count - 1];
         
         AverageManSizeWidth = rule.GetRestrictedWidth();
         AverageManSizeHeight = rule.GetRestrictedHeight();
