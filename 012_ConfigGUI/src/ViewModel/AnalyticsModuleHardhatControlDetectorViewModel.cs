@@ -630,9 +630,17 @@ public sealed class AnalyticsModuleHardhatControlDetectorViewModel : HttpService
             : [];
 
         // Если отключили флаг UseColors, то очищаем коллекцию цветов
-        Colors = UseColors
+        var colors = UseColors
             ? Colors
             : [];
+
+        if (!ReferenceEquals(colors, Colors))
+        {
+            Colors.CollectionChanged -= OnColorsChanged;
+            colors.CollectionChanged += OnColorsChanged;
+        }
+
+        Colors = colors;
 
         // Обновляем возможность добавления нового цвета
         UpdateCanAddColor();
