@@ -396,6 +396,7 @@ namespace ConfigGUI.ViewModel
 			var whRatio = Math.Abs(ImageSize.Height) < double.Epsilon ? 1 : ImageSize.Width / ImageSize.Height;
 			var faceWidth = whRatio < double.Epsilon? 1 : Math.Min(1, MaxFaceSize/whRatio); 		
 			Detector.MaxFaceSize = GeometryHelper.ToAnalyticsSize(faceWidth, MaxFaceSize);
+			if (Detector.MinFaceSize.Height > MaxFaceSize) Detector.MinFaceSize = GeometryHelper.ToAnalyticsSize(faceWidth, MaxFaceSize);
 			CancelEditMaxObjectSize();
 		}
 		private void ApplyEditMinObjectSize()
@@ -407,6 +408,7 @@ namespace ConfigGUI.ViewModel
 			var whRatio = Math.Abs(ImageSize.Height) < double.Epsilon ? 1 : ImageSize.Width / ImageSize.Height;
 			var faceWidth = whRatio < double.Epsilon? 1 : Math.Min(1, MinFaceSize/whRatio); 		
 			Detector.MinFaceSize = GeometryHelper.ToAnalyticsSize(faceWidth, MinFaceSize);
+			if (Detector.MaxFaceSize.Height < MinFaceSize) Detector.MaxFaceSize = GeometryHelper.ToAnalyticsSize(faceWidth, MinFaceSize);
 			CancelEditMinObjectSize();
 		}
 
