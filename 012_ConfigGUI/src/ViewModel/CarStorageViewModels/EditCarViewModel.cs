@@ -428,14 +428,22 @@ internal class EditCarViewModel: ViewModelBase, IEditable
 		}
 		else
 		{
-			// The update response is not checked, so the original is overwritten below even if the
-			// update fails.
+			// A null result means the update failed; the original stays as before so the user can
+			// retry.
 			GetCarProperties response = await CarUploader.UpdateAsync(CachedData.GetCarEditInfo(), cancellationToken: CancellationToken.None).ConfigureAwait(true);
+
+			if (response == null)
+			{
+				_isAction = false;
+				return;
+			}
 		}
 
 		_isAction = false;
 
 		UpdateCarData();
+
+		CachedData = new CarDataVM(_carData.GetCarProperties());
 
 		SaveCommand.RaiseCanExecuteChanged();
 	}
