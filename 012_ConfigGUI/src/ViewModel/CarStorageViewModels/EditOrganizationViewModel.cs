@@ -114,9 +114,9 @@ namespace ConfigGUI.ViewModel.CarStorageViewModels
 		        Title = "СОХРАНЕНИЕ ИЗМЕНЕНИЙ",
 		        MainText = "Организация с такими же данными уже присутствует. Сохранить?"
 	        };
-			// ConfigureAwait(false) here, and in Save, can resume off the UI thread, where the
-			// later property and collection updates run.
-			bool result = await MaterialDesignDialogHelper.ShowDialog<bool>(yesNoSimpleModalDialog).ConfigureAwait(false);
+			// Awaited on the caller's context so the later property and collection updates run
+			// on the UI thread.
+			bool result = await MaterialDesignDialogHelper.ShowDialog<bool>(yesNoSimpleModalDialog);
 			return result;
 		}
 
@@ -137,7 +137,7 @@ namespace ConfigGUI.ViewModel.CarStorageViewModels
             // about the duplicate there.
             if (exist && string.IsNullOrEmpty(BackWarningText))
             {
-	            bool result = await AreYouSureAsync().ConfigureAwait(false);
+	            bool result = await AreYouSureAsync();
 	            if (!result)
 	            {
 		            _isAction = false;
@@ -147,7 +147,7 @@ namespace ConfigGUI.ViewModel.CarStorageViewModels
 
 	        if (!_alreadyExistsInBase)
 	        {
-		        LastSavedCarOrganization = await _carOrganizationUploader.UploadAsync(CachedCarOrganization.GetAddCarOrganization(), cancellationToken: CancellationToken.None).ConfigureAwait(false);
+		        LastSavedCarOrganization = await _carOrganizationUploader.UploadAsync(CachedCarOrganization.GetAddCarOrganization(), cancellationToken: CancellationToken.None);
 
 		        if (LastSavedCarOrganization == null)
 		        {
@@ -165,13 +165,21 @@ namespace ConfigGUI.ViewModel.CarStorageViewModels
 	        }
 	        else
 	        {
-				LastSavedCarOrganization = await _carOrganizationUploader.UpdateAsync(CachedCarOrganization.GetModifyCarOrganization(), cancellationToken: CancellationToken.None).ConfigureAwait(false);
+				CarOrganization updatedCarOrganization = await _carOrganizationUploader.UpdateAsync(CachedCarOrganization.GetModifyCarOrganization(), cancellationToken: CancellationToken.None);
+
+				if (updatedCarOrganization == null)
+				{
+					_isAction = false;
+					return;
+				}
+
+				LastSavedCarOrganization = updatedCarOrganization;
 	        }
 
 			_isAction = false;
 			
 
-			// Runs whether or not the update succeeded.
+			// Runs only after a successful save.
 			_carOrganization.Name = _cachedCarOrganization.Name;
 
 			SaveCommand.RaiseCanExecuteChanged();
