@@ -98,7 +98,7 @@ internal class EditOwnerViewModel : ViewModelBase, IEditable
         // not asked again.
         if (exist != null && string.IsNullOrEmpty(BackWarningText))
         {
-            var result = await AreYouSureAsync().ConfigureAwait(false);
+            var result = await AreYouSureAsync();
 
             if (!result)
             {
@@ -109,8 +109,7 @@ internal class EditOwnerViewModel : ViewModelBase, IEditable
 
         if (!_alreadyExistsInBase)
         {
-            LastSavedOwner = await OwnerUploader.UploadAsync(CachedData.GetAddCarOwner(), CancellationToken.None)
-                .ConfigureAwait(false);
+            LastSavedOwner = await OwnerUploader.UploadAsync(CachedData.GetAddCarOwner(), CancellationToken.None);
 
             // A null result means the add failed; the owner stays unsaved and the next save tries
             // the add again.
@@ -131,9 +130,16 @@ internal class EditOwnerViewModel : ViewModelBase, IEditable
         }
         else
         {
-            LastSavedOwner =
-                await OwnerUploader.UpdateAsync(CachedData.GetModifyCarOwner(), CancellationToken.None)
-                    .ConfigureAwait(false);
+            var updatedOwner =
+                await OwnerUploader.UpdateAsync(CachedData.GetModifyCarOwner(), CancellationToken.None);
+
+            if (updatedOwner == null)
+            {
+                _isAction = false;
+                return;
+            }
+
+            LastSavedOwner = updatedOwner;
         }
 
         _isAction = false;
