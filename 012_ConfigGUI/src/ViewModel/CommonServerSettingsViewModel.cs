@@ -61,8 +61,18 @@ public sealed class CommonServerSettingsViewModel : HttpServiceViewModel<CommonS
             var serverData = Model.Data.ActiveServer.Data;
             var serviceUri = GetServerUri(serverData);
 
+            var previousName = Server.ServerInfo.Name;
             var serverInfo = CounstructServerInfo();
-            var saveResult = await UpdateServerInfoAsync(serviceUri, serverInfo);
+            var saveResult = false;
+            try
+            {
+                saveResult = await UpdateServerInfoAsync(serviceUri, serverInfo);
+            }
+            finally
+            {
+                if (!saveResult || !string.IsNullOrWhiteSpace(ConnectError))
+                    serverInfo.Name = previousName;
+            }
 
             // Local data is changed and saved only after the server accepts the update, keeping
             // both sides in step.
@@ -88,7 +98,7 @@ public sealed class CommonServerSettingsViewModel : HttpServiceViewModel<CommonS
 
     private ServerInfo CounstructServerInfo()
     {
-        // Changes the stored ServerInfo in place, so the name is set locally even if the server
+        // Changes the stored ServerInfo in place; Save restores the previous name if the server
         // update fails.
         var info = Server.ServerInfo;
 
