@@ -211,7 +211,12 @@ public sealed class EditChannelArchiveServerSourceViewModel : HttpServiceViewMod
             // An empty source sends control to the catch, which marks the source as not set up.
             // The finally block still starts server discovery.
             if (string.IsNullOrWhiteSpace(source))
+            {
+                SelectedArchiveSpeed = SourceArchiveSpeed.Speed1;
+                SelectedStartTime = DateTime.Now.AddDays(-1);
+                SelectedEndTime = DateTime.Now.AddHours(-1);
                 throw new ArgumentException("source empty");
+            }
             
             var uriInfoResult = SourceParse(new Uri(source));
             if (uriInfoResult != null)
