@@ -93,17 +93,20 @@ public class EditChannelCamera3DSourceViewModel : HttpServiceViewModel<EditChann
     {
         var source = ChannelInfo.AnalyticsChannel.Source;
 
-        // An empty source only sets a status; execution goes on, and new Uri below throws on an
+        // An empty source only sets a status and returns, since new Uri below throws on an
         // empty or null string.
         if (string.IsNullOrWhiteSpace(source))
+        {
             VisualConnector.ChangeStatus(ConnectionStatusType.SourceNotSetup, "Источник не установлен");
+            return;
+        }
 
         var uri = ConstructUriBuilder(new Uri(source));
         // Suppress the disconnect path so filling the three fields from the stored source does not
         // stop the player and write the source back three times.
         _isMustDisconnect = false;
 
-        Address = uri.Host;
+        Address = uri.Port == 554 ? uri.Host : uri.Authority;
         Login = uri.GetUsername();
         Password = uri.GetPassword();
         
@@ -186,12 +189,17 @@ public class EditChannelCamera3DSourceViewModel : HttpServiceViewModel<EditChann
             // from re-entering the disconnect path.
             _isMustDisconnect = false;
             
-            var value = ConstructUriBuilder(_address, _login, _password).ToString();
-            ChannelInfo.AnalyticsChannel.Source = value;
-            
-            _changeSource.Invoke();
-            
-            _isMustDisconnect = true;
+            try
+            {
+                var value = ConstructUriBuilder(_address, _login, _password).ToString();
+                ChannelInfo.AnalyticsChannel.Source = value;
+                
+                _changeSource.Invoke();
+            }
+            finally
+            {
+                _isMustDisconnect = true;
+            }
             
             var source = ChannelInfo?.AnalyticsChannel?.GetChannelOriginal();
       
