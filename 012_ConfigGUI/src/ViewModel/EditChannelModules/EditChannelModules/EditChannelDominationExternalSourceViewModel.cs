@@ -772,7 +772,7 @@ public class EditChannelDominationExternalSourceViewModel : HttpServiceViewModel
             Host = this._connectedServerData.Value.Item1,
             Port = Convert.ToUInt16(this._connectedServerData.Value.Item2),
             Path = SelectedChannel.CameraIndex.ToString(),
-            Query = string.Empty
+            Query = string.Join("&", new[] { SelectedChannel.UseSecondStream ? "substream" : null, SelectedChannel.WithInnerHost ? "inner" : null }.Where(o => o != null))
         };
 
         return builder;
