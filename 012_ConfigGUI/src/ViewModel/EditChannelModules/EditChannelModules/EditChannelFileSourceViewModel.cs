@@ -117,10 +117,12 @@ public class EditChannelFileSourceViewModel : HttpServiceViewModel<EditChannelFi
         var source = ChannelInfo.AnalyticsChannel.Source;
 
         if (string.IsNullOrWhiteSpace(source))
+        {
             VisualConnector.ChangeStatus(ConnectionStatusType.SourceNotSetup, "Источник не установлен");
+            return;
+        }
 
-        // Throws when the source is empty or not an absolute URI; the status set above does not
-        // stop execution.
+        // Throws when the source is not an absolute URI.
         var uri = new Uri(source);
         FileLocalPath = uri.LocalPath;
         FilePath = uri.OriginalString;
@@ -212,7 +214,7 @@ public class EditChannelFileSourceViewModel : HttpServiceViewModel<EditChannelFi
 
             if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                FilePath = prefix + openFileDialog.FileName.Replace("\\", "/");
+                FilePath = prefix + openFileDialog.FileName.Replace("%", "%25").Replace("#", "%23").Replace("\\", "/");
             }
         }
     }

@@ -100,7 +100,7 @@ public class EditChannelImagesSourceViewModel : HttpServiceViewModel<EditChannel
 
             if (result == System.Windows.Forms.DialogResult.OK)
             {
-                DirectoryPath = SchemePrefix + folderBrowserDialog.SelectedPath.Replace("\\", "/");
+                DirectoryPath = SchemePrefix + folderBrowserDialog.SelectedPath.Replace("%", "%25").Replace("#", "%23").Replace("\\", "/");
             }
         }
     }
@@ -208,7 +208,7 @@ public class EditChannelImagesSourceViewModel : HttpServiceViewModel<EditChannel
                 break;
             case nameof(DirectoryLocalPath):
                 // Rebuilding the URI from a local path switches the scheme to match Is3DSource.
-                DirectoryPath = SchemePrefix + DirectoryLocalPath.Replace("\\", "/");
+                DirectoryPath = SchemePrefix + DirectoryLocalPath.Replace("%", "%25").Replace("#", "%23").Replace("\\", "/");
                 break;
         }
     }
