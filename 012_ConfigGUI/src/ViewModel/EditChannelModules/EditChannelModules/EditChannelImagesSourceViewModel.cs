@@ -113,9 +113,12 @@ public class EditChannelImagesSourceViewModel : HttpServiceViewModel<EditChannel
         
         _changeSource.Invoke();
 
-        var uri = new Uri(source);
-        DirectoryLocalPath = uri.LocalPath;
-        DirectoryPath = uri.OriginalString;
+        if (!string.IsNullOrWhiteSpace(source))
+        {
+            var uri = new Uri(source);
+            DirectoryLocalPath = uri.LocalPath;
+            DirectoryPath = uri.OriginalString;
+        }
 
         SelectDirectoryCommand =
             new Config.GUI.Helpers.Wpf.CommandHandler(SelectFileDialog, () => true);
@@ -130,7 +133,10 @@ public class EditChannelImagesSourceViewModel : HttpServiceViewModel<EditChannel
         var source = ChannelInfo.AnalyticsChannel.Source;
 
         if (string.IsNullOrWhiteSpace(source))
+        {
             VisualConnector.ChangeStatus(ConnectionStatusType.SourceNotSetup, "Источник не установлен");
+            return;
+        }
 
         var uri = new Uri(source);
         DirectoryLocalPath = uri.LocalPath;
