@@ -103,7 +103,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.EditChannelModules
 
 		private Uri ConstructUriBuilder(string data)
 		{
-			if (Uri.TryCreate(data, UriKind.RelativeOrAbsolute, out var uri))
+			if (Uri.TryCreate(data, UriKind.Absolute, out var uri))
 			{
 				var host = uri.Host;
 				// A missing port falls back to 554, so an address without a port is rebuilt with
@@ -120,7 +120,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.EditChannelModules
 				if ( string.IsNullOrEmpty(Login) && string.IsNullOrEmpty(Password) )
 					return new Uri($"{uri.Scheme}://{host}:{port}{uri.AbsolutePath}");
 				else 
-					return new Uri($"{uri.Scheme}://{Login}:{Password}@{host}:{port}{uri.AbsolutePath}");
+					return new Uri($"{uri.Scheme}://{Uri.EscapeDataString(Login ?? string.Empty)}:{Uri.EscapeDataString(Password ?? string.Empty)}@{host}:{port}{uri.AbsolutePath}");
 			}
 			// Reached when the text does not parse; this throws if the stored path is not a valid
 			// absolute address either.
@@ -201,6 +201,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.EditChannelModules
 			// The flag is cleared again before the player is initialized, so it only guards the
 			// status reset steps above it.
 			if (_isConnectAction) return;
+			if (!Uri.TryCreate(_urlPath, UriKind.Absolute, out _)) return;
 			_videoController.StopPlayer();
 			_isConnectAction = true;
 			_saveSettingsProvider.ErrorSaveText = null;
