@@ -41,4 +41,13 @@ public class ExternalSourceDetectorsTests
         Assert.False(mapping.IsEventEnabled(core, new Core.SmokeDetectedEvent()));
         Assert.False(mapping.IsEventEnabled(core, new Core.WeaponAppearedEvent()));
     }
+
+    [Fact]
+    public void ACameraSavedWithoutAPasswordOpensWithoutOne()
+    {
+        var source = ExternalSourceConnectionSettings.FromInput("10.0.0.5", "80", "admin", "").BuildSourceUri("onvif");
+
+        Assert.True(ExternalSourceConnectionSettings.TryParse(source, out var opened));
+        Assert.Equal(("admin", ""), (opened!.Login, opened.Password));
+    }
 }

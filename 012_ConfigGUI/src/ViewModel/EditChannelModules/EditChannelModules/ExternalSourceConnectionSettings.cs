@@ -178,7 +178,7 @@ internal sealed class ExternalSourceConnectionSettings
 
         return (
             string.IsNullOrWhiteSpace(loginFromQuery) ? DefaultLogin : loginFromQuery,
-            string.IsNullOrWhiteSpace(passwordFromQuery) ? DefaultLogin : passwordFromQuery);
+            string.IsNullOrWhiteSpace(passwordFromQuery) ? string.Empty : passwordFromQuery);
     }
 
     private static (string Login, string Password) ParseUserInfo(string? userInfo)
