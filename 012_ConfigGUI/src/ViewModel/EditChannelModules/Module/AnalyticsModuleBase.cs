@@ -212,6 +212,7 @@ public abstract class AnalyticsModuleBase<TView> : HttpServiceViewModel<TView, D
 
         // Add and Remove are forwarded to the virtual handlers. Replace, Move and Reset are
         // ignored.
+        _constructorFigure.Shapes.CollectionChanged -= ShapesOnCollectionChanged2;
         _constructorFigure.Shapes.CollectionChanged += ShapesOnCollectionChanged2;
     }
     
