@@ -40,7 +40,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
 				
 				// Cloned so that painting, filling or clearing leaves the stored mask untouched
 				// until ApplyZone runs.
-				_processMask = analyticsSettings.General.ProcessMask.Clone() as byte[,];
+				_processMask = analyticsSettings.General.ProcessMask?.Clone() as byte[,];
 				BrushSize = BrushSize.ThreeCell;
 
 				var grid = new CellGrid()
