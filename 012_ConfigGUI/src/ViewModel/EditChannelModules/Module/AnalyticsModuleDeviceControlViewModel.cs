@@ -178,8 +178,8 @@ public sealed class AnalyticsModuleDeviceControlViewModel : ObjectedAnalyticsMod
         if (_constructorFigure == null)
             return;
 
-        // This keeps unrestricted polygons, while AddZone and AddExistingShapes create zones as
-        // restricted.
+        // This keeps unrestricted polygons, which is how AddZone and AddExistingShapes create
+        // zones; the restricted ones are the size rectangles.
         Areas = [.. Shapes
             .Where(sh => sh.IsPolygon && !sh.IsRestricted)
             .Select(s =>
