@@ -127,6 +127,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
                 MinFaceSize = MaxFaceSize;
 
             Detector.MaxFaceSize = GeometryHelper.ToAnalyticsSize(MaxFaceSize, MaxFaceSize);
+            Detector.MinFaceSize = GeometryHelper.ToAnalyticsSize(MinFaceSize, MinFaceSize);
             // Leaving edit mode happens after the value is stored, since it removes the ellipse
             // that GetRelativeSize reads.
             CancelEditMaxFace();
