@@ -167,6 +167,10 @@ public sealed class AnalyticsModuleObjectViewModel
       // A null bound compares false with >= 0, so an unset limit leaves editing off.
       _isEditMaxLimit = MaxLimit >= 0.0f;
       _isEditMinLimit = MinLimit >= 0.0f;
+      base.OnPropertyChanged(nameof(MinLimit));
+      base.OnPropertyChanged(nameof(MaxLimit));
+      base.OnPropertyChanged(nameof(IsEditMinLimit));
+      base.OnPropertyChanged(nameof(IsEditMaxLimit));
 
       ColorObjects = new ObservableCollection<ColorShapeViewModel>(Detector.Shapes
          .Select(shape => new ColorShapeViewModel(
