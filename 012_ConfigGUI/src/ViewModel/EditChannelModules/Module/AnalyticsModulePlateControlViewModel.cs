@@ -370,6 +370,7 @@ public class AnalyticsModulePlateControlViewModel
         MinPlateSizeHeight = Math.Min(MinPlateSizeHeight, MaxPlateSizeHeight);
         
         Detector.MaxPlateSize = GeometryHelper.ToAnalyticsSize(MaxPlateSizeWidth, MaxPlateSizeHeight);
+        Detector.MinPlateSize = GeometryHelper.ToAnalyticsSize(MinPlateSizeWidth, MinPlateSizeHeight);
 
         CancelEditMaxPlate();
     }
