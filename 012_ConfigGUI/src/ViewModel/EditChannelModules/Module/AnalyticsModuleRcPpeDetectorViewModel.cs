@@ -72,13 +72,21 @@ internal class AnalyticsModuleRcPPEDetectorViewModel : HumanModule<AnalyticsModu
 
     protected override void OnParameterInitialized()
     {
-        // Helmet is applied before vest, so the at-least-one guard in OnPropertyChanged sees the
-        // vest value from before loading.
+        // A required flag is applied before the other one, so the at-least-one guard in
+        // OnPropertyChanged never sees both off while loading.
         base.OnParameterInitialized();
         IsEventRepeat = Detector.IsEventRepeat;
         EventRepeatSec = Detector.EventRepeatSec;
-        RequireHelmet = Detector.RequireHelmet;
-        RequireVest = Detector.RequireVest;
+        if (Detector.RequireVest)
+        {
+            RequireVest = Detector.RequireVest;
+            RequireHelmet = Detector.RequireHelmet;
+        }
+        else
+        {
+            RequireHelmet = Detector.RequireHelmet;
+            RequireVest = Detector.RequireVest;
+        }
     }
 
     protected override void OnPropertyChanged(string? propertyName = null)
