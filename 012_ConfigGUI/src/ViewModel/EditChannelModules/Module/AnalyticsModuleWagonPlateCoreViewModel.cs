@@ -57,7 +57,8 @@ public sealed class AnalyticsModuleWagonPlateCoreViewModel
 
     protected override void InternalApply()
     {
-        RoiToDetectorSettings();
+        if (Shapes.Any(x => x.ID == RoiShapeID))
+            RoiToDetectorSettings();
     }
 
     protected override void OnParameterInitialized()
