@@ -1654,10 +1654,18 @@ namespace ConfigGUI.ViewModel
                     if(childViewModel is StatisticChannelViewModel statisticChannelVm)
                         statisticChannelVm.PropertyChanged -= StatisticVm_PropertyChanged;
 
+                    if (childViewModel is AnalyticsModuleLoudSoundViewModel analyticsModuleLoudSoundViewModel &&
+                        VideoPlayer.VideoRealtimeController is TelreRexRealtimeController controller)
+                    {
+                        controller.AudioDecoded -= analyticsModuleLoudSoundViewModel.AudioDecoded;
+                    }
+
                     childViewModel.Dispose();
                 }
 
                 ChildViewModels.Clear();
+
+                VideoPlayer.VideoRealtimeController?.StopAudioProcessAsync();
 
                 var schemeType = AnalyticsChannelEx.GetSourceSchemeType(_channelInfo.AnalyticsChannel);
 
@@ -1693,7 +1701,7 @@ namespace ConfigGUI.ViewModel
                         SaveChangesText = null;
                         //определяем общую настройку и отображаем её
 
-                        SelectedModuleTreeItem = ((AnalizeTreeItem) SelectedArea).Items.First(i => i.ModuleType == AnaliticsModuleType.Common);
+                        SelectedModuleTreeItem = ((AnalizeTreeItem) SelectedArea).Items.FirstOrDefault(i => i.ModuleType == AnaliticsModuleType.Common);
 
                         break;
                     case AnalyticsAreaType.ChannelsGroups:
@@ -1914,6 +1922,7 @@ namespace ConfigGUI.ViewModel
             try
             {
                 _isAction = true;
+                ConnectError = null;
                 ErrorSaveText = null;
                 SuccesSaveText = null;
                 IsSaveProgress = true;
