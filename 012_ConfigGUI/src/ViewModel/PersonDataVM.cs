@@ -208,12 +208,9 @@ public class PersonDataVM : ViewModelBase
     {
         base.Dispose();
 
-        // The groups come from allAvailableGroups and are shared, so disposing them here also
-        // disposes them for other holders of that list.
-        foreach (var personGroupListVm in Groups)
-        {
-            personGroupListVm?.Dispose();
-        }
+        // The groups come from allAvailableGroups and are shared, so they are not disposed here;
+        // only this person's collection of them is cleared.
+        Groups.Clear();
     }
 
     /// <summary>
