@@ -224,6 +224,8 @@ namespace ConfigGUI.ViewModel
                         IsChecked = true,
                         FileSource = fileName,
                     };
+                    foreach (PersonGroupListVM group in SelectedGroups)
+                        prePersonDataVm.Groups.Add(group);
                     prePersonsDataVm.Add(prePersonDataVm);
                     ProgressValue++;
                     // An already completed task does not yield, so the loop runs to the end
@@ -237,8 +239,8 @@ namespace ConfigGUI.ViewModel
                 UncheckDuplicates(PrePersonsVM, ExistPersons);
                 if (PrePersonsVM?.Count > 0)
                 {
-                    // The upload list is rebuilt from scratch. Rows built here get no groups, even
-                    // if groups are already selected.
+                    // The upload list is rebuilt from scratch. Rows built here get the groups
+                    // that are already selected.
                     UploadPersonsVM.Clear();
                     foreach (PrePersonDataVM prePerson in PrePersonsVM)
                     {
@@ -255,6 +257,8 @@ namespace ConfigGUI.ViewModel
                         };
 
                         uploadingPerson.SetPhotoData(prePerson.PhotoData);
+                        foreach (PersonGroupListVM group in SelectedGroups)
+                            uploadingPerson.Groups.Add(group);
                         UploadPersonsVM.Add(uploadingPerson);
                     }
                     OnCanStartUploadingChanged();
