@@ -100,7 +100,7 @@ public sealed class ServiceMigrationsViewModel : HttpServiceViewModel<ServiceMig
             {
                 // StartNew plus Unwrap runs the request on a pool thread before blocking on it, so
                 // its continuations do not need the thread that is waiting here.
-                SelectedMigrationDataReport = Task.Factory.StartNew(() =>
+                SelectedMigrationDataReport = SelectedMigrationData is null ? null : Task.Factory.StartNew(() =>
                     GetReportMigrationsAsync(ServerUri, SelectedMigrationData.Id))
                     .Unwrap()
                     .GetAwaiter()
