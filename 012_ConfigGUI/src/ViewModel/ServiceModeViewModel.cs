@@ -180,7 +180,7 @@ public sealed class ServiceModeViewModel : HttpServiceViewModel<ServiceModeView,
                 }
                 else
                 {
-                    ConnectError = "Не удалось отменить миграцию";
+                    SuccessStatus = infoDialog.MainText;
                 }
             }
             else
