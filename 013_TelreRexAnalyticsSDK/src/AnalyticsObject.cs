@@ -54,7 +54,7 @@ namespace TelreRex.Analytics.SDK
         /// <summary>
         /// Class identification confidence
         /// </summary>
-        [JsonProperty("сlass_сonfidence")]
+        [JsonProperty("class_confidence")]
         public int? ClassConfidence { get; set; }
     }
 

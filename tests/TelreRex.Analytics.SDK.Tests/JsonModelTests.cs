@@ -68,4 +68,14 @@ public class JsonModelTests
         Assert.Equal(matrix.Data, heatmap.Data);
         Assert.Throws<JsonSerializationException>(() => JsonConvert.DeserializeObject<byte[,]>(torn.ToString(), converter));
     }
+
+    [Fact]
+    public void DetectedObjectsKeepTheirClassConfidence()
+    {
+        var json = """{"Objects":[{"object":"AnalyticsObject","class_type":"Human","class_confidence":87}]}""";
+
+        var read = JsonConvert.DeserializeObject<FrameResponseObject>(json, _settings)!;
+
+        Assert.Equal(87, Assert.IsType<AnalyticsObject>(Assert.Single(read.Objects)).ClassConfidence);
+    }
 }
