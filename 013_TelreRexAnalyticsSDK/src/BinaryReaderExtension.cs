@@ -33,8 +33,15 @@ internal static class BinaryReaderExtension
             {
                 case '\r':
                     // The character after a CR is always consumed, so it never reaches the result.
-                    if (reader.ReadChar() == '\n')
+                    try
+                    {
+                        if (reader.ReadChar() == '\n')
+                            swallEnd = true;
+                    }
+                    catch (EndOfStreamException)
+                    {
                         swallEnd = true;
+                    }
                     break;
                 case '\n':
                     swallEnd = true;
