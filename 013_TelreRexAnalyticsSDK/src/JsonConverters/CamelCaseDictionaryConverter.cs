@@ -21,6 +21,9 @@ public class CamelCaseDictionaryConverter : JsonConverter
         object existingValue,
         JsonSerializer serializer)
     {
+        if (reader.TokenType == JsonToken.Null)
+            return null;
+
         var dict = new Dictionary<string, object>();
         var obj  = JObject.Load(reader);
 
