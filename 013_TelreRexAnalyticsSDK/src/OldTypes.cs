@@ -87,6 +87,7 @@ namespace TelreRex.Analytics.SDK
     private static bool NullValidation(ServerStatusOld old)
       => old == null
       || old.Channels == null
+      || old.Channels.Any(c => c == null || c.Source == null || c.Source.SourceStatistics == null)
       || old.MessageBus == null
       || old.ProcessStatus == null
       || old.ServerStartTime == null
