@@ -28,6 +28,7 @@ namespace TelreRex.Analytics.SDK
                    && Equals(ServiceEventsFilter, other.ServiceEventsFilter)
                    && Equals(EventPropertiesFilter, other.EventPropertiesFilter)
                    && Equals(AlarmEvents, other.AlarmEvents)
+                   && Equals(ConditionsFilter, other.ConditionsFilter)
                    && Equals(CompoundEventsFilter, other.CompoundEventsFilter);
         }
 
