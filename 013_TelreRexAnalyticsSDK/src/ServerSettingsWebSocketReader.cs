@@ -85,12 +85,12 @@ namespace TelreRex.Analytics.SDK
       }
       finally
       {
-        // Runs whether the loop ended by cancellation or by an exception, and skips sockets that
-        // are already closed.
-        if (_webSocket.State != WebSocketState.Closed)
+        // Runs whether the loop ended by cancellation or by an exception, and only closes sockets
+        // that are still open.
+        if (_webSocket.State == WebSocketState.Open || _webSocket.State == WebSocketState.CloseReceived)
         {
           await _webSocket.CloseAsync(WebSocketCloseStatus.NormalClosure, "Close connection",
-            cancellationToken).ConfigureAwait(false);
+            CancellationToken.None).ConfigureAwait(false);
         }
       }
     }
