@@ -115,11 +115,11 @@ namespace TelreRex.Analytics.SDK {
                 }
             }
             finally {
-                // Runs on cancellation and errors too; passing the already cancelled token can
-                // make the close itself throw and hide the original exception.
-                if (_webSocket.State != WebSocketState.Closed)
+                // Runs on cancellation and errors too; only an open socket is closed, and the caller's
+                // token is not passed so the close cannot be cancelled by it.
+                if (_webSocket.State == WebSocketState.Open || _webSocket.State == WebSocketState.CloseReceived)
                     await _webSocket.CloseAsync(WebSocketCloseStatus.NormalClosure, "Close connection",
-                            cancellationToken)
+                            CancellationToken.None)
                         .ConfigureAwait(false);
             }
         }
@@ -196,7 +196,7 @@ namespace TelreRex.Analytics.SDK {
                 // The writers must be disposed before the buffer is read so their pending bytes
                 // are flushed into the stream.
                 await using (StreamWriter textWriter = new StreamWriter(ms, DefaultEncoding)) {
-                    await using (JsonTextWriter jsonWriter = new JsonTextWriter(textWriter)) {
+                    using (JsonTextWriter jsonWriter = new JsonTextWriter(textWriter)) {
                         var serializer = JsonSerializer.CreateDefault(jsonSerializerSettings);
                         serializer.Serialize(jsonWriter, value);
                     }
