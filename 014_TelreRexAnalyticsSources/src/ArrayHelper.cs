@@ -20,7 +20,7 @@ internal static class ArrayHelper
     private static int FillArray<T>(ArraySegment<T>? firstSegments, T[] combinedArray, int offset)
     {
         if (!firstSegments.HasValue) return offset;
-        Buffer.BlockCopy(firstSegments.Value.Array, firstSegments.Value.Offset, combinedArray, offset,
+        Array.Copy(firstSegments.Value.Array, firstSegments.Value.Offset, combinedArray, offset,
             firstSegments.Value.Count);
         offset += firstSegments.Value.Count;
         return offset;
