@@ -266,7 +266,11 @@ public class Camera3DSource : VideoSourceBase, I3DSource
 
                 // Frames from the old session are discarded, so a new connection never mixes in
                 // stale timestamps.
-                _decodedFrames.Clear();
+                while (_decodedFrames.TryDequeue(out var stale))
+                {
+                    stale.Color?.Dispose();
+                    stale.Depth?.Dispose();
+                }
 
                 Statistics.Zero();
             }
@@ -361,6 +365,11 @@ public class Camera3DSource : VideoSourceBase, I3DSource
                             ColorFrame = colorFrame,
                             DepthFrame = depthFrame
                         };
+                    else
+                    {
+                        colorFrame?.Dispose();
+                        depthFrame?.Dispose();
+                    }
                 }
             }
                        
