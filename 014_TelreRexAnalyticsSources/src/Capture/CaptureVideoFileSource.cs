@@ -40,6 +40,7 @@ public class CaptureVideoFileSource : VideoSourceBase, IFileSource
 
     private int GoodFrames = 0;
     private int BadFrames = 0;
+    private bool _streamEndedRaised;
 
     public CaptureVideoFileSource([NotNull] SourceSection sourceConfiguration)
         : base(new Uri(sourceConfiguration.Uri).LocalPath, new Uri(sourceConfiguration.Uri).LocalPath)
@@ -64,6 +65,7 @@ public class CaptureVideoFileSource : VideoSourceBase, IFileSource
         catch (Exception)
         {
             IsOpen = false;
+            _capture?.Dispose();
             return;
         }
         // -1 so the first grabbed frame gets ID 0.
@@ -144,7 +146,9 @@ public class CaptureVideoFileSource : VideoSourceBase, IFileSource
                         }
                         else
                         {
-                            StreamEnded?.Invoke(this);
+                            if (!_streamEndedRaised)
+                                StreamEnded?.Invoke(this);
+                            _streamEndedRaised = true;
                         }
                     }
                 }
@@ -159,8 +163,9 @@ public class CaptureVideoFileSource : VideoSourceBase, IFileSource
                     UpdateStartTime();
                     SetTimePosition(0);
                 }
-                else if (IsEnded)
+                else if (IsEnded && !_streamEndedRaised)
                 {
+                    _streamEndedRaised = true;
                     StreamEnded?.Invoke(this);
                 }
             }
@@ -234,6 +239,7 @@ public class CaptureVideoFileSource : VideoSourceBase, IFileSource
         {
             if (_capture is null)
                 return;
+            _streamEndedRaised = false;
 
             // Negative times clamp to 0; e.g. 2500 ms at 25 fps gives 2*25 + 500/40 = 62.5,
             // rounded to frame 62.
@@ -268,8 +274,8 @@ public class CaptureVideoFileSource : VideoSourceBase, IFileSource
 
     private void Close()
     {
-        CurrentMat.Release();
-        _capture.Dispose();
+        CurrentMat?.Release();
+        _capture?.Dispose();
     }
 
     private static string GetFullPath(string fileName)
