@@ -61,7 +61,7 @@ public abstract class CaptureSource : VideoSourceBase
                     if (CurrentMat is not null && !CurrentMat.Empty()) CurrentMat.Release();
 
                     DecodingTime.Start();
-                    CurrentMat = Capture.RetrieveMat();
+                    CurrentMat = Capture.Grab() ? Capture.RetrieveMat() : null;
                     DecodingTime.Stop();
 
                     if (CurrentMat is not null && !CurrentMat.Empty())
