@@ -183,7 +183,7 @@ public static class FFmpegLoader
 
         string internalPath=FindForInternalPath(currentDir, foundLibraries);
         if(string.IsNullOrEmpty(internalPath))
-            return FindLinuxPath(foundLibraries);
+            return FindLinuxPath(foundLibraries.ToDictionary(k => k.Key, k => false));
 
         return internalPath;
     }
