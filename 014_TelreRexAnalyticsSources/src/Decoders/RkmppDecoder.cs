@@ -77,16 +77,20 @@ public partial class RkmppDecoder : IStreamDecoder
         // The pinning ends with the fixed statement; the packet keeps only the raw pointer, and
         // send_packet is expected to consume or copy the data.
         fixed (byte* arrayStart = &buffer[offset])
+        {
             _inputPacket->data = arrayStart;
-        _inputPacket->size = count;
-        if (avcodec_send_packet(_codecContext, _inputPacket) != 0)
-            return (_queue.Count > 0);
+            _inputPacket->size = count;
+            if (avcodec_send_packet(_codecContext, _inputPacket) != 0)
+                return (_queue.Count > 0);
+        }
 
 
         // Drains every frame the decoder has ready; EAGAIN means it needs more input.
         do
         {
             ret = avcodec_receive_frame(_codecContext, _hwDecodedFrame);
+            if (ret != 0)
+                break;
             if (ret == 0)
             {
                 // Used as a one-pass block so break can leave after a transfer failure or after
