@@ -63,7 +63,8 @@ internal static class FrameHelper
                 }
                 break;
             case RasterImage.RasterType.Nv21:
-                using (var grayMat = srcMat.CvtColor(ColorConversionCodes.BGR2YCrCb))
+                using (var i420Mat = srcMat.CvtColor(ColorConversionCodes.BGR2YUV_I420))
+                using (var grayMat = I420ToNv21(i420Mat))
                 {
                     CopyData(grayMat, image);
                 }
@@ -91,7 +92,7 @@ internal static class FrameHelper
                 }
                 break;
             case RasterImage.RasterType.Nv21:
-                using (var nv21Mat = yuvMat.CvtColor(ColorConversionCodes.YCrCb2BGR))
+                using (var nv21Mat = I420ToNv21(yuvMat))
                 {
                     CopyData(nv21Mat, image);
                 }
@@ -114,7 +115,7 @@ internal static class FrameHelper
                 CopyData(nv12Mat, image);
                 break;
             case RasterImage.RasterType.Bgr24:
-                using (var bgrMat = nv12Mat.CvtColor(ColorConversionCodes.YCrCb2BGR))
+                using (var bgrMat = nv12Mat.CvtColor(ColorConversionCodes.YUV2BGR_NV12))
                 {
                     CopyData(bgrMat, image);
                 }
@@ -122,8 +123,8 @@ internal static class FrameHelper
             case RasterImage.RasterType.Gray8:
                 var nv12Data = (byte*)nv12Mat.Data.ToPointer();
                 var destData = (byte*)image.DataPtr.ToPointer();
-                var frameSize = width + height;
-                var uvSize = frameSize / 2;
+                var frameSize = width * height;
+                var uvSize = frameSize / 4;
                 
                 // Copy Y channel
                 Buffer.MemoryCopy(nv12Data, destData, frameSize, frameSize);
@@ -153,7 +154,7 @@ internal static class FrameHelper
                 CopyData(nv21Mat, image);
                 break;
             case RasterImage.RasterType.Bgr24:
-                using (var bgrMat = nv21Mat.CvtColor(ColorConversionCodes.YCrCb2BGR))
+                using (var bgrMat = nv21Mat.CvtColor(ColorConversionCodes.YUV2BGR_NV21))
                 {
                     CopyData(bgrMat, image);
                 }
@@ -161,8 +162,8 @@ internal static class FrameHelper
             case RasterImage.RasterType.Gray8:
                 var nv21Data = (byte*)nv21Mat.Data.ToPointer();
                 var destData = (byte*)image.DataPtr.ToPointer();
-                var frameSize = width + height;
-                var uvSize = frameSize / 2;
+                var frameSize = width * height;
+                var uvSize = frameSize / 4;
                 
                 // Copy Y channel
                 Buffer.MemoryCopy(nv21Data, destData, frameSize, frameSize);
@@ -185,5 +186,23 @@ internal static class FrameHelper
     private static void CopyData(Mat mat, RasterImage.RasterImage image)
     {
         image.CopyFrom(mat.Data);
+    }
+
+    private static unsafe Mat I420ToNv21(Mat i420Mat)
+    {
+        var nv21Mat = new Mat(i420Mat.Rows, i420Mat.Cols, MatType.CV_8UC1);
+        var src = (byte*)i420Mat.Data.ToPointer();
+        var dst = (byte*)nv21Mat.Data.ToPointer();
+        var frameSize = i420Mat.Cols * (i420Mat.Rows * 2 / 3);
+        var uvSize = frameSize / 4;
+
+        // Copy Y channel
+        Buffer.MemoryCopy(src, dst, frameSize, frameSize);
+
+        for (var i = 0; i < uvSize; i++) {
+            dst[frameSize + 2 * i] = src[frameSize + uvSize + i];    // V
+            dst[frameSize + 2 * i + 1] = src[frameSize + i];         // U
+        }
+        return nv21Mat;
     }
 }
