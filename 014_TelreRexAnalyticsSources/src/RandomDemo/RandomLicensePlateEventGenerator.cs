@@ -59,10 +59,10 @@ internal class RandomLicensePlateEventGenerator : IRandomEventGenerator
     /// <summary>
     /// Weights 10:10:1 make Out rare: about one event in 21.
     /// </summary>
-    private IReadOnlyList<MovingDirection> PossibleDirections { get;  } = RandomHelper.CreateProbabilityList(
+    private IReadOnlyList<MovingDirection> PossibleDirections { get;  } = RandomHelper.CreateProbabilityList([
             (10, MovingDirection.None),
             (10, MovingDirection.In),
-            (1, MovingDirection.Out));
+            (1, MovingDirection.Out)]);
 
     private enum EventType
     {
