@@ -6,8 +6,7 @@ using System.Drawing;
 namespace TelreRex.Analytics.Sources.RandomDemo;
 
 /// <summary>
-/// Derives a face box from the event region: it is shifted 30 px right and down, then passed to
-/// ImageHelper.Inflate with 0.2.
+/// Derives a face box from the event region: it is passed to ImageHelper.Inflate with 0.2.
 /// </summary>
 public class RandomFakeFaceObjects : IRandomObjectsGenerator
 {
@@ -18,7 +17,6 @@ public class RandomFakeFaceObjects : IRandomObjectsGenerator
             return Array.Empty<AnalyticsObject>();
 
         var faceRect = frameEvent.Region;
-        faceRect.Offset(30, 30);
         faceRect = ImageHelper.Inflate(faceRect, 0.2f);
 
         return new AnalyticsObject[]

@@ -14,10 +14,9 @@ internal class RandomRoomControlObjects : IRandomObjectsGenerator
         if (analyticsEvent is not ObjectRelatedEvent e)
             return [];
         
-        // Region is a struct copy, so shifting and growing bb leaves the event's own region
+        // Region is a struct copy, so growing bb leaves the event's own region
         // untouched.
         var bb = e.Region;
-        bb.Offset(30, 30);
         bb = bb.Inflate(.2f);
         AnalyticsObject[] objects = new[] { new BaseObject { ID = e.ObjectID, BoundingBox = bb } };
         return objects;
