@@ -2,6 +2,8 @@ using TelreRex.Analytics.Core;
 using CrossLineDetectorSettings = TelreRex.Analytics.SDK.CrossLineDetectorSettings;
 using DetectorSettings = TelreRex.Analytics.SDK.DetectorSettings;
 using HumanDetectorSettings = TelreRex.Analytics.SDK.HumanDetectorSettings;
+using SDK = TelreRex.Analytics.SDK;
+using TelreRex.Analytics.Sources.RandomDemo;
 
 namespace TelreRex.Analytics.Sources.Tests;
 
@@ -28,5 +30,13 @@ public class RandomDemoTests
         Assert.Empty(At(5));
         Assert.Empty(At(10));
         Assert.Equal(2, At(11).Count);
+    }
+
+    [Fact]
+    public void A_motion_class_the_demo_does_not_draw_gives_unclassified_events()
+    {
+        var motion = new RcMotionEventGenerator(new SDK.RcNeuroMotionDetectorSettings { Classes = SDK.ObjectClassType.Human });
+
+        Assert.Equal(ObjectClassType.Unclassified, ((MotionDetectedEvent)motion.Create(Start)).ClassType);
     }
 }

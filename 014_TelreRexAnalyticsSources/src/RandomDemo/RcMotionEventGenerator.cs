@@ -42,8 +42,8 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 		private ObjectClassType TryGetRandomObjectClass(ObjectClassType selectedClasses)
 		{
 			var classTypes = new List<ObjectClassType>();
-			// None is added only when the mask is empty, so an empty mask gives None instead of an
-			// empty list.
+			// Unclassified is added when the mask is empty or holds none of the tested classes, so
+			// such a mask gives Unclassified instead of an empty list.
 			if (selectedClasses == ObjectClassType.Unclassified) classTypes.Add(ObjectClassType.Unclassified);
 			// Each test requires every bit of that flag to be set. If a flag covers several bits,
 			// a mask holding only some of them will skip it.
@@ -60,6 +60,8 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 			if ((selectedClasses & ObjectClassType.Yellow) == ObjectClassType.Yellow) classTypes.Add(ObjectClassType.Yellow);
 			if ((selectedClasses & ObjectClassType.Bird) == ObjectClassType.Bird) classTypes.Add(ObjectClassType.Bird);
 			
+			if (classTypes.Count == 0) classTypes.Add(ObjectClassType.Unclassified);
+
 			// The upper bound is exclusive here, the same as in list indexing, so with Car and Dog
 			// set the index is 0 or 1.
 			var item = _random.RandomPercent(0, classTypes.Count);
