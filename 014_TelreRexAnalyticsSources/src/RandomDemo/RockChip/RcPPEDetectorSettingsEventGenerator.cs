@@ -19,7 +19,7 @@ public class RcPPEDetectorSettingsEventGenerator : IRandomEventGenerator, IRando
         _settings = settings ?? throw new ArgumentNullException(nameof(settings));
 
         // If neither helmet nor vest is required, _types stays empty, and the multiple-event
-        // Create then calls Next(0, 0) and receives 0.
+        // Create then returns no alerts.
         if (_settings.RequireHelmet)
             _types.Add(typeof(NoHelmetEvent));
         if (_settings.RequireVest)
@@ -82,8 +82,9 @@ public class RcPPEDetectorSettingsEventGenerator : IRandomEventGenerator, IRando
     IReadOnlyList<AnalyticsEvent> IRandomMultipleEventGenerator.Create(DateTime timestamp)
     {
         var list = new List<AnalyticsEvent>();
-        // Zero types give number 0, and RandomElement then indexes an empty list and throws. One
-        // type always gives 0; two types give 0 or 1.
+        if (_types.Count == 0)
+            return list;
+        // One type always gives 0; two types give 0 or 1.
         var number = _random.RandomPercent(0, _types.Count);
         // Every alert from one call shares this box, so they describe the same person.
         var region = _random.RandomRect();
