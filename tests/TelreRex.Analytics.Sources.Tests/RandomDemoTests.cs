@@ -39,4 +39,17 @@ public class RandomDemoTests
 
         Assert.Equal(ObjectClassType.Unclassified, ((MotionDetectedEvent)motion.Create(Start)).ClassType);
     }
+
+    [Fact]
+    public void All_body_parts_give_an_event_of_each_part()
+    {
+        var safety = new SafetyControlEventGenerator(new SDK.SafetyDetectorSettings
+        {
+            Parts = SDK.BodyPart.Hands | SDK.BodyPart.Legs | SDK.BodyPart.Body | SDK.BodyPart.Head,
+        });
+
+        var parts = Enumerable.Range(0, 100).Select(_ => safety.Create(Start).GetType()).Distinct();
+        Assert.Equal(new[] { typeof(ArmUnsafeEvent), typeof(BodyUnsafeEvent), typeof(HeadUnsafeEvent), typeof(LegUnsafeEvent) },
+            parts.OrderBy(t => t.Name));
+    }
 }

@@ -37,10 +37,6 @@ public class SafetyControlEventGenerator : IRandomEventGenerator
     private SafetyEvent GenerateEv(BodyPart bodyPart)
     {
         List<BodyPart> posibleEvents = new List<BodyPart>();
-        // All is added as a candidate of its own, and no branch below handles it, so picking it
-        // returns null.
-        if (bodyPart == BodyPart.All)
-            posibleEvents.Add(BodyPart.All);
         if ((bodyPart & BodyPart.Legs) != 0)
             posibleEvents.Add(BodyPart.Legs);
         if ((bodyPart & BodyPart.Body) != 0)
