@@ -88,13 +88,13 @@ public class ServerTimeOffsetManager(
         uri.GetComponents(UriComponents.SchemeAndServer | UriComponents.Path, UriFormat.UriEscaped);
 
     private static bool IsWellFormedUriString(string? x) =>
-        Uri.IsWellFormedUriString(x, UriKind.RelativeOrAbsolute) && !string.IsNullOrEmpty(x);
+        Uri.IsWellFormedUriString(x, UriKind.Absolute) && !string.IsNullOrEmpty(x);
 
     public async Task<TimeSpan> GetOffsetAsync(ChannelMarker marker, CancellationToken cancellationToken)
     {
         try
         {
-            var host = marker.GetHost();
+            var host = marker.GetHost().ToLowerInvariant();
 
             if (TimeSpanDictionary.TryGetValue(host, out TimeSpan offset))
                 return offset;
