@@ -56,4 +56,22 @@ public class SyncImageQueueTests
         Assert.Equal(2.5, frame.Seconds);
         Assert.Equal(2, queue.CountDeletedFrame);
     }
+
+    [Fact]
+    public void Key_frames_handed_out_in_pairs_leave_a_lag_drop_its_newest_key_frame()
+    {
+        var queue = new SyncImageQueue<Frame, Depth> { MaxRealtimeDelay = TimeSpan.FromSeconds(1) };
+        queue.Enqueue(new Frame(0, true));
+        queue.Enqueue(new Depth(0));
+        Assert.True(queue.TryDequeue(out _, out _, ByTime));
+
+        // Paired, the queue drops past six delays of lag: here 9 s is 8 s ahead of 1 s.
+        foreach (var frame in new[] { new Frame(1), new Frame(2, true), new Frame(3), new Frame(9) })
+            queue.Enqueue(frame);
+        queue.Enqueue(new Depth(2));
+
+        Assert.True(queue.TryDequeue(out var kept, out var depth, ByTime));
+        Assert.Equal((2d, 2d), (kept.Seconds, depth!.Seconds));
+        Assert.Equal(1, queue.CountDeletedFrame);
+    }
 }

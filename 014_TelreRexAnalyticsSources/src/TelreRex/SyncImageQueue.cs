@@ -13,6 +13,7 @@ public class SyncImageQueue<TMain, TMeta> : IImageQueue
     private const int MaxMainCount = 128;
 
     private int _countIsKeyFrame;
+    private int _countMetaIsKeyFrame;
 
     private readonly FrameQueue<TMain> _queue;
     private readonly FrameQueue<TMeta> _metaQueue;
@@ -76,6 +77,8 @@ public class SyncImageQueue<TMain, TMeta> : IImageQueue
                 TimeMetaDifference = _metaQueue.GetTimeDifference(item);
             }
 
+            if (_metaQueue.IsKey(item)) _countMetaIsKeyFrame++;
+
             _metaQueue.Enqueue(item);
         }
    }
@@ -101,7 +104,7 @@ public class SyncImageQueue<TMain, TMeta> : IImageQueue
         while (_metaQueue.Count > 0)
         {
             var item = _metaQueue.Peek();
-            if (_metaQueue.IsKey(item) && _countIsKeyFrame == 1) return;
+            if (_metaQueue.IsKey(item) && _countMetaIsKeyFrame == 1) return;
 
             DequeueMeta();
             CountDeletedFrame++;
@@ -137,16 +140,16 @@ public class SyncImageQueue<TMain, TMeta> : IImageQueue
                 switch (predicate(item1, item2))
                 {
                     case < 0:
-                        _queue.Dequeue();
+                        Dequeue();
                         break;
 
                     case 0:
-                        item1 = _queue.Dequeue();
-                        item2 = _metaQueue.Dequeue();
+                        item1 = Dequeue();
+                        item2 = DequeueMeta();
                         return true;
 
                     case > 0:
-                        _metaQueue.Dequeue();
+                        DequeueMeta();
                         break;
                 }
 
@@ -193,7 +196,7 @@ public class SyncImageQueue<TMain, TMeta> : IImageQueue
     private TMeta DequeueMeta()
     {
         var item = _metaQueue.Dequeue();
-        if (_metaQueue.IsKey(item)) _countIsKeyFrame--;
+        if (_metaQueue.IsKey(item)) _countMetaIsKeyFrame--;
 
         return item;
     }
