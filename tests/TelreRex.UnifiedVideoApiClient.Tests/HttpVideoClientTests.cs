@@ -96,6 +96,21 @@ public class HttpVideoClientTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task ArchivePieceDownloadedAgainReplacesTheLongerFile()
+    {
+        using var client = Connect();
+        DateTime from = RecordStart.AddHours(2).AddSeconds(-2), to = RecordStart.AddHours(3).AddSeconds(1);
+        await client.DownloadArchiveAsync(1, from, to, _outDirectory);
+        string file = Assert.Single(Directory.GetFiles(_outDirectory));
+        File.WriteAllText(file, new string('x', 1000));
+
+        await client.DownloadArchiveAsync(1, from, to, _outDirectory);
+
+        Assert.Equal(new[] { "frame ch0 2024-01-05T11:59:58", "frame ch0 2024-01-05T11:59:59", "frame ch0 2024-01-05T13:00:00" },
+            File.ReadAllLines(file));
+    }
+
+    [Fact]
     public async Task WrongPasswordIsRefused()
     {
         using var client = Connect("wrong");

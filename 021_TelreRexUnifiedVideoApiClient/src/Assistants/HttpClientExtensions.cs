@@ -104,8 +104,8 @@ public static class HttpClientExtensions
 
         try
         {
-            // OpenWrite does not truncate, so an existing longer file keeps its old tail bytes.
-            await using FileSystemStream fileStream = fileSystem.File.OpenWrite(outPath);
+            // FileMode.Create truncates an existing file, so none of its old bytes remain.
+            await using FileSystemStream fileStream = fileSystem.File.Open(outPath, FileMode.Create, FileAccess.Write);
             await client.DownloadDataAsync(query, fileStream, cancellationToken);
         }
         catch (Exception)
