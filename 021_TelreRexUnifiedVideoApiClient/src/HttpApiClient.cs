@@ -48,10 +48,10 @@ public class HttpVideoClient(VideoOptions options): IHttpVideoClient, IDisposabl
     private JsonSerializerOptions _serializerOptions = DefaultSerializeOptions.Create();
 
     public Task<DeviceInfo> GetDeviceInfoAsync(CancellationToken cancellationToken = default) => 
-        _httpClient.GetFromJsonAsync<DeviceInfo>(_serializerOptions, "getdeviceinfo");
+        _httpClient.GetFromJsonAsync<DeviceInfo>(_serializerOptions, "getdeviceinfo", cancellationToken: cancellationToken);
 
     public Task<Cameras> GetCamerasAsync(CancellationToken cancellationToken = default) =>  
-        _httpClient.GetFromJsonAsync<Cameras>(_serializerOptions, "getcameras");
+        _httpClient.GetFromJsonAsync<Cameras>(_serializerOptions, "getcameras", cancellationToken: cancellationToken);
 
     public Task<RtspUrl> GetArchiveUrlAsync(int cameraId, DateTime startTime, DateTime? endTime = default, CancellationToken cancellationToken = default)
     {
@@ -61,11 +61,11 @@ public class HttpVideoClient(VideoOptions options): IHttpVideoClient, IDisposabl
         {
             query = query.AddEndRange(endTime.Value);
         }
-        return _httpClient.GetFromJsonAsync<RtspUrl>(_serializerOptions, "getarchiveurl", query.ToArray());
+        return _httpClient.GetFromJsonAsync<RtspUrl>(_serializerOptions, "getarchiveurl", query.ToArray(), cancellationToken);
     }
 
     public Task<RtspUrl> GetLiveUrlAsync(int cameraId, CancellationToken cancellationToken = default) => 
-        _httpClient.GetFromJsonAsync<RtspUrl>(_serializerOptions, "getliveurl", "cameraid", cameraId.ToString());
+        _httpClient.GetFromJsonAsync<RtspUrl>(_serializerOptions, "getliveurl", "cameraid", cameraId.ToString(), cancellationToken);
 
     public async Task DownloadArchiveAsync(int cameraId, DateTime startTime, DateTime endTime, string outDirectory, CancellationToken cancellationToken = default)
     {
@@ -83,7 +83,7 @@ public class HttpVideoClient(VideoOptions options): IHttpVideoClient, IDisposabl
     {
         // The server reports ranges in Unix seconds, and FromJsonModel converts them; a reversed
         // pair fails in the DateRange constructor.
-        var ranges = await _httpClient.GetFromJsonAsync<ArchiveRanges>(_serializerOptions, "getarchiveranges", "cameraid", cameraId.ToString());
+        var ranges = await _httpClient.GetFromJsonAsync<ArchiveRanges>(_serializerOptions, "getarchiveranges", "cameraid", cameraId.ToString(), cancellationToken);
         return ranges.FromJsonModel();
     }
     

@@ -83,6 +83,16 @@ public class HttpVideoClientTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task CancelledRequestsAreNotSent()
+    {
+        using var client = Connect();
+        var cancelled = new CancellationToken(true);
+
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => client.GetArchiveRangesAsync(1, cancelled));
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => client.GetCamerasAsync(cancelled));
+    }
+
+    [Fact]
     public async Task ArchivePieceIsDownloadedToAFile()
     {
         using var client = Connect();

@@ -70,22 +70,25 @@ public static class HttpClientExtensions
         JsonSerializerOptions options,
         string method,
         string argumentKey,
-        string argumentValue)
+        string argumentValue,
+        CancellationToken cancellationToken = default)
     {
         return FromJsonCoreAsync<TResponse>(
             client,
             method,
             options,
-            new KeyValuePair<string, string>[] { new(argumentKey, argumentValue) });
+            new KeyValuePair<string, string>[] { new(argumentKey, argumentValue) },
+            cancellationToken);
     }
 
     public static Task<TResponse> GetFromJsonAsync<TResponse>(
         this HttpClient client,
         JsonSerializerOptions options,
         string method,
-        KeyValuePair<string, string>[]? parameters = null)
+        KeyValuePair<string, string>[]? parameters = null,
+        CancellationToken cancellationToken = default)
     {
-        return FromJsonCoreAsync<TResponse>(client, method, options, parameters);
+        return FromJsonCoreAsync<TResponse>(client, method, options, parameters, cancellationToken);
     }
 
     /// <summary>
@@ -120,10 +123,11 @@ public static class HttpClientExtensions
         this HttpClient client,
         string method,
         JsonSerializerOptions jsonOptions,
-        KeyValuePair<string, string>[]? parameters)
+        KeyValuePair<string, string>[]? parameters,
+        CancellationToken cancellationToken)
     {
         string? query = QueryBuilder.CreateQueryString(method, parameters);
-        TResponse? result = await client.GetFromJsonAsync<TResponse>(query, jsonOptions);
+        TResponse? result = await client.GetFromJsonAsync<TResponse>(query, jsonOptions, cancellationToken);
         // A JSON "null" body is turned into an exception, so callers never get null.
         return result ?? throw new InvalidOperationException();
     }
