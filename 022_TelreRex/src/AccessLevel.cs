@@ -58,10 +58,9 @@ namespace TelreRex
 		/// </exception>
 		public AccessLevel(int value)
 		{
-			// The server value is converted to the client scale and then capped at
-			// maxClientDominationRightLevel (11). For example, server 25 gives client 3, server
-			// 105 gives 11, and server 120 gives 12, which is capped to 11.
-			_level = Math.Min(maxClientDominationRightLevel, server2app(value));
+			// The server value is converted to the client scale. For example, server 25 gives
+			// client 3, server 105 gives 11, and server 120 gives 12.
+			_level = server2app(value);
 		}
 
 		/// <summary>

@@ -8,8 +8,7 @@ namespace TelreRex.Enterprise.Domain.Shared.Security;
 public struct AccessLevel : IComparable<AccessLevel>, IEquatable<AccessLevel>
 {
     /// <summary>
-    /// Holds the user-scale level. The constructor clamps it to 0 through 11, so IsMax and IsRoot
-    /// both mean exactly 11.
+    /// Holds the user-scale level, 0 through 12; 12 (server 120) is the unavailable level.
     /// </summary>
     private readonly int _level;
 
@@ -34,7 +33,7 @@ public struct AccessLevel : IComparable<AccessLevel>, IEquatable<AccessLevel>
     public static readonly AccessLevel MaxUserLevel = new(100);
 
     /// <exception cref="ArgumentException"><paramref name="value"/> вне диапазона <see cref="MinServerRightLevel"/> и <see cref="MaxServerRightLevel"/>.</exception>
-    public AccessLevel(int value) => _level = Math.Min(MaxClientDominationRightLevel, Server2App(value));
+    public AccessLevel(int value) => _level = Server2App(value);
 
     public string ToUserFriendlyString() => _level.ToString();
 
