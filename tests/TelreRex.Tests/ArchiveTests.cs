@@ -63,4 +63,42 @@ public class ArchiveTests
         archive.Close();
         server.Close();
     }
+
+    private static DailyRecords Day(DateTime day, Func<DateTime, int, CancellationToken, Task> acquireDay)
+    {
+        var mask = new TelreRexMask(new bool[16]);
+        return new DailyRecords(new StorageItemRecord(day, day.AddHours(1), mask, mask, mask, mask, MiscMask.None, 0), default, () => default,
+            acquireDay, (_, _) => Task.CompletedTask, _ => true, () => true);
+    }
+
+    [Fact]
+    public async Task A_failed_day_request_leaves_no_later_request_waiting()
+    {
+        var day = new DateTime(2025, 3, 4);
+        var sends = 0;
+        var records = Day(day, (_, _, _) => { sends++; return Task.FromException(new IOException()); });
+
+        for (var i = 0; i < 2; i++)
+            await Assert.ThrowsAsync<IOException>(() => records.GetRecordsAsync(0, new TimeRange(day, day.AddHours(1)), RecordsDetalization.TimeIntervals, CancellationToken.None).WaitAsync(TimeSpan.FromSeconds(5)));
+        Assert.Equal(2, sends);
+    }
+
+    [Fact]
+    public async Task A_caller_that_cancels_does_not_cancel_another_caller_s_day_request()
+    {
+        var day = new DateTime(2025, 3, 4);
+        var sends = 0;
+        var records = Day(day, (_, _, _) => { sends++; return Task.CompletedTask; });
+        using var first = new CancellationTokenSource();
+        var range = new TimeRange(day, day.AddHours(1));
+
+        var cancelled = records.GetRecordsAsync(0, range, RecordsDetalization.TimeIntervals, first.Token);
+        var kept = records.GetRecordsAsync(0, range, RecordsDetalization.TimeIntervals, CancellationToken.None);
+        first.Cancel();
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => cancelled);
+        records.UpdateRecords([], default);
+
+        await kept.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Equal(2, sends);
+    }
 }

@@ -365,7 +365,7 @@ namespace TelreRex.Archive
 
         /// <summary>
         /// Only the first caller creates the pending task and sends the request; later callers wait
-        /// on that same task until UpdateRecords or cancellation completes it.
+        /// on that same task until UpdateRecords, a failed send or cancellation completes it.
         /// </summary>
         private async Task RequestRecordsAsync(int channelID, CancellationToken cancellationToken)
         {
@@ -373,19 +373,38 @@ namespace TelreRex.Archive
             var testTask = Interlocked.CompareExchange(ref _dayListTask, task, null);
             if (testTask != null)
             {
-                await testTask.Task.ConfigureAwait(false);
+                try
+                {
+                    await testTask.Task.ConfigureAwait(false);
+                }
+                catch (OperationCanceledException) when (!cancellationToken.IsCancellationRequested)
+                {
+                    // Another caller's token ended the shared request; start a fresh one.
+                    await RequestRecordsAsync(channelID, cancellationToken).ConfigureAwait(false);
+                }
+
                 return;
             }
 
             // On cancellation the pending slot is cleared so the next call starts a fresh request.
             _dayListCancellationRegistration = cancellationToken.Register(() =>
             {
-                task.TrySetCanceled();
-                Interlocked.Exchange(ref _dayListTask, null);
                 _dayListCancellationRegistration.Dispose();
+                Interlocked.CompareExchange(ref _dayListTask, null, task);
+                task.TrySetCanceled();
             });
 
-            await _acquireDay(Date, channelID, cancellationToken).ConfigureAwait(false);
+            try
+            {
+                await _acquireDay(Date, channelID, cancellationToken).ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                Interlocked.CompareExchange(ref _dayListTask, null, task);
+                _dayListCancellationRegistration.Dispose();
+                task.TrySetException(ex);
+                throw;
+            }
             // _acquireDay only sends the request; the data arrives later through UpdateRecords,
             // which completes this task.
             await task.Task.ConfigureAwait(false);
