@@ -67,6 +67,8 @@ namespace TelreRex.Archive
 
 		private DateTime? _previousLogMessageTime = null;
 
+		private DateTime? _previousLogMessageOriginalTime = null;
+
 		public event EventHandler<MediaPacket> NewPreviewMedia;
 
 		[NotNull]
@@ -520,8 +522,9 @@ namespace TelreRex.Archive
 		private void FixTimeAndRaiseNewMedia([NotNull] LogMessage logMessage)
 		{
 			var timestamp = logMessage.Timestamp;
-			if (timestamp == _previousLogMessageTime)
-				logMessage.Timestamp = logMessage.Timestamp.AddTicks(_playbackSettings.Direction > ArchivePlayDirection.Stop ? 1 : -1);
+			if (timestamp == _previousLogMessageOriginalTime && _previousLogMessageTime.HasValue)
+				logMessage.Timestamp = _previousLogMessageTime.Value.AddTicks(_playbackSettings.Direction > ArchivePlayDirection.Stop ? 1 : -1);
+			_previousLogMessageOriginalTime = timestamp;
 			_previousLogMessageTime = logMessage.Timestamp;
 			RaiseNewMedia(logMessage);
 		}
