@@ -86,7 +86,7 @@ namespace TelreRex
 
         public SaveAudioToFileSender(string fileName, AudioStreamDescription audioStreamDescription)
         {
-            _file = File.Open(fileName, FileMode.OpenOrCreate, FileAccess.Write);
+            _file = File.Open(fileName, FileMode.Create, FileAccess.Write);
             AudioStreamDescription = audioStreamDescription;
         }
 
