@@ -57,6 +57,10 @@ namespace TelreRex
                 while (!_lifetime.IsCancellationRequested)
                 {
                     var len = await stream.ReadAsync(buff, 0, buff.Length, _lifetime.Token);
+                    if (len == 0)
+                    {
+                        break;
+                    }
                     Console.Write(Encoding.UTF8.GetString(buff, 0, len));
                 }
             }, _lifetime.Token);
