@@ -103,7 +103,13 @@ namespace TelreRex
 
         public void Dispose()
         {
-            _lifetime.Cancel();
+            try
+            {
+                _lifetime.Cancel();
+            }
+            catch (ObjectDisposedException)
+            {
+            }
             lock (_syncRoot)
             {
                 if (disposed)

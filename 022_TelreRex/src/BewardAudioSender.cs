@@ -45,7 +45,13 @@ namespace TelreRex
         public void Dispose()
         {
             // Cancel before taking the lock so an in-flight send is aborted rather than waited on.
-            _lifetime.Cancel();
+            try
+            {
+                _lifetime.Cancel();
+            }
+            catch (ObjectDisposedException)
+            {
+            }
             lock (_syncRoot)
             {
                 if (_disposed)
