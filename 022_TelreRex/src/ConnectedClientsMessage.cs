@@ -13,7 +13,7 @@ class ConnectedClientsMessage : BinaryMessage
         while (data.Length >= offset + sizeof(int) /*size*/)
         {
             var size = BitConverter.ToInt32(data, offset);
-            if (data.Length < offset + size)
+            if (size <= 0 || data.Length < offset + size)
             {
                 break;
             }
