@@ -96,7 +96,7 @@ namespace TelreRex.Discovery
                 try
                 {
                     // Pings the adapter's own address to keep only adapters that answer; the first
-                    // one left is used.
+                    // one left that is not loopback is used.
                     if (Ping(ip, 1))
                         okAddresses.Add(addr);
                 }
@@ -109,7 +109,7 @@ namespace TelreRex.Discovery
             if (okAddresses.Count == 0)
                 throw new Exception("В системе не найдено ни одного работающего сетевого адаптера.");
             
-            return okAddresses.First();
+            return okAddresses.FirstOrDefault(a => !IPAddress.IsLoopback(a.Address)) ?? okAddresses.First();
         }
     }
 }
