@@ -30,6 +30,23 @@ public class DiscoveryAndUpdateTests
     }
 
     [Fact]
+    public async Task Discovery_with_the_default_settings_runs_without_a_callback()
+    {
+        using var standIn = new StandIn();
+        Environment.SetEnvironmentVariable("TELREREX_DISCOVERY_ENDPOINT", $"127.0.0.1:{standIn.Server.DiscoveryPort}");
+        try
+        {
+            using var discovery = new TelreRexServerDiscovery();
+            using var stop = new CancellationTokenSource(TimeSpan.FromSeconds(2));
+            await discovery.DiscoverAsync(stop.Token);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TELREREX_DISCOVERY_ENDPOINT", null);
+        }
+    }
+
+    [Fact]
     public async Task Uploads_a_licence_and_reboots_over_the_update_connection()
     {
         using var standIn = new StandIn();

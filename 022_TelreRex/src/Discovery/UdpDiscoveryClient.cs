@@ -50,7 +50,7 @@ internal sealed class UdpDiscoveryClient : IDisposable
                            cancellationToken)
                            .ConfigureAwait(false))
         {
-            settings.OnServerDiscovered(discoveredServer);
+            settings.OnServerDiscovered?.Invoke(discoveredServer);
         }
     }
 
