@@ -39,11 +39,13 @@ namespace TelreRex{
                 return;
             }
 
-            // A version built without a revision keeps Revision at -1, so it is rebuilt with three
-            // parts rather than passing -1 to the constructor, which would throw.
+            // A version built without a revision or build keeps that part at -1, so it is rebuilt with
+            // fewer parts rather than passing -1 to the constructor, which would throw.
             translated = (original.Revision >= 0) 
                 ? new Version(original.Major, original.Minor - 1, original.Build, original.Revision) 
-                : new Version(original.Major, original.Minor - 1, original.Build);
+                : (original.Build >= 0)
+                    ? new Version(original.Major, original.Minor - 1, original.Build)
+                    : new Version(original.Major, original.Minor - 1);
         }
 
         /// <summary>
