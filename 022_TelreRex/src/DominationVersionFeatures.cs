@@ -3,8 +3,8 @@ namespace TelreRex
     internal static class Nvr
     {
         /// <summary>
-        /// Only minor, build and revision are checked, each on its own; major is ignored, so 3.1.0
-        /// does not pass a check for 3.0.6.
+        /// Only minor, build and revision are compared, in that order; major is ignored, so 3.1.0
+        /// passes a check for 3.0.6.
         /// </summary>
         public static bool IsNvrNewerThan(this DominationVersion version, 
                                           int major, int minor, int build, int revision = 0)
@@ -12,9 +12,11 @@ namespace TelreRex
             if (version is null)
                 return false;
 
-            return version.Minor >= minor &&
-                   version.Build >= build &&
-                   version.Revision >= revision; 
+            if (version.Minor != minor)
+                return version.Minor > minor;
+            if (version.Build != build)
+                return version.Build > build;
+            return version.Revision >= revision; 
         }
         
         public static bool IsNvr(DominationVersion version)
