@@ -24,6 +24,7 @@ namespace TelreRex
 
         private readonly CancellationTokenSource _disposeCancellation = new CancellationTokenSource();
         private readonly object _syncRoot = new object();
+        private int _reconnectLoopActive;
         /// <summary>
         /// Last filter requested by the caller, kept whole so it can be re-split after the second
         /// link drops or comes back.
@@ -270,6 +271,11 @@ namespace TelreRex
 
         private void TryReconnectSecondConnection()
         {
+            if (Interlocked.Exchange(ref _reconnectLoopActive, 1) == 1)
+            {
+                return;
+            }
+
             async Task TryReconnect()
             {
                 while (!_disposeCancellation.IsCancellationRequested)
@@ -283,6 +289,13 @@ namespace TelreRex
                     {
                         _secondConnection.Disconnected += SecondConnectionDisconnected;
                         _secondConnection.NewMessage += SecondConnectionNewMedia;
+                        Volatile.Write(ref _reconnectLoopActive, 0);
+                        // A drop before the handlers were attached raised no event, so it is handled here.
+                        if (!_secondConnection.IsConnected)
+                        {
+                            SecondConnectionDisconnected(_secondConnection, new DisconnectedEventArgs(CloseReason.Unknown));
+                        }
+
                         break;
                     }
 
