@@ -348,6 +348,7 @@ namespace TelreRex
                     case "HasNetworkAdapter2":
                     case "HasNetworkAdapter3":
                     case "HasNetworkAdapter4":
+                    case "IP":
                     case "IP2":
                     case "IP3":
                     case "IP4":
