@@ -198,7 +198,9 @@ namespace TelreRex
 
                     // A non-key frame is placed _packetIndex + 1 frame periods after the corrected
                     // key time. The third frame after a key at 25 fps lands 120 ms later.
-                    timeOffset = TimeOffset(_lastKeyTime, _packetIndex + 1, _fps, timestamp);
+                    timeOffset = _lastKeyTime == DateTime.MinValue
+                        ? TimeSpan.Zero
+                        : TimeOffset(_lastKeyTime, _packetIndex + 1, _fps, timestamp);
                     _lastFrameKeyIndex = keyIndex;
                 }
             }

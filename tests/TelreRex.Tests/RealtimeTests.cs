@@ -38,4 +38,14 @@ public class RealtimeTests
         server.Close();
         Assert.False(video.IsConnected);
     }
+
+    [Fact]
+    public void Frames_before_the_first_key_frame_keep_the_server_time()
+    {
+        var corrector = new FloatCorrector();
+        var time = new DateTime(2025, 3, 4, 10, 0, 0);
+
+        Assert.Equal(TimeSpan.Zero, corrector.Process(time, false, 0, 25));
+        Assert.Equal(TimeSpan.Zero, corrector.Process(time.AddMilliseconds(40), false, 0, 25));
+    }
 }
