@@ -118,7 +118,7 @@ namespace TelreRex.IPCamsDesc
             {
                 // The URL is appended last only when no entry already has it. For example, [a, b]
                 // with url c gives [a, b, c], and with url a the list stays [a, b].
-                if (possibleUrls.All(item => item.Url != url))
+                if (url != null && possibleUrls.All(item => item.Url != url))
                 {
                     return possibleUrls.Concat(Enumerable.Repeat(new IPCamURLDescription(url), 1)).ToArray();
                 }
