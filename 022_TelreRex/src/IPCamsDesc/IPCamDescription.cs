@@ -145,8 +145,8 @@ namespace TelreRex.IPCamsDesc
                 this.UrlMJPEG = autonymDesc.UrlMJPEG;
             if (this.PTZBehavior == null)
                 this.PTZBehavior = autonymDesc.PTZBehavior;
-            // The boolean flags are ANDed, so they stay true only when both descriptions set them.
-            this.UrlFixed &= autonymDesc.UrlFixed;
+            // The boolean flags are ORed, so they are true when either description sets them.
+            this.UrlFixed |= autonymDesc.UrlFixed;
             if (!this.PortOnVif.HasValue)
                 this.PortOnVif = autonymDesc.PortOnVif;
             if (!this.MediaTypeMJPEG.HasValue)
@@ -155,7 +155,7 @@ namespace TelreRex.IPCamsDesc
                 this.MaxInPins = autonymDesc.MaxInPins;
             if (this.MaxOutPins == 0)
                 this.MaxOutPins = autonymDesc.MaxOutPins;
-            this.IsAnalytic &= autonymDesc.IsAnalytic;
+            this.IsAnalytic |= autonymDesc.IsAnalytic;
 
             if (this.OnvifEventsUrl == null)
                 this.OnvifEventsUrl = autonymDesc.OnvifEventsUrl;
