@@ -108,7 +108,7 @@ namespace TelreRex
             if (isKeyFrame) // Создавать новую корзинку решением кадров достаточно лишь по ключевым кадрам
             {
                 // Вперёд, на случай пропуска ключевых кадров тоже нужно двигаться
-                while (_basket != null && _basket.Time != timestamp)
+                while (_basket != null && (timestamp < _basket.Time || timestamp >= _basket.Time.AddSeconds(1)))
                 {
                     // Each step closes the current basket and opens one a second later. A key
                     // frame 3 s after the basket closes three baskets, and the two seconds in
