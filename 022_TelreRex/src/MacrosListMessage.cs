@@ -28,7 +28,7 @@ internal class MacrosListMessage : BinaryMessage
         Debug.Assert(data[length - 1] == 0, "Malformed data.");
 
         var nextOffset = 0;
-        while (length > 0)
+        while (length > EmptyPacketSize)
         {
             var macrosID = BitConverter.ToInt32(data, nextOffset);
             var titleLength = BitConverter.ToInt32(data, nextOffset + 4);

@@ -88,6 +88,16 @@ public class SettingsTests
         server.Close();
     }
 
+    [Fact]
+    public void A_macros_list_ending_with_the_zero_terminator_gives_its_macros()
+    {
+        var title = "Night\0"u8.ToArray();
+        var data = BitConverter.GetBytes(7).Concat(BitConverter.GetBytes(title.Length)).Concat(title).Append((byte)0).ToArray();
+
+        var macro = Assert.Single(new MacrosListMessage(data).MacrosList);
+        Assert.Equal((7, "Night"), (macro.ID, macro.Name));
+    }
+
     private sealed class Reporter : AutomationEventsSettings.IReporter
     {
         public void ReportUndefinedEventType(int eventType, int address, int argument, int macrosId, EventBehavior behavior, int access) => throw new InvalidOperationException();
