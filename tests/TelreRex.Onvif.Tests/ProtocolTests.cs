@@ -1,5 +1,7 @@
+using System.Net;
 using Onvif;
 using Onvif.Services;
+using TelreRex.Messaging;
 using TelreRex.PTZ;
 using Xunit;
 
@@ -97,5 +99,15 @@ public class ProtocolTests
         {
             System.Globalization.CultureInfo.CurrentCulture = culture;
         }
+    }
+
+    [Fact]
+    public void AFreeAddressScanTakesCloseAddressesOfOneSubnet()
+    {
+        // A prefix off the byte boundary, and a /16 range crossing into the next third octet.
+        _ = new ScanFreeIpCommand(IPAddress.Parse("192.168.1.129"), IPAddress.Parse("192.168.1.140"), 25);
+        _ = new ScanFreeIpCommand(IPAddress.Parse("10.0.1.250"), IPAddress.Parse("10.0.2.5"), 16);
+        Assert.Throws<ArgumentException>(() => new ScanFreeIpCommand(IPAddress.Parse("10.0.1.0"), IPAddress.Parse("10.0.5.0"), 16));
+        Assert.Throws<ArgumentException>(() => new ScanFreeIpCommand(IPAddress.Parse("192.168.1.100"), IPAddress.Parse("192.168.1.140"), 25));
     }
 }

@@ -24,19 +24,19 @@ internal sealed class ScanFreeIpCommand : StringCommand
             throw new ArgumentException("firstIP and lastIp should have the same AddressFamily");
         }
 
-        // Setting Length to the prefix length keeps only the network bits, so the two arrays
+        // Taking the first prefix-length bits keeps only the network bits, so the two sequences
         // compare equal only when both addresses share the subnet.
-        var bitsFirst = new BitArray(firstIp.GetAddressBytes()) { Length = prefixLength };
-        var bitsLast = new BitArray(lastIp.GetAddressBytes()) { Length = prefixLength };
-        if (!bitsFirst.Cast<bool>().SequenceEqual(bitsLast.Cast<bool>()))
+        var bitsFirst = ToBits(firstIp).Take(prefixLength);
+        var bitsLast = ToBits(lastIp).Take(prefixLength);
+        if (!bitsFirst.SequenceEqual(bitsLast))
         {
             throw new ArgumentException("firstIp and lastIp should be in the same subnetwork");
         }
 
         // The host part is what is left after the prefix. For IPv4 with prefix 24 this is 8 bits;
         // IPv6 with prefix 32 leaves 96 bits and fails the 64-bit check below.
-        var firstIpTail = new BitArray(firstIp.GetAddressBytes()).Cast<bool>().Skip(prefixLength).ToArray();
-        var lastIpTail = new BitArray(lastIp.GetAddressBytes()).Cast<bool>().Skip(prefixLength).ToArray();
+        var firstIpTail = ToBits(firstIp).Skip(prefixLength).ToArray();
+        var lastIpTail = ToBits(lastIp).Skip(prefixLength).ToArray();
 
         if (firstIpTail.Length > 64 || lastIpTail.Length > 64)
         {
@@ -47,11 +47,11 @@ internal sealed class ScanFreeIpCommand : StringCommand
         var firstIpTailBytes = new byte[8];
         var lastIpTailBytes = new byte[8];
         
-        new BitArray(firstIpTail).CopyTo(firstIpTailBytes, 0);
-        new BitArray(lastIpTail).CopyTo(lastIpTailBytes, 0);
+        new BitArray(Enumerable.Reverse(firstIpTail).ToArray()).CopyTo(firstIpTailBytes, 0);
+        new BitArray(Enumerable.Reverse(lastIpTail).ToArray()).CopyTo(lastIpTailBytes, 0);
 
-        // BitArray bit order matches the address bytes, so these values are only used for their
-        // difference. When last is below first, the unsigned subtraction wraps to a huge value and
+        // The tails are reversed so the least significant host bit comes first, giving the host
+        // numbers. When last is below first, the unsigned subtraction wraps to a huge value and
         // the range is rejected.
         var minIpAddress = BitConverter.ToUInt64(firstIpTailBytes, 0);
         var maxIpAddress = BitConverter.ToUInt64(lastIpTailBytes, 0);
@@ -70,4 +70,7 @@ internal sealed class ScanFreeIpCommand : StringCommand
     {
         return $"PingRange {_firstIp} {_lastIp} {_prefixLength}";
     }
+
+    private static bool[] ToBits(IPAddress address) =>
+        address.GetAddressBytes().SelectMany(b => Enumerable.Range(0, 8).Select(i => (b & (0x80 >> i)) != 0)).ToArray();
 }
