@@ -32,8 +32,10 @@ namespace TelreRex
 
 		protected override string GetText()
 		{
-			// Values are inserted without escaping, so a double quote inside any of them would
-			// break the field boundaries.
+			// Values are inserted without escaping, so a double quote inside any of them is
+			// rejected to keep the field boundaries intact.
+			if ((Login + Password + INN + IP + Mask).IndexOf('"') >= 0)
+				throw new InvalidOperationException("Field values must not contain a double quote.");
 			return $"\"{Login}\" \"{Password}\" \"{INN}\" \"{IP}\" \"{Mask}\"";
 		}
 	}

@@ -1,7 +1,8 @@
 namespace TelreRex.Messaging
 {
     /// <summary>
-    /// Every field is sent in double quotes. Nulls are not checked and end up as empty quotes.
+    /// Every field is sent in double quotes, so a double quote inside one is refused. Nulls are not
+    /// checked and end up as empty quotes.
     /// </summary>
     internal sealed class ConfigureNetSettingsCommand : StringCommand
     {
@@ -12,6 +13,8 @@ namespace TelreRex.Messaging
             ServerInn = serverInn;
             IP = ip;
             Mask = mask;
+            if ((login + password + serverInn + ip + mask).IndexOf('"') >= 0)
+                throw new ArgumentException("Field values must not contain a double quote.");
         }
 
         internal override StringCommands Command { get; } = StringCommands.NETIPCFG;

@@ -9,7 +9,8 @@ namespace TelreRex.Messaging
     internal sealed class NetworkConfigCommand : StringCommand
     {
         /// <summary>
-        /// Every field must be non-null. All five are sent in double quotes with no escaping.
+        /// Every field must be non-null. All five are sent in double quotes with no escaping, so a
+        /// double quote inside any of them is refused.
         /// </summary>
         public NetworkConfigCommand([NotNull] string login, [NotNull] string password, [NotNull] string inn, [NotNull] string ip, [NotNull] string mask)
         {
@@ -18,6 +19,8 @@ namespace TelreRex.Messaging
             INN = inn ?? throw new ArgumentNullException(nameof(inn));
             IP = ip ?? throw new ArgumentNullException(nameof(ip));
             Mask = mask ?? throw new ArgumentNullException(nameof(mask));
+            if ((Login + Password + INN + IP + Mask).IndexOf('"') >= 0)
+                throw new ArgumentException("Field values must not contain a double quote.");
         }
 
         internal override StringCommands Command { get; } = StringCommands.NETIPCFG;
