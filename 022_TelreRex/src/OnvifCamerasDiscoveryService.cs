@@ -100,8 +100,8 @@ internal class OnvifCamerasDiscoveryService : IOnvifCamerasDiscoveryService
 				throw new ArgumentException("Difference between firstIp and lastIP should be lesser than 1024");
 		}
 
-		int x = f[^2] * 1000 + f[^1];
-		int y = l[^2] * 1000 + l[^1];
+		int x = f[^2] * 256 + f[^1];
+		int y = l[^2] * 256 + l[^1];
 
 		// A lastIp below firstIp gives a negative gap and is not rejected here.
 		if (y - x > 1024)
