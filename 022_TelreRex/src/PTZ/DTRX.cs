@@ -93,9 +93,9 @@ namespace TelreRex.PTZ
 
         public string command_focus(int direction, int speed)
         {
-            // The stop code here is the zoom stop "30", not the focus stop "31" listed above.
+            // The stop code here is the focus stop "31" listed above.
             if (speed == 0)
-                return $"{common_prefix(Address)}30";
+                return $"{common_prefix(Address)}31";
             return direction != 0 ? $"{common_prefix(Address)}0c" : $"{common_prefix(Address)}0b";
         }
 
