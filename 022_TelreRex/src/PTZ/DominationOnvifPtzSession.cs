@@ -58,7 +58,8 @@ namespace TelreRex.ptz
         private PointF? _nextPanTilt;
         /// <summary>
         /// This holds the presets fetched from the camera. It stays unset until the first fetch and
-        /// is then reused for the life of the session. List positions act as preset indexes.
+        /// is then reused until a preset is saved or removed through this session. List positions
+        /// act as preset indexes.
         /// </summary>
         private PTZPreset[] _prepositions;
 
@@ -352,6 +353,7 @@ namespace TelreRex.ptz
                     PresetToken = prepositionToken,
                     PresetName = position.ToString()
                 }).ConfigureAwait(continueOnCapturedContext: false);
+                _prepositions = null;
             });
         }
 
@@ -363,6 +365,7 @@ namespace TelreRex.ptz
             {
                 var prepositionToken = await GetPrepositionToken(proxy, position).ConfigureAwait(continueOnCapturedContext: false);
                 await proxy.RemovePresetAsync(new RemovePresetRequest(_profileToken, prepositionToken));
+                _prepositions = null;
             });
         }
 
@@ -439,7 +442,7 @@ namespace TelreRex.ptz
                 return null;
             }
 
-            var item = positionIndex >= _prepositions.Length ? null : _prepositions[positionIndex];
+            var item = positionIndex >= prepositions.Length ? null : prepositions[positionIndex];
             return item?.token;
         }
 
