@@ -60,6 +60,14 @@ public class ProtocolTests
     }
 
     [Fact]
+    public void FastraxSendsALeftPanAsTheAngleItsReplyReadsBack()
+    {
+        var sent = new Fastrax(3).SetPTZ(-5, 0, 1)[0].Cmd;
+        new Fastrax(3).Extractor.GetCoords([0xC5, sent[3], sent[4], 0, 0, 0, 0, 0], out var pan, out _);
+        Assert.Equal(355, pan, 0);
+    }
+
+    [Fact]
     public void EverfocusFramesCarryASevenBitChecksum()
     {
         var bytes = Hex(new Everfocus(70).command_zoom(1, 2));

@@ -289,9 +289,10 @@ namespace TelreRex.PTZ
             int zoomRange = 16384;
 
             // Pan is cut to whole degrees before reducing modulo 360, then set at 3200 units per
-            // 30 degrees; 90.7 gives 9600. A negative pan stays negative and wraps when split into
-            // bytes.
+            // 30 degrees; 90.7 gives 9600. A negative pan is moved up by 360 degrees (38400), the
+            // 0 to 360 range that position replies are read in.
             int panpos = (int)Math.Floor(((int)pan % 360) * 3200 / 30.0);
+            if (panpos < 0) panpos += 38400;
 
             // Tilt uses the same 3200-per-30 scale; -15 gives -1600, stored as the 16-bit two's
             // complement value 63936.
