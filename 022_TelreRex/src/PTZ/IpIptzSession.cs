@@ -117,7 +117,7 @@ namespace TelreRex.ptz {
 		}
 
 		public override bool IsPrepositionNamesSupported =>
-			Channel.CanControlCamera || Channel.Server.Version.IsIpPtzPresetsSupported();
+			Channel.CanControlCamera && Channel.Server.Version.IsIpPtzPresetsSupported();
 
 		/// <summary>
 		/// Waits for the channel's PresetsReceived event, failing with ServerDisconnectedException
