@@ -183,7 +183,7 @@ namespace TelreRex.ptz {
 				// the running timer sends, and the first tick runs at once.
 				if (_panTiltTimer == null)
 					_panTiltTimer = new Timer(
-						PanTiltTimerCallback,
+						s => { lock (_syncRoot) if (_panTiltTimer != null) PanTiltTimerCallback(s); },
 						null, 0,
 						_ptzBehavior?.PanTiltIncrementInterval
 						?? Defaults.PanTiltIncrementInterval.Value
@@ -202,7 +202,7 @@ namespace TelreRex.ptz {
 
 				if (_zoomTimer == null)
 					_zoomTimer = new Timer(
-						ZoomTimerCallback,
+						s => { lock (_syncRoot) if (_zoomTimer != null) ZoomTimerCallback(s); },
 						null, 0,
 						_ptzBehavior?.ZoomIncrementInterval
 						?? Defaults.ZoomIncrementInterval.Value
@@ -221,7 +221,7 @@ namespace TelreRex.ptz {
 
 				if (_focusTimer == null)
 					_focusTimer = new Timer(
-						FocusTimerCallback,
+						s => { lock (_syncRoot) if (_focusTimer != null) FocusTimerCallback(s); },
 						null, 0,
 						_ptzBehavior?.FocusIncrementInterval
 						?? Defaults.FocusIncrementInterval.Value
