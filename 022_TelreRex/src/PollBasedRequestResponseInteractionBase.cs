@@ -40,6 +40,7 @@ namespace TelreRex
 		public void Dispose()
 		{
 			_server.NewServerMessage -= ServerOnNewServerMessage;
+			DiscardAllRequests(new ObjectDisposedException(GetType().Name));
 		}
 
 		protected Task<TResult> SendRequestAsync(TRequest request, ISerializableCommand command, CancellationToken cancellationToken)
@@ -90,13 +91,7 @@ namespace TelreRex
 					}
 					catch (Exception ex)
 					{
-						lock (_syncRoot)
-						{
-							_timer!.Dispose();
-							_timer = null;
-
-							DiscardAllRequests(ex);
-						}
+						DiscardAllRequests(ex);
 					}
 				}, null, _checkInterval, _checkInterval);
 			}
@@ -109,13 +104,20 @@ namespace TelreRex
 
         private void DiscardAllRequests(Exception ex)
         {
-            foreach (var request in _requests)
+            List<TRequest> requests;
+            lock (_syncRoot)
+            {
+                _timer?.Dispose();
+                _timer = null;
+                requests = new List<TRequest>(_requests);
+                _requests.Clear();
+            }
+
+            foreach (var request in requests)
             {
                 request.TaskCompletionSource.TrySetException(ex);
                 request.CancellationTokenRegistration.Dispose();
             }
-
-            _requests.Clear();
         }
 
         private void ProcessServerResponse(TServerResponse response)
