@@ -49,6 +49,10 @@ namespace TelreRex
         {
             if (!image.IsKeyFrame)
             {
+                if (_fromDeltaConnection != null && _fromDeltaConnection != image.FromDeltaConnection)
+                {
+                    Reset();
+                }
                 _fromDeltaConnection = image.FromDeltaConnection;
             }
         }
