@@ -148,7 +148,7 @@ namespace TelreRex
             var changedBits = detailedArgs.OldValue ^ detailedArgs.NewValue;
             var changedRecordBit = (changedBits & 0x10) != 0;
             var changedLogBit = (changedBits & 0x8) != 0;
-            // When both the 0x10 and 0x8 bits flip in one change, only the 0x10 branch runs.
+            // When both the 0x10 and 0x8 bits flip in one change, both branches run.
             if (changedRecordBit)
             {
                 switch (args.PropertyName)
@@ -167,7 +167,7 @@ namespace TelreRex
                         break;
                 }
             }
-            else if(changedLogBit)
+            if (changedLogBit)
             {
                 switch (args.PropertyName)
                 {
