@@ -48,6 +48,28 @@ public class DiscoveryTests
     }
 
     [Fact]
+    public async Task A_login_lent_for_an_address_change_is_unset_again_when_the_server_had_none()
+    {
+        using var rig = await OnvifRig.StartAsync();
+        rig.Server.Data.Remove("server.onvifcamlogin");
+        var client = new DirectConnectedServer("127.0.0.1", (ushort)rig.Server.Port, new NetworkCredential("root", "root"));
+        await client.ConnectAsync(OnvifRig.Timeout);
+
+        async Task<string?> LoginOnceItIs(string? expected)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(10);
+            while (rig.Server.Data.Get("server.onvifcamlogin") != expected && DateTime.UtcNow < deadline)
+                await Task.Delay(50);
+            return rig.Server.Data.Get("server.onvifcamlogin");
+        }
+
+        using (client.CreateChangeCameraIpService(credential: new NetworkCredential("installer", "secret")))
+            Assert.Equal("\"installer\"", await LoginOnceItIs("\"installer\""));
+        Assert.Null(await LoginOnceItIs(null));
+        client.Close();
+    }
+
+    [Fact]
     public async Task Only_a_64_bit_server_lists_cameras()
     {
         using var rig = await OnvifRig.StartAsync(version: "5.2.0.0");

@@ -35,13 +35,13 @@ internal class ChangeCameraIpService : IChangeCameraIpService, IDisposable
         {
             if (_server.Settings.OnvifCamLogin != credential.UserName)
             {
-                _oldOnvifCamLogin = server.Settings.OnvifCamLogin;
+                _oldOnvifCamLogin = server.Settings.OnvifCamLogin ?? string.Empty;
                 SetSetting(server.Settings.OnvifCamLogin, credential.UserName, @"server.onvifcamlogin");
             }
 
             if (_server.Settings.OnvifCamPassword != credential.Password)
             {
-                _oldOnvifCamPassword = server.Settings.OnvifCamPassword;
+                _oldOnvifCamPassword = server.Settings.OnvifCamPassword ?? string.Empty;
                 SetSetting(server.Settings.OnvifCamPassword, credential.Password, @"server.onvifcampassword");
             }
         }
@@ -49,8 +49,8 @@ internal class ChangeCameraIpService : IChangeCameraIpService, IDisposable
 
     public void Dispose()
     {
-        // A null field means the login was never replaced. A server whose original value was null
-        // is also never restored.
+        // A null field means the login was never replaced. An original null value was captured as
+        // empty, so restoring it unsets the key.
         if (_oldOnvifCamLogin != null)
         {
             SetSetting(_server.Settings.OnvifCamLogin, _oldOnvifCamLogin, @"server.onvifcamlogin");
