@@ -68,7 +68,7 @@ namespace TelreRex
         public SessionMessageDispatcher([NotNull] Func<IRequestDispatcher> getDispatcher)
         {
             _getRequestDispatcher = getDispatcher ?? throw new ArgumentNullException(nameof(getDispatcher));
-            _frameOnDemandService = new FrameOnDemandService(RequestDispatcher.SendRequest);
+            _frameOnDemandService = new FrameOnDemandService(r => RequestDispatcher.SendRequest(r));
             _delaySend = new Timer(OnTimer, null, Timeout.Infinite, Timeout.Infinite);
         }
 
