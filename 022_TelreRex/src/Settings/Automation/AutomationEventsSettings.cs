@@ -56,7 +56,7 @@ namespace TelreRex.Settings.Automation
                     case EventType.IPCamGPIO:
                         // Yields one setting for each source index 0 to 15 whose mask overlaps
                         // Argument. An Argument that overlaps none yields nothing.
-                        return Enumerable.Range(0, 16).Where(i => (@event.Argument & CameraPinEventSettings.GetSourceMask(i)) != 0).Select(i => CameraPinEventSettings.CreateFrom(@event, i));
+                        return Enumerable.Range(0, 16).Where(i => (@event.Argument & CameraPinEventSettings.GetSourceMask(i)) != 0).Select(i => CameraPinEventSettings.CreateFrom(@event, i)).ToArray();
                     // These known types have no settings class and are dropped without a report.
                     case EventType.None:
                     case EventType.Vers:
