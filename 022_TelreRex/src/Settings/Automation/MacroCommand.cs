@@ -54,7 +54,7 @@ namespace TelreRex.Settings.Automation
             /// Служит хэш-функцией для данного типа.
             /// </summary>
             /// <param name="obj">Объект, для которого возвращает хэш-код.</param>
-            public int GetHashCode(MacroCommand obj) => obj.GetHashCode();
+            public int GetHashCode(MacroCommand obj) => unchecked((obj.Instruction.GetHashCode() * 397) ^ (obj.Argument?.GetHashCode() ?? 0));
         }
     }
 }
