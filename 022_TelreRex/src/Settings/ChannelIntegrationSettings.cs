@@ -273,6 +273,7 @@ namespace TelreRex.Settings
 				switch (args.PropertyName)
 				{
 					case nameof(TelreRexChannel.ExtraID):
+					case nameof(TelreRexChannel.TitleUtf):
 					case nameof(TelreRexChannel.Latitude):
 					case nameof(TelreRexChannel.Longitude):
 					case nameof(TelreRexChannel.TitleShort):
