@@ -25,7 +25,7 @@ namespace TelreRex.Settings.ExportImport
             ShouldMacrosAndEventsBeCopied = ShouldMacrosAndEventsBeCopied,
             ShouldRegisterInfoBeCopied = ShouldRegisterInfoBeCopied,
             ShouldServerSettingsBeCopied = ShouldServerSettingsBeCopied,
-            ShouldChannelSettingsBeCopied = ShouldChannelSettingsBeCopied
+            ShouldChannelSettingsBeCopied = (bool[])ShouldChannelSettingsBeCopied?.Clone()
         };
     }
 }
