@@ -255,15 +255,13 @@ namespace TelreRex.Settings
 
             private void SettingsOnPropertyChanged(object sender, PropertyChangedEventArgs args)
             {
-                // "IviUserName" and "Ip4" are matched as literal strings, not through nameof, so a
-                // rename of those properties will not update them. Ip4 is watched because it
-                // decides whether adapter 1 is enabled.
+                // IP4 is watched because it decides whether adapter 1 is enabled.
                 if (args.PropertyName == nameof(TelreRexServerSettings.HttpIviPort)
                     || args.PropertyName == nameof(TelreRexServerSettings.HttpIviPort1)
                     || args.PropertyName == nameof(TelreRexServerSettings.HttpIviPortAuth)
                     || args.PropertyName == nameof(TelreRexServerSettings.HttpIviPortAuth1)
-                    || args.PropertyName == "IviUserName"
-                    || args.PropertyName == "Ip4")
+                    || args.PropertyName == nameof(TelreRexServerSettings.Iviusername)
+                    || args.PropertyName == nameof(TelreRexServerSettings.IP4))
                 {
                     InvokePropertyChanged(sender, args);
                 }
