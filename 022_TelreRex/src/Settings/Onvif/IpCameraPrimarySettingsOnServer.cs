@@ -188,6 +188,7 @@ namespace TelreRex.Settings.Onvif
             MediaType = this.MediaType,
             URL = this.URL,
             URL2 = this.URL2,
+            URL3 = this.URL3,
 			OnvifEventsUrl = this.OnvifEventsUrl,
             PortRTSP = this.PortRTSP,
             PortForDetector = this.PortForDetector, 
@@ -319,6 +320,7 @@ namespace TelreRex.Settings.Onvif
                    MediaType == other.MediaType &&
                    AreStringSettingsEqual(URL, other.URL) &&
                    AreStringSettingsEqual(URL2, other.URL2) &&
+                   AreStringSettingsEqual(URL3, other.URL3) &&
                    AreStringSettingsEqual(OnvifEventsUrl, other.OnvifEventsUrl) &&
                    PortRTSP == other.PortRTSP &&
                    PortForDetector == other.PortForDetector &&
