@@ -26,12 +26,12 @@ public class OnvifGpioSettingsOnServer : ChannelSettingOnServerBase<OnvifGpioSet
     public OnvifGpioSettingsOnServer(TelreRexChannel camera) : base(camera.ChannelID) {
         NumInPins = camera.GpioProps.NumInPins;
         NumOutPins = camera.GpioProps.NumOutPins;
-        // Pins without a token are skipped, so an array position need not match the pin index.
-        // Tokens "a", "", "c" give ["a", "c"].
+        // Pins without a token keep their entry, so an array position matches the pin index.
+        // Tokens "a", "", "c" give ["a", "", "c"].
         DigitalInputsTokens =
-            [..camera.GpioProps.InPins.Select(pin => pin.OnvifToken).Where(token => !string.IsNullOrEmpty(token))];
+            [..camera.GpioProps.InPins.Select(pin => pin.OnvifToken)];
         RelayTokens =
-            [..camera.GpioProps.OutPins.Select(pin => pin.OnvifToken).Where(token => !string.IsNullOrEmpty(token))];
+            [..camera.GpioProps.OutPins.Select(pin => pin.OnvifToken)];
         }
 
 
