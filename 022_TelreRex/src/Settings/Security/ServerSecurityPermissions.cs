@@ -46,6 +46,15 @@ namespace TelreRex.Settings.Security
         /// </summary>
         protected override void OnPropertyChanged(string propertyName)
         {
+            if (propertyName == nameof(CanConnect))
+            {
+                // Withdrawing connect also withdraws setup, archive playback and camera control,
+                // because they depend on connect.
+                if (!CanConnect)
+                    SetWithoutChecks(null, false, false, false);
+                Update();
+            }
+
             if (propertyName == nameof(CanPlayArchive))
             {
                 // Withdrawing archive playback also withdraws camera control, because control
