@@ -98,8 +98,39 @@ public class SettingsTests
         Assert.Equal((7, "Night"), (macro.ID, macro.Name));
     }
 
-    private sealed class Reporter : AutomationEventsSettings.IReporter
+    [Fact]
+    public async Task Imports_a_settings_file_that_opens_with_an_xml_declaration()
     {
+        using var standIn = new StandIn();
+        var server = await standIn.ConnectAsync();
+        var file = Path.GetTempFileName();
+        try
+        {
+            File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?><настройкиСервера><настройки><настройка имя=\"server.title1251\" значение=\"Gate house\" /></настройки></настройкиСервера>");
+            var parameters = new ExportImportParameters { ShouldNamesBeCopied = true, ShouldServerSettingsBeCopied = true, ShouldChannelSettingsBeCopied = new[] { false, false } };
+            await new ServerSettingsImport(file, server, new Reporter(), new Reporter()).StartAsync(parameters, StandIn.Timeout);
+            await StandIn.WaitFor(() => server.Settings.Caption == "Gate house");
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+
+        server.Close();
+    }
+
+    private sealed class Reporter : AutomationEventsSettings.IReporter, ServerSettingsImport.IReporter
+    {
+        public void LoadXmlError(Exception exception) => throw exception;
+
+        public void FatalFormatError(string message) => throw new InvalidOperationException(message);
+
+        public void SkipUnexpectedNode(string nodeName) => throw new InvalidOperationException(nodeName);
+
+        public void SkipNodeWithoutAttribute(string nodeName, string settingName) => throw new InvalidOperationException(nodeName);
+
+        public void SkipMacrosAndEvents(Exception exception) => throw exception;
+
         public void ReportUndefinedEventType(int eventType, int address, int argument, int macrosId, EventBehavior behavior, int access) => throw new InvalidOperationException();
 
         public void ReportSettingsCreationError(Exception exception, int eventType, int address, int argument, int macrosId, EventBehavior behavior, int access) => throw exception;

@@ -140,9 +140,9 @@ public class ServerSettingsImport
             return false;
         }
 
-        // FirstChild is used as the root. An XML declaration or a leading comment is the first
-        // child in that case, and the format check fails.
-        rootNode = xmlDocument.FirstChild;
+        // The document element is used as the root, so an XML declaration or a leading comment
+        // before it is passed over.
+        rootNode = xmlDocument.DocumentElement;
         if (rootNode == null || rootNode.Name != "настройкиСервера")
         {
             _reporter.FatalFormatError("'настройкиСервера' node not found.");
@@ -259,7 +259,7 @@ public class ServerSettingsImport
         return true;
     }
 
-    private Task ImportMacrosAsync(XmlNode rootNode, CancellationToken cancellationToken)
+    private async Task ImportMacrosAsync(XmlNode rootNode, CancellationToken cancellationToken)
     {
         var macrosNode = rootNode.Cast<XmlNode>().FirstOrDefault(node => node.Name == "макросы");
         if (macrosNode == null)
@@ -276,15 +276,13 @@ public class ServerSettingsImport
                 continue;
             }
             
-            // The task returned by ApplyAsync is not awaited. The method returns as soon as all
-            // macros have been started.
-            macro.ApplyAsync(_server, cancellationToken);
+            // Each macro is applied in turn, and the method returns once all macros have been
+            // applied.
+            await macro.ApplyAsync(_server, cancellationToken);
         }
-
-        return Task.FromResult(0);
     }
 
-    private Task ImportEventsAsync(XmlNode rootNode, CancellationToken cancellationToken)
+    private async Task ImportEventsAsync(XmlNode rootNode, CancellationToken cancellationToken)
     {
         var eventsNode = rootNode.Cast<XmlNode>().FirstOrDefault(node => node.Name == "события");
         if (eventsNode == null)
@@ -305,8 +303,7 @@ public class ServerSettingsImport
 
         // All valid events are applied together as one collection.
         var settings = new AutomationEventsSettings(events, _automationReporter);
-        settings.ApplyAsync(_server, cancellationToken);
-        return Task.FromResult(0);
+        await settings.ApplyAsync(_server, cancellationToken);
     }
 
     /// <summary>
