@@ -43,6 +43,12 @@ namespace TelreRex.Settings
             Color = color;
         }
 
+        private UserIconSettings(int channelId, int iconIndex, System.Drawing.Color color)
+            : this(iconIndex, color)
+        {
+            _channelId = channelId;
+        }
+
         internal override Task<UserIconSettings> ApplyAsync(TelreRexServer server, CancellationToken cancellationToken)
         {
             // Quotes are swapped to match the stored form, so an unchanged icon compares equal and
@@ -59,7 +65,7 @@ namespace TelreRex.Settings
 
         public UserIconSettings Clone()
         {
-            return new UserIconSettings(IconIndex, Color);
+            return new UserIconSettings(_channelId, IconIndex, Color);
         }
 
         public bool Equals(UserIconSettings other)
