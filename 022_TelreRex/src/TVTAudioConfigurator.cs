@@ -85,6 +85,7 @@ namespace TelreRex
             var b = new StringBuilder();
             b.AppendLine("GET /GetAudioStreamConfig HTTP/1.1");
             b.AppendLine($"Authorization: Basic {authorization}");
+            b.AppendLine();
             return b.ToString();
         }
 
