@@ -39,9 +39,10 @@ namespace TelreRex
         {
             base.OnPropertyChanged(propertyName);
 
-            // Only a change to VideoInputsCount rebuilds the channel array, so an IPChannelsCount
-            // or AnalogChannelCount change has no effect until VideoInputsCount changes again.
-            if (propertyName == nameof(VideoInputsCount))
+            // A change to VideoInputsCount, IPChannelsCount or AnalogChannelCount rebuilds the
+            // channel array.
+            if (propertyName == nameof(VideoInputsCount) || propertyName == nameof(IPChannelsCount)
+                || propertyName == nameof(AnalogChannelCount))
             {
                 // Rebuilding replaces every channel object, so statistics and presets held by the
                 // old channels are dropped.

@@ -27,6 +27,19 @@ public class SettingsTests
     }
 
     [Fact]
+    public async Task A_new_ip_camera_count_resizes_the_channel_list()
+    {
+        using var standIn = new StandIn();
+        var server = await standIn.ConnectAsync();
+
+        var common = new CommonSettings(server.Settings, server.Channels, server.Version) { IPChannelsCount = 1 };
+        await server.ApplySettingsAsync(common, null, false, StandIn.Timeout);
+
+        await StandIn.WaitFor(() => server.Channels.Count == 1);
+        server.Close();
+    }
+
+    [Fact]
     public async Task Creates_a_user_denies_a_channel_and_removes_the_user()
     {
         using var standIn = new StandIn();
