@@ -214,9 +214,8 @@ namespace TelreRex
             if (int.TryParse(words[0], out var id))
             {
                 ChannelID = id;
-                // A bare number with no space throws here, because the substring start is past the
-                // end.
-                Description = text.Substring(words[0].Length + 1);
+                // A bare number with no space gives an empty description.
+                Description = words.Length > 1 ? text.Substring(words[0].Length + 1) : string.Empty;
             }
             else
             {

@@ -48,4 +48,11 @@ public class RealtimeTests
         Assert.Equal(TimeSpan.Zero, corrector.Process(time, false, 0, 25));
         Assert.Equal(TimeSpan.Zero, corrector.Process(time.AddMilliseconds(40), false, 0, 25));
     }
+
+    [Fact]
+    public void An_ip_camera_signal_of_a_bare_channel_number_has_an_empty_description()
+    {
+        var signal = new IPCameraSignal("5");
+        Assert.Equal((5, ""), (signal.ChannelID, signal.Description));
+    }
 }
