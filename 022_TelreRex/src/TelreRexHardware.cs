@@ -135,14 +135,14 @@ internal class THWControllerList : List<THWController>
                 controller.DecodeState(Buf);
                 changed = true;
             }
-            else if (add_if_not_exists)
+            else if (add_if_not_exists && type != EHWType.None)
             {
                 // The removal runs outside SyncRoot, so another thread may briefly see the old
                 // controller or none at all.
                 ControllerRemoved?.Invoke(controller, System.EventArgs.Empty);
                 RemoveController(addr);
-                // With an unrecognised length the type is None, AddController returns null, and
-                // DecodeState throws NullReferenceException.
+                // An unrecognised length (type None) never reaches this branch, so AddController
+                // returns a controller here.
                 controller = AddController(addr, type);
                 controller.DecodeState(Buf);
                 changed = true;

@@ -55,4 +55,13 @@ public class RealtimeTests
         var signal = new IPCameraSignal("5");
         Assert.Equal((5, ""), (signal.ChannelID, signal.Description));
     }
+
+    [Fact]
+    public void A_hardware_packet_of_an_unknown_length_keeps_the_controller()
+    {
+        var controllers = new THWControllerList();
+        controllers.HWPacketDecode(new byte[3], 5, DateTime.UtcNow, true);
+        controllers.HWPacketDecode(new byte[4], 5, DateTime.UtcNow, true);
+        Assert.IsType<TAdam>(Assert.Single(controllers));
+    }
 }
