@@ -1,5 +1,7 @@
+using System.Net;
 using Onvif;
 using Onvif.Services;
+using TelreRex.Messaging;
 using TelreRex.PTZ;
 using Xunit;
 
@@ -58,6 +60,14 @@ public class ProtocolTests
     }
 
     [Fact]
+    public void FastraxSendsALeftPanAsTheAngleItsReplyReadsBack()
+    {
+        var sent = new Fastrax(3).SetPTZ(-5, 0, 1)[0].Cmd;
+        new Fastrax(3).Extractor.GetCoords([0xC5, sent[3], sent[4], 0, 0, 0, 0, 0], out var pan, out _);
+        Assert.Equal(355, pan, 0);
+    }
+
+    [Fact]
     public void EverfocusFramesCarryASevenBitChecksum()
     {
         var bytes = Hex(new Everfocus(70).command_zoom(1, 2));
@@ -81,5 +91,31 @@ public class ProtocolTests
         Assert.EndsWith("ff", new LILIN(2).command_pantilt(4, 0));
         // Panasonic 850: the frame ends with ETX.
         Assert.EndsWith("03", new Panas850(1).command_pantilt(6, 4));
+    }
+
+    [Fact]
+    public void TheLoginDigestIsDatedInTheGregorianCalendarWhateverTheCulture()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("th-TH");
+        try
+        {
+            var header = Proxy<object>.BuildSecurityHeader(new System.Net.NetworkCredential("admin", "admin"), new System.DateTime(2024, 5, 6, 7, 8, 9, 10, DateTimeKind.Utc));
+            Assert.Equal("2024-05-06T07:08:09.010Z", header.Descendants().Single(e => e.Name.LocalName == "Created").Value);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void AFreeAddressScanTakesCloseAddressesOfOneSubnet()
+    {
+        // A prefix off the byte boundary, and a /16 range crossing into the next third octet.
+        _ = new ScanFreeIpCommand(IPAddress.Parse("192.168.1.129"), IPAddress.Parse("192.168.1.140"), 25);
+        _ = new ScanFreeIpCommand(IPAddress.Parse("10.0.1.250"), IPAddress.Parse("10.0.2.5"), 16);
+        Assert.Throws<ArgumentException>(() => new ScanFreeIpCommand(IPAddress.Parse("10.0.1.0"), IPAddress.Parse("10.0.5.0"), 16));
+        Assert.Throws<ArgumentException>(() => new ScanFreeIpCommand(IPAddress.Parse("192.168.1.100"), IPAddress.Parse("192.168.1.140"), 25));
     }
 }

@@ -38,4 +38,30 @@ public class RealtimeTests
         server.Close();
         Assert.False(video.IsConnected);
     }
+
+    [Fact]
+    public void Frames_before_the_first_key_frame_keep_the_server_time()
+    {
+        var corrector = new FloatCorrector();
+        var time = new DateTime(2025, 3, 4, 10, 0, 0);
+
+        Assert.Equal(TimeSpan.Zero, corrector.Process(time, false, 0, 25));
+        Assert.Equal(TimeSpan.Zero, corrector.Process(time.AddMilliseconds(40), false, 0, 25));
+    }
+
+    [Fact]
+    public void An_ip_camera_signal_of_a_bare_channel_number_has_an_empty_description()
+    {
+        var signal = new IPCameraSignal("5");
+        Assert.Equal((5, ""), (signal.ChannelID, signal.Description));
+    }
+
+    [Fact]
+    public void A_hardware_packet_of_an_unknown_length_keeps_the_controller()
+    {
+        var controllers = new THWControllerList();
+        controllers.HWPacketDecode(new byte[3], 5, DateTime.UtcNow, true);
+        controllers.HWPacketDecode(new byte[4], 5, DateTime.UtcNow, true);
+        Assert.IsType<TAdam>(Assert.Single(controllers));
+    }
 }

@@ -27,6 +27,19 @@ public class SettingsTests
     }
 
     [Fact]
+    public async Task A_new_ip_camera_count_resizes_the_channel_list()
+    {
+        using var standIn = new StandIn();
+        var server = await standIn.ConnectAsync();
+
+        var common = new CommonSettings(server.Settings, server.Channels, server.Version) { IPChannelsCount = 1 };
+        await server.ApplySettingsAsync(common, null, false, StandIn.Timeout);
+
+        await StandIn.WaitFor(() => server.Channels.Count == 1);
+        server.Close();
+    }
+
+    [Fact]
     public async Task Creates_a_user_denies_a_channel_and_removes_the_user()
     {
         using var standIn = new StandIn();
@@ -88,8 +101,49 @@ public class SettingsTests
         server.Close();
     }
 
-    private sealed class Reporter : AutomationEventsSettings.IReporter
+    [Fact]
+    public void A_macros_list_ending_with_the_zero_terminator_gives_its_macros()
     {
+        var title = "Night\0"u8.ToArray();
+        var data = BitConverter.GetBytes(7).Concat(BitConverter.GetBytes(title.Length)).Concat(title).Append((byte)0).ToArray();
+
+        var macro = Assert.Single(new MacrosListMessage(data).MacrosList);
+        Assert.Equal((7, "Night"), (macro.ID, macro.Name));
+    }
+
+    [Fact]
+    public async Task Imports_a_settings_file_that_opens_with_an_xml_declaration()
+    {
+        using var standIn = new StandIn();
+        var server = await standIn.ConnectAsync();
+        var file = Path.GetTempFileName();
+        try
+        {
+            File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?><настройкиСервера><настройки><настройка имя=\"server.title1251\" значение=\"Gate house\" /></настройки></настройкиСервера>");
+            var parameters = new ExportImportParameters { ShouldNamesBeCopied = true, ShouldServerSettingsBeCopied = true, ShouldChannelSettingsBeCopied = new[] { false, false } };
+            await new ServerSettingsImport(file, server, new Reporter(), new Reporter()).StartAsync(parameters, StandIn.Timeout);
+            await StandIn.WaitFor(() => server.Settings.Caption == "Gate house");
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+
+        server.Close();
+    }
+
+    private sealed class Reporter : AutomationEventsSettings.IReporter, ServerSettingsImport.IReporter
+    {
+        public void LoadXmlError(Exception exception) => throw exception;
+
+        public void FatalFormatError(string message) => throw new InvalidOperationException(message);
+
+        public void SkipUnexpectedNode(string nodeName) => throw new InvalidOperationException(nodeName);
+
+        public void SkipNodeWithoutAttribute(string nodeName, string settingName) => throw new InvalidOperationException(nodeName);
+
+        public void SkipMacrosAndEvents(Exception exception) => throw exception;
+
         public void ReportUndefinedEventType(int eventType, int address, int argument, int macrosId, EventBehavior behavior, int access) => throw new InvalidOperationException();
 
         public void ReportSettingsCreationError(Exception exception, int eventType, int address, int argument, int macrosId, EventBehavior behavior, int access) => throw exception;

@@ -83,6 +83,16 @@ public class HttpVideoClientTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task CancelledRequestsAreNotSent()
+    {
+        using var client = Connect();
+        var cancelled = new CancellationToken(true);
+
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => client.GetArchiveRangesAsync(1, cancelled));
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => client.GetCamerasAsync(cancelled));
+    }
+
+    [Fact]
     public async Task ArchivePieceIsDownloadedToAFile()
     {
         using var client = Connect();
@@ -91,6 +101,21 @@ public class HttpVideoClientTests : IAsyncLifetime
 
         string file = Assert.Single(Directory.GetFiles(_outDirectory));
         Assert.Equal(".mp4", Path.GetExtension(file));
+        Assert.Equal(new[] { "frame ch0 2024-01-05T11:59:58", "frame ch0 2024-01-05T11:59:59", "frame ch0 2024-01-05T13:00:00" },
+            File.ReadAllLines(file));
+    }
+
+    [Fact]
+    public async Task ArchivePieceDownloadedAgainReplacesTheLongerFile()
+    {
+        using var client = Connect();
+        DateTime from = RecordStart.AddHours(2).AddSeconds(-2), to = RecordStart.AddHours(3).AddSeconds(1);
+        await client.DownloadArchiveAsync(1, from, to, _outDirectory);
+        string file = Assert.Single(Directory.GetFiles(_outDirectory));
+        File.WriteAllText(file, new string('x', 1000));
+
+        await client.DownloadArchiveAsync(1, from, to, _outDirectory);
+
         Assert.Equal(new[] { "frame ch0 2024-01-05T11:59:58", "frame ch0 2024-01-05T11:59:59", "frame ch0 2024-01-05T13:00:00" },
             File.ReadAllLines(file));
     }

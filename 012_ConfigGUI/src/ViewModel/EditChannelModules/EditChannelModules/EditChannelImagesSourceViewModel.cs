@@ -100,7 +100,7 @@ public class EditChannelImagesSourceViewModel : HttpServiceViewModel<EditChannel
 
             if (result == System.Windows.Forms.DialogResult.OK)
             {
-                DirectoryPath = SchemePrefix + folderBrowserDialog.SelectedPath.Replace("\\", "/");
+                DirectoryPath = SchemePrefix + folderBrowserDialog.SelectedPath.Replace("%", "%25").Replace("#", "%23").Replace("\\", "/");
             }
         }
     }
@@ -113,9 +113,12 @@ public class EditChannelImagesSourceViewModel : HttpServiceViewModel<EditChannel
         
         _changeSource.Invoke();
 
-        var uri = new Uri(source);
-        DirectoryLocalPath = uri.LocalPath;
-        DirectoryPath = uri.OriginalString;
+        if (!string.IsNullOrWhiteSpace(source))
+        {
+            var uri = new Uri(source);
+            DirectoryLocalPath = uri.LocalPath;
+            DirectoryPath = uri.OriginalString;
+        }
 
         SelectDirectoryCommand =
             new Config.GUI.Helpers.Wpf.CommandHandler(SelectFileDialog, () => true);
@@ -130,7 +133,10 @@ public class EditChannelImagesSourceViewModel : HttpServiceViewModel<EditChannel
         var source = ChannelInfo.AnalyticsChannel.Source;
 
         if (string.IsNullOrWhiteSpace(source))
+        {
             VisualConnector.ChangeStatus(ConnectionStatusType.SourceNotSetup, "Источник не установлен");
+            return;
+        }
 
         var uri = new Uri(source);
         DirectoryLocalPath = uri.LocalPath;
@@ -208,7 +214,7 @@ public class EditChannelImagesSourceViewModel : HttpServiceViewModel<EditChannel
                 break;
             case nameof(DirectoryLocalPath):
                 // Rebuilding the URI from a local path switches the scheme to match Is3DSource.
-                DirectoryPath = SchemePrefix + DirectoryLocalPath.Replace("\\", "/");
+                DirectoryPath = SchemePrefix + DirectoryLocalPath.Replace("%", "%25").Replace("#", "%23").Replace("\\", "/");
                 break;
         }
     }
