@@ -12,8 +12,7 @@ namespace TelreRex
     {
         private readonly object _allSettingsSyncRoot = new object();
         /// <summary>
-        /// Only this dictionary is locked; the unknown-settings dictionary is written without a
-        /// lock.
+        /// Both dictionaries are guarded by this lock; readers receive snapshots.
         /// </summary>
         private readonly Dictionary<string, string> _allSettings = new Dictionary<string, string>();
         private readonly Dictionary<string, string> _unknownSettings = new Dictionary<string, string>();
@@ -28,7 +27,16 @@ namespace TelreRex
         }
 
         [NotNull]
-        public IReadOnlyDictionary<string, string> UnknownSettings => _unknownSettings;
+        public IReadOnlyDictionary<string, string> UnknownSettings
+        {
+            get
+            {
+                lock (_allSettingsSyncRoot)
+                {
+                    return new Dictionary<string, string>(_unknownSettings);
+                }
+            }
+        }
 
         public event EventHandler<KeyValuePair<string, string>> SettingUpdated;
         public event EventHandler<KeyValuePair<string, string>> UnknownSettingUpdated;
@@ -64,7 +72,10 @@ namespace TelreRex
             }
 
             // Returns false for unknown keys even though they are stored.
-            _unknownSettings[key] = value;
+            lock (_allSettingsSyncRoot)
+            {
+                _unknownSettings[key] = value;
+            }
             UnknownSettingUpdated?.Invoke(this, new KeyValuePair<string, string>(key, value));
             return false;
         }
@@ -72,12 +83,13 @@ namespace TelreRex
         internal bool RemoveSetting([NotNull] string settingKey)
         {
             bool presentAllSettings;
+            bool presentUnknownSettings;
             lock (_allSettingsSyncRoot)
             {
                 presentAllSettings = _allSettings.Remove(settingKey);
+                presentUnknownSettings = _unknownSettings.Remove(settingKey);
             }
 
-            var presentUnknownSettings = _unknownSettings.Remove(settingKey);
             if (presentAllSettings)
             {
                 SettingRemoved?.Invoke(this, settingKey);
