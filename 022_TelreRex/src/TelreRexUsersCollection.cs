@@ -108,8 +108,8 @@ namespace TelreRex
             if (args.PropertyName==nameof(TelreRexUser.IsEnabled))
             {
                 var user = (TelreRexUser) sender;
-                // Disabling removes the user, but no CollectionChanged Remove event is raised and
-                // the handler stays attached.
+                // Disabling removes the user and raises a CollectionChanged Remove event; the
+                // handler stays attached.
                 if (!user.IsEnabled)
                 {
                     foreach (var pair in _users)
@@ -117,6 +117,7 @@ namespace TelreRex
                         if (ReferenceEquals(pair.Value, user))
                         {
                             _users.Remove(pair.Key);
+                            CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, new List<TelreRexUser>{user}));
                             // Returning right after Remove avoids continuing to enumerate the
                             // dictionary once it has changed.
                             return;
