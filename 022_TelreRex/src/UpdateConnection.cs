@@ -141,9 +141,10 @@ namespace TelreRex
 			switch (key)
 			{
 				case "server.video.version":
-					// An unparsable reply leaves zero values, since TryParse writes its default
-					// into the field.
-					Version.TryParse(RemoveParenthesis(value), out _version);
+					// An unparsable reply gives zero values.
+					if (!Version.TryParse(RemoveParenthesis(value), out var parsedVersion))
+						parsedVersion = new Version(0, 0);
+					_version = parsedVersion;
 					break;
 				case "server.inn":
 					Inn = RemoveParenthesis(value);

@@ -65,4 +65,15 @@ public class DiscoveryAndUpdateTests
         await StandIn.WaitFor(() => !connection.IsConnected);
         Assert.Equal(1, standIn.Server.RebootCount);
     }
+
+    [Fact]
+    public async Task An_empty_version_reads_as_zero_over_the_update_connection()
+    {
+        using var standIn = new StandIn();
+        standIn.Server.Data.Set("server.video.version", "\"\"");
+        var connection = new UpdateConnection("127.0.0.1", (ushort)standIn.Server.Port, new NetworkCredential("root", "root"));
+        await connection.ConnectAsync(StandIn.Timeout);
+        Assert.Equal(new Version(0, 0), connection.Version);
+        connection.Close();
+    }
 }
