@@ -12,11 +12,13 @@ namespace TelreRex.Utils
     internal unsafe struct BytesReader
     {
         private readonly byte[] _buffer;
+        private readonly int _offset;
 
         public BytesReader([NotNull] byte[] buffer)
         {
             _buffer = buffer ?? throw new ArgumentNullException(nameof(buffer));
             Position = 0;
+            _offset = 0;
             Length = buffer.Length;
         }
 
@@ -27,12 +29,13 @@ namespace TelreRex.Utils
         {
             _buffer = buffer.Array;
             Position = buffer.Offset;
+            _offset = buffer.Offset;
             Length = buffer.Count;
         }
 
         public int Position { get; private set; }
         public int Length { get; }
-        public int Remaining => Length - Position;
+        public int Remaining => Length - (Position - _offset);
 
         private void EnsureAvailable(int size)
         {
