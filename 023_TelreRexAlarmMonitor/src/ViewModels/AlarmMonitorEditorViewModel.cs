@@ -165,11 +165,11 @@ namespace TelreRex.AlarmMonitor.ViewModels
         }
 
         /// <summary>
-        /// Assumes a profile is selected; SelectedProfile is not checked for null here.
+        /// Does nothing when no profile is selected.
         /// </summary>
         private void AddPin(ICameraPin cameraPin)
         {
-            SelectedProfile.AddPin(cameraPin);
+            SelectedProfile?.AddPin(cameraPin);
         }
 
         private bool CanAddChannel(IServerChannel channel)
@@ -186,7 +186,7 @@ namespace TelreRex.AlarmMonitor.ViewModels
 
         private void AddChannel(IServerChannel channel)
         {
-            SelectedProfile.AddChannel(channel);
+            SelectedProfile?.AddChannel(channel);
         }
 
         private void ExecuteOpenProfilesListCommand() 
