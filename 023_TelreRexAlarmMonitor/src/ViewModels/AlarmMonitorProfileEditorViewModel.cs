@@ -366,7 +366,13 @@ namespace TelreRex.AlarmMonitor.ViewModels
                     newSetting.EventType = settings.EventType;
                 }
 
+                var isSelected = SelectedSettingsViewModel == settingViewModel;
                 ReplaceSettingsWithNew(settings, newSetting);
+
+                if (isSelected)
+                {
+                    SelectedSettingsViewModel = ChannelsSettingsViewModels.FirstOrDefault(x => x.Model == newSetting);
+                }
             }
         }
 
