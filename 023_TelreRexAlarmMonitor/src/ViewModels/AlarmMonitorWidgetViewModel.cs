@@ -352,7 +352,7 @@ namespace TelreRex.AlarmMonitor.ViewModels
 
                 // The panel is built from the new profile's grid, so its cells match that
                 // profile's layout.
-                var panel = VideoPanelFactory.CreateEmptyPanel($"Тревожный вид {UniqueIdentifier}", profile!.CellGrid);
+                var panel = VideoPanelFactory.CreateEmptyPanel($"Тревожный вид {UniqueIdentifier}", profile?.CellGrid ?? new CellGrid(1, 1));
 
                 AlarmVideoPanelViewModel = ViewModelFactory.CreateViewModel<AlarmPanelViewModel>(panel);
 
@@ -371,7 +371,7 @@ namespace TelreRex.AlarmMonitor.ViewModels
             _gridNotifications?.Dispose();
             _gridNotifications = null;
 
-            var grid = profile!.CellGrid;
+            var grid = profile?.CellGrid;
 
             if (grid is not null)
             {
@@ -418,7 +418,7 @@ namespace TelreRex.AlarmMonitor.ViewModels
             // SelectedProfile, so the panel follows the persisted selection.
             var profile = ProfilesService.FindProfileByID(Widget.SelectedProfileID);
 
-            var panel = VideoPanelFactory.CreateEmptyPanel($"Тревожный вид {UniqueIdentifier}", profile!.CellGrid);
+            var panel = VideoPanelFactory.CreateEmptyPanel($"Тревожный вид {UniqueIdentifier}", profile?.CellGrid ?? new CellGrid(1, 1));
 
             AlarmVideoPanelViewModel = ViewModelFactory.CreateViewModel<AlarmPanelViewModel>(panel);
 
