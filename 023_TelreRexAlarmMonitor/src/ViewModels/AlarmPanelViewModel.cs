@@ -325,8 +325,8 @@ namespace TelreRex.AlarmMonitor.ViewModels
 				return;
 			}
 
-			var videoCell = Cells.FirstOrDefault(x => x.Marker == ((MarkerEvent)_lastEvent).Source);
-			if (_lastEvent == null) return;
+			if (_lastEvent is not MarkerEvent markerEvent) return;
+			var videoCell = Cells.FirstOrDefault(x => x.Marker == markerEvent.Source);
 
 			// Only live video cells get detector settings and the event. Stub cells and missing
 			// cells get nothing.
