@@ -129,9 +129,9 @@ namespace TelreRex.Analytics.Core
                 return await CloseParking(closeParking).ConfigureAwait(false);
             }
 
-            // Reached when opening failed or the car park has no exit side. In both cases this
-            // returns null, even if a session was opened.
-            return null;
+            // Reached when opening failed or the car park has no exit side. This returns the
+            // opened session, or null when opening failed.
+            return parking;
         }
         /// <summary>
         /// Finds the earliest exit sighting of this plate from this sighting's start time onward.
