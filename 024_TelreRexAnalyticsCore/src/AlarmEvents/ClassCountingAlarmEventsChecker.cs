@@ -163,6 +163,7 @@ namespace TelreRex.Analytics.Core.AlarmEvents
         {
             // Checkers are reset and unsubscribed before the list is nulled, so reset events still
             // reach _events.
+            ConfigManager.ChannelsChanged -= CurrentConfigurationChanged;
             ResetCheckers(_checkers);
             _checkers.Clear();
             _checkers = null;
