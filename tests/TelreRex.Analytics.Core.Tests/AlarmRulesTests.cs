@@ -117,6 +117,19 @@ public sealed class AlarmRulesTests : IDisposable
     }
 
     [Fact]
+    public void A_counting_condition_without_a_group_is_reset_when_its_class_is_no_longer_counted()
+    {
+        var checker = new ClassCountingConditionHighChecker(new ClassCountingHighCondition(Guid.NewGuid(), "Crowd", null,
+            new ClassCountingConditionRequest(ObjectClassType.Human, 2, TimeSpan.FromSeconds(1), null, false)));
+        var reset = false;
+        checker.CheckerReset += (_, _) => reset = true;
+
+        checker.ClassChanged(new Dictionary<ObjectClassType, Guid[]> { [ObjectClassType.Human] = new[] { _gate.Id } });
+
+        Assert.True(reset);
+    }
+
+    [Fact]
     public async Task A_QR_certificate_is_checked_at_the_certificate_service()
     {
         var service = CertificateCheckServer.Create("http://127.0.0.1:0");

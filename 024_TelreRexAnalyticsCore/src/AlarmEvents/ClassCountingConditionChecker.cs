@@ -135,7 +135,7 @@ internal abstract class ClassCountingConditionChecker
 
     public void ClassChanged(Dictionary<ObjectClassType, Guid[]> groups)
     {
-        if(groups.ContainsKey(Condition.ClassType) && groups[Condition.ClassType].Contains(Condition.Group.Id)) Reset();
+        if(groups.ContainsKey(Condition.ClassType) && (Condition.Group?.Id == null || groups[Condition.ClassType].Contains(Condition.Group.Id))) Reset();
     }
 
     public void Reset()
