@@ -99,6 +99,23 @@ public sealed class CheckpointTests : IDisposable
         Assert.Equal(SessionStatus.Processed, (await _sessions.GetPersonCheckpointSessionAsync(stale.ID, default)).Status);
     }
 
+    [Fact]
+    public async Task A_running_session_of_a_deleted_schedule_is_ended_at_start()
+    {
+        var schedule = await _schedules.CreateAsync(new PersonCheckpointSchedule
+        {
+            Id = Guid.NewGuid(), Channel = ChannelMarker.Detect(Marker), Start = TimeSpan.Zero, End = TimeSpan.Zero, IsDeleted = true,
+        }, default);
+        await _sessions.CreateSessionAsync(new CreatePersonCheckpointEventRequest(DateTime.Now)
+        {
+            Channel = Marker, Schedule = schedule, ScheduleId = schedule.Id,
+        }, default);
+
+        Manager();
+
+        Assert.True(await Channels.WaitAsync(() => _sessions.GetRunningSessionsAsync(default).Result.Count == 0, TimeSpan.FromSeconds(10)));
+    }
+
     public void Dispose()
     {
         foreach (var disposable in _disposables)

@@ -179,11 +179,10 @@ public class PersonCheckpointSessionsManager : IPersonCheckpointSessionManager, 
             foreach (var storedSessionEvent in runningSessions)
             {
                 var condition = schedules.FirstOrDefault(x => x.Id == storedSessionEvent.ScheduleID);
-                if (condition == null)
+                if (condition == null || condition.IsDeleted)
                 {
-                    // A stored running session whose schedule no longer exists at all is closed
-                    // rather than restored; one whose schedule is only marked deleted is still
-                    // restored.
+                    // A stored running session whose schedule no longer exists or is marked deleted
+                    // is closed rather than restored.
                     await EndCheck(storedSessionEvent.ID, _lifetime.Token);
                     continue;
                 }
@@ -479,9 +478,11 @@ public class PersonCheckpointSessionsManager : IPersonCheckpointSessionManager, 
     /// </summary>
     private async Task EndSessionByConditionIdAsync(Guid conditionId, CancellationToken cancellationToken)
     {
+        var acquired = false;
         try
         {
             await _semaphore.WaitAsync(cancellationToken);
+            acquired = true;
             var session = GetRunningSession(conditionId);
             if (session != null)
                 await EndSession(session.ID, cancellationToken);
@@ -492,7 +493,8 @@ public class PersonCheckpointSessionsManager : IPersonCheckpointSessionManager, 
         }
         finally
         {
-            _semaphore.Release();
+            if (acquired)
+                _semaphore.Release();
         }
     }
 
