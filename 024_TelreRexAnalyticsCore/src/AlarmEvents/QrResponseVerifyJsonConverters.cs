@@ -107,6 +107,7 @@ namespace TelreRex.Analytics.Core.AlarmEvents
                         break;
                     case "expiredat":
                         if(jsonProperty.Value is string expiredAt) result.ExpiredAt = DateTime.Parse(expiredAt);
+                        else if(jsonProperty.Value is DateTime expiredAtDate) result.ExpiredAt = expiredAtDate;
                         break;
                     case "attrs":
                         // A non-array "attrs" ends the read at once; any keys after it are not
