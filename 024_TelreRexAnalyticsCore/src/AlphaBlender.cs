@@ -22,8 +22,8 @@ namespace TelreRex.Analytics.Core
                     // The overlay and its alpha are stretched to the destination size so that
                     // pixel (x, y) of the overlay lines up with dest.X + x, dest.Y + y.
                     var sz = Convert(dest.Size);
-                    var resizedBGR = overlayBGR.Resize(sz, 0, 0, InterpolationFlags.Linear);
-                    var resizedAlpha = overlayAlpha.Resize(sz, 0, 0, InterpolationFlags.Linear);
+                    using (var resizedBGR = overlayBGR.Resize(sz, 0, 0, InterpolationFlags.Linear))
+                    using (var resizedAlpha = overlayAlpha.Resize(sz, 0, 0, InterpolationFlags.Linear))
                     AlphaBlending(originalBGR, resizedBGR, resizedAlpha, dest);
                 }
                 else AlphaBlending(originalBGR, overlayBGR, overlayAlpha, dest);
