@@ -57,7 +57,17 @@ namespace TelreRex.Analytics.Core
                 assemblies = AppDomain.CurrentDomain.GetAssemblies();
             }
 
-            var allTypes = assemblies.SelectMany(GetTypesFromAssembly);
+            var allTypes = assemblies.SelectMany(a =>
+            {
+                try
+                {
+                    return GetTypesFromAssembly(a).ToList();
+                }
+                catch (ReflectionTypeLoadException)
+                {
+                    return new List<KeyValuePair<string, Type>>();
+                }
+            });
 
             var knownTypes = new Dictionary<string, Type>();
             var ctors = new Dictionary<string, Func<object>>();
