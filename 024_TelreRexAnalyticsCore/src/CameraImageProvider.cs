@@ -190,6 +190,10 @@ public class CameraImageProvider : ICameraImageProvider
         catch (OperationCanceledException)
         {
         }
+        catch (Exception e)
+        {
+            LastError = e.Message;
+        }
 
         return Array.Empty<byte>();
     }
