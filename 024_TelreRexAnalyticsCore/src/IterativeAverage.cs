@@ -17,9 +17,9 @@ public class IterativeAverage
 
     public void Update(float speed)
     {
-        // Example: start at 4, Update(8) divides by 1 and gives 8, which is not the mean 6,
-        // because _count starts at 1.
-        Value = Value + (speed - Value) / _count++;
+        // Example: start at 4, Update(8) divides by 2 and gives 6, the mean,
+        // because _count starts at 1 and is incremented first.
+        Value = Value + (speed - Value) / ++_count;
     }
 }
 
