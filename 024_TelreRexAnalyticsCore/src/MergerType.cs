@@ -36,9 +36,9 @@ public static partial class MergerType
         foreach (PropertyInfo sourcePropertyInfo in properties)
         {
             object? sourcePropertyOriginal = sourcePropertyInfo.GetValue(original, null);
-            // Properties typed from newObject's assembly are merged recursively; any other
+            // Non-enum properties typed from newObject's assembly are merged recursively; any other
             // property comes from newObject unless IsDefault reports its value.
-            if (sourcePropertyInfo.PropertyType.Assembly == typeDest.Assembly)
+            if (sourcePropertyInfo.PropertyType.Assembly == typeDest.Assembly && !sourcePropertyInfo.PropertyType.IsEnum)
             {
                 object? sourcePropertyNew = sourcePropertyInfo.GetValue(newObject, null);
 
