@@ -30,6 +30,7 @@ namespace TelreRex.Analytics.Core
             lock (_syncRoot)
             {
                 _values.Enqueue((now, value));
+                _isCachedValid = false;
 
                 TrimExpiredValues(now);
 
