@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using Microsoft.Extensions.Hosting;
 using TelreRex.Analytics.Core.Configuration;
 using IConfigurationProvider = TelreRex.Analytics.Core.Configuration.IConfigurationProvider;
@@ -48,7 +49,14 @@ public class OutDatesCollector : BackgroundService
         await Task.Delay(OffsetTime, cancellationToken);
         do
         {
-            await _storageService.CollectOutDateRecordsAsync(_deep, cancellationToken);
+            try
+            {
+                await _storageService.CollectOutDateRecordsAsync(_deep, cancellationToken);
+            }
+            catch (Exception ex) when (!cancellationToken.IsCancellationRequested)
+            {
+                Trace.TraceError($"Out-of-date records cleanup failed: {ex}");
+            }
         } while (await _periodicTimer.WaitForNextTickAsync(cancellationToken));
     }
 
