@@ -31,8 +31,8 @@ namespace TelreRex.Analytics.Core
 		/// </summary>
 		public void Dispose()
 		{
-			Image.Data.Dispose();
-			Alpha.Dispose();
+			Image?.Data?.Dispose();
+			Alpha?.Dispose();
 		}
 	}
 }
