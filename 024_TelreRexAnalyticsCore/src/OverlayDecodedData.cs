@@ -29,7 +29,7 @@ namespace TelreRex.Analytics.Core
 		/// <summary>
 		/// Only the image data is disposed, not the image object itself.
 		/// </summary>
-		public void Dispose()
+		public virtual void Dispose()
 		{
 			Image?.Data?.Dispose();
 			Alpha?.Dispose();

@@ -16,4 +16,10 @@ public class OverlayDecodedData3D : OverlayDecodedData
         Depth = depth;
         FrameInfo = frameInfo;
     }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        Depth?.Dispose();
+    }
 }
