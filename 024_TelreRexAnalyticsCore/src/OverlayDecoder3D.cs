@@ -13,7 +13,8 @@ public class OverlayDecoder3D : IOverlayDecoder
             // null.
             var zImg = (CompressedImage3D)compressedImage;
             DecodeImage(zImg.Data, out var image, out var alpha);
-            DecodeImage(zImg.Data3D, out var depth, out _);
+            DecodeImage(zImg.Data3D, out var depth, out var depthAlpha);
+            depthAlpha?.Dispose();
             return new OverlayDecodedData3D(image, depth, alpha, zImg.OverlayFrameInfo);
         }
         catch (Exception)
