@@ -191,12 +191,11 @@ namespace TelreRex.Analytics.Core
             await this.Database.DeleteParkingGroupAsync(request, cancellationToken).ConfigureAwait(false);
 
             var incorrectParking = this.Channels
-                .FirstOrDefault(ch => ch.Value.ParkingID is Guid id && id == request.ID);
-            // A default KeyValuePair has a null Value, so this check separates "no channel uses
-            // this group" from a real match.
-            if (incorrectParking.Value != null)
+                .Where(ch => ch.Value.ParkingID is Guid id && id == request.ID).Select(ch => ch.Key).ToList();
+            // An empty list means no channel uses this group.
+            if (incorrectParking.Count > 0)
             {
-                NullifyParkingGroup(new[] { incorrectParking.Key });
+                NullifyParkingGroup(incorrectParking);
             }
         }
 
