@@ -77,7 +77,7 @@ namespace TelreRex.Analytics.Core
         /// needed; a bare "P0" would be output as literal text.
         /// </summary>
         public string ToString(string format, IFormatProvider formatProvider) => 
-            string.Format(formatProvider, format, Value);
+            string.Format(formatProvider, format ?? "{0}", Value);
         #endregion
     }
 }
