@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Threading.Tasks.Dataflow;
 using TelreRex.Analytics.Core.Configuration;
 using VideoFrame = TelreRex.Analytics.Core.VideoFrame;
@@ -255,16 +256,21 @@ namespace TelreRex.Analytics.Core
                     SingleProducerConstrained = true
                 });
 
-            // Each processor's completion is propagated to the batch, so the batch completes after
-            // the first processor does.
+            // The batch completes only after all processors have completed.
             foreach (IPropagatorBlock<VideoFrame, AnalyticsProcessorResult> target in targets)
             {
                 TrackDispose(target.LinkTo(_batchBlock, 
                     new DataflowLinkOptions
                     {
-                        PropagateCompletion = true
+                        PropagateCompletion = false
                     }));
             }
+            var batchBlock = _batchBlock;
+            Task.WhenAll(targets.Select(t => t.Completion)).ContinueWith(t =>
+            {
+                if (t.IsFaulted) ((IDataflowBlock)batchBlock).Fault(t.Exception);
+                else batchBlock.Complete();
+            });
             
             TrackDispose(_batchBlock.LinkTo(_glueBlock, 
                 new DataflowLinkOptions
