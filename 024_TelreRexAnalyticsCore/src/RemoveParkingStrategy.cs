@@ -219,10 +219,11 @@ namespace TelreRex.Analytics.Core
             }
 
             // Only the side being replaced is set; the other side is passed as null.
-            var driveProps = parkingData.IsEnter
+            var replacesEnter = parkingData.EnterID != null && parkingData.IsEnter;
+            var driveProps = replacesEnter
                 ? new EntranceProps {TraceId = nextEvent.ID, Timestamp = nextEvent.StartTime}
                 : null;
-            var exitProps = parkingData.IsExit
+            var exitProps = !replacesEnter && parkingData.IsExit
                 ? new EntranceProps {TraceId = nextEvent.ID, Timestamp = nextEvent.StartTime}
                 : null;
 
