@@ -108,5 +108,21 @@ public sealed class ExternalEventsTests : IDisposable
         Assert.Equal(new System.Drawing.RectangleF(1, 2, 3, 4), plate.GeneralData.BoundingBox);
     }
 
+    [Fact]
+    public async Task A_push_waiting_on_a_full_queue_ends_once_its_reader_stops()
+    {
+        var reader = _events.PopAsync("5", CancellationToken.None).GetAsyncEnumerator();
+        var read = reader.MoveNextAsync();
+        var pushed = new AggregatedEvent(null, null);
+        for (var i = 0; i < 101; i++)
+            await _events.PushAsync("5", pushed);
+        Assert.True(await read);
+        var waiting = _events.PushAsync("5", pushed).AsTask();
+
+        await reader.DisposeAsync();
+
+        Assert.Same(waiting, await Task.WhenAny(waiting, Task.Delay(5000)));
+    }
+
     public void Dispose() => Directory.Delete(_directory, true);
 }

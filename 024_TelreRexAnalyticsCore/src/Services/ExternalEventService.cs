@@ -20,10 +20,14 @@ public class ExternalEventService : IExternalEventService
         if (!_subscriptions.TryGetValue(routeKey, out var subscribers))
             return;
 
-        // Subscribers are written one after another, and a full queue makes WriteAsync wait, so
+        // Subscribers are written one after another, and a full queue makes the write wait, so
         // one slow reader holds up delivery to the rest and the caller.
         foreach (var subscriber in subscribers.Values)
-            await subscriber.Writer.WriteAsync(analyticsEvent);
+        {
+            while (await subscriber.Writer.WaitToWriteAsync())
+                if (subscriber.Writer.TryWrite(analyticsEvent))
+                    break;
+        }
     }
 
     public IAsyncEnumerable<AggregatedEvent> PopAsync(string routeKey, CancellationToken cancellationToken)
@@ -52,8 +56,8 @@ public class ExternalEventService : IExternalEventService
 
         try
         {
-            // Cancelling the token ends the stream. Nothing in this class completes the channel,
-            // so without a token the reader waits forever.
+            // Cancelling the token ends the stream. Nothing completes the channel while it is
+            // being read, so without a token the reader waits forever.
             await using var enumerator = channel.Reader.ReadAllAsync(cancellationToken).GetAsyncEnumerator();
             while (await enumerator.MoveNextAsync() == true)
                 yield return enumerator.Current;
@@ -64,6 +68,7 @@ public class ExternalEventService : IExternalEventService
             // channel.
             if (_subscriptions.TryGetValue(routeKey, out var current))
                 current.TryRemove(subscriptionId, out _);
+            channel.Writer.TryComplete();
         }
     }
 }
