@@ -31,6 +31,7 @@ public class ExternalLibraryLoader : IHostedService
             var subDirs = System.IO.Directory.GetDirectories(path);
             foreach (var directory in subDirs)
             {
+                Environment.SetEnvironmentVariable("PATH", directory + System.IO.Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
                 var success = LibraryLoaderHelperWindows.SetDllDirectory(directory);
                 // A folder that fails is only logged, and the remaining folders are still tried.
                 if (!success)
