@@ -153,19 +153,18 @@ namespace TelreRex.Analytics.Core.Services
             }
         }
 
-        private Task<IReadOnlyList<Guid>> FindSimilarTracesAsync(ObjectSearchRequest request, FaceIdentificationProperties faceToMatch, CancellationToken cancellationToken)
+        private async Task<IReadOnlyList<Guid>> FindSimilarTracesAsync(ObjectSearchRequest request, FaceIdentificationProperties faceToMatch, CancellationToken cancellationToken)
         {
             // Returns an empty result for a face the concrete engine cannot handle, without
             // querying the database.
-            if (!IsSupported(faceToMatch)) return Task.FromResult((IReadOnlyList<Guid>)Array.Empty<Guid>());
+            if (!IsSupported(faceToMatch)) return Array.Empty<Guid>();
 
-            // The identification set is disposed when this method returns. That happens once the
-            // returned task is created, not when it completes, because the task is not awaited
-            // here.
+            // The identification set is disposed when this method returns, which happens only
+            // after the search task completes, because the task is awaited here.
             using var identifications = _database.GetIdentifications(request.StartTime, request.EndTime, request.Channels, faceToMatch.Engine);
             // Confidence.Value throws if the request carries no confidence. Inside the callers'
             // try blocks that failure is logged and returns an empty list.
-            return FindSimilarTracesAsync(identifications, faceToMatch, request.Confidence.Value, cancellationToken);
+            return await FindSimilarTracesAsync(identifications, faceToMatch, request.Confidence.Value, cancellationToken).ConfigureAwait(false);
         }
 
         private async Task<FaceIdentificationProperties> GetBestIdentificationAsync(Guid traceID, CancellationToken cancellationToken)
