@@ -85,15 +85,18 @@ public class GestureConditionService : IGestureConditionService, IDisposable
         {
             var gestureConditions = await _conditionRepository.ReadAllAsync(_lifetime.Token);
 
-            // The list is cleared and refilled in place after the await, so ProcessAsync can see
-            // it empty or partly filled meanwhile.
-            _conditions.Clear();
-            
-            foreach (var gestureCondition in gestureConditions)
+            // The list is cleared and refilled in place under a lock, and ProcessAsync reads a
+            // copy taken under the same lock.
+            lock (_conditions)
             {
-                if (gestureCondition.IsDeleted) continue;
+                _conditions.Clear();
                 
-                _conditions.Add(gestureCondition);
+                foreach (var gestureCondition in gestureConditions)
+                {
+                    if (gestureCondition.IsDeleted) continue;
+                    
+                    _conditions.Add(gestureCondition);
+                }
             }
         }
         catch (Exception ex)
@@ -117,14 +120,15 @@ public class GestureConditionService : IGestureConditionService, IDisposable
         if(!_channels.TryGetValue(channelId, out var channelGroups))
             return [];
         
-        // Buffering comes before matching, so an event from this batch can match one on the same
-        // channel and another event in this batch.
-        AddEventsToDict(channelId, [..gestureReactionEvents]);
+        // Faces are buffered before matching and gestures after it, so a pair within this batch
+        // is found once, from the gesture side.
         AddEventsToDict(channelId, [..faceIdentifiedEvents]);
         
         // Only conditions sharing at least one channel group with this channel apply; a null group
         // list matches none.
-        var conditions = _conditions.Where(x => x.ChannelGroups
+        List<GestureCondition> currentConditions;
+        lock (_conditions) currentConditions = _conditions.ToList();
+        var conditions = currentConditions.Where(x => x.ChannelGroups
             .Select(g => g.Id)
             .Intersect(channelGroups ?? Array.Empty<Guid>()).Any());
         
@@ -133,7 +137,7 @@ public class GestureConditionService : IGestureConditionService, IDisposable
             // Every configured channel sharing a group with the condition, this channel included,
             // supplies events to match against.
             var conditionChannels = _channels
-                .Where(x => x.Value.Intersect(condition.ChannelGroups.Select(g => g.Id)).Any())
+                .Where(x => (x.Value ?? Array.Empty<Guid>()).Intersect(condition.ChannelGroups.Select(g => g.Id)).Any())
                 .Select(x => x.Key)
                 .ToList();
             
@@ -152,8 +156,8 @@ public class GestureConditionService : IGestureConditionService, IDisposable
                         condition.ChannelGroups)));
             }
 
-            // Matching runs in both directions, so a pair found from both sides in one batch is
-            // emitted twice.
+            // Faces of this batch match only gestures buffered earlier, as this batch's gestures
+            // are buffered after matching.
             foreach (var faceEvent in faceIdentifiedEvents)
             {
                 var gestureEvents = await ProcessFaceEventAsync(faceEvent, condition, conditionChannels, cancellationToken);
@@ -169,6 +173,8 @@ public class GestureConditionService : IGestureConditionService, IDisposable
                         condition.ChannelGroups)));
             }
         }
+
+        AddEventsToDict(channelId, [..gestureReactionEvents]);
 
         return gestureConditionEvents;
     }
