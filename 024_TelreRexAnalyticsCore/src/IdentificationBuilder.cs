@@ -25,7 +25,7 @@ namespace TelreRex.Analytics.Core
             }
             // Orientation is fixed before face detection, so the face rectangle matches the
             // upright pixels that are later cropped.
-            Image<Bgr24> image = OriginalPhoto.GetImage().AutoOrient();
+            using Image<Bgr24> image = OriginalPhoto.GetImage().AutoOrient();
             image.RemoveMetadata();
 
             // Detection runs on the same oriented image that is cropped, so faceLocation is valid

@@ -31,7 +31,7 @@ internal class IdentificationBuilder
 
         var sourceImage = OriginalPhoto.GetImage();
 
-        var rotatedImage = sourceImage.AutoOrient();
+        using var rotatedImage = sourceImage.AutoOrient();
         // Metadata is stripped from the oriented copy only; the original photo's image keeps its
         // profiles.
         rotatedImage.Metadata.RemoveMetadata();
