@@ -19,7 +19,7 @@ public class ImagesService : IImagesService, IDisposable
 
     /// <summary>
     /// Holds up to 3000 images; with the default Wait mode TryWrite returns false when full and the
-    /// image is dropped without being released.
+    /// image is dropped and released.
     /// </summary>
     private readonly Channel<AnalyticsImageData> _channel = Channel.CreateBounded<AnalyticsImageData>(
             new BoundedChannelOptions(3000)
@@ -80,9 +80,10 @@ public class ImagesService : IImagesService, IDisposable
     {
         try
         {
-            // The result is ignored: a write refused because the queue is full or completed drops
-            // the image.
-            _channel.Writer.TryWrite(data);
+            // A write refused because the queue is full or completed drops the image, which is
+            // released here.
+            if (!_channel.Writer.TryWrite(data))
+                data.Release();
         }
         catch(Exception e)
         {
