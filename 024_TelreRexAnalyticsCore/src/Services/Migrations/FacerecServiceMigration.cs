@@ -52,6 +52,8 @@ internal class FacerecServiceMigration : IServiceMigration, IAsyncDisposable
     private bool? _isInit;
 
     private Task? _serviceTask;
+
+    private bool _isCompleted;
     
     /// <summary>
     /// Метод проверяет целесообразность запуска миграции
@@ -251,7 +253,21 @@ internal class FacerecServiceMigration : IServiceMigration, IAsyncDisposable
             await _cts.CancelAsync();
         }
 
+        if (_serviceTask is not null)
+        {
+            try
+            {
+                await _serviceTask;
+            }
+            catch (OperationCanceledException) { }
+        }
+
         _cts.Dispose();
+
+        if (_isCompleted)
+        {
+            return;
+        }
         
         // Uses CancellationToken.None because the migration token has just been cancelled and
         // disposed.
@@ -288,6 +304,7 @@ internal class FacerecServiceMigration : IServiceMigration, IAsyncDisposable
     
     private async Task CompleteAsync(bool isSuccess = false)
     {
+        _isCompleted = true;
         if (isSuccess)
         {
             var newMethodCapture = await File.ReadAllTextAsync(Consts.GetMigrationMethodConfigFilePath());
@@ -305,6 +322,7 @@ internal class FacerecServiceMigration : IServiceMigration, IAsyncDisposable
         try
         {
             var report = await _faceRecognitionMigration.Value.MigrateFaceTemplatesAsync(_progressMigration, cancellationToken);
+            cancellationToken.ThrowIfCancellationRequested();
 
             // A single failed face marks the run as Error, yet the new method is still applied.
             var status = report.FailedFaceObjects.Count > 0 ? MigrationStatus.Error : MigrationStatus.Done;
@@ -312,8 +330,14 @@ internal class FacerecServiceMigration : IServiceMigration, IAsyncDisposable
 
             await CompleteAsync(isSuccess: true);
         }
-        catch (TaskCanceledException) { }
-    }, TaskCreationOptions.LongRunning, cancellationToken);
+        catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested) { }
+        catch (Exception ex)
+        {
+            _logger?.LogError(ex, "{name} migration failed", GetType().Name);
+            await SaveReportAsync(_progress, MigrationStatus.Error, CancellationToken.None);
+            await CompleteAsync();
+        }
+    }, TaskCreationOptions.LongRunning, cancellationToken).Unwrap();
 
     private void UpdateProgress(FaceMigrationProgressResult obj)
     {
