@@ -1,4 +1,5 @@
 using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
 using TelreRex.Analytics.Core.Configuration;
 using System;
 using System.Threading;
@@ -15,14 +16,16 @@ public class OutDatesCollector : BackgroundService
     private readonly IStorageService _storageService;
     private readonly IConfigurationProvider _configProvider;
     private readonly PeriodicTimer _periodicTimer;
+    private readonly ILogger<OutDatesCollector> _logger;
 
     private static readonly TimeSpan Period = TimeSpan.FromDays(1);
     private static readonly TimeSpan OffsetTime = TimeSpan.FromMinutes(1);
     private TimeSpan _deep;
 
-    public OutDatesCollector(IStorageService storageService, IConfigurationProvider configProvider)
+    public OutDatesCollector(IStorageService storageService, IConfigurationProvider configProvider, ILogger<OutDatesCollector> logger)
     {
         _storageService = storageService;
+        _logger = logger;
         _configProvider = configProvider;
         OnConfigurationChanged(_configProvider.Storage);
         _configProvider.StorageChanged += OnConfigurationChanged;
@@ -47,11 +50,9 @@ public class OutDatesCollector : BackgroundService
 
     protected override Task ExecuteAsync(CancellationToken stoppingToken)
     {
-        // Not awaited, so host startup is not held up; an exception or cancellation in the loop
-        // never reaches the host.
-        RunAsync(stoppingToken);
-
-        return Task.CompletedTask;
+        // Returned without awaiting, so host startup is not held up; a failed cleanup is logged
+        // and the next one still runs a day later.
+        return RunAsync(stoppingToken);
     }
 
     private async Task RunAsync(CancellationToken cancellationToken)
@@ -61,7 +62,14 @@ public class OutDatesCollector : BackgroundService
         {
             // Runs before the first tick, so the first cleanup happens right after the one-minute
             // offset rather than a day later.
-            await _storageService.CollectOutDateRecordsAsync(_deep, cancellationToken);
+            try
+            {
+                await _storageService.CollectOutDateRecordsAsync(_deep, cancellationToken);
+            }
+            catch (Exception ex) when (!cancellationToken.IsCancellationRequested)
+            {
+                _logger.LogError(ex, "Out-of-date records cleanup failed");
+            }
         } while (await _periodicTimer.WaitForNextTickAsync(cancellationToken));
     }
 
