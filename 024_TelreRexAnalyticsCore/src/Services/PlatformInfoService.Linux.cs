@@ -98,7 +98,8 @@ internal class LinuxPlatformInfo : IPlatformInfo
                 info[i].CudaVersion = VideoCardsCuda.Any(g => info[i].Name.ToLower().Contains(g)) ? CudaService.GetCudaRuntimeVersion() : string.Empty;
                 info.Add(new GpuInfo());
                 i++;
-                continue;
+                if (line.IndexOf("VGA compatible controller", StringComparison.Ordinal) <= 0)
+                    continue;
             }
 
             if (TryExtractValue(line, "VGA compatible controller", out var value))
