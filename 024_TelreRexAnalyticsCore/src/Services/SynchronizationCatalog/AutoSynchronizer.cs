@@ -243,7 +243,7 @@ namespace TelreRex.Analytics.Core.Services.SynchronizationCatalog
                         Number = notificationAutoChanges.Number ?? existCar.Number,
                         ModelId = notificationAutoChanges.Model?.Id ?? existCar.Model?.ID,
                         ColorId = notificationAutoChanges.Color?.Id ?? existCar.Color?.ID,
-                        OwnerId = notificationAutoChanges.Owner?.Id,
+                        OwnerId = notificationAutoChanges.Owner?.Id ?? existCar.Owner?.ID,
                     }
                 };
                 await mRepository.EditCarAsync(request, lifeTimeToken);
@@ -294,7 +294,7 @@ namespace TelreRex.Analytics.Core.Services.SynchronizationCatalog
 
                 var updateCarColor = EditCarColorRequest.Create(autoColorId,
                         notificationAutoColorChanges.Value != null ? notificationAutoColorChanges.Value.ParseHexColor() : existingCarColor.Color,
-                        notificationAutoColorChanges.Name);
+                        notificationAutoColorChanges.Name ?? existingCarColor.Name);
 
                 await mRepository.EditCarColorAsync(updateCarColor, lifeTimeToken);
             }
