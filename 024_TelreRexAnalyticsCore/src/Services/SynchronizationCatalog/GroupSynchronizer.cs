@@ -48,9 +48,8 @@ internal class GroupSynchronizer
             {
                 Guid externalId = external.Id;
                 
-                // Groups already stored locally are kept as they are, so a full sync does not push
-                // new names or colors for existing person groups; only groups unknown locally are
-                // built from the catalog.
+                // Groups already stored locally take the catalog name and color; only groups
+                // unknown locally are built new from the catalog.
                 if (!localGroupsById.TryGetValue(externalId, out var localGroup))
                 {
                     localGroup = new PersonGroup()
@@ -59,6 +58,11 @@ internal class GroupSynchronizer
                         Name = external.Name,
                         Color = SyncUtils.ParseHexColor(external.Color)
                     };
+                }
+                else
+                {
+                    localGroup.Name = external.Name;
+                    localGroup.Color = SyncUtils.ParseHexColor(external.Color);
                 }
                 return localGroup;
             })
