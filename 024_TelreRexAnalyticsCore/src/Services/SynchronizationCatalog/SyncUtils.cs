@@ -38,6 +38,12 @@ internal static class SyncUtils
             hexColor = hexColor.Substring(1);
         }
 
+        foreach (var c in hexColor)
+        {
+            if (!Uri.IsHexDigit(c))
+                return false;
+        }
+
         switch (hexColor.Length)
         {
             // Short form: each digit is doubled and alpha is set to FF, so "F80" becomes
@@ -57,7 +63,7 @@ internal static class SyncUtils
                 return true;
             case 6:
                 // Six digits get an opaque alpha of FF added; eight digits are taken as given. A
-                // non-hex digit throws instead of returning false.
+                // non-hex digit returns false.
                 color = 0xFF000000 | Convert.ToUInt32(hexColor, 16);
                 return true;
             case 8:
