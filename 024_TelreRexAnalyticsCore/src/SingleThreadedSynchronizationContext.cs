@@ -41,7 +41,7 @@ public sealed class SingleThreadedSynchronizationContext : IDisposable {
 
     public TResult? InvokeAsync<TResult, TArg>(Func<TArg, Task<TResult?>> func, TArg arg = default) {
         var tcs = new TaskCompletionSource<TResult?>();
-        var value = _queue.Writer.WriteAsync(async () => {
+        var value = _queue.Writer.WriteAsync(new QueueContext(this).Wrap(async () => {
             try {
                 var result = await func(arg);
                 tcs.TrySetResult(result);
@@ -49,7 +49,7 @@ public sealed class SingleThreadedSynchronizationContext : IDisposable {
             catch (Exception ex) {
                 tcs.TrySetException(ex);
             }
-        }, _lifetime.Token);
+        }), _lifetime.Token);
         _newActionEvent.Set();
         value.AsTask().Wait(_lifetime.Token);
         tcs.Task.Wait(_lifetime.Token);
@@ -71,5 +71,36 @@ public sealed class SingleThreadedSynchronizationContext : IDisposable {
                 action();
             }
         }
+    }
+
+    private async void Enqueue(Action action) {
+        try {
+            await _queue.Writer.WriteAsync(action, _lifetime.Token).ConfigureAwait(false);
+            _newActionEvent.Set();
+        }
+        catch (OperationCanceledException) { }
+        catch (ChannelClosedException) { }
+        catch (ObjectDisposedException) { }
+    }
+
+    private sealed class QueueContext : SynchronizationContext {
+        private readonly SingleThreadedSynchronizationContext _owner;
+
+        public QueueContext(SingleThreadedSynchronizationContext owner) => _owner = owner;
+
+        public Action Wrap(Action action) => () => {
+            var previous = Current;
+            SetSynchronizationContext(this);
+            try {
+                action();
+            }
+            finally {
+                SetSynchronizationContext(previous);
+            }
+        };
+
+        public override void Post(SendOrPostCallback d, object? state) => _owner.Enqueue(Wrap(() => d(state)));
+
+        public override SynchronizationContext CreateCopy() => this;
     }
 }
