@@ -40,7 +40,7 @@ public class TimeMovingAverage
         {
             return 0;
         }
-        int value = GetValue(DateTime.UtcNow);
+        int value = GetValue(DateTime.Now);
         // Turns the mean gap into events per second: a 250 ms mean gives 4.0.
         return value > 0 ? 1000.0 / value : 0;
     }
