@@ -250,7 +250,8 @@ public class ServiceMigrator : IServiceMigrator
         // The id must be stored before Prepare runs. The restart that follows PrepareCompleted
         // reads it back in Load to call Start.
         var result = await _migrationManager.RequestModeAsync(enable, id);
-        MigrationRequest(id);
+        if (result)
+            MigrationRequest(id);
         
         return result;
     }
