@@ -26,9 +26,9 @@ namespace TelreRex.Analytics.Core
                 return (string.Empty, string.Empty);
             }
 
-            // Only the first two colon-separated parts are read. A login without a colon gives an
+            // The user info is split at the first colon only. A login without a colon gives an
             // empty password.
-            var parts = uri.GetComponents(UriComponents.UserInfo, UriFormat.SafeUnescaped).Split(':');
+            var parts = uri.GetComponents(UriComponents.UserInfo, UriFormat.SafeUnescaped).Split(new[] { ':' }, 2);
             var login = parts.Length > 0 ? Uri.UnescapeDataString(parts[0]) : string.Empty;
             var password = parts.Length > 1 ? Uri.UnescapeDataString(parts[1]) : string.Empty;
             return (login, password);

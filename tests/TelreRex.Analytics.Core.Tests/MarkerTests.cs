@@ -25,4 +25,12 @@ public class MarkerTests
 
         Assert.Contains(markers.GetMarker("a").AsString(), new[] { "a", "b" });
     }
+
+    [Fact]
+    public void A_source_password_keeps_its_colons()
+    {
+        var source = new VideoSourceUri(new Uri("rtsp://admin:pa:ss@camera:554/4"));
+
+        Assert.Equal(("admin", "pa:ss"), (source.Username, source.Password));
+    }
 }
