@@ -48,7 +48,7 @@ namespace TelreRex.Analytics.Core
             {
                 if (newList.FirstOrDefault(test => test.Id == testFile.Key) is null)
                 {
-                    newList.Add(ReadInfo(testFile.Value));
+                    if (ReadInfo(testFile.Value) is VirtualTestInfo info) newList.Add(info);
                 }
             }
 
@@ -68,7 +68,7 @@ namespace TelreRex.Analytics.Core
             {
                 if (newList.FirstOrDefault(test => test.Id == testFile.Key) is null)
                 {
-                    newList.Add(ReadInfo(testFile.Value));
+                    if (ReadInfo(testFile.Value) is VirtualTestInfo info) newList.Add(info);
                 }
             }
 
