@@ -142,7 +142,7 @@ namespace TelreRex.AnalyticsServer
             return ChannelID == info.Index
                    && Name == info.Name
                    && IsEnabled == info.IsEnabled
-                   && ExternalSource == AnalyticsTypesBuilder.GetExternalSource(info, Client.SDK.Marker.Empty);
+                   && ExternalSource == AnalyticsTypesBuilder.GetExternalSource(info, ((AnalyticsServer)Server).Marker);
         }
 
         private bool IsEmbeddedVideoSource()
