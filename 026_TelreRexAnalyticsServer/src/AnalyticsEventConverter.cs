@@ -208,8 +208,8 @@ internal class AnalyticsEventConverter
         if (IsObjectImageEvent(srcEvent.Ev))
         {
             // A stored image takes precedence over the picture delivered inline with the event.
-            @event.Scene = srcEvent.StoredDetailImage ?? srcEvent.Scene;
-            @event.Frame = srcEvent.StoredImage ?? srcEvent.Object;
+            @event.Scene = srcEvent.StoredImage ?? srcEvent.Scene;
+            @event.Frame = srcEvent.StoredDetailImage ?? srcEvent.Object;
         }
         else
         {
