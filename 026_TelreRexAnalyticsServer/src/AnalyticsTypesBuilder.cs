@@ -302,7 +302,7 @@ public static class AnalyticsTypesBuilder
             return new CarAlarmEvent(channelSource, serverMarker)
             {
                 ID = carEvent.ID,
-                CauseEventID = carEvent.CauseEvent.ObjectID,
+                CauseEventID = (carEvent.CauseEvent as NumberEvent)?.NumberID ?? carEvent.CauseEvent.ID,
                 Timestamp = carEvent.Timestamp,
                 TriggeredCarGroups = carEvent.TriggeredAutoGroups,
                 TriggeredChannelsGroups = carEvent.TriggeredChannelsGroups,

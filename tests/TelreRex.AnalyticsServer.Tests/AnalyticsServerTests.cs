@@ -2,6 +2,7 @@ using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
 using TelreRex.ServerPlugins.Tests;
 using Xunit;
+using Sdk = TelreRex.Analytics.SDK;
 
 namespace TelreRex.AnalyticsServer.Tests;
 
@@ -53,5 +54,16 @@ public class AnalyticsServerTests
         Assert.Equal("A123BC77", Assert.Single(found.Appearances).Number);
         Assert.Empty((await parking.FindEventsAsync(new FindParkingEventsRequest { Numbers = ["A123BC77"], StartTime = entered.AddHours(1) }, CancellationToken.None)).Ids);
         server.Disconnect();
+    }
+
+    [Fact]
+    public void A_car_alarm_names_its_plate_by_the_trace_id_that_the_car_feed_knows_it_by()
+    {
+        var plate = new Sdk.LicensePlateRecognizedEvent { ID = "event-1", NumberID = "trace-1", Number = "A123BC77" };
+        var alarm = new Sdk.AutoAlarmEvent { ID = "alarm-1", CauseEvent = plate, AutoAlarmCondition = new("c1", "Розыск", "") };
+
+        var converted = (CarAlarmEvent)AnalyticsTypesBuilder.CreateEvent(alarm, Marker.Empty, Marker.Empty);
+
+        Assert.Equal("trace-1", converted.CauseEventID);
     }
 }
