@@ -44,6 +44,7 @@ public class EnterpriseAuthAnalyticsServer : AnalyticsServer
     public override void Dispose()
     {
         _lifetime.Cancel();
+        Interlocked.Exchange(ref _tokenRefresher, null)?.Dispose();
         PermissionsSubscription.PermissionsChanged -= PermissionsSubscriptionOnPermissionsChanged;
         PermissionsSubscription.Dispose();
         base.Dispose();
