@@ -272,7 +272,7 @@ class ObjectRemovedEventConverter : EventConverter<ObjectRemovedEvent, Client.SD
 }
 class MotionDetectedEventConverter : EventConverter<MotionDetectedEvent, Client.SDK.MotionDetectedEvent>
 {
-    public override Analytics.SDK.EventType EventType { get; }
+    public override Analytics.SDK.EventType EventType => Analytics.SDK.EventType.MotionDetected;
 
     public override EventFilterType FilterType => EventFilterType.Both;
 
