@@ -75,9 +75,9 @@ public class PersonCheckpointSettingsBuilder(AnalyticsServer server, AnalyticSer
 
         try
         {
-            // Deleted schedules are always filtered out here, whatever value withDeleted has.
+            // Deleted schedules are filtered out here unless withDeleted is set.
             var response = (await HttpService.PersonCheckpointEvents.ReadAllAsync(cancellationToken))
-                .Where(x => !x.IsDeleted);
+                .Where(x => withDeleted || !x.IsDeleted);
 
             foreach (var item in response)
             {
