@@ -317,7 +317,7 @@ public class RecognitionFaceBuilder : IFaceRecognition
             Markers = request.Markers.Select(x => TypeConverters.ConvertMarker(x)).ToList(),
             Filters = new FindFaceFilters
             {
-                Persons = Convert(request.PersonFilter),
+                Persons = request.PersonFilter == null ? null : Convert(request.PersonFilter),
                 Mask = BuilderHelper.CreateHavingMaskRule(request.HasMask),
                 Age = BuilderHelper.CreateAgeRule(request.AgeFrom, request.AgeTo),
                 Emotion = BuilderHelper.CreateEmotionRule(request.Emotion),
