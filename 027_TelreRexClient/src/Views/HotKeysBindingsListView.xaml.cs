@@ -115,9 +115,9 @@ namespace TelreRex.Client.Views
 
 		private bool CanExecuteAddCommand()
 		{
-			// Adding is allowed only when at least one binding exists; a null or empty collection
-			// keeps the add button disabled.
-			return HotKeysBindings?.Count > 0;
+			// Adding is allowed whenever a collection is bound, including an empty one; a null
+			// collection keeps the add button disabled.
+			return HotKeysBindings != null;
 		}
 
 		private bool CanExecuteRemoveCommand()
