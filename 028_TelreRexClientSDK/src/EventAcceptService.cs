@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using TelreRex.Enterprise.Domain.Shared.EventsHandling;
 using TelreRex.Enterprise.SDK.API;
 using TelreRex.Enterprise.SDK.Core;
@@ -19,10 +20,20 @@ public class EventAcceptService(EventsHandlingHub hub) : IEventAcceptService
 	#region Implementation of IDisposable
 
 	/// <summary>
-	/// async void means Dispose returns before the hub finishes disposing, and any exception thrown
-	/// by DisposeAsync is not observed by the caller.
+	/// Dispose blocks until the hub finishes disposing. The hub is disposed on the thread pool, so
+	/// a caller on the UI thread does not wait for itself, and a failure goes to the trace log.
 	/// </summary>
-	public async void Dispose() => await Hub.DisposeAsync();
+	public void Dispose()
+	{
+		try
+		{
+			Task.Run(() => Hub.DisposeAsync().AsTask()).GetAwaiter().GetResult();
+		}
+		catch (Exception exception)
+		{
+			Trace.TraceError($"Disposing the events handling hub failed{Environment.NewLine}{exception}");
+		}
+	}
 
 	#endregion
 
