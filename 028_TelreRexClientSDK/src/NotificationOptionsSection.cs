@@ -102,6 +102,7 @@ namespace TelreRex.Client.SDK
 				NotificationAlignment.TopRight => true,
 				NotificationAlignment.BottomLeft => true,
 				NotificationAlignment.BottomRight => true,
+				NotificationAlignment.BottomCenter => true,
 				NotificationAlignment.None => true,
 				_ => false
 			};
