@@ -26,7 +26,8 @@ public class LinkedDeviceActivityReport : DeviceActivityReport
 			OnAddChannelReports,
 			removed => { });
 
-		_channelReportsLinks.Add(channelReportsChangedHandler);
+		if (report.IsSearchInProgress)
+			_channelReportsLinks.Add(channelReportsChangedHandler);
 		
 		// Declared first so the lambda can unsubscribe itself once the linked search ends.
 		PropertyChangedEventHandler onReportPropertyChangedHandler = null;
@@ -39,6 +40,8 @@ public class LinkedDeviceActivityReport : DeviceActivityReport
 			{
 				if (linkedReport.IsSearchInProgress)
 				{
+					if (!_channelReportsLinks.Contains(linkChangedHandler))
+						_channelReportsLinks.Add(linkChangedHandler);
 					IsSearchInProgress = true;
 					return;
 				}
