@@ -82,6 +82,17 @@ public class ReportsWidgetTests
         server.Disconnect();
     }
 
+    [Fact]
+    public void TheHeatMapOfTwoServersStopsSearchingWhenOneHadFinishedBeforeItWasLinked()
+    {
+        var merged = new Client.SDK.Reports.LinkedHeatMapReport();
+        var searching = new Client.SDK.Reports.HeatMapReport { IsSearchInProgress = true };
+        merged.AddLink(new Client.SDK.Reports.HeatMapReport());
+        merged.AddLink(searching);
+        searching.IsSearchInProgress = false;
+        Assert.False(merged.IsSearchInProgress);
+    }
+
     private static T Unused<T>() where T : class => Fake<T>.Of(new Dictionary<string, Func<object?[], object?>>());
 
     internal sealed class Channels(IEnumerable<IServerChannel> channels) : IChannelsProvider

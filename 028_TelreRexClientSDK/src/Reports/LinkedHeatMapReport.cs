@@ -53,6 +53,10 @@ public class LinkedHeatMapReport : HeatMapReport
 		};
 		
 		report.PropertyChanged += onReportPropertyChangedHandler;
+
+		// A report that has already finished searching raises no further change, so release its link now.
+		if (!report.IsSearchInProgress)
+			onReportPropertyChangedHandler(report, new PropertyChangedEventArgs(nameof(IsSearchInProgress)));
 		
 		// AddReport throws if a report instance is already present, such as one linked twice.
 		foreach (var channelReport in initialReports)
