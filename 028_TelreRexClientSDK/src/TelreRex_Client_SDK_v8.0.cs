@@ -179,9 +179,9 @@ namespace TelreRex.Client.SDK
             CancellationToken cancellationToken)
         {
             var responses = await service.GetAllActive().Select(x => FindEventsAsync(x, request, cancellationToken)).InCompletionOrder().LoadAsync(cancellationToken).ConfigureAwait(false);
-            // Unlike the methods above, events without an entry are not filtered out here, so such
-            // an event makes the Enter.Timestamp fallback throw.
-            return responses.SelectMany(x => x.Appearances).Where(x => x != null).DistinctEntities().OrderBy(x => x.Exit?.Timestamp ?? x.Enter.Timestamp).ToList();
+            // Unlike the methods above, events without an entry are not filtered out here; an event
+            // with neither entry nor exit gets a null sort key.
+            return responses.SelectMany(x => x.Appearances).Where(x => x != null).DistinctEntities().OrderBy(x => x.Exit?.Timestamp ?? x.Enter?.Timestamp).ToList();
         }
 
         private static async Task<ParkingAppearanceResponse> FindEventsAsync(IParking parking, FindParkingEventsRequest request,
