@@ -21,9 +21,9 @@ public class VirtualPtzPosition : ZoomPositionBase
     private const double DefaultFoV = Math.PI / 3;    // 60°
 
     /// <summary>
-    /// Azimuth 0 with inclination pi/2 and a 60 by 60 degree field of view.
+    /// Azimuth 0 with inclination pi/2 clamped to its allowed range, and a 60 by 60 degree field of view.
     /// </summary>
-    private static readonly RectD DefaultRectStatic = new(0, Math.PI / 2, DefaultFoV, DefaultFoV);
+    private static readonly RectD DefaultRectStatic = new(0, CoerceInclination(Math.PI / 2, DefaultFoV), DefaultFoV, DefaultFoV);
 
     protected override RectD DefaultRect => DefaultRectStatic;
 
