@@ -262,7 +262,7 @@ namespace TelreRex.Client.VirtualTree.UniBox
             if (ds == null) return;
             var m = ServiceHelper.GetService<IExpandableManager>(ds);
             var branch = e.Parameter as IExpandable;
-            m.CollapseBranch(branch);
+            m?.CollapseBranch(branch);
         }
 
         private static void CanExpanded(object sender, CanExecuteRoutedEventArgs e)
@@ -279,7 +279,7 @@ namespace TelreRex.Client.VirtualTree.UniBox
             var m = ServiceHelper.GetService<IExpandableManager>(ds);
             var branch = e.Parameter as IExpandable;
             if (branch == null) return;
-            m.ExpandBranch(branch);
+            m?.ExpandBranch(branch);
         }
 
         private static void OnCollapseAll(object sender, ExecutedRoutedEventArgs e)
