@@ -347,8 +347,6 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
 
         var arg = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, new[] { oldItem }, index);
 
-        OnCollectionChanged(arg);
-
         // Index 0 and -1 both fall back to removal by value.
         if (index <= 0)
         {
@@ -358,6 +356,8 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
         {
             _shadowList!.RemoveAt(index);
         }
+
+        OnCollectionChanged(arg);
 
         RemoveHandler(oldItem);
     }
@@ -494,9 +494,12 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
         // Reads and writes go through the flat list, but edits are applied to the parent node and
         // come back as change events.
         get => _shadowList!.ElementAt(index);
-        // Uses the flat index as the index within the parent node, which matches only when both
-        // positions are the same.
-        set => _shadowList!.ElementAt(index).Parent![index] = value;
+        // Maps the flat index to the row's position within its parent node.
+        set
+        {
+            var sib = _shadowList!.ElementAt(index);
+            sib.Parent![sib.Parent.IndexOf(sib)] = value;
+        }
     }
 
     public int IndexOf(HierarchyElementDecorator<T> item) => _shadowList!.IndexOf(item);
@@ -644,10 +647,10 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
             }
         }
 
-        // When a filter is set, the filtered tree is shown regardless of expansion. AsParallel
-        // with ToList does not guarantee the sequential order here.
+        // When a filter is set, the filtered tree is shown regardless of expansion. AsOrdered
+        // keeps the sequential order here.
         _shadowList = Filter != null ?
-            GetFilteredHierarchy(_sourceRoot).AsParallel().ToList() : GetExpandedHierarchy(_sourceRoot).ToList();
+            GetFilteredHierarchy(_sourceRoot).AsParallel().AsOrdered().ToList() : GetExpandedHierarchy(_sourceRoot).ToList();
 
         foreach (var child in _shadowList)
         {
@@ -735,6 +738,11 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
                             }
                         }
 
+                        if (e)
+                        {
+                            _selectedWrapper = (HierarchyElementDecorator<T>)sender;
+                        }
+
                         _selectionChangeTracker.End();
                         break;
                     }
@@ -745,7 +753,14 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
                         var item = (HierarchyElementDecorator<T>)sender;
                         _selectionChangeTracker.SelectionChanged(SelectionChangeSource.ItemHandler,
                             message: item, selected: e);
-                        _selectedWrapper = item;
+                        if (e)
+                        {
+                            _selectedWrapper = item;
+                        }
+                        else if (_selectedWrapper == item)
+                        {
+                            _selectedWrapper = null;
+                        }
                         _selectionChangeTracker.End();
                         break;
                     }
@@ -758,7 +773,14 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
                     var item = (HierarchyElementDecorator<T>)sender;
                     _selectionChangeTracker.SelectionChanged(SelectionChangeSource.ItemHandler,
                         message: item, selected: e);
-                    _selectedWrapper = item;
+                    if (e)
+                    {
+                        _selectedWrapper = item;
+                    }
+                    else if (_selectedWrapper == item)
+                    {
+                        _selectedWrapper = null;
+                    }
                     _selectionChangeTracker.End();
                     break;
                 }
