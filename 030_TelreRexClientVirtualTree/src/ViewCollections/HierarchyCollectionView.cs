@@ -89,6 +89,11 @@ namespace TelreRex.Client.VirtualTree.ViewCollections
                 SetCurrentInternal(current, position);
                 OnCurrentChanged();
             }
+            else if (current != null)
+            {
+                SetCurrentInternal(null, -1);
+                OnCurrentChanged();
+            }
         }
 
         private void SetCurrentInternal(object currentItem, int newPosition)
