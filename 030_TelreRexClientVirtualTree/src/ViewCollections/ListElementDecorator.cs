@@ -42,8 +42,8 @@ public class ListElementDecorator<T> : ISelectableDecorator<T>
         get => (Value as ISelectable)?.IsSelected ?? _isSelected;
         set
         {
-            // Compares against the local field, not the getter's result.
-            if (value.Equals(_isSelected))
+            // Compares against the getter's result, so a wrapped item's own state counts.
+            if (value.Equals(IsSelected))
                 return;
 
             // If selection is disallowed, the wrapped item is left untouched, but the local flag
