@@ -101,13 +101,13 @@ namespace TelreRex.Client
                 // a GIF of the same event may share a base name.
                 string[] existNames = Directory.EnumerateFiles(DirectoryPath, "*." + itemsExtension, SearchOption.TopDirectoryOnly).Select(Path.GetFileNameWithoutExtension).ToArray();
                 string filenameRoot = ev.Timestamp.ToString("yyyy-MM-dd HH:mm:ss_fff");
-                // The uniqueness check uses this base name, without the channel prefix that is
-                // added below.
-                string sourceName = UniqueNameHelper.GetUniqueName(existNames, "Событие_" + filenameRoot);
+                // The uniqueness check uses the base name as it is written to disk, with the
+                // channel prefix and invalid characters already replaced.
+                string sourceName = UniqueNameHelper.GetUniqueName(existNames, (ev.ChannelName + "_Событие_" + filenameRoot).ToValidFileName());
 
                 // ToValidFileName runs on the whole name, which also covers the colons from the
                 // timestamp format above.
-                string fileName = (ev.ChannelName + "_" + Path.ChangeExtension(sourceName, itemsExtension)).ToValidFileName();
+                string fileName = (sourceName + "." + itemsExtension).ToValidFileName();
                 string filePath = Path.Combine(DirectoryPath, fileName);
                 // File.Create overwrites an existing file. If encoding throws, a partial file can
                 // remain, and the failure result is returned.
