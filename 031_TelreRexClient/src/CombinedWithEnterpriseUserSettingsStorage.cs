@@ -127,9 +127,12 @@ namespace TelreRex.Client
             var props = type.GetProperties();
             foreach (var prop in props)
             {
-                // The nested value is assumed non-null; calling GetType on a null nested property
-                // would throw.
-                if (IsPrimitive(prop) || SetPropertyValue(prop.GetValue(section), propertyName, newValue) == null)
+                // Indexers, null nested values and values that are the object itself (such as an
+                // array's sync root) are skipped.
+                if (IsPrimitive(prop) || prop.GetIndexParameters().Length > 0)
+                    continue;
+                var value = prop.GetValue(section);
+                if (value == null || ReferenceEquals(value, section) || SetPropertyValue(value, propertyName, newValue) == null)
                     continue;
                 return section;
             }
@@ -154,12 +157,18 @@ namespace TelreRex.Client
             var props = type.GetProperties();
             foreach (var prop in props)
             {
-                if (IsPrimitive(prop))
+                if (IsPrimitive(prop) || prop.GetIndexParameters().Length > 0)
                 {
                     continue;
                 }
 
-                var res = GetPropertyValue(prop.GetValue(section), propertyName);
+                var value = prop.GetValue(section);
+                if (value == null || ReferenceEquals(value, section))
+                {
+                    continue;
+                }
+
+                var res = GetPropertyValue(value, propertyName);
                 if (res != null)
                 {
                     return res;
