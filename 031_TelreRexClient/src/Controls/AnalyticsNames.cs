@@ -146,7 +146,7 @@ public static class AnalyticsNames
                 typeof(FaceIdentifiedEvent), typeof(FaceNotIdentifiedEvent), typeof(FakeFaceDetectedEvent)
             },
             HumanDetectorModule => new[] { typeof(HumanAppearedEvent) },
-            PeopleCounterModule => new[] { typeof(CounterInEvent), typeof(CounterOutEvent) },
+            PeopleCounterModule or RcPeopleCounterModule => new[] { typeof(CounterInEvent), typeof(CounterOutEvent) },
             FireDetectorModule or RcFireDetectorModule => new[] { typeof(FireDetectedEvent) },
             SmokeDetectorModule or RcSmokeDetectorModule => new[] { typeof(SmokeDetectedEvent) },
             SpeedDirectionModule => new[]
