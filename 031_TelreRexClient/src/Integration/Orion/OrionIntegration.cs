@@ -94,11 +94,11 @@ public class OrionIntegration : NotifyObject, IExternalSystemIntegration, IOrion
     public void Dispose()
     {
         Disable();
+        _channelsNotifications.UnsubscribeFromAllEvents();
     }
 
     public void Disable()
     {
-        _channelsNotifications.UnsubscribeFromAllEvents();
         if (_mailSlot != null)
         {
             _mailSlot.Started -= MailSlotOnStarted;
@@ -146,15 +146,11 @@ public class OrionIntegration : NotifyObject, IExternalSystemIntegration, IOrion
         lock (_syncRoot)
         {
             IsEnabled = false;
-            if (_interaction == null)
-            {
-                return;
-            }
             // Detach runs before the interaction is disposed so detach messages and recording
             // restores still go to the external system.
             Detach(States);
             States = Array.Empty<ChannelState>();
-            _interaction.Dispose();
+            _interaction?.Dispose();
             _interaction = null;
         }
     }
