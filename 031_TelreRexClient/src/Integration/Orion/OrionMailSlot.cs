@@ -98,9 +98,9 @@ namespace TelreRex.Client.Integration.Orion
                     continue;
                 }
 
-                byte[] buffer = new byte[maxMessageSize];
+                byte[] buffer = new byte[nextSize];
 
-                if (!NativeMethod.ReadFile(_hMailslot, buffer, maxMessageSize, out int bytesRead, IntPtr.Zero))
+                if (!NativeMethod.ReadFile(_hMailslot, buffer, nextSize, out int bytesRead, IntPtr.Zero))
                 {
                     continue;
                 }
