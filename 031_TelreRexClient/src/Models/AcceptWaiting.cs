@@ -20,7 +20,7 @@ public class AcceptWaiting:IDisposable
         // after a successful completion keeps one live source at a time.
         if( _wait.TrySetResult( false ))
         {
-            _wait = new TaskCompletionSource<bool>();
+            _wait = new TaskCompletionSource<bool>( TaskCreationOptions.RunContinuationsAsynchronously );
         }
     }
 
