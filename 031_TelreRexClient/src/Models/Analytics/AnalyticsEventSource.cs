@@ -167,8 +167,11 @@ public sealed partial class AnalyticsEventSource : IAnalyticsEventSource
         // Event types are required; object types and conditions may be null, but
         // AnalyzeBundle.UpdateAdd reads both without null checks.
         SetupBundles(logicSub, eventTypes.ToArray(), objectTypes?.ToArray(), conditions?.ToArray(), channels);
-        _subLinks.Add(logicSub,
-            new AnalyticsSubscription(channelProvider, channelWrapper, eventWrapper, objectWrapper, conditionsWrapper));
+        lock (_lock)
+        {
+            _subLinks.Add(logicSub,
+                new AnalyticsSubscription(channelProvider, channelWrapper, eventWrapper, objectWrapper, conditionsWrapper));
+        }
         return new NotifyEventSubscription(logicSub, NotificationService);
     }
 
@@ -264,10 +267,12 @@ public sealed partial class AnalyticsEventSource : IAnalyticsEventSource
                     }
 
                     break;
-                // Object type collections accept only Add and Remove; any other change, Reset
-                // included, throws.
+                // Object type collections accept only Add and Remove; Reset is ignored and any
+                // other change throws.
                 default:
                     throw new ArgumentOutOfRangeException();
+                case NotifyCollectionChangedAction.Reset:
+                    break;
             }
         }
     }
@@ -596,7 +601,10 @@ public sealed partial class AnalyticsEventSource : IAnalyticsEventSource
         {
             if (e.PropertyName == nameof(IAppOptions.IncludeTestEvents))
             {
-                RefreshFilter();
+                lock (_lock)
+                {
+                    RefreshFilter();
+                }
             }
         }
 
