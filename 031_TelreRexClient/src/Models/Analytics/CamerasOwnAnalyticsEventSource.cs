@@ -35,6 +35,9 @@ namespace TelreRex.Client.Models.Analytics
         /// </summary>
         public void CheckSubscription(TrackedAnalyticsChannel trackedChannel)
         {
+            // The targets lock is taken first, in the same order as the owner's calls to
+            // Subscribe and Unsubscribe, because ShowSources takes it under the sources lock.
+            lock (_targetsSyncRoot)
             lock (_sourcesSyncRoot)
             {
                 if (trackedChannel.IsConnected)
@@ -121,12 +124,15 @@ namespace TelreRex.Client.Models.Analytics
 
         private void ShowSources()
         {
-            var count = _targets.Count;
-            foreach (var pair in _targets)
+            lock (_targetsSyncRoot)
             {
-                var analyzeData = pair.Value.AnalyzeData;
-                foreach (var channel in analyzeData.AnalyticsChannels)
+                var count = _targets.Count;
+                foreach (var pair in _targets)
                 {
+                    var analyzeData = pair.Value.AnalyzeData;
+                    foreach (var channel in analyzeData.AnalyticsChannels)
+                    {
+                    }
                 }
             }
         }
