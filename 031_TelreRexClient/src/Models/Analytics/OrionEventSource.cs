@@ -82,8 +82,13 @@ namespace TelreRex.Client.Models.Analytics
 
         private void OnShowCamera(Marker marker)
         {
-            // Walks the list without taking _locker.
-            foreach (var subscription in _subscriptions.Where(s => s.Contains(marker, typeof(ShowCameraOrionEvent))))
+            // Walks a copy of the list taken under _locker.
+            List<Subscription> matching;
+            lock (_locker)
+            {
+                matching = _subscriptions.Where(s => s.Contains(marker, typeof(ShowCameraOrionEvent))).ToList();
+            }
+            foreach (var subscription in matching)
             {
                 subscription.RaiseEvent(this, new ShowCameraOrionEvent(marker));
             }
