@@ -100,6 +100,7 @@ public sealed class AnalyticsLinkService : IAnalyticsLinkService
 
     private void Channels_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
+        IReadOnlyList<IServerChannel> previous = GetAllAnalyzableChannel();
         // The map is rebuilt first so handlers of IsAnalyzingChanged observe the new state through
         // IsAnalyzing and GetAnalyzers.
         SetupLinks();
@@ -125,8 +126,13 @@ public sealed class AnalyticsLinkService : IAnalyticsLinkService
             case NotifyCollectionChangedAction.Replace:
             case NotifyCollectionChangedAction.Move:
                 throw new NotSupportedException();
-            // Reset raises no events even though links were rebuilt.
+            // Reset raises events for channels analyzed before or after the rebuild.
             case NotifyCollectionChangedAction.Reset:
+                foreach (IServerChannel item in previous.Concat(GetAllAnalyzableChannel()).Distinct())
+                {
+                    OnIsAnalyzingChanged(item.Marker);
+                }
+
                 break;
             default:
                 throw new ArgumentOutOfRangeException();
