@@ -72,8 +72,9 @@ public class RecordProcess : IDisposable
         catch (OperationCanceledException)
         {
         }
-        catch (TimeoutException)
+        catch (TimeoutException e)
         {
+            Notify?.Invoke(e);
         }
         catch (Exception e)
         {
