@@ -66,7 +66,7 @@ internal class AutoRetryServerConnector : IServerConnector
         var globalCancellation = _cancellation.Token;
         // TakeWhile re-reads the flag before each delay, so a successful connect or Dispose ends
         // the loop after the current attempt. If the policy yields no delays, no attempt is made
-        // and _isConnecting stays true.
+        // and _isConnecting is cleared again.
         foreach (var delay in RetryPolicy.ReconnectDelays.TakeWhile(_ => _isConnecting))
         {
             try
@@ -101,6 +101,7 @@ internal class AutoRetryServerConnector : IServerConnector
                 Reporter.UnexpectedConnectionError(ex);
             }
         }
+        _isConnecting = false;
     }
 
     private async Task<IConnectionReport> ConnectAsync(CancellationToken cancellationToken)

@@ -104,6 +104,7 @@ public class AutoRetryServerConnector : IServerConnector
 				Reporter.UnexpectedConnectionError(e);
 			}
 		}
+		_isConnecting = false;
 	}
 
 	private async Task<IConnectionReport> ConnectAsync(CancellationToken cancellationToken)
