@@ -100,14 +100,20 @@ public class ChannelPresentationWatcher : IChannelPresentationWatcher
             {
                 // Skips markers that are already followed, so two presentations with the same
                 // marker share one subscription.
-                if (GetMatchingChannels(i.Marker).Count == 0)
+                var followedChannels = GetMatchingChannels(i.Marker);
+                if (followedChannels.Count == 0)
                     AddChannelInLocalCollection(i);
+                else
+                    foreach (var m in followedChannels)
+                        UpdateChannel(m);
             }
             break;
 
         case NotifyCollectionChangedAction.Remove:
             foreach (IChannelPresentation i in e.OldItems)
             {
+                if (WatchingChannels.Any(c => c.Marker == i.Marker))
+                    continue;
                 var matchingChannels = GetMatchingChannels(i.Marker);
                 foreach (var m in matchingChannels)
                     RemoveChannelInLocalCollection(m);
