@@ -163,9 +163,11 @@ public class ChannelsProvider : NotifyObject, IChannelsProvider
         var removedServers = e.OldItems!.Cast<IServer>();
         RemoveServers(removedServers);
         break;
-      // Replace and Move change no channel set here and are ignored.
       case NotifyCollectionChangedAction.Replace:
+        RemoveServers(e.OldItems!.Cast<IServer>());
+        AddServers(e.NewItems!.Cast<IServer>());
         break;
+      // Move changes no channel set here and is ignored.
       case NotifyCollectionChangedAction.Move:
         break;
       case NotifyCollectionChangedAction.Reset:
