@@ -235,10 +235,11 @@ public class MixedRealTimeGridController : IDisposableAsync
 			return;
 		}
 
-		// The field is cleared only after disposal completes, so IsArchiveExists stays true while
-		// the controller is being disposed.
-		await _archiveGridController.DisposeAsync().ConfigureAwait(false);
+		// The field is cleared before disposal starts, so IsArchiveExists is false while the
+		// controller is being disposed and new cells get a fresh controller.
+		ArchiveGridController archiveGridController = _archiveGridController;
 		_archiveGridController = null;
+		await archiveGridController.DisposeAsync().ConfigureAwait(false);
 	}
 
 	private async Task DestroyAnalyticsGridControlerIfNeed()
@@ -248,8 +249,9 @@ public class MixedRealTimeGridController : IDisposableAsync
 			return;
 		}
 
-		await _analyticsGridController.DisposeAsync().ConfigureAwait(false);
+		AnalyticsGridController analyticsGridController = _analyticsGridController;
 		_analyticsGridController = null;
+		await analyticsGridController.DisposeAsync().ConfigureAwait(false);
 	}
 
 	public DateTime? ArchivePosition => _archiveGridController?.ArchivePosition;
