@@ -33,27 +33,30 @@ internal abstract class RealtimeVideoProcessingBase<T> : IVideoProcessingCollect
 	{
 		CheckDisposed();
 
-		IReadOnlyList<T> existingChannels = GetChannels();
+		lock (_syncRoot)
+		{
+			IReadOnlyList<T> existingChannels = GetChannels();
 
-		// Channels are matched by marker. Channels without a matching processing are created, and
-		// processings without a matching channel are destroyed.
-		List<IServerChannel> channelsToEnable = channels
-			.Where(channel => existingChannels.All(processing => !processing.ChannelMatch(channel.Marker)))
-			.ToList();
+			// Channels are matched by marker. Channels without a matching processing are created, and
+			// processings without a matching channel are destroyed.
+			List<IServerChannel> channelsToEnable = channels
+				.Where(channel => existingChannels.All(processing => !processing.ChannelMatch(channel.Marker)))
+				.ToList();
 
-		List<T> processingsToDestroy = existingChannels
-			.Where(processing => channels.All(channel => !processing.ChannelMatch(channel.Marker)))
-			.ToList();
+			List<T> processingsToDestroy = existingChannels
+				.Where(processing => channels.All(channel => !processing.ChannelMatch(channel.Marker)))
+				.ToList();
 
-		IEnumerable<T> enabledProcessings = existingChannels
-			.Where(processing => !processingsToDestroy.Contains(processing));
+			IEnumerable<T> enabledProcessings = existingChannels
+				.Where(processing => !processingsToDestroy.Contains(processing));
 
-		IReadOnlyList<T> processing = EnableChannelsAsync(channelsToEnable, onVideoProcessingConnected);
-		TaskWatcher.Watch(DisableChannelsAsync(processingsToDestroy), "disable rt processing failed");
+			IReadOnlyList<T> processing = EnableChannelsAsync(channelsToEnable, onVideoProcessingConnected);
+			TaskWatcher.Watch(DisableChannelsAsync(processingsToDestroy), "disable rt processing failed");
 
-		List<T> processings = enabledProcessings.Concat(processing).ToList();
+			List<T> processings = enabledProcessings.Concat(processing).ToList();
 
-		SetChannels(processings);
+			SetChannels(processings);
+		}
 	}
 
 	public Task DisposeAsync()
@@ -76,13 +79,16 @@ internal abstract class RealtimeVideoProcessingBase<T> : IVideoProcessingCollect
 	{
 		CheckDisposed();
 
-		IReadOnlyList<T> processings = GetChannels();
-
 		IReadOnlyList<T> addedProcessings = EnableChannelsAsync(new[] { channel }, _ => { });
 
-		List<T> newProcessings = processings.Concat(addedProcessings).ToList();
+		lock (_syncRoot)
+		{
+			IReadOnlyList<T> processings = GetChannels();
 
-		SetChannels(newProcessings);
+			List<T> newProcessings = processings.Concat(addedProcessings).ToList();
+
+			SetChannels(newProcessings);
+		}
 
 		// EnableChannelsAsync returns one processing per input channel, so index 0 is the one just
 		// added.
@@ -214,14 +220,17 @@ internal abstract class RealtimeVideoProcessingBase<T> : IVideoProcessingCollect
 		// has been updated.
 		IEnumerable<Task> tasks = channels.Select(KillProcessingAsync);
 
-		List<T> processings = new List<T>(_rtChannels);
-
-		foreach (T channel in channels)
+		lock (_syncRoot)
 		{
-			processings.Remove(channel);
+			List<T> processings = new List<T>(_rtChannels);
+
+			foreach (T channel in channels)
+			{
+				processings.Remove(channel);
+			}
+
+			SetChannels(processings);
 		}
-		
-		SetChannels(processings);
 
 		return Task.WhenAll(tasks);
 	}
@@ -248,7 +257,7 @@ internal abstract class RealtimeVideoProcessingBase<T> : IVideoProcessingCollect
 	
 	private IReadOnlyList<T> _rtChannels = new List<T>();
 	private readonly IList<T> _channelsForReconnect = new List<T>();
-	private readonly object _syncRoot					= new object();
+	protected readonly object _syncRoot					= new object();
 	private readonly object _reconnectLocker				= new object();
 	private readonly Timer _processingsReconnectTimer;
 	private static readonly TimeSpan DelayForReconnectChannel = TimeSpan.FromSeconds(4);

@@ -21,12 +21,15 @@ internal class UniqueDecodersVideoProcessingCollection : RealtimeVideoProcessing
 
     public override void SetEnabledChannels(IReadOnlyList<IServerChannel> channels, Action<RealtimeProcessing>? onVideoProcessingConnected)
     {
-        var existingChannels = GetChannels();
-        var newChannels = EnableChannelsAsync(channels, onVideoProcessingConnected);
-        // Existing and new processings are kept together; the ones that are not in use are removed
-        // next.
-        var notUsedChannels = existingChannels.Concat(newChannels).ToList();
-        SetChannels(notUsedChannels);
+        lock (_syncRoot)
+        {
+            var existingChannels = GetChannels();
+            var newChannels = EnableChannelsAsync(channels, onVideoProcessingConnected);
+            // Existing and new processings are kept together; the ones that are not in use are
+            // removed next.
+            var notUsedChannels = existingChannels.Concat(newChannels).ToList();
+            SetChannels(notUsedChannels);
+        }
     
         ClearUnusedChannels();
     }
