@@ -8,10 +8,15 @@ namespace TelreRex.Client.Models.Security;
 /// </summary>
 public class EnterpriseSecurityService : SecurityService
 {
+    // Initialised before the base constructor runs, so an early settings load waits for the model.
+    private readonly TaskCompletionSource<SecurityModel> _settingsSource =
+        new(TaskCreationOptions.RunContinuationsAsynchronously);
+
     public EnterpriseSecurityService(IAuthenticationService authenticationService,
         IEnterpriseClientService enterpriseClientService) : base(authenticationService)
     {
         SecurityModel = enterpriseClientService.SecurityModel;
+        _settingsSource.TrySetResult(SecurityModel);
         // Three sources are watched; Dispose must unsubscribe from the same three to release this
         // service.
         SecurityModel.PropertyChanged += PropertyChanged;
@@ -24,7 +29,7 @@ public class EnterpriseSecurityService : SecurityService
         ActualizeSettings();
     }
 
-    protected override Task<SecurityModel> GetSettingsAsync() => Task.FromResult(SecurityModel);
+    protected override Task<SecurityModel> GetSettingsAsync() => _settingsSource.Task;
 
     public override void Dispose()
     {
