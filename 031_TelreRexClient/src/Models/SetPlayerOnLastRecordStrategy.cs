@@ -73,7 +73,7 @@ public class SetPlayerOnLastRecordStrategy : IPlayerInitialPositionStrategy
 
         // If the wait is cancelled, the task is cancelled; the handler is then removed in the
         // catch.
-        using (cancellationToken.Register(() => getDaysCompletion.SetCanceled()))
+        using (cancellationToken.Register(() => getDaysCompletion.TrySetCanceled()))
         {
             try
             {
