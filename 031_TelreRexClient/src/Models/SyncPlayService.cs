@@ -177,7 +177,7 @@ namespace TelreRex.Client.Models
 		private void OnSubscriptionAdded(object? sender, IArchiveInteraction archiveInteraction)
 		{
 			archiveInteraction.SkipSeconds = Math.Max(0, SkipSeconds);
-			archiveInteraction.WithDelta = WithDeltas(Speed);
+			archiveInteraction.WithDelta = SkipSeconds < 0 ? WithDeltas(Speed) : SkipSeconds == 0;
 			archiveInteraction.ReceivePreviews = true;
 			_summarizedRecordsSource.Add(archiveInteraction.ServerRecordsSource);
 		}
@@ -399,7 +399,7 @@ namespace TelreRex.Client.Models
 
 		private static bool WithDeltas(float speed)
 		{
-			return speed <= 2;
+			return Math.Abs(speed) <= 2;
 		}
 
 		private static bool IsNearestTimes(DateTime time1, DateTime time2)
