@@ -62,12 +62,11 @@ public class TypeResolver : DataContractResolver
 
     public override Type? ResolveName(string typeName, string typeNamespace, Type declaredType, DataContractResolver? knownTypeResolver)
     {
-        // Widgets are read back by type Name rather than by Tag, so loading finds a widget only
-        // when the two are the same. An unresolved name falls back to the declared type instead of
-        // failing.
+        // Widgets are read back by their Tag, the name they are written under. An unresolved name
+        // falls back to the declared type instead of failing.
         return knownTypeResolver!.ResolveName(typeName, typeNamespace, declaredType, null) 
                ?? _knownTypesDictionary.ResolveName(typeName, typeNamespace, declaredType)
-               ?? _widgetService.AvailableWidgets.FirstOrDefault(desc => desc.WidgetType.Name == typeName)?.WidgetType 
+               ?? _widgetService.AvailableWidgets.FirstOrDefault(desc => desc.Tag == typeName)?.WidgetType 
                ?? declaredType;
     }
 }
