@@ -37,9 +37,10 @@ internal class UniqueDecodersGridController : RealtimeGridController
         var player = (RealTimePlayer)cell.Player!;
         // Looked up before DestroyAndRemovePlayer, because destroying the player removes it from
         // the dictionary.
-        var broadcast = _decodersDictionary[player];
+        _decodersDictionary.TryGetValue(player, out var broadcast);
         DestroyAndRemovePlayer(player);
-        return _udCollection.DisableProcessingAsync(new[] { broadcast });
+        CurrentCells.Remove(cell);
+        return broadcast == null ? Task.CompletedTask : _udCollection.DisableProcessingAsync(new[] { broadcast });
     }
 
     protected override void RemoveCellGridConfigs(IReadOnlyList<GridCellConfig> cells)
@@ -48,6 +49,11 @@ internal class UniqueDecodersGridController : RealtimeGridController
         var broadcasts = new List<RealtimeProcessing>(cells.Count);
         foreach (var cell in cells)
         {
+            if (!cell.IsEnabled)
+            {
+                CurrentCells.Remove(cell);
+                continue;
+            }
             var player = (RealTimePlayer)cell.Player!;
             players.Add(player);
             // TryGetValue is used because a cell's player may already have lost its processing
@@ -108,7 +114,7 @@ internal class UniqueDecodersGridController : RealtimeGridController
         // that still needs a player.
         VideoProcessingCollection.SetEnabledChannels(channelsForEnable, processing =>
         {
-            AssignPlayerToDecoderIfNeed(cells, processing);
+            AssignPlayerToDecoderIfNeed(cellsForEnable, processing);
         });
 
         // All cells, including disabled ones, are tracked so they can be removed later.
