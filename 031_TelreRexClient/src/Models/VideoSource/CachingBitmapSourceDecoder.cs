@@ -47,8 +47,15 @@ namespace TelreRex.Client.Models.VideoSource
 
             Interlocked.Increment(ref _counter);
             // The factory and token of the first call are the ones used; later calls for the same
-            // message reuse that task, including when it was cancelled or faulted.
-            return _imageCache.GetValue(encodedImage, (key) => new AsyncLazy<System.Windows.Media.Imaging.BitmapSource>(() => _impl.DecodeAsync(key, bitmapSourceTaskFactory, cancellationToken))).Value;
+            // message reuse that task, unless it was cancelled or faulted, in which case it is decoded again.
+            ConditionalWeakTable<IVideoMessage, AsyncLazy<System.Windows.Media.Imaging.BitmapSource>>.CreateValueCallback create = (key) => new AsyncLazy<System.Windows.Media.Imaging.BitmapSource>(() => _impl.DecodeAsync(key, bitmapSourceTaskFactory, cancellationToken));
+            var task = _imageCache.GetValue(encodedImage, create).Value;
+            if (task.IsCanceled || task.IsFaulted)
+            {
+                _imageCache.Remove(encodedImage);
+                task = _imageCache.GetValue(encodedImage, create).Value;
+            }
+            return task;
         }
 
         /// <summary>
