@@ -389,9 +389,19 @@ public sealed class EnterpriseClientService : IEnterpriseClientService, IBackupC
 
         if (requiredResult.TryGetResult(out var reservingRecords, out var errors))
         {
-            // Records are ordered by start on the reserved server; the set treats records with
-            // equal start times as duplicates and keeps only the first one.
-            return new SortedSet<ChannelReservingRecord>(reservingRecords, Comparer<ChannelReservingRecord>.Create((x, y) => x.RangeOnReservedServer.Start.CompareTo(y.RangeOnReservedServer.Start)));
+            // Records are ordered by start on the reserved server; records with equal start times
+            // keep the order in which the server returned them.
+            var order = new Dictionary<ChannelReservingRecord, int>();
+            for (var i = 0; i < reservingRecords.Count; i++)
+            {
+                order[reservingRecords[i]] = i;
+            }
+
+            return new SortedSet<ChannelReservingRecord>(reservingRecords, Comparer<ChannelReservingRecord>.Create((x, y) =>
+            {
+                var byStart = x.RangeOnReservedServer.Start.CompareTo(y.RangeOnReservedServer.Start);
+                return byStart != 0 ? byStart : order.GetValueOrDefault(x, -1).CompareTo(order.GetValueOrDefault(y, -1));
+            }));
         }
 
         // but if all this didn't succeed - in the passed "reporter"
