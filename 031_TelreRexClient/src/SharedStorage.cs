@@ -52,7 +52,7 @@ namespace TelreRex.Client
         public void Save(string path)
         {
             // CreateSaver returns null when nothing changed since load or the last save. In that
-            // case SaveEntry would throw on saver.Name before its try block.
+            // case the XML entry is left as it is.
             var saver = XmlStorage.CreateSaver();
 
             // OpenOrCreate with Update mode keeps any other entries already in an existing
@@ -61,7 +61,8 @@ namespace TelreRex.Client
             {
                 using (var zip = new ZipArchive(fs, ZipArchiveMode.Update))
                 {
-                    SaveEntry(saver, zip);
+                    if (saver != null)
+                        SaveEntry(saver, zip);
                     BinaryDataStorage.Save(zip);
                 }
             }
@@ -85,6 +86,7 @@ namespace TelreRex.Client
             {
                 // Restores the change flag and previous hash so that a later save tries again.
                 saver.OnSaveFailed();
+                throw;
             }
         }
     }
