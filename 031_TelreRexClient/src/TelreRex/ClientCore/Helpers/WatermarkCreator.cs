@@ -147,9 +147,9 @@ public static class WatermarkCreator
             dc.Pop();
         }
 
-        // Renders into a new bitmap of the source's pixel size, DPI and format, so the input image
+        // Renders into a new Pbgra32 bitmap of the source's pixel size and DPI, so the input image
         // is never modified.
-        var rtbpPrView = new RenderTargetBitmap(bitmapSource.PixelWidth, bitmapSource.PixelHeight, bitmapSource.DpiX, bitmapSource.DpiY, bitmapSource.Format);
+        var rtbpPrView = new RenderTargetBitmap(bitmapSource.PixelWidth, bitmapSource.PixelHeight, bitmapSource.DpiX, bitmapSource.DpiY, PixelFormats.Pbgra32);
         rtbpPrView.Render(drawingVisualPgv);
         rtbpPrView.Render(drawingVisualWm);
 
