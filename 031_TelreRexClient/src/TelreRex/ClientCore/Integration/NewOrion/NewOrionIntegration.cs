@@ -221,6 +221,7 @@ namespace TelreRex.ClientCore.Integration.NewOrion
 
 		private async Task ReceiveEventsAsync(string host, int port, string login, string password)
 		{
+			CancellationTokenSource ownConnectionLifetime = null;
 			try
 			{
 				NewOrionEventInteraction newOrionEventInteraction = await NewOrionEventInteraction.ConnectAsync(host, port, login, password, _log, _lifeTime.Token);
@@ -232,6 +233,7 @@ namespace TelreRex.ClientCore.Integration.NewOrion
 				lock (_syncRoot)
 				{
 					_connectionLifetime = cts;
+					ownConnectionLifetime = cts;
 					Status = NewOrionStatus.Initialized;
 				}
 
@@ -258,7 +260,10 @@ namespace TelreRex.ClientCore.Integration.NewOrion
 			{
 				lock (_syncRoot)
 				{
-					_connectionLifetime = null;
+					if (_connectionLifetime == ownConnectionLifetime)
+					{
+						_connectionLifetime = null;
+					}
 				}
 			}
 		}
