@@ -146,7 +146,7 @@ public static class TextToImageDrawer
             dc.DrawText(formattedText, point);
         }
 
-        var bitmap = new RenderTargetBitmap(bitmapSource.PixelWidth, bitmapSource.PixelHeight, bitmapSource.DpiX, bitmapSource.DpiX, bitmapSource.Format);
+        var bitmap = new RenderTargetBitmap(bitmapSource.PixelWidth, bitmapSource.PixelHeight, bitmapSource.DpiX, bitmapSource.DpiX, PixelFormats.Pbgra32);
         // The base is rendered first, so the shadowed text lands on top of it.
         bitmap.Render(baseVisual);
         bitmap.Render(visual);
