@@ -221,7 +221,7 @@ public class AnalyticsSearchSettingsViewModel
         var knownChannels = InputDataProvider.Servers.Select(static server => server.Server).SelectMany(static server => server.Channels.Select(static channel => channel.GetMarker()));
         var archiveDate =
             await GetAnalyticsDateAsync(true, knownChannels.ToList(), relatedServers, cancellationToken)
-                .ConfigureAwait(false);
+                .ConfigureAwait(true);
         // Valid analytics dates run from the earliest recorded event day up to MaxDate.
         AnalyticsDates = new CalendarDateRange(archiveDate, MaxDate);
         UpdateValidDates();
