@@ -40,8 +40,11 @@ public class EnterpriseEventsCollection : EnterpriseEventsListCollectionBase
     /// </summary>
     public override void ToReserved(EnterpriseEventViewModel ev)
     {
-        RemoveEvent(ev);
-        _reservedEvents.Add(ev);
+        lock (_lock)
+        {
+            RemoveEvent(ev);
+            _reservedEvents.Add(ev);
+        }
     }
 
     /// <summary>
@@ -51,7 +54,10 @@ public class EnterpriseEventsCollection : EnterpriseEventsListCollectionBase
     public override void FromReserved(EnterpriseEventViewModel ev)
     {
         AddEventSeverity(ev);
-        _reservedEvents.Remove(ev);
+        lock (_lock)
+        {
+            _reservedEvents.Remove(ev);
+        }
     }
     
     #region EventsCollection Methods
@@ -159,10 +165,15 @@ public class EnterpriseEventsCollection : EnterpriseEventsListCollectionBase
         }
 
         RemoveLowPriorityEvent(MaxCount - 1, ev.Severity);
-        var indexToInsert = GetIndexToInsertEvent(ev);
         
         lock (_lock)
         {
+            if (!CanAdd(ev))
+            {
+                return;
+            }
+
+            var indexToInsert = GetIndexToInsertEvent(ev);
             // When the list is still full of more severe events, the insert index is at or past
             // MaxCount and the event is dropped.
             if (indexToInsert < MaxCount)
