@@ -61,7 +61,7 @@ namespace TelreRex.Client.ViewModels
             {
                 // An archive controller is kept only while its player exists; without one it is
                 // recreated, so a failed archive load can be retried.
-                if (Controller is ArchiveEventController archiveController && !archiveController.ArchiveChannelIsNull)
+                if (!(Controller is ArchiveEventController archiveController) || !archiveController.ArchiveChannelIsNull)
                 {
                     return;
                 }
