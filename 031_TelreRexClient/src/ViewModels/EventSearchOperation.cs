@@ -38,7 +38,7 @@ namespace TelreRex.Client.ViewModels
 
         private async Task CancelReceivingInternalAsync()
         {
-            // The receive task is only ever completed here, so this wait returns immediately.
+            // Waits until the search that was running, if any, has finished.
             await _receiveTask.ConfigureAwait(false);
             _receiveTask = Task.CompletedTask;
         }
@@ -58,21 +58,30 @@ namespace TelreRex.Client.ViewModels
             _searchLifetime = new Lifetime();
             _waiting = new AcceptWaiting();
 
-            if (archiveEventsStream is IArchiveEventsCount countable)
+            var receiveCompletion = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            _receiveTask = receiveCompletion.Task;
+            try
             {
-                // The count query runs before the first event and can be canceled by the same
-                // token.
-                int eventCount = await countable.GetEventsCountAsync(InputDataProvider, _searchLifetime.Token).ConfigureAwait(false);
-                onCount?.Invoke(eventCount);
-            }
+                if (archiveEventsStream is IArchiveEventsCount countable)
+                {
+                    // The count query runs before the first event and can be canceled by the same
+                    // token.
+                    int eventCount = await countable.GetEventsCountAsync(InputDataProvider, _searchLifetime.Token).ConfigureAwait(false);
+                    onCount?.Invoke(eventCount);
+                }
 
-            await foreach (TEvent eventData in archiveEventsStream.GetEventsAsync(InputDataProvider, reporter, 
-                                   _searchLifetime.Token).ConfigureAwait(false))
+                await foreach (TEvent eventData in archiveEventsStream.GetEventsAsync(InputDataProvider, reporter, 
+                                       _searchLifetime.Token).ConfigureAwait(false))
+                {
+                    onNewEvent?.Invoke(eventData);
+                    // After each event the loop waits on the pause gate, so a pause holds back the
+                    // next event until resume.
+                    await _waiting.WaitAsync().ConfigureAwait(false);
+                }
+            }
+            finally
             {
-                onNewEvent?.Invoke(eventData);
-                // After each event the loop waits on the pause gate, so a pause holds back the
-                // next event until resume.
-                await _waiting.WaitAsync().ConfigureAwait(false);
+                receiveCompletion.TrySetResult(true);
             }
         }
 
