@@ -48,13 +48,16 @@ namespace TelreRex.Client.ViewModels
         protected virtual bool CanAddEvent(TEvent ev) => true;
 
         /// <summary>
-        /// The type count is raised even when AddItem rejects the event, which leaves the count
-        /// above the actual contents.
+        /// The type count is raised only when CanAddEvent accepts the event.
         /// </summary>
         protected void AddCore(TEvent ev)
         {
+            bool canAdd = CanAddEvent(ev);
             AddItem(ev);
-            RemapTypesOnAdd(ev);
+            if (canAdd)
+            {
+                RemapTypesOnAdd(ev);
+            }
         }
 
         protected virtual void AddItem(TEvent ev)
