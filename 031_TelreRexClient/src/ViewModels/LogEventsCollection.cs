@@ -11,7 +11,7 @@ namespace TelreRex.Client.ViewModels
     {
         #region Methods
 
-        protected override Type GetEventType(LogMessageData ev) => ev.OriginalMessage.GetType();
+        protected override Type GetEventType(LogMessageData ev) => ev.OriginalMessage?.GetType() ?? ev.GetType();
         protected override Type GetObjectType(LogMessageData ev) => typeof(UnclassifiedObjectType); 
 
         #endregion
