@@ -260,8 +260,7 @@ namespace TelreRex.Client.ViewModels
             if (string.IsNullOrEmpty(text1) || !FilterSource.IsActive)
                 return true;
             var message = o as LogMessageData;
-            // Checks Source for null but matches on SourceName.
-            if (message != null && message.Source != null && message.SourceName.ContainsIgnoreCase(text1))
+            if (message != null && message.SourceName != null && message.SourceName.ContainsIgnoreCase(text1))
                 return true;
             return false;
         }
