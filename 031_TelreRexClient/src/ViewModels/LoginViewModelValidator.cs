@@ -41,9 +41,9 @@ namespace TelreRex.Client.ViewModels
 
             // Runs even when the login is empty, though the pattern ends in '*', so an empty login
             // matches and gets only the "not specified" error. A login made only of spaces passes
-            // the pattern yet already failed the check above. A null login is not guarded here
-            // before Regex.IsMatch.
-            if (ValidateField(instance.Login) == false)
+            // the pattern yet already failed the check above. A null login is checked here
+            // as an empty one.
+            if (ValidateField(instance.Login ?? string.Empty) == false)
             {
                 validationResults.Add(FieldValidationResult.CreateError(
                     LoginViewModel.LoginProperty,
