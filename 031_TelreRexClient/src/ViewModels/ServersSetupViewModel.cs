@@ -173,6 +173,7 @@ namespace TelreRex.Client.ViewModels
         {
             _changeNotificationWrapper.CollectionItemPropertyChanged -= ServerInfo_PropertyChanged;
             _changeNotificationWrapper.UnsubscribeFromAllEvents();
+            _discoveryCancellation?.Cancel();
             Servers.Dispose(); 
             ServersListStorage.Save();
             ServersListStorage.Dispose();
