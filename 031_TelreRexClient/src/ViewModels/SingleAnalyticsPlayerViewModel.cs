@@ -67,6 +67,8 @@ public class SingleAnalyticsPlayerViewModel : SinglePlayerBaseViewModel
 
             // Starts the ten-second start watchdog. A non-null frame image cancels it; otherwise
             // OnPlayFailed is raised.
+            _tokenSource?.Cancel();
+            _tokenSource?.Dispose();
             _tokenSource = new CancellationTokenSource();
             Task.Run(() => InvokeAfterAsync(_tokenSource.Token));
         }
