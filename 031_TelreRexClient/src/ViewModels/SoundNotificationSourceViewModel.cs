@@ -315,7 +315,10 @@ namespace TelreRex.Client.ViewModels
             SoundsComboBoxViewModel = viewModelFactory.CreateViewModel<SoundsComboBoxViewModel>(SelectedSound, null);
             SoundsComboBoxViewModel.PropertyChanged += SoundsComboBoxViewModelOnPropertyChanged;
             SoundsComboBoxViewModel.SelectedSound = SelectedSound;
-            SoundsComboBoxViewModel.Filter(EventTypeDescription.Type);
+            if (EventTypeDescription != null)
+            {
+                SoundsComboBoxViewModel.Filter(EventTypeDescription.Type);
+            }
 
             SelectCarGroupCommand = new Command<SelectableElement<CarGroup>>(GroupsControl<CarGroup, SoundNotificationSourceViewModel>.SelectGroup);
             SelectPersonGroupCommand = new Command<SelectableElement<GroupList>>(GroupsControl<GroupList, SoundNotificationSourceViewModel>.SelectGroup);
