@@ -412,11 +412,11 @@ namespace TelreRex.Client.ViewModels
         public CellDigitalZoom DigitalZoom { get; }
 
         /// <summary>
-        /// The zoom ratio is reset to 1.0 before every frame; frameSize is not used.
+        /// The zoom ratio is set from the width-to-height ratio of frameSize before every frame.
         /// </summary>
         public void BeforeRender(System.Drawing.Size frameSize)
         {
-            DigitalZoom.SetRatio(1.0);
+            DigitalZoom.SetRatio((double)frameSize.Width / frameSize.Height);
         }
 
         /// <summary>
