@@ -71,9 +71,11 @@ namespace TelreRex.Codec
                 try
                 {
                     bool success = LibYuvConvert(currentFrame, frame, options);
-                    if (success == false) return false;
-                    HasLibYuv = true;
-                    return true;
+                    if (success)
+                    {
+                        HasLibYuv = true;
+                        return true;
+                    }
                 }
                 catch (DllNotFoundException)
                 {
