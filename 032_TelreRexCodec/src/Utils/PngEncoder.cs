@@ -54,9 +54,8 @@ public sealed class PngEncoder : SafeHandleZeroOrMinusOneIsInvalid
         // pointer after the call returns.
         fixed (byte* ptr = data)
         {
-            // Success here is a result above zero, unlike the other two overloads, which treat
-            // only zero as success.
-            return NativeMethods.PushPngEncoder(this.handle, (nint)ptr, data.Length) > 0;
+            // Success here is a result of zero, as in the other two overloads.
+            return NativeMethods.PushPngEncoder(this.handle, (nint)ptr, data.Length) == 0;
         }
     }
 
