@@ -494,9 +494,9 @@ public class ExposureTimeConverter : ValueConverterBase<float>, IValueConverter
         if (value is string stringValue && targetType == typeof(float))
         {
             // "1/250" parses as a shutter fraction and becomes 1000000 / 250 = 4000 microseconds;
-            // a plain number such as "0.5" is treated as seconds and gives 1000000 / 0.5 =
-            // 2000000. Zero or negative input falls through to the base behaviour instead of
-            // dividing.
+            // a plain number such as "0.5" is treated as seconds and gives 0.5 * 1000000 =
+            // 500000. Zero or negative input falls through to the base behaviour instead of
+            // converting.
             if (stringValue.StartsWith(prefix) && int.TryParse(stringValue.Substring(prefix.Length), out var result))
             {
                 if (result > 0)
@@ -505,7 +505,7 @@ public class ExposureTimeConverter : ValueConverterBase<float>, IValueConverter
             else if (float.TryParse(value.ToString(), out var floatResult))
             {
                 if (floatResult > 0.0)
-                    return 1000000.0f / floatResult;
+                    return floatResult * 1000000.0f;
             }
         }
 
