@@ -48,9 +48,10 @@ namespace TelreRex.Configurator.Converters
                 case int i: 
                     return (float)i;
 
-                // Parsing here uses the current culture, unlike the invariant formatting in
-                // Convert.
-                case string s when float.TryParse(s, out var result): 
+                // Parsing tries the invariant culture first, matching the invariant formatting in
+                // Convert, then the current culture, so input typed in the user's format still reads.
+                case string s when float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var result)
+                                   || float.TryParse(s, out result): 
                     return result;
 
                 default:
