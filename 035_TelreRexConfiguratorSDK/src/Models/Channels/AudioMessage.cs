@@ -63,7 +63,8 @@ namespace TelreRex.Configurator.SDK.Models.Channels
 					   AudioCodecType = ToCodecType(audio.AudioCodecType),
 					   SampleRate = audio.SampleRate,
 					   DataBytes = audio.Data.Array,
-					   Offset = audio.Data.Offset
+					   Offset = audio.Data.Offset,
+					   Data = FrameDataFactory.FromBytes(audio.Data.Array, audio.Data.Offset, audio.Data.Count)
 				   };
 		}
 		/// <summary>
