@@ -131,7 +131,8 @@ public class OnvifPTZSession : IDisposable
         await CheckInited(cancellationToken).ConfigureAwait(false);
 
         // The two true flags stop both pan/tilt and zoom.
-        await _proxy!.StopAsync(new global::Onvif.Services.StopRequest1(_profileToken, true, true)).ConfigureAwait(false);
+        if (_proxy != null)
+            await _proxy.StopAsync(new global::Onvif.Services.StopRequest1(_profileToken, true, true)).ConfigureAwait(false);
     }
 
     public Task Left(CancellationToken cancellationToken)
@@ -222,9 +223,15 @@ public class OnvifPTZSession : IDisposable
         if (_proxy != null)
             await _proxy.ContinuousMoveAsync(new global::Onvif.Services.ContinuousMoveRequest(_profileToken, speed, null)).ConfigureAwait(false);
 
-        await Task.Delay(TimeSpan.FromSeconds(0.5), cancellationToken).ConfigureAwait(false);
-
-        await _proxy.StopAsync(new global::Onvif.Services.StopRequest1(_profileToken, true, true)).ConfigureAwait(false);
+        try
+        {
+            await Task.Delay(TimeSpan.FromSeconds(0.5), cancellationToken).ConfigureAwait(false);
+        }
+        finally
+        {
+            if (_proxy != null)
+                await _proxy.StopAsync(new global::Onvif.Services.StopRequest1(_profileToken, true, true)).ConfigureAwait(false);
+        }
     }
 
     static string GetAbsoluteUri(string uriString)
