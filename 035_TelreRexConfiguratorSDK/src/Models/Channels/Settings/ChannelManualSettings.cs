@@ -804,6 +804,15 @@ namespace TelreRex.Configurator.SDK.Models.Channels.Settings
 
                         _settingsActual.UseMJpeg = useMJpeg;
 
+                        PossibleUrls1 =
+                            useMJpeg
+                                ? _settingsActual.BaseModel.PossibleUrlsMJpeg
+                                : _settingsActual.BaseModel.PossibleUrls;
+                        PossibleUrls2 =
+                            useMJpeg
+                                ? _settingsActual.BaseModel.PossibleUrlsMJpeg
+                                : _settingsActual.BaseModel.PossibleUrls2;
+
                         IsSecondStreamSupported =
                             !useMJpeg && _settingsActual.BaseModel.PossibleUrls2.Count > 0;
 
