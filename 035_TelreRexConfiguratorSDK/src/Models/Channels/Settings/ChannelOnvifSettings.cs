@@ -196,9 +196,8 @@ public class ChannelOnvifSettings : NotifyObject, IChannelOnvifSettings
         // The secondary stream falls back to the second offered URL; with one or zero offered URLs
         // and no stored match it ends up null.
         Url2 = PossibleUrls.FirstOrDefault(url => url.Uri == primarySetting.URL2) ?? PossibleUrls.Skip(1).FirstOrDefault()!;
-        // The field is written directly, so no change notification is raised for it; the flag is
-        // true exactly when a secondary URL was resolved.
-        _isSecondaryStreamEnabled = Url2 != null;
+        // The flag is true exactly when a secondary URL is stored and was resolved.
+        IsSecondaryStreamEnabled = !string.IsNullOrEmpty(primarySetting.URL2) && Url2 != null;
         PortRTSP = primarySetting.PortRTSP;
         PortHTTP = primarySetting.PortForAudio;
         UseTCP = primarySetting.UseTcp;
