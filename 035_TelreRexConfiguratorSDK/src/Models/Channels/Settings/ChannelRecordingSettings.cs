@@ -228,6 +228,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels.Settings
                     using (CreateIgnorePropertyChangedMonitor())
                     {
                         AnalyticFramePreemption = maxAlarmPrerecordingTime;
+                        _settingsActual.AnalyticFramePreemption = maxAlarmPrerecordingTime;
                     }
                 }
             }
