@@ -511,7 +511,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels.Settings
             var result = getPossibleUrls(s1) ?? Enumerable.Empty<IPCamURLDescription>();
 
             foreach (var s in settings.Skip(1))
-                result = result.Intersect(getPossibleUrls(s));
+                result = result.Intersect(getPossibleUrls(s) ?? Enumerable.Empty<IPCamURLDescription>());
 
             // Materialised once, so later changes to a camera's list do not alter the stored
             // result.
@@ -604,7 +604,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels.Settings
                     UpdateProperty(ref _portOnvif, s => s.PortOnvif, nameof(PortOnvif), ref _arePortOnvifTheSame, nameof(ArePortOnvifTheSame), _settings);
                     break;
                 case nameof(UseTCPPossibleValues):
-                    UpdateProperty(ref _useTcpPossibleValues, s => s.UseTCPPossibleValues, nameof(UseTCPPossibleValues), _settings);
+                    UseTCPPossibleValues = _settings.SelectMany(s => s.UseTCPPossibleValues).Distinct().ToArray();
                     break;
                 case nameof(UseTCP):
                     UpdateProperty(ref _useTcp, s => s.UseTCP, nameof(UseTCP), _settings);
