@@ -127,24 +127,24 @@ public class ManyChannelsTimeZoneRecordingSettings : NotifyObject, ITimeZoneReco
                 // on other cameras do not refresh the shared values.
                 firstSettings.PropertyChanged += FirstSettingsOnPropertyChanged;
 
-                // Each later camera's choices are intersected with the first camera's and the
-                // results merged. Example: first {A,B,C}, others {A,B} and {B,C} give {A,B,C}.
-                // With a single camera the list is empty.
+                // The first camera's choices are intersected with every later camera's.
+                // Example: first {A,B,C}, others {A,B} and {B,C} give {B}.
+                // With a single camera the list is the first camera's.
                 PermanentPossibleValues = _settings
                     .Skip(1)
-                    .SelectMany(s => s.PermanentPossibleValues.Intersect(firstSettings.PermanentPossibleValues))
+                    .Aggregate((IEnumerable<VideoRecordingMode>)firstSettings.PermanentPossibleValues, (acc, s) => acc.Intersect(s.PermanentPossibleValues))
                     .Distinct()
                     .ToArray();
 
                 MotionPossibleValues = _settings
                     .Skip(1)
-                    .SelectMany(s => s.MotionPossibleValues.Intersect(firstSettings.MotionPossibleValues))
+                    .Aggregate((IEnumerable<VideoRecordingMode>)firstSettings.MotionPossibleValues, (acc, s) => acc.Intersect(s.MotionPossibleValues))
                     .Distinct()
                     .ToArray();
 
                 AlarmPossibleValues = _settings
                     .Skip(1)
-                    .SelectMany(s => s.AlarmPossibleValues.Intersect(firstSettings.AlarmPossibleValues))
+                    .Aggregate((IEnumerable<VideoRecordingMode>)firstSettings.AlarmPossibleValues, (acc, s) => acc.Intersect(s.AlarmPossibleValues))
                     .Distinct()
                     .ToArray();
             }
