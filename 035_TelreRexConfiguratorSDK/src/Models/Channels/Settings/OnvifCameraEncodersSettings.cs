@@ -146,11 +146,11 @@ public class OnvifCameraEncodersSettings : NotifyObject, IDisposable
 			{
 				encoder.ResetJPEGVideoEncoderConfiguration();
 			}
-			else if (encoder.Encoding != VideoEncoding.H264)
+			if (encoder.Encoding != VideoEncoding.H264)
 			{
 				encoder.ResetH264VideoEncoderConfiguration();
 			}
-			else if (encoder.Encoding != VideoEncoding.MPEG4)
+			if (encoder.Encoding != VideoEncoding.MPEG4)
 			{
 				encoder.ResetMPEG4VideoEncoderConfiguration();
 			}
