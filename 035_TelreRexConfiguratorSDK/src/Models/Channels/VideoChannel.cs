@@ -212,6 +212,12 @@ namespace TelreRex.Configurator.SDK.Models.Channels
             {
                 outPin.Dispose();
             }
+
+            this._sensors.Dispose();
+            foreach (var sensor in this._sensors)
+            {
+                sensor.Dispose();
+            }
         }
 
         public void Enable()
