@@ -52,10 +52,9 @@ namespace TelreRex.Configurator.SDK.Models
             }
             set
             {
-                // Comparing with the combined value alone means that when servers differ and show
-                // ZeroLevel, choosing ZeroLevel does nothing. TxLimit also checks
-                // AreTxLimitsTheSame and avoids this.
-                if (value == _accessLevel)
+                // When servers differ the shown value is ZeroLevel. Like TxLimit, the
+                // AreAccessLevelsTheSame check lets ZeroLevel be applied to unify them.
+                if (AreAccessLevelsTheSame && value == _accessLevel)
                 {
                     return;
                 }
@@ -123,9 +122,9 @@ namespace TelreRex.Configurator.SDK.Models
             }
             set
             {
-                // Same effect as AccessLevel: with differing servers the value shows None, and
-                // picking None is ignored.
-                if (value == _networkAdaptersRestriction)
+                // Same as AccessLevel: with differing servers the value shows None, and the
+                // AreNetworkAdaptersRestrictionsTheSame check lets None be applied.
+                if (AreNetworkAdaptersRestrictionsTheSame && value == _networkAdaptersRestriction)
                 {
                     return;
                 }
