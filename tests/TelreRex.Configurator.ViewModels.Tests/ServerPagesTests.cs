@@ -60,6 +60,21 @@ public class ServerPagesTests
     }
 
     [Fact]
+    public async Task On_the_users_page_a_user_added_can_be_edited_and_the_built_in_ones_cannot()
+    {
+        using var standIn = new StandIn();
+        var server = (await RecordingModeTests.ConnectAsync(standIn))[0].Server;
+        ServiceLocator.Default.RegisterInstance<IDialogService>(new Dialogs());
+        var page = (VideoServerUsersListViewModel)ServiceLocator.Default.ResolveType<IViewModelFactory>()
+            .CreateViewModel(typeof(VideoServerUsersListViewModel), new VideoServerUsersListDescriptor(server));
+
+        page.UsersManagement.AddUser(new SDK.Models.NewUserSettings { Name = "operator", Password = "secret", AccessLevel = new(50) });
+
+        await StandIn.WaitFor(() => page.UsersManagement.Users.Count == 3);
+        Assert.Equal(new[] { "operator" }, page.UsersManagement.Users.Where(user => page.EditUserCommand.CanExecute(user)).Select(user => user.Name));
+    }
+
+    [Fact]
     public async Task A_server_renamed_on_its_common_settings_page_takes_the_new_name()
     {
         using var standIn = new StandIn();

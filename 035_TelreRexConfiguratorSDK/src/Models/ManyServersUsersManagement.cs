@@ -77,12 +77,11 @@ namespace TelreRex.Configurator.SDK.Models
                     case NotifyCollectionChangedAction.Remove:
                         foreach (IUserDescriptor desc in args.OldItems!)
                         {
-                            // The lookup happens outside the lock, unlike in Add. Only the removal
-                            // and the empty check are guarded.
-                            var composed = (ComposedUserDescriptor?)_users.FirstOrDefault(u => u.Name == desc.Name);
-                            if (composed != null)
+                            // The lookup, the removal and the empty check are all guarded, as in Add.
+                            lock (_users.SyncRoot)
                             {
-                                lock (_users.SyncRoot)
+                                var composed = (ComposedUserDescriptor?)_users.FirstOrDefault(u => u.Name == desc.Name);
+                                if (composed != null)
                                 {
                                     composed.RemoveDescriptor(desc);
                                     // The merged entry is dropped only when no server still has a
@@ -134,9 +133,9 @@ namespace TelreRex.Configurator.SDK.Models
             public bool IsEmpty => Descriptors.Count == 0;
 
             /// <summary>
-            /// Exact names; any other name, including other casings, counts as embedded.
+            /// Exact names; any other name, including other casings, is not embedded.
             /// </summary>
-            public bool IsEmbeddedUser => Name != "root" && Name != "guest";
+            public bool IsEmbeddedUser => Name == "root" || Name == "guest";
 
             public bool IsRoot => Name == "root";
 

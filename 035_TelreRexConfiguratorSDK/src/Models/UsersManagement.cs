@@ -279,10 +279,9 @@ namespace TelreRex.Configurator.SDK.Models
             public String Name { get; }
 
             /// <summary>
-            /// True for every name except the two built-in accounts; the name and value are kept as
-            /// the code has them.
+            /// True for the two built-in accounts only, matched by their exact names.
             /// </summary>
-            public Boolean IsEmbeddedUser => Name != "root" && Name != "guest";
+            public Boolean IsEmbeddedUser => Name == "root" || Name == "guest";
 
             public Boolean IsRoot => Name == "root";
 
