@@ -80,11 +80,20 @@ public class ConnectedClientsObserver : NotifyObject, IDisposable
 
 		IReadOnlyList<ConnectedClientInfo> clients;
 		IReadOnlyDictionary<uint, string>? matchedUserIdAndName;
+		CancellationToken lifetimeToken;
+		try
+		{
+			lifetimeToken = _lifetime.Token;
+		}
+		catch (ObjectDisposedException)
+		{
+			return;
+		}
 		// Each poll is cancelled after one refresh period or when the observer is disposed,
 		// whichever comes first.
 		using (CancellationTokenSource timeout = new CancellationTokenSource(_refreshPeriod))
 		{
-			using (CancellationTokenSource combined = CancellationTokenSource.CreateLinkedTokenSource(timeout.Token, _lifetime.Token))
+			using (CancellationTokenSource combined = CancellationTokenSource.CreateLinkedTokenSource(timeout.Token, lifetimeToken))
 			{
 				try
 				{
