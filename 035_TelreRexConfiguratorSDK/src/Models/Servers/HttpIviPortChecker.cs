@@ -15,11 +15,11 @@ public class HttpIviPortChecker : HttpPortChecker
 	private static IReadOnlyList<int> GetUsedValues(IVideoServer server, int? currentValue)
 	{
 		List<int> usedValues = new List<int>(2);
-		ICommonSettings commonSettings = server.CreateCommonSettings();
+		using ICommonSettings commonSettings = server.CreateCommonSettings();
 		if (commonSettings.HttpDigestPort.HasValue)
 			usedValues.Add(commonSettings.HttpDigestPort.Value);
 
-		INetworkSettings next = server.CreateNetworkSettings();
+		using INetworkSettings next = server.CreateNetworkSettings();
 		if (next.PrimaryIntegrationAdapter.SafeRegionPort.HasValue && next.PrimaryIntegrationAdapter.SafeRegionPort != currentValue)
 			usedValues.Add(next.PrimaryIntegrationAdapter.SafeRegionPort.Value);
 		if (next.ClientsSecondIntegrationAdapter.SafeRegionPort.HasValue && next.ClientsSecondIntegrationAdapter.SafeRegionPort != currentValue)
