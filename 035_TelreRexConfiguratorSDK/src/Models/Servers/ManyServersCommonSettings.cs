@@ -122,6 +122,7 @@ public class ManyServersCommonSettings : NotifyObject, IServersCommonSettings
 				setting.ArchiveEncryptionPassword = value;
 			}
 
+			UpdateEncryption();
 			HasUnsavedChanges = _allSettings.Any(s => s.HasUnsavedChanges);
 		}
 	}

@@ -121,6 +121,8 @@ namespace TelreRex.Configurator.SDK.Models.Servers
 
 				case nameof(ArchiveEncryptionPassword):
 					_securitySettingsActual.ArchiveEncryptionPassword = ArchiveEncryptionPassword;
+					// The working settings derive the flag from the password; the shown flag follows.
+					IsArchiveEncryptionEnabled = _securitySettingsActual.IsArchiveEncryptionEnabled;
 					CheckForUnsavedChanges();
 					break;
 			}
