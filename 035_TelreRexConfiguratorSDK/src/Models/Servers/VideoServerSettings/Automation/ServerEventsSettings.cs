@@ -13,7 +13,7 @@ using System.Threading.Tasks;
 namespace TelreRex.Configurator.SDK.Models.Servers.VideoServerSettings.Automation
 {
 	/// <summary>
-	/// Edits a cloned copy of the server's automation events; the loaded original is kept untouched
+	/// Edits a cloned copy of the server's automation events; the loaded original, or the last saved state, is kept untouched
 	/// so unsaved changes can be found by comparing the two.
 	/// </summary>
 	public class ServerEventsSettings : NotifyObject, ISettings, IDisposable
@@ -53,7 +53,7 @@ namespace TelreRex.Configurator.SDK.Models.Servers.VideoServerSettings.Automatio
 
 		private readonly AutomationEventsSettings.IReporter? _reporter;
 
-		private readonly AutomationEventsSettings _settingsOriginal;
+		private AutomationEventsSettings _settingsOriginal;
 
 		private AutomationEventsSettings _settingsActual;
 
@@ -158,6 +158,8 @@ namespace TelreRex.Configurator.SDK.Models.Servers.VideoServerSettings.Automatio
 		{
 			await Server.ApplySettingsAsync(_settingsActual, trace, suppressReconnection, cancellationToken)
 			            .ConfigureAwait(false);
+
+			_settingsOriginal = _settingsActual.Clone();
 
 			// Both flags are cleared only after the server call completes; if it throws, they stay
 			// as they were.
