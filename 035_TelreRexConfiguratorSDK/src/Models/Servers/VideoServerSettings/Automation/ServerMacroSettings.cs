@@ -50,7 +50,7 @@ namespace TelreRex.Configurator.SDK.Models.Servers.VideoServerSettings.Automatio
 
 		private TelreRexServer Server { get; }
 
-		private readonly AutomationMacroSettings _settingsOriginal;
+		private AutomationMacroSettings _settingsOriginal;
 
 		private AutomationMacroSettings _settingsActual;
 
@@ -140,6 +140,8 @@ namespace TelreRex.Configurator.SDK.Models.Servers.VideoServerSettings.Automatio
 		{
 			await Server.ApplySettingsAsync(_settingsActual, trace, suppressReconnection, cancellationToken)
 			            .ConfigureAwait(false);
+
+			_settingsOriginal = _settingsActual.Clone();
 
 			HasUnsavedChanges = HasExternalChanges = false;
 		}
