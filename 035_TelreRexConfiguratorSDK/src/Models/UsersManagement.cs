@@ -184,6 +184,11 @@ namespace TelreRex.Configurator.SDK.Models
                     foreach (TelreRexUser user in args.OldItems)
                     {
                         UnsubscribeNotifications(user);
+                        var removed = _users.FirstOrDefault(desc => ((UserDescriptor)desc).Id == user.ID);
+                        if (removed != null)
+                        {
+                            _users.Remove(removed);
+                        }
                     }
 
                     break;
