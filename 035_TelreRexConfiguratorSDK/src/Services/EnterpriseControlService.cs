@@ -170,6 +170,7 @@ public class EnterpriseControlService : IEnterpriseControlService
 				.Aggregate(new StringBuilder(), (builder, s) => builder.Append(s).Append(' '))
 				.ToString();
 			Logger.LogError(errors);
+			serviceHttp.Dispose();
 			SetState(EnterpriseConnectionState.CannotConnect, errors);
 			return false;
 		}
@@ -180,7 +181,7 @@ public class EnterpriseControlService : IEnterpriseControlService
 	}
 	public void Disconnect()
 	{
-		if (ConnectionState == EnterpriseConnectionState.DisconnectedByUser)
+		if (ConnectionState == EnterpriseConnectionState.DisconnectedByUser && ServiceCheckConnectionTimer is null)
 		{
 			return;
 		}
