@@ -211,6 +211,9 @@ namespace TelreRex.Configurator.SDK.Services
             // Frees the slot whether the attempt succeeded, failed or was cancelled, so later
             // connects are not blocked.
             _connectTokens.TryRemove(server, out _);
+            // A retry loop refused while this attempt held the slot is started now instead.
+            if (!combineTokens.IsCancellationRequested && ServerStateHelper.IsDisconnectedWithTemporaryErrors(server.ServerState))
+                RepeatTryToConnect(server);
         }
 
         /// <summary>
