@@ -80,12 +80,13 @@ namespace TelreRex.Configurator.SDK
             }
             
             _lifetime.Cancel();
-            // Blocks until the polling loop ends, so the timer is not disposed while it is
-            // awaited.
-            StopRefreshInfoTaskAsync().GetAwaiter().GetResult();
-            
-            _periodicTimer.Dispose();
-            _lifetime.Dispose();
+            // Releases the timer only after the polling loop ends, so the timer is not disposed
+            // while it is awaited; the caller is not blocked meanwhile.
+            _ = StopRefreshInfoTaskAsync().ContinueWith(_ =>
+            {
+                _periodicTimer.Dispose();
+                _lifetime.Dispose();
+            }, TaskScheduler.Default);
         }
 
         /// <summary>
@@ -162,9 +163,9 @@ namespace TelreRex.Configurator.SDK
                         }
                         catch (Exception)
                         {
-                            // Any failure, timeout included, ends polling for good without
-                            // changing the displayed state.
-                            return;
+                            // Any failure, timeout included, skips this tick without changing
+                            // the displayed state; polling goes on at the next tick.
+                            continue;
                         }
                     }
 
