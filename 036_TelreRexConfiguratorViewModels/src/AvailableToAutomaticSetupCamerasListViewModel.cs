@@ -200,7 +200,7 @@ public class AvailableToAutomaticSetupCamerasListViewModel : ViewModelBase, IDra
                     cam.Name,
                     cam.HwAddr,
                     GetChannelIdFor(cam.Address),
-                    GetErrorsFor(cam.CamIndex)
+                    GetErrorsFor(GetChannelIdFor(cam.Address))
                 )).OrderBy(cam =>
                 {
                     // An address that fails to parse sorts as IPAddress.Any, that is all zero
