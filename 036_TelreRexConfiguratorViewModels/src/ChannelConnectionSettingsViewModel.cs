@@ -329,6 +329,7 @@ namespace TelreRex.Configurator.ViewModels
         {
             ApplySomething(async () =>
             {
+                bool reEnable = false;
                 try
                 {
                     // While settings are saved, child view models raise change events. This flag
@@ -342,6 +343,7 @@ namespace TelreRex.Configurator.ViewModels
                     if (channel.IsEnabled)
                     {
                         channel.Disable();
+                        reEnable = true;
                         // The 3-second pause after Disable gives the channel time to stop before
                         // its settings are rewritten. It is cancelled only by the lifetime token,
                         // not by the 16-second timeout.
@@ -384,6 +386,7 @@ namespace TelreRex.Configurator.ViewModels
 
                     channel.SetAutoConnectToOnvifCameraState();
                     channel.Enable();
+                    reEnable = false;
 
                     // The channel is expected to come up, go down once and come up again after
                     // auto-connect. Each wait returns at once if the channel is already in the
@@ -397,6 +400,9 @@ namespace TelreRex.Configurator.ViewModels
                 }
                 finally
                 {
+                    // A step that failed before the channel was switched on turns it back on.
+                    if (reEnable)
+                        _settingsDescriptor.Channel.Enable();
                     _ignorePropertyChanged = false;
                     ExecuteRefresh();
                 }
@@ -688,23 +694,28 @@ namespace TelreRex.Configurator.ViewModels
                 channel.Disable();
             }
 
-            // Both child applies share one 8-second budget plus the lifetime token. The connection
-            // point is applied before the manual settings.
-            using (var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(8)))
-            using (var combined = CancellationTokenSource.CreateLinkedTokenSource(_lifetime.Token, timeout.Token))
+            try
             {
-                if (ConnectionPointSettingsViewModel is not null)
-                    await ConnectionPointSettingsViewModel.ExecuteApplySettingAsync(combined.Token);
-                if (ManualSettingsViewModel is not null)
-                    await ManualSettingsViewModel.ExecuteApplySettingAsync(combined.Token);
+                // Both child applies share one 8-second budget plus the lifetime token. The connection
+                // point is applied before the manual settings.
+                using (var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(8)))
+                using (var combined = CancellationTokenSource.CreateLinkedTokenSource(_lifetime.Token, timeout.Token))
+                {
+                    if (ConnectionPointSettingsViewModel is not null)
+                        await ConnectionPointSettingsViewModel.ExecuteApplySettingAsync(combined.Token);
+                    if (ManualSettingsViewModel is not null)
+                        await ManualSettingsViewModel.ExecuteApplySettingAsync(combined.Token);
+                }
             }
-
-            if (channelIsEnabled)
+            finally
             {
-                // This delay runs outside the 8-second timeout. If the view model closes during
-                // it, the channel stays disabled.
-                await Task.Delay(TimeSpan.FromSeconds(3), _lifetime.Token);
-                channel.Enable();
+                if (channelIsEnabled)
+                {
+                    // This delay runs outside the 8-second timeout. If the view model closes during
+                    // it, the channel stays disabled.
+                    await Task.Delay(TimeSpan.FromSeconds(3), _lifetime.Token);
+                    channel.Enable();
+                }
             }
         }
 
