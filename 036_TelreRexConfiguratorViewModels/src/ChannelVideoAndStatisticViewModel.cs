@@ -518,7 +518,14 @@ public class ChannelVideoAndStatisticViewModel : ViewModelBase
             case nameof(CommonSettings.HasUnsavedChanges):
                 if (CommonSettings!.HasUnsavedChanges)
                 {
-                    await CommonSettings.SaveAsync(_traceSystem.Trace, _lifetime.Token, false);
+                    try
+                    {
+                        await CommonSettings.SaveAsync(_traceSystem.Trace, _lifetime.Token, false);
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        // The screen closed while the save was still running.
+                    }
                 }
 
                 break;
