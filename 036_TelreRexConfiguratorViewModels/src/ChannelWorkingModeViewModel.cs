@@ -136,6 +136,8 @@ namespace TelreRex.Configurator.ViewModels
         {
             _settingsDescriptor.Restarted -= this.OnSettingsDescriptorRestarted;
             _settingsDescriptor.Stopped -= this.OnSettingsDescriptorStopped;
+            this.Stop();
+            Model?.Dispose();
             // Cancel before Dispose so a pending save sees the cancellation rather than a disposed
             // source.
             _lifetime.Cancel();
@@ -172,6 +174,14 @@ namespace TelreRex.Configurator.ViewModels
             {
                 MessageQueue.Enqueue(Localization.SetSettingError + ": " + exception.Message);
             }
+            finally
+            {
+                if (!cancellationToken.IsCancellationRequested)
+                {
+                    _timeZonesWatcher = _settingsDescriptor.CreateTimeZonesSettingsWatcher();
+                    _timeZonesWatcher.PropertyChanged += TimeZonesWatcherOnPropertyChanged;
+                }
+            }
         }
 
         private void Start()
@@ -180,8 +190,9 @@ namespace TelreRex.Configurator.ViewModels
             Model?.Dispose();
             Model = _settingsDescriptor.CreateChannelRecordingSettings();
             HasTimeZonesExternalChanges = false;
-            // Start replaces the watcher without calling Stop, so callers that restart must not
-            // skip Stop or the old watcher keeps firing.
+            // Start stops the previous watcher before replacing it, so the old watcher does not
+            // keep firing.
+            this.Stop();
             _timeZonesWatcher = _settingsDescriptor.CreateTimeZonesSettingsWatcher();
             _timeZonesWatcher.PropertyChanged += TimeZonesWatcherOnPropertyChanged;
 

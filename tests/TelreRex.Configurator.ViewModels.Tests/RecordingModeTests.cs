@@ -44,6 +44,24 @@ public class RecordingModeTests
         }
     }
 
+    [Fact]
+    public async Task A_time_zone_changed_elsewhere_after_an_apply_is_flagged_on_the_channel_s_page()
+    {
+        using var standIn = new StandIn();
+        var channels = await ConnectAsync(standIn);
+        var page = new ChannelWorkingModeViewModel(new ChannelWorkingModeSettingsDescriptor(channels[0]), new ServerPagesTests.Trace());
+        var zone = page.Model.TimeZoneModes[0];
+        zone.Permanent = zone.PermanentPossibleValues.First(value => value != zone.Permanent);
+        page.ApplySettingsCommand.Execute(null);
+        await StandIn.WaitFor(() => !page.Model.HasUnsavedChanges);
+
+        using var zones = ((SDK.Models.Servers.VideoServer)channels[0].Server).GetTimeZonesSettings();
+        zones.AddTimeZone();
+        await zones.SaveAsync(null, StandIn.Timeout);
+
+        await StandIn.WaitFor(() => page.HasTimeZonesExternalChanges);
+    }
+
     internal static async Task<VideoChannel[]> ConnectAsync(StandIn standIn)
     {
         var server = new SDK.Models.Servers.VideoServer(new ServerHostInfo("127.0.0.1", (uint)standIn.Server.Port)) { Credentials = new SDK.Models.Credential("root", "root") };

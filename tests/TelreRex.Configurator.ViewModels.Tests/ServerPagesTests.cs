@@ -104,7 +104,7 @@ public class ServerPagesTests
         Assert.Equal(dialog.ChannelIds.Take(2), saved.Commands.Cast<CameraMacroCommandBase>().Select(step => step.ChannelId));
     }
 
-    private sealed class Trace : ITraceSystem
+    internal sealed class Trace : ITraceSystem
     {
         public ReadOnlyObservableCollection<string> Messages { get; } = new([]);
 
