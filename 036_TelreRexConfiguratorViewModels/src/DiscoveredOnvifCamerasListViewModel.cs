@@ -402,8 +402,8 @@ namespace TelreRex.Configurator.ViewModels
 
 
         /// <summary>
-        /// Async void command handler; exceptions from the dialog or from changing the IP are not
-        /// caught here.
+        /// Async void command handler; exceptions from the dialog are not caught here, and errors
+        /// from changing the IP are reported in the message queue.
         /// </summary>
         private async void ShowChangeCameraIpDialog(DiscoveredOnvifCamera? camera)
         {
@@ -447,12 +447,23 @@ namespace TelreRex.Configurator.ViewModels
             var maskBitsCount = new BitArray(mask.GetAddressBytes())
                 .Cast<bool>()
                 .Count(bit => bit);
-            using var changeIpService = _server.CreateChangeCameraIpService(_discoveryService, new NetworkCredential(viewModel.Login, viewModel.Password));
-            using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
-            using var combined = CancellationTokenSource.CreateLinkedTokenSource(_lifetime.Token, timeout.Token);
-            // The old address and port identify the camera; a failure or the 10-second timeout
-            // throws to the caller.
-            await changeIpService.ChangeIpAsync(ip, (ushort)camera.Port, cameraNewIp, maskBitsCount, combined.Token);
+            try
+            {
+                using var changeIpService = _server.CreateChangeCameraIpService(_discoveryService, new NetworkCredential(viewModel.Login, viewModel.Password));
+                using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+                using var combined = CancellationTokenSource.CreateLinkedTokenSource(_lifetime.Token, timeout.Token);
+                // The old address and port identify the camera; a failure or the 10-second timeout
+                // is reported in the message queue.
+                await changeIpService.ChangeIpAsync(ip, (ushort)camera.Port, cameraNewIp, maskBitsCount, combined.Token);
+            }
+            catch (OperationCanceledException)
+            {
+                _messageQueue.Enqueue(Localization.ServerTimeoutError);
+            }
+            catch (Exception ex)
+            {
+                _messageQueue.Enqueue(ex.Message);
+            }
         }
     }
 }
