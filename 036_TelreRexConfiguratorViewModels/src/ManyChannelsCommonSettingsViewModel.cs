@@ -562,6 +562,7 @@ namespace TelreRex.Configurator.ViewModels
             // This is reset in finally, so every path, including failures, unblocks the command.
             IsApplyingInProcess = true;
 
+            var channelsDisabled = false;
 
             try
             {
@@ -571,6 +572,8 @@ namespace TelreRex.Configurator.ViewModels
                 // all of them restart around the apply.
                 if (channelIsEnabled != false)
                 {
+                    channelsDisabled = true;
+
                     CommonSettings.DisableChannels();
                 }
 
@@ -605,6 +608,8 @@ namespace TelreRex.Configurator.ViewModels
                     // cancels it and the channels stay disabled.
                     await Task.Delay(TimeSpan.FromSeconds(3), _lifetime.Token);
 
+                    channelsDisabled = false;
+
                     CommonSettings.EnableChannels();
                 }
             }
@@ -629,6 +634,19 @@ namespace TelreRex.Configurator.ViewModels
             }
             finally
             {
+                // A failed apply still turns the channels back on, unless the view was closed.
+                if (channelsDisabled && !_lifetime.IsCancellationRequested)
+                {
+                    try
+                    {
+                        CommonSettings.EnableChannels();
+                    }
+                    catch (Exception exception)
+                    {
+                        MessageQueue.Enqueue($"{Localization.SetSettingError}: {exception.Message}");
+                    }
+                }
+
                 IsApplyingInProcess = false;
             }
         }
