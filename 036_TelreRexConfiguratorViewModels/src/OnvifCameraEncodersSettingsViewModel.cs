@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -155,9 +156,9 @@ namespace TelreRex.Configurator.ViewModels
                 Model.CheckForUnsavedChanges();
                 if (sender is VideoEncoderSettingsViewModel vm)
                 {
-                    // The screen's error flag takes the value of whichever editor raised the
-                    // event.
-                    HasErrorsOnvif = vm.HasErrorsOnvif;
+                    // The screen's error flag is set while any editor still reports an
+                    // error.
+                    HasErrorsOnvif = Encoders.Any(x => x.HasErrorsOnvif);
                 }
                 ApplySettingsCommand.RaiseCanExecuteChanged();
             }
@@ -281,7 +282,7 @@ namespace TelreRex.Configurator.ViewModels
             }
 
             using (var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(8)))
-            using (var combined = CancellationTokenSource.CreateLinkedTokenSource(_lifetime.Token, timeout.Token))
+            using (var combined = CancellationTokenSource.CreateLinkedTokenSource(_lifetime?.Token ?? CancellationToken.None, timeout.Token))
             {
                 IsSaveInProgress = true;
                 try
