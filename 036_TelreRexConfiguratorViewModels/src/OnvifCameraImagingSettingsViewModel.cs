@@ -2466,8 +2466,8 @@ namespace TelreRex.Configurator.ViewModels
 
         /// <summary>
         /// Stops the live picture and cancels any load or save that is still running. _lifetime is
-        /// set to null afterwards, and a save started before the next InitializeAsync would
-        /// dereference it.
+        /// set to null afterwards, and a save started before the next InitializeAsync is
+        /// skipped.
         /// </summary>
         private void DescriptorOnStopped(object sender, EventArgs e)
         {
@@ -2513,8 +2513,9 @@ namespace TelreRex.Configurator.ViewModels
         private async void ExecuteApplySettingAsync()
         {
             // A missing Model, for example while a refresh is running or after a failed load,
-            // makes this a no-op. A second click during a save is ignored as well.
-            if (Model is null || IsSaveInProgress)
+            // makes this a no-op, and so does a stopped stream. A second click during a save is
+            // ignored as well.
+            if (Model is null || IsSaveInProgress || _lifetime is null)
             {
                 return;
             }
