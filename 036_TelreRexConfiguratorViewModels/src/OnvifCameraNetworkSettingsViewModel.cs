@@ -252,8 +252,8 @@ public class OnvifCameraNetworkSettingsViewModel : ViewModelBase
     private async void ExecuteApplySettingAsync()
     {
         // A null Model means the load failed or a refresh is in progress. The IsSaveInProgress
-        // check keeps two applies from overlapping.
-        if (Model == null || IsSaveInProgress)
+        // check keeps two applies from overlapping. A null lifetime means close or stop ran.
+        if (Model == null || IsSaveInProgress || _lifetime == null)
             return;
 
         IsSaveInProgress = true;
@@ -262,8 +262,8 @@ public class OnvifCameraNetworkSettingsViewModel : ViewModelBase
         {
             using var setSettingTimeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
             // Linked token: the save stops on whichever comes first, the 10 second timeout or the
-            // lifetime cancel from close or stop. This dereferences _lifetime, which close and
-            // stop both set to null.
+            // lifetime cancel from close or stop. _lifetime is checked above, because close and
+            // stop both set it to null.
             using var setSettingToken = CancellationTokenSource.CreateLinkedTokenSource(_lifetime.Token, setSettingTimeout.Token);
             try
             {
@@ -288,33 +288,38 @@ public class OnvifCameraNetworkSettingsViewModel : ViewModelBase
                 if (!Model.IsDHCPEnabled)
                 {
                     // The channel is disabled while its connection is rewritten, and only
-                    // re-enabled if it was enabled before. If any step throws, the catch below
-                    // runs and the channel stays disabled.
+                    // re-enabled if it was enabled before. If any step throws, the channel is
+                    // re-enabled and then the catch below runs.
                     bool wasEnabled = _settingsDescriptor.Channel.IsEnabled;
                     if (wasEnabled)
                         _settingsDescriptor.Channel.Disable();
 
-                    onvifConnection.IP = Model.ManualAddress;
-                    // Only the first port of the protocol named exactly "RTSP" or "HTTP" is used.
-                    // If the protocol or its port is missing, the stored port keeps its old value.
-                    // The HTTP port becomes the ONVIF port.
-                    var rtsp = Model.Protocols.FirstOrDefault(p => p.Name == "RTSP");
-                    var rtspPort = rtsp?.Ports.FirstOrDefault();
-                    if (rtspPort != null)
-                        onvifConnection.Port = rtspPort.Value;
+                    try
+                    {
+                        onvifConnection.IP = Model.ManualAddress;
+                        // Only the first port of the protocol named exactly "RTSP" or "HTTP" is used.
+                        // If the protocol or its port is missing, the stored port keeps its old value.
+                        // The HTTP port becomes the ONVIF port.
+                        var rtsp = Model.Protocols.FirstOrDefault(p => p.Name == "RTSP");
+                        var rtspPort = rtsp?.Ports.FirstOrDefault();
+                        if (rtspPort != null)
+                            onvifConnection.Port = rtspPort.Value;
 
-                    var http = Model.Protocols.FirstOrDefault(p => p.Name == "HTTP");
-                    var httpPort = http?.Ports.FirstOrDefault();
-                    if (httpPort != null)
-                        onvifConnection.PortOnvif = httpPort.Value;
+                        var http = Model.Protocols.FirstOrDefault(p => p.Name == "HTTP");
+                        var httpPort = http?.Ports.FirstOrDefault();
+                        if (httpPort != null)
+                            onvifConnection.PortOnvif = httpPort.Value;
 
-                    await onvifConnection.SaveAsync(s => _traceSystem.Trace(s), setSettingToken.Token, false);
-                    // Waits 3 seconds after saving before the channel is re-enabled. A cancel or
-                    // timeout during this wait skips the re-enable.
-                    await Task.Delay(TimeSpan.FromSeconds(3), setSettingToken.Token);
-
-                    if (wasEnabled)
-                        _settingsDescriptor.Channel.Enable();
+                        await onvifConnection.SaveAsync(s => _traceSystem.Trace(s), setSettingToken.Token, false);
+                        // Waits 3 seconds after saving before the channel is re-enabled. A cancel or
+                        // timeout during this wait re-enables it at once.
+                        await Task.Delay(TimeSpan.FromSeconds(3), setSettingToken.Token);
+                    }
+                    finally
+                    {
+                        if (wasEnabled)
+                            _settingsDescriptor.Channel.Enable();
+                    }
                 }
             }
             catch (Exception ex)

@@ -92,8 +92,9 @@ namespace TelreRex.Configurator.ViewModels
 
         private async void ExecuteRebootCommand()
         {
-            // Repeated clicks are ignored while a reboot is still running.
-            if (IsSaveInProgress)
+            // Repeated clicks are ignored while a reboot is still running, and so are clicks
+            // after the page stopped or closed.
+            if (IsSaveInProgress || _lifetime == null)
                 return;
             
             // The request ends after 8 seconds, or earlier if the page stops or closes.
