@@ -456,10 +456,9 @@ namespace TelreRex.Configurator.ViewModels
         private async Task DoAsyncOperation(Func<CancellationToken, Task> action, string errorMessage, Action finallyAction)
         {
             using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(8));
-            // _lifetime must not be null here. Stop sets it to null, so any command run after a
-            // stop and before InitializeAsync runs again throws at this line, outside the try
-            // block.
-            using var combined = CancellationTokenSource.CreateLinkedTokenSource(_lifetime.Token, timeout.Token);
+            // Stop sets _lifetime to null, so a command run after a stop and before
+            // InitializeAsync runs again gets an already cancelled token.
+            using var combined = CancellationTokenSource.CreateLinkedTokenSource(_lifetime?.Token ?? new CancellationToken(true), timeout.Token);
             try
             {
                 await action(combined.Token);
@@ -526,12 +525,12 @@ namespace TelreRex.Configurator.ViewModels
                     IsToursSaveInProgress = true;
                     await tour.RemoveAsync(_traceSystem.Trace, cancellationToken);
 
-                    // The active tour is reassigned before the removal, so FirstOrDefault may pick
-                    // the tour being removed when it is first in the list; the selection below is
-                    // taken after the removal.
+                    // The active tour is reassigned before the removal, so the tour being removed
+                    // is skipped when picking the next one; the selection below is taken after the
+                    // removal.
                     if (ServerActiveTour == tour)
                     {
-                        ServerActiveTour = Tours.FirstOrDefault();
+                        ServerActiveTour = Tours.FirstOrDefault(t => t != tour);
                     }
                     
                     Tours.Remove(tour);
@@ -548,6 +547,8 @@ namespace TelreRex.Configurator.ViewModels
         /// </summary>
         private async void NewPositionCommandExecute()
         {
+            if (_lifetime is null)
+                return;
             var viewModel = _viewModelFactory.CreateViewModel<AskNameDialogViewModel>();
             string name;
             using (_dialogSession = new CancellationTokenSource())
@@ -605,6 +606,8 @@ namespace TelreRex.Configurator.ViewModels
         /// </summary>
         private async void ModifyPositionCommandExecute(PTZPreset preset)
         {
+            if (_lifetime is null)
+                return;
             var viewModel = _viewModelFactory.CreateViewModel<AskNameDialogViewModel>();
             // A null preset passes the dialog with no initial name, but preset.token below would
             // then throw; that throw is caught and reported by DoAsyncOperation.
