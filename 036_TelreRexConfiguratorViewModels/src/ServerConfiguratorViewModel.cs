@@ -163,6 +163,7 @@ public abstract class ServerConfiguratorViewModel : ViewModelBase
         // error, or without Ctrl, this is a plain reconnect.
         if (Keyboard.Modifiers.HasFlag(ModifierKeys.Control) && InvalidConfigurationContext != null)
         {
+            var invalidConfigurationContext = InvalidConfigurationContext;
             var enterJunkSetting = _viewModelFactory.CreateViewModel<AskStringDialogViewModel>(null);
             enterJunkSetting.Caption = Localization.EnterJunkSettingCaption;
             var result = await _dialogService.ShowDialogAsync(enterJunkSetting, DialogHostId, _lifetime.Token) as string;
@@ -170,7 +171,7 @@ public abstract class ServerConfiguratorViewModel : ViewModelBase
             // try is never an empty string.
             if (result != null && !string.IsNullOrEmpty(result))
             {
-                InvalidConfigurationContext.JunkSettingForTheNextTryToConnect = result;
+                invalidConfigurationContext.JunkSettingForTheNextTryToConnect = result;
                 ConnectAsync();
             }
         }
