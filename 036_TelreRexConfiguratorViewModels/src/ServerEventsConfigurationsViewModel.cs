@@ -136,15 +136,15 @@ public class ServerEventsConfigurationsViewModel : ViewModelBase, ISettingsViewM
         _serverChannelsNotifications = new ChangeNotificationWrapper(_settingsDescriptor.Server.VideoChannels);
         _serverChannelsNotifications.CollectionChanged += ServerChannelsNotificationsOnCollectionChanged;
 
-        AddUserCommand = new Command(AddUserCommandExecute);
-        AddTimerCommand = new Command(AddTimerCommandExecute);
-        AddCameraEventCommand = new Command(AddCameraEventCommandExecute);
-        AddCameraPinEventCommand = new Command(AddCameraPinEventCommandExecute);
+        AddUserCommand = new Command(AddUserCommandExecute, () => Model != null);
+        AddTimerCommand = new Command(AddTimerCommandExecute, () => Model != null);
+        AddCameraEventCommand = new Command(AddCameraEventCommandExecute, () => Model != null);
+        AddCameraPinEventCommand = new Command(AddCameraPinEventCommandExecute, () => Model != null);
         RemoveCommand = new Command<object>(RemoveCommandExecute);
 
         // Uses whatever token source _lifetime holds when the command runs. After
         // DescriptorOnStopped or CloseAsync, _lifetime is null until InitializeAsync runs again.
-        ApplySettingsCommand = new Command(async () => { await ExecuteApplySettingAsync(_lifetime.Token); }, () => HasUnsavedChanges);
+        ApplySettingsCommand = new Command(async () => { await ExecuteApplySettingAsync(_lifetime?.Token ?? new CancellationToken(true)); }, () => HasUnsavedChanges);
         RefreshSettingsCommand = new Command(ExecuteRefresh, () => HasExternalChanges);
 
         _settingsDescriptor.Restarted += DescriptorOnRestarted;
