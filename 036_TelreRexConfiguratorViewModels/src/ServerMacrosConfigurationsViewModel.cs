@@ -125,6 +125,8 @@ public class ServerMacrosConfigurationsViewModel : ViewModelBase
 
     private async void EditMacroCommandExecute(MacroDescriptor desc)
     {
+        if (_lifetime is null)
+            return;
         var dialogViewModel = _viewModelFactory.CreateViewModel<EditMacroDialogViewModel>(new EditMacroDialogViewModel.ConstructorArgs(desc.Id, false, _settingsDescriptor.Server));
         using (_dialogSession = new CancellationTokenSource())
         using (var combined = CancellationTokenSource.CreateLinkedTokenSource(_lifetime.Token, _dialogSession.Token))
@@ -146,6 +148,8 @@ public class ServerMacrosConfigurationsViewModel : ViewModelBase
 
     private async void RemoveMacroCommandExecute(MacroDescriptor desc)
     {
+        if (_lifetime is null)
+            return;
         var question = string.Format(SDK.Localization.RemoveMacroQuestion, desc.Name);
         var dialogViewModel = _viewModelFactory.CreateViewModel<YesNoDialogViewModel>(question);
         object result;
@@ -174,6 +178,8 @@ public class ServerMacrosConfigurationsViewModel : ViewModelBase
 
     private async void AddMacroCommandExecute()
     {
+        if (_lifetime is null || _macrosList is null)
+            return;
         // Picks the lowest id not used by any listed macro, e.g. ids 0, 1, 3 give 2. This needs
         // InitializeAsync to have filled _macrosList first.
         var id = Enumerable.Range(0, int.MaxValue).First(i => _macrosList.All(desc => desc.Id != i));
