@@ -47,6 +47,14 @@ public class SensorDataViewModel : ViewModelBase
 
     private void OnCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
     {
+        if (e.OldItems != null)
+        {
+            foreach (var item in e.OldItems.OfType<SensorBase>())
+            {
+                item.UnsubscribeVideoAnalytics();
+            }
+        }
+
         // On any change every sensor now in the list is asked to subscribe again, not only added
         // ones.
         if (sender is IReadOnlyList<SensorBase> collection)
