@@ -20,6 +20,7 @@ public class VideoServerInTreeViewModel : ServerInTreeViewModel
 
     private readonly IViewModelFactory _viewModelFactory;
     private readonly IDispatcherService _dispatcherService;
+    private readonly SynchronizedObservableCollection<ITreeNodeViewModel, IVideoChannel> _channelsViewModels;
 
     public VideoServerInTreeViewModel(IVideoServer videoServer, IViewModelFactory viewModelFactory, IDispatcherService dispatcherService) : base(videoServer)
     {
@@ -28,10 +29,16 @@ public class VideoServerInTreeViewModel : ServerInTreeViewModel
 
         // Each video channel gets a VideoChannelInTreeViewModel from the factory; the list follows
         // videoServer.VideoChannels and receives the dispatcher service.
-        var channelsViewModels = new SynchronizedObservableCollection<ITreeNodeViewModel, IVideoChannel>(videoServer.VideoChannels,
+        var channelsViewModels = _channelsViewModels = new SynchronizedObservableCollection<ITreeNodeViewModel, IVideoChannel>(videoServer.VideoChannels,
             channel => _viewModelFactory.CreateViewModel<VideoChannelInTreeViewModel>(channel), null, _dispatcherService);
 
         // Children is read-only; changes come only from the synchronized collection.
         Children = new ReadOnlyObservableCollection<ITreeNodeViewModel>(channelsViewModels);
+    }
+
+    protected override async Task CloseAsync()
+    {
+        _channelsViewModels.Dispose();
+        await base.CloseAsync();
     }
 }
