@@ -184,6 +184,11 @@ namespace TelreRex.Configurator.SDK.Models
                     foreach (TelreRexUser user in args.OldItems)
                     {
                         UnsubscribeNotifications(user);
+                        var removed = _users.FirstOrDefault(desc => ((UserDescriptor)desc).Id == user.ID);
+                        if (removed != null)
+                        {
+                            _users.Remove(removed);
+                        }
                     }
 
                     break;
@@ -279,10 +284,9 @@ namespace TelreRex.Configurator.SDK.Models
             public String Name { get; }
 
             /// <summary>
-            /// True for every name except the two built-in accounts; the name and value are kept as
-            /// the code has them.
+            /// True for the two built-in accounts only, matched by their exact names.
             /// </summary>
-            public Boolean IsEmbeddedUser => Name != "root" && Name != "guest";
+            public Boolean IsEmbeddedUser => Name == "root" || Name == "guest";
 
             public Boolean IsRoot => Name == "root";
 
