@@ -30,6 +30,7 @@ namespace TelreRex.Configurator.ViewModels
         private VideoPlayer? _player;
         private readonly IVideoMessageSourceReporter _reporter;
         private CancellationTokenSource? _audioPipelineLifeTime;
+        private volatile bool _isClosing;
 
         #region VideoChannelViewModel
         /// <summary>
@@ -219,6 +220,7 @@ namespace TelreRex.Configurator.ViewModels
         /// </summary>
         protected override Task CloseAsync()
         {
+            _isClosing = true;
             IsAudioPlaying = false;
             StopPlayer();
             MessageQueue.Dispose();
@@ -342,6 +344,13 @@ namespace TelreRex.Configurator.ViewModels
             if (Interlocked.CompareExchange(ref _player, player, null) is not null)
             {
                 player.Dispose();
+            }
+
+            // A close or disable that ran during StartAsync found no player to stop.
+            if (_isClosing || !IsChannelEnabled)
+            {
+                StopPlayer();
+                return;
             }
 
             // When starting paused, one frame is fetched at once so the view still shows a
@@ -503,12 +512,13 @@ namespace TelreRex.Configurator.ViewModels
             // raised on the worker thread.
             Task.Factory.StartNew(async () =>
             {
+                CancellationTokenSource? ownLifeTime = null;
                 try
                 {
                     // The field is replaced on the worker thread, not before StartNew returns. A
                     // StopAudio in that gap sees the old source or null and cannot cancel this
                     // pipeline.
-                    using var lifeTime = _audioPipelineLifeTime = new CancellationTokenSource();
+                    using var lifeTime = ownLifeTime = _audioPipelineLifeTime = new CancellationTokenSource();
                     using var audioProvider = await Channel.SubscribeToAudioAsync(_audioPipelineLifeTime.Token);
                     var pipeline = new RealtimeAudioPipeline(audioProvider, new SmartAudioDecoderAdapter());
                     // Cancelling the lifetime disposes the pipeline, and that is what ends
@@ -548,9 +558,9 @@ namespace TelreRex.Configurator.ViewModels
                 }
                 finally
                 {
-                    // Clears the field even if a newer pipeline has already stored its own source,
-                    // so a later StopAudio may find null and leave that pipeline running.
-                    _audioPipelineLifeTime = null;
+                    // Clears the field only if it still holds this pipeline's source, so a newer
+                    // pipeline stays reachable for StopAudio.
+                    Interlocked.CompareExchange(ref _audioPipelineLifeTime, null, ownLifeTime);
                 }
             });
         }
