@@ -43,7 +43,8 @@ public class SensorEventArgsJsonConverter
 
         var deserializedTimeStamp = DateTime.Parse(
             timestamp,
-            CultureInfo.InvariantCulture);
+            CultureInfo.InvariantCulture,
+            DateTimeStyles.RoundtripKind);
 
         if (!values.TryGetValue("$type", out var typeName))
         {
@@ -81,7 +82,8 @@ public class SensorEventArgsJsonConverter
         writer.WritePropertyName("$type");
         writer.WriteStringValue(valueType.ToString());
         writer.WritePropertyName("Value");
-        writer.WriteStringValue(value.Value.ToString());
+        writer.WriteStringValue(
+            TypeDescriptor.GetConverter(valueType).ConvertToInvariantString(value.Value));
         writer.WritePropertyName("Timestamp");
         writer.WriteStringValue(
             value.Timestamp.ToString("o", CultureInfo.InvariantCulture));
@@ -91,6 +93,7 @@ public class SensorEventArgsJsonConverter
     private static Type ParseType(string typeName)
     {
         return Type.GetType(typeName, AssemblyResolver, null) ??
+               AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t is not null) ??
                throw new TypeLoadException($"Type '{typeName}' not found.");
     }
 
