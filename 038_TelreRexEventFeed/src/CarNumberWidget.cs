@@ -14,14 +14,18 @@ public class CarNumberWidget : NumberWidget
     private WidgetDescriptor _descriptor = new CarNumberWidgetDescriptor();
 
     /// <summary>
-    /// A new widget lists only recognized-plate events. Other kinds join through the toggle
-    /// properties below.
+    /// A new widget lists recognized-plate, unrecognized-plate and detected-car events. Other kinds
+    /// join through the toggle properties below.
     /// </summary>
     public CarNumberWidget()
     {
+        _showNotRecognized = true;
+        _showNotFound = true;
         EventTypes =
         [
-            typeof(CarNumberRecognizedEvent)
+            typeof(CarNumberRecognizedEvent),
+            typeof(CarNumberUnrecognizedEvent),
+            typeof(CarDetectedEvent)
         ];
         MaxEventCount = 50;
         EventImageSize = 200;

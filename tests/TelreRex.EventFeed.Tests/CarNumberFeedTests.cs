@@ -106,4 +106,18 @@ public class CarNumberFeedTests
             new[] { typeof(CarNumberRecognizedEvent), typeof(ParkingEnterEvent), typeof(ParkingExitEvent), typeof(CarAlarmEvent), typeof(CarNumberUnrecognizedEvent) },
             loaded.EventTypes);
     }
+
+    [Fact]
+    public void ANewPlateWidgetAsksForTheSameEventTypesBeforeAndAfterSaving()
+    {
+        var widget = new CarNumberWidget();
+        var serializer = new DataContractSerializer(typeof(CarNumberWidget));
+        using var stream = new MemoryStream();
+        serializer.WriteObject(stream, widget);
+        stream.Position = 0;
+
+        var loaded = (CarNumberWidget)serializer.ReadObject(stream)!;
+
+        Assert.Equal(loaded.EventTypes, widget.EventTypes);
+    }
 }
