@@ -480,7 +480,7 @@ public class FindCarNumberViewModel : FindNumberViewModel<CarNumberEventViewMode
 
             // A search cancelled while the traces were gathered leaves Pagination from the
             // previous search in place and loads no events.
-            if (IsOperationCancelled)
+            if (cancellationToken.IsCancellationRequested)
             {
                 return;
             }

@@ -170,7 +170,7 @@ public class FindCodeViewModel : Common.ViewModels.FindTextEventViewModel<CodeEv
             TotalCount = marks.Count;
             // Cancellation is checked only after the total is set, so a cancelled search still
             // reports the count but builds no pagination.
-            if (IsOperationCancelled)
+            if (cancellationToken.IsCancellationRequested)
             {
                 return;
             }

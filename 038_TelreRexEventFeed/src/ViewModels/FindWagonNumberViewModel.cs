@@ -116,7 +116,7 @@ public class FindWagonNumberViewModel : FindNumberViewModel<WagonNumberEventView
 
 			// A cancelled search stops with TotalCount already updated, and Pagination still holds
 			// the previous search.
-			if (IsOperationCancelled)
+			if (cancellationToken.IsCancellationRequested)
 			{
 				return;
 			}

@@ -289,25 +289,30 @@ public abstract class FindTextEventViewModel<TTextEvent> : ViewModelBase
         // Results from the previous run are dropped before the new search starts, so pages from
         // two searches never mix in the list.
         Events.Clear();
+        Lifetime? operation = null;
 
         try
         {
             using (var cancellation = CreateToken())
             {
+                operation = CancelOperation;
                 await SearchAsync(cancellation.Token).ConfigureAwait(true);
             }
         }
         catch (Exception ex)
         {
             // Если операция была отменена (нажатием кнопки), то игнорируется
-            if (!IsOperationCancelled)
+            if (operation is null ? !IsOperationCancelled : !operation.Token.IsCancellationRequested)
             {
                 SetError(ex);
             }
         }
         finally
         {
-            IsSearching = false;
+            if (operation is null || ReferenceEquals(operation, CancelOperation))
+            {
+                IsSearching = false;
+            }
         }
     }
     
