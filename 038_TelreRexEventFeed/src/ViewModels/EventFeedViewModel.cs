@@ -444,12 +444,14 @@ public class EventFeedViewModel : ViewModelBase
     /// </summary>
     private async void ExpandEvent(AnalyticsEventViewModel ev)
     {
+        ExpandedEventViewModel? expandedEvent = null;
         try
         {
             var expandEventParameter = new ExpandEventParameter(ev, GetNextItemAsync, GetPrevItemAsync,
                 CanMoveNext, CanMovePrev, GetCollectionCount, MoveCurrentTo);
 
             ExpandedEventViewModel = ViewModelFactory.CreateViewModel<ExpandedEventViewModel>(expandEventParameter);
+            expandedEvent = ExpandedEventViewModel;
 
             if (ExpandedEventViewModel is not null)
             {
@@ -466,8 +468,13 @@ public class EventFeedViewModel : ViewModelBase
         finally
         {
             ((System.Collections.Specialized.INotifyCollectionChanged) AnalyticsEventsListView).CollectionChanged -= ExpandedEventViewModel_ChangeStateNavigationButtons;
-            CatelViewModelHelper.Destroy(ExpandedEventViewModel);
-            ExpandedEventViewModel = null;
+            // A second expand may have replaced ExpandedEventViewModel meanwhile, so only this
+            // call's instance is destroyed, and the property is cleared only if it still holds it.
+            CatelViewModelHelper.Destroy(expandedEvent);
+            if (ReferenceEquals(ExpandedEventViewModel, expandedEvent))
+            {
+                ExpandedEventViewModel = null;
+            }
         }
     }
 

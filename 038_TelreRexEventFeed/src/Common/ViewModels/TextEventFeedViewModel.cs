@@ -530,6 +530,7 @@ public abstract class TextEventFeedViewModel<TTextEvent> : ViewModelBase
             return;
         }
 
+        ExpandedEventViewModel expandedEvent = null;
         try
         {
             var expandEventParameter = new ExpandEventParameter(@event,
@@ -540,6 +541,7 @@ public abstract class TextEventFeedViewModel<TTextEvent> : ViewModelBase
                 GetCollectionCount,
                 MoveCurrentTo);
             ExpandedEventViewModel = ViewModelFactory.CreateViewModel<ExpandedEventViewModel>(expandEventParameter);
+            expandedEvent = ExpandedEventViewModel;
 
             // The navigation buttons are refreshed whenever the list view changes while the
             // expanded event is open, so next and previous stay consistent with the current count.
@@ -565,15 +567,14 @@ public abstract class TextEventFeedViewModel<TTextEvent> : ViewModelBase
         }
         finally
         {
-            // ExpandedEventViewModel is a shared property, so a second expand started meanwhile
-            // replaces it, and this cleanup then acts on whichever instance is current at that
-            // moment.
-            if (ExpandedEventViewModel != null)
+            // ExpandedEventViewModel is a shared property that a second expand may replace, so
+            // this cleanup acts on the instance created by this call.
+            if (expandedEvent != null)
             {
                 ((INotifyCollectionChanged)AnalyticsEventsListView).CollectionChanged -=
                     ExpandedEventViewModel_ChangeStateNavigationButtons;
-                PopDialog(ExpandedEventViewModel);
-                CatelViewModelHelper.Destroy(ExpandedEventViewModel);
+                PopDialog(expandedEvent);
+                CatelViewModelHelper.Destroy(expandedEvent);
             }
         }
     }
