@@ -60,9 +60,9 @@ public class EventFeedWidget : Widget, IFeedWidget
         EventTypes = _eventTypes is null
             ? new(EventFeedHelper.GetEventTypesForEventFeed())
             : new(_eventTypes.ToEventTypes());
-        // A null saved list restores the helper's full object-type list.
+        // A null saved list restores the helper's feed object-type list.
         ObjectTypes = _objectTypes is null
-            ? new(EventFeedHelper.GetAllObjectTypesForEventFeed())
+            ? new(EventFeedHelper.GetObjectTypesForEventFeed())
             : new(_objectTypes.ToObjectTypes());
         MaxEventCount = MaxEventCount <= 0 ? 50 : MaxEventCount;
         EventImageSize = EventImageSize <= 0 ? 200 : EventImageSize;
