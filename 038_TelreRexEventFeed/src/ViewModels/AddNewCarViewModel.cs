@@ -273,15 +273,16 @@ public class AddNewCarViewModel : WaitableViewModel<AddNumberResult>
 
     private async void AddNewColor()
     {
-        // The request is built from SelectedColor. With nothing selected, the method returns
-        // before freezing, sends nothing and leaves the input open.
-        if (SelectedColor == null) return;
+        // The request is built from the typed name and the chosen brush. With a blank name, the
+        // method returns before freezing, sends nothing and leaves the input open.
+        if (string.IsNullOrWhiteSpace(NewColor)) return;
 
         try
         {
             Freeze();
 
-            var request = new AddCarColor(SelectedColor.Name, SelectedColor.Color);
+            var color = Brush.Color;
+            var request = new AddCarColor(NewColor, (uint)(color.A << 24 | color.R << 16 | color.G << 8 | color.B));
 
             var newColor = await AddLogic.AddColorAsync(request, Lifetime.Token);
 
