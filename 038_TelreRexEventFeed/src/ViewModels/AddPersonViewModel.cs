@@ -322,7 +322,7 @@ namespace TelreRex.EventFeed.ViewModels
                 Name = PersonInfo.Name,
                 Patronymic = PersonInfo.Patronymic,
                 PhotoData = PersonInfo.RawPhoto,
-                GroupList = AvailablePersonGroups
+                GroupList = (AvailablePersonGroups ?? Enumerable.Empty<PersonGroupsViewModel>())
                     .Where(group => group.IsChecked)
                     .Select(group => group.Group)
                     .ToList(),
