@@ -108,10 +108,11 @@ public class CarInParkingEditorViewModel : EditorViewModel<ChangeParkingRequest,
     }
 
     /// <summary>
-    /// Only a non-blank plate is required to apply. Parking and channel changes re-evaluate this
-    /// through OnPropertyChanged.
+    /// A non-blank plate and a channel are required to apply; opening also needs a parking. Parking
+    /// and channel changes re-evaluate this through OnPropertyChanged.
     /// </summary>
-    protected override bool CanApply() => !string.IsNullOrWhiteSpace(Number);
+    protected override bool CanApply() => !string.IsNullOrWhiteSpace(Number) && SelectedChannel != null
+        && (!IsOpenMode || SelectedParking != null);
 
     protected override ChangeParkingRequest GetParameter()
     {
