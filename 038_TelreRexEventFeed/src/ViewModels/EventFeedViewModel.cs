@@ -394,9 +394,22 @@ public class EventFeedViewModel : ViewModelBase
         AnalyticsEventsListView.SortDescriptions.Add(
             new SortDescription(nameof(AnalyticsEventViewModel.Timestamp), ListSortDirection.Descending));
 
+        if (AnalyticsEventsListView.SourceCollection is System.Collections.Specialized.INotifyCollectionChanged source)
+        {
+            source.CollectionChanged += EventsSource_CollectionChanged;
+        }
+
+        HasEvents = Events.Count > 0;
+
         IsEventsOnMapViewAccessible = EventsOnMapFactory.IsAvailable;
         EventsOnMapFactory.IsAvailableChanged += EventsOnMapFactory_IsAvailableChanged;
         return base.InitializeAsync();
+    }
+
+    private void EventsSource_CollectionChanged(object? sender,
+        System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+    {
+        HasEvents = Events.Count > 0;
     }
 
     private void EventsOnMapFactory_IsAvailableChanged(object? sender, EventArgs e)
@@ -482,8 +495,7 @@ public class EventFeedViewModel : ViewModelBase
         System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
     {
         ExpandedEventViewModel?.ChangeStateNavigationButtons();
-        // HasEvents is updated only from this handler, which is attached only while an event is
-        // expanded.
+        // HasEvents is also refreshed here while an event is expanded.
         HasEvents = Events.Count > 0;
     }
 
@@ -515,6 +527,10 @@ public class EventFeedViewModel : ViewModelBase
         SecurityCommandsTags.ExportSnapshotCommandTag.CanExecuteChanged -= SnapshotCommandTagOnCanExecuteChanged;
         EventsFilterViewModel.Refresh -= EventsFilterViewModel_Refresh;
         EventsOnMapFactory.IsAvailableChanged -= EventsOnMapFactory_IsAvailableChanged;
+        if (AnalyticsEventsListView.SourceCollection is System.Collections.Specialized.INotifyCollectionChanged source)
+        {
+            source.CollectionChanged -= EventsSource_CollectionChanged;
+        }
         AnalyticsEventsListView.Filter = null;
         CatelViewModelHelper.Destroy(EventsFilterViewModel);
         return base.CloseAsync();
