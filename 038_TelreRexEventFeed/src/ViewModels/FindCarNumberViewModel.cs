@@ -304,10 +304,10 @@ public class FindCarNumberViewModel : FindNumberViewModel<CarNumberEventViewMode
                 // AvailableGroups holds all groups gathered so far when CreateGroups is called on
                 // the next line.
                 AvailableGroups.AddRange(await carInfo.FillCarGroupsAsync(LifeTime.Token).ConfigureAwait(true));
-                SelectedGroups.AddRange(carInfo.CreateGroups(AvailableGroups));
+                SelectedGroups.AddRange(carInfo.CreateGroups(AvailableGroups).Where(g => SelectedGroups.All(s => !ReferenceEquals(s.Group, g.Group))).ToList());
                 UpdateGroupsCount();
                 AvailableColors.AddRange(await carInfo.FillCarColorsAsync(LifeTime.Token).ConfigureAwait(true));
-                SelectedColors.AddRange(carInfo.CreateColors(AvailableColors));
+                SelectedColors.AddRange(carInfo.CreateColors(AvailableColors).Where(c => SelectedColors.All(s => !ReferenceEquals(s.Color, c.Color))).ToList());
                 UpdateColorsCount();
 
                 AvailableOwners.AddRange(await carInfo.FillCarOwnersAsync(LifeTime.Token).ConfigureAwait(true));
