@@ -616,7 +616,12 @@ public class FindCarNumberViewModel : FindNumberViewModel<CarNumberEventViewMode
     {
         // Export requests every id from every page, not only pages already shown, and sorts the
         // merged result by timestamp ascending, unlike the descending trace order.
-        var request = new GetEventsRequest(Pagination!.GetAllPages(), false);
+        if (Pagination is null)
+        {
+            return Array.Empty<CarNumberEventViewModel>();
+        }
+
+        var request = new GetEventsRequest(Pagination.GetAllPages(), false);
         IEnumerable<List<CarNumberEventViewModel>> responses = await LoadManyAssistant.LoadAsync(GetNumbersPart(request, cancellationToken).InCompletionOrder(), cancellationToken).ConfigureAwait(false);
 
         List<CarNumberEventViewModel> result = responses.SelectMany(x => x).ToList();

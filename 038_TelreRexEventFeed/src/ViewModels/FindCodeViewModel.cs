@@ -352,7 +352,12 @@ public class FindCodeViewModel : Common.ViewModels.FindTextEventViewModel<CodeEv
     {
         // Export asks for every page of the last search, requested with false instead of the true
         // used for paging.
-        var codeEventsRequest = new GetEventsRequest(Pagination!.GetAllPages(), false);
+        if (Pagination is null)
+        {
+            return Array.Empty<CodeEventViewModel>();
+        }
+
+        var codeEventsRequest = new GetEventsRequest(Pagination.GetAllPages(), false);
         var codeRecognitionsTasks = GetCodesPart(codeEventsRequest, cancellationToken).InCompletionOrder();
         var responses = await LoadManyAssistant.LoadAsync(codeRecognitionsTasks, cancellationToken).ConfigureAwait(false);
         var result = responses.SelectMany(x => x).ToList();

@@ -287,6 +287,11 @@ public class FindWagonNumberViewModel : FindNumberViewModel<WagonNumberEventView
 		// The export requests every page's ids in one request rather than page by page. It merges
 		// all servers' results and sorts them oldest first, although the search itself asks for
 		// newest first.
+		if (Pagination is null)
+		{
+			return Array.Empty<WagonNumberEventViewModel>();
+		}
+
 		var request = new GetEventsRequest(Pagination.GetAllPages(), false);
 		var numberParts = GetNumbersPart(request, cancellationToken);
 		var eventsParts = await LoadManyAssistant.LoadAsync(numberParts.InCompletionOrder(), cancellationToken).ConfigureAwait(false);
