@@ -599,27 +599,32 @@ public abstract class ParkingSearchViewModel : WaitableViewModel<bool>
 
     // The old results are cleared first so they never mix with the new ones.
     Events.Clear();
+    Lifetime? operation = null;
     try
     {
       // The linked token fires when the view model's lifetime ends or when this search's own
       // operation is cancelled. CreateToken builds a new CancelOperation each time, so an earlier
       // Stop does not cancel a new search.
       using var cancellation = CreateToken();
+      operation = CancelOperation;
       await SearchAsync(cancellation.Token).ConfigureAwait(true);
     }
     catch (Exception ex)
     {
-      // IsOperationCancelled reads the current CancelOperation. An exception thrown after Stop is
+      // The check reads this search's own operation. An exception thrown after Stop is
       // therefore shown as a cancel, not as an error.
-      if (!IsOperationCancelled)
+      if (operation is null || !operation.Token.IsCancellationRequested)
         SetError(ex);
-      else
+      else if (ReferenceEquals(operation, CancelOperation))
         IsSearchCanceled = true;
     }
     finally
     {
-      IsSearchFinished = true;
-      IsSearching = false;
+      if (operation is null || ReferenceEquals(operation, CancelOperation))
+      {
+        IsSearchFinished = true;
+        IsSearching = false;
+      }
     }
   }
 
@@ -647,6 +652,7 @@ public abstract class ParkingSearchViewModel : WaitableViewModel<bool>
 
   private async Task SearchAsync(CancellationToken cancellationToken)
   {
+    var operation = CancelOperation;
     // The count is reset before loading so the previous total does not show during the load.
     TotalCountEvents = 0;
 
@@ -679,7 +685,7 @@ public abstract class ParkingSearchViewModel : WaitableViewModel<bool>
         break;
 
       // If no appearance matches the event's enter trace, null is passed on to the factory.
-      var appearance = appearances
+      var appearance = appearances?
         .FirstOrDefault(x => x.ID == ev.Enter.TraceID);
       ParkingViewModel? parkingEvent = await AnalyticsEventsFactory.CreateParkingViewModelWithoutImageAsync(ev, EventContext.ArchiveRestrict, appearance);
       if (parkingEvent is not null)
@@ -687,8 +693,9 @@ public abstract class ParkingSearchViewModel : WaitableViewModel<bool>
     }
 
     // View models are added only after the loop finishes, so nothing shows until all are built.
-    // After a cancel, the ones built so far are still added.
-    Events.AddRange(parkingEvents);
+    // After a cancel, the ones built so far are still added unless a newer search has started.
+    if (ReferenceEquals(operation, CancelOperation))
+      Events.AddRange(parkingEvents);
   }
 
   private async Task<IReadOnlyList<LicensePlateAppearance>?> GetRelatedCarEventAsync(
