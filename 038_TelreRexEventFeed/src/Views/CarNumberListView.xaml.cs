@@ -284,9 +284,9 @@ public partial class CarNumberListView : NumberListViewBaseControl
     {
         base.OnPropertyChanged(e);
         // A refresh runs when Count changes, when either Show flag changes in any direction, and
-        // only when ShowOnlyAlarmCar is switched on.
+        // when ShowOnlyAlarmCar changes in any direction.
         if (ReferenceEquals(e.Property, CountProperty)
-            || ReferenceEquals(e.Property, ShowOnlyAlarmCarProperty) && ShowOnlyAlarmCar
+            || ReferenceEquals(e.Property, ShowOnlyAlarmCarProperty)
             || ReferenceEquals(e.Property, ShowNotRecognizedProperty)
             || ReferenceEquals(e.Property, ShowNotFoundProperty))
         {
