@@ -28,7 +28,15 @@ public partial class FaceRecognitionListView : IFaceViewIdentifier
     {
         InitializeComponent();
         DataContextChanged += OnDataContextChanged;
+        Loaded += OnLoaded;
         Unloaded += OnUnloaded;
+    }
+
+    private void OnLoaded(object sender, RoutedEventArgs e)
+    {
+        if (_dt == null) return;
+        _dt.PropertyChanged -= DtOnPropertyChanged;
+        _dt.PropertyChanged += DtOnPropertyChanged;
     }
 
     private void OnUnloaded(object sender, RoutedEventArgs e)
