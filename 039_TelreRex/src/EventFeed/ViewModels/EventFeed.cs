@@ -312,19 +312,19 @@ public class EventFeed : NotifyObject, IEventFeed
 
 	/// <summary>
 	/// Adds each analyzable channel the user may add that is not already tracked and has an
-	/// analyzer running any of the given modules. A channel that matches several modules is yielded
-	/// once per match, and CanAddChannel is evaluated before any of them is added.
+	/// analyzer running any of the given modules. A channel that matches several modules is added
+	/// only once, and CanAddChannel is evaluated before any of them is added.
 	/// </summary>
 	public void AddAnalyticsChannelsByType(params AnalyticsModule[] analyticsModules)
 	{
 		foreach (var ch in
-						 from c in
+						 (from c in
 							 from ch in AnalyticsLinkService.GetAllAnalyzableChannel()
 										 .Where(CanAddChannel)
 							 from m in analyticsModules
 							 select new { ch, m }
 						 where ContainsAnalyticChannel(c.ch, c.m)
-						 select c.ch)
+						 select c.ch).Distinct())
 		{
 			AddChannel(ch);
 		}
@@ -365,7 +365,7 @@ public class EventFeed : NotifyObject, IEventFeed
 
 	private void InitializeTypes(IReadOnlyList<Type>? eventTypes)
 	{
-		foreach (var eventType in eventTypes)
+		foreach (var eventType in eventTypes ?? Array.Empty<Type>())
 		{
 			AddEventType(eventType);
 		}
