@@ -23,12 +23,15 @@ namespace TelreRex.EventFeed.ViewModels
             if (ev.ID == null)
                 return null;
 
-            // A known ID is merged into the existing group but still added below as a separate
+            // A known ID is merged into the existing group instead of being added as a separate
             // event.
             if (EventIDMap.TryGetValue(ev.ID, out var groupedEvent))
             {
                 if (groupedEvent is MultiCameraEventViewModel groupEvent)
+                {
                     groupEvent.AddEvent(ev);
+                    return groupedEvent;
+                }
             }
 
             // Counting notifications are returned without being stored, so they never take a slot
