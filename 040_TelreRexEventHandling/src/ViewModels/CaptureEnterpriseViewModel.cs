@@ -269,8 +269,12 @@ public class CaptureEnterpriseViewModel : ViewModelBase
 
             SetErrors(result.Errors);
         }
-        catch (Exception)
+        catch (OperationCanceledException)
         {
+        }
+        catch (Exception ex)
+        {
+            SetErrors(new[] { ex.Message });
         }
     }
 
@@ -287,8 +291,12 @@ public class CaptureEnterpriseViewModel : ViewModelBase
 
             SetErrors(result.Errors);
         }
-        catch (Exception)
+        catch (OperationCanceledException)
         {
+        }
+        catch (Exception ex)
+        {
+            SetErrors(new[] { ex.Message });
         }
     }
 
