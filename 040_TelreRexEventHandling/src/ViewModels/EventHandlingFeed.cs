@@ -209,15 +209,20 @@ public class EventHandlingFeed : NotifyObject, IEventHandlingFeed, IDisposable
                 
                 // Runs on the thread pool so the await foreach over the stream does not occupy the
                 // UI thread.
-                TaskWatcher.Watch(Task.Run(async () =>
-                        await LoadAndRefreshStreamAsync(_streamLifeTime.Token)),
+                var streamTask = Task.Run(async () =>
+                        await LoadAndRefreshStreamAsync(_streamLifeTime.Token));
+                TaskWatcher.Watch(streamTask,
                     "Error executing event receiving task");
 
-                // AcceptServiceAvailable turns true only a second after the stream task starts,
-                // giving the first batch time to arrive before the UI treats the service as ready.
+                // AcceptServiceAvailable turns true only a second after the stream task starts, and only
+                // if the service and its stream are still alive then, giving the first batch time to
+                // arrive before the UI treats the service as ready.
                 await Task.Delay(1000);
 
-                AcceptServiceAvailable = true;
+                if (EventAcceptService != null && !streamTask.IsCompleted)
+                {
+                    AcceptServiceAvailable = true;
+                }
             }
             else
             {
