@@ -218,7 +218,7 @@ public class EventHandlingViewModel : ViewModelBase
     /// </summary>
     private async void CaptureEventAsync(EnterpriseEventViewModel ev)
     {
-        if (EventAcceptService != null)
+        if (EventAcceptService != null && ev != null)
         {
             IsTaskedCapture = true;
             var captureResult = await EventAcceptService.CaptureEvent(ev.Id, _commandLifeTime.Token);
