@@ -134,19 +134,24 @@ namespace TelreRex.Export
                 while (waitToRead)
                 {
                     // The next wait is taken before reading, so the loop ends after the message
-                    // that is read once the channel completes.
-                    waitToRead = await VideoSource.VideoStream.WaitToReadAsync(cancellationToken)
+                    // that is read once the channel completes. After the end of recording nothing
+                    // more arrives, so what is buffered is read without waiting.
+                    waitToRead = _noMoreRecords || await VideoSource.VideoStream.WaitToReadAsync(cancellationToken)
                         .ConfigureAwait(false);
                         
                     if (!VideoSource.VideoStream.TryRead(out var message))
+                    {
+                        if (_noMoreRecords)
+                            break;
                         continue;
+                    }
 
                     // Only timed media messages are range checked; anything before the span start
                     // is skipped.
                     if ((message is IExportVideoMessage or IExportAudioMessage) && message.Timestamp < StartTime)
                         continue;
                         
-                    if (_noMoreRecords || (message is IExportVideoMessage or IExportAudioMessage) && message.Timestamp > EndTime)
+                    if ((message is IExportVideoMessage or IExportAudioMessage) && message.Timestamp > EndTime)
                         break;
 
                     if (message is IExportVideoMessage video)

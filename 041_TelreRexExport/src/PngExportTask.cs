@@ -20,8 +20,8 @@ namespace TelreRex.Export
         private readonly CancellationTokenSource _lifetimeTokenSource = new();
 
         /// <summary>
-        /// Set by the end-of-recording event; the read loop checks it after each message it reads
-        /// and stops reading.
+        /// Set by the end-of-recording event; the read loop then reads what is buffered without
+        /// waiting and stops when nothing is left.
         /// </summary>
         private bool _noMoreRecords;
         private readonly string _directoryName;
@@ -130,7 +130,7 @@ namespace TelreRex.Export
             using var exportWriter = new PngExportWriter(_directoryName);
             try
             {
-                while (
+                while (_noMoreRecords ||
                     await VideoSource.VideoStream.WaitToReadAsync(
                         cancellationToken).ConfigureAwait(false))
                 {
@@ -147,7 +147,6 @@ namespace TelreRex.Export
                             }
                         }
 
-                        if (_noMoreRecords) break;
                         if (exportMessage is IExportVideoAnalyticsMessage)
                             isExistDepthFrames = true;
 
@@ -228,6 +227,7 @@ namespace TelreRex.Export
                         // soon as both sides are present.
                         exportWriter.TrySaveFrames();
                     }
+                    else if (_noMoreRecords) break;
                 }
             }
             finally

@@ -7,17 +7,19 @@ using TelreRex.Codec.Tests;
 namespace TelreRex.Export.Tests;
 
 /// <summary>
-/// An archive source that has recorded its messages already: the channel is complete.
+/// An archive source that has recorded its messages already: the channel is complete, or, as the
+/// client's source leaves it at the end of recording, left open.
 /// </summary>
 internal sealed class ExportSource : IExportSource
 {
     private readonly Channel<IExportMessage> _messages = Channel.CreateUnbounded<IExportMessage>();
 
-    public ExportSource(IEnumerable<IExportMessage> messages)
+    public ExportSource(IEnumerable<IExportMessage> messages, bool complete = true)
     {
         foreach (var message in messages)
             _messages.Writer.TryWrite(message);
-        _messages.Writer.Complete();
+        if (complete)
+            _messages.Writer.Complete();
     }
 
     public string ServerName => "server";
@@ -25,6 +27,8 @@ internal sealed class ExportSource : IExportSource
     public event EventHandler EndOfRecording;
     public event EventHandler Disconnected;
     public ChannelReader<IExportMessage> VideoStream => _messages.Reader;
+
+    public void EndRecording() => EndOfRecording?.Invoke(this, EventArgs.Empty);
 
     public void Dispose()
     {

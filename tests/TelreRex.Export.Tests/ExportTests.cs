@@ -52,6 +52,21 @@ public class ExportTests
     }
 
     [Fact]
+    public async Task FramesStillBufferedAtTheEndOfRecordingAreExported()
+    {
+        // Two key frames recorded, three seconds asked for: the recording ends before the span does.
+        var video = ExportSource.Video(2);
+        var source = new ExportSource(video, complete: false);
+        using var task = _provider.CreateExportTask(source, Info(3), new WatermarkInfo(false, null), new CachingService());
+        source.EndRecording();
+
+        var result = await task.Start(new Progress<double>(), CancellationToken.None).WaitAsync(TimeSpan.FromSeconds(60));
+
+        var file = Assert.IsType<SuccessExportTaskResult>(result).File.FullName;
+        Assert.Equal([$"nb_read_packets={video.Count}"], Media.Probe(file, "stream=nb_read_packets -count_packets -select_streams v"));
+    }
+
+    [Fact]
     public async Task PngExportWritesEachVideoFrameFromTheKeyFrameOnWithItsDepthFrame()
     {
         var video = ExportSource.Video(1);
