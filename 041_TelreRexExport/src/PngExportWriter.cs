@@ -315,6 +315,8 @@ internal class PngExportWriter : IDisposable
         {
             // Six-digit counter then capture time, e.g. 000042_20240101_120000_123; the depth
             // image gets a "d" suffix.
+            using var imageHandle = image as IDisposable;
+            using var depthHandle = depth as IDisposable;
             var fileName = $"{_indexFrame++:D6}_{image.Timestamp:yyyyMMdd_HHmmss_fff}";
             SaveFrameAsPng(image, fileName);
             SaveFrameAsPng(depth, fileName, "d");
