@@ -73,9 +73,20 @@ public static class WatermarkImageCreator
         data = result.LockBits(new Rectangle(0, 0, result.Width, result.Height),
             ImageLockMode.ReadOnly, PixelFormat.Format32bppRgb);
 
-        // The returned bitmap wraps the locked pixel memory of the first bitmap rather than
-        // copying it.
-        return new Bitmap(watermarkWidth, watermarkHeight, data.Stride, PixelFormat.Format32bppRgb,data.Scan0);
+        // The returned bitmap is a copy of the locked pixel memory of the first bitmap, so the
+        // first bitmap can be released.
+        try
+        {
+            using (var view = new Bitmap(watermarkWidth, watermarkHeight, data.Stride, PixelFormat.Format32bppRgb,data.Scan0))
+            {
+                return new Bitmap(view);
+            }
+        }
+        finally
+        {
+            result.UnlockBits(data);
+            result.Dispose();
+        }
     }
 
     public static int GetFontSize(int frameWidth, int frameHeight, int fontSizeBase = 24)
