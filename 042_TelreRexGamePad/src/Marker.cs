@@ -22,12 +22,15 @@ internal class Marker : IGamePadMarker, IEquatable<IGamePadMarker>
 
     #region Implementation of IEquatable<IGamePadMarker>
     /// <summary>
-    /// Equals is overridden without GetHashCode, so hash-based collections still use reference
-    /// identity.
+    /// Equals and GetHashCode both use the Id, so hash-based collections treat equal markers alike.
     /// </summary>
     public bool Equals(IGamePadMarker? other)
     {
         return other is not null && other.Id == Id;
     }
+
+    public override bool Equals(object? obj) => Equals(obj as IGamePadMarker);
+
+    public override int GetHashCode() => Id.GetHashCode();
     #endregion
 }

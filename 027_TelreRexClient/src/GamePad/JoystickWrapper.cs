@@ -125,6 +125,8 @@ internal class JoystickWrapper : IJoystick, IHotKeysInputProvider
 			return other != null && Id == other.Id;
 		}
 
+		public override int GetHashCode() => Id.GetHashCode();
+
 		/// <inheritdoc />
 		public void Dispose()
 		{
