@@ -58,8 +58,13 @@ public record DeviceSchema(
             return TimeSpan.FromSeconds(10);
         }
 
-        // Input is parsed with the current culture, so "15" gives 15 seconds; empty, null or
-        // non-numeric text throws instead of defaulting.
+        // Input is parsed with the current culture, so "15" gives 15 seconds; empty or null
+        // text falls back to the 10-second default, and non-numeric text throws.
+        if (string.IsNullOrWhiteSpace(Data.Direction1.Verification.Soft.Wait_time.Input))
+        {
+            return TimeSpan.FromSeconds(10);
+        }
+
         return TimeSpan.FromSeconds(Double.Parse(Data.Direction1.Verification.Soft.Wait_time.Input));
     }
 }
