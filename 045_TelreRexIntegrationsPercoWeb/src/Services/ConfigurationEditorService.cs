@@ -127,7 +127,7 @@ public class ConfigurationEditorService : IConfigurationEditorService, IDisposab
         // Deletions run after the loop because each one saves and changes the current options;
         // deleting inside the loop would mix old and new server lists. Any failed delete returns
         // null for the whole description, and earlier deletes stay saved.
-        foreach (var pair in onDelete)
+        foreach (var pair in onDelete.DistinctBy(p => (p.Key, p.Value.VerifyPointId)))
         {
             var result = await DeleteBindingAsync(pair.Key, pair.Value.VerifyPointId, removePairConfigurationReporter, cancellationToken);
             if (!result)
@@ -299,9 +299,8 @@ public class ConfigurationEditorService : IConfigurationEditorService, IDisposab
             }
             pairs.Remove(analyticsServer);
             var newPairs = analyticsServer.Pairs.ToList();
-            // Matches by checkpoint id only, so if two pairs share a checkpoint the delete is
-            // refused rather than removing both.
-            if (newPairs.RemoveAll(r => r.VerifyPointId == pointId) != 1)
+            // Matches by checkpoint id only, so pairs that share a checkpoint are removed together.
+            if (newPairs.RemoveAll(r => r.VerifyPointId == pointId) == 0)
             {
                removePairConfigurationReporter.PairNotFound(host, pointId);
                 return null;
