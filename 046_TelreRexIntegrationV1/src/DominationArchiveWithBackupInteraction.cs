@@ -528,12 +528,12 @@ namespace TelreRex.IntegrationV1
         /// <summary>
         /// Maps a frame from a backup server back to how the caller sees it: the reserved channel
         /// number, the backup's marker, and reserved-server time. Example: with Offset +5 s a
-        /// backup frame stamped 10:00:35 is returned as 10:00:30. Messages from a zero-offset
+        /// backup frame stamped 10:00:35 is returned as 10:00:30. Messages from the original
         /// segment are returned as they are.
         /// </summary>
         private static ChannelMessage AdjustTimeAndSource(ChannelMessage message, Segment segment)
         {
-            if (segment.Offset == TimeSpan.Zero)
+            if (segment.ReservedChannel < 0)
             {
                 return message;
             }
@@ -963,14 +963,16 @@ namespace TelreRex.IntegrationV1
                     return item.Interaction;
                 }
 
+                IArchiveInteractionInternal? interaction = null;
                 try
                 {
                     // The backup subscription is created with a stub backup service, so it plays
                     // its own archive only and does not look for backups of its own.
-                    var interaction = (IArchiveInteractionInternal)backupServer.Archive.CreateSubscription(new BackupChannelServiceStub(), ServerProvider, isExport);
+                    interaction = (IArchiveInteractionInternal)backupServer.Archive.CreateSubscription(new BackupChannelServiceStub(), ServerProvider, isExport);
                     var report = await interaction.ConnectAsync(connectionInfo, cancellationToken);
                     if (report.IsSuccess == false)
                     {
+                        interaction.Dispose();
                         return null;
                     }
                     
@@ -991,6 +993,7 @@ namespace TelreRex.IntegrationV1
                 }
                 catch (Exception)
                 {
+                    interaction?.Dispose();
                     return null;
                 }
             }
@@ -1071,28 +1074,31 @@ namespace TelreRex.IntegrationV1
                         continue;
                     }
 
-                    IEnumerable<CachedRecords> actual;
-                    if (end is not null)
+                    lock (cachedRecords)
                     {
-                        actual = cachedRecords.Where(r => r.Range.Contains(new TimeRange(start, end.Value)));
-                    }
-                    else
-                    {
-                        var actualArray = cachedRecords.Where(r => r.Range.Contains(start)).ToArray();
-                        actual = actualArray.Any() ? actualArray :
-                            isForward ? TakeAfter(start, cachedRecords, r => r.Range) : TakeBefore(start, cachedRecords, r => r.Range);
-                    }
-
-                    foreach (var cached in actual)
-                    {
-                        var range = cached.Range;
-                        if (range.Contains(start))
+                        IEnumerable<CachedRecords> actual;
+                        if (end is not null)
                         {
-                            uncachedChannels.Remove(channel);
+                            actual = cachedRecords.Where(r => r.Range.Contains(new TimeRange(start, end.Value)));
+                        }
+                        else
+                        {
+                            var actualArray = cachedRecords.Where(r => r.Range.Contains(start)).ToArray();
+                            actual = actualArray.Any() ? actualArray :
+                                isForward ? TakeAfter(start, cachedRecords, r => r.Range) : TakeBefore(start, cachedRecords, r => r.Range);
                         }
 
-                        var actualRecords = TrimCachedRecords(start, end, cached.Records, isForward);
-                        records.AddRange(actualRecords);
+                        foreach (var cached in actual)
+                        {
+                            var range = cached.Range;
+                            if (range.Contains(start))
+                            {
+                                uncachedChannels.Remove(channel);
+                            }
+
+                            var actualRecords = TrimCachedRecords(start, end, cached.Records, isForward);
+                            records.AddRange(actualRecords);
+                        }
                     }
                 }
 
@@ -1120,23 +1126,24 @@ namespace TelreRex.IntegrationV1
                     {
                         var endValue = end.Value;
                         var rangeInterval = endValue - start;
+                        var startValue = start;
                         // Ranges shorter than one day are widened to the whole previous, current
                         // and next day, so nearby seeks hit the cache. Example: 12:00–13:00 on day
                         // D becomes D−1 00:00:00 to D+1 23:59:59.
                         if (rangeInterval.Duration() < TimeSpan.FromDays(1))
                         {
-                            start = start.Date.AddDays(-1);
+                            startValue = startValue.Date.AddDays(-1);
                             endValue = endValue.Date.AddDays(2).AddSeconds(-1);
                         }
 
-                        var range = new TimeRange(start, endValue);
+                        var range = new TimeRange(startValue, endValue);
                         var records = await _backupChannelService.TryGetBackupHistoryAsync(serverId, uncachedChannels, range, reporter, cancellationToken);
                         if (records is null)
                         {
                             return null;
                         }
 
-                        return (new TimeRange(start, endValue), records);
+                        return (new TimeRange(startValue, endValue), records);
                     }
                     
                     var history = await _backupChannelService.TryGetBackupHistoryAsync(serverId, uncachedChannels, start, reporter, cancellationToken);
@@ -1169,7 +1176,11 @@ namespace TelreRex.IntegrationV1
                         continue;
                     }
 
-                    days.AddRange(cachedDays);
+                    lock (cachedDays)
+                    {
+                        days.AddRange(cachedDays);
+                    }
+
                     uncachedChannels.Remove(channel);
                 }
 
@@ -1211,13 +1222,16 @@ namespace TelreRex.IntegrationV1
                         continue;
                     }
 
-                    var actual = cachedRecords.Where(r => r.Range.Intersect(range));
-                    foreach (var cached in actual)
+                    lock (cachedRecords)
                     {
-                        actualRecords.AddRange(Trim(cached.Records, range));
-                        if (cached.Range.Contains(range))
+                        var actual = cachedRecords.Where(r => r.Range.Intersect(range));
+                        foreach (var cached in actual)
                         {
-                            actualChannels.Remove(channel);
+                            actualRecords.AddRange(Trim(cached.Records, range));
+                            if (cached.Range.Contains(range))
+                            {
+                                actualChannels.Remove(channel);
+                            }
                         }
                     }
                 }
@@ -1265,7 +1279,11 @@ namespace TelreRex.IntegrationV1
                         continue;
                     }
 
-                    actualDays.AddRange(cachedDays);
+                    lock (cachedDays)
+                    {
+                        actualDays.AddRange(cachedDays);
+                    }
+
                     actualChannels.Remove(channel);
                 }
 
@@ -1310,9 +1328,12 @@ namespace TelreRex.IntegrationV1
                             },
                             (_, set) =>
                             {
-                                if (set.Any(r => r.TryComposeRange(range)) == false)
+                                lock (set)
                                 {
-                                    set.Add(CachedRecords.Create(range));
+                                    if (set.Any(r => r.TryComposeRange(range)) == false)
+                                    {
+                                        set.Add(CachedRecords.Create(range));
+                                    }
                                 }
 
                                 return set;
@@ -1333,9 +1354,12 @@ namespace TelreRex.IntegrationV1
                             {
                                 // A record is merged into an existing block whose range can
                                 // compose with it. If none can, it starts a new block.
-                                if (set.Any(r => r.TryAppend(range, record)) == false)
+                                lock (set)
                                 {
-                                    set.Add(CachedRecords.Create(Compose(range, history), record));
+                                    if (set.Any(r => r.TryAppend(range, record)) == false)
+                                    {
+                                        set.Add(CachedRecords.Create(Compose(range, history), record));
+                                    }
                                 }
 
                                 return set;
@@ -1368,9 +1392,12 @@ namespace TelreRex.IntegrationV1
                         _backupDaysOfHistoryCache.AddOrUpdate(item.Channel, new SortedSet<DateTime>(item.Days),
                             (_, set) =>
                             {
-                                foreach (var day in item.Days)
+                                lock (set)
                                 {
-                                    set.Add(day);
+                                    foreach (var day in item.Days)
+                                    {
+                                        set.Add(day);
+                                    }
                                 }
 
                                 return set;
