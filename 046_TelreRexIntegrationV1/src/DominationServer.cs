@@ -83,6 +83,7 @@ public abstract class DominationServer : ServerBase, IRecorder, ILogMessagesSour
         var port = (ushort)(Marker.Port ?? DefaultPort);
         if (!TryCreateImplementation(info, host, port, _connectionErrors, out var server, out var connectionReport))
         {
+            ServerState = ServerState.Disconnected;
             return connectionReport;
         }
 
