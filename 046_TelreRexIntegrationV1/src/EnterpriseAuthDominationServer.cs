@@ -57,7 +57,7 @@ public sealed class EnterpriseAuthDominationServer : DominationServer
             (sender, token, cancellationToken) =>
             {
                 // Approval runs in the background so the server's callback is not blocked; every
-                // failure closes the connection except cancellation, which is ignored.
+                // failure closes the connection except caller cancellation, which is ignored.
                 _ = Task.Run(async () =>
                 {
                     try
@@ -77,7 +77,7 @@ public sealed class EnterpriseAuthDominationServer : DominationServer
 
                         _permissionsSubscription.Update(permissions);
                     }
-                    catch (OperationCanceledException)
+                    catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
                     {
                         // Ignore
                     }
