@@ -182,7 +182,7 @@ namespace TelreRex.MobileApp.Droid
                 _startedInitialize = true;
                 _bufferIllegalStateException = false;
                 // This counts every attempt, including the recursive retries below. It is reset
-                // only by a rotation command.
+                // by a rotation command and by a successful build.
                 _reinitCodecTryCount++;
                 IsOutputDied = false;
                 var format = VideoStreamDescription.CreateFormat();
@@ -220,20 +220,26 @@ namespace TelreRex.MobileApp.Droid
                 _codec.Start();
                 _isInitialized = true;
                 _startedInitialize = false;
+                _reinitCodecTryCount = 0;
                 IsFormatChanged?.Invoke(this, EventArgs.Empty);
                 return new InitializeCodecReport(true);
             }
             catch (OperationCanceledException e)
             {
+                _startedInitialize = false;
+                CloseCodec();
             }
             catch (Java.Lang.IllegalArgumentException e)
             {
+                _startedInitialize = false;
+                CloseCodec();
             }
             catch (Java.Lang.Exception e)
             {
+                _startedInitialize = false;
                 // This allows up to three passes over the decoder list in a cycle. For example, 2
                 // decoders give 6 attempts before it gives up.
-                if (_reinitCodecTryCount < _codecList.Count * 3 && _codecList != null && _codecList.Count > 0)
+                if (_codecList != null && _codecList.Count > 0 && _reinitCodecTryCount < _codecList.Count * 3)
                 {
                     if (_indexOfDecoder == _codecList.Count - 1)
                     {
@@ -246,7 +252,8 @@ namespace TelreRex.MobileApp.Droid
                     return ReInitDecoder(surface, _indexOfDecoder);
                 }
 
-                return new InitializeCodecReport(false, $"Try count is {_codecList.Count * 3}");
+                CloseCodec();
+                return new InitializeCodecReport(false, $"Try count is {_codecList?.Count * 3}");
             }
 
             return new InitializeCodecReport(false, "IllegalArgumentException or OperationCanceledException");
@@ -328,6 +335,7 @@ namespace TelreRex.MobileApp.Droid
                 if (_codec != null)
                 {
                     _codec.Release();
+                    _codec = null;
                     ConsoleD.WriteLine("CODEC RELEASED");
                     GC.Collect();
                 }
@@ -369,6 +377,12 @@ namespace TelreRex.MobileApp.Droid
             public override void OnError(MediaCodec codec, MediaCodec.CodecException e)
             {
                 ConsoleD.WriteLine(e.DiagnosticInfo);    
+                if (!e.IsTransient && !_isDecoderDied && !CodecClosed)
+                {
+                    _isDecoderDied = true;
+                    OutputDied?.Invoke(this, EventArgs.Empty);
+                    Buffers.Writer.TryWrite(-1);
+                }
             }
             /// <summary>
             /// This is the input slots handed out minus the outputs released. It works as a
