@@ -65,7 +65,14 @@ namespace TelreRex.MobileApp.Droid
                     {
                         while (frames.TryRead(out var message))
                         {
-                            await PlayFrameAsync(message, cancellationToken).ConfigureAwait(false);
+                            try
+                            {
+                                await PlayFrameAsync(message, cancellationToken).ConfigureAwait(false);
+                            }
+                            catch (Exception ex) when (!(ex is OperationCanceledException && cancellationToken.IsCancellationRequested))
+                            {
+                                System.Diagnostics.Debug.WriteLine(ex);
+                            }
                         }
                     }
                 }, cancellationToken);
