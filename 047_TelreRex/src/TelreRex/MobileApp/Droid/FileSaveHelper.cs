@@ -197,9 +197,11 @@ namespace TelreRex.MobileApp.Droid
             var pixelCopyFinishedListener = new OnPixelCopyFinishedListener();
             var thread = new HandlerThread("PixelCopier");
             thread.Start();
-            // PixelCopy is asynchronous and the listener does nothing, so the returned bitmap may
-            // not yet hold the frame. A new HandlerThread starts on every call and is never quit.
+            // PixelCopy is asynchronous, so the call waits for the listener before returning the
+            // bitmap. A new HandlerThread starts on every call and is quit once the copy ends.
             PixelCopy.Request(surface, screen, pixelCopyFinishedListener, new Handler(thread.Looper));
+            pixelCopyFinishedListener.Finished.Wait();
+            thread.QuitSafely();
             return screen;
         }
 
@@ -220,8 +222,11 @@ namespace TelreRex.MobileApp.Droid
 
         private class OnPixelCopyFinishedListener : Java.Lang.Object, PixelCopy.IOnPixelCopyFinishedListener
         {
+            public readonly System.Threading.ManualResetEventSlim Finished = new System.Threading.ManualResetEventSlim(false);
+
             public void OnPixelCopyFinished(int copyResult)
             {
+                Finished.Set();
             }
         }
 
