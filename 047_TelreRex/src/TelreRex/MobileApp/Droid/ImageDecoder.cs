@@ -416,7 +416,7 @@ namespace TelreRex.MobileApp.Droid
             using var memoryStream = new MemoryStream();
 
             var crop = image.CropRect;
-            var result = YUV420_888ToNV21(image);
+            var result = ImageToByteBuffer(image);
             // Despite its name, the flag becomes true as soon as a non-zero byte is found.
             var allZero = false;
             for (var i = 0; i < result.Length; i++)
@@ -430,7 +430,7 @@ namespace TelreRex.MobileApp.Droid
                 return null;
             
             var yuvImage = new YuvImage(result, ImageFormatType.Nv21, crop.Width(), crop.Height(), null);
-            yuvImage.CompressToJpeg(crop, quality, memoryStream);
+            yuvImage.CompressToJpeg(new Rect(0, 0, crop.Width(), crop.Height()), quality, memoryStream);
 
             // The Image is closed here, only on the success path; the null return leaves it open.
             image.Close();
