@@ -85,6 +85,9 @@ namespace TelreRex.MobileApp.Droid
             }
             catch (Exception e)
             {
+                ConsoleD.WriteLine(e.Message);
+                _codec?.Release();
+                _codec = null;
                 System.Diagnostics.Debugger.Break();
             }
         }
@@ -156,6 +159,9 @@ namespace TelreRex.MobileApp.Droid
         public void Dispose()
         {
             CloseCodec();
+            Track?.Stop();
+            Track?.Release();
+            Track = null;
         }
 
         /// <summary>
@@ -184,6 +190,7 @@ namespace TelreRex.MobileApp.Droid
             public override void OnError(MediaCodec codec, MediaCodec.CodecException e)
             {
                 ConsoleD.WriteLine(e.DiagnosticInfo);
+                Buffers.Writer.TryComplete(new OperationCanceledException(e.Message));
             }
             public override void OnInputBufferAvailable(MediaCodec codec, int index)
             {
