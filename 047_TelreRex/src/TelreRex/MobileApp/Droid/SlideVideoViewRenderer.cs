@@ -120,14 +120,15 @@ namespace TelreRex.MobileApp.Droid
                                 _rotation = command1.Rotation;
                                 break;
                             case VideoMessage frame:
-                                // The index is set to 0, so the loop below starts at 1 and the
-                                // first decoder in the list is skipped.
-                                codecIndex = 0;
+                                // The index is set to -1, so the loop below starts at the
+                                // first decoder in the list.
+                                codecIndex = -1;
                                 var data = frame.GetData();
                                 // A new codec is built only when the stream description changes;
                                 // other frames reuse the running decoder.
                                 if (videoStreamDescription.Changed(frame, data, out var newDescription))
                                 {
+                                    decoder?.Release();
                                     decoder?.Dispose();
                                     this.videoStreamDescription = newDescription;
                                     this.mediaFormat = VideoStreamDescriptionEx.CreateFormat(videoStreamDescription);
@@ -140,7 +141,7 @@ namespace TelreRex.MobileApp.Droid
                                     {
                                         codecIndex++;
 
-                                        if (codecIndex == codecList.Count)
+                                        if (codecList.Count > 0 && codecIndex == codecList.Count)
                                         {
                                             break;
                                         }
@@ -160,7 +161,7 @@ namespace TelreRex.MobileApp.Droid
                                         decoder.Configure(mediaFormat,
                                             null, null, 0);
                                         decoder.Start();
-                                    } while (codecIndex > 0);
+                                    } while (false);
                                 }
 
                                 // Uses the path without end of stream, so the decoder stays usable
@@ -190,6 +191,7 @@ namespace TelreRex.MobileApp.Droid
                 if (inIndex >= 0)
                     decoder?.QueueInputBuffer(inIndex, 0, 0, 0, MediaCodecBufferFlags.EndOfStream);
 
+                decoder?.Release();
                 decoder?.Dispose();
             }
         }
@@ -240,6 +242,7 @@ namespace TelreRex.MobileApp.Droid
 
             if (!_disposed & disposing)
             {
+                ReleaseSurface();
                 _disposed = true;
             }
 
