@@ -110,10 +110,11 @@ namespace TelreRex.MobileApp.Droid
 
         protected override void Dispose(bool disposing)
         {
-            base.Dispose(disposing);
-
             if (!disposing)
+            {
+                base.Dispose(disposing);
                 return;
+            }
 
             PushAsync(new StopDecoderCommand());
             Decoder?.Dispose();
@@ -121,6 +122,7 @@ namespace TelreRex.MobileApp.Droid
             Holder?.SetFormat(Format.Transparent);
             Holder?.SetFormat(Format.Opaque);
             ConsoleD.WriteLine("[LIFETIME SURFACE] SurfaceDisposing");
+            base.Dispose(disposing);
         }
     }
 }
