@@ -13,6 +13,8 @@ public class MetadataParserTests
 	private static readonly byte[] H265Sps = Convert.FromHexString(
 		"00000001" + "42010101600000030090000003000003003fa00502016965959a4932bc05a0200000030020000003032100");
 	private static readonly byte[] H265Pps = Convert.FromHexString("00000001" + "4401c172b46240");
+	private static readonly byte[] H265Vps = Convert.FromHexString(
+		"00000001" + "40010c01ffff01600000030090000003000003003f959809");
 
 	[Fact]
 	public void H264SpsGivesTheFrameSize()
@@ -35,6 +37,14 @@ public class MetadataParserTests
 	{
 		var parser = new H265MetadataParser();
 		parser.Initialize(H265Sps);
+		Assert.Equal((640, 360), parser.GetWidthAndHeight());
+	}
+
+	[Fact]
+	public void H265FindsTheSpsBehindTheVps()
+	{
+		var parser = new H265MetadataParser();
+		parser.Initialize([.. H265Vps, .. H265Sps]);
 		Assert.Equal((640, 360), parser.GetWidthAndHeight());
 	}
 

@@ -43,7 +43,7 @@ namespace TelreRex.MobileApp.Shared
         }
 
         /// <summary>
-        /// Reads one Annex B NAL unit, and if it is an SPS, strips emulation-prevention bytes and
+        /// Reads Annex B NAL units until an SPS, then strips emulation-prevention bytes and
         /// decodes the SPS up to the picture size.
         /// </summary>
         public class H265CodecPrivateDataParser
@@ -286,6 +286,25 @@ namespace TelreRex.MobileApp.Shared
             }
 
             /// <summary>
+            /// Advances past the rest of the current NAL unit to just after the next start code;
+            /// returns false when the data ends first.
+            /// </summary>
+            bool SkipToNextStartCode()
+            {
+                uint numZeros = 0;
+                while (_bitReader.AvailableData)
+                {
+                    var ui = _bitReader.GetBits(8);
+                    if (ui == 1 && numZeros >= 2)
+                    {
+                        return true;
+                    }
+                    numZeros = ui == 0 ? numZeros + 1 : 0;
+                }
+                return false;
+            }
+
+            /// <summary>
             /// Copies bytes from the reader into rbspBytes, dropping each 0x03 that follows two
             /// zeros; for 00 00 03 01 the output starts 00 00 01.
             /// </summary>
@@ -320,8 +339,8 @@ namespace TelreRex.MobileApp.Shared
             }
 
             /// <summary>
-            /// Returns true only when the first NAL unit is an SPS and its fields through the
-            /// picture size were read.
+            /// Returns true only when the first SPS NAL unit found has its fields through the
+            /// picture size read.
             /// </summary>
             public bool Parse(byte[] codecPrivateData)
             {
@@ -336,7 +355,8 @@ namespace TelreRex.MobileApp.Shared
                 bool isSpsParsed = false;
 
                 // parse nal start code
-                if (ParseNalStartCode())
+                var hasNal = ParseNalStartCode();
+                while (hasNal)
                 {
                     // Reads the 16-bit NAL header in order: 1 + 6 + 6 + 3 bits.
                     nalu.Forbidden_zero_bit = _bitReader.GetBits(1);
@@ -344,7 +364,7 @@ namespace TelreRex.MobileApp.Shared
                     nalu.Nal_ref_idc = _bitReader.GetBits(6);
                     nalu.temporal_id_plus1 = _bitReader.GetBits(3);
                     
-                    // Only an SPS NAL unit is parsed; any other type returns false with ParsedSps
+                    // Only an SPS NAL unit is parsed; any other type is skipped with ParsedSps
                     // unchanged.
                     if (nalu.Nal_unit_type == NALU_TYPE.GST_H265_NAL_SPS)
                     {
@@ -361,7 +381,10 @@ namespace TelreRex.MobileApp.Shared
                                 isSpsParsed = true;
                             }
                         }
+                        break;
                     }
+
+                    hasNal = SkipToNextStartCode();
                 }
 
                 return isSpsParsed;
