@@ -469,7 +469,7 @@ public class EventFeedViewModel : ViewModelBase
             if (ExpandedEventViewModel is not null)
             {
                 ((System.Collections.Specialized.INotifyCollectionChanged) AnalyticsEventsListView).CollectionChanged += ExpandedEventViewModel_ChangeStateNavigationButtons;
-                await ExpandedEventViewModel.Completion.ConfigureAwait(false);
+                await ExpandedEventViewModel.Completion.ConfigureAwait(true);
             }
         }
         catch (Exception e)

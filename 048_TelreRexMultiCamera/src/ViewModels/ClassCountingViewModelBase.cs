@@ -115,14 +115,17 @@ namespace TelreRex.MultiCamera.ViewModels
         /// </summary>
         private async void ExpandEvent(AnalyticsEventViewModel ev)
         {
+            ExpandedEventViewModel? vm = null;
             try
             {
                 var expandParameter = SelectedEvent.GetExpandedParameter(ev);
-                this.ExpandedEventViewModel = ViewModelFactory.CreateViewModel<ExpandedEventViewModel>(expandParameter);
+                this.ExpandedEventViewModel?.Destroy();
+                vm = ViewModelFactory.CreateViewModel<ExpandedEventViewModel>(expandParameter);
+                this.ExpandedEventViewModel = vm;
                 // The factory may return null. Then nothing is awaited and the finally block only
                 // clears the property.
-                if (this.ExpandedEventViewModel != null)
-                    await this.ExpandedEventViewModel.Completion.ConfigureAwait(false);
+                if (vm != null)
+                    await vm.Completion;
             }
             catch (Exception e)
             {
@@ -131,8 +134,12 @@ namespace TelreRex.MultiCamera.ViewModels
             finally
             {
                 // Runs after completion or failure, so the expanded view never outlives this call.
-                ExpandedEventViewModel?.Destroy();
-                ExpandedEventViewModel = null;
+                // A view replaced by a later call was already destroyed by that call.
+                if (ExpandedEventViewModel == vm)
+                {
+                    vm?.Destroy();
+                    ExpandedEventViewModel = null;
+                }
             }
         }
 
