@@ -113,6 +113,7 @@ namespace TelreRex.ObjectMap.ViewModels
             {
                 SinglePlayerViewModel.PlayStarted -= Player_Started;
                 SinglePlayerViewModel.PlayFailed -= Player_Failed;
+                CatelViewModelHelper.Destroy(SinglePlayerViewModel);
             }
             SinglePlayerViewModel = CreatePlayer();
             SinglePlayerViewModel.PlayStarted += Player_Started;
@@ -169,9 +170,15 @@ namespace TelreRex.ObjectMap.ViewModels
 				.Where(x=>x.Analytics != null)
 				.FirstOrDefault(x => x.Marker == marker.CropToServerMarker());
 			if (analyticsServer == null)
+			{
+				if (IsAnalyticsAdorner)
+				{
+					IsAnalyticsAdorner = false;
+					ReInitializePlayer();
+				}
 				return marker; // это не аналитическая камера, возвращаем камеру как она есть
-			// Cleared only by the player's PlayStarted or PlayFailed, so a return before
-			// ReInitializePlayer leaves it true.
+			}
+			// Cleared by the player's PlayStarted or PlayFailed, or directly on an early return.
 			IsProcess = true;
             // When no analyzer for this camera is known yet, one forced reconnect refreshes the
             // channel list before giving up.
@@ -180,11 +187,14 @@ namespace TelreRex.ObjectMap.ViewModels
                 await analyticsServer.ForceReconnectAsync(CancellationToken.None).ConfigureAwait(true);
             analyticsChannel = analyticsServer.Channels.FirstOrDefault(channel => channel is IAnalyzer analyzer && analyzer.ExternalSource == marker);
             if (analyticsChannel == null)
+            {
+                IsProcess = false;
                 return marker; //не удалось подключить к камере
+            }
             try
             {
                 // Set before ReInitializePlayer so CreatePlayer picks the analytics player; it
-                // stays true even if activation throws.
+                // is cleared again if activation throws.
                 IsAnalyticsAdorner = true;
                 await analyticsServer.Analytics.MacrosExecutor.ActivateOneChannelAsync(analyticsChannel.ChannelID, CancellationToken.None).ConfigureAwait(true);
                 // Recreated after activation, because a new player is needed whenever the
@@ -194,6 +204,10 @@ namespace TelreRex.ObjectMap.ViewModels
             }
             catch
 			{
+				IsAnalyticsAdorner = false;
+				IsProcess = false;
+				if (SinglePlayerViewModel is not SingleMixedPlayerViewModel)
+					ReInitializePlayer();
 			}
 			// Any activation failure falls back to the original camera marker.
 			return marker;
