@@ -224,16 +224,21 @@ namespace TelreRex.ObjectMap.ViewModels
         void StartTimer()
         {
             // The first camera appears only after the first 30-second tick, not at once.
-            _periodicTimer = new PeriodicTimer(TimeSpan.FromSeconds(30));
+            var timer = new PeriodicTimer(TimeSpan.FromSeconds(30));
+            _periodicTimer = timer;
 
             Task.Run(async () =>
             {
                 // WaitForNextTickAsync returns false once StopTimer disposes the timer, which ends
                 // this loop.
-                while (await _periodicTimer.WaitForNextTickAsync())
+                while (await timer.WaitForNextTickAsync())
                 {
-                    var camera = NextCamera();
-                    ShowCamera(camera);
+                    System.Windows.Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        if (_periodicTimer != timer) return;
+                        var camera = NextCamera();
+                        ShowCamera(camera);
+                    });
                 }
             });
         }
@@ -463,6 +468,7 @@ namespace TelreRex.ObjectMap.ViewModels
         {
             _objectMapEventSubscriber.OnAlarmEvent -= OnAlarmEvent;
             _objectMapEventSubscriber.Dispose();
+            StopTimer();
             
             SelectedMap = null;
             SelectedItem = null;
