@@ -128,7 +128,7 @@ public partial class ExpandableCircle : UserControl
         // The pointer position is read in this control's coordinates rather than taken from the
         // drag change, so the center stays fixed as Width and Height grow.
         var computer = (Vector)Mouse.GetPosition(this) - centerPoint / 2;
-        Radius = computer.Length + _onDragRadiusMargin;
+        Radius = System.Math.Max(0, computer.Length + _onDragRadiusMargin);
         // The command is called only when bound and executable, and it gets the radius already set
         // on the control.
         if (ChangeRadiusCommand?.CanExecute() == true)
