@@ -236,13 +236,14 @@ public class Resizer : UserControl, System.Windows.Markup.IComponentConnector, S
     protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
     {
         base.OnPropertyChanged(e);
-        if (e.Property.Name == "ActualWidth")
+        if (e.Property.Name == "ActualWidth" || e.Property.Name == "ActualHeight")
         {
-            double halfSize = base.ActualHeight / 2.0;
-            TopLeftThumbRect = new Rect(0.0, 0.0, halfSize, halfSize);
-            TopRightThumbRect = new Rect(halfSize, 0.0, halfSize, halfSize);
-            BotRightThumbRect = new Rect(halfSize, halfSize, halfSize, halfSize);
-            BotLeftThumbRect = new Rect(0.0, halfSize, halfSize, halfSize);
+            double halfWidth = base.ActualWidth / 2.0;
+            double halfHeight = base.ActualHeight / 2.0;
+            TopLeftThumbRect = new Rect(0.0, 0.0, halfWidth, halfHeight);
+            TopRightThumbRect = new Rect(halfWidth, 0.0, halfWidth, halfHeight);
+            BotRightThumbRect = new Rect(halfWidth, halfHeight, halfWidth, halfHeight);
+            BotLeftThumbRect = new Rect(0.0, halfHeight, halfWidth, halfHeight);
         }
     }
 
