@@ -58,11 +58,11 @@ public class TotalMapsZone : UserControl, System.Windows.Markup.IComponentConnec
         }
     }
 
-    public int ExpandAllCommand
+    public Command ExpandAllCommand
     {
         get
         {
-            return (int)GetValue(ExpandAllCommandProperty);
+            return (Command)GetValue(ExpandAllCommandProperty);
         }
         set
         {
