@@ -85,9 +85,41 @@ public class PersonCheckpointTests
         Assert.Equal("pupils", control.SelectedGroup.ID);
     }
 
+    [Fact]
+    public async Task A_group_set_while_the_groups_load_is_chosen_from_that_load()
+    {
+        var loading = new TaskCompletionSource();
+        var service = new LoadingGroups(loading.Task, new GroupList { ID = "pupils", Name = "Pupils", SourceServer = Server });
+        ServiceLocator.Default.RegisterInstance<IPersonGroupService>(service);
+        var control = new ServerVideAnalyticsPersonGroupsControl(Server);
+
+        var initializing = control.InitializeAvailableGroupsAsync(CancellationToken.None);
+        control.UpdateGroup("pupils");
+        loading.SetResult();
+        await initializing;
+
+        for (var i = 0; i < 500 && control.SelectedGroup == null; i++)
+            await Task.Delay(10);
+        Assert.Equal("pupils", control.SelectedGroup?.ID);
+        Assert.Equal(1, service.Loads);
+    }
+
     private sealed class Groups(params GroupList[] groups) : IPersonGroupService
     {
         public Task<IReadOnlyList<GroupList>> GetAllGroupsAsync(CancellationToken cancellationToken)
             => Task.FromResult<IReadOnlyList<GroupList>>(groups);
+    }
+
+    // the first load waits for the test
+    private sealed class LoadingGroups(Task loading, params GroupList[] groups) : IPersonGroupService
+    {
+        public int Loads { get; private set; }
+
+        public async Task<IReadOnlyList<GroupList>> GetAllGroupsAsync(CancellationToken cancellationToken)
+        {
+            if (Loads++ == 0)
+                await loading;
+            return groups;
+        }
     }
 }

@@ -140,11 +140,11 @@ public class ServerVideAnalyticsPersonGroupsControl : NotifyObject
     /// Обновить текуший элемент
     /// </summary>
     /// <param name="groupId">Идентификатор выбранного элемента</param>
-    public void UpdateGroup(string groupId)
+    public async void UpdateGroup(string groupId)
     {
         try
         {
-            _ = this._syncSlim.WaitAsync();
+            await this._syncSlim.WaitAsync().ConfigureAwait(true);
 
             // A known id is selected at once. An unknown one triggers a reload that finishes after
             // UpdateGroup returns.
