@@ -139,6 +139,8 @@ public class PersonCheckpointWidget : Widget, IFeedWidget
         if (Double.IsNaN(DeviceListWidth) || Math.Abs(DeviceListWidth) < double.Epsilon)
             DeviceListWidth = 300.0;
         
+        ObjectTypes = new ObservableCollection<Type>(EventFeedHelper.GetAllObjectTypesForEventFeed());
+
         // Type lists are not serialized and must be rebuilt, matching the set accepted by
         // CanAddEvent.
         EventTypes = new ObservableCollection<Type>()
