@@ -421,12 +421,14 @@ namespace TelreRex.PersonCheckpoint.ViewModels
             IsSearching = true;
             CleanError();
             Events.Clear();
+            Lifetime? operation = null;
 
             try
             {
-                // The linked source is disposed when this block ends, but CancelOperation remains
-                // in place so IsOperationCancelled can still be read in the catch block.
+                // The linked source is disposed when this block ends, but this search's Lifetime
+                // is kept in operation so its cancellation can still be read in the catch block.
                 using var cancellation = CreateToken();
+                operation = CancelOperation;
                 await SearchAsync(cancellation.Token).ConfigureAwait(true);
             }
             catch (Exception ex)
@@ -434,12 +436,13 @@ namespace TelreRex.PersonCheckpoint.ViewModels
                 // A failure that happens after cancellation was requested is treated as the result
                 // of Stop and is not shown to the user; any other failure has its message placed
                 // in Error.
-                if (!IsOperationCancelled)
+                if (!(operation is not null ? operation.Token.IsCancellationRequested : IsOperationCancelled))
                     SetError(ex);
             }
             finally
             {
-                IsSearching = false;
+                if (operation is null || ReferenceEquals(operation, CancelOperation))
+                    IsSearching = false;
             }
         }
 
@@ -472,7 +475,7 @@ namespace TelreRex.PersonCheckpoint.ViewModels
 
                 // Cancellation is checked only after all sessions are loaded and converted, so a
                 // stopped search still sets TotalCount while leaving Events empty.
-                if (IsOperationCancelled)
+                if (cancellationToken.IsCancellationRequested)
                     return;
 
                 Events.AddRange(evs);
