@@ -200,10 +200,11 @@ public class PersonCheckpointChangingEventViewModel : HeaderedDialogViewModel
          if (SelectedEvent != null)
          {
             var source = SessionViewModel.OriginalSource;
+            var editor = EditViewModel;
             var request = new UpdatePersonCheckpointEventRequest(SessionViewModel.ID, SelectedEvent.ID)
             {
-               Description = EditViewModel.Description!,
-               ReasonsAbsence = EditViewModel.Reason.Reason,
+               Description = editor.Description!,
+               ReasonsAbsence = editor.Reason.Reason,
                LastDateChange = DateTime.Now,
             };
             // The request is built from EditViewModel, the editor for the current selection, and
@@ -211,7 +212,7 @@ public class PersonCheckpointChangingEventViewModel : HeaderedDialogViewModel
             var success = await PersonCheckpointEventsService.UpdateEvent(source, request, _lifeTime.Token);
             if (success)
             {
-               var eventToEdit = EditViewModel.EventToEdit;
+               var eventToEdit = editor.EventToEdit;
                eventToEdit.ProcessManual(request.Description, request.ReasonsAbsence, request.LastDateChange);
                _delayedAction.Invoke();
             }
