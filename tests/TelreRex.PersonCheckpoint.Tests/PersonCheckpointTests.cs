@@ -1,13 +1,17 @@
 using System.Runtime.Serialization;
 using Catel.IoC;
+using Catel.MVVM;
 using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using TelreRex.PersonCheckpoint.Controls;
 using TelreRex.PersonCheckpoint.Core;
 using TelreRex.PersonCheckpoint.ViewModels;
+using TelreRex.EventFeed.Tests;
+using TelreRex.UICommon;
 using Xunit;
 using ServerAbsenceReason = TelreRex.Analytics.SDK.AbsenceReason;
 using ServerSessionStatus = TelreRex.Analytics.SDK.SessionStatus;
+using Handlers = System.Collections.Generic.Dictionary<string, System.Func<object?[], object?>>;
 
 namespace TelreRex.PersonCheckpoint.Tests;
 
@@ -102,6 +106,34 @@ public class PersonCheckpointTests
             await Task.Delay(10);
         Assert.Equal("pupils", control.SelectedGroup?.ID);
         Assert.Equal(1, service.Loads);
+    }
+
+    [Fact]
+    public void A_new_time_that_fails_to_reach_the_server_goes_back_to_the_old_one()
+    {
+        var checkpoint = new PersonCheckpointsSettings("morning");
+        checkpoint.UpdateData(Marker.ForCamera(Server, 1), new TimeRange(TimeSpan.FromHours(9), TimeSpan.FromHours(9.5)), DaysOfWeek.Anyday, ["staff"], false);
+        var settings = Fake<IPersonCheckpointSettingsProvider>.Of(new Handlers
+        {
+            ["Update"] = _ => Task.FromException<IResponseStatus>(new HttpRequestException("analytics server unreachable")),
+            ["BlockUpdateSettings"] = _ => null,
+            ["UnBlockUpdateSettings"] = _ => null,
+        });
+        var channels = Fake<IChannelsProvider>.Of(new Handlers { ["FindAnyChannel"] = _ => null });
+        var viewModel = new PersonCheckpointSettingViewModel(checkpoint, channels, new Factory(), Fake<IAnalyticsLinkService>.Of(new Handlers()), settings);
+
+        viewModel.EditTimeZoneCommand.Execute(null);
+        viewModel.TimeZoneAdditionFormViewModel.SelectedTimeRange = new TimeRange(TimeSpan.FromHours(10), TimeSpan.FromHours(11));
+        viewModel.AddTimeZoneCommand.Execute(null);
+
+        Assert.Equal(new TimeRange(TimeSpan.FromHours(9), TimeSpan.FromHours(9.5)), checkpoint.Range);
+        Assert.Equal(["staff"], checkpoint.Groups);
+    }
+
+    private sealed class Factory : IViewModelFactory
+    {
+        public IViewModel CreateViewModel(Type viewModelType, object dataContext, object tag = null!)
+            => (IViewModel)Activator.CreateInstance(viewModelType)!;
     }
 
     private sealed class Groups(params GroupList[] groups) : IPersonGroupService

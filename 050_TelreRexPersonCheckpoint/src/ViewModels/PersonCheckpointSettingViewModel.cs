@@ -246,7 +246,7 @@ public class PersonCheckpointSettingViewModel : ViewModelBase, IDropTarget, IEdi
             // A new server needs a group control bound to that server's marker. The handler is
             // detached from the old control first, so the old control can no longer change this
             // checkpoint's group.
-            if (e.PropertyName == nameof(Server))
+            if (e.PropertyName == nameof(Server) && Server != null)
             {
                 if (PersonGroupsControl != null)
                 {
@@ -311,6 +311,10 @@ public class PersonCheckpointSettingViewModel : ViewModelBase, IDropTarget, IEdi
         }
         catch (Exception)
         {
+            if (e.PropertyName is nameof(Marker) or nameof(Range) or nameof(DaysOfWeek))
+            {
+                Rollback();
+            }
         
         }
         
@@ -318,7 +322,8 @@ public class PersonCheckpointSettingViewModel : ViewModelBase, IDropTarget, IEdi
 
     private void Rollback()
     {
-        PersonCheckpointCondition.UpdateData(_originalSettings.Marker, _originalSettings.Range, _originalSettings.DaysOfWeek, _originalSettings.Groups, false);
+        // A snapshot from SaveOriginSettings has no Groups; the current ones are kept then.
+        PersonCheckpointCondition.UpdateData(_originalSettings.Marker, _originalSettings.Range, _originalSettings.DaysOfWeek, _originalSettings.Groups ?? PersonCheckpointCondition.Groups, false);
     }
 
     private async Task ShowFailedMessage(IResponseStatus resultUpdate)
@@ -377,18 +382,20 @@ public class PersonCheckpointSettingViewModel : ViewModelBase, IDropTarget, IEdi
 
     private async void PersonGroupsControlOnPropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
+        // The previous group is kept so it can be restored if the server rejects the new
+        // one.
+        var oldGroup = PersonCheckpointCondition.Group;
+        var groupSent = false;
         try
         {
             if (e.PropertyName == nameof(PersonGroupsControl.SelectedGroup))
             {
-                // The previous group is kept so it can be restored if the server rejects the new
-                // one.
-                var oldGroup = PersonCheckpointCondition.Group;
                 GroupList = PersonGroupsControl.SelectedGroup;
                 // When the control changed its selection by itself, only GroupList is mirrored and
                 // nothing is sent to the server.
                 if (!PersonGroupsControl.UpdatingSelf)
                 {
+                    groupSent = true;
                     PersonCheckpointCondition.UpdateGroup(GroupList);
                     var resultUpdate =
                         await PersonCheckpointSettingsProvider.Update(new[] { PersonCheckpointCondition },
@@ -403,6 +410,10 @@ public class PersonCheckpointSettingViewModel : ViewModelBase, IDropTarget, IEdi
         }
         catch (Exception)
         {
+            if (groupSent && oldGroup != null)
+            {
+                PersonCheckpointCondition.UpdateGroup(oldGroup);
+            }
         }
     }
 
