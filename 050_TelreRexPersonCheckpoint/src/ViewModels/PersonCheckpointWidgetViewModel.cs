@@ -148,6 +148,7 @@ namespace TelreRex.PersonCheckpoint.ViewModels
         /// </summary>
         protected override Task CloseAsync()
         {
+            PersonCheckpointSettingsProvider.SettingsUpdated -= PersonCheckpointOnSettingsUpdated;
             _eventsViewModel?.Destroy();
             CurrentViewModel = null!;
             PersonCheckpointEventFeed.Dispose();
