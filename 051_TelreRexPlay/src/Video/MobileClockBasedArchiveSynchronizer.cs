@@ -92,7 +92,7 @@ namespace TelreRex.Play.Video
                 // next frame's wait.
                 _clockTime = now + wait;
 
-                return wait <= TimeSpan.Zero ? TimeSpan.MaxValue : wait;
+                return wait <= TimeSpan.Zero ? TimeSpan.Zero : wait;
             }
         }
 
