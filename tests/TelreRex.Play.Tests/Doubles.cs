@@ -25,7 +25,7 @@ internal sealed class VideoMessage : IVideoMessage
     public ImageCodecType ImageCodecType { get; init; } = ImageCodecType.H264;
     public IntPtr DecoderParameters => IntPtr.Zero;
     public bool HasAlarm => false;
-    public ChannelMessageType MessageType => ChannelMessageType.StreamData;
+    public ChannelMessageType MessageType { get; init; } = ChannelMessageType.StreamData;
     public Crop Crop => null;
     public object Tag => null;
 }
@@ -110,6 +110,8 @@ internal sealed class RenderTarget(Size desiredFrameSize) : IRenderTarget<byte[]
 {
     public Channel<FrameRenderingData<byte[]>> Rendered { get; } = Channel.CreateUnbounded<FrameRenderingData<byte[]>>();
 
+    public Channel<DateTime> Checked { get; } = Channel.CreateUnbounded<DateTime>();
+
     public event EventHandler RenderParamsChanged;
     public bool OptimizePerformance => false;
     public bool IsUsingDeeperColor => false;
@@ -125,7 +127,5 @@ internal sealed class RenderTarget(Size desiredFrameSize) : IRenderTarget<byte[]
 
     public void Update(FrameRenderingData<byte[]> data) => Rendered.Writer.TryWrite(data);
 
-    public void CheckFrameIsActualFor(DateTime position)
-    {
-    }
+    public void CheckFrameIsActualFor(DateTime position) => Checked.Writer.TryWrite(position);
 }

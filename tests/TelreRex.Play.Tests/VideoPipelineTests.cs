@@ -61,4 +61,20 @@ public class VideoPipelineTests
         Assert.Same(messages[^1], snapshot.VideoMessage);
         Assert.Equal(160 * 120 * 4, snapshot.Image.Length);
     }
+
+    [Fact]
+    public async Task AStateCheckingMessageReachesTheRenderTarget()
+    {
+        var position = new DateTime(2024, 5, 1, 10, 0, 0);
+        var check = new VideoMessage { Timestamp = position, MessageType = ChannelMessageType.OutdateStateChecking };
+        var target = new RenderTarget(new Size(80, 60));
+        var pipeline = new RealtimeVideoPipeline<byte[], Bgra>(new FrameSource([check]), new ClockBasedRealtimeSynchronizer(new ManualClock()),
+            new Renderer(), new DecoderService());
+
+        pipeline.Start(target);
+        var checkedPosition = await target.Checked.Reader.ReadAsync().AsTask().WaitAsync(TimeSpan.FromSeconds(30));
+        await pipeline.StopAsync();
+
+        Assert.Equal(position, checkedPosition);
+    }
 }

@@ -225,6 +225,8 @@ private async Task DecodeProcessAsync (CancellationToken cancellationToken)
             if ( frame.MessageType == ChannelMessageType.OutdateStateChecking )
             {
                 VideoPipelineState.ResetDecodingState ();
+                data = await freeBlocksChannel.ReadAsync (cancellationToken).ConfigureAwait (false);
+                result = new StreamedDecodedFrameWrapper<TDec> (frame, data);
                 continue;
             }
 
