@@ -38,7 +38,10 @@ namespace TelreRex.Play.Decoding
 
     public static BitmapSource DecodeToWriteableBitmap(byte[] encodedImage)
     {
-      var src = new WriteableBitmap(new FormatConvertedBitmap(Decode(encodedImage), System.Windows.Media.PixelFormats.Pbgra32, null, 0));
+      var decoded = Decode(encodedImage);
+      if (decoded == null)
+        return null;
+      var src = new WriteableBitmap(new FormatConvertedBitmap(decoded, System.Windows.Media.PixelFormats.Pbgra32, null, 0));
       int width = src.PixelWidth;
       int height = src.PixelHeight;
       int bytesPerPixel = src.Format.BitsPerPixel / 8;
