@@ -106,7 +106,11 @@ namespace TelreRex.Play.Decoding
           (int)Math.Ceiling(bounds.Height * crop.Bounds.Height)
           ), crop.ScaleFactor);
       }
-      return default;
+      return new Int32Rect(
+        (int)Math.Floor(bounds.Width  * crop.Bounds.X),
+        (int)Math.Floor(bounds.Height * crop.Bounds.Y),
+        (int)Math.Ceiling(bounds.Width  * crop.Bounds.Width),
+        (int)Math.Ceiling(bounds.Height * crop.Bounds.Height));
 
 
       static Int32Rect SquareCrop(System.Drawing.Size bounds, Int32Rect src, float scaleFactor)
