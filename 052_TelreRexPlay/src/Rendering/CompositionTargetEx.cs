@@ -71,6 +71,12 @@ namespace TelreRex.Play.Rendering
         for (int i = 0; i < Actions.Count; i++)
         {
           var action = Actions[i];
+          if (action.Task.IsCanceled)
+          {
+            Actions.RemoveAt(i);
+            i--;
+            continue;
+          }
           if (action.ItIsTime(delta))
           {
             action.Do();
