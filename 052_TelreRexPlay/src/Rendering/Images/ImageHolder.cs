@@ -38,6 +38,8 @@ namespace TelreRex.Play.Rendering.Images
 
     public void Ensure(int width, int height)
     {
+      if (width != Width || height != Height)
+        _image = null;
       Width = width;
       Height = height;
       Stride = width * 4;
