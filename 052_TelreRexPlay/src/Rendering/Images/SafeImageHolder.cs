@@ -66,9 +66,9 @@ namespace TelreRex.Play.Rendering.Images {
             Stride = width * 4;
             var newSize = Height * Stride;
 
-            // Memory is only reallocated when the byte size changes; 100x200 and 200x100 share one
-            // buffer but the bitmap stays at the old shape.
-            if (_ptr == null || newSize != _currentSize) {
+            // Memory and the bitmap are rebuilt whenever the byte size or the shape changes, so
+            // 100x200 and 200x100 each get a bitmap of their own shape.
+            if (_ptr == null || newSize != _currentSize || _sourceRect.Width != Width || _sourceRect.Height != Height) {
                 Dispose();
                 
                 _ptr = (byte*)Marshal.AllocHGlobal(newSize);
