@@ -62,22 +62,27 @@ namespace TelreRex.Play.Rendering.Images {
         }
 
         public unsafe void Ensure(int width, int height) {
-            Width = width;
-            Height = height;
+            lock (_lock) {
+                Width = width;
+                Height = height;
 
-            Stride = width * 4;
-            var newSize = Height * Stride;
+                Stride = width * 4;
+                var newSize = Height * Stride;
 
-            if (_view == null || newSize != _currentSize) {
-                Dispose();
+                if (_view == null || newSize != _currentSize) {
+                    Dispose();
 
-                _mmf = MemoryMappedFile.CreateNew(null, newSize);
-                _view = _mmf.CreateViewAccessor();
-                _currentSize = newSize;
+                    _mmf = MemoryMappedFile.CreateNew(null, newSize);
+                    _view = _mmf.CreateViewAccessor();
+                    _currentSize = newSize;
 
-                // The pointer stays acquired until Dispose releases it, and it must be released
-                // before the view is disposed.
-                _view.SafeMemoryMappedViewHandle.AcquirePointer(ref _ptr);
+                    // The pointer stays acquired until Dispose releases it, and it must be released
+                    // before the view is disposed.
+                    _view.SafeMemoryMappedViewHandle.AcquirePointer(ref _ptr);
+                }
+
+                if (_image != null && (_image.PixelWidth != width || _image.PixelHeight != height))
+                    _image = null;
             }
         }
 
