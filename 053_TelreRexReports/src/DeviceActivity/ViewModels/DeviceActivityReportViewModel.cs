@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using System.Windows;
 
 using Catel.Data;
+using Catel.Logging;
 using Catel.MVVM;
 
 using GongSolutions.Wpf.DragDrop;
@@ -40,6 +41,11 @@ public class DeviceActivityReportViewModel : BaseReportViewModel, IDropTarget
     ///     Токен для отмены запущенного поиска.
     /// </summary>
     private CancellationTokenSource _searchCancellationTokenSource;
+
+    /// <summary>
+    ///     Журнал для ошибок создания отчета.
+    /// </summary>
+    private static readonly ILog ReportLog = LogManager.GetCurrentClassLogger();
 
     /// <summary>
     /// The default range is today for both start and end. DateTime.Now is read once, when the type
@@ -374,7 +380,11 @@ public class DeviceActivityReportViewModel : BaseReportViewModel, IDropTarget
             IsChannelsExpanded = CurrentReportModel.ChannelsReports.Count < 1;
         }
         catch (OperationCanceledException) { }
-        catch (Exception) { }
+        catch (Exception ex)
+        {
+            ReportLog.Error(ex, "Не удалось создать отчет по активности УУ");
+            MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+        }
         finally
         {
             // Runs on success, cancellation and failure alike.
