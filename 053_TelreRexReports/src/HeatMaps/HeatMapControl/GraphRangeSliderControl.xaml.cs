@@ -180,9 +180,9 @@ public partial class GraphRangeSliderControl
             // A new interval list resets the selection to cover every interval.
             UpperValue = Maximum;
             var tempArray = AllIntervals.Select(x => x.AverageMovement).ToArray();
-            // Values are scaled so the busiest interval is 1; if every average is zero this
-            // divides by zero.
-            GraphValues = tempArray.Select(x => x / tempArray.Max()).ToArray();
+            // Values are scaled so the busiest interval is 1; if every average is zero all
+            // values stay zero.
+            GraphValues = tempArray.Select(x => tempArray.Max() == 0 ? 0f : x / tempArray.Max()).ToArray();
         }
 
         base.OnPropertyChanged(e);
@@ -375,6 +375,7 @@ public partial class GraphRangeSliderControl
         if (cursorPosition.X > _container.ActualWidth)
         {
             UpperValue = Maximum;
+            CurrentSliderRange = new SliderRange(LowerValue, UpperValue);
         }
     }
 
@@ -390,6 +391,7 @@ public partial class GraphRangeSliderControl
         if (cursorPosition.X < 0)
         {
             LowerValue = 0;
+            CurrentSliderRange = new SliderRange(LowerValue, UpperValue);
         }
     }
 
