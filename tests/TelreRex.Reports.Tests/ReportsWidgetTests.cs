@@ -93,6 +93,40 @@ public class ReportsWidgetTests
         Assert.False(merged.IsSearchInProgress);
     }
 
+    [Fact]
+    public async Task TheHeatMapOfTwoServersHoldsTheChannelsOfBoth()
+    {
+        var camera = Marker.ForCamera(Marker.ForServer("domination", "127.0.0.1"), 0);
+        IServerChannel Analyzer(int delay) => Fake<IServerChannel>.Of(new Dictionary<string, Func<object?[], object?>>
+        {
+            ["get_Server"] = _ => Fake<IServer>.Of(new Dictionary<string, Func<object?[], object?>>
+            {
+                ["get_Analytics"] = _ => Fake<IServerAnalytics>.Of(new Dictionary<string, Func<object?[], object?>>
+                {
+                    ["get_ReportsBuilder"] = _ => Fake<IReportBuilder>.Of(new Dictionary<string, Func<object?[], object?>>
+                    {
+                        ["GetHeatMapReportAsync"] = args => Task.Delay(delay).ContinueWith(_ =>
+                        {
+                            var report = new Client.SDK.Reports.HeatMapReport();
+                            report.AddReport(new Client.SDK.Reports.HeatMapChannelReport(camera, (Client.SDK.Reports.HeatMapReportRequest)args[0]!));
+                            return report;
+                        }),
+                    }),
+                }),
+            }),
+        });
+        IServerChannel[] analyzers = [Analyzer(0), Analyzer(200)];
+        var links = Fake<IAnalyticsLinkService>.Of(new Dictionary<string, Func<object?[], object?>>
+        {
+            ["GetAllAnalyzersVeryVeryBad"] = _ => analyzers,
+        });
+
+        var model = await new HeatMaps.HeatMapRequestSender(links)
+            .GetHeatMapReportModelAsync(new Client.SDK.Reports.HeatMapReportRequest { Channels = [Unused<IServerChannel>()] }, default);
+
+        Assert.Equal(2, model.ChannelReports.Count);
+    }
+
     private static T Unused<T>() where T : class => Fake<T>.Of(new Dictionary<string, Func<object?[], object?>>());
 
     internal sealed class Channels(IEnumerable<IServerChannel> channels) : IChannelsProvider

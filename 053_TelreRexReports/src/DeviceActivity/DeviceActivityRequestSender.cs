@@ -34,7 +34,7 @@ internal class DeviceActivityRequestSender
             return new DeviceActivityReportModel(resultReports);
         }
 
-        await groups.Select(async channels =>
+        await Task.WhenAll(groups.Select(async channels =>
         {
             var groupRequest = new DeviceActivityReportRequest(request.StartDate, request.EndDate,
                 request.StartTimeOfDate, request.EndTimeOfDate, request.DaysOfWeek, channels.ToList());
@@ -43,7 +43,7 @@ internal class DeviceActivityRequestSender
             {
                 resultReports.AddLink(report);
             }
-        }).ToList().WhenAnyCompletedAsync().ConfigureAwait(false);
+        })).ConfigureAwait(false);
 
         return new DeviceActivityReportModel(resultReports);
     }

@@ -43,7 +43,7 @@ internal class HeatMapRequestSender
             return HeatMapReportModel.CreateEmpty();
         }
 
-        await tasks.Select(channels =>
+        await Task.WhenAll(tasks.Select(channels =>
         {
             var serviceChannel = channels.Key;
             var channelsList = channels.ToList();
@@ -52,7 +52,7 @@ internal class HeatMapRequestSender
             var req = request.Clone();
             req.Channels = channelsList;
             return InnerAction(serviceChannel, req);
-        }).ToList().WhenAnyCompletedAsync().ConfigureAwait(false);
+        }).ToList()).ConfigureAwait(false);
         
         return new HeatMapReportModel(resultReports);
 
