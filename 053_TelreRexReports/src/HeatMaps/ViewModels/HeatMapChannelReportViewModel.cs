@@ -9,6 +9,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
+using System.Windows;
 using System.Windows.Media.Imaging;
 using TelreRex.Client;
 using TelreRex.Client.Models.Security;
@@ -318,8 +319,9 @@ namespace TelreRex.Reports.HeatMaps.ViewModels
 			{
 				Export(AppOptions.FileFormat.Name, heatMapData, heatMapTitleViewModel);
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				MessageBox.Show(ex.Message);
 			}
 		}
 
@@ -342,8 +344,9 @@ namespace TelreRex.Reports.HeatMaps.ViewModels
 
 				Export(AppOptions.FileFormat.Name, heatMapData, heatMapTitleViewModel);
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				MessageBox.Show(ex.Message);
 			}
 		}
 

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Windows;
 using Catel.MVVM;
 using TelreRex.Client;
 using TelreRex.Client.Models.Security;
@@ -88,9 +89,9 @@ public class ReportChartsViewModel : ViewModelBase
             };
             ExportReportService.SaveReport(new ImageReportProperties(name, AppOptions.FileFormat.Name), new PeopleCounterPngExport(view));
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-            // ignored, as the other report exports do
+            MessageBox.Show(ex.Message);
         }
     }
 }

@@ -609,9 +609,9 @@ public class ReportChartsViewModel : ViewModelBase
 
             ExportReportService.SaveReport(reportProperties, pngExport);
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-            //ignored
+            MessageBox.Show(ex.Message);
         }
     }
 
