@@ -299,14 +299,19 @@ namespace TelreRex.Reports.HeatMaps.ViewModels
       try
       {
         CurrentReportModel = await HeatMapRequestSender.GetHeatMapReportModelAsync(reportRequest, _searchCancellationTokenSource.Token);
+        if (CurrentReportModel == null)
+        {
+          throw new InvalidOperationException("Не удалось получить отчет");
+        }
         // The channel panel stays expanded only when the report came back with no channel results.
         IsChannelsExpanded = CurrentReportModel.ChannelReports.Count < 1;
       }
       catch (OperationCanceledException)
       {
       }
-      catch (Exception)
+      catch (Exception ex)
       {
+        ShowError(ex.Message);
       }
       finally
       {
@@ -314,6 +319,9 @@ namespace TelreRex.Reports.HeatMaps.ViewModels
         IsSearchInProgress = false;
       }
     }
+
+    // Kept out of FormReport, so that a report is made where WPF is not loaded.
+    private static void ShowError(string message) => MessageBox.Show(message);
 
     private static TimeSpan CalculatePeriod(DateRange dateRange)
     {
