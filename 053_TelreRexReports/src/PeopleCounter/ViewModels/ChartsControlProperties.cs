@@ -67,9 +67,9 @@ namespace TelreRex.Reports.PeopleCounter.ViewModels
             IsEntrance = isEntrance;
             _isSelected = true;
             CameraTitle = cameraTitle;
-            // Labels come from the input keys only, so the axis lines up with the output columns
-            // only when both dictionaries hold the same slots in the same order.
-            Labels = CreateLabels(inputTimeStatistics, interval);
+            // Labels come from the input keys, or the output keys when there are no inputs, so the axis
+            // lines up with the output columns only when both dictionaries hold the same slots in the same order.
+            Labels = CreateLabels(inputTimeStatistics.Any() ? inputTimeStatistics : outputTimeStatistics, interval);
 
             // With only one direction present, both series take the camera title, which makes the
             // legend show the camera rather than "Вход"/"Выход".
@@ -114,9 +114,9 @@ namespace TelreRex.Reports.PeopleCounter.ViewModels
 
         private void FillStatistics(Dictionary<DateTime, int> timeStatistics, string title, Brush seriesBrush)
         {
-            // Each call overwrites this flag, so after construction it reflects only the exit
-            // statistics, the last dictionary filled.
-            StatisticsCollectionZeros = timeStatistics.All(x => x.Value == 0);
+            // Each call combines this flag with the previous one, so after construction it reflects
+            // both the entry and the exit statistics.
+            StatisticsCollectionZeros = (StatisticsCollection == null || StatisticsCollectionZeros) && timeStatistics.All(x => x.Value == 0);
             // The first call creates the collection and the second call appends to it, so input
             // series come before output series.
             StatisticsCollection ??= [];
