@@ -290,7 +290,7 @@ public class CounterReportViewModel : BaseReportViewModel, GongSolutions.Wpf.Dra
     }
 
     /// <summary>
-    /// This is async void because it is bound to a command. Any exception thrown here is swallowed
+    /// This is async void because it is bound to a command. Any exception thrown here is caught
     /// by the catch blocks and never reaches the caller.
     /// </summary>
     private async void StartReport()
@@ -322,15 +322,18 @@ public class CounterReportViewModel : BaseReportViewModel, GongSolutions.Wpf.Dra
                     : new ReportChartsViewModel(channelsCounters, reportRequest.Interval, ExportReportService, AppOptions);
             }
 
-            // This disposes the progress view after every finished run. An exception skips this
-            // call, so the progress view stays open in that case.
+            // This disposes the progress view after every finished run. A failed run closes it in
+            // the catch block below.
             CloseProgressViewModel();
         }
         catch (OperationCanceledException)
         {
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            ReportChartsVm = null;
+            CloseProgressViewModel();
+            MessageBox.Show(ex.Message);
         }
 
     }
