@@ -237,10 +237,11 @@ public class GeneralChartProperties : NotifyObject, ICloneable
             }
         }
 
-        // Throws on an empty list, like the constructor. IsEmpty is not recalculated here.
+        // Throws on an empty list, like the constructor. IsEmpty is recalculated from the new stats.
         ChartMaxY = stats.Max(x => x.TotalCount);
         Total = stats.Sum(x => x.TotalCount);
         Unique = stats.Sum(x => x.UniqueCount);
+        IsEmpty = stats.All(x => x.TotalCount == 0);
     }
 
     /// <summary>
