@@ -259,10 +259,10 @@ public class ReportChartsViewModel : ViewModelBase
     {
         // Per-camera charts share one Y ceiling, the highest camera peak, so their bars compare
         // visually; the overall chart keeps its own peak. Both get 8% headroom, e.g. a peak of 50
-        // gives a ceiling of 54. Max throws on an empty sequence, so this needs at least one
-        // non-overall general chart. It also multiplies whatever ChartMaxY holds now, so each call
+        // gives a ceiling of 54. With no non-overall general chart the shared ceiling is 0 and
+        // nothing is changed. It also multiplies whatever ChartMaxY holds now, so each call
         // raises the overall ceiling again unless its UpdateChart recomputed it first.
-        var maxY = CameraGeneralStats.Where(x => !x.IsOverall).Max(x => x.ChartMaxY);
+        var maxY = CameraGeneralStats.Where(x => !x.IsOverall).Select(x => x.ChartMaxY).DefaultIfEmpty().Max();
         CameraGeneralStats.Where(x => !x.IsOverall).ForEach(x => x.ChartMaxY = maxY * 1.08);
         CameraGeneralStats.Where(x => x.IsOverall).ForEach(x => x.ChartMaxY = x.ChartMaxY * 1.08);
     }
@@ -552,15 +552,15 @@ public class ReportChartsViewModel : ViewModelBase
             {
                 exMerged.UniqueCount += m.Where(x => x.Time == item.Time).Select(x => x.UniqueCount).First();
                 exMerged.TotalCount += m.Where(x => x.Time == item.Time).Select(x => x.TotalCount).First();
-                foreach (var key in exMerged.AgesDictionary.Keys.ToList())
+                foreach (var key in item.AgesDictionary == null || exMerged.AgesDictionary == null ? new List<AgeRange>() : exMerged.AgesDictionary.Keys.ToList())
                 {
                     exMerged.AgesDictionary[key] += m.Where(x => x.Time == item.Time).Select(x => x.AgesDictionary[key]).First();
                 }
-                foreach (var key in exMerged.EmotionsDictionary.Keys.ToList())
+                foreach (var key in item.EmotionsDictionary == null || exMerged.EmotionsDictionary == null ? new List<Emotion>() : exMerged.EmotionsDictionary.Keys.ToList())
                 {
                     exMerged.EmotionsDictionary[key] += m.Where(x => x.Time == item.Time).Select(x => x.EmotionsDictionary[key]).First();
                 }
-                foreach (var key in exMerged.GendersDictionary.Keys.ToList())
+                foreach (var key in item.GendersDictionary == null || exMerged.GendersDictionary == null ? new List<Gender>() : exMerged.GendersDictionary.Keys.ToList())
                 {
                     exMerged.GendersDictionary[key] += m.Where(x => x.Time == item.Time).Select(x => x.GendersDictionary[key]).First();
                 }
@@ -572,9 +572,9 @@ public class ReportChartsViewModel : ViewModelBase
                     Time = item.Time,
                     UniqueCount = item.UniqueCount,
                     TotalCount = item.TotalCount,
-                    GendersDictionary = new Dictionary<Gender, int>(item.GendersDictionary),
-                    AgesDictionary = new Dictionary<AgeRange, int>(item.AgesDictionary),
-                    EmotionsDictionary = new Dictionary<Emotion, int>(item.EmotionsDictionary)
+                    GendersDictionary = item.GendersDictionary == null ? null : new Dictionary<Gender, int>(item.GendersDictionary),
+                    AgesDictionary = item.AgesDictionary == null ? null : new Dictionary<AgeRange, int>(item.AgesDictionary),
+                    EmotionsDictionary = item.EmotionsDictionary == null ? null : new Dictionary<Emotion, int>(item.EmotionsDictionary)
                 });
             }
         }
