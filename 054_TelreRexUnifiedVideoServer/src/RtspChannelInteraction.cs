@@ -59,10 +59,10 @@ public class RtspChannelInteraction : IChannelInteraction
 
 	private RtspClient _rtspClient;
 	/// <summary>
-	/// Static, so key-frame numbering is shared by every instance and reset to zero by each
+	/// Per instance, so key-frame numbering belongs to this channel and is reset to zero by each
 	/// successful connect.
 	/// </summary>
-	private static int _frameID;
+	private int _frameID;
 
 	public UnifiedChannel Channel { get; }
 	public bool UseSubstream { get; set; }
@@ -101,11 +101,17 @@ public class RtspChannelInteraction : IChannelInteraction
 			// Dispose cancels the lifetime token.
 			_ = Task.Run(() => PushMessagesAsync(_lifetime.Token), _lifetime.Token).GetAwaiter();
 			await _rtspClient.ConnectAsync(requestParams);
+			_frameID = 0;
 			// The handler is attached only after ConnectAsync returns and before receiving starts,
 			// so no frame arrives unhandled.
 			_rtspClient.FrameReceived += FrameReceived;
-			_ = Task.Run(() => _rtspClient.ReceiveAsync(_lifetime.Token), cancellationToken);
-			_frameID = 0;
+			// A lost stream ends the messages, which the player takes for a lost connection.
+			_ = Task.Run(() => _rtspClient.ReceiveAsync(_lifetime.Token), cancellationToken)
+				.ContinueWith(t =>
+				{
+					Console.WriteLine(t.Exception);
+					OnDisconnected();
+				}, TaskContinuationOptions.OnlyOnFaulted);
 			return new SuccessRtspConnectReport();
 		}
 		catch (Exception ex)
@@ -197,7 +203,7 @@ public class RtspChannelInteraction : IChannelInteraction
 	}
 
 
-	private static VideoMessage GetVideoMessage(RawVideoFrame frame, IServerChannel channel)
+	private VideoMessage GetVideoMessage(RawVideoFrame frame, IServerChannel channel)
 	{
 		var isKeyFrame = IsKeyFrame(frame);
 		// Counts before building the message, so a key frame and the frames after it share its

@@ -1,3 +1,4 @@
+using TelreRex.Analytics.Sources.Tests;
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
 using TelreRex.ServerPlugins.Tests;
@@ -41,5 +42,46 @@ public class UnifiedVideoServerTests
 
         Assert.Equal(ConnectionReportFactory.Instance.CreateInvalidCredential().GetType(), report.GetType());
         Assert.Equal(ServerState.Disconnected, server.ServerState);
+    }
+
+    [Fact]
+    public async Task Two_live_channels_get_each_of_their_frames_and_end_when_the_camera_closes()
+    {
+        byte[][] parameterSets = [[0x67, 0x42, 0x00, 0x1E], [0x68, 0xCE, 0x3C, 0x80]];
+        // Three groups of a key frame and four frames that follow it.
+        using var camera = new RtspCamera(Enumerable.Range(0, 15)
+            .Select(i => i % 5 == 0 ? [.. parameterSets, [0x65, 0x88, 0x84, (byte)i]] : (IReadOnlyList<byte[]>)[[0x41, 0x9A, 0x02, (byte)i]])
+            .ToList());
+        await using var device = new Device("admin", "secret");
+        device.Cameras.Add(new DeviceCamera(0, 0, "Въезд"));
+        device.Cameras.Add(new DeviceCamera(1, 1, "Выезд"));
+        Uri address = await device.StartAsync();
+        IServerFactory factory = new UnifiedServerPlugin().CreateFactory(null!);
+        var server = await factory.TryCreateServerAsync(Marker.ForServer(factory.Scheme, address.Host, address.Port), new ServerReporter(), CancellationToken.None);
+        await server.ConnectAsync(new ServerConnectionInfo("admin", "secret", ConnectionReportFactory.Instance), CancellationToken.None);
+
+        var views = new List<IChannelInteraction>();
+        foreach (var channel in server.Channels.Cast<UnifiedChannel>())
+        {
+            channel.LiveSource = new Uri($"rtsp://127.0.0.1:{camera.Port}/stream");
+            views.Add(channel.CreateRealtimeSubscription());
+            await views[^1].ConnectAsync(new ChannelConnectionInfo(ConnectionReportFactory.Instance), CancellationToken.None);
+        }
+
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(5));
+        foreach (var view in views)
+        {
+            var frames = new List<VideoMessage>();
+            while (frames.Count < 15)
+                frames.Add((VideoMessage)await view.Messages.ReadAsync(timeout.Token));
+            Assert.Equal(Enumerable.Range(0, 15).Select(i => i / 5 + 1), frames.Select(f => f.KeyFrameIdx));
+        }
+
+        camera.Dispose();
+        // The end of the messages is what the player takes for a lost connection.
+        foreach (var view in views)
+            await view.Messages.Completion.WaitAsync(TimeSpan.FromSeconds(5));
+        views.ForEach(view => view.Dispose());
+        server.Disconnect();
     }
 }
