@@ -16,9 +16,9 @@ namespace TelreRex.Analytics.Core
             if (string.IsNullOrWhiteSpace(Number))
                 return true;
 
-            // Wildcard matching here is case-sensitive, unlike the exact comparison below.
+            // Wildcard matching ignores case, as the exact comparison below does.
             if (Number.Contains("*") || Number.Contains("?"))
-                return Regex.IsMatch(ev.Number, WildCardToRegular(Number));
+                return Regex.IsMatch(ev.Number, WildCardToRegular(Number), RegexOptions.IgnoreCase);
 
             // Exact match ignores case, so "ab123" equals "AB123".
             return string.Equals(Number, ev.Number, System.StringComparison.OrdinalIgnoreCase);

@@ -65,9 +65,8 @@ namespace TelreRex.AlarmMonitor.AlarmEvents
             // RegExHelper.WildCardToRegular. Other values are compared literally.
             if (Number.Contains("*") || Number.Contains("?"))
             {
-                // Regex.IsMatch runs with default options here, so case sensitivity depends only
-                // on the pattern that is produced.
-                return Regex.IsMatch(carNumberRecognizedEvent.Number, RegExHelper.WildCardToRegular(Number));
+                // Ignores case, as the literal comparison below does.
+                return Regex.IsMatch(carNumberRecognizedEvent.Number, RegExHelper.WildCardToRegular(Number), RegexOptions.IgnoreCase);
             }
             else
             {

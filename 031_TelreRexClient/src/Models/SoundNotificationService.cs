@@ -329,7 +329,7 @@ namespace TelreRex.Client.Models
 			// '*' and '?' switch to wildcard matching, for example "A12*" matches "A123BC".
 			// Without them the comparison is exact and ignores case.
 			if (source.CarNumber.Contains("*") || source.CarNumber.Contains("?"))
-				return Regex.IsMatch(carEvent.Number, RegExHelper.WildCardToRegular(source.CarNumber));
+				return Regex.IsMatch(carEvent.Number, RegExHelper.WildCardToRegular(source.CarNumber), RegexOptions.IgnoreCase);
 
 			return string.Equals(source.CarNumber, carEvent.Number, StringComparison.OrdinalIgnoreCase);
 		}

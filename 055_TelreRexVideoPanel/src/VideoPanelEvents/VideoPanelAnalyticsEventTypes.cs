@@ -230,7 +230,7 @@ namespace TelreRex.VideoPanel.VideoPanelEvents
             {
                 // The filter text is turned into a regular expression on every call and is not
                 // cached.
-                return Regex.IsMatch(carNumberRecognizedEvent.Number, RegExHelper.WildCardToRegular(Number));
+                return Regex.IsMatch(carNumberRecognizedEvent.Number, RegExHelper.WildCardToRegular(Number), RegexOptions.IgnoreCase);
             }
 
             // Зафиксированное событие содержит номер
