@@ -253,6 +253,10 @@ namespace TelreRex.VideoPanel.ViewModels
                 {
                     newViewModel = CreateVideoCellViewModel(videoCell);
                 }
+                else
+                {
+                    return;
+                }
 
                 // Subscribers learn of the new view model before it replaces the old one, and the
                 // old one is deleted only after the replacement.
