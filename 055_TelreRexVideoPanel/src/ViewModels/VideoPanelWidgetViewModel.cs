@@ -1092,6 +1092,10 @@ namespace TelreRex.VideoPanel.ViewModels
                     CloseCurrentVideoPanel();
                     OpenSelectedVideoPanel();
                     _videoPanelNeedChange = false;
+                }
+
+                if (IsCellsOpened && ChannelsViewModel is not null)
+                {
                     ChannelsViewModel.ChannelConnectCommand = AddChannelCommand;
                     ChannelsViewModel.PinConnectCommand = null;
                 }
@@ -1413,7 +1417,8 @@ namespace TelreRex.VideoPanel.ViewModels
                 _isCellsHardSuspended = false;
                 // Rebuilding the grid restarts every cell, so when a cell is expanded the others
                 // are stopped again below to keep expand-only decoding.
-                _gridController.SetCellsAsync(SelectedVideoPanelVm!.Cells);
+                if (SelectedVideoPanelVm is not null)
+                    _gridController.SetCellsAsync(SelectedVideoPanelVm.Cells);
                 
                 if (_suspendedArchivePosition.HasValue)
                 {
