@@ -31,7 +31,7 @@ namespace TelreRex.VideoPanel.ViewModels.VideoPanelsTree {
             bool isInsertAfter = (dropInfo.InsertPosition & RelativeInsertPosition.AfterTargetItem) == RelativeInsertPosition.AfterTargetItem;
             // Inserting after an expanded folder would look like a drop into its first child, so
             // that position is refused.
-            if (isTargetDirectory && isInsertAfter && targetItem.IsExpanded) {
+            if (isTargetDirectory && isInsertAfter && !isDirectlyOn && targetItem.IsExpanded) {
                 return;
             }
 
