@@ -394,9 +394,22 @@ public class EventFeedViewModel : ViewModelBase
         AnalyticsEventsListView.SortDescriptions.Add(
             new SortDescription(nameof(AnalyticsEventViewModel.Timestamp), ListSortDirection.Descending));
 
+        if (AnalyticsEventsListView.SourceCollection is System.Collections.Specialized.INotifyCollectionChanged source)
+        {
+            source.CollectionChanged += EventsSource_CollectionChanged;
+        }
+
+        HasEvents = Events.Count > 0;
+
         IsEventsOnMapViewAccessible = EventsOnMapFactory.IsAvailable;
         EventsOnMapFactory.IsAvailableChanged += EventsOnMapFactory_IsAvailableChanged;
         return base.InitializeAsync();
+    }
+
+    private void EventsSource_CollectionChanged(object? sender,
+        System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+    {
+        HasEvents = Events.Count > 0;
     }
 
     private void EventsOnMapFactory_IsAvailableChanged(object? sender, EventArgs e)
@@ -444,17 +457,19 @@ public class EventFeedViewModel : ViewModelBase
     /// </summary>
     private async void ExpandEvent(AnalyticsEventViewModel ev)
     {
+        ExpandedEventViewModel? expandedEvent = null;
         try
         {
             var expandEventParameter = new ExpandEventParameter(ev, GetNextItemAsync, GetPrevItemAsync,
                 CanMoveNext, CanMovePrev, GetCollectionCount, MoveCurrentTo);
 
             ExpandedEventViewModel = ViewModelFactory.CreateViewModel<ExpandedEventViewModel>(expandEventParameter);
+            expandedEvent = ExpandedEventViewModel;
 
             if (ExpandedEventViewModel is not null)
             {
                 ((System.Collections.Specialized.INotifyCollectionChanged) AnalyticsEventsListView).CollectionChanged += ExpandedEventViewModel_ChangeStateNavigationButtons;
-                await ExpandedEventViewModel.Completion.ConfigureAwait(false);
+                await ExpandedEventViewModel.Completion.ConfigureAwait(true);
             }
         }
         catch (Exception e)
@@ -466,8 +481,13 @@ public class EventFeedViewModel : ViewModelBase
         finally
         {
             ((System.Collections.Specialized.INotifyCollectionChanged) AnalyticsEventsListView).CollectionChanged -= ExpandedEventViewModel_ChangeStateNavigationButtons;
-            CatelViewModelHelper.Destroy(ExpandedEventViewModel);
-            ExpandedEventViewModel = null;
+            // A second expand may have replaced ExpandedEventViewModel meanwhile, so only this
+            // call's instance is destroyed, and the property is cleared only if it still holds it.
+            CatelViewModelHelper.Destroy(expandedEvent);
+            if (ReferenceEquals(ExpandedEventViewModel, expandedEvent))
+            {
+                ExpandedEventViewModel = null;
+            }
         }
     }
 
@@ -475,8 +495,7 @@ public class EventFeedViewModel : ViewModelBase
         System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
     {
         ExpandedEventViewModel?.ChangeStateNavigationButtons();
-        // HasEvents is updated only from this handler, which is attached only while an event is
-        // expanded.
+        // HasEvents is also refreshed here while an event is expanded.
         HasEvents = Events.Count > 0;
     }
 
@@ -508,6 +527,10 @@ public class EventFeedViewModel : ViewModelBase
         SecurityCommandsTags.ExportSnapshotCommandTag.CanExecuteChanged -= SnapshotCommandTagOnCanExecuteChanged;
         EventsFilterViewModel.Refresh -= EventsFilterViewModel_Refresh;
         EventsOnMapFactory.IsAvailableChanged -= EventsOnMapFactory_IsAvailableChanged;
+        if (AnalyticsEventsListView.SourceCollection is System.Collections.Specialized.INotifyCollectionChanged source)
+        {
+            source.CollectionChanged -= EventsSource_CollectionChanged;
+        }
         AnalyticsEventsListView.Filter = null;
         CatelViewModelHelper.Destroy(EventsFilterViewModel);
         return base.CloseAsync();

@@ -304,10 +304,10 @@ public class FindCarNumberViewModel : FindNumberViewModel<CarNumberEventViewMode
                 // AvailableGroups holds all groups gathered so far when CreateGroups is called on
                 // the next line.
                 AvailableGroups.AddRange(await carInfo.FillCarGroupsAsync(LifeTime.Token).ConfigureAwait(true));
-                SelectedGroups.AddRange(carInfo.CreateGroups(AvailableGroups));
+                SelectedGroups.AddRange(carInfo.CreateGroups(AvailableGroups).Where(g => SelectedGroups.All(s => !ReferenceEquals(s.Group, g.Group))).ToList());
                 UpdateGroupsCount();
                 AvailableColors.AddRange(await carInfo.FillCarColorsAsync(LifeTime.Token).ConfigureAwait(true));
-                SelectedColors.AddRange(carInfo.CreateColors(AvailableColors));
+                SelectedColors.AddRange(carInfo.CreateColors(AvailableColors).Where(c => SelectedColors.All(s => !ReferenceEquals(s.Color, c.Color))).ToList());
                 UpdateColorsCount();
 
                 AvailableOwners.AddRange(await carInfo.FillCarOwnersAsync(LifeTime.Token).ConfigureAwait(true));
@@ -480,7 +480,7 @@ public class FindCarNumberViewModel : FindNumberViewModel<CarNumberEventViewMode
 
             // A search cancelled while the traces were gathered leaves Pagination from the
             // previous search in place and loads no events.
-            if (IsOperationCancelled)
+            if (cancellationToken.IsCancellationRequested)
             {
                 return;
             }
@@ -616,7 +616,12 @@ public class FindCarNumberViewModel : FindNumberViewModel<CarNumberEventViewMode
     {
         // Export requests every id from every page, not only pages already shown, and sorts the
         // merged result by timestamp ascending, unlike the descending trace order.
-        var request = new GetEventsRequest(Pagination!.GetAllPages(), false);
+        if (Pagination is null)
+        {
+            return Array.Empty<CarNumberEventViewModel>();
+        }
+
+        var request = new GetEventsRequest(Pagination.GetAllPages(), false);
         IEnumerable<List<CarNumberEventViewModel>> responses = await LoadManyAssistant.LoadAsync(GetNumbersPart(request, cancellationToken).InCompletionOrder(), cancellationToken).ConfigureAwait(false);
 
         List<CarNumberEventViewModel> result = responses.SelectMany(x => x).ToList();
