@@ -4,9 +4,9 @@ using AnalysisFrameRateApi = TelreRex.Analytics.SDK.AnalysisFrameRate;
 using AnalysisFrameScaleApi = TelreRex.Analytics.SDK.AnalysisFrameScale;
 using ShadowAnalyseTypeApi = TelreRex.Analytics.SDK.ShadowAnalyseType;
 using LightsAnalyseTypeApi = TelreRex.Analytics.SDK.LightsAnalyseType;
-using ProcessorType1 = TelreRex.Analytics.SDK.ProcessorType;
-using RegionAnalyseType1 = TelreRex.Analytics.SDK.RegionAnalyseType;
-using EqualizeHistogram1 = TelreRex.Analytics.SDK.EqualizeHistogram;
+using ProcessorTypeApi = TelreRex.Analytics.SDK.ProcessorType;
+using RegionAnalyseTypeApi = TelreRex.Analytics.SDK.RegionAnalyseType;
+using EqualizeHistogramApi = TelreRex.Analytics.SDK.EqualizeHistogram;
 
 namespace ConfigGUI.Model.Data;
 
@@ -303,30 +303,30 @@ public sealed class AnalyseOptions : NotifyObject {
     /// Covers all seven region modes, including the two "on motion" variants. A new SDK mode must
     /// be added here.
     /// </summary>
-    private static RegionAnalyseType Convert(RegionAnalyseType1 value) => value switch {
-        RegionAnalyseType1.FullFrameOnMotion => RegionAnalyseType.FullFrameOnMotion,
-        RegionAnalyseType1.OrigFrameOnMotion => RegionAnalyseType.OrigFrameOnMotion,
-        RegionAnalyseType1.Default => RegionAnalyseType.Default,
-        RegionAnalyseType1.Motion => RegionAnalyseType.Motion,
-        RegionAnalyseType1.Tracked => RegionAnalyseType.Tracked,
-        RegionAnalyseType1.FullFrame => RegionAnalyseType.FullFrame,
-        RegionAnalyseType1.OrigFrame => RegionAnalyseType.OrigFrame,
+    private static RegionAnalyseType Convert(RegionAnalyseTypeApi value) => value switch {
+        RegionAnalyseTypeApi.FullFrameOnMotion => RegionAnalyseType.FullFrameOnMotion,
+        RegionAnalyseTypeApi.OrigFrameOnMotion => RegionAnalyseType.OrigFrameOnMotion,
+        RegionAnalyseTypeApi.Default => RegionAnalyseType.Default,
+        RegionAnalyseTypeApi.Motion => RegionAnalyseType.Motion,
+        RegionAnalyseTypeApi.Tracked => RegionAnalyseType.Tracked,
+        RegionAnalyseTypeApi.FullFrame => RegionAnalyseType.FullFrame,
+        RegionAnalyseTypeApi.OrigFrame => RegionAnalyseType.OrigFrame,
         _ => throw new ArgumentOutOfRangeException(nameof(value), value, null)
     };
 
     /// <summary>
     /// Only CPU and CUDA GPU are mapped. Any other processor type from the SDK throws.
     /// </summary>
-    private static ProcessorType Convert(ProcessorType1 value) => value switch {
-        ProcessorType1.CPU => ProcessorType.CPU,
-        ProcessorType1.GPUCUDA => ProcessorType.GPUCUDA,
+    private static ProcessorType Convert(ProcessorTypeApi value) => value switch {
+        ProcessorTypeApi.CPU => ProcessorType.CPU,
+        ProcessorTypeApi.GPUCUDA => ProcessorType.GPUCUDA,
         _ => throw new ArgumentOutOfRangeException(nameof(value), value, null)
     };
 
-    private static EqualizeHistogram Convert(EqualizeHistogram1 value) => value switch {
-        EqualizeHistogram1.Default => EqualizeHistogram.Default,
-        EqualizeHistogram1.On => EqualizeHistogram.On,
-        EqualizeHistogram1.Off => EqualizeHistogram.Off,
+    private static EqualizeHistogram Convert(EqualizeHistogramApi value) => value switch {
+        EqualizeHistogramApi.Default => EqualizeHistogram.Default,
+        EqualizeHistogramApi.On => EqualizeHistogram.On,
+        EqualizeHistogramApi.Off => EqualizeHistogram.Off,
         _ => throw new ArgumentOutOfRangeException(nameof(value), value, null)
     };
 }
