@@ -550,7 +550,7 @@ public sealed class AnalyticsModuleHardhatControlDetectorViewModel : HttpService
         CancelEditMinObjectSize();
     }
 
-    #region Сolors
+    #region Colors
 
     /// <summary>
     /// Only the colour being picked stays pickable, in the mode that was chosen. The figure is

@@ -112,7 +112,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
         /// Enabled only when neither size line is being edited, so only one rule line is on screen
         /// at a time.
         /// </summary>
-        public bool СanEditSize
+        public bool CanEditSize
         {
             get => _canEditSize;
             private set => RaisePropertyChanged(ref _canEditSize, value);
@@ -120,7 +120,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
 
         private void RaiseCanEditSize()
         {
-            СanEditSize = !IsMinDigitSizeEditMode && !IsMaxDigitSizeEditMode;
+            CanEditSize = !IsMinDigitSizeEditMode && !IsMaxDigitSizeEditMode;
         }
 
         public ObservableCollection<ShapeRule> Shapes { get; set; } = new ObservableCollection<ShapeRule>();
@@ -190,8 +190,8 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
 
             if (IsMinDigitSizeEditMode)
             {
-                ShapeRule minDigitsLinе = _constructorFigure.Shapes.Last(sh => sh.LineType == LineType.RuleLine);
-                MinDigitHeight = (float)minDigitsLinе.GetRuleLIneLength();
+                ShapeRule minDigitsLine = _constructorFigure.Shapes.Last(sh => sh.LineType == LineType.RuleLine);
+                MinDigitHeight = (float)minDigitsLine.GetRuleLIneLength();
             }
 
             // Keeps the range ordered: if the drawn minimum exceeds the maximum, the minimum is
