@@ -50,9 +50,9 @@ public class AddPersonVM : ViewModelBase
 		// with AvailableGroups; a group whose Id is not in the list is dropped.
 		EditablePersonVM = CachePerson.Copy(AvailableGroups);
 		ObservableCollection<PersonGroupListVM> groupList = new ObservableCollection<PersonGroupListVM>();
-		foreach(PersonGroupListVM groupList1 in EditablePersonVM.Groups)
+		foreach(PersonGroupListVM editableGroup in EditablePersonVM.Groups)
 		{
-			PersonGroupListVM? group = groups.FirstOrDefault(x => x.Id == groupList1.Id);
+			PersonGroupListVM? group = groups.FirstOrDefault(x => x.Id == editableGroup.Id);
 
 			if(group != null)
 				groupList.Add(group);

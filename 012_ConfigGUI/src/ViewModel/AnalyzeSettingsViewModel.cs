@@ -353,13 +353,13 @@ public sealed class AnalyzeSettingsViewModel :
         if (info.Analytics.Analyse.SkeletonTracking)
             collection.Add(TelreRex.Analytics.SDK.AnalyticsDetectorOption.SkeletonTracking);
 
-        if (info.Analytics.Detectors.TryGetValue(TelreRex.Analytics.SDK.AnalyticsDetectorType.FaceRecognition, out var det1) &&
-            det1 is TelreRex.Analytics.SDK.FaceRecognizerSettings det1Options)
+        if (info.Analytics.Detectors.TryGetValue(TelreRex.Analytics.SDK.AnalyticsDetectorType.FaceRecognition, out var faceDetector) &&
+            faceDetector is TelreRex.Analytics.SDK.FaceRecognizerSettings faceRecognizerSettings)
         {
-            if(det1Options.EstimateLiveness)
+            if(faceRecognizerSettings.EstimateLiveness)
                 collection.Add(TelreRex.Analytics.SDK.AnalyticsDetectorOption.FaceLivenessDetection);
 
-            if (det1Options.DetectMask)
+            if (faceRecognizerSettings.DetectMask)
                 collection.Add(TelreRex.Analytics.SDK.AnalyticsDetectorOption.FaceRecognitionMaskDetection);
         }
 

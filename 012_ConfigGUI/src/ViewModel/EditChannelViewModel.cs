@@ -1718,19 +1718,19 @@ namespace ConfigGUI.ViewModel
                         // snapshot, not the current unsaved edit.
                         IsConnect = _channelInfo.AnalyticsChannel.GetChannelOriginal().IsEnabled;
 
-                        var vm2 = NavigationManager.NavigateTo<StatisticChannel, StatisticChannelViewModel, DataModel>(Model, View.Container, _httpService);
-                        vm2.PropertyChanged += StatisticVm_PropertyChanged;
+                        var statisticVm = NavigationManager.NavigateTo<StatisticChannel, StatisticChannelViewModel, DataModel>(Model, View.Container, _httpService);
+                        statisticVm.PropertyChanged += StatisticVm_PropertyChanged;
 
-                        vm2.Parameter = _channelInfo;
-                        ChildViewModels.Add(vm2);
+                        statisticVm.Parameter = _channelInfo;
+                        ChildViewModels.Add(statisticVm);
 
                         break;
                     case AnalyticsAreaType.Services:
                         IsSaveBtnEnabled = true;
 
-                        var vm6 = NavigationManager.NavigateTo<EditChannelsServices, EditChannelsServicesViewModel, DataModel>(Model, View.Container, _httpService);
-                        vm6.Parameter = (_channelInfo.AnalyticsChannel, (ISaveSettingsProvider)this);
-                        ChildViewModels.Add(vm6);
+                        var servicesVm = NavigationManager.NavigateTo<EditChannelsServices, EditChannelsServicesViewModel, DataModel>(Model, View.Container, _httpService);
+                        servicesVm.Parameter = (_channelInfo.AnalyticsChannel, (ISaveSettingsProvider)this);
+                        ChildViewModels.Add(servicesVm);
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();

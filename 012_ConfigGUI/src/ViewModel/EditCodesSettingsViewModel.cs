@@ -123,10 +123,10 @@ public class EditCodesSettingsViewModel : HttpServiceViewModel<EditCodesSettings
                 alarmCodeDetailed = new AlarmCodeDetailed(alarmCodeDetailed.Id, dialog.CodeName,
                     dialog.CodeValue, dialog.Description, alarmCodeDetailed.CodesGroups);
 
-                using (var cancellation1 = new CancellationTokenSource(_requestParams.Timeout))
+                using (var updateCancellation = new CancellationTokenSource(_requestParams.Timeout))
                 {
                     success = await _httpService.AlarmCodes.UpdateAsync(alarmCodeDetailed.Id, alarmCodeDetailed, _requestParams,
-                        cancellation1.Token);
+                        updateCancellation.Token);
                 }
 
                 if (success)
@@ -259,10 +259,10 @@ public class EditCodesSettingsViewModel : HttpServiceViewModel<EditCodesSettings
                     dialog.GroupDescription,
                     dialog.FilteredCheckableAlarmCodes.Where(r => r.IsChecked).Select(r => r.AlarmCode).ToList());
 
-                using (var cancellation1 = new CancellationTokenSource(_requestParams.Timeout))
+                using (var updateCancellation = new CancellationTokenSource(_requestParams.Timeout))
                 {
                     success = await _httpService.CodesGroups.UpdateAsync(codesGroupDetailed.Id, codesGroupDetailed, _requestParams,
-                        cancellation1.Token);
+                        updateCancellation.Token);
                 }
 
                 if (success)
@@ -386,10 +386,10 @@ public class EditCodesSettingsViewModel : HttpServiceViewModel<EditCodesSettings
                     dialog.CheckableGroups.Where(r => r.IsChecked).Select(r => ((AlarmConditionCodesGroup)r).CodesGroup).ToList(),
                     dialog.CheckableChannelsGroups.Where(r => r.IsChecked).Select(r => r.ChannelsGroup).ToList());
 
-                using (var cancellation1 = new CancellationTokenSource(_requestParams.Timeout))
+                using (var updateCancellation = new CancellationTokenSource(_requestParams.Timeout))
                 {
                     success = await _httpService.CodeAlarmConditions.UpdateAsync(codeAlarmCondition.Id,
-                        codeAlarmCondition, _requestParams, cancellation1.Token);
+                        codeAlarmCondition, _requestParams, updateCancellation.Token);
                 }
 
                 if (success)

@@ -133,9 +133,9 @@ internal class EditGesturesSettingsViewModel : HttpServiceViewModel<EditGestures
 
                 // A second source is used because the first timer has been running during the
                 // dialog and could already have expired.
-                using (CancellationTokenSource cancellation2 = new CancellationTokenSource(_requestParams.Timeout))
+                using (CancellationTokenSource updateCancellation = new CancellationTokenSource(_requestParams.Timeout))
                 {
-                    success = await _httpService.GestureConditions.UpdateAsync(condition.Id, condition, _requestParams, cancellation2.Token);
+                    success = await _httpService.GestureConditions.UpdateAsync(condition.Id, condition, _requestParams, updateCancellation.Token);
 
                     if (success)
                     {

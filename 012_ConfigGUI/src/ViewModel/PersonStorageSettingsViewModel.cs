@@ -313,8 +313,8 @@ public sealed class PersonStorageSettingsViewModel : HttpServiceViewModel<Person
 		var serviceUri = GetServerUri(serverData);
 
 		var httpPersonUploader = new HttpPersonUploader(_httpService, serviceUri);
-		var dialog0 = new DeletePersonsDialog(httpPersonUploader, selectedPersons, Persons);
-		bool needRefresh = await MaterialDesignDialogHelper.ShowDialog<bool>(dialog0);
+		var deleteDialog = new DeletePersonsDialog(httpPersonUploader, selectedPersons, Persons);
+		bool needRefresh = await MaterialDesignDialogHelper.ShowDialog<bool>(deleteDialog);
 		if (needRefresh)
 			PersonsView.Refresh();
 	}
@@ -348,8 +348,8 @@ public sealed class PersonStorageSettingsViewModel : HttpServiceViewModel<Person
 		var serviceUri = GetServerUri(serverData);
 
 		var httpPersonUploader = new HttpPersonUploader(_httpService, serviceUri);
-		var dialog0 = new RestorePersonsDialog(httpPersonUploader, selectedPersons, Persons);
-		bool needRefresh = await MaterialDesignDialogHelper.ShowDialog<bool>(dialog0);
+		var restoreDialog = new RestorePersonsDialog(httpPersonUploader, selectedPersons, Persons);
+		bool needRefresh = await MaterialDesignDialogHelper.ShowDialog<bool>(restoreDialog);
 		if (needRefresh)
 			PersonsView.Refresh();
 	}

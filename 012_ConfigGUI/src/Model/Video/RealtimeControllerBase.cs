@@ -199,14 +199,14 @@ public abstract class RealtimeControllerBase : ITelreRexRealtimeController, IDis
         _frames.Enqueue( message );
     }
 
-    private bool TryDequeue( out VideoMessage message, out DepthVideoMessage message2 )
+    private bool TryDequeue( out VideoMessage message, out DepthVideoMessage depthMessage )
     {
-        var deq = _frames.TryDequeue( out message, out message2, FrameComparer.Make );
+        var deq = _frames.TryDequeue( out message, out depthMessage, FrameComparer.Make );
 
         // A paired depth frame takes its timestamp from the colour frame, so both play on the same
         // clock.
-        if ( message2 != null )
-            message2.Timestamp = message.Timestamp;
+        if ( depthMessage != null )
+            depthMessage.Timestamp = message.Timestamp;
         
         return deq;
     }
@@ -245,22 +245,22 @@ public abstract class RealtimeControllerBase : ITelreRexRealtimeController, IDis
     public async Task<IVideoMessage> GetNextFrameAsync( CancellationToken cancellationToken )
     {
         VideoMessage image;
-        DepthVideoMessage image2;
+        DepthVideoMessage depthImage;
 
         // Polls every millisecond while paused or empty. Cancellation ends it with
         // OperationCanceledException.
-        while ( Pause || !TryDequeue( out image, out image2 ) )
+        while ( Pause || !TryDequeue( out image, out depthImage ) )
             await Task.Delay( 1, cancellationToken ).ConfigureAwait( false );
 
         // Only one of the pair is returned. The other one's native buffer is freed at once so it
         // does not leak.
-        if ( DisplayDepth3d && image2 != null )
+        if ( DisplayDepth3d && depthImage != null )
         {
             ClearVideoMessage( image );
-            return image2;
+            return depthImage;
         }
 
-        ClearVideoMessage( image2 );
+        ClearVideoMessage( depthImage );
         return image;
     }
 

@@ -47,8 +47,8 @@ namespace ConfigGUI.ViewModel.Base
         {
             try
             {
-                var request0 = new ModifyObjectRequest { ObjectID = request.PersonID };
-                if (await Service.FaceRecognition.DeletePersonAsync(request0, GetParameters(), cancellationToken).ConfigureAwait(false))
+                var modifyRequest = new ModifyObjectRequest { ObjectID = request.PersonID };
+                if (await Service.FaceRecognition.DeletePersonAsync(modifyRequest, GetParameters(), cancellationToken).ConfigureAwait(false))
                     return new SuccessDeleteStatus { Message = "Удалено" };
                 return new FailDeleteStatus { Message = "Сервер не удалил персону" };
             }
@@ -63,8 +63,8 @@ namespace ConfigGUI.ViewModel.Base
         {
             try
             {
-                var request0 = new ModifyObjectRequest { ObjectID = request.PersonID };
-                if (await Service.FaceRecognition.RestorePersonAsync(request0, GetParameters(), cancellationToken).ConfigureAwait(false))
+                var modifyRequest = new ModifyObjectRequest { ObjectID = request.PersonID };
+                if (await Service.FaceRecognition.RestorePersonAsync(modifyRequest, GetParameters(), cancellationToken).ConfigureAwait(false))
                     return new SuccessRestoreStatus { Message = "Восстановлено" };
                 return new FailRestoreStatus { Message = "Сервер не восстановил персону" };
             }
