@@ -7,7 +7,7 @@ using Relation = TelreRex.Analytics.SDK.ObjectsToGroupRelationType;
 namespace ConfigGUI.Tests;
 
 /// <summary>
-/// Job 5 (alarm rules for codes): the rule dialog writes its two choices as an expression, which
+/// Alarm rules for codes: the rule dialog writes its two choices as an expression, which
 /// the analytics server parses and checks; the dialog reads it back when the rule is edited.
 /// </summary>
 public class AlarmRuleExpressionTests

@@ -7,13 +7,14 @@ using Sdk = TelreRex.Analytics.SDK;
 namespace ConfigGUI.Tests;
 
 /// <summary>
-/// Jobs 1, 3 and 4 of the channel editor, through the model code that AnalyzeSettingsViewModel and
-/// EditChannelViewModel run (their view models need WPF, which does not run here).
+/// The channel editor: a new channel, its detector modules and its automation rules, through the
+/// model code that AnalyzeSettingsViewModel and EditChannelViewModel run (their view models need
+/// WPF, which does not run here).
 /// </summary>
 public class ChannelEditorTests
 {
     /// <summary>
-    /// Job 1: a new channel is sent to the server and then loaded into the server's channel list as
+    /// A new channel is sent to the server and then loaded into the server's channel list as
     /// AnalyzeSettingsViewModel.AddAnalyticsChannelToServerData does; the editor's save sends it back.
     /// </summary>
     [Fact]
@@ -46,7 +47,7 @@ public class ChannelEditorTests
     }
 
     /// <summary>
-    /// Job 3: the module that EditChannelViewModel.AddModule puts in the tree for a detector is the
+    /// The module that EditChannelViewModel.AddModule puts in the tree for a detector is the
     /// one whose removal (RemoveModule) takes that detector out of the channel.
     /// </summary>
     [Fact]
@@ -62,7 +63,7 @@ public class ChannelEditorTests
     }
 
     /// <summary>
-    /// Job 4: a rule made on the automation page (a trigger of the channel's fire detector, a user
+    /// A rule made on the automation page (a trigger of the channel's fire detector, a user
     /// event of the video server) is saved as the server's trigger and action, and read back.
     /// </summary>
     [Fact]
@@ -87,7 +88,7 @@ public class ChannelEditorTests
     }
 
     /// <summary>
-    /// Job 4: a zone-active rule whose zone is not chosen yet is left out of the save, as the other
+    /// A zone-active rule whose zone is not chosen yet is left out of the save, as the other
     /// zone rules are, and the channel's other rules are still saved.
     /// </summary>
     [Fact]

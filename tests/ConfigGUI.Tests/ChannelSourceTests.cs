@@ -5,7 +5,7 @@ using Xunit;
 namespace ConfigGUI.Tests;
 
 /// <summary>
-/// Job 2, a channel's video source: EditChannelSourceViewHost's choice of the source string, and
+/// A channel's video source: EditChannelSourceViewHost's choice of the source string, and
 /// the scheme (so the editor) that the source opens with.
 /// </summary>
 public class ChannelSourceTests

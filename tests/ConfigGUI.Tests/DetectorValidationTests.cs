@@ -8,7 +8,7 @@ using AnalyticsSettings = ConfigGUI.Model.Data.AnalyticsSettings;
 namespace ConfigGUI.Tests;
 
 /// <summary>
-/// Job 3 (detector modules saved to the server): before a save, the channel editor checks each
+/// Detector modules saved to the server: before a save, the channel editor checks each
 /// detector's recommended channel settings through ValidatorFactory.
 /// </summary>
 public class DetectorValidationTests

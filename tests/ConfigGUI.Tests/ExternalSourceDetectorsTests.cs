@@ -11,7 +11,7 @@ using CoreChannel = TelreRex.Analytics.Core.Configuration.Channel;
 namespace ConfigGUI.Tests;
 
 /// <summary>
-/// Job 2 (an external smart camera as the channel's source): the detectors ticked in the camera's
+/// An external smart camera as the channel's source: the detectors ticked in the camera's
 /// list are saved under the names that the analytics core reads, and only their events pass.
 /// </summary>
 public class ExternalSourceDetectorsTests

@@ -6,7 +6,7 @@ using Xunit;
 namespace ConfigGUI.Tests;
 
 /// <summary>
-/// Job 5 (alarm rules for gestures and class counting): the rule pages create a rule on the server
+/// Alarm rules for gestures and class counting: the rule pages create a rule on the server
 /// from the dialog's choices, then list the rules and read each one back, hiding the deleted ones,
 /// and edit or delete a rule by its id.
 /// </summary>

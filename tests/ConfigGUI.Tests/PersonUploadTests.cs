@@ -8,7 +8,7 @@ using Xunit;
 namespace ConfigGUI.Tests;
 
 /// <summary>
-/// Job 5 (the face database's upload): each prepared person goes to the server through the
+/// The face database's upload: each prepared person goes to the server through the
 /// person uploader; the upload list shows its status, a refused person as a failure, not a throw.
 /// </summary>
 public class PersonUploadTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace ConfigGUI.Tests;
 
 /// <summary>
-/// Job 2 (a channel's video source in the player): each frame becomes a VideoMessage whose codec
+/// A channel's video source in the player: each frame becomes a VideoMessage whose codec
 /// picks the decoder, and VideoIndexFixer numbers the frames for the player's queue.
 /// </summary>
 public class VideoMessageTests
