@@ -12,9 +12,7 @@ public static class VolumeHelper
 
         // Maps -20..0 dB linearly onto 0..1 and clamps values outside that range. For example,
         // loudness 0.1 is -10 dB, which gives 0.5.
-        var relativeValue = Math.Max(0, (Math.Min(0, db) + silence) / silence);
-
-        return relativeValue;
+        return Math.Max(0, (Math.Min(0, db) + silence) / silence);
     }
 
     private static float ToDb(float value)

@@ -1908,8 +1908,7 @@ namespace ConfigGUI.ViewModel
             };
 
             // The result is the user's answer in the validation dialog.
-            bool result = await ShowDialog(dialog);
-            return result;
+            return await ShowDialog(dialog);
         }
 
         private async Task Save()

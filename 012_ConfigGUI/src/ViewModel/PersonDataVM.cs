@@ -27,7 +27,7 @@ public class PersonDataVM : ViewModelBase
     public PersonData GetPersonData()
     {
 
-        var personData = new PersonData
+        return new PersonData
         {
             FirstName = Name,
             LastName = SurName,
@@ -41,8 +41,6 @@ public class PersonDataVM : ViewModelBase
             IsDeleted = IsDeleted,
             AddedAt = AddedDate
         };
-
-        return personData;
     }
     public PersonDataVM()
     {
@@ -219,8 +217,7 @@ public class PersonDataVM : ViewModelBase
     /// </summary>
     public PersonDataVM Copy(ObservableCollection<PersonGroupListVM> allAvailableGroups)
     {
-        var copy = new PersonDataVM(Model, allAvailableGroups);
-        return copy;
+        return new PersonDataVM(Model, allAvailableGroups);
     }
 
     protected override void OnPropertyChanged(string propertyName = null)

@@ -155,8 +155,7 @@ public sealed class AnalyticsChannel : NotifyObject
     /// </summary>
     public AnalyticsChannel GetChannelOriginal()
     {
-        var channel = SerializeService.Deserialize<AnalyticsChannel>(OriginalState!);
-        return channel;
+        return SerializeService.Deserialize<AnalyticsChannel>(OriginalState!);
     }
     
     public string GetChannelCurrentSerialized() => SerializeService.Serialize(this);
@@ -411,8 +410,7 @@ public sealed class AnalyticsChannel : NotifyObject
         var userInfoStart = uri.IndexOf(userInfo + "@", StringComparison.Ordinal);
         if (userInfoStart < 0)
             return uri;
-        var newUri = uri.Remove(userInfoStart + passwordStartIndex, oldPassword.Length)
+        return uri.Remove(userInfoStart + passwordStartIndex, oldPassword.Length)
             .Insert(userInfoStart + passwordStartIndex, ':' + newPassword);
-        return newUri;
     }
 }

@@ -385,12 +385,11 @@ namespace ConfigGUI.Model.Data
         /// </summary>
         private TelreRex.Analytics.SDK.AutomationSettings Convert(AutomationSettings settings)
         {
-            var converted = new TelreRex.Analytics.SDK.AutomationSettings
+            return new TelreRex.Analytics.SDK.AutomationSettings
             {
                 Action = GetActionType(settings.Action),
                 Trigger = GetTriggerType(settings.Trigger)
             };
-            return converted;
         }
         /// <summary>
         /// Loading applies no filtering, unlike saving. Every engine rule becomes an editor rule,

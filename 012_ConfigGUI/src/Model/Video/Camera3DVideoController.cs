@@ -150,9 +150,7 @@ public class Camera3DVideoController : RealtimeControllerBase, I3DVideoControlle
     {
         // Depth is shown only when it is both requested and present. Otherwise the colour raster
         // is used as a fallback.
-        var image = DisplayDepth3d && frame.Depth != null ? frame.Depth : frame.Raster;
-            
-        return image;
+        return DisplayDepth3d && frame.Depth != null ? frame.Depth : frame.Raster;
     }
 
     private void StartReadFramesFromCamera()

@@ -180,8 +180,7 @@ public class ImagesFolderController : RealtimeControllerBase
     {
         // Shows the depth layer instead of the colour raster only when DisplayDepth3d is on and
         // the frame has one.
-        var image = DisplayDepth3d && frame.Depth != null! ? frame.Depth : frame.Raster;
-        return image;
+        return DisplayDepth3d && frame.Depth != null! ? frame.Depth : frame.Raster;
     }
 
     protected virtual ImagesSource CreateImageSource(Uri source)

@@ -319,7 +319,7 @@ namespace ConfigGUI.Model.Video
                                 (width, height, pixelFormat) =>
                                 {
                                     image = new DecodedImageWithData(width, height);
-                                    var f = new DecodedFrame
+                                    return new DecodedFrame
                                     {
                                         PixelFormat = TelreRex.Codec.PixelFormat.BGRA,
                                         Data0 = image.Data,
@@ -327,7 +327,6 @@ namespace ConfigGUI.Model.Video
                                         Height = image.Height,
                                         Stride0 = image.Stride
                                     };
-                                    return f;
                                 });
                         }
 

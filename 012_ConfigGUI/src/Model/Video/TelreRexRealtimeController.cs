@@ -574,8 +574,7 @@ namespace ConfigGUI.Model.Video
 
             public int GetAACMessageSize(int s)
             {
-                var size = AacDecode.GetAacMessageSize(s, DataBytes, SetDataFromBytes);
-                return size;
+                return AacDecode.GetAacMessageSize(s, DataBytes, SetDataFromBytes);
             }
 
             public int SubChannelID { get; }

@@ -101,8 +101,7 @@ namespace ConfigGUI.ViewModel.Base
             {
                 // ConfigureAwait(false) means the rest of this method may run off the UI thread.
                 // Nothing after the await touches WPF objects.
-                var op = await Service.LicensePlateRecognition.AddCarOwnerAsync(addCarOwner, GetParameters(), cancellationToken).ConfigureAwait(false);
-                return op;
+                return await Service.LicensePlateRecognition.AddCarOwnerAsync(addCarOwner, GetParameters(), cancellationToken).ConfigureAwait(false);
             }
             catch (HttpApiException e)
             {
@@ -125,8 +124,7 @@ namespace ConfigGUI.ViewModel.Base
         {
             try
             {
-                var op = await Service.LicensePlateRecognition.EditCarOwnerAsync(updatedCarOwner, GetParameters(), cancellationToken).ConfigureAwait(false);
-                return op;
+                return await Service.LicensePlateRecognition.EditCarOwnerAsync(updatedCarOwner, GetParameters(), cancellationToken).ConfigureAwait(false);
             }
             catch (HttpApiException e)
             {
@@ -149,8 +147,7 @@ namespace ConfigGUI.ViewModel.Base
         {
             try
             {
-                var op = await Service.LicensePlateRecognition.DeleteCarOwnerAsync(deleteCarOwnerRequest, GetParameters(), cancellationToken).ConfigureAwait(false);
-                return op;
+                return await Service.LicensePlateRecognition.DeleteCarOwnerAsync(deleteCarOwnerRequest, GetParameters(), cancellationToken).ConfigureAwait(false);
             }
             catch (HttpApiException e)
             {
@@ -180,8 +177,7 @@ namespace ConfigGUI.ViewModel.Base
         {
             try
             {
-                var op = await Service.LicensePlateRecognition.AddCarModelAsync(addCarModel, GetParameters(), cancellationToken).ConfigureAwait(false);
-                return op;
+                return await Service.LicensePlateRecognition.AddCarModelAsync(addCarModel, GetParameters(), cancellationToken).ConfigureAwait(false);
             }
             catch (HttpApiException e)
             {
@@ -200,8 +196,7 @@ namespace ConfigGUI.ViewModel.Base
         {
             try
             {
-                var op = await Service.LicensePlateRecognition.EditCarModelAsync(carModel, GetParameters(), cancellationToken).ConfigureAwait(false);
-                return op;
+                return await Service.LicensePlateRecognition.EditCarModelAsync(carModel, GetParameters(), cancellationToken).ConfigureAwait(false);
             }
             catch (HttpApiException e)
             {
@@ -220,8 +215,7 @@ namespace ConfigGUI.ViewModel.Base
         {
             try
             {
-                var op = await Service.LicensePlateRecognition.DeleteModelAsync(deleteCarModelRequest, GetParameters(), cancellationToken).ConfigureAwait(false);
-                return op;
+                return await Service.LicensePlateRecognition.DeleteModelAsync(deleteCarModelRequest, GetParameters(), cancellationToken).ConfigureAwait(false);
             }
             catch (HttpApiException e)
             {
@@ -251,8 +245,7 @@ namespace ConfigGUI.ViewModel.Base
         {
             try
             {
-                var op = await Service.LicensePlateRecognition.AddCarOrganizationAsync(carOrganization, cancellationToken).ConfigureAwait(false);
-                return op;
+                return await Service.LicensePlateRecognition.AddCarOrganizationAsync(carOrganization, cancellationToken).ConfigureAwait(false);
             }
             catch (HttpApiException e)
             {
@@ -271,8 +264,7 @@ namespace ConfigGUI.ViewModel.Base
         {
             try
             {
-                var op = await Service.LicensePlateRecognition.EditCarOrganizationAsync(carOrganization, cancellationToken).ConfigureAwait(false);
-                return op;
+                return await Service.LicensePlateRecognition.EditCarOrganizationAsync(carOrganization, cancellationToken).ConfigureAwait(false);
             }
             catch (HttpApiException e)
             {
@@ -291,8 +283,7 @@ namespace ConfigGUI.ViewModel.Base
         {
             try
             {
-                var op = await Service.LicensePlateRecognition.DeleteCarOrganizationAsync(carOrganization, cancellationToken).ConfigureAwait(false);
-                return op;
+                return await Service.LicensePlateRecognition.DeleteCarOrganizationAsync(carOrganization, cancellationToken).ConfigureAwait(false);
             }
             catch (HttpApiException e)
             {
@@ -322,8 +313,7 @@ namespace ConfigGUI.ViewModel.Base
         {
             try
             {
-                var op = await Service.LicensePlateRecognition.AddCarGroupAsync(addCarGroup, GetParameters(), cancellationToken).ConfigureAwait(false);
-                return op;
+                return await Service.LicensePlateRecognition.AddCarGroupAsync(addCarGroup, GetParameters(), cancellationToken).ConfigureAwait(false);
             }
             catch (HttpApiException e)
             {
@@ -342,8 +332,7 @@ namespace ConfigGUI.ViewModel.Base
         {
             try
             {
-                var op = await Service.LicensePlateRecognition.EditCarGroupAsync(carGroup, GetParameters(), cancellationToken).ConfigureAwait(false);
-                return op;
+                return await Service.LicensePlateRecognition.EditCarGroupAsync(carGroup, GetParameters(), cancellationToken).ConfigureAwait(false);
             }
             catch (HttpApiException e)
             {
@@ -362,8 +351,7 @@ namespace ConfigGUI.ViewModel.Base
         {
             try
             {
-                var op = await Service.LicensePlateRecognition.DeleteCarGroupAsync(deleteCarGroupRequest, GetParameters(), cancellationToken).ConfigureAwait(false);
-                return op;
+                return await Service.LicensePlateRecognition.DeleteCarGroupAsync(deleteCarGroupRequest, GetParameters(), cancellationToken).ConfigureAwait(false);
             }
             catch (HttpApiException e)
             {
@@ -397,8 +385,7 @@ namespace ConfigGUI.ViewModel.Base
         {
             try
             {
-                var op = await Service.LicensePlateRecognition.AddCarColorAsync(addCarModel, GetParameters(), cancellationToken).ConfigureAwait(false);
-                return op;
+                return await Service.LicensePlateRecognition.AddCarColorAsync(addCarModel, GetParameters(), cancellationToken).ConfigureAwait(false);
             }
             catch (HttpApiException e)
             {
@@ -417,9 +404,8 @@ namespace ConfigGUI.ViewModel.Base
         {
             try
             {
-                var op = await Service.LicensePlateRecognition.EditCarColorAsync(carColor, GetParameters(), cancellationToken)
+                return await Service.LicensePlateRecognition.EditCarColorAsync(carColor, GetParameters(), cancellationToken)
                     .ConfigureAwait(false);
-                return op;
             }
             catch (HttpApiException e)
             {
@@ -438,8 +424,7 @@ namespace ConfigGUI.ViewModel.Base
         {
             try
             {
-                var op = await Service.LicensePlateRecognition.DeleteCarColorAsync(deleteCarColorRequest, GetParameters(), cancellationToken).ConfigureAwait(false);
-                return op;
+                return await Service.LicensePlateRecognition.DeleteCarColorAsync(deleteCarColorRequest, GetParameters(), cancellationToken).ConfigureAwait(false);
             }
             catch (HttpApiException e)
             {

@@ -191,8 +191,7 @@ namespace ConfigGUI.ViewModel.CarStorageViewModels
         public override int GetHashCode()
         {
             // A null Name hashes as an empty string, so the hash never throws.
-            int result = (Name ?? string.Empty).GetHashCode() ^ Color.GetHashCode();
-            return result;
+            return (Name ?? string.Empty).GetHashCode() ^ Color.GetHashCode();
         }
     }
 }

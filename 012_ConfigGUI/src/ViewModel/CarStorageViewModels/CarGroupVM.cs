@@ -243,8 +243,7 @@ namespace ConfigGUI.ViewModel.CarStorageViewModels
 
         public override int GetHashCode()
         {
-            var hashCode = (Name ?? string.Empty).GetHashCode() ^ Color.GetHashCode();
-            return hashCode;
+            return (Name ?? string.Empty).GetHashCode() ^ Color.GetHashCode();
         }
 
         public ParkingGroup GetParkingGroup()

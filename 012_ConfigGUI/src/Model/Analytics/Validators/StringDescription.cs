@@ -18,9 +18,7 @@ namespace ConfigGUI.Model.Analytics.Validators
             // whitespace; "normal. slow" gives "Normal. Slow".
             Regex rx = new Regex(@"(^\w)|\.\s+(.)", RegexOptions.ExplicitCapture);
 
-            string result = rx.Replace(target, s => s.Value.ToUpper());
-
-            return result;
+            return rx.Replace(target, s => s.Value.ToUpper());
         }
     }
 }

@@ -769,7 +769,7 @@ public sealed class EditChannelArchiveServerSourceViewModel : HttpServiceViewMod
         query.Add("starttime", Convert.ToString(SelectedStartTime.ToString(DefaultDateTimeFormat, CultureInfo.CurrentCulture)));
         query.Add("endtime", Convert.ToString(SelectedEndTime.ToString(DefaultDateTimeFormat, CultureInfo.CurrentCulture)));
 
-        var builder = new UriBuilder
+        return new UriBuilder
         {
             Scheme = "telrerexarchive",
             UserName = Login,
@@ -779,7 +779,6 @@ public sealed class EditChannelArchiveServerSourceViewModel : HttpServiceViewMod
             Path = SelectedChannel.CameraIndex.ToString(),
             Query = query.ToString() ?? string.Empty,
         };
-        return builder;
     }
 
     private void SelectedChannelOnPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -764,7 +764,7 @@ public class EditChannelDominationExternalSourceViewModel : HttpServiceViewModel
         // this throws.
         if (!this._connectedServerData.HasValue) throw new  Exception("_connectedServerData == null");
 
-        var builder = new UriBuilder()
+        return new UriBuilder()
         {
             Scheme = "telrerex",
             UserName = Uri.EscapeDataString(Login),
@@ -774,8 +774,6 @@ public class EditChannelDominationExternalSourceViewModel : HttpServiceViewModel
             Path = SelectedChannel.CameraIndex.ToString(),
             Query = string.Join("&", new[] { SelectedChannel.UseSecondStream ? "substream" : null, SelectedChannel.WithInnerHost ? "inner" : null }.Where(o => o != null))
         };
-
-        return builder;
     }
 
     private void SelectedChannelOnPropertyChanged(object? sender, PropertyChangedEventArgs e)
