@@ -11,7 +11,7 @@ public class ServerInfoComparer : IComparer<ServerData>, ICustomSorter
     {
         // Descending order swaps the arguments rather than negating the result, so null hosts
         // still sort consistently through the host comparer.
-        return SortDirection == ListSortDirection.Ascending ? _hcm.Compare(s1?.Host, s2?.Host) : _hcm.Compare(s2?.Host, s1?.Host);
+        return SortDirection == ListSortDirection.Ascending ? _hostComparer.Compare(s1?.Host, s2?.Host) : _hostComparer.Compare(s2?.Host, s1?.Host);
     }
 
     public int Compare(object? x, object? y)
@@ -24,5 +24,5 @@ public class ServerInfoComparer : IComparer<ServerData>, ICustomSorter
     /// <inheritdoc />
     public ListSortDirection SortDirection { get; set; }
 
-    private readonly HostComparer _hcm = new();
+    private readonly HostComparer _hostComparer = new();
 }

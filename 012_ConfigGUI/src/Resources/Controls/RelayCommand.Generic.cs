@@ -124,7 +124,7 @@ namespace ConfigGUI.Resources.Controls
         /// Not used. Just to keep the interface.</param>
         public virtual void Execute(object? parameter)
         {
-            object? tmp = parameter;
+            object? argument = parameter;
             // Values of another type that implement IConvertible are converted with the current
             // culture. Example: "5" becomes 5 for T int. Conversion failures throw. Other
             // mismatched types reach the cast unchanged.
@@ -132,13 +132,13 @@ namespace ConfigGUI.Resources.Controls
             {
                 if (parameter is IConvertible)
                 {
-                    tmp = Convert.ChangeType(parameter, typeof(T), null);
+                    argument = Convert.ChangeType(parameter, typeof(T), null);
                 }
             }
 
-            if (CanExecute(tmp) && _execute != null)
+            if (CanExecute(argument) && _execute != null)
             {
-                if (tmp is null)
+                if (argument is null)
                 {
                     // A null parameter becomes default(T) for value types. Reference types receive
                     // null.
@@ -148,12 +148,12 @@ namespace ConfigGUI.Resources.Controls
                     }
                     else
                     {
-                        _execute((T)tmp);
+                        _execute((T)argument);
                     }
                 }
                 else
                 {
-                    _execute((T)tmp);
+                    _execute((T)argument);
                 }
             }
         }

@@ -136,15 +136,15 @@ public abstract class ObjectedAnalyticsModuleBase<TView> : AnalyticsModuleBase<T
         }
 
         // Centers the square in the 0..1 frame; e.g. width 0.1 gives left 0.45 and right 0.55.
-        var do1X = (1.0 - MinObjSizeWidth) / 2.0;
-        var do1Y = (1.0 - MinObjSizeHeight) / 2.0;
+        var left = (1.0 - MinObjSizeWidth) / 2.0;
+        var top = (1.0 - MinObjSizeHeight) / 2.0;
 
         var shapeRule = new ShapeRule(MinShapeID, "Минимальный размер объекта", true, true, false,
         [
-            new Point(do1X, do1Y),
-            new Point(do1X + MinObjSizeWidth, do1Y),
-            new Point(do1X + MinObjSizeWidth, do1Y + MinObjSizeHeight),
-            new Point(do1X, do1Y + MinObjSizeHeight)
+            new Point(left, top),
+            new Point(left + MinObjSizeWidth, top),
+            new Point(left + MinObjSizeWidth, top + MinObjSizeHeight),
+            new Point(left, top + MinObjSizeHeight)
         ], false, 4, 4, false, null, strokeDashMask: "5 2");
         SetSizeEdit(shapeRule);
     }
@@ -163,15 +163,15 @@ public abstract class ObjectedAnalyticsModuleBase<TView> : AnalyticsModuleBase<T
             MaxObjSizeHeight = 0.2;
         }
 
-        var do1X = (1.0 - MaxObjSizeWidth) / 2.0;
-        var do1Y = (1.0 - MaxObjSizeHeight) / 2.0;
+        var left = (1.0 - MaxObjSizeWidth) / 2.0;
+        var top = (1.0 - MaxObjSizeHeight) / 2.0;
 
         var shapeRule = new ShapeRule(MaxShapeID, "Максимальный размер объекта", true, true, false,
         [
-            new Point(do1X, do1Y),
-            new Point(do1X + MaxObjSizeWidth, do1Y),
-            new Point(do1X + MaxObjSizeWidth, do1Y + MaxObjSizeHeight),
-            new Point(do1X, do1Y + MaxObjSizeHeight)
+            new Point(left, top),
+            new Point(left + MaxObjSizeWidth, top),
+            new Point(left + MaxObjSizeWidth, top + MaxObjSizeHeight),
+            new Point(left, top + MaxObjSizeHeight)
         ], false, 4, 4, false, null, strokeDashMask: "5 2");
         SetSizeEdit(shapeRule);
     }
