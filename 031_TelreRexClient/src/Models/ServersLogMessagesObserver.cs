@@ -9,8 +9,6 @@ using Catel.Data;
 using TelreRex.Client.SDK;
 using TelreRex.Common;
 using TelreRex.UICommon;
-using UMS = TelreRex.Client.SDK.UnmountDiskLogMessage;
-using MDLM = TelreRex.Client.SDK.MountDiskLogMessage;
 using TelreRex.Client.ViewModels;
 using TelreRex.ClientCore.Helpers;
 using JetBrains.Annotations;
@@ -100,12 +98,12 @@ public sealed class ServersLogMessagesObserver : IDisposable
 				return _builder.CaseHddSmartLogMessage(smartLogMessage, models);
 			}
 
-			case UMS unmount:
+			case UnmountDiskLogMessage unmount:
 				// DiskIndex is zero-based while the text shows a one-based number, so index 0 is
 				// shown as disk 1.
 				return string.Format(Localization.Global.Language.Event_UnmountDiskLogMessage, unmount.DiskIndex + 1);
 
-			case MDLM mount:
+			case MountDiskLogMessage mount:
 				return string.Format(Localization.Global.Language.Event_MountDiskLogMessage, mount.DiskIndex + 1);
 
 			}
