@@ -21,7 +21,6 @@ using Catel.MVVM;
 using Catel.Runtime.Serialization;
 using TelreRex.Client.ViewModels.Components;
 using TelreRex.Client.Localization;
-using WmlMarker = TelreRex.Client.SDK.Marker;
 
 namespace TelreRex.Client.ViewModels
 {
@@ -126,9 +125,9 @@ namespace TelreRex.Client.ViewModels
         }
 
         [ViewModelToModel]
-        public WmlMarker SourceMarker
+        public Marker SourceMarker
         {
-            get => GetValue<WmlMarker>(SourceMarkerProperty);
+            get => GetValue<Marker>(SourceMarkerProperty);
             set => SetValue(SourceMarkerProperty, value);
         }
 
@@ -676,7 +675,7 @@ namespace TelreRex.Client.ViewModels
         /// </summary>
         public static readonly PropertyData ModelProperty = RegisterProperty<SoundNotificationSourceViewModel, SoundNotificationSource>(x => x.Model);
         public static readonly PropertyData SavedNameProperty = RegisterProperty<SoundNotificationSourceViewModel, string>(x => x.SavedName);
-        public static readonly PropertyData SourceMarkerProperty = RegisterProperty<SoundNotificationSourceViewModel, WmlMarker>(x => x.SourceMarker);
+        public static readonly PropertyData SourceMarkerProperty = RegisterProperty<SoundNotificationSourceViewModel, Marker>(x => x.SourceMarker);
         public static readonly PropertyData EventTypeIDProperty = RegisterProperty<SoundNotificationSourceViewModel, Guid>(x => x.EventTypeID);
         public static readonly PropertyData EventTypeDescriptionProperty = RegisterProperty<SoundNotificationSourceViewModel, EventTypeDescription>(x => x.EventTypeDescription);
         public static readonly PropertyData EventTypeDescriptionNameProperty = RegisterProperty<SoundNotificationSourceViewModel, string>(x => x.EventTypeDescriptionName);
