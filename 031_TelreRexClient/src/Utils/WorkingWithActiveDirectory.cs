@@ -31,7 +31,7 @@ public static class WorkingWithActiveDirectory
     public static bool TryGetEnterpriseServerAddress(string userName, IReporter reporter, [NotNullWhen(true)] out Uri? address)
     {
         address = null;
-        if (!ClientCore.Helpers.DomainCheсker.IsInDomain())
+        if (!ClientCore.Helpers.DomainChecker.IsInDomain())
         {
             reporter.UserIsNotInDomain();
             return false;

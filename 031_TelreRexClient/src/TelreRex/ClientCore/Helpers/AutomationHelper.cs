@@ -21,8 +21,7 @@ public static class AutomationHelper
         try
         {
             // Note: Straight async/await here cause stack overflow.
-            var result = automation.GetAllUserEventsAsync(loadMacrosCancel.Token).GetAwaiter().GetResult();
-            return result;
+            return automation.GetAllUserEventsAsync(loadMacrosCancel.Token).GetAwaiter().GetResult();
         }
         catch (Exception)
         {
@@ -43,8 +42,7 @@ public static class AutomationHelper
         }
         try
         {
-            var result = await automation.GetAllUserEventsAsync(cancellationToken);
-            return result;
+            return await automation.GetAllUserEventsAsync(cancellationToken);
         }
         catch (Exception)
         {

@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 namespace TelreRex.ClientCore.Helpers;
 
-public static class DomainCheсker
+public static class DomainChecker
 {
     private static class Win32
     {
