@@ -136,7 +136,7 @@ public class DataGridColumnVisibilityBehavior : Behavior<DataGrid>
 		"IsMouseColumnOver",
 		typeof(bool),
 		typeof(DataGridColumnVisibilityBehavior),
-		new PropertyMetadata(false, IsMouseColumnOverСhanged));
+		new PropertyMetadata(false, IsMouseColumnOverChanged));
 	/// <summary>
 	/// Sets the is mouse column over.
 	/// </summary>
@@ -197,7 +197,7 @@ public class DataGridColumnVisibilityBehavior : Behavior<DataGrid>
 	/// <summary>
 	/// The header's value is mirrored onto its column.
 	/// </summary>
-	private static void IsMouseColumnOverСhanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+	private static void IsMouseColumnOverChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 	{
 		if (d is DataGridColumnHeader ch)
 		{
