@@ -116,10 +116,10 @@ public class Timeline : ContentControl
             {
                 DateTime chunkStart = chunk.Begin;
                 DateTime chunkEnd = chunk.End;
-                var dtdt1 = (chunkStart - Range.from);
+                var startOffset = (chunkStart - Range.from);
                 // Positions are fractions of the range. For 10:00–12:00, a chunk from 11:30 to
                 // 12:30 starts at 0.75 and ends at 1.25, and it is clipped to 0.25 of the width.
-                double percentageStart = dtdt1.TotalSeconds / total;
+                double percentageStart = startOffset.TotalSeconds / total;
                 // The chunk starts at or after the end of the range.
                 if (percentageStart >= 1)
                 {
