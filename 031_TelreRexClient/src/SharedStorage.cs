@@ -76,9 +76,9 @@ namespace TelreRex.Client
                 // An entry with the same name is deleted first, because ZipArchive allows
                 // duplicate names and readers would see both.
                 zip.GetEntry(entryName)?.Delete();
-                using (var reaad = zip.CreateEntry(entryName).Open())
+                using (var entryStream = zip.CreateEntry(entryName).Open())
                 {
-                    var stream = new StreamWriter(reaad);
+                    var stream = new StreamWriter(entryStream);
                     saver.Save(stream);
                 }
             }
