@@ -223,44 +223,44 @@ namespace TelreRex.Client.ViewModels
         /// </summary>
         private bool FilteringUserName(object o)
         {
-            string text1 = FilterUserName.Text;
-            if (string.IsNullOrEmpty(text1) || !FilterUserName.IsActive)
+            string filterText = FilterUserName.Text;
+            if (string.IsNullOrEmpty(filterText) || !FilterUserName.IsActive)
                 return true;
             var message = o as LogMessageData;
-            if (message != null && message.UserName != null && message.UserName.ContainsIgnoreCase(text1))
+            if (message != null && message.UserName != null && message.UserName.ContainsIgnoreCase(filterText))
                 return true;
             return false;
         }
 
         private bool FilteringHost(object o)
         {
-            string text1 = FilterHost.Text;
-            if (string.IsNullOrEmpty(text1) || !FilterHost.IsActive)
+            string filterText = FilterHost.Text;
+            if (string.IsNullOrEmpty(filterText) || !FilterHost.IsActive)
                 return true;
             var message = o as LogMessageData;
-            if (message != null && message.Host != null && message.Host.ContainsIgnoreCase(text1))
+            if (message != null && message.Host != null && message.Host.ContainsIgnoreCase(filterText))
                 return true;
             return false;
         }
 
         private bool FilteringDescription(object o)
         {
-            string text1 = FilterDescription.Text;
-            if (string.IsNullOrEmpty(text1) || !FilterDescription.IsActive)
+            string filterText = FilterDescription.Text;
+            if (string.IsNullOrEmpty(filterText) || !FilterDescription.IsActive)
                 return true;
             var message = o as LogMessageData;
-            if (message != null && message.Description != null && message.Description.ContainsIgnoreCase(text1))
+            if (message != null && message.Description != null && message.Description.ContainsIgnoreCase(filterText))
                 return true;
             return false;
         }
 
         private bool FilteringSource(object o)
         {
-            string text1 = FilterSource.Text;
-            if (string.IsNullOrEmpty(text1) || !FilterSource.IsActive)
+            string filterText = FilterSource.Text;
+            if (string.IsNullOrEmpty(filterText) || !FilterSource.IsActive)
                 return true;
             var message = o as LogMessageData;
-            if (message != null && message.SourceName != null && message.SourceName.ContainsIgnoreCase(text1))
+            if (message != null && message.SourceName != null && message.SourceName.ContainsIgnoreCase(filterText))
                 return true;
             return false;
         }
