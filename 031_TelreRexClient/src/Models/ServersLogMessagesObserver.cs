@@ -268,9 +268,9 @@ public sealed class ServersLogMessagesObserver : IDisposable
 		}
 	}
 
-	private bool ContainFlag(SystemEventsFlags flag, SystemEventsFlags flag2)
+	private bool ContainFlag(SystemEventsFlags flags, SystemEventsFlags flag)
 	{
-		return (flag & flag2) != 0;
+		return (flags & flag) != 0;
 	}
 
 	private void OnCfgChanged(object? sender, FilterChangedEventArgs args)
