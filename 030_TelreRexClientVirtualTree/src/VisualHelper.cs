@@ -30,8 +30,8 @@ internal static class VisualHelper
         {
             var child = VisualTreeHelper.GetChild(obj, i);
 
-            if (child != null && child is T obj1 && predicate((T)child))
-                return obj1;
+            if (child != null && child is T typedChild && predicate(typedChild))
+                return typedChild;
 
             var result = FindChild(child, predicate);
 
