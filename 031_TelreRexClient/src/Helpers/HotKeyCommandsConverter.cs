@@ -129,8 +129,7 @@ namespace TelreRex.Client.Helpers
 
             if (GetKeyNameText((int)scanCode, keyName, 256) > 0)
             {
-                var name = keyName.ToString();
-                return name;
+                return keyName.ToString();
             }
 
             return null;

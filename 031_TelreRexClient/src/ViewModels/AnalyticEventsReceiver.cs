@@ -40,8 +40,7 @@ namespace TelreRex.Client.ViewModels
         
         protected override IArchiveEventsReceiver<AnalyticsEvent> CreateReceiver(IServerArchive archive)
         {
-            var receiver = archive.CreateAnalyticsEventsReceiver();
-            return receiver;
+            return archive.CreateAnalyticsEventsReceiver();
         }
     }
 }

@@ -136,9 +136,7 @@ public class OthersSettingsViewModel : ViewModelBase
     {
         var selectDirectoryService = this.GetDependencyResolver().Resolve<ISelectDirectoryService>();
 
-        var result = await selectDirectoryService.DetermineDirectoryAsync(context).ConfigureAwait(false);
-
-        return result;
+        return await selectDirectoryService.DetermineDirectoryAsync(context).ConfigureAwait(false);
     }
 
     /// <summary>

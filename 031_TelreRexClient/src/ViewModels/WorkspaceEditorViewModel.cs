@@ -107,8 +107,7 @@ namespace TelreRex.Client.ViewModels
             if (template is null) return false;
 
             var widgetsCount = Workspace.Widgets.Count(w => !(w is EmptyWidget));
-            var res = template.EmptyCellsCount >= widgetsCount;
-            return res;
+            return template.EmptyCellsCount >= widgetsCount;
         }
 
         /// <summary>

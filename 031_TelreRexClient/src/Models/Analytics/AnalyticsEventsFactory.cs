@@ -207,9 +207,7 @@ public class AnalyticsEventsFactory : IAnalyticsEventsFactory, IDisposable
         {
             carProperties = await CarsDictionaryService.FindCarAsync(appearance.CarID, appearance.ServerMarker);
         }
-        var vm = CreateParkingViewModel(@event, context, carProperties);
-
-        return vm;
+        return CreateParkingViewModel(@event, context, carProperties);
     }
 
     public async Task<ParkingViewModel> CreateParkingViewModelAsync(ParkingEvent appearance, EventContext context, CancellationToken cancellationToken)

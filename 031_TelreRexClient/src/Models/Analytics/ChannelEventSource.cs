@@ -24,8 +24,7 @@ namespace TelreRex.Client.Models.Analytics
 
         protected override IServerChannel FindInstance(Marker marker)
         {
-            var channel = ChannelsProvider.FindAnyChannel(marker);
-            return channel;
+            return ChannelsProvider.FindAnyChannel(marker);
         }
 
         /// <summary>
