@@ -353,8 +353,8 @@ public class ServerLogMessageDescriptionBuilder
 		if (playerReport.IsExport)
 		{
 			// The ending completes the Russian word "канал" for one channel or many.
-			var num = playerReport.Channels.Count == 1 ? "a " : "ов: ";
-			var sb = new StringBuilder($"Экспорт видео c {playerReport.RangeMin} по {playerReport.RangeMax} с канал{num}");
+			var ending = playerReport.Channels.Count == 1 ? "a " : "ов: ";
+			var sb = new StringBuilder($"Экспорт видео c {playerReport.RangeMin} по {playerReport.RangeMax} с канал{ending}");
 			sb.AppendJoin(", ", playerReport.Channels.Select(x => $"\"{buildCamName(x.Key)}\"{PlayerAudioSuffix(x.Value)}"));
 			return sb.ToString();
 		}
@@ -367,16 +367,16 @@ public class ServerLogMessageDescriptionBuilder
 		var list = playerReport.Channels.Where(x => x.Value.HasFlag(PlayerFilter.Metadata)).ToList();
 		if (list.Count != 0)
 		{
-			var num = list.Count == 1 ? "a " : "ов: ";
-			var sb = new StringBuilder("Поиск событий аналитики с канaл" + num + " ");
+			var ending = list.Count == 1 ? "a " : "ов: ";
+			var sb = new StringBuilder("Поиск событий аналитики с канaл" + ending + " ");
 			sb.AppendJoin(", ", playerReport.Channels.Select(x => $"\"{buildCamName(x.Key)}\"{PlayerAudioSuffix(x.Value)}"));
 			return sb.ToString();
 		}
 		else
 		{
-			var num = playerReport.Channels.Count == 1 ? "е " : "ах: ";
+			var ending = playerReport.Channels.Count == 1 ? "е " : "ах: ";
 
-			var sb = new StringBuilder($"Просмотр архива за период ({playerReport.RangeMin}-{playerReport.RangeMax}) на канал{num}");
+			var sb = new StringBuilder($"Просмотр архива за период ({playerReport.RangeMin}-{playerReport.RangeMax}) на канал{ending}");
 			sb.AppendJoin(", ", playerReport.Channels.Select(x => $"\"{buildCamName(x.Key)}\"{PlayerAudioSuffix(x.Value)}"));
 			return sb.ToString();
 		}
