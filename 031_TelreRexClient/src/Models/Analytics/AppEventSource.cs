@@ -161,8 +161,8 @@ namespace TelreRex.Client.Models.Analytics
                     continue;
                 }
 
-                var subscriptionConfiguration1 = new SubscriptionConfiguration(source, eventTypes);
-                list.Add(subscriptionConfiguration1);
+                var filteredConfiguration = new SubscriptionConfiguration(source, eventTypes);
+                list.Add(filteredConfiguration);
             }
 
             return list;
