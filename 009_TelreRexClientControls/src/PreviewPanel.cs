@@ -53,8 +53,8 @@ namespace TelreRex.Client.Controls
 
             DesiredMaxWidth = Round(availableSize.Width*zoomFactor);
             // An infinite or zero available height reports the stacked height instead.
-            var height2 = double.IsPositiveInfinity(availableSize.Height) || (availableSize.Height == 0) ? totalHeight : availableSize.Height;
-            return new Size(maxWidth, height2);
+            var desiredHeight = double.IsPositiveInfinity(availableSize.Height) || (availableSize.Height == 0) ? totalHeight : availableSize.Height;
+            return new Size(maxWidth, desiredHeight);
         }
 
         protected override Size ArrangeOverride(Size finalSize)
@@ -64,13 +64,13 @@ namespace TelreRex.Client.Controls
             var totalHeight = 0.0;
             foreach (UIElement child in children)
             {
-                var size2 = new Size(Round(child.DesiredSize.Width), Round(child.DesiredSize.Height));
+                var childSize = new Size(Round(child.DesiredSize.Width), Round(child.DesiredSize.Height));
                 // Children wider than the panel get a negative x and overflow equally on both
                 // sides.
-                var x = Round((finalSize.Width - size2.Width) / 2.0);
+                var x = Round((finalSize.Width - childSize.Width) / 2.0);
                 var location = new Point(x, totalHeight);
-                child.Arrange(new Rect(location, size2));
-                totalHeight += size2.Height;
+                child.Arrange(new Rect(location, childSize));
+                totalHeight += childSize.Height;
             }
             return size;
         }
