@@ -299,9 +299,9 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
         {
             yield return child;
 
-            foreach (var child1 in GetAll(child))
+            foreach (var descendant in GetAll(child))
             {
-                yield return child1;
+                yield return descendant;
             }
         }
     }
@@ -443,14 +443,14 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
                 break;
             case NotifyCollectionChangedAction.Remove:
                 var oldItem = (HierarchyElementDecorator<T>)e.OldItems![0]!;
-                var index0 = _shadowList!.IndexOf(oldItem);
-                NotifyRemove(index0, oldItem);
+                var removedIndex = _shadowList!.IndexOf(oldItem);
+                NotifyRemove(removedIndex, oldItem);
                 break;
             case NotifyCollectionChangedAction.Move:
-                var itemW = (HierarchyElementDecorator<T>)e.OldItems![0]!;
-                var oldIndex = _shadowList!.IndexOf(itemW);
-                var newIndex = GetExpandedHierarchy(_sourceRoot).ToList().IndexOf(itemW);
-                NotifyMove(itemW, oldIndex, newIndex);
+                var movedItem = (HierarchyElementDecorator<T>)e.OldItems![0]!;
+                var oldIndex = _shadowList!.IndexOf(movedItem);
+                var newIndex = GetExpandedHierarchy(_sourceRoot).ToList().IndexOf(movedItem);
+                NotifyMove(movedItem, oldIndex, newIndex);
                 break;
             case NotifyCollectionChangedAction.Replace:
                 var oldItemR = (HierarchyElementDecorator<T>)e.OldItems![0]!;
