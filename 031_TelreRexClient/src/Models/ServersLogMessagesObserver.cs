@@ -9,8 +9,6 @@ using Catel.Data;
 using TelreRex.Client.SDK;
 using TelreRex.Common;
 using TelreRex.UICommon;
-using UMS = TelreRex.Client.SDK.UnmountDiskLogMessage;
-using MDLM = TelreRex.Client.SDK.MountDiskLogMessage;
 using TelreRex.Client.ViewModels;
 using TelreRex.ClientCore.Helpers;
 using JetBrains.Annotations;
@@ -100,12 +98,12 @@ public sealed class ServersLogMessagesObserver : IDisposable
 				return _builder.CaseHddSmartLogMessage(smartLogMessage, models);
 			}
 
-			case UMS unmount:
+			case UnmountDiskLogMessage unmount:
 				// DiskIndex is zero-based while the text shows a one-based number, so index 0 is
 				// shown as disk 1.
 				return string.Format(Localization.Global.Language.Event_UnmountDiskLogMessage, unmount.DiskIndex + 1);
 
-			case MDLM mount:
+			case MountDiskLogMessage mount:
 				return string.Format(Localization.Global.Language.Event_MountDiskLogMessage, mount.DiskIndex + 1);
 
 			}
@@ -270,9 +268,9 @@ public sealed class ServersLogMessagesObserver : IDisposable
 		}
 	}
 
-	private bool ContainFlag(SystemEventsFlags flag, SystemEventsFlags flag2)
+	private bool ContainFlag(SystemEventsFlags flags, SystemEventsFlags flag)
 	{
-		return (flag & flag2) != 0;
+		return (flags & flag) != 0;
 	}
 
 	private void OnCfgChanged(object? sender, FilterChangedEventArgs args)
