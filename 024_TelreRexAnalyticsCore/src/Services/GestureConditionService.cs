@@ -184,9 +184,9 @@ public class GestureConditionService : IGestureConditionService, IDisposable
     /// </summary>
     private void AddEventsToDict(int channelId, IReadOnlyList<FrameEvent> events)
     {
-        foreach (var taxiLightEvent in events)
+        foreach (var frameEvent in events)
         {
-            AddItem(channelId, taxiLightEvent);
+            AddItem(channelId, frameEvent);
         }
     }
 

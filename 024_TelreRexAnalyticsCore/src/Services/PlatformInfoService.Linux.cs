@@ -17,9 +17,9 @@ internal class LinuxPlatformInfo : IPlatformInfo
         var info = new CpuInfo();
 
         var cpuInfoLines = TryReadLineFromFile("/proc/cpuinfo");
-        var s1 = TryReadLineFromFile("/sys/devices/system/cpu/cpu0/name");
-        var s2 = TryReadLineFromFile("/sys/devices/soc0/model");
-        var s3 = TryReadLineFromFile("/proc/device-tree/model");
+        var cpu0NameLines = TryReadLineFromFile("/sys/devices/system/cpu/cpu0/name");
+        var socModelLines = TryReadLineFromFile("/sys/devices/soc0/model");
+        var deviceTreeModelLines = TryReadLineFromFile("/proc/device-tree/model");
 
         if (cpuInfoLines.Length > 0)
         {
@@ -35,12 +35,12 @@ internal class LinuxPlatformInfo : IPlatformInfo
         // the first line of the first non-empty file is used.
         if (string.IsNullOrEmpty(info.Name))
         {
-            if (s1.Length > 0)
-                info.Name = s1.First().Trim();
-            else if (s2.Length > 0)
-                info.Name = s2.First().Trim();
-            else if (s3.Length > 0)
-                info.Name = s3.First().Trim();
+            if (cpu0NameLines.Length > 0)
+                info.Name = cpu0NameLines.First().Trim();
+            else if (socModelLines.Length > 0)
+                info.Name = socModelLines.First().Trim();
+            else if (deviceTreeModelLines.Length > 0)
+                info.Name = deviceTreeModelLines.First().Trim();
         }
 
         if (info.NumberOfCores == 0)
