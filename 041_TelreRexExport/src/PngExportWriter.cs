@@ -323,16 +323,16 @@ internal class PngExportWriter : IDisposable
         }
     }
 
-    private unsafe void SaveFrameAsPng(PngFrame item1, string fileName,
+    private unsafe void SaveFrameAsPng(PngFrame frame, string fileName,
         string postfix = "")
     {
-        using var they = new FileStream(Path.Combine(_directoryNameExport,
+        using var fileStream = new FileStream(Path.Combine(_directoryNameExport,
             fileName + postfix + ".png"), FileMode.Create);
 
-        var bytes = new ReadOnlySpan<byte>(item1.Data.ToPointer(), item1.Size);
+        var bytes = new ReadOnlySpan<byte>(frame.Data.ToPointer(), frame.Size);
 
-        they.Write(bytes);
-        they.Close();
+        fileStream.Write(bytes);
+        fileStream.Close();
     }
 
     /// <summary>
