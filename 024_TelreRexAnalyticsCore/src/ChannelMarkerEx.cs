@@ -15,8 +15,7 @@ public static class ChannelMarkerEx
 
         if (match.Success)
         {
-            var extractedValue = match.Groups[1].Value;
-            return extractedValue;
+            return match.Groups[1].Value;
         }
         // No match yields an empty string, never null.
         return string.Empty;

@@ -112,8 +112,7 @@ public class RepeatedPassageService : IRepeatedPassageService
             passageExceededEvents.Add(passageExceededEvent);
         }
         
-        var repeatedPassage = new RepeatedPassageInfo(passageExceededEvents) { PassageSettings = settings };
-        return repeatedPassage;
+        return new RepeatedPassageInfo(passageExceededEvents) { PassageSettings = settings };
     }
 
     public async Task<IReadOnlyList<Guid>> GetRepeatedPassagesAsync(GetCarEventsRequest getTracesRequest, CancellationToken cancellationToken)

@@ -568,8 +568,7 @@ namespace TelreRex.Analytics.Core
         private TelreRex.Analytics.Core.Services.EthernetInfo[] GetEthernetInfoStatus(JToken allEthernetToken)
         {
             // Same contract as the GPU list: one entry per array element, in input order.
-            var EthernetInfo = allEthernetToken.Children().Select(GetSingleEthernetInfoStatus).ToArray();
-            return EthernetInfo;
+            return allEthernetToken.Children().Select(GetSingleEthernetInfoStatus).ToArray();
         }
 
         private TelreRex.Analytics.Core.Services.EthernetInfo GetSingleEthernetInfoStatus(JToken ethernetToken)

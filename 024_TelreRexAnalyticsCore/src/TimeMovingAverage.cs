@@ -26,8 +26,7 @@ public class TimeMovingAverage
         int milliseconds = _lastTime.HasValue ? (int)(now - _lastTime.Value).TotalMilliseconds : 0;
         _lastTime = now;
 
-        int value = _movingAverage.Update(milliseconds, now);
-        return value;
+        return _movingAverage.Update(milliseconds, now);
     }
     
     public int GetValue(DateTime now) => _movingAverage.GetValue(now);

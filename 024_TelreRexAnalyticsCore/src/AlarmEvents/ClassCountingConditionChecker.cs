@@ -38,8 +38,7 @@ internal abstract class ClassCountingConditionChecker
         if (!channelGroups.Contains(Condition.Group)) return new List<ClassCountingAlarmEvent>();
         var filteredEvents = SelectData(notifyEvents);
         if (filteredEvents.Count == 0) return new List<ClassCountingAlarmEvent>();
-        var result = ProcessEvents(channelId, filteredEvents);
-        return result;
+        return ProcessEvents(channelId, filteredEvents);
     }
 
     protected IReadOnlyList<InfoEventBase> ProcessEvents(int channelId, List<ClassCountingNotifyEvent> filteredEvents)

@@ -13,8 +13,7 @@ public class DominationEventParser : IDominationEventParser
         var boundingBox = ParseBoundingBox(dto.ExtraData);
         var generalData = new GeneralData(dto.Timestamp, dto.EventType, boundingBox);
 
-        var result = new AggregatedEventDTO(generalData, descriptionData);
-        return result;
+        return new AggregatedEventDTO(generalData, descriptionData);
     }
 
     private static DescriptionData ParseDescription(string description)
@@ -53,7 +52,6 @@ public class DominationEventParser : IDominationEventParser
 
     private static RectangleF ParseBoundingBox(object? bb)
     {
-        var rect = bb is RectangleF r ? r : new RectangleF();
-        return rect;
+        return bb is RectangleF r ? r : new RectangleF();
     }
 }

@@ -103,15 +103,13 @@ public class ImagesService : IImagesService, IDisposable
         // An ID that is not a GUID returns ImageData.Empty instead of throwing.
         if (!parsed)
             return ImageData.Empty;
-        var image = await StorageService.GetImageAsync(id, cancellationToken);
-        return image;
+        return await StorageService.GetImageAsync(id, cancellationToken);
     }
     
     public async Task<IReadOnlyDictionary<Guid, ImageData>> GetImagesAsync(IReadOnlyList<Guid> imageIds, CancellationToken cancellationToken = default)
     {
         ArgumentNullException.ThrowIfNull(imageIds);
-        var image = await StorageService.GetImagesAsync(imageIds, cancellationToken);
-        return image;
+        return await StorageService.GetImagesAsync(imageIds, cancellationToken);
     }
 
     public void Dispose()
