@@ -44,7 +44,6 @@ public class Images3DSource : ImagesSource, I3DSource
         var pathDir = Path.GetDirectoryName(imageFile);
         var nameWithoutExtension = Path.GetFileNameWithoutExtension(imageFile);
         var ext = Path.GetExtension(imageFile);
-        var depthFile = Path.Combine(pathDir, nameWithoutExtension + DepthSyffix + ext);
-        return depthFile;
+        return Path.Combine(pathDir, nameWithoutExtension + DepthSyffix + ext);
     }
 }

@@ -20,8 +20,7 @@ internal static class StringHelper
         }
         var array = new byte[length];
         Marshal.Copy(pointer, array, 0, length);
-        var message = Encoding.UTF8.GetString(array);
-        return message;
+        return Encoding.UTF8.GetString(array);
     }
 
     /// <summary>
@@ -33,7 +32,6 @@ internal static class StringHelper
         const int maxStringLength = 1024;
         var message = stackalloc byte[maxStringLength];
         ffmpeg.av_strerror(errorCode, message, maxStringLength);
-        var decodeMessage = Utf8ToString(new(message));
-        return decodeMessage;
+        return Utf8ToString(new(message));
     }
 }

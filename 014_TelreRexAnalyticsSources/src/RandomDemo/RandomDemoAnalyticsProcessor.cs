@@ -211,8 +211,7 @@ public class RandomDemoAnalyticsProcessor : IAnalyticsProcessor
         if (objectsGenerator == null)
             return Array.Empty<AnalyticsObject>();
 
-        var result = objectsGenerator.CreateObjects(ev);
-        return result;
+        return objectsGenerator.CreateObjects(ev);
     }
 
     /// <summary>

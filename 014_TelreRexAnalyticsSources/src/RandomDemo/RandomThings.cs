@@ -57,8 +57,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
             var enumValues = Enum.GetValues(typeof(TEnum));
             // With excludeFirst the lowest index 1 skips the first value returned by GetValues; an
             // enum with a single member then makes Next(1, 1) return 1, which is out of range.
-            var enumMemberNo = (TEnum)enumValues.GetValue(_rng.Next(excludeFirst ? 1 : 0, enumValues.Length))!;
-            return enumMemberNo;
+            return (TEnum)enumValues.GetValue(_rng.Next(excludeFirst ? 1 : 0, enumValues.Length))!;
         }
 
         public T RandomElement<T>(IReadOnlyList<T> collection)

@@ -16,8 +16,7 @@ namespace TelreRex.Analytics.Sources.Rtsp
 
         private bool PushExtraData(byte[] chunk)
         {
-            var result = _decoder.PushExtraData(chunk, 0, chunk.Length);
-            return result;
+            return _decoder.PushExtraData(chunk, 0, chunk.Length);
         }
 
         /// <summary>
@@ -31,8 +30,7 @@ namespace TelreRex.Analytics.Sources.Rtsp
             if (!DecodeInternal(videoFrame))
                 return null;
 
-            var result = GrabSource();
-            return result;
+            return GrabSource();
         }
 
         private bool DecodeInternal(RawVideoFrame compressedImage)
@@ -90,8 +88,7 @@ namespace TelreRex.Analytics.Sources.Rtsp
             var extraData = new byte[spsPpsSegment.Count];
             BlockCopy(spsPpsSegment.Array, spsPpsSegment.Offset, extraData, 0,
                 spsPpsSegment.Count);
-            var result = PushExtraData(extraData);
-            return result;
+            return PushExtraData(extraData);
         }
     }
 

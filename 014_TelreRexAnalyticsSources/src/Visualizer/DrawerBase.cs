@@ -16,8 +16,7 @@ namespace TelreRex.Analytics.Sources.Visualizer
             var y = (int)(box.Y * frame.Height);
             var w = (int)(box.Width * frame.Width);
             var h = (int)(box.Height * frame.Height);
-            var rect = new Rect(new Point(x, y), new Size(w, h));
-            return rect;
+            return new Rect(new Point(x, y), new Size(w, h));
         }
     }
 }
