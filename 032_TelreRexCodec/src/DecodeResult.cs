@@ -165,14 +165,12 @@ namespace TelreRex.Codec
 
         public int PushPacket(IntPtr packet)
         {
-            var readed = NativeMethods.PushPacket(handle, packet);
-            return readed;
+            return NativeMethods.PushPacket(handle, packet);
         }
 
         public int PopPacket()
         {
-            var popResult = NativeMethods.Pop(handle);
-            return popResult;
+            return NativeMethods.Pop(handle);
         }
 
         public bool Decode(IntPtr data, int dataLength)

@@ -97,8 +97,7 @@ namespace TelreRex.Codec.Muxing
         {
             // Copies up to the write position, not the buffer size, so unused capacity is left
             // out.
-            var output = MemoryCopy.ToManaged(OutputDataPointer, OutputPosition);
-            return output;
+            return MemoryCopy.ToManaged(OutputDataPointer, OutputPosition);
         }
 
         private void FinalizeMuxer()
