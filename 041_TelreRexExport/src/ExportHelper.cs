@@ -114,8 +114,7 @@ public static class ExportHelper
                 return null;
             }
 
-            var decoded = audioDecoder.GetDecodedData();
-            return decoded;
+            return audioDecoder.GetDecodedData();
         }
 
         return null;

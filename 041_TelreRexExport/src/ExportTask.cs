@@ -105,7 +105,6 @@ public abstract class ExportTask : IDisposable
 
         fromToString = fromToString.Replace(':', '.');
 
-        var fileName = "Экспорт " + cameraName + " " + fromToString;
-        return fileName;
+        return "Экспорт " + cameraName + " " + fromToString;
     }
 }
