@@ -987,8 +987,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
             // Covers channel IDs 0 through 127 with full rights.
             var channelPermissions = Enumerable.Repeat(channelPermission, 128).ToList();
 
-            var admin = new ServerPermissions(serverPermissions, serverPermissions, channelPermissions, AccessLevel.MaxUserLevel, 0);
-            return admin;
+            return new ServerPermissions(serverPermissions, serverPermissions, channelPermissions, AccessLevel.MaxUserLevel, 0);
         }
     }
 }
