@@ -28,8 +28,8 @@ public class SyncImageQueue<TMain, TMeta> : IImageQueue
 
     private readonly object _syncRoot = new();
 
-    private const int MagicConstant1 = 3;
-    private const int MagicConstant2 = 6;
+    private const int LagFactor = 3;
+    private const int DepthLagFactor = 6;
 
     public SyncImageQueue()
     {
@@ -44,7 +44,7 @@ public class SyncImageQueue<TMain, TMeta> : IImageQueue
             TimeDifference = _queue.GetTimeDifference(item);
             // With the default 3 s delay, a drop starts past 9 s of lag, or past 18 s once depth
             // frames have been seen.
-            var cycleOffset = _hasDepthFrames ? MagicConstant2 : MagicConstant1;
+            var cycleOffset = _hasDepthFrames ? DepthLagFactor : LagFactor;
             
             if (TimeDifference.Ticks > cycleOffset * MaxRealtimeDelay.Ticks || _queue.Count > MaxMainCount)
             {
@@ -71,7 +71,7 @@ public class SyncImageQueue<TMain, TMeta> : IImageQueue
             _hasDepthFrames = true;
             TimeMetaDifference = _metaQueue.GetTimeDifference(item);
 
-            if (TimeMetaDifference.Ticks > MagicConstant1 * MaxRealtimeDelay.Ticks || _metaQueue.Count > MaxMetaCount)
+            if (TimeMetaDifference.Ticks > LagFactor * MaxRealtimeDelay.Ticks || _metaQueue.Count > MaxMetaCount)
             {
                 DropMeta();
                 TimeMetaDifference = _metaQueue.GetTimeDifference(item);
@@ -179,7 +179,7 @@ public class SyncImageQueue<TMain, TMeta> : IImageQueue
         }
     }
     
-    private TimeSpan GetMaxDelay() => _hasDepthFrames ? MaxRealtimeDelay * MagicConstant2 : MaxRealtimeDelay;
+    private TimeSpan GetMaxDelay() => _hasDepthFrames ? MaxRealtimeDelay * DepthLagFactor : MaxRealtimeDelay;
 
 
     /// <summary>
