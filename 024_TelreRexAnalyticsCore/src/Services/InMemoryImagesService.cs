@@ -25,7 +25,7 @@ public class InMemoryImagesService : IImagesService
     public Task<IReadOnlyDictionary<Guid, ImageData>> GetImagesAsync(IReadOnlyList<Guid> imageIds,
         CancellationToken cancellationToken)
     {
-        Dictionary<Guid, ImageData> temp = new();
+        Dictionary<Guid, ImageData> images = new();
         
         foreach (var id in imageIds)
         {
@@ -38,10 +38,10 @@ public class InMemoryImagesService : IImagesService
             
             var data = analyticsImageData.Image.Image.Value.GetJpeg();
             // The JPEG is encoded again on every read.
-            temp[id] = new ImageData(data , 1, DateTime.Now);
+            images[id] = new ImageData(data , 1, DateTime.Now);
         }
         
-        IReadOnlyDictionary<Guid, ImageData> imagesData = temp;
+        IReadOnlyDictionary<Guid, ImageData> imagesData = images;
         return Task.FromResult(imagesData);
     }
 
