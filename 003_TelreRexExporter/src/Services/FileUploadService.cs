@@ -36,7 +36,7 @@ public sealed class FileUploadService : IUploadService
             finalPath = Path.Combine(FolderHelper.GetDownloadFolder(), fileName.Replace(' ', '_'));
         }
 
-        var temp = 0;
+        var copyNumber = 0;
         // The result is always forced to an .mp4 extension, whatever was requested.
         finalPath = Path.ChangeExtension(finalPath, "mp4");
         var temporaryPath = finalPath;
@@ -47,7 +47,7 @@ public sealed class FileUploadService : IUploadService
             var fileName = Path.GetFileNameWithoutExtension(fileInfo.Name);
             // The counter builds on the base name each time, so collisions give "name(1).mp4",
             // "name(2).mp4" rather than stacking suffixes.
-            temporaryPath = Path.Combine(directory, $"{fileName}({++temp}){fileInfo.Extension}");
+            temporaryPath = Path.Combine(directory, $"{fileName}({++copyNumber}){fileInfo.Extension}");
         }
 
         // Between this existence check and the FileMode.Create open, another writer could still
