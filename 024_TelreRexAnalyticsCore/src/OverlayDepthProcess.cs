@@ -117,11 +117,11 @@ public class OverlayDepthProcess
                 else if (bgr[0] > 0 && bgr[2] == 0)
                     depthValue = bgr[1];
                 else if (bgr[1] > 0 && bgr[0] == 0)
-                    depthValue = 255 + bgr[2];
+                    depthValue = COLOR_LEVEL1 + bgr[2];
                 else if (bgr[2] > 128)
-                    depthValue = 510 + (255 - bgr[2]);
+                    depthValue = COLOR_LEVEL2 + (255 - bgr[2]);
                 else
-                    depthValue = 637 + bgr[0];
+                    depthValue = COLOR_LEVEL3 + bgr[0];
                 depthValue *= UM_TO_GUOMI_SCALE;
                 floatBufPtr[x] = depthValue;
             }
