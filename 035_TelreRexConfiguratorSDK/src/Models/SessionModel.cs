@@ -77,9 +77,7 @@ namespace TelreRex.Configurator.SDK.Models
                 }
 
                 var content = File.ReadAllText(fileNameFull);
-                var session = SerializationHelper.DeserializeJson<ISession>(content);
-
-                return session;
+                return SerializationHelper.DeserializeJson<ISession>(content);
             }
             catch (Exception e)
             {

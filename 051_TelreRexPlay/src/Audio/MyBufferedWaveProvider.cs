@@ -41,8 +41,7 @@ public class MyBufferedWaveProvider : IWaveProvider
     
     public int Write(byte[] buffer, int offset, int count)
     {
-        var written = _circularBuffer.Write(buffer, offset, count);
-        return written;
+        return _circularBuffer.Write(buffer, offset, count);
     }
 
     public int Read(byte[] buffer, int offset, int count)

@@ -51,8 +51,7 @@ namespace TelreRex.Play.Decoding
 
     private static BitmapSource DecodeHeatmap([NotNull] HeatMapData heatmapData)
     {
-      BitmapSource bmp = HeatMapBitmapHelper.GetHeatMap(heatmapData, HeatMapColorSchemeFunction.PickColor);
-      return bmp;
+      return HeatMapBitmapHelper.GetHeatMap(heatmapData, HeatMapColorSchemeFunction.PickColor);
     }
 
     [CanBeNull]

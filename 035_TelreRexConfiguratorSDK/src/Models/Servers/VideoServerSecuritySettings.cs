@@ -218,11 +218,10 @@ public class VideoServerSecuritySettings : NotifyObject, ISecuritySettings
         // Null when the server has no access settings for this channel; it is passed on as is.
         var access = channelAccessSettings.FirstOrDefault(a => a.ChannelID == channel.ChannelID);
             
-        var cam = new ChannelPermissionsMap(
+        return new ChannelPermissionsMap(
             usersPermissions,
             access,
             GetCameraName(channel));
-        return cam;
     }
 
     /// <summary>
