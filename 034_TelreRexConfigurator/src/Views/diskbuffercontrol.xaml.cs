@@ -50,7 +50,7 @@ namespace TelreRex.Configurator.Views
         /// </summary>
         public static readonly DependencyProperty WarningThresholdProperty =
             DependencyProperty.Register("WarningThreshold", typeof(double), typeof(DiskBufferControl),
-            new PropertyMetadata((double)0.085));
+            new PropertyMetadata(0.085));
 
         public double WarningThreshold
         {

@@ -19,9 +19,7 @@ namespace TelreRex.Configurator.Views.Configurators
         {
             if (item is ModelsList list)
             {
-                // Objects must be an object[] at runtime, or this cast throws instead of falling
-                // back to the empty template.
-                return SelectTemplateInternal((object[])list.Objects);
+                return SelectTemplateInternal(list.Objects);
             }
 
             return EmptyTemplate;

@@ -100,12 +100,8 @@ namespace TelreRex.Configurator.SDK.Models.Channels
             private set { SetProperty(ref _isStateAutoConnectToOnvifCamera, value); }
         }
 
-        /// <summary>
-        /// The service is cast to the concrete descriptions interface. A service that does not
-        /// implement it throws InvalidCastException.
-        /// </summary>
         public bool IsRTSP_H264(ICameraModelDescriptionsService modelsDescriptions)
-            => TelreRexChannel.IsRTSP_H264((NET.IPCamsDesc.ICameraModelDescriptions)modelsDescriptions);
+            => TelreRexChannel.IsRTSP_H264(modelsDescriptions);
 
         public bool IsAdam => TelreRexChannel.IsAdam;
 

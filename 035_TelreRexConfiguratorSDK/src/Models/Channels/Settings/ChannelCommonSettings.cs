@@ -30,7 +30,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels.Settings
 			// The watcher is subscribed only after the initial load, so the constructor's own
 			// assignments cannot raise an external-change check.
 			_watcher                       = TelreRex.Settings.ChannelCommonSettings.CreateWatcher(Channel);
-			((INotifyPropertyChanged)_watcher).PropertyChanged += WatcherOnPropertyChanged;
+			_watcher.PropertyChanged += WatcherOnPropertyChanged;
 		}
 		#endregion
 		#region Private methods
@@ -69,8 +69,8 @@ namespace TelreRex.Configurator.SDK.Models.Channels.Settings
 		/// </summary>
 		public void Dispose()
 		{
-			((INotifyPropertyChanged)_watcher).PropertyChanged -= WatcherOnPropertyChanged;
-			((IDisposable)_watcher).Dispose();
+			_watcher.PropertyChanged -= WatcherOnPropertyChanged;
+			_watcher.Dispose();
 		}
 
 		public async Task SaveAsync(Action<string> trace, System.Threading.CancellationToken cancellationToken, Boolean suppressReconnection = false)

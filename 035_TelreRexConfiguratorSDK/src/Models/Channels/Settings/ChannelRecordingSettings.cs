@@ -85,7 +85,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels.Settings
             InitPropertiesFrom(_settingsActual);
 
             _watcher = ChannelWorkingModeSettings.CreateWatcher(Channel);
-            ((INotifyPropertyChanged)_watcher).PropertyChanged += WatcherOnPropertyChanged;
+            _watcher.PropertyChanged += WatcherOnPropertyChanged;
         }
 
         private IDisposable CreateIgnorePropertyChangedMonitor() => new DisposableToken<object>(
@@ -143,7 +143,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels.Settings
         public void Dispose()
         {
             Clear(_timeZoneModesNotifications);
-            ((INotifyPropertyChanged)_watcher).PropertyChanged -= WatcherOnPropertyChanged;
+            _watcher.PropertyChanged -= WatcherOnPropertyChanged;
             _watcher.Dispose();
         }
 
