@@ -297,7 +297,7 @@ namespace TelreRex.Configurator.ViewModels
                     {
                         // The write is skipped when the name already equals the value all channels
                         // share, so refreshing from the model does not write the same name back.
-                        if (e.NewValue is string newKanalName
+                        if (e.NewValue is string newChannelName
                             && ChannelName != CommonSettings.TryGetSameValueOfChannelName())
                         {
                             try
@@ -315,7 +315,7 @@ namespace TelreRex.Configurator.ViewModels
                                 // base call may run off the UI thread.
                                 await CommonSettings
                                     .SetChannelNamesAsync(
-                                        newKanalName,
+                                        newChannelName,
                                         combined.Token,
                                         _traceSystem.Trace!)
                                     .ConfigureAwait(false);

@@ -414,13 +414,13 @@ namespace TelreRex.Configurator.ViewModels
                         // only records a failure.
                         TaskWatcher.Watch(SelectedTourViewModel.CancelAndCloseViewModelAsync(), "SelectedTourViewModel.CloseAsync() failed");
                     }
-                    if (args.NewValue is OnvifCameraPresetTourSettings recordset)
+                    if (args.NewValue is OnvifCameraPresetTourSettings tour)
                     {
                         // The editor gets the live Positions collection, not a copy, so presets
                         // added or removed on this page also show up inside the tour editor.
                         SelectedTourViewModel = _viewModelFactory.CreateViewModel<OnvifCameraPresetTourViewModel>(
                             new OnvifCameraPresetTourViewModel.ConstructorArgs(
-                                recordset, Positions, VideoPlayerViewModel.MessageQueue));
+                                tour, Positions, VideoPlayerViewModel.MessageQueue));
                     }
                     else
                     {

@@ -14,14 +14,14 @@ public class PortValidationRule : ValidationRule
         if (string.IsNullOrWhiteSpace(str))
             return new ValidationResult(false, string.Empty);
 
-        // Here b means "invalid". It is true when parsing fails, and then true when the number
+        // invalid is true when parsing fails, and then true when the number
         // falls outside 0..65535. So "70000" and "abc" fail, and "0" passes.
-        bool b = !int.TryParse(str, out int val);
+        bool invalid = !int.TryParse(str, out int val);
 
-        if(!b)
-            b = val is < 0 or > 65535;
+        if(!invalid)
+            invalid = val is < 0 or > 65535;
 
-        if (b)
+        if (invalid)
             return new ValidationResult(false, Localization.InvalidPortValueErrorMessage);
 
         return ValidationResult.ValidResult;
@@ -41,12 +41,12 @@ public class PortOrEmptyValidationRule : ValidationRule
         if (string.IsNullOrWhiteSpace(str))
             return ValidationResult.ValidResult;
 
-        bool b = !int.TryParse(str, out int val);
+        bool invalid = !int.TryParse(str, out int val);
 
-        if (!b)
-            b = val is < 0 or > 65535;
+        if (!invalid)
+            invalid = val is < 0 or > 65535;
 
-        if (b)
+        if (invalid)
             return new ValidationResult(false, Localization.InvalidPortValueErrorMessage);
 
         return ValidationResult.ValidResult;
