@@ -3,6 +3,6 @@ namespace TelreRex.Client.SDK;
 /// <summary>
 /// Marker interface for objects whose Marker is unique among their kind.
 /// </summary>
-public interface IUniqueMarked : IMarked
+public partial interface IUniqueMarked : IMarked
 {
 }

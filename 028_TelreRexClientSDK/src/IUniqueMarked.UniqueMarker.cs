@@ -3,6 +3,6 @@ namespace TelreRex.Client.SDK;
 /// <summary>
 /// Adds a marker that is unique, beside the possibly shared one from IMarked.
 /// </summary>
-public interface IUniqueMarked : IMarked {
+public partial interface IUniqueMarked : IMarked {
     Marker UniqueMarker { get; }
 }
