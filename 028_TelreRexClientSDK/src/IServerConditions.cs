@@ -3,6 +3,6 @@ namespace TelreRex.Client.SDK;
 /// <summary>
 /// Marker type for condition managers on a server.
 /// </summary>
-public interface IServerConditions
+public partial interface IServerConditions
 {
 }

@@ -2,7 +2,7 @@ using TelreRex.Client.SDK.Reports;
 
 namespace TelreRex.Client.SDK;
 
-public interface IServerConditions {
+public partial interface IServerConditions {
     Task<ServerConditionsResponse> GetConditionsAsync(bool withDeleted, CancellationToken cancellationToken);
     Task<ClassCountingCondition> GetConditionAsync(string id, CancellationToken cancellationToken);
     /// <summary>
