@@ -17,7 +17,6 @@ using TelreRex.EventFeed;
 
 using TelreRex.Client.Localization;
 using TelreRex.UICommon;
-using MachiTelreRexmeter = TelreRex.Client.SDK.Marker;
 
 namespace TelreRex.EventFeed.ViewModels
 {
@@ -448,7 +447,7 @@ namespace TelreRex.EventFeed.ViewModels
 		/// </summary>
 		void IDragSource.Dropped(IDropInfo dropInfo)
 		{
-			if (dropInfo.Data is MachiTelreRexmeter m)
+			if (dropInfo.Data is Marker m)
 			{
 				EventFeed.RemoveChannel(m);
 			}
