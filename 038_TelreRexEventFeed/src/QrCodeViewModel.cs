@@ -155,9 +155,9 @@ namespace TelreRex.EventFeed
 
                 // Сработки
                 var allAlarmEvents = await AlarmEventAssistant.GetCodeAlarmsAsync(request, EventFeed.Channels, cancellationToken).ConfigureAwait(false);
-                var auidIds = allAlarmEvents.Select(x => x.CauseEventID).ToList();
+                var causeEventIds = allAlarmEvents.Select(x => x.CauseEventID).ToList();
                 // События распознавания
-                var events = await GetEventsAsync(auidIds, EventFeed.Channels, cancellationToken).ConfigureAwait(false);
+                var events = await GetEventsAsync(causeEventIds, EventFeed.Channels, cancellationToken).ConfigureAwait(false);
 
                 await AddEventsAsync(events, allAlarmEvents, cancellationToken).ConfigureAwait(false);
             }

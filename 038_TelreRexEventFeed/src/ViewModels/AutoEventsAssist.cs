@@ -9,11 +9,11 @@ public static class AutoEventsAssist
     /// </summary>
     public static async Task<IReadOnlyList<CarAlarmEvent>> GetAlarmEventsAsync(this ICarRecognition carRecognition, FindCarAlarmEventsRequest request, CancellationToken cancellationToken)
     {
-        var result1 = await carRecognition.FindAlarmEventsAsync(request, cancellationToken);
-        var r2 = new GetCarAlarmEventsRequest(result1.Ids);
+        var idsResponse = await carRecognition.FindAlarmEventsAsync(request, cancellationToken);
+        var eventsRequest = new GetCarAlarmEventsRequest(idsResponse.Ids);
         // The same token cancels both calls.
-        var result2 = await carRecognition.GetAlarmEventsAsync(r2, cancellationToken);
+        var eventsResponse = await carRecognition.GetAlarmEventsAsync(eventsRequest, cancellationToken);
 
-        return result2.Appearances;
+        return eventsResponse.Appearances;
     }
 }

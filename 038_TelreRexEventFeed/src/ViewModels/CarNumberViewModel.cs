@@ -114,10 +114,10 @@ namespace TelreRex.EventFeed.ViewModels
 				&& !string.IsNullOrEmpty(carNumberEvent?.Number);
 		}
 
-		private async Task AddNewCarAsync(CarNumberEventViewModel nde, CancellationToken cancellationToken)
+		private async Task AddNewCarAsync(CarNumberEventViewModel carNumberEvent, CancellationToken cancellationToken)
 		{
 			var logic = new AddNewCarLogic(
-				nde,
+				carNumberEvent,
 				Events,
 				EventFeed.Channels,
 				AnalyticsLinkService,
