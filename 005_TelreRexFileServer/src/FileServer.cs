@@ -100,8 +100,7 @@ public sealed class FileServer : ServerBase
 		// are never counted.
 		var simRealServers = otherServers.OfType<FileServer>().Where(server => server.Port == Port)
 				.Where(server => server.Host == Host).ToArray();
-		bool hasEquals = simRealServers.Length != 0;
-		return hasEquals;
+		return simRealServers.Length != 0;
 	}
 
 	private IReadOnlyList<IServerChannel> ConstructChannels()

@@ -21,8 +21,7 @@ internal class PipeCommandsListener : ICommandsListener
         // not kept, so a command that came before sign-in does not break the later ones.
         CommandsExecutor = new Lazy<ICommandsExecutorManager>(() =>
         {
-            var levService = this.GetDependencyResolver().Resolve<ICommandsExecutorManager>();
-            return levService;
+            return this.GetDependencyResolver().Resolve<ICommandsExecutorManager>();
         }, LazyThreadSafetyMode.PublicationOnly);
     }
 
