@@ -98,9 +98,9 @@ public sealed class FileServer : ServerBase
 	{
 		// Two file servers are duplicates when both host and port match; servers of other types
 		// are never counted.
-		var simRealServers = otherServers.OfType<FileServer>().Where(server => server.Port == Port)
+		var duplicates = otherServers.OfType<FileServer>().Where(server => server.Port == Port)
 				.Where(server => server.Host == Host).ToArray();
-		return simRealServers.Length != 0;
+		return duplicates.Length != 0;
 	}
 
 	private IReadOnlyList<IServerChannel> ConstructChannels()
