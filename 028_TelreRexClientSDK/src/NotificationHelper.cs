@@ -44,8 +44,7 @@ namespace TelreRex.Client.SDK
 			var allEventTypes = GetAllEventTypesForNotifications();
 			// Except is deferred and removes duplicates, so the filter is worked out again on each
 			// enumeration.
-			var types = allEventTypes.Except(eventTypes);
-			return types;
+			return allEventTypes.Except(eventTypes);
 		}
 	}
 }

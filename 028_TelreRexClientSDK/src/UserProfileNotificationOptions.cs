@@ -99,8 +99,7 @@ namespace TelreRex.Client.SDK
 
 		private INotificationOptions Deserialize()
 		{
-			var notificationOptions = Storage.Deserialize(SectionName, () => new NotificationOptionsSection());
-			return notificationOptions;
+			return Storage.Deserialize(SectionName, () => new NotificationOptionsSection());
 		}
 
 		/// <summary>

@@ -36,8 +36,7 @@ public static class ZipHelper
 				using (var resultStream = new MemoryStream())
 				{
 					decompressionStream.CopyTo(resultStream);
-					var result = resultStream.ToArray();
-					return result;
+					return resultStream.ToArray();
 				}
 			}
 		}
