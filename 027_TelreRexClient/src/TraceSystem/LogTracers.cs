@@ -318,8 +318,7 @@ internal static class LogTracers
             char unicodeSimbol = increment == 0 ? '̵' : isUp ? '↗' : '↘';
             char incrementChar = increment == 0 ? ' ' : isUp ? '+' : '-';
 
-            string completed = $"{unicodeSimbol} {incrementChar}{absIncrement}{Units}";
-            return completed;
+            return $"{unicodeSimbol} {incrementChar}{absIncrement}{Units}";
         }
 
         /// <summary>

@@ -303,8 +303,7 @@ namespace TelreRex.Client.TraceSystem
 
         private string GetLogsDirectoryPath(AppInformation appInformation, DateTime startTime)
         {
-            string result = Path.Combine(appInformation.LogsSettingsDirectory, startTime.ToString("yyyy-MM-dd#hh_mm_ss"));
-            return result;
+            return Path.Combine(appInformation.LogsSettingsDirectory, startTime.ToString("yyyy-MM-dd#hh_mm_ss"));
         }
     }
 }
