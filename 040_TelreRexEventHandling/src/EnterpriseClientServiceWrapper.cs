@@ -5,12 +5,8 @@ namespace TelreRex.EventHandling;
 using TelreRex.Enterprise.Domain.Shared.EventsHandling;
 using static TelreRex.Enterprise.SDK.API.EventsHandlingHistoryApi;
 
-using IEventHandlingService = Client.SDK.IEventHandlingService;
-
 /// <summary>
-/// Forwards every call to one enterprise service object, casting it to the interface each member
-/// needs; a service that lacks one of those interfaces fails with an invalid cast on the first use
-/// of that member.
+/// Forwards every call to one enterprise service object.
 /// </summary>
 internal class EnterpriseClientServiceWrapper : IEnterpriseClientServiceWrapper {
     private IEnterpriseClientService EnterpriseService { get; }
@@ -20,14 +16,14 @@ internal class EnterpriseClientServiceWrapper : IEnterpriseClientServiceWrapper 
     /// service, not this wrapper.
     /// </summary>
     public event Action<IEnterpriseConnectionWatcher, bool> IsConnectedChanged {
-        add => ((IEnterpriseConnectionWatcher) EnterpriseService).IsConnectedChanged += value;
-        remove => ((IEnterpriseConnectionWatcher) EnterpriseService).IsConnectedChanged -= value;
+        add => EnterpriseService.IsConnectedChanged += value;
+        remove => EnterpriseService.IsConnectedChanged -= value;
     }
 
-    public bool IsConnected => ((IEnterpriseConnectionWatcher) EnterpriseService).IsConnected;
+    public bool IsConnected => EnterpriseService.IsConnected;
 
     /// <summary>
-    /// Null is rejected here so that every later cast and call can assume a service is present.
+    /// Null is rejected here so that every later call can assume a service is present.
     /// </summary>
     public EnterpriseClientServiceWrapper(IEnterpriseClientService enterpriseService) {
         EnterpriseService = enterpriseService ?? throw new ArgumentNullException(nameof(enterpriseService));
@@ -35,12 +31,12 @@ internal class EnterpriseClientServiceWrapper : IEnterpriseClientServiceWrapper 
 
     public async Task<IEventAcceptService> TryCreateEventAcceptService(Action<string> onError,
         CancellationToken cancellationToken) {
-        return await ((IEventHandlingService) EnterpriseService).TryCreateEventAcceptService(onError, cancellationToken);
+        return await EnterpriseService.TryCreateEventAcceptService(onError, cancellationToken);
     }
 
     public async Task<IReadOnlyList<string>> TryGetToDoList(ToDoListId? id, Action<string> onError,
         CancellationToken cancellationToken) {
-        return await ((IEventHandlingService) EnterpriseService).TryGetToDoList(id, onError, cancellationToken);
+        return await EnterpriseService.TryGetToDoList(id, onError, cancellationToken);
     }
 
     /// <summary>
@@ -49,11 +45,11 @@ internal class EnterpriseClientServiceWrapper : IEnterpriseClientServiceWrapper 
     /// </summary>
     public async Task<IEnumerable<HistoryActionBase>> TryGetHistory(HandlingEventId? id, Action<string> onError,
         CancellationToken cancellationToken) {
-        return await ((IEventHandlingService) EnterpriseService).TryGetHistory(id, onError, cancellationToken)
+        return await EnterpriseService.TryGetHistory(id, onError, cancellationToken)
             .ConfigureAwait(false);
     }
 
     public async Task<TimeSpan> TryGetTimeOffset(CancellationToken cancellationToken) {
-        return await ((IEventHandlingService) EnterpriseService).TryGetTimeOffset(cancellationToken);
+        return await EnterpriseService.TryGetTimeOffset(cancellationToken);
     }
 }

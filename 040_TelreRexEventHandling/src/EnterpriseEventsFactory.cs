@@ -9,7 +9,6 @@ using TelreRex.Client.ViewModels;
 using TelreRex.Enterprise.Domain.Shared;
 using TelreRex.Play.Decoding;
 using static TelreRex.Enterprise.SDK.API.EventsHandlingHub;
-using IMarked = TelreRex.Client.SDK.IMarked;
 using IServerProvider = Client.SDK.IServerProvider;
 using TelreRex.Client.Models.Analytics;
 using TelreRex.Client.Models.VideoSource;
@@ -97,7 +96,7 @@ public partial class EnterpriseEventsFactory : Client.Models.Analytics.IEnterpri
             server.Channels.FirstOrDefault(x => x.ChannelID == enterpriseEvent.Source.ChannelIndex) is IAnalyzer) {
             // The channel index is cast to int for the marker, so a value above int.MaxValue would
             // wrap around.
-            marker = Marker.ForCamera(((IMarked) server).Marker, (int) enterpriseEvent.Source.ChannelIndex);
+            marker = Marker.ForCamera(server.Marker, (int) enterpriseEvent.Source.ChannelIndex);
         }
         else {
             marker = Marker.ForCamera(
