@@ -146,7 +146,7 @@ public class CompoundEventsWidget : Widget, IFeedWidget
         {
             return false;
         }
-        return _conditions.FirstOrDefault(x => x.ID == ((InformationField)compoundEvent.Condition).ID) != null;
+        return _conditions.FirstOrDefault(x => x.ID == compoundEvent.Condition.ID) != null;
     }
     /// <summary>
     /// The returned collection holds at most count events.
