@@ -82,10 +82,10 @@ public partial class EnterpriseEventsFactory : Client.Models.Analytics.IEnterpri
 
         var ae = CreateAnalyticsEvent(server, enterpriseEvent);
 
-        var s = CreateViewModel(ae, server, enterpriseEvent, cancellationToken);
-        s.SetToDoList(toDoList);
+        var viewModel = CreateViewModel(ae, server, enterpriseEvent, cancellationToken);
+        viewModel.SetToDoList(toDoList);
 
-        return s;
+        return viewModel;
     }
 
     private AnalyticsEvent CreateAnalyticsEvent(IServer? server, NewEventDescription enterpriseEvent) {
