@@ -21,8 +21,6 @@ public static class DefaultSerializeOptions
     }
 }
 
-// NonUtfStringConverter stands in NonUtfStringConverter.2.cs: UTF-8 first, then code page 1251.
-
 /// <summary>
 /// Maps JSON text to enum members by an exact, case-sensitive key lookup.
 /// </summary>
