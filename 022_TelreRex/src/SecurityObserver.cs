@@ -2,8 +2,6 @@ using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using TelreRex.Utils;
-using TelreRexDenyCameraActions = TelreRex.TelreRexDeny;
-using TelreRexDenySoundActions = TelreRex.TelreRexDeny;
 
 namespace TelreRex
 {
@@ -193,32 +191,32 @@ namespace TelreRex
             {
                 switch (args.PropertyName)
                 {
-                    case nameof(TelreRexDenySoundActions.Read):
-                    case nameof(TelreRexDenySoundActions.Read0):
-                    case nameof(TelreRexDenySoundActions.Read1):
-                    case nameof(TelreRexDenySoundActions.Read2):
-                    case nameof(TelreRexDenySoundActions.Read3):
+                    case nameof(TelreRexDeny.Read):
+                    case nameof(TelreRexDeny.Read0):
+                    case nameof(TelreRexDeny.Read1):
+                    case nameof(TelreRexDeny.Read2):
+                    case nameof(TelreRexDeny.Read3):
                         sound.CurrentUserAccessReadChanged();
                         break;
-                    case nameof(TelreRexDenySoundActions.Write):
-                    case nameof(TelreRexDenySoundActions.Write0):
-                    case nameof(TelreRexDenySoundActions.Write1):
-                    case nameof(TelreRexDenySoundActions.Write2):
-                    case nameof(TelreRexDenySoundActions.Write3):
+                    case nameof(TelreRexDeny.Write):
+                    case nameof(TelreRexDeny.Write0):
+                    case nameof(TelreRexDeny.Write1):
+                    case nameof(TelreRexDeny.Write2):
+                    case nameof(TelreRexDeny.Write3):
                         sound.CurrentUserAccessWriteChanged();
                         break;
-                    case nameof(TelreRexDenySoundActions.PTZ0):
-                    case nameof(TelreRexDenySoundActions.PTZ1):
-                    case nameof(TelreRexDenySoundActions.PTZ2):
-                    case nameof(TelreRexDenySoundActions.PTZ3):
-                    case nameof(TelreRexDenySoundActions.PTZ):
+                    case nameof(TelreRexDeny.PTZ0):
+                    case nameof(TelreRexDeny.PTZ1):
+                    case nameof(TelreRexDeny.PTZ2):
+                    case nameof(TelreRexDeny.PTZ3):
+                    case nameof(TelreRexDeny.PTZ):
                         sound.CurrentUserAccessPtzChanged();
                         break;
-                    case nameof(TelreRexDenySoundActions.Play):
-                    case nameof(TelreRexDenySoundActions.Play0):
-                    case nameof(TelreRexDenySoundActions.Play1):
-                    case nameof(TelreRexDenySoundActions.Play2):
-                    case nameof(TelreRexDenySoundActions.Play3):
+                    case nameof(TelreRexDeny.Play):
+                    case nameof(TelreRexDeny.Play0):
+                    case nameof(TelreRexDeny.Play1):
+                    case nameof(TelreRexDeny.Play2):
+                    case nameof(TelreRexDeny.Play3):
                         sound.CurrentUserAccessPlayerChanged();
                         break;
                 }
@@ -235,32 +233,32 @@ namespace TelreRex
             {
                 switch (args.PropertyName)
                 {
-                    case nameof(TelreRexDenyCameraActions.Read):
-                    case nameof(TelreRexDenyCameraActions.Read0):
-                    case nameof(TelreRexDenyCameraActions.Read1):
-                    case nameof(TelreRexDenyCameraActions.Read2):
-                    case nameof(TelreRexDenyCameraActions.Read3):
+                    case nameof(TelreRexDeny.Read):
+                    case nameof(TelreRexDeny.Read0):
+                    case nameof(TelreRexDeny.Read1):
+                    case nameof(TelreRexDeny.Read2):
+                    case nameof(TelreRexDeny.Read3):
                         channel.CurrentUserAccessReadChanged();
                         break;
-                    case nameof(TelreRexDenyCameraActions.Write):
-                    case nameof(TelreRexDenyCameraActions.Write0):
-                    case nameof(TelreRexDenyCameraActions.Write1):
-                    case nameof(TelreRexDenyCameraActions.Write2):
-                    case nameof(TelreRexDenyCameraActions.Write3):
+                    case nameof(TelreRexDeny.Write):
+                    case nameof(TelreRexDeny.Write0):
+                    case nameof(TelreRexDeny.Write1):
+                    case nameof(TelreRexDeny.Write2):
+                    case nameof(TelreRexDeny.Write3):
                         channel.CurrentUserAccessWriteChanged();
                         break;
-                    case nameof(TelreRexDenyCameraActions.PTZ0):
-                    case nameof(TelreRexDenyCameraActions.PTZ1):
-                    case nameof(TelreRexDenyCameraActions.PTZ2):
-                    case nameof(TelreRexDenyCameraActions.PTZ3):
-                    case nameof(TelreRexDenyCameraActions.PTZ):
+                    case nameof(TelreRexDeny.PTZ0):
+                    case nameof(TelreRexDeny.PTZ1):
+                    case nameof(TelreRexDeny.PTZ2):
+                    case nameof(TelreRexDeny.PTZ3):
+                    case nameof(TelreRexDeny.PTZ):
                         channel.CurrentUserAccessPtzChanged();
                         break;
-                    case nameof(TelreRexDenyCameraActions.Play):
-                    case nameof(TelreRexDenyCameraActions.Play0):
-                    case nameof(TelreRexDenyCameraActions.Play1):
-                    case nameof(TelreRexDenyCameraActions.Play2):
-                    case nameof(TelreRexDenyCameraActions.Play3):
+                    case nameof(TelreRexDeny.Play):
+                    case nameof(TelreRexDeny.Play0):
+                    case nameof(TelreRexDeny.Play1):
+                    case nameof(TelreRexDeny.Play2):
+                    case nameof(TelreRexDeny.Play3):
                         channel.CurrentUserAccessPlayerChanged();
                         break;
                 }
