@@ -571,28 +571,28 @@ namespace TelreRex.PTZ
 				return hasPanRecieved && hasTiltRecieved;
 			}
 
-			static bool ExtractValue(string msg, string str1, string str2, ref double value)
+			static bool ExtractValue(string msg, string highDigitsKey, string lowDigitsKey, ref double value)
 			{
 				try
 				{
-					int pan_end = msg.IndexOf(str1);
-					if (pan_end >= 0)
+					int highDigitsAt = msg.IndexOf(highDigitsKey);
+					if (highDigitsAt >= 0)
 					{
-						int tilt_end = msg.IndexOf(str2);
-						if (tilt_end >= 0)
+						int lowDigitsAt = msg.IndexOf(lowDigitsKey);
+						if (lowDigitsAt >= 0)
 						{
-							char pan10 = msg[pan_end + str1.Length];
-							char pan1 = msg[pan_end + str1.Length + 1];
+							char hundreds = msg[highDigitsAt + highDigitsKey.Length];
+							char tens = msg[highDigitsAt + highDigitsKey.Length + 1];
 
-							char tilt10 = msg[tilt_end + str2.Length];
-							char tilt1 = msg[tilt_end + str2.Length + 1];
+							char units = msg[lowDigitsAt + lowDigitsKey.Length];
+							char tenths = msg[lowDigitsAt + lowDigitsKey.Length + 1];
 
-							if (pan10 == 0x2A || pan1 == 0x2A || tilt10 == 0x2A || tilt1 == 0x2A)
+							if (hundreds == 0x2A || tens == 0x2A || units == 0x2A || tenths == 0x2A)
 							{
 								return false;
 							}
 
-							value = Convert.ToDouble(pan10 - (byte)'0') * 100 + Convert.ToDouble(pan1 - (byte)'0') * 10 + Convert.ToDouble(tilt10 - (byte)'0') + Convert.ToDouble(tilt1 - (byte)'0') / 10;
+							value = Convert.ToDouble(hundreds - (byte)'0') * 100 + Convert.ToDouble(tens - (byte)'0') * 10 + Convert.ToDouble(units - (byte)'0') + Convert.ToDouble(tenths - (byte)'0') / 10;
 							return true;
 						}
 					}
