@@ -17,7 +17,7 @@ namespace TelreRex
         private static readonly byte[] Mpeg4Pattern1 = {0x00, 0x00, 0x01, 0xFA};
         private static readonly byte[] Mpeg4Pattern2 = {0x00, 0x00, 0x01, 0xFB};
         private static readonly byte[] Mpeg4Pattern3 = {0x00, 0x00, 0x01, 0xB6};
-        private static readonly byte[] MrPopka = {0x00, 0x00, 0x01, 0xFA, 0x00, 0x00, 0x00, 0x00};
+        private static readonly byte[] Mpeg4Trailer = {0x00, 0x00, 0x01, 0xFA, 0x00, 0x00, 0x00, 0x00};
 
         public override ImageCodecType ImageCodecType { get; } = ImageCodecType.Mpeg4;
 
@@ -51,7 +51,7 @@ namespace TelreRex
                 }
             }
 
-            AddPopkas(chunks);
+            StripHeadersAndAddTrailer(chunks);
             return chunks;
         }
 
@@ -76,9 +76,9 @@ namespace TelreRex
 
         /// <summary>
         /// Every chunk but the last loses its first 8 bytes. The last chunk is copied into a new
-        /// array with the 8-byte MrPopka trailer appended.
+        /// array with the 8-byte Mpeg4Trailer trailer appended.
         /// </summary>
-        private static void AddPopkas(List<ArraySegment<byte>> chunks)
+        private static void StripHeadersAndAddTrailer(List<ArraySegment<byte>> chunks)
         {
             for (var i = 0; i < chunks.Count; i++)
             {
@@ -86,9 +86,9 @@ namespace TelreRex
                 var chunk = chunks[i];
                 if (last)
                 {
-                    var newarray = new byte[chunk.Count + MrPopka.Length];
+                    var newarray = new byte[chunk.Count + Mpeg4Trailer.Length];
                     Buffer.BlockCopy(chunk.Array, chunk.Offset, newarray, 0, chunk.Count);
-                    Buffer.BlockCopy(MrPopka, 0, newarray, chunk.Count, MrPopka.Length);
+                    Buffer.BlockCopy(Mpeg4Trailer, 0, newarray, chunk.Count, Mpeg4Trailer.Length);
                     chunks[i] = new ArraySegment<byte>(newarray);
                 }
                 else
