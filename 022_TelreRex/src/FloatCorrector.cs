@@ -60,11 +60,11 @@ namespace TelreRex
         /// <param name="timestamp">Время сервера</param>
         /// <param name="isKeyFrame">Ключевой кадр или нет</param>
         /// <param name="keyIndex">Индекс ключевого кадра</param>
-        /// <param name="сapturedFPS">Частота кадров потока с камеры</param>
-        public TimeSpan Process(DateTime timestamp, bool isKeyFrame, int keyIndex, int сapturedFPS)
+        /// <param name="capturedFPS">Частота кадров потока с камеры</param>
+        public TimeSpan Process(DateTime timestamp, bool isKeyFrame, int keyIndex, int capturedFPS)
         {
             var timeOffset = TimeSpan.Zero;
-            var fps = сapturedFPS > 0 ? сapturedFPS : 25;
+            var fps = capturedFPS > 0 ? capturedFPS : 25;
 
             // The first frame only seeds the state. Only a key frame gets an offset here; a first
             // non-key frame gets zero.
@@ -82,7 +82,7 @@ namespace TelreRex
 
                 if (isKeyFrame)
                 {
-                    timeOffset = InitialCorrection(timestamp, сapturedFPS);
+                    timeOffset = InitialCorrection(timestamp, capturedFPS);
                 }
             }
             else
@@ -107,7 +107,7 @@ namespace TelreRex
                     if (diff > _keyFramesIndexesMaxDiff)
                     {
                         // Классическая корректировка по индексу
-                        timeOffset = InitialCorrection(timestamp, сapturedFPS);
+                        timeOffset = InitialCorrection(timestamp, capturedFPS);
                         _keyFramesIndexesMaxDiff = diff;
                         _fps = fps;
                         _keyfps = 0;
@@ -249,18 +249,18 @@ namespace TelreRex
         /// Only a timestamp on a whole second is shifted by one frame period; any other timestamp
         /// gets no shift.
         /// </summary>
-        private static TimeSpan InitialCorrection(DateTime timestamp, int сapturedFPS)
+        private static TimeSpan InitialCorrection(DateTime timestamp, int capturedFPS)
         {
             if (TimePrecise(timestamp))
             {
-                if (сapturedFPS == 0)
+                if (capturedFPS == 0)
                 {
-                    сapturedFPS = 100;
+                    capturedFPS = 100;
                 }
 
                 // Integer division: 25 fps gives 40 ms, and a rate of 0 is treated as 100 fps,
                 // which gives 10 ms.
-                return TimeSpan.FromMilliseconds(1000 / сapturedFPS);
+                return TimeSpan.FromMilliseconds(1000 / capturedFPS);
             }
 
             return TimeSpan.Zero;

@@ -45,16 +45,16 @@ namespace TelreRex
         /// own correction. The result is added to the server timestamp. The keyIndex argument is
         /// not used here.
         /// </summary>
-        public TimeSpan Process(DateTime timestamp, bool isKeyFrame, int keyIndex, int сapturedFPS)
+        public TimeSpan Process(DateTime timestamp, bool isKeyFrame, int keyIndex, int capturedFPS)
         {
             AddFrame(timestamp, isKeyFrame);
 
-            return GetTimestampOffset(timestamp, сapturedFPS);
+            return GetTimestampOffset(timestamp, capturedFPS);
         }
 
-        private TimeSpan GetTimestampOffset(DateTime timestamp, int сapturedFPS)
+        private TimeSpan GetTimestampOffset(DateTime timestamp, int capturedFPS)
         {
-            var c = GetCorrection(сapturedFPS);
+            var c = GetCorrection(capturedFPS);
 
             // The position moves forward one frame period per call and is then pulled back into
             // the range from timestamp to timestamp + 2549 ms. This keeps the output from falling
@@ -65,7 +65,7 @@ namespace TelreRex
             return _position - timestamp;
         }
 
-        private TimeSpan GetCorrection(int сapturedFPS)
+        private TimeSpan GetCorrection(int capturedFPS)
         {
             // Until one basket has closed, there are no statistics.
             if (!_baskets.IsRepresentative)
@@ -74,7 +74,7 @@ namespace TelreRex
                 if (_basket == null || _basket.Total <= 1) return TimeSpan.Zero;
 
                 // With no usable captured rate, 25 fps is assumed, which gives 40 ms per frame.
-                var fps = сapturedFPS > 0 ? сapturedFPS : 25;
+                var fps = capturedFPS > 0 ? capturedFPS : 25;
                 return TimeSpan.FromMilliseconds(1000.0 / fps);
             }
 

@@ -228,7 +228,7 @@ namespace TelreRex.Settings.Automation
     public class CameraOutPinMacroCommand : CameraMacroCommandBase
     {
         private int _outPinId;
-        private bool _shortСircuit;
+        private bool _shortCircuit;
 
         /// <summary>
         /// Возвращает или задает идентификатор выхода камеры.
@@ -248,15 +248,15 @@ namespace TelreRex.Settings.Automation
         /// <summary>
         /// Возвращает или задает состояние выхода камеры.
         /// </summary>
-        public bool ShortСircuit
+        public bool ShortCircuit
         {
             get
             {
-                return _shortСircuit;
+                return _shortCircuit;
             }
             set
             {
-                SetProperty(ref _shortСircuit, value);
+                SetProperty(ref _shortCircuit, value);
             }
         }
 
@@ -269,7 +269,7 @@ namespace TelreRex.Settings.Automation
                 // The pin is written one-based so that the sign can carry the state even for pin
                 // 0. Pin 0 shorted on channel 2 is "2 17 1", and pin 2 open is "2 17 -3".
                 int state = OutPinId + 1;
-                if (!ShortСircuit)
+                if (!ShortCircuit)
                 {
                     state = -state;
                 }
@@ -288,11 +288,11 @@ namespace TelreRex.Settings.Automation
         /// </summary>
         /// <param name="channelId">Номер потока с камеры.</param>
         /// <param name="outPinId">Идентификатор выходацамеры.</param>
-        /// <param name="shortСircuit">Состояние выхода камеры.</param>
-        public CameraOutPinMacroCommand(int channelId, int outPinId, bool shortСircuit) : base(channelId)
+        /// <param name="shortCircuit">Состояние выхода камеры.</param>
+        public CameraOutPinMacroCommand(int channelId, int outPinId, bool shortCircuit) : base(channelId)
         {
             OutPinId = outPinId;
-            ShortСircuit = shortСircuit;
+            ShortCircuit = shortCircuit;
         }
 
         /// <summary>
@@ -301,7 +301,7 @@ namespace TelreRex.Settings.Automation
         /// <returns>Возвращает копию текущего объекта класса <see cref="CameraOutPinMacroCommand"/>.</returns>
         public override MacroCommand Clone()
         {
-            return new CameraOutPinMacroCommand(ChannelId, OutPinId, ShortСircuit);
+            return new CameraOutPinMacroCommand(ChannelId, OutPinId, ShortCircuit);
         }
 
         /// <summary>
