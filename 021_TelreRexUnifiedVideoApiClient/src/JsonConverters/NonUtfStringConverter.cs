@@ -23,8 +23,7 @@ public class NonUtfStringConverter : JsonConverter<string>
 
         // Decodes the raw token bytes, so escape sequences in the JSON text are not unescaped on
         // this path.
-        string value = encoding.GetString(bytes);
-        return value;
+        return encoding.GetString(bytes);
     }
 
     public override string? Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
