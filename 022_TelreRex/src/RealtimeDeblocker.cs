@@ -71,8 +71,7 @@ namespace TelreRex
             var keyFrameIndex = image.KeyFrameIdx;
             var initialTimestamp = image.InitialTimestamp;
             // Stream statistics' FPS takes precedence over the header's FPS byte when available.
-            var result = smoother.Process(initialTimestamp, isKeyFrame, keyFrameIndex, streamStatistics != null ? streamStatistics.FPS : fps);
-            return result;
+            return smoother.Process(initialTimestamp, isKeyFrame, keyFrameIndex, streamStatistics != null ? streamStatistics.FPS : fps);
         }
 
         public void Reset()

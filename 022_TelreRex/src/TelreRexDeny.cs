@@ -300,8 +300,7 @@ namespace TelreRex
                 return true;
             }
 
-            bool isDenied = mask.Get(channelID);
-            return isDenied;
+            return mask.Get(channelID);
         }
     }
 }

@@ -54,8 +54,7 @@ namespace TelreRex
         public IReadOnlyList<TelreRexImage> Deblock()
         {
             var chunks = Slice();
-            var images = GetImages(chunks);
-            return images;
+            return GetImages(chunks);
         }
 
         /// <summary>

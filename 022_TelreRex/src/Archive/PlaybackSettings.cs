@@ -111,8 +111,7 @@ namespace TelreRex.Archive
             if(this.SkipSecondsCount != other.SkipSecondsCount)
                 return false;
             // Element-wise comparison depends on how ArchiveChannel defines equality.
-            var channelsSame = this.Channels.SequenceEqual(other.Channels);
-            return channelsSame;
+            return this.Channels.SequenceEqual(other.Channels);
         }
 
         internal StorageFilter CreateFilter()

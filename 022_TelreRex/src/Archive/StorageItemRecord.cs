@@ -56,8 +56,7 @@ namespace TelreRex.Archive {
 			// A day spans to the last second of that day, for example a begin of 00:00:00 gives an
 			// end of 23:59:59. A recording instead takes its stored end index.
 			var endTime = isDate ? beginTime.AddDays(1).Subtract(TimeSpan.FromSeconds(1)) : TimeConverter.TimeIndexToTime(lastTime);
-			var result = new StorageItemRecord(beginTime, endTime, alarmMask, motionMask, recordMask, audioMask, miscMask, 0);
-			return result;
+			return new StorageItemRecord(beginTime, endTime, alarmMask, motionMask, recordMask, audioMask, miscMask, 0);
 		}
 
 		/// <summary>
@@ -81,8 +80,7 @@ namespace TelreRex.Archive {
 			var motionMask = TelreRexMask.Create(0u);
 			var beginTime = isDate ? TimeConverter.DayIndexToDate(uint32) : TimeConverter.TimeIndexToTime(uint32);
 			var endTime = isDate ? beginTime.AddDays(1).Subtract(TimeSpan.FromSeconds(1)) : TimeConverter.TimeIndexToTime(lastTime);
-			var result = new StorageItemRecord(beginTime, endTime, alarmMask, motionMask, recordMask, audioMask, miscMask, 0);
-			return result;
+			return new StorageItemRecord(beginTime, endTime, alarmMask, motionMask, recordMask, audioMask, miscMask, 0);
 		}
 
 		/// <summary>
@@ -116,8 +114,7 @@ namespace TelreRex.Archive {
 			var lastTime = uint32 + 60 * 5;
 			var beginTime = isDate ? TimeConverter.DayIndexToDate(uint32) : TimeConverter.TimeIndexToTime(uint32);
 			var endTime = isDate ? beginTime.AddDays(1).Subtract(TimeSpan.FromSeconds(1)) : TimeConverter.TimeIndexToTime(lastTime);
-			var result = new StorageItemRecord(beginTime, endTime, alarmMask, motionMask, recordMask, audioMask, miscMask, 0);
-			return result;
+			return new StorageItemRecord(beginTime, endTime, alarmMask, motionMask, recordMask, audioMask, miscMask, 0);
 		}
 
 		/// <summary>
