@@ -27,7 +27,7 @@ namespace TelreRex.PTZ
         {
             // Each nibble becomes two hex digits of its ASCII code: 0..9 map to "30".."39", and
             // 10..15 map to "41".."46". For example, 0x3C gives "3343".
-            int hi = (int)(data >> 4), lo = (int)(data & 0x0F);
+            int hi = data >> 4, lo = data & 0x0F;
             string tmp;
             if (hi < 0x0A) tmp = $"3{hi}";
             else tmp = $"4{hi - 9}";
@@ -38,7 +38,7 @@ namespace TelreRex.PTZ
 
         private static int Dec2HexSum(byte data)
         {
-            int hi = (int)(data >> 4), lo = (int)(data & 0x0F);
+            int hi = data >> 4, lo = data & 0x0F;
 
             // This returns the ASCII codes of the two uppercase hex digits. For 0x3C that is 0x33
             // + 0x43 = 0x76.
