@@ -50,7 +50,7 @@ public sealed partial class DominationPtzSession :
         // Errors are cleared before the inner session is disposed, so a failing dispose leaves no
         // stale diagnostics.
         _errorsContainer.ClearErrors();
-        ((IDisposable)_session).Dispose();
+        _session.Dispose();
     }
 
     public bool IsHorizontalPanSupported { get; }

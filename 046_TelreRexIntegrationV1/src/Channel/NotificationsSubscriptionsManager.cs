@@ -29,7 +29,7 @@ internal class NotificationsSubscriptionsManager : INotificationsSubscriptionsMa
 				_notificationsSubscriptions.Remove(sender);
 				// Once the list is empty the aggregate stays null, and Convert(null) passes null,
 				// which clears the detector mode.
-				var maxMode = (EventSubscriptionMode?)_notificationsSubscriptions.Aggregate((EventSubscriptionMode?)null, (acc, item) => MaxFunc(acc, item.Mode));
+				var maxMode = _notificationsSubscriptions.Aggregate((EventSubscriptionMode?)null, (acc, item) => MaxFunc(acc, item.Mode));
 
 				// Errors raised while unsubscribing are swallowed, so Dispose on a subscription
 				// never throws because of the callback.
@@ -43,7 +43,7 @@ internal class NotificationsSubscriptionsManager : INotificationsSubscriptionsMa
 	{
 		lock (_notificationsSubscriptionsSyncRoot)
 		{
-			var maxMode = (EventSubscriptionMode?)_notificationsSubscriptions.Aggregate((EventSubscriptionMode?)null, (acc, item) => MaxFunc(acc, item.Mode));
+			var maxMode = _notificationsSubscriptions.Aggregate((EventSubscriptionMode?)null, (acc, item) => MaxFunc(acc, item.Mode));
 			maxMode = MaxFunc(maxMode, mode);
 
 			// The mode is set before the subscription is added; if the callback throws, nothing is
