@@ -161,9 +161,9 @@ internal static class Program
     private static async Task SendCommand(NamedPipeClientStream client, string command, CancellationToken cancellationToken)
     {
         // The trailing CRLF terminates the command line the server reads.
-        var rcv = Encoding.UTF8.GetBytes(command + "\r\n");
+        var bytes = Encoding.UTF8.GetBytes(command + "\r\n");
 
-        await client.WriteAsync(rcv, 0, rcv.Length, cancellationToken).ConfigureAwait(false);
+        await client.WriteAsync(bytes, 0, bytes.Length, cancellationToken).ConfigureAwait(false);
         await client.FlushAsync(cancellationToken).ConfigureAwait(false);
     }
 }
