@@ -10,8 +10,8 @@ namespace TelreRex
         public int StateHash { get; private set; }
         public const int Inputs = 7;
         public const int Outputs = 8;
-        readonly bool[] Out = new bool[8];
-        readonly bool[] In = new bool[7];
+        readonly bool[] Out = new bool[Outputs];
+        readonly bool[] In = new bool[Inputs];
 
         public TAdam(byte addr)
             : base(addr)
@@ -24,13 +24,13 @@ namespace TelreRex
         {
             // A negative pin is not guarded against and throws, while a pin that is too high
             // returns false.
-            return !isLost && pin < 8 && Out[pin];
+            return !isLost && pin < Outputs && Out[pin];
         }
 
         /// <summary> 0 based, 0..6 </summary>
         public bool GetIn(int pin)
         {
-            return !isLost && pin < 7 && In[pin];
+            return !isLost && pin < Inputs && In[pin];
         }
 
         public override void DecodeState(byte[] buf)
