@@ -17,8 +17,6 @@ public class VideoOptions
     public required string Password { get; init; }
 }
 
-// IHttpVideoClient stands in IHttpVideoClient.cs, the fuller copy (it is also IDisposable).
-
 /// <summary>
 /// Owns one HttpClient for its whole lifetime and releases it in Dispose, so reuse one instance
 /// rather than creating one per call.
