@@ -26,12 +26,12 @@ namespace TelreRex.UnifiedVideoServer
             }
         }
 
-        public IServerDiscovery CreateDiscovery(IServiceProvider x)
+        public IServerDiscovery CreateDiscovery(IServiceProvider serviceProvider)
         {
             return new ServerDiscovery();
         }
 
-        public IServerFactory CreateFactory(IServiceProvider x)
+        public IServerFactory CreateFactory(IServiceProvider serviceProvider)
         {
             return new ServerFactory();
         }
