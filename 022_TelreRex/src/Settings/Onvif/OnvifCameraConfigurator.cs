@@ -622,7 +622,7 @@ namespace TelreRex.Settings.Onvif
 
 			bool isIPv4Enabled = networkInterface.IPv4.Enabled;
 			bool isDhcpEnabled = networkInterface.IPv4.Config.DHCP;
-			var config = new OnvifNetworkConfigOnCamera(networkInterface.token,
+			return new OnvifNetworkConfigOnCamera(networkInterface.token,
 				isIPv4Enabled,
 				isDhcpEnabled,
 				isDhcpEnabled ? new PrefixedIPAddress(
@@ -633,7 +633,6 @@ namespace TelreRex.Settings.Onvif
 				new PrefixedIPAddress[0],
 				protocolsOnCamera
 			);
-			return config;
 		}
 
 		private static async Task<SetNetworkInterfacesResponse> SetNetworkAddressInternalAsync(string interfaceToken,
