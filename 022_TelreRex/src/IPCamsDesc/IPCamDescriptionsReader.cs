@@ -157,7 +157,7 @@ namespace TelreRex.IPCamsDesc
                     {
                         // Explicit numbers get the same 8191 offset as catalogue numbers, so
                         // NewIndex 5 maps to index 8196.
-                        newIndex = int.Parse(translation.NewIndex) + 8191;
+                        newIndex = int.Parse(translation.NewIndex) + IPCamDescriptionList.IPCamIndexOffset;
                     }
 
                     dict[oldIndex] = newIndex;
@@ -276,7 +276,7 @@ namespace TelreRex.IPCamsDesc
                     throw new Exception("Ошибка чтения номера у камеры " + brand + " " + camDesc.Название);
                 // Catalogue numbers are offset by 8191 to get the model index, so Номер 1 becomes
                 // index 8192.
-                index = 8191 + index;
+                index = IPCamDescriptionList.IPCamIndexOffset + index;
                 // Must run before any field is read, because it fills empty fields of camDesc from
                 // the named autonym.
                 CopyPropertiesFromAutonym(ipCams.types, camDesc, index);
