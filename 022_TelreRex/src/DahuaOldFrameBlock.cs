@@ -76,7 +76,7 @@ namespace TelreRex
 
         /// <summary>
         /// Every chunk but the last loses its first 8 bytes. The last chunk is copied into a new
-        /// array with the 8-byte Mpeg4Trailer trailer appended.
+        /// array with the 8-byte Mpeg4Trailer appended.
         /// </summary>
         private static void StripHeadersAndAddTrailer(List<ArraySegment<byte>> chunks)
         {
