@@ -156,7 +156,7 @@ namespace TelreRex.MultiCamera.ViewModels
 
         private async Task LoadAnalyticsValidDaysAsync(CancellationToken cancellationToken)
         {
-            var ev = AllConditions
+            var selectedConditions = AllConditions
                 .Where(x => x.Selected)
                 .Select(x => new { Server = x.ClassCountingCondition.Server, Condition = x.ClassCountingCondition });
 
@@ -164,15 +164,15 @@ namespace TelreRex.MultiCamera.ViewModels
             // give {S1: [A, B], S2: [C]}, and this becomes two (conditions, ids) pairs.
             var dictionary = new Dictionary<IServer, List<ClassCountingCondition>>();
 
-            foreach (var o in ev)
+            foreach (var selected in selectedConditions)
             {
-                if (dictionary.ContainsKey(o.Server))
+                if (dictionary.ContainsKey(selected.Server))
                 {
-                    dictionary[o.Server].Add(o.Condition);
+                    dictionary[selected.Server].Add(selected.Condition);
                 }
                 else
                 {
-                    dictionary.Add(o.Server, new List<ClassCountingCondition> { o.Condition });
+                    dictionary.Add(selected.Server, new List<ClassCountingCondition> { selected.Condition });
                 }
             }
 
@@ -332,21 +332,21 @@ namespace TelreRex.MultiCamera.ViewModels
 
             try
             {
-                var ev = AllConditions
+                var selectedConditions = AllConditions
                     .Where(x => x.Selected)
                     .Select(x => new { Server = x.ClassCountingCondition.Server, Condition = x.ClassCountingCondition });
 
                 var dictionary = new Dictionary<IServer, List<ClassCountingCondition>>();
 
-                foreach (var o in ev)
+                foreach (var selected in selectedConditions)
                 {
-                    if (dictionary.ContainsKey(o.Server))
+                    if (dictionary.ContainsKey(selected.Server))
                     {
-                        dictionary[o.Server].Add(o.Condition);
+                        dictionary[selected.Server].Add(selected.Condition);
                     }
                     else
                     {
-                        dictionary.Add(o.Server, new List<ClassCountingCondition> { o.Condition });
+                        dictionary.Add(selected.Server, new List<ClassCountingCondition> { selected.Condition });
                     }
                 }
 

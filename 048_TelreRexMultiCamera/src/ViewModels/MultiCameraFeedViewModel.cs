@@ -135,8 +135,8 @@ namespace TelreRex.MultiCamera.ViewModels
 			// An analytics counts as connected only if it is a non-deleted condition known to the
 			// provider and is also attached to this feed, matched by ID.
 			var connectedAnalytics = ClassCountingConditionProvider.AllConditions.Where( x => !x.IsDeleted )
-				.Join( EventFeed.AnalyticsConditions, item1 => item1.ID, item2 => item2.ID,
-					( item1, item2 ) => item1 );
+				.Join( EventFeed.AnalyticsConditions, condition => condition.ID, feedCondition => feedCondition.ID,
+					( condition, feedCondition ) => condition );
 
 			IsAnyAnalyticsConnected = connectedAnalytics.Any();
 
@@ -273,14 +273,14 @@ namespace TelreRex.MultiCamera.ViewModels
 				List<AnalyticsEvent> notifyEvents = null;
 				switch( ev )
 				{
-				case ClassCountingAlarmEvent even:
+				case ClassCountingAlarmEvent alarmEvent:
 
 					// Every server is asked for the notify events of this alarm, because the
 					// owning server is not tracked here. The results are merged newest-first, the
 					// same way as the alarm stream.
 					notifyEvents = ( await servers.Select( x =>
 														x.GetNotifyEventsConditionAsync(
-															new GetEventsRequest( even.NotifyEvents, true ), cancellationToken ) )
+															new GetEventsRequest( alarmEvent.NotifyEvents, true ), cancellationToken ) )
 											   .GetSortedStreamAsync( ( a, b ) => b.Timestamp.CompareTo( a.Timestamp ),
 												   cancellationToken )
 											   .ToListAsync( cancellationToken ) ).ToList()
@@ -295,9 +295,9 @@ namespace TelreRex.MultiCamera.ViewModels
 
 					if( notifyEvents is not null )
 					{
-						foreach( var acdEvent in notifyEvents )
+						foreach( var notifyAnalyticsEvent in notifyEvents )
 						{
-							var notifyEventModel = await AnalyticsEventsFactory.GetEventViewModelAsync( acdEvent,
+							var notifyEventModel = await AnalyticsEventsFactory.GetEventViewModelAsync( notifyAnalyticsEvent,
 								EventContext.ArchiveRestrict, cancellationToken ).ConfigureAwait( true );
 							if( notifyEventModel is ClassCountingNotifyEventViewModel notifyEvent )
 							{
