@@ -17,8 +17,7 @@ public static class SantaHelper
         var date1 = new DateOnly(year, 12, 27);
         var date2 = date1.AddDays(14);
         // Both ends are exclusive, so the result is Visible from Dec 28 through Jan 9.
-        var result = date > date1 && date < date2 ? Visibility.Visible : Visibility.Collapsed;
-        return result;
+        return date > date1 && date < date2 ? Visibility.Visible : Visibility.Collapsed;
     });
 
     #endregion

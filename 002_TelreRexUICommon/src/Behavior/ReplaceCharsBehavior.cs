@@ -62,7 +62,6 @@ public class ReplaceCharsBehavior : Behavior<TextBox>
 		// Uppercasing first means lowercase Cyrillic letters also match the uppercase keys. For
 		// example, "ав1" becomes "АВ1" and then "AB1".
 		var numberStr = number.ToUpperInvariant();
-		var result = ReplaceChars.Aggregate(numberStr, (current, value) => current.Replace(value.Key, value.Value));
-		return result;
+		return ReplaceChars.Aggregate(numberStr, (current, value) => current.Replace(value.Key, value.Value));
 	}
 }
