@@ -62,7 +62,7 @@ namespace TelreRex.UICommon
             _dispatcherService = dispatcherService;
             // The per-item factory is wrapped into the batch form that every path calls.
             _factory = (self, items) => items.Select(factory);
-            _deleteAction = deleted == null ? (Action<IEnumerable<T>>)null : items => items.ForEach(deleted);
+            _deleteAction = deleted == null ? null : items => items.ForEach(deleted);
             if (SourceNotifyCollection != null)
                 SourceNotifyCollection.CollectionChanged += OnSourceCollectionChanged;
         }

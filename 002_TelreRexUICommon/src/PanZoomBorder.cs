@@ -18,7 +18,7 @@ public class PanZoomBorder : Decorator
     /// </summary>
     public static readonly DependencyProperty IsAlwaysOnProperty
      = DependencyProperty.Register(nameof(IsAlwaysOn), typeof(bool), typeof(PanZoomBorder),
-         new FrameworkPropertyMetadata((bool)false));
+         new FrameworkPropertyMetadata(false));
 
     public bool IsAlwaysOn
     {
@@ -31,7 +31,7 @@ public class PanZoomBorder : Decorator
     /// </summary>
     public static readonly DependencyProperty TurnOnProperty
      = DependencyProperty.Register(nameof(TurnOn), typeof(bool), typeof(PanZoomBorder),
-         new FrameworkPropertyMetadata((bool)false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+         new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
              TurnOnPropertyChanged));
 
     private static void TurnOnPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -43,7 +43,7 @@ namespace TelreRex.UICommon.Behavior
             // with null because VisualTreeHelper accepts only visuals.
             while ((dep != null) && !(dep is DataGridCell))
             {
-                dep = dep is Visual ? (DependencyObject)VisualTreeHelper.GetParent(dep) : null;
+                dep = dep is Visual ? VisualTreeHelper.GetParent(dep) : null;
             }
 
             if (dep == null)
