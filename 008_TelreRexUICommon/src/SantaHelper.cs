@@ -14,10 +14,10 @@ public static class SantaHelper
         var date = DateOnly.FromDateTime(DateTime.Today); //только дата
         // In January the display window started last December, so the previous year is used.
         var year = date.Month == 12 ? date.Year : date.Year - 1;
-        var date1 = new DateOnly(year, 12, 27);
-        var date2 = date1.AddDays(14);
+        var windowStart = new DateOnly(year, 12, 27);
+        var windowEnd = windowStart.AddDays(14);
         // Both ends are exclusive, so the result is Visible from Dec 28 through Jan 9.
-        return date > date1 && date < date2 ? Visibility.Visible : Visibility.Collapsed;
+        return date > windowStart && date < windowEnd ? Visibility.Visible : Visibility.Collapsed;
     });
 
     #endregion
