@@ -207,9 +207,8 @@ namespace TelreRex.MultiCamera.ViewModels
 		{
 			// Servers that have no analytics are skipped. Distinct stops a shared ServerConditions
 			// instance from being queried twice.
-			var servers = ServerProvider.Servers.Select( x => x.Analytics?.ServerConditions )
+			return ServerProvider.Servers.Select( x => x.Analytics?.ServerConditions )
 				.Where( x => x is not null ).Distinct().ToList();
-			return servers;
 		}
 
 		private static IReadOnlyList<Type> PrepareEventTypes( IReadOnlyList<Type> eventTypes )

@@ -252,8 +252,7 @@ namespace TelreRex.VideoPanel.ViewModels
                 VideoPanelID = model.VideoPanelID
             };
 
-            var et = VideoPanelInternalHelper.GetSuitableEventType(LinkService, channel);
-            newSetting.EventType = et;
+            newSetting.EventType = VideoPanelInternalHelper.GetSuitableEventType(LinkService, channel);
 
             // Replacing the model swaps in a new view model, so the selection is read first and
             // then moved to the new one.

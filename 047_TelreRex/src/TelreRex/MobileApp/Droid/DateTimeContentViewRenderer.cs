@@ -52,11 +52,9 @@ namespace TelreRex.MobileApp.Droid
 
         protected override View CreateNativeControl()
         {
-            var view = 
+            return
                 (((MainActivity.CurrentActivity.BaseContext.GetSystemService(Context.LayoutInflaterService)) as LayoutInflater))
                 .Inflate(Droid.Resource.Layout.dateTimeContentLayout, this, false);
-
-            return view;
         }
 
 

@@ -89,9 +89,7 @@ namespace TelreRex.MobileApp.Shared
         {
             if (SaveImageImpl != null)
             {
-                var re = await SaveImageImpl().ConfigureAwait(false);
-
-                return re;
+                return await SaveImageImpl().ConfigureAwait(false);
 
             }
 
