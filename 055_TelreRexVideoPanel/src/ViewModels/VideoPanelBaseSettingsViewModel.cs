@@ -198,31 +198,28 @@ namespace TelreRex.VideoPanel.ViewModels
                     if (EventType is VideoPanelFaceRecognizedEventType faceRecognizedEventType)
                     {
                         TaskWatcher.Watch(
-                            PersonGroupsControl.UpdateGroupAsync(faceRecognizedEventType as IVideoPanelDeviceEventType),
+                            PersonGroupsControl.UpdateGroupAsync(faceRecognizedEventType),
                             "Update person group failed!");
                     }
 
                     if (EventType is VideoPanelFaceExcludeGroupsEventType faceExcludeGroupsEventType)
                     {
                         TaskWatcher.Watch(
-                            PersonGroupsControl.UpdateGroupsAsync(faceExcludeGroupsEventType as
-                                IVideoPanelDeviceEventType),
+                            PersonGroupsControl.UpdateGroupsAsync(faceExcludeGroupsEventType),
                             "Update person groups failed!");
                     }
 
                     if (EventType is VideoPanelCarGroupEventType carGroupEventType)
                     {
                         TaskWatcher.Watch(
-                            CarGroupsControl.UpdateGroupAsync(carGroupEventType as
-                                IVideoPanelDeviceEventType),
+                            CarGroupsControl.UpdateGroupAsync(carGroupEventType),
                             "Update car group failed!");
                     }
 
                     if (EventType is VideoPanelCarExcludeGroupsEventType carExcludeGroupsEventType)
                     {
                         TaskWatcher.Watch(
-                            CarGroupsControl.UpdateGroupsAsync(carExcludeGroupsEventType as
-                                IVideoPanelDeviceEventType),
+                            CarGroupsControl.UpdateGroupsAsync(carExcludeGroupsEventType),
                             "Update car groups failed!");
                     }
                 }

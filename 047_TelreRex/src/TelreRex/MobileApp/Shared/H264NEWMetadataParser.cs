@@ -298,7 +298,7 @@ namespace TelreRex.MobileApp.Shared
                 else
                 {
                     /* less in the buffer than requested */
-                    i_result |= (uint)(S.p[S.currentIndex] & i_mask[S.i_left]) <<
+                    i_result |= (S.p[S.currentIndex] & i_mask[S.i_left]) <<
                         -i_shr;
                     i_count -= S.i_left;
                     S.currentIndex++;

@@ -30,7 +30,7 @@ namespace TelreRex.MobileApp.Shared
                 return (320, 240);
             }
 
-            return ((int)realWidth, (int)realHeight);
+            return (realWidth, realHeight);
         }
 
         /// <summary>
