@@ -40,12 +40,12 @@ public class EventsOnMapFactory : IEventsOnMapFactory, IDisposable
 
     private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
-        bool flag = CanCreate();
+        bool isAvailable = CanCreate();
         // Raise only when availability flips: adding a second map (1 to 2) raises nothing, while
         // removing the last one (1 to 0) does.
-        if (IsAvailable != flag)
+        if (IsAvailable != isAvailable)
         {
-            IsAvailable = flag;
+            IsAvailable = isAvailable;
             IsAvailableChanged?.Invoke(this, EventArgs.Empty);
         }
     }

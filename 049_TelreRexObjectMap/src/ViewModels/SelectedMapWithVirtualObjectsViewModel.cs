@@ -34,7 +34,7 @@ namespace TelreRex.ObjectMap.ViewModels
             _viewModelFactory = viewModelFactory;
 
             // Delete callbacks destroy each view model through Catel when its model is removed.
-            _camerasVM = new(Cameras, CreateCameraViewModel, DeleteСameraViewModel);
+            _camerasVM = new(Cameras, CreateCameraViewModel, DeleteCameraViewModel);
             _pinsVM = new(Pins, CreatePinViewModel, DeletePinViewModel);
         }
 
@@ -73,7 +73,7 @@ namespace TelreRex.ObjectMap.ViewModels
             return viewModel;
         }
 
-        private static void DeleteСameraViewModel(ObjectMapCameraViewModel viewModel) => CatelViewModelHelper.Destroy(viewModel);
+        private static void DeleteCameraViewModel(ObjectMapCameraViewModel viewModel) => CatelViewModelHelper.Destroy(viewModel);
 
         private static void DeletePinViewModel(ObjectMapPinViewModel viewModel) => CatelViewModelHelper.Destroy(viewModel);
     }

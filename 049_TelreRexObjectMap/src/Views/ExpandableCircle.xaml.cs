@@ -111,8 +111,8 @@ public partial class ExpandableCircle : UserControl
         var centerPoint = new Vector(ActualWidth, ActualHeight);
         // The thumb's offsets are measured from the control's top-left, so half the size is
         // subtracted to get a vector from the center.
-        var computer = new Vector(e.HorizontalOffset, e.VerticalOffset) - centerPoint / 2;
-        _onDragRadiusMargin = Radius - computer.Length;
+        var fromCenter = new Vector(e.HorizontalOffset, e.VerticalOffset) - centerPoint / 2;
+        _onDragRadiusMargin = Radius - fromCenter.Length;
     }
 
     /// <summary>
@@ -127,8 +127,8 @@ public partial class ExpandableCircle : UserControl
         var centerPoint = new Vector(ActualWidth, ActualHeight);
         // The pointer position is read in this control's coordinates rather than taken from the
         // drag change, so the center stays fixed as Width and Height grow.
-        var computer = (Vector)Mouse.GetPosition(this) - centerPoint / 2;
-        Radius = System.Math.Max(0, computer.Length + _onDragRadiusMargin);
+        var fromCenter = (Vector)Mouse.GetPosition(this) - centerPoint / 2;
+        Radius = System.Math.Max(0, fromCenter.Length + _onDragRadiusMargin);
         // The command is called only when bound and executable, and it gets the radius already set
         // on the control.
         if (ChangeRadiusCommand?.CanExecute() == true)

@@ -161,9 +161,9 @@ public partial class ObjectMapCameraView : UserControl
     {
         // Positive x and y mean the corner moved outward, so the callers flip the signs to match
         // each corner's direction.
-        var xtotal = x / RenderSize.Width;
-        var ytotal = y / RenderSize.Height;
-        var totalScale = 1.0 + xtotal + ytotal;
+        var relativeX = x / RenderSize.Width;
+        var relativeY = y / RenderSize.Height;
+        var totalScale = 1.0 + relativeX + relativeY;
         if (SetScaleCommand == null)
             return;
         if (SetScaleCommand.CanExecute(totalScale))
