@@ -96,7 +96,7 @@ namespace TelreRex.ObjectMap.EventsOnMap
         public void Dispose()
         {
             _timer?.Dispose();
-            ((IDisposable)RecordsSource).Dispose();
+            RecordsSource.Dispose();
         }
 
         private void OnTick(object state)

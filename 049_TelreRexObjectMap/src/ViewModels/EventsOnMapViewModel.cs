@@ -457,7 +457,7 @@ namespace TelreRex.ObjectMap.ViewModels
             var channel = _analyticsLinkService.FindMatchingChannelRealtime(analyticsEvent.Source);
             if (channel is not null)
             {
-                return new AnalyticsEventOnMap(analyticsEvent, channel.Marker, channel.UniqueMarker) as IObjectOnMapEvent;
+                return new AnalyticsEventOnMap(analyticsEvent, channel.Marker, channel.UniqueMarker);
             }
 
             return new EventOnMapStub(analyticsEvent);

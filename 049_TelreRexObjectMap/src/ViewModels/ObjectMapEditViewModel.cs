@@ -293,7 +293,7 @@ namespace TelreRex.ObjectMap.ViewModels
             if (e.Action == NotifyCollectionChangedAction.Add)
                 TreeItemsManipulator.GetAllItem(e.NewItems.Cast<TreeItem>()).ForEach(r => r.PropertyChanged += Item_PropertyChanged);
             else if (e.Action == NotifyCollectionChangedAction.Remove)
-                (e.OldItems.Cast<TreeItem>().First() as TreeItem).PropertyChanged -= Item_PropertyChanged;
+                e.OldItems.Cast<TreeItem>().First().PropertyChanged -= Item_PropertyChanged;
         }
 
         private void Item_PropertyChanged(object? sender, PropertyChangedEventArgs e)
