@@ -137,14 +137,14 @@ namespace TelreRex.VideoPanel.ViewModels
             var eventTypes = Model.GetAvailableEventTypes()?.ToList() ?? new List<IVideoPanelDeviceEventType>();
             // Computed once from the source marker held at construction; a later channel or pin
             // drop does not regroup the list.
-            var suitabledType =
+            var suitableEventTypes =
                 VideoPanelInternalHelper.GetSuitableEventTypes(ChannelsProvider, linkService, Model.SourceMarker);
             AvailableEventTypesCollectionView = new ListCollectionView(eventTypes);
             // "Name" is resolved by property name at runtime, so it must match a public property
             // on the event types.
             var description = new SortDescription("Name", ListSortDirection.Ascending);
             AvailableEventTypesCollectionView.SortDescriptions.Add(description);
-            AvailableEventTypesCollectionView.GroupDescriptions.Add(new AlarmEventTypeGroupDescription(suitabledType));
+            AvailableEventTypesCollectionView.GroupDescriptions.Add(new AlarmEventTypeGroupDescription(suitableEventTypes));
 
             // Both commands use the shared static SelectGroup of the generic base rather than an
             // instance of either control.

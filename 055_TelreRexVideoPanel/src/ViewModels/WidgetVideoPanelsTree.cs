@@ -444,26 +444,26 @@ namespace TelreRex.VideoPanel.ViewModels
 
 		public void UnpinPanel(TelreRex.Client.SDK.VideoPanel videoPanel)
 		{
-			var vmv = _allPanelsViewModels.FirstOrDefault(v => v.VideoPanel == videoPanel);
-			if (vmv == null)
+			var panelViewModel = _allPanelsViewModels.FirstOrDefault(v => v.VideoPanel == videoPanel);
+			if (panelViewModel == null)
 			{
 				return;
 			}
 
 			Widget.RemoveFavorite(videoPanel);
-			vmv.IsFavorite = false;
+			panelViewModel.IsFavorite = false;
 		}
 
 		public void PinPanel(TelreRex.Client.SDK.VideoPanel videoPanel)
 		{
-			var vmv = _allPanelsViewModels.FirstOrDefault(v => v.VideoPanel == videoPanel);
-			if (vmv == null)
+			var panelViewModel = _allPanelsViewModels.FirstOrDefault(v => v.VideoPanel == videoPanel);
+			if (panelViewModel == null)
 			{
 				return;
 			}
 
 			Widget.AddFavorite(videoPanel);
-			vmv.IsFavorite = true;
+			panelViewModel.IsFavorite = true;
 		}
 
 		public bool CanAddFavorite(TelreRex.Client.SDK.VideoPanel videoPanel)
