@@ -49,7 +49,7 @@ namespace CustomControls
             }
         }
 
-        private void SetHasIds(bool obj)
+        private void SetHasIds(bool hasIds)
         {
         }
     }

@@ -127,8 +127,8 @@ namespace TelreRex.MobileApp.Droid
                             {
                                 VideoStreamDescription = videoStreamDescription;
                                 ReInitDecoder(surface);
-                                var (item1, item2) = VideoStreamDescription.ParseData();
-                                ConsoleD.WriteLine($"Width = {item1} Height = {item2} Timestamp = {channelMessage.Timestamp}");
+                                var (width, height) = VideoStreamDescription.ParseData();
+                                ConsoleD.WriteLine($"Width = {width} Height = {height} Timestamp = {channelMessage.Timestamp}");
                             }
                         }
 

@@ -25,15 +25,15 @@ namespace TelreRex.MobileApp.Droid
             var list = new MediaCodecList(MediaCodecListKind.AllCodecs);
             try
             {
-                var encoders = list
+                var codecInfos = list
                     .GetCodecInfos();
 
                 return (
-                    encoders
+                    codecInfos
                         .Where(x => !x.IsEncoder)
                         .Select(x => x.Name + " types: " + string.Join(", ", x.GetSupportedTypes()))
                         .ToList(),
-                    encoders
+                    codecInfos
                         .Where(x => x.IsEncoder)
                         .Select(x => x.Name + " types: " + string.Join(", ", x.GetSupportedTypes()))
                         .ToList()
@@ -60,20 +60,20 @@ namespace TelreRex.MobileApp.Droid
             {
                 var codecInfos = list.GetCodecInfos();
                 var codecInfoQuery = codecInfos.Where(x => !x.IsEncoder);
-                var codecInfos2 = codecInfoQuery
+                var mimeTypeCodecInfos = codecInfoQuery
                     .Where(x => x.GetSupportedTypes().Contains(mimeType))
                     .ToList();
-                var codecInfos3 = codecInfos2
+                var hardwareFirstCodecInfos = mimeTypeCodecInfos
                     .Where(x => !x.IsEncoder)
                     .OrderBy(x => IsSoftware(x.Name));
                 try
                 {
-                    var list2 = new List<CapabibiltiesData>();
+                    var sizeCapableDecoders = new List<CapabibiltiesData>();
                     // GetInteger throws if the format has no width or height; the outer catch then
                     // returns the hardware-first order without any size check.
                     var width = format.GetInteger(MediaFormat.KeyWidth);
                     var height = format.GetInteger(MediaFormat.KeyHeight);
-                    foreach (var codecInfo in codecInfos3)
+                    foreach (var codecInfo in hardwareFirstCodecInfos)
                     {
                         var name = codecInfo.Name;
                         // Secure variants are skipped, so only the plain decoder name ends up in
@@ -97,7 +97,7 @@ namespace TelreRex.MobileApp.Droid
                                     // Upper is the widest frame the decoder accepts at this
                                     // height, used as the ranking key.
                                     var widths = capabilities.VideoCapabilities.GetSupportedWidthsFor(height);
-                                    list2.Add(new CapabibiltiesData
+                                    sizeCapableDecoders.Add(new CapabibiltiesData
                                     {
                                         MaxWidth = (int)widths.Upper,
                                         Name = name,
@@ -113,14 +113,14 @@ namespace TelreRex.MobileApp.Droid
 
                     // List.Sort is not stable, so decoders with equal MaxWidth may lose their
                     // hardware-first order. A decoder can appear once per supported type.
-                    list2.Sort(Comparison);
+                    sizeCapableDecoders.Sort(Comparison);
                     // The query is deferred, but it reads only the finished list, so disposing the
                     // codec list in finally does not affect it.
-                    return list2.Select(x => x.Name);
+                    return sizeCapableDecoders.Select(x => x.Name);
                 }
                 catch (System.Exception)
                 {
-                    return codecInfos3
+                    return hardwareFirstCodecInfos
                         .Select(x => x.Name);
                 }
             }

@@ -186,10 +186,10 @@ namespace TelreRex.MobileApp.Droid
             {
                 while (true)
                 {
-                    var r = await frames
+                    var canRead = await frames
                         .WaitToReadAsync(cancellationToken)
                         .ConfigureAwait(true);
-                    if(!r) break;
+                    if(!canRead) break;
                     
                     while (frames.TryRead(out var msg))
                     {
