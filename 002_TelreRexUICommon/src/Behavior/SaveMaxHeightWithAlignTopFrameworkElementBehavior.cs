@@ -10,24 +10,24 @@ namespace TelreRex.UICommon.Behavior
     /// </summary>
     public class SaveMaxHeightWithAlignTopFrameworkElementBehavior : Behavior<FrameworkElement>
     {
-        public static readonly DependencyProperty ActualСontainerHeightProperty =
-        DependencyProperty.RegisterAttached("ActualСontainerHeight", typeof(double), typeof(SaveMaxHeightWithAlignTopFrameworkElementBehavior), new PropertyMetadata((double)0, ActualСontainerHeightChanged));
+        public static readonly DependencyProperty ActualContainerHeightProperty =
+        DependencyProperty.RegisterAttached("ActualContainerHeight", typeof(double), typeof(SaveMaxHeightWithAlignTopFrameworkElementBehavior), new PropertyMetadata((double)0, ActualContainerHeightChanged));
 
-        public static double GetActualСontainerHeight(DependencyObject obj)
+        public static double GetActualContainerHeight(DependencyObject obj)
         {
-            return (double)obj.GetValue(ActualСontainerHeightProperty);
+            return (double)obj.GetValue(ActualContainerHeightProperty);
         }
 
-        public static void SetActualСontainerHeight(DependencyObject obj, double value)
+        public static void SetActualContainerHeight(DependencyObject obj, double value)
         {
-            obj.SetValue(ActualСontainerHeightProperty, value);
+            obj.SetValue(ActualContainerHeightProperty, value);
         }
 
-        private static void ActualСontainerHeightChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void ActualContainerHeightChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (!(d is FrameworkElement itemView))
                 return;
-            var actualHeight = GetActualСontainerHeight(itemView);
+            var actualHeight = GetActualContainerHeight(itemView);
             // Margins are included so the comparison uses the space the element actually takes in
             // the container.
             var itemViewHeight = itemView.MaxHeight + itemView.Margin.Top + itemView.Margin.Bottom;
