@@ -320,7 +320,7 @@ namespace TelreRex.AlarmMonitor.ViewModels
 			// get empty detector settings, and no settings lookup is made.
 			if (ev is TextIntegrationEvent)
 			{
-				var cell = Cells.FirstOrDefault(c => c.Marker == (((MarkerEvent)ev)).Source);
+				var cell = Cells.FirstOrDefault(c => c.Marker == ev.Source);
 				cell?.RaiseEventChanging(ev, Array.Empty<AnalyticsDetectorSettings>());
 				return;
 			}
