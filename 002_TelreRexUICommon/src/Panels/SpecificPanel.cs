@@ -96,7 +96,7 @@ namespace TelreRex.UICommon.Panels
                 _maxHeight = Math.Max(child.DesiredSize.Height, _maxHeight);
             }
 
-            if (InternalChildren.Count < 3)
+            if (InternalChildren.Count < ChildMin)
             {
                 return new Size(_maxWidth, _maxHeight);
             }
