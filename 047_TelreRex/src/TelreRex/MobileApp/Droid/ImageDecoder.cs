@@ -168,9 +168,9 @@ namespace TelreRex.MobileApp.Droid
             byte[] data;
             switch (message.Data)
             {
-                case SafeNativeMemoryHandle handle1:
-                    data = new byte[handle1.Size];
-                    System.Runtime.InteropServices.Marshal.Copy(handle1.DangerousGetHandle(), data, 0, data.Length);
+                case SafeNativeMemoryHandle handle:
+                    data = new byte[handle.Size];
+                    System.Runtime.InteropServices.Marshal.Copy(handle.DangerousGetHandle(), data, 0, data.Length);
                     break;
                 default:
                     data = Array.Empty<byte>();

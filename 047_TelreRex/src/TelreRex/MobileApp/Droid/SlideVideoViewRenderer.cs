@@ -116,8 +116,8 @@ namespace TelreRex.MobileApp.Droid
                         switch (item)
                         {
                             // The rotation is stored but not used when decoding.
-                            case RotationCommand command1:
-                                _rotation = command1.Rotation;
+                            case RotationCommand rotationCommand:
+                                _rotation = rotationCommand.Rotation;
                                 break;
                             case VideoMessage frame:
                                 // The index is set to -1, so the loop below starts at the
