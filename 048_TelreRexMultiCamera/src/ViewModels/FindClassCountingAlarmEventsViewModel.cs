@@ -63,13 +63,13 @@ namespace TelreRex.MultiCamera.ViewModels
 
         #region Методы methods
 
-        private static void PropertyChangedEventHandler(FindClassCountingAlarmEventsViewModel arg1, AdvancedPropertyChangedEventArgs arg2)
+        private static void PropertyChangedEventHandler(FindClassCountingAlarmEventsViewModel viewModel, AdvancedPropertyChangedEventArgs e)
         {
             // Runs on a SortDirection change. A search restarts only when none is running,
             // validation passes and the new value is not null.
-            if (arg1.CanStartSearch() && arg2.NewValue != null)
+            if (viewModel.CanStartSearch() && e.NewValue != null)
             {
-                TaskWatcher.Watch(arg1.SearchEventsAsync(), "Search events failed!");
+                TaskWatcher.Watch(viewModel.SearchEventsAsync(), "Search events failed!");
             }
         }
 
