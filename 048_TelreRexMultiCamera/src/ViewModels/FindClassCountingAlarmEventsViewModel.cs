@@ -63,13 +63,13 @@ namespace TelreRex.MultiCamera.ViewModels
 
         #region Методы methods
 
-        private static void PropertyChangedEventHandler(FindClassCountingAlarmEventsViewModel arg1, AdvancedPropertyChangedEventArgs arg2)
+        private static void PropertyChangedEventHandler(FindClassCountingAlarmEventsViewModel viewModel, AdvancedPropertyChangedEventArgs e)
         {
             // Runs on a SortDirection change. A search restarts only when none is running,
             // validation passes and the new value is not null.
-            if (arg1.CanStartSearch() && arg2.NewValue != null)
+            if (viewModel.CanStartSearch() && e.NewValue != null)
             {
-                TaskWatcher.Watch(arg1.SearchEventsAsync(), "Search events failed!");
+                TaskWatcher.Watch(viewModel.SearchEventsAsync(), "Search events failed!");
             }
         }
 
@@ -156,7 +156,7 @@ namespace TelreRex.MultiCamera.ViewModels
 
         private async Task LoadAnalyticsValidDaysAsync(CancellationToken cancellationToken)
         {
-            var ev = AllConditions
+            var selectedConditions = AllConditions
                 .Where(x => x.Selected)
                 .Select(x => new { Server = x.ClassCountingCondition.Server, Condition = x.ClassCountingCondition });
 
@@ -164,15 +164,15 @@ namespace TelreRex.MultiCamera.ViewModels
             // give {S1: [A, B], S2: [C]}, and this becomes two (conditions, ids) pairs.
             var dictionary = new Dictionary<IServer, List<ClassCountingCondition>>();
 
-            foreach (var o in ev)
+            foreach (var selected in selectedConditions)
             {
-                if (dictionary.ContainsKey(o.Server))
+                if (dictionary.ContainsKey(selected.Server))
                 {
-                    dictionary[o.Server].Add(o.Condition);
+                    dictionary[selected.Server].Add(selected.Condition);
                 }
                 else
                 {
-                    dictionary.Add(o.Server, new List<ClassCountingCondition> { o.Condition });
+                    dictionary.Add(selected.Server, new List<ClassCountingCondition> { selected.Condition });
                 }
             }
 
@@ -332,21 +332,21 @@ namespace TelreRex.MultiCamera.ViewModels
 
             try
             {
-                var ev = AllConditions
+                var selectedConditions = AllConditions
                     .Where(x => x.Selected)
                     .Select(x => new { Server = x.ClassCountingCondition.Server, Condition = x.ClassCountingCondition });
 
                 var dictionary = new Dictionary<IServer, List<ClassCountingCondition>>();
 
-                foreach (var o in ev)
+                foreach (var selected in selectedConditions)
                 {
-                    if (dictionary.ContainsKey(o.Server))
+                    if (dictionary.ContainsKey(selected.Server))
                     {
-                        dictionary[o.Server].Add(o.Condition);
+                        dictionary[selected.Server].Add(selected.Condition);
                     }
                     else
                     {
-                        dictionary.Add(o.Server, new List<ClassCountingCondition> { o.Condition });
+                        dictionary.Add(selected.Server, new List<ClassCountingCondition> { selected.Condition });
                     }
                 }
 
