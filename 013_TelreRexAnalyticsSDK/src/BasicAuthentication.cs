@@ -14,8 +14,7 @@ public static class BasicAuthentication
         // colon does not round-trip. For example "a:b" becomes "YTpi".
         string userCredentials = user.UserName + ":" + user.UserPassword;
         var bytes = Encoding.UTF8.GetBytes(userCredentials);
-        string encodedUserCredentials = Convert.ToBase64String(bytes);
-        return encodedUserCredentials;
+        return Convert.ToBase64String(bytes);
     }
 
     public static AuthenticationHeaderValue GetAuthenticationHeaderValue(this ServerUser user) {

@@ -56,13 +56,12 @@ public class ServerDiscovery
     /// Includes loopback and link-local addresses of every interface that is up.
     /// </summary>
     private static IPAddress[] GetAllInterfaces() {
-        IPAddress[] localAddresses = NetworkInterface.GetAllNetworkInterfaces()
+        return NetworkInterface.GetAllNetworkInterfaces()
                                                      .Where(i => i.OperationalStatus == OperationalStatus.Up)
                                                      .Select(i => i.GetIPProperties())
                                                      .SelectMany(p => p.UnicastAddresses)
                                                      .Select(a => a.Address)
                                                      .ToArray();
-        return localAddresses;
     }
 
     /// <summary>
@@ -75,8 +74,7 @@ public class ServerDiscovery
             // Devices from other products that pass the URL filter are rejected here.
             if (result.ModelName != SsdpDescriptionConstants.ModelName)
                 return null;
-            DiscoveredServerInfo serverInfo = await RootDeviceToServerInfoAsync(result, cancellationToken).ConfigureAwait(false);
-            return serverInfo;
+            return await RootDeviceToServerInfoAsync(result, cancellationToken).ConfigureAwait(false);
         } catch (Exception) {
             return null;
         }
@@ -101,8 +99,7 @@ public class ServerDiscovery
         try {
             using SsdpCommunicationsServer server = new SsdpCommunicationsServer(new SocketFactory(address));
             using SsdpDeviceLocator deviceLocator = new SsdpDeviceLocator(server);
-            IEnumerable<DiscoveredSsdpDevice> devices = await deviceLocator.SearchAsync().ConfigureAwait(false);
-            return devices;
+            return await deviceLocator.SearchAsync().ConfigureAwait(false);
         } catch (Exception) {
             return Array.Empty<DiscoveredSsdpDevice>();
         }

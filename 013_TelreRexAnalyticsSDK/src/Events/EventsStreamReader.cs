@@ -222,17 +222,13 @@ namespace TelreRex.Analytics.SDK.Events
             switch (eventType)
             {
                 case "analytics":
-                    var analyticsEvent = JsonConvert.DeserializeObject<AnalyticsEvent>(str, JsonSerializerSettings);
-                    return analyticsEvent;
+                    return JsonConvert.DeserializeObject<AnalyticsEvent>(str, JsonSerializerSettings);
                 case "service":
-                    var serviceEvent = JsonConvert.DeserializeObject<ServiceEvent>(str, JsonSerializerSettings);
-                    return serviceEvent;
+                    return JsonConvert.DeserializeObject<ServiceEvent>(str, JsonSerializerSettings);
                 case "alarm":
-                    var alarmEvent = JsonConvert.DeserializeObject<AlarmEvent>(str, JsonSerializerSettings);
-                    return alarmEvent;
+                    return JsonConvert.DeserializeObject<AlarmEvent>(str, JsonSerializerSettings);
                 case "compound":
-                    var compoundEvent = JsonConvert.DeserializeObject<CompoundEvent>(str, JsonSerializerSettings);
-                    return compoundEvent;
+                    return JsonConvert.DeserializeObject<CompoundEvent>(str, JsonSerializerSettings);
                 default:
                     return null;
             }

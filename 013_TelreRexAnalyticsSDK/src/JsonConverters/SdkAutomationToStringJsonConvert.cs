@@ -30,9 +30,7 @@ namespace TelreRex.Analytics.SDK.JsonConverters
             {
                 T1 name = Parse(evt);
                 Type? t = GetEventType(name);
-                object obj = jObj.ToObject(t, serializer);
-    
-                return obj;
+                return jObj.ToObject(t, serializer);
             }
             catch (Exception)
             {
@@ -47,8 +45,7 @@ namespace TelreRex.Analytics.SDK.JsonConverters
             // type does not loop back into this converter.
             if (objectType.IsInterface || objectType.IsAbstract)
             {
-                var isAssignable = typeof(T).IsAssignableFrom(objectType);
-                return isAssignable;
+                return typeof(T).IsAssignableFrom(objectType);
             }
 
             return false;

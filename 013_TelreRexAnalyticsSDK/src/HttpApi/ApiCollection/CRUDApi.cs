@@ -25,8 +25,7 @@ public class CRUDApi<TEntity, TEntityDescription> : ApiBase
     public async Task<IReadOnlyList<TEntityDescription>> ReadAllDescriptionsAsync(RequestParameters parameters, CancellationToken cancellationToken)
     {
         // The deserialized list is returned as it stands, with no substitution for a null result.
-        var responses = await _httpMethods.JsonGetAsync<IReadOnlyList<TEntityDescription>>(BaseRoute, parameters, JsonSerializerSettings, cancellationToken).ConfigureAwait(false);
-        return responses;
+        return await _httpMethods.JsonGetAsync<IReadOnlyList<TEntityDescription>>(BaseRoute, parameters, JsonSerializerSettings, cancellationToken).ConfigureAwait(false);
     }
 
     [Obsolete]
@@ -74,8 +73,7 @@ public class CRUDApi<TEntity, TEntityDescription> : ApiBase
     /// </summary>
     public async Task<IReadOnlyList<TEntityDescription>> ReadAllDescriptionsAsync(CancellationToken cancellationToken)
     {
-        var responses = await _httpMethods.JsonGetAsync<IReadOnlyList<TEntityDescription>>(BaseRoute, RequestParameters, JsonSerializerSettings, cancellationToken).ConfigureAwait(false);
-        return responses;
+        return await _httpMethods.JsonGetAsync<IReadOnlyList<TEntityDescription>>(BaseRoute, RequestParameters, JsonSerializerSettings, cancellationToken).ConfigureAwait(false);
     }
 
     public Task<TEntity> ReadAsync(string id, CancellationToken cancellationToken)

@@ -67,8 +67,7 @@ public class ServerApi : ApiBase
         string route = $"{BaseRoute}/virtualTests";
         // The array is deserialized, then returned as IReadOnlyList; an array already implements
         // that interface, so no copy is made.
-        VirtualTestInfo[] infos = await _httpMethods.JsonGetAsync<VirtualTestInfo[]>(route, parameters, JsonSerializerSettings, cancellationToken);
-        return infos;
+        return await _httpMethods.JsonGetAsync<VirtualTestInfo[]>(route, parameters, JsonSerializerSettings, cancellationToken);
     }
 
     [Obsolete]
@@ -118,8 +117,7 @@ public class ServerApi : ApiBase
     public async Task<IReadOnlyList<VirtualTestInfo>> GetServerVirtualTestsAsync(CancellationToken cancellationToken)
     {
         string route = $"{BaseRoute}/virtualTests";
-        VirtualTestInfo[] infos = await _httpMethods.JsonGetAsync<VirtualTestInfo[]>(route, RequestParameters, JsonSerializerSettings, cancellationToken);
-        return infos;
+        return await _httpMethods.JsonGetAsync<VirtualTestInfo[]>(route, RequestParameters, JsonSerializerSettings, cancellationToken);
     }
 
     public Task<VirtualTestSampleImage> GetVirtualTestSampleAsync(string testId, CancellationToken cancellationToken)

@@ -97,10 +97,8 @@ namespace TelreRex.Analytics.Utils.HttpApi
 
         public async Task<string> GetAnalyticsChannelSourceAsync(Uri address, TimeSpan timeOut, int channelId, ServerUser user)
         {
-            string channelSource = await HttpMethods.HttpGetStringAsync(
+            return await HttpMethods.HttpGetStringAsync(
                 new Uri(address, $"{ChannelsRoutePrefix}{channelId}{ChannelsSourceSubrouteSuffix}"), timeOut, user);
-
-            return channelSource;
         }
 
         public async Task<bool> SetAnalyticsChannelSourceAsync(Uri address, TimeSpan timeOut, int channelId, string source, ServerUser user)
@@ -129,8 +127,7 @@ namespace TelreRex.Analytics.Utils.HttpApi
             var route = $"{ChannelsRoutePrefix}{channelId}{ChannelsAnalyticsSubrouteSuffix}";
             var content = new StringContent(JsonConvert.SerializeObject(analyticsSettings, _jsonSerializerSettings), Encoding.UTF8, "application/json");
 
-            bool result = await HttpMethods.HttpPutStringAsync(new Uri(address, route), timeOut, content, user);
-            return result;
+            return await HttpMethods.HttpPutStringAsync(new Uri(address, route), timeOut, content, user);
         }
 
         /// <summary>                                                                                                       
@@ -145,8 +142,7 @@ namespace TelreRex.Analytics.Utils.HttpApi
                 // credentials.
                 string response = await HttpMethods.HttpGetStringAsync(uri, timeOut, null);
 
-                var serverInfo = JsonConvert.DeserializeObject<ServerInfo>(response, _jsonSerializerSettings);
-                return serverInfo;
+                return JsonConvert.DeserializeObject<ServerInfo>(response, _jsonSerializerSettings);
             }
             catch (Exception ex)
             {
@@ -167,8 +163,7 @@ namespace TelreRex.Analytics.Utils.HttpApi
                 // sends no user.
                 string response = await HttpMethods.HttpGetStringAsync(uri, null, cancellationToken);
 
-                var serverInfo = JsonConvert.DeserializeObject<ServerInfo>(response, _jsonSerializerSettings);
-                return serverInfo;
+                return JsonConvert.DeserializeObject<ServerInfo>(response, _jsonSerializerSettings);
             }
             catch (Exception ex)
             {
@@ -185,8 +180,7 @@ namespace TelreRex.Analytics.Utils.HttpApi
             // The update uses its own absolute route and does not build it from ServerRoutePrefix.
             var routeUri = new Uri(address, "/api/server/update");
             var content = new StringContent(JsonConvert.SerializeObject(serverInfo, _jsonSerializerSettings), Encoding.UTF8, "application/json");
-            bool result = await HttpMethods.HttpPutStringAsync(routeUri, timeOut, content, user);
-            return result;
+            return await HttpMethods.HttpPutStringAsync(routeUri, timeOut, content, user);
         }
 
         /// <summary>                                                                                                       
@@ -204,8 +198,7 @@ namespace TelreRex.Analytics.Utils.HttpApi
         {
             string responseString =
                 await HttpMethods.HttpGetStringAsync(new Uri(serverUri, StatusRoutePrefix), timeout, serverUser);
-            var resultStatus = JsonConvert.DeserializeObject<ServerStatus>(responseString, _jsonSerializerSettings);
-            return resultStatus;
+            return JsonConvert.DeserializeObject<ServerStatus>(responseString, _jsonSerializerSettings);
         }
 
         public async Task<Exception> CheckStorageConnection(Uri address, TimeSpan timeOut, ServerUser user, StorageConnectionSettings storageConnectionSettings)
@@ -219,16 +212,14 @@ namespace TelreRex.Analytics.Utils.HttpApi
             string responseString =  await response.Content.ReadAsStringAsync();
             // The server replies with a serialised exception describing the check failure. This
             // method returns that exception to the caller and does not throw it.
-            var exception = JsonConvert.DeserializeObject<Exception>(responseString, _jsonSerializerSettings);
-            return exception;
+            return JsonConvert.DeserializeObject<Exception>(responseString, _jsonSerializerSettings);
         }
 
         public async Task<StorageSettings> GetStorageSettingsAsync(Uri address, TimeSpan timeout, ServerUser serverUser)
         {
             string responseString =
                 await HttpMethods.HttpGetStringAsync(new Uri(address, StorageRoutePrefix), timeout, serverUser);
-            var resultStatus = JsonConvert.DeserializeObject<StorageSettings>(responseString, _jsonSerializerSettings);
-            return resultStatus;
+            return JsonConvert.DeserializeObject<StorageSettings>(responseString, _jsonSerializerSettings);
         }
 
         public async Task<bool> UpdateStorageSettingsAsync(Uri address, ServerUser serverUser, StorageSettings storageSettings, TimeSpan timeout)
@@ -297,17 +288,14 @@ namespace TelreRex.Analytics.Utils.HttpApi
                 HttpMethod.Post, HttpCompletionOption.ResponseContentRead, content, user, timeOut);
             string responseString = await responseMessage.Content.ReadAsStringAsync();
 
-            var report = JsonConvert.DeserializeObject<CounterReport>(responseString, _jsonSerializerSettings);
-
-            return report;
+            return JsonConvert.DeserializeObject<CounterReport>(responseString, _jsonSerializerSettings);
         }
 
         public async Task<AccessSettings> GetAccessSettings(Uri serviceUri, TimeSpan timeout, ServerUser serverUser)
         {
             string responseString =
                 await HttpMethods.HttpGetStringAsync(new Uri(serviceUri, AccessRoutePrefix), timeout, serverUser);
-            var accessSettings = JsonConvert.DeserializeObject<AccessSettings>(responseString, _jsonSerializerSettings);
-            return accessSettings;
+            return JsonConvert.DeserializeObject<AccessSettings>(responseString, _jsonSerializerSettings);
         }
 
         public async Task<bool> SetAccessSettings(Uri serviceUri,
