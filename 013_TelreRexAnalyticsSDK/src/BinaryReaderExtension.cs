@@ -15,8 +15,8 @@ internal static class BinaryReaderExtension
     public static string ReadLine(this BinaryReader reader)
     {
         var sb = new StringBuilder();
-        var swallEnd = false;
-        while (!swallEnd)
+        var lineEnded = false;
+        while (!lineEnded)
         {
             char c;
             try
@@ -36,15 +36,15 @@ internal static class BinaryReaderExtension
                     try
                     {
                         if (reader.ReadChar() == '\n')
-                            swallEnd = true;
+                            lineEnded = true;
                     }
                     catch (EndOfStreamException)
                     {
-                        swallEnd = true;
+                        lineEnded = true;
                     }
                     break;
                 case '\n':
-                    swallEnd = true;
+                    lineEnded = true;
                     break;
                 default:
                     sb.Append(c);

@@ -84,9 +84,9 @@ namespace TelreRex.Analytics.SDK.JsonConverters
             return (EventType) Enum.Parse(typeof(EventType), name);
         }
 
-        public override Type? GetEventType(EventType enumm)
+        public override Type? GetEventType(EventType eventType)
         {
-            FactoryTypeConverter.TryGetEventType(enumm, out Type? t);
+            FactoryTypeConverter.TryGetEventType(eventType, out Type? t);
             return t;
         }
 

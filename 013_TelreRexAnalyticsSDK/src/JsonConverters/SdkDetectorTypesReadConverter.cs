@@ -53,8 +53,8 @@ public class SdkDetectorTypesReadConverter : JsonConverter
                 return obj.ToObject(type, serializer);
 
             var engine   = string.Empty;
-            var sens     = 0.0f;
-            var experies = new Dictionary<string, object>();
+            var sensitivity = 0.0f;
+            var values = new Dictionary<string, object>();
 
             foreach (var kv in obj)
             {
@@ -65,9 +65,9 @@ public class SdkDetectorTypesReadConverter : JsonConverter
                 if (kv.Key.Equals("Engine", StringComparison.CurrentCultureIgnoreCase))
                     engine = kv.Value?.ToString();
                 else if (kv.Key.Equals("Sensitivity", StringComparison.CurrentCultureIgnoreCase))
-                    sens = (kv.Value ?? 0.0f).Value<float>();
+                    sensitivity = (kv.Value ?? 0.0f).Value<float>();
                 else
-                    experies[kv.Key] = kv.Value?.ToObject<object>(serializer);
+                    values[kv.Key] = kv.Value?.ToObject<object>(serializer);
             }
 
             // RealDetectorType keeps the raw tag text, which may be null if the tag was not a
@@ -75,9 +75,9 @@ public class SdkDetectorTypesReadConverter : JsonConverter
             return new UnknownDetectorSettings
             {
                 Engine           = engine,
-                Sensitivity      = sens,
+                Sensitivity      = sensitivity,
                 RealDetectorType = typeName,
-                Values           = experies
+                Values           = values
             };
         }
 
