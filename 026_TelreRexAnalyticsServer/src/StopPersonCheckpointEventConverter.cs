@@ -13,11 +13,9 @@ internal class StopPersonCheckpointEventConverter : ServiceEventConverter<Analyt
     public override ClientSDK.StopPersonCheckpointEvent Convert(ClientSDK.Marker source, ClientSDK.Marker originalSource, AnalyticsSDK.EndPersonCheckpointSessionEvent personCheckpointEvent) {
         // Only ID and Timestamp are carried over. A client has to pair this stop with its earlier
         // start by ID.
-        var ev = new ClientSDK.StopPersonCheckpointEvent(source, originalSource) {
+        return new ClientSDK.StopPersonCheckpointEvent(source, originalSource) {
             ID = personCheckpointEvent.ID,
             Timestamp = personCheckpointEvent.Timestamp
         };
-
-        return ev;
     }
 }

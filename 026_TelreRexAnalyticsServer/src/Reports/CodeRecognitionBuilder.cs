@@ -125,8 +125,7 @@ public class CodeRecognitionBuilder : ICodeRecognition, ICodeSearch {
 				cancellationToken).ConfigureAwait(false);
 
 			var allEvents = CreateEvents(result);
-			var response  = new CodeAlarmAppearanceResponse(allEvents);
-			return response;
+			return new CodeAlarmAppearanceResponse(allEvents);
 		}
 		catch (Exception ex) {
 			throw AnalyticsExceptionEx.WrapException(ex, false);
@@ -144,7 +143,7 @@ public class CodeRecognitionBuilder : ICodeRecognition, ICodeSearch {
 	}
 
 	private CodeAppearance Convert(AnalyticsSdk.CodeRecognizedEventBase recognizedEvent) {
-		var evt = new CodeAppearance {
+		return new CodeAppearance {
 			ID = recognizedEvent.ID,
 			EventName 	   = recognizedEvent.GetType().Name,
 			StartTime      = recognizedEvent.Timestamp,
@@ -154,7 +153,6 @@ public class CodeRecognitionBuilder : ICodeRecognition, ICodeSearch {
 			ServerMarker  = Server.Marker,
 			Scene         = recognizedEvent.StoredImage != null ? VideoMessageFactory.CreateJpeg(recognizedEvent.StoredImage.Content) : null
 		};
-		return evt;
 	}
 	private static RecognitionState GetRecognitionState(AnalyticsSdk.CodeRecognizedEventBase ev) {
 		// The order of the checks matters: an event flagged both NotFound and Recognized is
@@ -173,8 +171,7 @@ public class CodeRecognitionBuilder : ICodeRecognition, ICodeSearch {
 		// Every event is cast to CodeAlarmEvent. An event that CreateEvent builds as some other
 		// type makes the cast throw InvalidCastException, which fails the whole batch. The source
 		// marker is Marker.Empty, and only the server marker is set.
-		var events = response.Events.Select(x => (CodeAlarmEvent)AnalyticsTypesBuilder.CreateEvent(x, Marker.Empty, Server.Marker)).ToList();
-		return events;
+		return response.Events.Select(x => (CodeAlarmEvent)AnalyticsTypesBuilder.CreateEvent(x, Marker.Empty, Server.Marker)).ToList();
 	}
 	private static AnalyticsSdk.GetCodeAlarmEventsRequest ConvertRequest(GetCodeAlarmEventsRequest request) {
 		var recognitionRequest = new AnalyticsSdk.GetCodeAlarmEventsRequest();

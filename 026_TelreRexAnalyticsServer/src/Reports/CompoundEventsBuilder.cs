@@ -244,8 +244,6 @@ public class CompoundEventsBuilder: ICompoundEvents
             return null;
         }
 
-        var forwardChannelsGroup = new ChannelsGroup(group.Id, group.Name, group.Description);
-
-        return forwardChannelsGroup;
+        return new ChannelsGroup(group.Id, group.Name, group.Description);
     }
 }

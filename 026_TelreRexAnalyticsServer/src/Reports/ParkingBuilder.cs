@@ -67,8 +67,7 @@ namespace TelreRex.AnalyticsServer.Reports
 				var serviceRequest = ConvertRequest(request);
 
                 var response = await HttpService.Parking.FindParkingEventsAsync(serviceRequest, parameters, cancellationToken).ConfigureAwait(false);
-                var appearance = new ObjectAppearanceIdResponse { Ids = response.Parkings };
-                return appearance;
+                return new ObjectAppearanceIdResponse { Ids = response.Parkings };
             }
             catch (Exception e)
             {
@@ -120,11 +119,10 @@ namespace TelreRex.AnalyticsServer.Reports
                 var response = await HttpService.Parking.GetParkingEventsAsync(serviceRequest, parameters, cancellationToken).ConfigureAwait(false);
                 // Events that do not convert to a ParkingEvent are dropped silently rather than
                 // causing an error.
-                var appearance = new ParkingAppearanceResponse(response.Parkings
+                return new ParkingAppearanceResponse(response.Parkings
                     .Select(x => AnalyticsTypesBuilder.CreateEvent(x, Marker.Empty, Server.Marker))
                     .OfType<ParkingEvent>()
                     .ToList());
-                return appearance;
             }
             catch (Exception e)
             {
@@ -151,15 +149,13 @@ namespace TelreRex.AnalyticsServer.Reports
                 var parkingRequest = Convert(request);
                 var response = await HttpService.Parking.GetActiveParkingAsync(parkingRequest, GetParameters(), cancellationToken)
                     .ConfigureAwait(false);
-                var appearance = new ParkingAppearanceResponse(response.Select(x => AnalyticsTypesBuilder.CreateEvent(x, Marker.Empty, Server.Marker))
+                return new ParkingAppearanceResponse(response.Select(x => AnalyticsTypesBuilder.CreateEvent(x, Marker.Empty, Server.Marker))
                     .OfType<ParkingEvent>()
                     .ToList());
-                return appearance;
             }
             catch (HttpSendErrorException e) when (e.StatusCode == HttpStatusCode.NotFound)
             {
-                var empty = new ParkingAppearanceResponse(Array.Empty<ParkingEvent>());
-                return empty;
+                return new ParkingAppearanceResponse(Array.Empty<ParkingEvent>());
             }
             catch (Exception e)
             {
@@ -226,10 +222,9 @@ namespace TelreRex.AnalyticsServer.Reports
             {
                 var serviceRequest = Convert(ticketRequest);
                 var response = await HttpService.Parking.CloseAllParkingAsync(serviceRequest, GetParameters(), cancellationToken).ConfigureAwait(false);
-                var serviceEvent = response
+                return response
                     .Select(x => AnalyticsTypesBuilder.CreateEvent(x, Marker.Empty, Server.Marker)).Select(x => (ParkingEvent)x)
                     .ToList();
-                return serviceEvent;
             }
             catch (Exception e)
             {
@@ -296,8 +291,7 @@ namespace TelreRex.AnalyticsServer.Reports
                     return Array.Empty<ParkingGroup>();
                 }
 
-                var result = groups.Select(Convert).ToList();
-                return result;
+                return groups.Select(Convert).ToList();
             }
             catch (Exception e)
             {
@@ -327,8 +321,7 @@ namespace TelreRex.AnalyticsServer.Reports
                 };
                 var findRes = await FindEventsAsync(findReq, cancellationToken).ConfigureAwait(false);
                 var getReq = new GetParkingEventsRequest(findRes.Ids);
-                var res = await GetEventsAsync(getReq, cancellationToken).ConfigureAwait(false);
-                return res;
+                return await GetEventsAsync(getReq, cancellationToken).ConfigureAwait(false);
             }
             catch (Exception e)
             {

@@ -99,8 +99,7 @@ namespace TelreRex.AnalyticsServer.Reports
                 }
             }
 
-            var response = new PeopleCounterReportResponse { Results = reports };
-            return response;
+            return new PeopleCounterReportResponse { Results = reports };
         }
 
         private static IEnumerable<HourCount> MapHourlyReport(IReadOnlyList<HourCount> byHourResults)
