@@ -20,10 +20,9 @@ internal class ArmUnsafeEventConverter
     public override ClientAnalyticsEvent Convert(Marker source, Marker originalSource,
         CommonAnalyticsEvent ev)
     {
-        ClientAnalyticsEvent clientEvent = new(source, originalSource)
+        return new ClientAnalyticsEvent(source, originalSource)
         {
             ClassConfidence = (int)ev.ClassConfidence.GetValueOrDefault(),
         };
-        return clientEvent;
     }
 }

@@ -41,14 +41,13 @@ namespace TelreRex.AnalyticsServer
         {
             // The count, color, shape and weight are copied straight from the module event. Shape
             // goes through the shared type converter so that the client sees its own shape enum.
-            var evt = new Client.SDK.MinObjectViolatedEvent(source, originalSource)
+            return new Client.SDK.MinObjectViolatedEvent(source, originalSource)
             {
                 Count = ev.ObjectCount,
                 Color = (uint?)ev.Color?.ToArgb(),
                 Shape = TypeConverters.Convert(ev.Shape),
                 ObjectWeight = ev.ObjectWeight
             };            
-            return evt;
         }
         public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MinObjectViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
@@ -59,14 +58,13 @@ namespace TelreRex.AnalyticsServer
         {
             // The max-object event mirrors the min-object converter field for field. If one of
             // them changes, the other should change with it.
-            var evt = new Client.SDK.MaxObjectViolatedEvent(source, originalSource)
+            return new Client.SDK.MaxObjectViolatedEvent(source, originalSource)
             {
                 Count = ev.ObjectCount,
                 Color = (uint?)ev.Color?.ToArgb(),
                 Shape = TypeConverters.Convert(ev.Shape),
                 ObjectWeight = ev.ObjectWeight
             };
-            return evt;
         }
         public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MaxObjectViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
@@ -75,12 +73,11 @@ namespace TelreRex.AnalyticsServer
     {        
         public override Client.SDK.MaxVolumeViolatedEvent Convert(Marker source, Marker originalSource, Analytics.SDK.MaxVolumeViolatedEvent ev)
         {
-            var evt = new Client.SDK.MaxVolumeViolatedEvent(source, originalSource)
+            return new Client.SDK.MaxVolumeViolatedEvent(source, originalSource)
             {
                 Value = ev.Value,
                 Description = UnitValuesConverter.ConvertToCm3(ev.Value)
             };            
-            return evt;
         }
         public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MaxVolumeViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
@@ -89,12 +86,11 @@ namespace TelreRex.AnalyticsServer
     {        
         public override Client.SDK.MinVolumeViolatedEvent Convert(Marker source, Marker originalSource, Analytics.SDK.MinVolumeViolatedEvent ev)
         {
-            var evt = new Client.SDK.MinVolumeViolatedEvent(source, originalSource) 
+            return new Client.SDK.MinVolumeViolatedEvent(source, originalSource) 
             {
                 Value = ev.Value,
                 Description = UnitValuesConverter.ConvertToCm3(ev.Value)
             };            
-            return evt;
         }
         public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MinVolumeViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
@@ -103,12 +99,11 @@ namespace TelreRex.AnalyticsServer
     {        
         public override Client.SDK.MaxAreaViolatedEvent Convert(Marker source, Marker originalSource, Analytics.SDK.MaxAreaViolatedEvent ev)
         {
-            var evt = new Client.SDK.MaxAreaViolatedEvent(source, originalSource) 
+            return new Client.SDK.MaxAreaViolatedEvent(source, originalSource) 
             {
                 Value = ev.Value,
                 Description = UnitValuesConverter.ConvertToCm2(ev.Value)
             };            
-            return evt;
         }
         public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MaxAreaViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
@@ -117,12 +112,11 @@ namespace TelreRex.AnalyticsServer
     {        
         public override Client.SDK.MinAreaViolatedEvent Convert(Marker source, Marker originalSource, Analytics.SDK.MinAreaViolatedEvent ev)
         {
-            var evt = new Client.SDK.MinAreaViolatedEvent(source, originalSource)
+            return new Client.SDK.MinAreaViolatedEvent(source, originalSource)
             {
                 Value = ev.Value,
                 Description = UnitValuesConverter.ConvertToCm2(ev.Value)
             };            
-            return evt;
         }
         public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MinAreaViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
@@ -131,12 +125,11 @@ namespace TelreRex.AnalyticsServer
     {        
         public override Client.SDK.MaxHeightViolatedEvent Convert(Marker source, Marker originalSource, Analytics.SDK.MaxHeightViolatedEvent ev)
         {
-            var evt = new Client.SDK.MaxHeightViolatedEvent(source, originalSource)
+            return new Client.SDK.MaxHeightViolatedEvent(source, originalSource)
             {
                 Value = ev.Value,
                 Description = UnitValuesConverter.ConvertToCm(ev.Value)
             };            
-            return evt;
         }
         public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MaxHeightViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;
@@ -145,12 +138,11 @@ namespace TelreRex.AnalyticsServer
     {        
         public override Client.SDK.MinHeightViolatedEvent Convert(Marker source, Marker originalSource, Analytics.SDK.MinHeightViolatedEvent ev)
         {
-            var evt = new Client.SDK.MinHeightViolatedEvent(source, originalSource)
+            return new Client.SDK.MinHeightViolatedEvent(source, originalSource)
             {
                 Value = ev.Value,
                 Description = UnitValuesConverter.ConvertToCm(ev.Value)
             };            
-            return evt;
         }
         public override Analytics.SDK.EventType EventType { get; } = Analytics.SDK.EventType.MinHeightViolated;
         public override EventFilterType FilterType { get; } = EventFilterType.Both;

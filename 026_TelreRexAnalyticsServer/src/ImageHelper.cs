@@ -67,7 +67,7 @@ internal static class ImageHelper
     {
         // A heatmap is a single self-contained frame, so it is marked as a key frame and can be
         // decoded without earlier frames.
-        var message = new VideoMessage
+        return new VideoMessage
         {
             Data = FrameDataFactory.FromBytes(imageBytes),
             ImageCodecType = TelreRex.Play.Decoding.ImageCodecType.Heatmap,
@@ -76,6 +76,5 @@ internal static class ImageHelper
             Server = serverMarker,
             Timestamp = timestamp
         };
-        return message;
     }
 }

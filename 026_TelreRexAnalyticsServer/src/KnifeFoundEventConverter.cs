@@ -19,10 +19,9 @@ internal class KnifeFoundEventConverter
     public override ClientAnalyticsEvent Convert(Marker source, Marker originalSource,
         CommonAnalyticsEvent ev)
     {
-        ClientAnalyticsEvent clientEvent = new(source, originalSource)
+        return new ClientAnalyticsEvent(source, originalSource)
         {
             ItemConfidence = (int)ev.ItemConfidence.GetValueOrDefault()
         };
-        return clientEvent;
     }
 }

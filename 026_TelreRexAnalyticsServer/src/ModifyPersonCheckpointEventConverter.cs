@@ -16,7 +16,7 @@ internal class ModifyPersonCheckpointEventConverter : ServiceEventConverter<Anal
 
         // The outer ID identifies the modify event, while the inner ID identifies the changed
         // checkpoint entry; the two need not be equal.
-        var ev = new ClientSDK.ModifyPersonCheckpointEvent(source, originalSource) {
+        return new ClientSDK.ModifyPersonCheckpointEvent(source, originalSource) {
             ID = modifyEvent.ID,
             Timestamp = modifyEvent.Timestamp,
             Event = new ClientSDK.PersonCheckpointEvent(source, originalSource) {
@@ -29,7 +29,5 @@ internal class ModifyPersonCheckpointEventConverter : ServiceEventConverter<Anal
                 RecognitionTime = updatedEvent.RecognitionTime
             }
         };
-
-        return ev;
     }
 }

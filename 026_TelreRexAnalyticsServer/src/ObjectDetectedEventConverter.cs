@@ -19,10 +19,9 @@ internal class ObjectDetectedEventConverter
     public override ClientAnalyticsEvent Convert(Marker source, Marker originalSource,
         CommonAnalyticsEvent ev)
     {
-        ClientAnalyticsEvent clientEvent = new(source, originalSource)
+        return new ClientAnalyticsEvent(source, originalSource)
         {
             Confidence = ev.Confidence,
         };
-        return clientEvent;
     }
 }

@@ -27,7 +27,7 @@ internal class ParkingEnterEventConverter
 
         // ID and Timestamp come from the engine event here, replacing any values the constructor
         // may have taken from the markers.
-        ClientAnalyticsEvent clientEvent = new(source, originalSource)
+        return new ClientAnalyticsEvent(source, originalSource)
         {
             ID = parkingEvent.ID,
             ParkingID = parkingEvent.ParkingID,
@@ -36,7 +36,5 @@ internal class ParkingEnterEventConverter
             Country = parkingEvent.Country,
             Enter = parkingProperties
         };
-
-        return clientEvent;
     }
 }

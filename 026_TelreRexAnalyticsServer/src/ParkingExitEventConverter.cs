@@ -30,7 +30,7 @@ internal class ParkingExitEventConverter
 
         // ID and Timestamp come from the engine event here, replacing any values the constructor
         // may have taken from the markers.
-        ClientAnalyticsEvent clientEvent = new(source, originalSource)
+        return new ClientAnalyticsEvent(source, originalSource)
         {
             ID = parkingEvent.ID,
             ParkingID = parkingEvent.ParkingID,
@@ -40,7 +40,5 @@ internal class ParkingExitEventConverter
             Enter = parkingEnter,
             Exit = parkingExit
         };
-
-        return clientEvent;
     }
 }

@@ -20,7 +20,7 @@ internal class PersonCheckpointSessionEventConverter : EventConverter<AnalyticsS
     /// a list, so the client does not hold a deferred query over the server's collection.
     /// </summary>
     public override ClientSDK.PersonCheckpointSessionEvent Convert(ClientSDK.Marker source, ClientSDK.Marker originalSource, AnalyticsSDK.PersonCheckpointSession personCheckpointEvent) {
-        var ev = new ClientSDK.PersonCheckpointSessionEvent(source, originalSource) {
+        return new ClientSDK.PersonCheckpointSessionEvent(source, originalSource) {
             ID = personCheckpointEvent.ID,
             Timestamp = personCheckpointEvent.Timestamp,
             Events = personCheckpointEvent.Events.Select(x => new ClientSDK.PersonCheckpointEvent(source, originalSource) {
@@ -38,7 +38,5 @@ internal class PersonCheckpointSessionEventConverter : EventConverter<AnalyticsS
             End = personCheckpointEvent.EndTime,
             Processed = personCheckpointEvent.Processed
         };
-
-        return ev;
     }
 }

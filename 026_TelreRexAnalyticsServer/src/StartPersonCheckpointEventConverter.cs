@@ -22,7 +22,7 @@ internal class StartPersonCheckpointEventConverter : ServiceEventConverter<Analy
         // Only the inner session uses the channel marker; the outer start event and the child
         // events keep source. The outer ID repeats the session ID, so a later stop or modify can
         // be matched to it.
-        var ev = new ClientSDK.StartPersonCheckpointEvent(source, originalSource) {
+        return new ClientSDK.StartPersonCheckpointEvent(source, originalSource) {
             ID = personCheckpointEvent.ID,
             Event = new ClientSDK.PersonCheckpointSessionEvent(marker, originalSource) {
                 ID = personCheckpointEvent.ID,
@@ -41,7 +41,5 @@ internal class StartPersonCheckpointEventConverter : ServiceEventConverter<Analy
                 End = personCheckpointEvent.EndTime
             }
         };
-
-        return ev;
     }
 }

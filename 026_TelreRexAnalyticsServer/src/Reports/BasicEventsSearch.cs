@@ -106,7 +106,7 @@ public class BasicEventsSearch : IBasicEventsSearch
         /// </summary>
         private static global::TelreRex.Analytics.SDK.FindEventsRequest ConvertRequest(EventsFilterRequest request)
         {
-            var filterRequest = new global::TelreRex.Analytics.SDK.FindEventsRequest
+            return new global::TelreRex.Analytics.SDK.FindEventsRequest
             {
                 StartTime = request.StartTime.AsUnspecified(),
                 EndTime = request.EndTime.AsUnspecified(),
@@ -119,7 +119,6 @@ public class BasicEventsSearch : IBasicEventsSearch
                 Count = request.Count,
                 OrderByDescending = request.OrderByDescending
             };
-            return filterRequest;
         }
 
         /// <summary>

@@ -223,7 +223,7 @@ public class ClassCountingConditionsBuilder : IServerConditions
 
     private FindClassCountingAlarmEventsRequest ConvertRequest(ClassCountingEventsFilterRequest request)
     {
-        var analyticsRequest = new FindClassCountingAlarmEventsRequest
+        return new FindClassCountingAlarmEventsRequest
         {
             StartTime = request.StartTime.AsUnspecified(),
             EndTime = request.EndTime.AsUnspecified(),
@@ -231,7 +231,6 @@ public class ClassCountingConditionsBuilder : IServerConditions
             Count = request.Count,
             OrderByDescending = request.OrderByDescending
         };
-        return analyticsRequest;
     }
 
     public async IAsyncEnumerable<AnalyticsEvent> GetNotifyEventsConditionAsync(GetEventsRequest request,

@@ -114,7 +114,7 @@ public class CompoundEventsBuilder: ICompoundEvents
     {
         // The event timestamp is the later of the face and gesture timestamps; if they are equal,
         // the gesture one is taken.
-        var result = new GestureConditionEvent(Marker.Empty, Server.Marker)
+        return new GestureConditionEvent(Marker.Empty, Server.Marker)
         {
             ID = ev.ID,
             Timestamp = ev.FaceEvent.Timestamp > ev.GestureEvent.Timestamp
@@ -124,8 +124,6 @@ public class CompoundEventsBuilder: ICompoundEvents
             Condition = new AlarmConditionDescription(ev.Condition.Id, ev.Condition.Name, ev.Condition.Description),
             TriggeredChannelsGroups = ev.TriggeredChannelsGroups
         };
-
-        return result;
     }
 
     static GetGestureConditionEventsRequest ConvertRequest(GetCompoundEventsRequest request)
@@ -225,16 +223,13 @@ public class CompoundEventsBuilder: ICompoundEvents
             return null;
         }
 
-        var forwardInformerTag = new GroupList
+        return new GroupList
         {
             SourceServer = Server.Marker,
             Color = groupList.Color,
             ID = groupList.ID,
             Name = groupList.Name
         };
-
-
-        return forwardInformerTag;
     }
 
     private static ChannelsGroup? Convert(TelreRex.Analytics.SDK.ChannelsGroup group)

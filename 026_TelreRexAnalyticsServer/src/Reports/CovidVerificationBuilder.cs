@@ -154,7 +154,7 @@ public class CovidVerificationBuilder : ICovidVerification, ICodeSearch
     /// </summary>
     private CodeAppearance Convert(CodeRecognizedEventBase recognizedEvent)
     {
-        CodeAppearance appearance = new()
+        return new CodeAppearance()
         {
             ID = recognizedEvent.ID,
             StartTime = recognizedEvent.Timestamp,
@@ -167,8 +167,6 @@ public class CovidVerificationBuilder : ICovidVerification, ICodeSearch
                 ? VideoMessageFactory.CreateJpeg(recognizedEvent.StoredImage.Content)
                 : null
         };
-
-        return appearance;
     }
 
     /// <summary>

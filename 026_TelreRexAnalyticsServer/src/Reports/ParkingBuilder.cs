@@ -169,11 +169,10 @@ namespace TelreRex.AnalyticsServer.Reports
         /// </summary>
         private static TelreRex.Analytics.SDK.GetActiveParkingRequest Convert(GetActiveParkingRequest request)
         {
-	        var serviceRequest = new TelreRex.Analytics.SDK.GetActiveParkingRequest
+	        return new TelreRex.Analytics.SDK.GetActiveParkingRequest
 	        {
 				Parkings = request.Parkings?.ToList(),
 	        };
-            return serviceRequest;
         }
 
         /// <summary>
@@ -247,7 +246,7 @@ namespace TelreRex.AnalyticsServer.Reports
         /// </summary>
         private static TelreRex.Analytics.SDK.CloseParkingRequest Convert(CloseParkingTicketRequest ticketRequest)
         {
-	        var serviceRequest = new TelreRex.Analytics.SDK.CloseParkingRequest
+	        return new TelreRex.Analytics.SDK.CloseParkingRequest
 	        {
 		        ID = ticketRequest.ID,
 				Exit = new TelreRex.Analytics.SDK.ParkingEventProperties
@@ -256,12 +255,11 @@ namespace TelreRex.AnalyticsServer.Reports
 					Channel = TypeConverters.ConvertMarker(ticketRequest.Channel.Marker),
 				},
 	        };
-			return serviceRequest;
         }
 
         private static TelreRex.Analytics.SDK.OpenParkingRequest Convert(OpenParkingTicketRequest request)
         {
-	        var serviceRequest = new TelreRex.Analytics.SDK.OpenParkingRequest
+	        return new TelreRex.Analytics.SDK.OpenParkingRequest
 	        {
 		        ParkingID = request.ParkingID,
 				
@@ -274,7 +272,6 @@ namespace TelreRex.AnalyticsServer.Reports
 					Channel = TypeConverters.ConvertMarker(request.Channel.Marker),
 				},
 	        };
-			return serviceRequest;
         }
 
         /// <summary>

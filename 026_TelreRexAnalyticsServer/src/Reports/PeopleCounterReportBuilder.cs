@@ -132,17 +132,16 @@ namespace TelreRex.AnalyticsServer.Reports
             var date = first.Hour.Date;
             var summaryIn = byHourResults.Sum(x => x.InsOuts.Ins);
             var summaryOut = byHourResults.Sum(x => x.InsOuts.Outs);
-            var hour = new HourCount
+            return new HourCount
             {
                 Hour = date,
                 InsOuts = new InsOutsCounter(summaryIn, summaryOut),
             };
-            return hour;
         }
 
         private static IReadOnlyList<HourCount> ProcessResults(IReadOnlyList<CounterReport> results)
         {
-            var hours = results
+            return results
                 .SelectMany(x => x.Results)
                 .Select(x => new HourCount
                 {
@@ -150,8 +149,6 @@ namespace TelreRex.AnalyticsServer.Reports
                     InsOuts = new InsOutsCounter(x.IntervalInCount, x.IntervalOutCount),
                 })
                 .ToList();
-
-            return hours;
         }
 
         /// <summary>

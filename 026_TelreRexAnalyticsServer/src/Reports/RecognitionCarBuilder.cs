@@ -405,12 +405,11 @@ namespace TelreRex.AnalyticsServer.Reports
 
         private static TelreRex.Analytics.SDK.AddCarModel Convert(AddCarModel request)
         {
-            var res = new TelreRex.Analytics.SDK.AddCarModel
+            return new TelreRex.Analytics.SDK.AddCarModel
             {
                 Brand = request.Brand,
                 Model = request.Model,
             };
-            return res;
         }
 
         public async Task<CarColor> AddColorAsync(AddCarColor request, CancellationToken cancellationToken)
@@ -531,7 +530,7 @@ namespace TelreRex.AnalyticsServer.Reports
             IncludeExcludeRule<string> numbers = BuilderHelper.ConvertToRule(request.Number);
             IncludeExcludeRule<string> countries = BuilderHelper.ConvertToRule(request.Country);
             IncludeExcludeRule<string> conditions = BuilderHelper.ConvertToRule(request.Conditions);
-            FindTracesRequest httpRequest = new FindTracesRequest
+            return new FindTracesRequest
             {
                 StartTime = request.StartTime.AsUnspecified(),
                 EndTime = request.EndTime.AsUnspecified(),
@@ -551,7 +550,6 @@ namespace TelreRex.AnalyticsServer.Reports
                 Count = request.Count,
                 OrderByDescending = request.OrderByDescending
             };
-            return httpRequest;
         }
 
         private static GetTracesRequest ConvertRequest(GetEventsRequest request)
@@ -609,12 +607,11 @@ namespace TelreRex.AnalyticsServer.Reports
 
         private static GetAutoAlarmEventsRequest ConvertRequest(GetCarAlarmEventsRequest request)
         {
-            var res = new GetAutoAlarmEventsRequest
+            return new GetAutoAlarmEventsRequest
             {
                 Events = request.Ids,
                 WithImages = request.WithImages
             };
-            return res;
         }
 
         private List<CarAlarmEvent> CreateEvents(GetAutoAlarmEventsResponse response)
@@ -627,7 +624,7 @@ namespace TelreRex.AnalyticsServer.Reports
 
         private static FindAutoAlarmEventsRequest ConvertRequest(FindCarAlarmEventsRequest request)
         {
-            var res = new FindAutoAlarmEventsRequest
+            return new FindAutoAlarmEventsRequest
             {
                 AutoIds = request.TraceIds,
                 ConditionsIds = request.ConditionsIds,
@@ -636,7 +633,6 @@ namespace TelreRex.AnalyticsServer.Reports
                 Count = request.Count,
                 OrderByDescending = request.OrderByDescending
             };
-            return res;
         }
     }
 }
