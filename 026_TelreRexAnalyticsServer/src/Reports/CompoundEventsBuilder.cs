@@ -50,10 +50,10 @@ public class CompoundEventsBuilder: ICompoundEvents
 
         try
         {
-            var srvREquest = ConvertRequest(request);
+            var serverRequest = ConvertRequest(request);
 
             var response = await HttpService.GestureConditionEvents.FindEventsAsync(
-                srvREquest, GetParameters(), cancellationToken)
+                serverRequest, GetParameters(), cancellationToken)
                 .ConfigureAwait(false);
 
             return new FindCompoundEventsResponse(response.Events);

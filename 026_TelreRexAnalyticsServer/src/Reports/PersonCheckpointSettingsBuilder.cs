@@ -45,10 +45,10 @@ public class PersonCheckpointSettingsBuilder(AnalyticsServer server, AnalyticSer
                 // incoming setting has groups. Groups are sent only by UpdateSettingsAsync.
                 var shedule = new CheckpointScheduleRequest(TypeConverters.ConvertMarker(condition.Marker), [], condition.Range.Start, condition.Range.End, RecognitionHelper.ToSDKDaysOfWeek(condition.DaysOfWeek));
 
-                var condition1 = await HttpService.PersonCheckpointEvents.CreateAsync(shedule, cancellationToken)
+                var createdSchedule = await HttpService.PersonCheckpointEvents.CreateAsync(shedule, cancellationToken)
                     .ConfigureAwait(false);
 
-                personCheckpointConditions.Add(CreateModelSettings(condition1));
+                personCheckpointConditions.Add(CreateModelSettings(createdSchedule));
             }
 
             return new GetPersonCheckpointSettingsResponse(personCheckpointConditions, new SuccessResponse());

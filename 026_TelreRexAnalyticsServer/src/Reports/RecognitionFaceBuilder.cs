@@ -46,7 +46,7 @@ public class RecognitionFaceBuilder : IFaceRecognition
     {
         // Start and end times are sent with unspecified kind, so no UTC or local conversion is
         // applied on the way out.
-        var requestD = new FindPersonRequest
+        var serverRequest = new FindPersonRequest
         {
             StartTime = request.StartTime.AsUnspecified(),
             EndTime = request.EndTime.AsUnspecified(),
@@ -55,7 +55,7 @@ public class RecognitionFaceBuilder : IFaceRecognition
 
         try
         {
-            var list = await HttpService.FaceRecognition.FindPersonAsync(requestD, GetSearchParameters(), cancellationToken).ConfigureAwait(false);
+            var list = await HttpService.FaceRecognition.FindPersonAsync(serverRequest, GetSearchParameters(), cancellationToken).ConfigureAwait(false);
             return Convert(list);
         }
         catch (Exception ex)
@@ -88,7 +88,7 @@ public class RecognitionFaceBuilder : IFaceRecognition
 
     public async Task<ObjectAppearanceResponse> FindSimilarPersonsAsync(ObjectSearchRequest request, CancellationToken cancellationToken)
     {
-        var requestD = new Analytics.SDK.ObjectSearchRequest
+        var serverRequest = new Analytics.SDK.ObjectSearchRequest
         {
             StartTime = request.StartTime.AsUnspecified(),
             EndTime = request.EndTime.AsUnspecified(),
@@ -100,7 +100,7 @@ public class RecognitionFaceBuilder : IFaceRecognition
 
         try
         {
-            var list = await HttpService.FaceRecognition.SearchPersonAsync(requestD, GetSearchParameters(), cancellationToken).ConfigureAwait(false);
+            var list = await HttpService.FaceRecognition.SearchPersonAsync(serverRequest, GetSearchParameters(), cancellationToken).ConfigureAwait(false);
             return Convert(list);
         }
         catch (Exception ex) when (cancellationToken.IsCancellationRequested)
@@ -117,7 +117,7 @@ public class RecognitionFaceBuilder : IFaceRecognition
 
     public async Task<ObjectAppearanceResponse> FindSimilarPersonsAsync(PhotoSearchRequest request, CancellationToken cancellationToken)
     {
-        var requestD = new Analytics.SDK.ObjectSearchRequest
+        var serverRequest = new Analytics.SDK.ObjectSearchRequest
         {
             StartTime = request.StartTime.AsUnspecified(),
             EndTime = request.EndTime.AsUnspecified(),
@@ -129,7 +129,7 @@ public class RecognitionFaceBuilder : IFaceRecognition
 
         try
         {
-            var list = await HttpService.FaceRecognition.SearchPersonAsync(requestD, GetSearchParameters(), cancellationToken).ConfigureAwait(false);
+            var list = await HttpService.FaceRecognition.SearchPersonAsync(serverRequest, GetSearchParameters(), cancellationToken).ConfigureAwait(false);
             return Convert(list);
         }
         catch (Exception ex) when (cancellationToken.IsCancellationRequested)
