@@ -129,8 +129,7 @@ namespace TelreRex.Integrations.PercoWeb.Services
             // and null means failure.
             try
             {
-                var verifyPoints = await GetFromJsonAsync<IReadOnlyList<VerifyPoint>>("api/verify/points/list", percoWebServerConnectionErrors, cancellationToken);
-                return verifyPoints;
+                return await GetFromJsonAsync<IReadOnlyList<VerifyPoint>>("api/verify/points/list", percoWebServerConnectionErrors, cancellationToken);
             }
             catch (Exception ex)
             {
@@ -159,8 +158,7 @@ namespace TelreRex.Integrations.PercoWeb.Services
         {
             try
             {
-                var cars = await GetFromJsonAsync<IReadOnlyList<Car>>($"api/users/car/{userId}", percoWebServerConnectionErrors, cancellationToken);
-                return cars;
+                return await GetFromJsonAsync<IReadOnlyList<Car>>($"api/users/car/{userId}", percoWebServerConnectionErrors, cancellationToken);
             }
             catch (Exception ex)
             {

@@ -29,11 +29,10 @@ internal class JwtProvider : IJwtProvider
 
     private static SymmetricSecurityKey CreateSymmetricSecurityKey(byte[] key)
     {
-        var securityKey = new SymmetricSecurityKey(key)
+        return new SymmetricSecurityKey(key)
         {
             KeyId = Convert.ToHexString(SHA256.HashData(key))
         };
-        return securityKey;
     }
 
     private static ClaimsIdentity BuildClaims(string login)
