@@ -274,8 +274,7 @@ public class CounterReportViewModel : BaseReportViewModel, GongSolutions.Wpf.Dra
             return false;
         }
 
-        var removed = Channels.Any(c => c.Marker == channel.Marker);
-        return removed;
+        return Channels.Any(c => c.Marker == channel.Marker);
     }
 
     private void RemoveServerChannel(IServerChannel channel)

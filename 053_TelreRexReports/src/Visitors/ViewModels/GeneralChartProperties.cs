@@ -259,7 +259,7 @@ public class GeneralChartProperties : NotifyObject, ICloneable
     /// </summary>
     private DateTime GetChartDateTime(double x)
     {
-        var date = Period switch
+        return Period switch
         {
             PeriodUnits.Milliseconds => InitialDateTime.AddMilliseconds(Math.Floor(x)),
             PeriodUnits.Seconds => InitialDateTime.AddSeconds(Math.Floor(x)),
@@ -268,7 +268,6 @@ public class GeneralChartProperties : NotifyObject, ICloneable
             PeriodUnits.Days => InitialDateTime.AddDays(Math.Floor(x)),
             _ => throw new ArgumentException()
         };
-        return date;
     }
 
     private string GetDateTime(double x)
