@@ -76,11 +76,9 @@ public class ServerVideAnalyticsPersonGroupsControl : NotifyObject
     /// </summary>
     private async Task<IReadOnlyList<GroupList>> GetGroupsAsync(CancellationToken cancellationToken)
     {
-        var groups = (await this.GetDependencyResolver().Resolve<IPersonGroupService>().GetAllGroupsAsync(cancellationToken))
+        return (await this.GetDependencyResolver().Resolve<IPersonGroupService>().GetAllGroupsAsync(cancellationToken))
                                             .Where(x => x.SourceServer.Equals(this._serverMarker))
                                             .ToList();
-
-        return groups;
     }
 
     /// <summary>

@@ -405,12 +405,11 @@ namespace TelreRex.PersonCheckpoint.ViewModels
             SelectedChannels.AddRange(
                 CurrentlyActiveChannels.Select(channel =>
                 {
-                    var vm = new SelectableChannel
+                    return new SelectableChannel
                     {
                         IsChecked = true,
                         Channel = channel
                     };
-                    return vm;
                 }));
 
             UpdateChannelsCount();
