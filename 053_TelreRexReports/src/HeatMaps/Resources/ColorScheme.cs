@@ -28,12 +28,12 @@ public class ColorScheme
 		};
 		// Stops are spread evenly from 0 to 1, e.g. four colours give offsets 0, 1/3, 2/3, 1; a
 		// single colour divides by zero and gets offset 0.
-		float num = 1f / (float)(ColorsList.Count - 1);
-		float num2 = 0f;
-		foreach (Color colors in ColorsList)
+		float step = 1f / (float)(ColorsList.Count - 1);
+		float offset = 0f;
+		foreach (Color color in ColorsList)
 		{
-			SampleGradientBrush.GradientStops.Add(new GradientStop(colors, num2));
-			num2 += num;
+			SampleGradientBrush.GradientStops.Add(new GradientStop(color, offset));
+			offset += step;
 		}
 		GradientBrush sampleGradientBrush = SampleGradientBrush;
 		if (sampleGradientBrush != null)
