@@ -28,19 +28,18 @@ public class ColorScheme
 		};
 		// Stops are spread evenly from 0 to 1, e.g. four colours give offsets 0, 1/3, 2/3, 1; a
 		// single colour divides by zero and gets offset 0.
-		float step = 1f / (float)(ColorsList.Count - 1);
+		float step = 1f / (ColorsList.Count - 1);
 		float offset = 0f;
 		foreach (Color color in ColorsList)
 		{
 			SampleGradientBrush.GradientStops.Add(new GradientStop(color, offset));
 			offset += step;
 		}
-		GradientBrush sampleGradientBrush = SampleGradientBrush;
-		if (sampleGradientBrush != null)
+		if (SampleGradientBrush != null)
 		{
 			// Frozen brushes cannot change afterwards, so callers get a read-only brush that can
 			// be shared across threads.
-			sampleGradientBrush.Freeze();
+			SampleGradientBrush.Freeze();
 		}
 	}
 }
