@@ -234,10 +234,10 @@ public class CounterReportViewModel : BaseReportViewModel, GongSolutions.Wpf.Dra
             return false;
         }
 
-        var pCameraExist = Channels
+        var channelListed = Channels
             .Any(s => s.Marker == channel.Marker);
 
-        return !pCameraExist;
+        return !channelListed;
     }
 
     protected override void AddChannel(IServerChannel channel)
@@ -246,10 +246,10 @@ public class CounterReportViewModel : BaseReportViewModel, GongSolutions.Wpf.Dra
         // call this method directly, without going through the command's can-execute.
         if (channel is null) throw new ArgumentNullException(nameof(channel));
 
-        var pCameraExist = Channels
+        var channelListed = Channels
             .Any(s => s.Marker == channel.Marker);
 
-        if (pCameraExist)
+        if (channelListed)
         {
             return;
         }
