@@ -97,7 +97,7 @@ public class CounterReportViewModel : BaseReportViewModel, GongSolutions.Wpf.Dra
 
     public Command<ChannelForSearching> RemoveChannelCommand { get; }
 
-    public IReadOnlyList<Command> GetShablonCommands { get; }
+    public IReadOnlyList<Command> DateRangePresetCommands { get; }
 
     private IViewModelFactory ViewModelFactory { get; }
 
@@ -120,7 +120,7 @@ public class CounterReportViewModel : BaseReportViewModel, GongSolutions.Wpf.Dra
         AppOptions = appOptions ?? throw new ArgumentNullException(nameof(appOptions));
         StartCommand = new Command(StartReport);
         RemoveChannelCommand = new Command<ChannelForSearching>(RemoveChannel);
-        GetShablonCommands = GetAllAddShablonsCommands();
+        DateRangePresetCommands = CreateDateRangePresetCommands();
         DeleteAllChannelsCommand = new Command(DeleteAllChannels);
     }
 
@@ -129,7 +129,7 @@ public class CounterReportViewModel : BaseReportViewModel, GongSolutions.Wpf.Dra
         Channels?.Clear();
     }
 
-    private IReadOnlyList<Command> GetAllAddShablonsCommands()
+    private IReadOnlyList<Command> CreateDateRangePresetCommands()
     {
         return new List<Command>
         {
