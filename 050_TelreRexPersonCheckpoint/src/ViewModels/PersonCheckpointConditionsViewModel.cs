@@ -142,10 +142,9 @@ public class PersonCheckpointConditionsViewModel : ViewModelBase
             case NotifyCollectionChangedAction.Remove:
                foreach (var eOldItem in e.OldItems.OfType<PersonCheckpointsSettings>())
                {
-                  var eNewItem = eOldItem;
                   // Matching uses condition ID, and every matching view model is destroyed. ToList
                   // lets Settings be modified while the matches are being iterated.
-                  foreach (var viewModel in Settings.Where(x => eNewItem.ID == x.PersonCheckpointCondition.ID).ToList())
+                  foreach (var viewModel in Settings.Where(x => eOldItem.ID == x.PersonCheckpointCondition.ID).ToList())
                   {
                      if (viewModel is not null)
                      {
