@@ -217,13 +217,13 @@ public class PersonCheckpointConditionsViewModel : ViewModelBase
       };
       // Settings returned by the server are added to the provider even when the status is access
       // denied.
-      var result2 = await _personCheckpointSettingsProvider.Create(new[] { cond }, CancellationToken.None).ConfigureAwait(true);
-      foreach (var setting in result2.PersonCheckpointSettings)
+      var created = await _personCheckpointSettingsProvider.Create(new[] { cond }, CancellationToken.None).ConfigureAwait(true);
+      foreach (var setting in created.PersonCheckpointSettings)
       {
          _personCheckpointSettingsProvider.AddPersonCheckpointCondition(setting);
       }
 
-      if (result2.Status is AccessDeniedResponse)
+      if (created.Status is AccessDeniedResponse)
       {
          await Coordinator.ShowMessageAsync(this, "Внимание!",
             "Недостаточно прав для создания расписания", MessageDialogStyle.Affirmative,
