@@ -33,18 +33,18 @@ public record Configuration : IConfigurationRoot, IValidatableObject
 
         // Only the first repeated address is reported. Three servers sharing a Uri still produce
         // one error.
-        var d = AnalyticsServers.GroupBy(static r => r.Uri).FirstOrDefault(static r => r.Count() > 1);
-        if (d != null)
+        var repeatedAddress = AnalyticsServers.GroupBy(static r => r.Uri).FirstOrDefault(static r => r.Count() > 1);
+        if (repeatedAddress != null)
             results.Add(new ValidationResult(
-                string.Format(Resources.AnalyticsServerWithAddressAlreadyExist, d.Key)));
+                string.Format(Resources.AnalyticsServerWithAddressAlreadyExist, repeatedAddress.Key)));
 
         // Verify points must be unique across all servers, not only within one server.
-        var e = AnalyticsServers.SelectMany(static r => r.Pairs)
+        var repeatedVerifyPoint = AnalyticsServers.SelectMany(static r => r.Pairs)
             .GroupBy(static r => r.VerifyPointId)
             .FirstOrDefault(static r => r.Count() > 1);
-        if (e != null)
+        if (repeatedVerifyPoint != null)
             results.Add(new ValidationResult(
-                string.Format(Resources.VerifyPointAlreadyUsing, e.Key)));
+                string.Format(Resources.VerifyPointAlreadyUsing, repeatedVerifyPoint.Key)));
 
         // Each server is validated explicitly because the validator does not descend into list
         // items.

@@ -22,9 +22,9 @@ namespace TelreRex.Integrations.PercoWeb.Extensions
             {
                 var assemblyName = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name;
                 var filePath = $"{assemblyName}.xml";
-                var xmlCommentsFile1 = Path.Combine(AppContext.BaseDirectory, filePath);
+                var xmlCommentsFile = Path.Combine(AppContext.BaseDirectory, filePath);
 
-                c.IncludeXmlComments(xmlCommentsFile1, true);
+                c.IncludeXmlComments(xmlCommentsFile, true);
                 c.UseOneOfForPolymorphism();
                 c.SelectDiscriminatorNameUsing(_ => "$type");
                 c.SelectDiscriminatorValueUsing(subType =>
