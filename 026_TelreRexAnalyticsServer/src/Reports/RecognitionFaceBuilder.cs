@@ -277,7 +277,7 @@ public class RecognitionFaceBuilder : IFaceRecognition
         {
             ServerAddress = Server.ServerUri,
             Timeout = SearchOperationTimeout,
-            User = (IUser)Server.ServerUser
+            User = Server.ServerUser
         };
     }
 
