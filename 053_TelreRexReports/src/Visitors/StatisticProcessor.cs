@@ -144,7 +144,7 @@ namespace TelreRex.Reports.Visitors
                             {
                                 var filtered = ResponseStats.Appearances
                                     .Where(x => x.StartTime >= time && x.StartTime < (time.Add(interval)))
-                                    .Where(x => x.Estimation != null && x.Estimation.Gender == key && (int)x.Estimation.Gender != 0);
+                                    .Where(x => x.Estimation != null && x.Estimation.Gender == key && x.Estimation.Gender != 0);
 
                                 if (estimatesByUnique)
                                 {
