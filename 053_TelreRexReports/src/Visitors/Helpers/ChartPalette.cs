@@ -21,7 +21,7 @@ namespace TelreRex.Reports.Visitors.Helpers
         /// These are ordered colour sets for chart series. Reordering entries changes which colour
         /// each position gets.
         /// </summary>
-        public static ColorsCollection ColorsCollection1 { get; } = new()
+        public static ColorsCollection AgeColors { get; } = new()
         {
             Color.FromRgb(239, 140, 121), // orange
             Color.FromRgb( 0, 148, 209 ), // blue
@@ -32,7 +32,7 @@ namespace TelreRex.Reports.Visitors.Helpers
             Color.FromRgb( 190, 113, 205 ), // violet
         };
 
-        public static ColorsCollection ColorsCollection2 { get; } = new()
+        public static ColorsCollection EmotionColors { get; } = new()
         {
             Color.FromRgb( 60, 148, 229 ), // blue
             Color.FromRgb( 95, 210, 161 ),
@@ -43,7 +43,7 @@ namespace TelreRex.Reports.Visitors.Helpers
             Color.FromRgb( 170, 103, 245 ),
         };
 
-        public static ColorsCollection ColorsCollection3 { get; } = new()
+        public static ColorsCollection GenderColors { get; } = new()
         {
             Color.FromRgb( 10, 138, 179 ), // dark color
             Color.FromRgb( 229, 110, 121 ), // orange

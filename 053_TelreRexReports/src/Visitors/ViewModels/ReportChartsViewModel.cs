@@ -393,7 +393,7 @@ public class ReportChartsViewModel : ViewModelBase
 
             // Colours follow dictionary order and wrap around the palette, so a range's colour can
             // differ between charts with different keys.
-            var color = ChartPalette.ColorsCollection1[colorIndex++ % ChartPalette.ColorsCollection1.Count];
+            var color = ChartPalette.AgeColors[colorIndex++ % ChartPalette.AgeColors.Count];
             var relativeValue = (float)data.Value / sum * 100;
             var pie = new ChartData(name, data.Value, relativeValue, new SolidColorBrush(color));
             statsAgeClear.Add(pie);
@@ -430,7 +430,7 @@ public class ReportChartsViewModel : ViewModelBase
         {
             var name = FaceEstimationViewModel.GetFriendlyName(data.Key);
 
-            var color = ChartPalette.ColorsCollection2[colorIndex++ % ChartPalette.ColorsCollection2.Count];
+            var color = ChartPalette.EmotionColors[colorIndex++ % ChartPalette.EmotionColors.Count];
             var relativeValue = (float)data.Value / sum * 100;
             var pie = new ChartData(name, data.Value, relativeValue, new SolidColorBrush(color));
             statsEmotionClear.Add(pie);
@@ -467,7 +467,7 @@ public class ReportChartsViewModel : ViewModelBase
         {
             var name = FaceEstimationViewModel.GetFriendlyName(data.Key);
 
-            var color = ChartPalette.ColorsCollection3[colorIndex++ % ChartPalette.ColorsCollection3.Count];
+            var color = ChartPalette.GenderColors[colorIndex++ % ChartPalette.GenderColors.Count];
             var relativeValue = (float)data.Value / sum * 100;
             var pie = new ChartData(name, data.Value, relativeValue, new SolidColorBrush(color));
             statsGenderClear.Add(pie);
