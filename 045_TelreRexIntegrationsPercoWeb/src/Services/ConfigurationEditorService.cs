@@ -159,7 +159,7 @@ public class ConfigurationEditorService : IConfigurationEditorService, IDisposab
             var analyticsServers = c.AnalyticsServers.ToList();
             analyticsServers.Add(analyticsServer);
             return c with { AnalyticsServers = analyticsServers };
-        }, async (c, c1) =>
+        }, async (c, _) =>
         {
             var info = await _analyticsServersInfoService.GetAnalyticsServersInfoAsync(c.AnalyticsServers, addAnalyticsServerConfigurationReporter, cancellationToken);
             if (info is null)
@@ -212,7 +212,7 @@ public class ConfigurationEditorService : IConfigurationEditorService, IDisposab
                 return null;
             }
             return c with { AnalyticsServers = servers };
-        }, (c, c1) => Task.FromResult(true), removeAnalyticsServerConfigurationReporter, cancellationToken);
+        }, (c, _) => Task.FromResult(true), removeAnalyticsServerConfigurationReporter, cancellationToken);
 
     public async Task<PairDescription?> AddBindingAsync(string host, Pair pair, IAddPairConfigurationReporter addPairConfigurationReporter, CancellationToken cancellationToken)
     {
@@ -239,7 +239,7 @@ public class ConfigurationEditorService : IConfigurationEditorService, IDisposab
                     analyticsServer = analyticsServer with { Pairs = newPairs };
                     pairs.Add(analyticsServer);
                     return c with { AnalyticsServers = pairs };
-                }, (c, c1) => Task.FromResult(true), addPairConfigurationReporter, cancellationToken);
+                }, (c, _) => Task.FromResult(true), addPairConfigurationReporter, cancellationToken);
                 return result ? pair.ToDescription() : null;
             case false:
                 return null;
@@ -276,7 +276,7 @@ public class ConfigurationEditorService : IConfigurationEditorService, IDisposab
                     analyticsServer = analyticsServer with { Pairs = newPairs };
                     pairs.Add(analyticsServer);
                     return c with { AnalyticsServers = pairs };
-                }, (c, c1) => Task.FromResult(true), updatePairConfigurationReporter, cancellationToken);
+                }, (c, _) => Task.FromResult(true), updatePairConfigurationReporter, cancellationToken);
                 return result ? updatePairDetails.NewPair.ToDescription() : null;
             case false:
                 return null;
@@ -308,7 +308,7 @@ public class ConfigurationEditorService : IConfigurationEditorService, IDisposab
             analyticsServer = analyticsServer with { Pairs = newPairs };
             pairs.Add(analyticsServer);
             return c with { AnalyticsServers = pairs };
-        }, (c, c1) => Task.FromResult(true), removePairConfigurationReporter, cancellationToken);
+        }, (c, _) => Task.FromResult(true), removePairConfigurationReporter, cancellationToken);
 
     /// <summary>
     /// Three-way result: true means the channel and checkpoint both exist; false means the check
