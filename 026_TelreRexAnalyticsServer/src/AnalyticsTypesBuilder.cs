@@ -172,11 +172,11 @@ public static class AnalyticsTypesBuilder
         // every concrete exported subclass of it, so a derived client event reuses its base type's
         // filter settings. A subclass that already has its own entry, or that derives from two
         // registered types, makes Add throw and fails the static constructor.
-        foreach (var (key1, value) in settings
+        foreach (var (derivedType, value) in settings
             .SelectMany(kvp => allKnownEvents.Where(x => x != kvp.Key).Where(x => kvp.Key.IsAssignableFrom(x)).Select(x => (x,kvp.Value)))
             .ToArray())
         {
-            settings.Add(key1, value);
+            settings.Add(derivedType, value);
         }
 
         return settings;
