@@ -97,7 +97,7 @@ public class CounterReportViewModel : BaseReportViewModel, GongSolutions.Wpf.Dra
 
     public Command<ChannelForSearching> RemoveChannelCommand { get; }
 
-    public IReadOnlyList<Command> GetShablonCommands { get; }
+    public IReadOnlyList<Command> DateRangePresetCommands { get; }
 
     private IViewModelFactory ViewModelFactory { get; }
 
@@ -120,7 +120,7 @@ public class CounterReportViewModel : BaseReportViewModel, GongSolutions.Wpf.Dra
         AppOptions = appOptions ?? throw new ArgumentNullException(nameof(appOptions));
         StartCommand = new Command(StartReport);
         RemoveChannelCommand = new Command<ChannelForSearching>(RemoveChannel);
-        GetShablonCommands = GetAllAddShablonsCommands();
+        DateRangePresetCommands = CreateDateRangePresetCommands();
         DeleteAllChannelsCommand = new Command(DeleteAllChannels);
     }
 
@@ -129,7 +129,7 @@ public class CounterReportViewModel : BaseReportViewModel, GongSolutions.Wpf.Dra
         Channels?.Clear();
     }
 
-    private IReadOnlyList<Command> GetAllAddShablonsCommands()
+    private IReadOnlyList<Command> CreateDateRangePresetCommands()
     {
         return new List<Command>
         {
@@ -234,10 +234,10 @@ public class CounterReportViewModel : BaseReportViewModel, GongSolutions.Wpf.Dra
             return false;
         }
 
-        var pCameraExist = Channels
+        var channelListed = Channels
             .Any(s => s.Marker == channel.Marker);
 
-        return !pCameraExist;
+        return !channelListed;
     }
 
     protected override void AddChannel(IServerChannel channel)
@@ -246,10 +246,10 @@ public class CounterReportViewModel : BaseReportViewModel, GongSolutions.Wpf.Dra
         // call this method directly, without going through the command's can-execute.
         if (channel is null) throw new ArgumentNullException(nameof(channel));
 
-        var pCameraExist = Channels
+        var channelListed = Channels
             .Any(s => s.Marker == channel.Marker);
 
-        if (pCameraExist)
+        if (channelListed)
         {
             return;
         }
@@ -274,8 +274,7 @@ public class CounterReportViewModel : BaseReportViewModel, GongSolutions.Wpf.Dra
             return false;
         }
 
-        var removed = Channels.Any(c => c.Marker == channel.Marker);
-        return removed;
+        return Channels.Any(c => c.Marker == channel.Marker);
     }
 
     private void RemoveServerChannel(IServerChannel channel)
