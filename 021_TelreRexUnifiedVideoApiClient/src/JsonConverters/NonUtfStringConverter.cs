@@ -1,61 +1,48 @@
-using System.Buffers;
+using System;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using TelreRex.UnifiedVideoApiClient.Types;
 
 namespace TelreRex.UnifiedVideoApiClient.JsonConverters;
 
-
-public static class DefaultSerializeOptions
-{
-    public static JsonSerializerOptions Create()
-    {
-        JsonSerializerOptions options = new(JsonSerializerDefaults.General);
-        // Added before JsonStringEnumConverter so that CameraStatus goes through the alias
-        // converter, because the first converter that accepts a type is used.
-        options.Converters.Add(new NonUtfStringConverter());
-        options.Converters.Add(new CameraStatusConverter());
-        options.Converters.Add(new JsonStringEnumConverter());
-        return options;
-    }
-}
-
-// NonUtfStringConverter stands in NonUtfStringConverter.2.cs: UTF-8 first, then code page 1251.
-
 /// <summary>
-/// Maps JSON text to enum members by an exact, case-sensitive key lookup.
+/// Reads JSON strings as UTF-8, falling back to code page 1251 when the bytes are not valid UTF-8.
+/// Read-only: writing throws.
 /// </summary>
-public abstract class EnumAliasConverter<TType>: JsonConverter<TType> where TType : Enum
+public class NonUtfStringConverter : JsonConverter<string>
 {
-    protected abstract IReadOnlyDictionary<string, TType> Mapping { get; }
+    private const int AlternativeCodepage = 1251;
 
-    public sealed override TType Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+    private static string TryOtherEncoding(Utf8JsonReader reader)
     {
-        var rawStr = reader.GetString();
-        // Null or unknown text becomes the enum's default value, which is Working for
-        // CameraStatus, instead of failing.
-        if (rawStr is null) return default(TType);
-        if (Mapping.TryGetValue(rawStr, out var cameraStatus))
-        {
-            return cameraStatus;
-        }
-        return default(TType);
+        ReadOnlySpan<byte> bytes = reader.ValueSpan;
+        EncodingProvider? provider = CodePagesEncodingProvider.Instance;
+        // Code page 1251 is only available once the code pages provider is in use, so it is
+        // fetched from the provider directly.
+        Encoding encoding = provider.GetEncoding(AlternativeCodepage) ?? throw new InvalidOperationException(nameof(encoding));
+
+        // Decodes the raw token bytes, so escape sequences in the JSON text are not unescaped on
+        // this path.
+        return encoding.GetString(bytes);
     }
 
-    public sealed override void  Write(Utf8JsonWriter writer, TType value, JsonSerializerOptions options)
+    public override string? Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+    {
+        try
+        {
+            return reader.GetString();
+        }
+        catch (Exception ex)
+            when (ex.InnerException is DecoderFallbackException)
+        {
+            // The reader is passed by value, but its current token is unchanged, so the raw bytes
+            // are still reachable.
+            return TryOtherEncoding(reader);
+        }
+    }
+
+    public override void Write(Utf8JsonWriter writer, string value, JsonSerializerOptions options)
     {
         throw new NotSupportedException();
     }
-} 
-
-public class CameraStatusConverter: EnumAliasConverter<CameraStatus>
-{
-    protected override IReadOnlyDictionary<string, CameraStatus> Mapping { get; } = new Dictionary<string, CameraStatus>
-    {
-        ["working"] = CameraStatus.Working,
-        ["signal_lost"] = CameraStatus.SignalLost,
-    };
-
-
-} 
+}

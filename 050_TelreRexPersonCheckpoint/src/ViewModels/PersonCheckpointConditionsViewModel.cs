@@ -142,10 +142,9 @@ public class PersonCheckpointConditionsViewModel : ViewModelBase
             case NotifyCollectionChangedAction.Remove:
                foreach (var eOldItem in e.OldItems.OfType<PersonCheckpointsSettings>())
                {
-                  var eNewItem = eOldItem;
                   // Matching uses condition ID, and every matching view model is destroyed. ToList
                   // lets Settings be modified while the matches are being iterated.
-                  foreach (var viewModel in Settings.Where(x => eNewItem.ID == x.PersonCheckpointCondition.ID).ToList())
+                  foreach (var viewModel in Settings.Where(x => eOldItem.ID == x.PersonCheckpointCondition.ID).ToList())
                   {
                      if (viewModel is not null)
                      {
@@ -218,13 +217,13 @@ public class PersonCheckpointConditionsViewModel : ViewModelBase
       };
       // Settings returned by the server are added to the provider even when the status is access
       // denied.
-      var result2 = await _personCheckpointSettingsProvider.Create(new[] { cond }, CancellationToken.None).ConfigureAwait(true);
-      foreach (var setting in result2.PersonCheckpointSettings)
+      var created = await _personCheckpointSettingsProvider.Create(new[] { cond }, CancellationToken.None).ConfigureAwait(true);
+      foreach (var setting in created.PersonCheckpointSettings)
       {
          _personCheckpointSettingsProvider.AddPersonCheckpointCondition(setting);
       }
 
-      if (result2.Status is AccessDeniedResponse)
+      if (created.Status is AccessDeniedResponse)
       {
          await Coordinator.ShowMessageAsync(this, "Внимание!",
             "Недостаточно прав для создания расписания", MessageDialogStyle.Affirmative,
