@@ -115,7 +115,7 @@ private void FillItems(IEnumerable sourceList)
 	foreach (var item in sourceList)
 	{
 		var container = GetItemContainerGenerator(item);
-		Panel.Children.Add((UIElement)container);
+		Panel.Children.Add(container);
 		ConfigureItemContainer(container, item);
 	}
 }
@@ -151,7 +151,7 @@ private void Incc_CollectionChanged(object sender, NotifyCollectionChangedEventA
 
 		// The source index is used directly as the panel index, so panel children must stay
 		// one-to-one with the source and in the same order.
-		this.Panel.Children.Insert(e.NewStartingIndex, (UIElement)container);
+		this.Panel.Children.Insert(e.NewStartingIndex, container);
 		this.ConfigureItemContainer(container, e.NewItems[0]);
 		break;
 	}
@@ -173,7 +173,7 @@ private void Incc_CollectionChanged(object sender, NotifyCollectionChangedEventA
 			var item = e.NewItems[0];
 			var container = this.GetItemContainerGenerator(item);
 			// A replaced item always gets a new container, and the old one is not cached.
-			this.Panel.Children[e.NewStartingIndex] = (UIElement)container;
+			this.Panel.Children[e.NewStartingIndex] = container;
 			this.ConfigureItemContainer(container, item);
 			break;
 		}
@@ -184,7 +184,7 @@ private void Incc_CollectionChanged(object sender, NotifyCollectionChangedEventA
 			// ArgumentOutOfRangeException when no container holds it.
 			var container = this.GetExistContainer(e.NewItems[0]);
 			this.Panel.Children.RemoveAt(e.OldStartingIndex);
-			this.Panel.Children.Insert(e.NewStartingIndex, (UIElement)container);
+			this.Panel.Children.Insert(e.NewStartingIndex, container);
 
 			break;
 		}

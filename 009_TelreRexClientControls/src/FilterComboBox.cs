@@ -46,7 +46,7 @@ namespace TelreRex.Client.Controls
             if (!HasItems)
                 return;
 
-            ((CollectionView)Items).Filter = item => true;
+            Items.Filter = item => true;
         }
 
         private void FilterComboBox_DropDownOpened(object sender, EventArgs e)
@@ -67,14 +67,14 @@ namespace TelreRex.Client.Controls
             if (SelectedItem is not null && currentText == GetText(SelectedItem))
                 return;
 
-            ((CollectionView)Items).Filter = item => Filter == null || Filter(currentText, GetText(item));
+            Items.Filter = item => Filter == null || Filter(currentText, GetText(item));
 
             if (!IsDropDownOpen && currentText != string.Empty)
                 IsDropDownOpen = true;
 
             // A single match is selected automatically. For example, typing "cam" with only
             // "Camera 1" matching selects it.
-            if (((CollectionView)Items).Count == 1)
+            if (Items.Count == 1)
                 SelectedItem = Items[0];
         }
 

@@ -118,7 +118,7 @@ namespace TelreRex.Analytics.Sources;
         {
             // Integer division: a period of 40 gives 25. A zero or negative period gives 0 instead
             // of dividing by zero.
-            Statistics.SourceFramesInSecond = period > 0 ? (int)(1000 /period) : 0;
+            Statistics.SourceFramesInSecond = period > 0 ? 1000 /period : 0;
         }
 
         protected bool ValidateFrame(RasterImage decompressed)

@@ -90,7 +90,7 @@ internal static class VisualHelper
 
         for (int i = 0; i < childrenCount; i++)
         {
-            foundChild = (DependencyObject)FindChild<T>(VisualTreeHelper.GetChild(parent, i));
+            foundChild = FindChild<T>(VisualTreeHelper.GetChild(parent, i));
 
             if (foundChild != null) break;
         }

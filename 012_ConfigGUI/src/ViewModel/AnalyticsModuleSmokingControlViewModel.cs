@@ -136,7 +136,7 @@ namespace ConfigGUI.ViewModel
 			var parameter = ((ChannelInfo, ISaveSettingsProvider, ImageSize))Parameter;
 			ChannelInfo = parameter.Item1;
 			_saveSettingsProvider = parameter.Item2;
-			Sensitivity = ((DetectorSettings)Detector).Sensitivity;
+			Sensitivity = Detector.Sensitivity;
 			UseFaces = Detector.UseFaces;
 			UseProfiles = Detector.UseProfiles;
 			UseHands = Detector.UseHands;
@@ -224,7 +224,7 @@ namespace ConfigGUI.ViewModel
 				// are now off, UseFaces is forced back on in the detector only, while the checkbox
 				// stays off and saving stays disabled.
 				case nameof(Sensitivity):
-					((DetectorSettings)Detector).Sensitivity = Sensitivity;
+					Detector.Sensitivity = Sensitivity;
 					break;
 				case nameof(UseFaces):
 					Detector.UseFaces = UseFaces;

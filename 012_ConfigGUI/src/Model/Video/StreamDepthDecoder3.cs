@@ -90,17 +90,17 @@ class StreamDepthDecoder3(CodecType codecType, [CanBeNull] Action<Mat> decodeCom
     {
         if (_depth is null || _depth.Height != depthData.Height || _depth.Width != depthData.Width)
         {
-            _depth = new Mat(new Size((int)depthData.Width, (int)depthData.Height), MatType.CV_16UC1);
+            _depth = new Mat(new Size(depthData.Width, depthData.Height), MatType.CV_16UC1);
         }
 
         if (_floatDepth is null || _floatDepth.Height != depthData.Height || _floatDepth.Width != depthData.Width)
         {
-            _floatDepth = new Mat(new Size((int)depthData.Width, (int)depthData.Height), MatType.CV_32FC1);
+            _floatDepth = new Mat(new Size(depthData.Width, depthData.Height), MatType.CV_32FC1);
         }
 
         if (_bgrDepth is null || _bgrDepth.Height != depthData.Height || _bgrDepth.Width != depthData.Width)
         {
-            _bgrDepth = new Mat(new Size((int)depthData.Width, (int)depthData.Height), MatType.CV_8UC3);
+            _bgrDepth = new Mat(new Size(depthData.Width, depthData.Height), MatType.CV_8UC3);
         }
     }
     

@@ -181,7 +181,7 @@ namespace ConfigGUI.Model.Video
         /// </summary>
         private async Task Reconnect()
         {
-            await ((DispatcherObject)Application.Current).Dispatcher.Invoke(async () =>
+            await Application.Current.Dispatcher.Invoke(async () =>
             {
                 await _serverConnectManager.Reconnect().ConfigureAwait(false);
                 await PlayVideoAsync(CancellationToken.None).ConfigureAwait(false);

@@ -651,7 +651,7 @@ public sealed class EditChannelArchiveServerSourceViewModel : HttpServiceViewMod
                     // Falling back to the raw channel list means video for it is treated as
                     // inaccessible.
                     _videoController.NoAccessToVideo = true;
-                    var channelRaw = ((TelreRexServer)_serverConnectManager.Server).Channels.FirstOrDefault(ch => ch.ChannelID == channelId);
+                    var channelRaw = _serverConnectManager.Server.Channels.FirstOrDefault(ch => ch.ChannelID == channelId);
                     if (channelRaw != null)
                     {
                         var channel = new Channel

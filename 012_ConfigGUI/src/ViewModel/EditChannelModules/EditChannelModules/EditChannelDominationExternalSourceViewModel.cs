@@ -672,7 +672,7 @@ public class EditChannelDominationExternalSourceViewModel : HttpServiceViewModel
                     // marked as not accessible.
                     _videoController.NoAccessToVideo = true;
 
-                    var server = (TelreRexServer)_serverConnectManager.Server;
+                    var server = _serverConnectManager.Server;
 
                     var channelRaw = server.Channels
                         .FirstOrDefault(ch => ch.ChannelID == channelId);

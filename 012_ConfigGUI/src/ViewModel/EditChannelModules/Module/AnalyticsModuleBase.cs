@@ -208,7 +208,7 @@ public abstract class AnalyticsModuleBase<TView> : HttpServiceViewModel<TView, D
         };
         // The binding is made only after Loaded, linking the control's Shapes two-way to this view
         // model's Shapes.
-        BindingOperations.SetBinding((DependencyObject) _constructorFigure, RendaTra.ConstructorFigure.ShapesProperty, (BindingBase) binding);
+        BindingOperations.SetBinding(_constructorFigure, RendaTra.ConstructorFigure.ShapesProperty, binding);
 
         // Add and Remove are forwarded to the virtual handlers. Replace, Move and Reset are
         // ignored.

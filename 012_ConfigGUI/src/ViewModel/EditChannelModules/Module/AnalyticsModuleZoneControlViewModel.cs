@@ -790,7 +790,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
             // previous value (the enum default on first load), not the loaded one. Assigning
             // StartObject on the next line raises the StartObject branch of OnPropertyChanged,
             // which sets ControlObject again from the new value.
-            ControlObject = (int)StartObject != 0;// 1 - object, 2 - lpr
+            ControlObject = StartObject != 0;// 1 - object, 2 - lpr
             StartObject = Detector.StartObject;
             StartControlTime = (int)Detector.StartControlTime.TotalSeconds;
 
@@ -901,7 +901,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
             }
             else if (propertyName == nameof(StartObject))
             {
-                ControlObject = (int)StartObject != 0;// 1 - object, 2 - lpr
+                ControlObject = StartObject != 0;// 1 - object, 2 - lpr
                 // Loading the detector's own value takes this early return, so the start sizes
                 // read in OnParameterInitialized are kept and not reset to the per-type defaults
                 // in OnStartObjectChange.
