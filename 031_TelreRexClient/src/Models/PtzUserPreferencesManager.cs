@@ -41,7 +41,7 @@ namespace TelreRex.Client.Models
                 token => token.Instance.BeforeSave -= OnBeforeSave);
             // The cast assumes the server collection raises collection-change notifications;
             // otherwise it throws during construction.
-            _serversSubscription = new DisposableToken<INotifyCollectionChanged>((INotifyCollectionChanged)serverProvider.Servers,
+            _serversSubscription = new DisposableToken<INotifyCollectionChanged>(serverProvider.Servers,
                 token => token.Instance.CollectionChanged += OnServersChanged,
                 token => token.Instance.CollectionChanged -= OnServersChanged);
 

@@ -240,7 +240,7 @@ public sealed class ServersLogMessagesObserver : IDisposable
 		}
 		switch (args.PropertyName) {
 		case "ServerState":
-			switch (((IServer)server).ServerState) {
+			switch (server.ServerState) {
 			case ServerState.Connected:
 				// The flag is checked again in TrySubscribeTo, so this check only skips the call
 				// early.

@@ -18,7 +18,7 @@ namespace TelreRex.Client.ViewModels
             SwitchStateCommand = new Command(SwitchState, () => OutPin.HasControlPermission);
         }
 
-        private ICameraOutPin OutPin => (ICameraOutPin)Pin;
+        private ICameraOutPin OutPin => Pin;
 
         public override bool IsOut => true;
 

@@ -95,7 +95,7 @@ namespace TelreRex.Client.ViewModels.Surveillance
                 _viewModels.Remove(removedViewModel.Key);
                 _viewModelsObservable.Remove(removedViewModel.Value.viewModel);
                 removedViewModel.Value.diagnostic?.Dispose();
-                CatelViewModelHelper.Destroy((IViewModel)removedViewModel.Value.viewModel);
+                CatelViewModelHelper.Destroy(removedViewModel.Value.viewModel);
             }
 
             //
@@ -154,7 +154,7 @@ namespace TelreRex.Client.ViewModels.Surveillance
             foreach (var (viewModel, diagnosticHandler) in viewModels)
             {
                 diagnosticHandler?.Dispose();
-                CatelViewModelHelper.Destroy((IViewModel)viewModel);
+                CatelViewModelHelper.Destroy(viewModel);
             }
         }
     }
