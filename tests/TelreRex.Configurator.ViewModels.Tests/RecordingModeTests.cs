@@ -55,7 +55,7 @@ public class RecordingModeTests
         page.ApplySettingsCommand.Execute(null);
         await StandIn.WaitFor(() => !page.Model.HasUnsavedChanges);
 
-        using var zones = ((SDK.Models.Servers.VideoServer)channels[0].Server).GetTimeZonesSettings();
+        using var zones = channels[0].Server.GetTimeZonesSettings();
         zones.AddTimeZone();
         await zones.SaveAsync(null, StandIn.Timeout);
 

@@ -91,7 +91,7 @@ public class ServerPagesTests
     public async Task A_macro_of_two_steps_is_saved_with_each_step_s_channel()
     {
         using var standIn = new StandIn();
-        var server = (SDK.Models.Servers.VideoServer)(await RecordingModeTests.ConnectAsync(standIn))[0].Server;
+        var server = (await RecordingModeTests.ConnectAsync(standIn))[0].Server;
         // The dialog service hands the dialog its close, which takes the macro as the server holds it.
         var dialog = new EditMacroDialogViewModel(new EditMacroDialogViewModel.ConstructorArgs(0, true, server), new Trace()) { Name = "Night", CloseDialog = _ => { } };
         dialog.AddStepCommand.Execute(EditMacroDialogViewModel.StepKind.RaiseAlarm);

@@ -29,7 +29,7 @@ public sealed class FileServerTests : IDisposable
         var server = await factory.TryCreateServerAsync(Assert.Single(found).Marker, null!, CancellationToken.None);
         var report = await server!.ConnectAsync(new ServerConnectionInfo("", "", ConnectionReportFactory.Instance), CancellationToken.None);
         Assert.Equal(ConnectionReportFactory.Instance.CreateSuccess().GetType(), report.GetType());
-        var channel = (IServerChannel)Assert.Single(server.Channels);
+        var channel = Assert.Single(server.Channels);
         using var live = channel.CreateRealtimeSubscription();
         await live.ConnectAsync(new ChannelConnectionInfo(ConnectionReportFactory.Instance), CancellationToken.None);
 

@@ -40,7 +40,7 @@ public sealed class DominationServerTests : IDisposable
     public async Task A_channel_icon_set_in_a_cell_is_stored_on_the_server_and_comes_back_as_a_change()
     {
         var server = await ConnectAsync();
-        using var manager = ((IServerChannel)server.Channels[1]).CreateChannelAppearanceManager(_ => { });
+        using var manager = server.Channels[1].CreateChannelAppearanceManager(_ => { });
         var changed = new TaskCompletionSource<ChannelAppearance>();
         manager.AppearanceChanged += (_, appearance) => changed.TrySetResult(appearance);
 
