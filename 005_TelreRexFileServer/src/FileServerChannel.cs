@@ -180,7 +180,7 @@ public sealed class FileServerChannelInteraction : IChannelInteraction
 	private VideoMessage GetNext()
 	{
 		var next = GetNextPacket();
-		var message = new VideoMessage
+		return new VideoMessage
 		{
 			Timestamp = DateTime.Today.AddMilliseconds(next.Pts),
 			Data = FrameDataFactory.FromBytes(next.Data),
@@ -194,7 +194,6 @@ public sealed class FileServerChannelInteraction : IChannelInteraction
 			KeyFrameIdx = 0,
 			SequenceID = 0
 		};
-		return message;
 	}
 
 	private FileMediaPacket GetNextPacket()

@@ -66,13 +66,12 @@ namespace TelreRex.Analytics.Core
 
             builder.BuildIdentification(this);
 
-            var idRequest = new IdentifiedPersonAddRequest(request)
+            return new IdentifiedPersonAddRequest(request)
             {
                 Identification = builder.Identification,
                 OriginalPhoto = request.Photo,
                 DisplayPhoto = builder.DisplayPhoto
             };
-            return idRequest;
         }
 
         private FaceIdentificationProperties GetIdentification(Photo photo)

@@ -29,7 +29,7 @@ public class RandomQrCodeEventGenerator : IRandomEventGenerator
         var code = _random.RandomItem(_codes);
         Func<DateTime, ObjectRelatedEvent> ctorFunc = (time) =>
         {
-            var ev = new CodeRecognizedEvent
+            return new CodeRecognizedEvent
             {
                 EventTime = time,
                 ID = Guid.NewGuid(),
@@ -37,7 +37,6 @@ public class RandomQrCodeEventGenerator : IRandomEventGenerator
                 Region = _random.RandomRect(0.3f, 0.3f, 0.05f, 0.05f, 0.3f, 0.1f),
                 Text = code,
             };
-            return ev;
         };
         return ctorFunc;
     }

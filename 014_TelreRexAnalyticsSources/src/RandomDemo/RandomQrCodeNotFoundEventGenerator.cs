@@ -24,14 +24,13 @@ public class RandomQrCodeNotFoundEventGenerator : IRandomEventGenerator
         // No text is set, unlike the recognised-code generator.
         Func<DateTime, ObjectRelatedEvent> ctorFunc = (time) =>
         {
-            var ev = new CodeNotFoundEvent()
+            return new CodeNotFoundEvent()
             {
                 EventTime = time,
                 ID = Guid.NewGuid(),
                 ObjectID = Guid.NewGuid(),
                 Region = _random.RandomRect(0.3f, 0.3f, 0.05f, 0.05f, 0.3f, 0.1f),
             };
-            return ev;
         };
         return ctorFunc;
     }

@@ -28,7 +28,7 @@ public class RandomQrVerificationEventGenerator : IRandomEventGenerator
     {
         Func<DateTime, ObjectRelatedEvent> ctorFunc = (DateTime time) =>
         {
-            var ev = new QrVerificationEvent
+            return new QrVerificationEvent
             {
                 EventTime = time,
                 ID = Guid.NewGuid(),
@@ -38,7 +38,6 @@ public class RandomQrVerificationEventGenerator : IRandomEventGenerator
                 Text = _random.RandomItem(_codes),
                 
             };
-            return ev;
         };
         return ctorFunc;
     }

@@ -47,7 +47,7 @@ public class RcShiftEventGenerator : IRandomEventGenerator
  
         
         
-        var ev = new ShiftDetectedEvent
+        return new ShiftDetectedEvent
         {
             ID = Guid.NewGuid(),
             EventTime = timestamp,
@@ -56,7 +56,6 @@ public class RcShiftEventGenerator : IRandomEventGenerator
             ClassConfidence = _random.RandomFloat(0.0f,1.0f),
             ClassType = (_count % _shiftEventCount == 0) ? (ObjectClassType.Unclassified) : ObjectClassType.Human,
         };
-        return ev;
     }
 
     private AnchorVector GenerateVector(DateTime timestamp)

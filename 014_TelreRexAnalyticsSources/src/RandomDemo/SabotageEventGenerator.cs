@@ -21,11 +21,10 @@ public class SabotageEventGenerator : IRandomEventGenerator
 
     public AnalyticsEvent Create(DateTime timestamp)
     {
-        var ev = new SabotageDetectedEvent
+        return new SabotageDetectedEvent
         {
             ID = Guid.NewGuid(),
             EventTime = timestamp,
         };
-        return ev;
     }
 }

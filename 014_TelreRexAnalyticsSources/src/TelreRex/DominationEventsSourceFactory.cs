@@ -26,10 +26,9 @@ public class DominationEventsSourceFactory(ILoggerFactory loggerFactory, IAnalyt
     /// </summary>
     public IDominationEventsSource Create(int channelId, [NotNull] Channel channel)
     {
-        var source = new DominationEventsSource(channelId, channel,
+        return new DominationEventsSource(channelId, channel,
             loggerFactory.CreateLogger<DominationEventsSource>(), analyticsEventFactory,
             cameraSourceService, videoSourceService, externalEventService, hardwareCapabilityService,
             eventToDetectorMappingService, dominationEventsTypeDictionary);
-        return source;
     }
 }

@@ -204,9 +204,8 @@ internal class ClassCountingConditionHighChecker : ClassCountingConditionChecker
             {
                 var trackingTime = intersectionInfo.TrackingTime;
                 var guids = intersectionInfo.Guids;
-                var alarmEvent = new ClassCountingHighAlarmEvent(Condition, intersectionInfo.Time, notifyEvent, guids, channelId,
+                return new ClassCountingHighAlarmEvent(Condition, intersectionInfo.Time, notifyEvent, guids, channelId,
                     Condition.ClassType, res, trackingTime);
-                return alarmEvent;
             }
         }
 
