@@ -124,7 +124,7 @@ namespace TelreRex.Archive
             // A channel in MessagesWithFrames mode sets its bit in both analytics masks, since
             // that mode is also not NoData.
             var analyticsWithVideoMask = new TelreRexMask(this.Channels.Select(c => c.AnalyticsPlayMode == AnalyticsPlayMode.MessagesWithFrames).ToArray());
-            var filter = new StorageFilter
+            return new StorageFilter
             {
                 PlayDirection = PlayDirection.Stop,
                 CameraMask = cameraMask,
@@ -138,7 +138,6 @@ namespace TelreRex.Archive
                 AnalyticsWithVideoMask = analyticsWithVideoMask,
                 TimePosition = (uint)TimeConverter.TimeToTimeIndex(this.Position),
             };
-            return filter;
         }
 
         MiscMask MiscMask

@@ -590,7 +590,7 @@ namespace TelreRex.Archive
 
 		internal static TelreRexAudio ConvertAudioPacket([NotNull] TelreRexAudioPacket audio)
 		{
-			var cloned = new TelreRexAudio
+			return new TelreRexAudio
 			{
 				ChannelID = audio.ChannelID,
 				SubChannelID = audio.SubChannelID,
@@ -603,7 +603,6 @@ namespace TelreRex.Archive
 				FpsOrArchiveOffset = audio.FpsOrArchiveOffset,
 				InitialCorrection = TimeSpan.Zero,
 			};
-			return cloned;
 		}
 
 		/// <summary>

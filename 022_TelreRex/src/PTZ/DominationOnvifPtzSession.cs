@@ -690,7 +690,7 @@ namespace TelreRex.ptz
                     }
                 }
 
-                var result2 = new OnvifServices.PTZNode
+                return new OnvifServices.PTZNode
                 {
                     SupportedPTZSpaces = new OnvifServices.PTZSpaces
                     {
@@ -698,7 +698,6 @@ namespace TelreRex.ptz
                         ContinuousZoomVelocitySpace = supportedContinuousZoomVelocitySpaceArray,
                     }
                 };
-                return result2;
             }
 
             internal static String SerializeToJSON(OnvifServices.Space2DDescription[] value)

@@ -252,11 +252,10 @@ namespace TelreRex.PTZ
         {           
             var reqBytes = GetSmallCommand(Address, 0x40, 0x80, 0x88);
 
-            var commands = new Command[]
+            return new Command[]
             {
                 new Command(reqBytes, cmdMaskGetPTZ, 250000,1,2, 1)
             };
-            return commands;                            
         }
 
         public Command[] SetPTZ(double pan, double tilt, double zoom)
@@ -264,11 +263,10 @@ namespace TelreRex.PTZ
             // Stored before building so a later SetPTZ(pan, tilt) reuses this zoom.
             prevZoom = zoom;
             var content = SetPTZInternal(Address, pan, tilt, zoom);
-            var commands = new Command[]
+            return new Command[]
             {
                 new Command(content, cmdMaskSetPTZ, 250000,1,2, 1)
             };
-            return commands;
         }
 
         public Command[] SetPTZ(double pan, double tilt)

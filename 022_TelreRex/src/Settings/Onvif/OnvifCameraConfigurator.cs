@@ -692,10 +692,9 @@ namespace TelreRex.Settings.Onvif
 			
 			// The returned config is built from the requested values, not read back from the
 			// camera, and keeps the old DHCP address only when oldSettings was given.
-			var config = new OnvifNetworkConfigOnCamera(interfaceToken, isIPv4Enabled, false, oldSettings?.FromDHCPAddress,
+			return new OnvifNetworkConfigOnCamera(interfaceToken, isIPv4Enabled, false, oldSettings?.FromDHCPAddress,
 				new[] { address }, protocols.Select(p => p.Clone()).ToArray()
 			);
-			return config;
 		}
 
 		public void Dispose()
