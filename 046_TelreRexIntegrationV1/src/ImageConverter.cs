@@ -19,7 +19,7 @@ namespace TelreRex.IntegrationV1
         /// </summary>
         public static AudioMessage ToAudioMessage(this TelreRexAudio audio, Marker serverMarker)
         {
-            var message = new AudioMessage
+            return new AudioMessage
             {
                 Timestamp = audio.Timestamp,
                 ChannelID = audio.ChannelID,
@@ -33,12 +33,11 @@ namespace TelreRex.IntegrationV1
                 Offset = audio.Data.Offset,
                 Data = FrameDataFactory.FromBytes(audio.Data)
             };
-            return message;
         }
 
         public static VideoMessage ToVideoMessage(this TelreRexImage telreRexImage, Marker serverMarker, object tag = null)
         {
-            var message = new VideoMessage
+            return new VideoMessage
             {
                 Data = FrameDataFactory.FromBytes(telreRexImage.Data),
                 Timestamp = telreRexImage.Timestamp,
@@ -53,13 +52,12 @@ namespace TelreRex.IntegrationV1
                 HasAlarm = (int)telreRexImage.Alarm == (int)AlarmType.Alarm, //-V3054 //-V3110
                 Tag = tag
             };
-            return message;
         }
 
         public static VideoAnalyticsMessage ToVideoAnalytycsMessage(this VideoAnalyticsPacket analyticsPacket, Marker serverMarker,
             Play.Decoding.ImageCodecType codecType, byte[]? extraData = null)
         {
-            var message = new VideoAnalyticsMessage
+            return new VideoAnalyticsMessage
             {
                 Data = extraData != null
                     ? FrameDataFactory.FromBytes(extraData)
@@ -73,7 +71,6 @@ namespace TelreRex.IntegrationV1
                 SequenceID = analyticsPacket.PlayerSequenceID,
                 ImageCodecType = codecType
             };
-            return message;
         }
 
         /// <summary>

@@ -40,9 +40,8 @@ public sealed class ExternalEventsTests : IDisposable
             type == typeof(IExternalEventService) ? _events : type == typeof(IConfigurationProvider) ? _configuration : null);
         var channel = _configuration.Channels[2];
         Assert.True(factory.IsAnalyticsResultSource(channel));
-        var pipeline = new ExternalEventsPipeline(NullLoggerFactory.Instance, factory, new ChannelMarkerService(), _configuration,
+        return new ExternalEventsPipeline(NullLoggerFactory.Instance, factory, new ChannelMarkerService(), _configuration,
             new InMemoryImagesService()) { AnalyticsChannelID = 2, ExpiresAt = expiresAt };
-        return pipeline;
     }
 
     /// <summary>

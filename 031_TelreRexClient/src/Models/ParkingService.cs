@@ -41,12 +41,11 @@ namespace TelreRex.Client.Models
         /// </summary>
         public IEnumerable<IParking> GetAllActive()
         {
-            var parses = ServerProvider.Servers
+            return ServerProvider.Servers
                 .Select(x => x.Analytics?.Parking)
                 .Where(x => x != null)
                 .Select(x => x!)
                 .Distinct();
-            return parses;
         }
     }
 }

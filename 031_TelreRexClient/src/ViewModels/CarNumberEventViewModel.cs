@@ -325,8 +325,7 @@ namespace TelreRex.Client.ViewModels
 
         private static string GetNumberWithoutRegion(string s, string region)
         {
-            var numberWithoutRegion = s[..(s.Length - region.Length)];
-            return numberWithoutRegion;
+            return s[..(s.Length - region.Length)];
         }
 
         /// <summary>

@@ -78,14 +78,13 @@ namespace TelreRex.Client.ViewModels
 
         private bool IsCorrectController(EventPreviewMode eventMode)
         {
-            var result = eventMode switch
+            return eventMode switch
             {
                 EventPreviewMode.EventView => Controller is OnlyImageEventController,
                 EventPreviewMode.LiveView => Controller is RealtimeEventController,
                 EventPreviewMode.ArchiveView => Controller is ArchiveEventController,
                 _ => throw new ArgumentOutOfRangeException(nameof(eventMode), eventMode, null)
             };
-            return result;
         }
 
         /// <summary>

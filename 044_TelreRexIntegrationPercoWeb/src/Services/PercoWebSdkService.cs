@@ -171,8 +171,7 @@ namespace TelreRex.Integrations.PercoWeb.Services
         {
             try
             {
-                var schema = await GetFromJsonAsync<DeviceSchema>($"api/devices/{deviceId}/schema", percoWebServerConnectionReporter, cancellationToken);
-                return schema;
+                return await GetFromJsonAsync<DeviceSchema>($"api/devices/{deviceId}/schema", percoWebServerConnectionReporter, cancellationToken);
             }
             catch (Exception ex)
             {
