@@ -95,7 +95,7 @@ namespace TelreRex.MobileApp.Shared
             int  sps_ID          = h264_bitstream.bs_read_ue();
             // An sps id outside 0..255 gives (0, 0), which Initialize treats as a failed parse and
             // so keeps the 480x480 default.
-            if ((sps_ID >= 256) || sps_ID < 0)
+            if ((sps_ID >= BitReaderNew.SPS_MAX) || sps_ID < 0)
             {
                 return (0, 0);
             }
