@@ -108,10 +108,10 @@ public sealed class FileServer : ServerBase
 		var host = Marker.Host;
 		// The channel is named by the file path, which later becomes the file the interaction
 		// opens.
-		var channel1 = new FileServerChannel(host, this);
+		var channel = new FileServerChannel(host, this);
 		return new IServerChannel[]
 		{
-			channel1,
+			channel,
 		};
 	}
 

@@ -84,9 +84,7 @@ namespace TelreRex.Codec
 
             if (HasLibYuv == true && LibYuvConvert(currentFrame, frame, options)) return true;
 
-            bool success2 = Converter.Value.ConvertFormats(ref currentFrame, frame, options);
-
-            return success2;
+            return Converter.Value.ConvertFormats(ref currentFrame, frame, options);
         }
 
         private static bool LibYuvConvert(NativeMethods.AVFrame currentFrame, DecodedFrame frame, GrabOptions options)

@@ -15,7 +15,7 @@ public sealed class S3UploadService : IUploadService, IDisposable
     {
         var bucketName = s3Config.BucketName;
         // Path-style addressing puts the bucket in the path, matching the object URL built below.
-        var s3Config1 = new AmazonS3Config
+        var clientConfig = new AmazonS3Config
         {
             ServiceURL = s3Config.Url.AbsoluteUri,
             ForcePathStyle = true,
@@ -33,7 +33,7 @@ public sealed class S3UploadService : IUploadService, IDisposable
             credentials = new BasicAWSCredentials(s3Config.AccessKey, s3Config.SecretKey);
         }
 
-        _s3Client = new AmazonS3Client(credentials, s3Config1);
+        _s3Client = new AmazonS3Client(credentials, clientConfig);
         _bucket = bucketName;
     }
 

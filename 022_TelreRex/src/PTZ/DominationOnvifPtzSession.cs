@@ -147,7 +147,7 @@ namespace TelreRex.ptz
                 {
                     // Disposing the session cancels the timeout source, so both a dispose and a
                     // timeout end the call through the same token.
-                    using (var linkedTokenSource1 = _globalCancellationTokenSource.Token.Register(timeoutTokenSource.Cancel))
+                    using (var disposeRegistration = _globalCancellationTokenSource.Token.Register(timeoutTokenSource.Cancel))
                     {
                         var proxy = _onvifDispatcher.CreateSession<OnvifServices.PTZ>(_xAddress, timeoutTokenSource.Token);
 
@@ -403,8 +403,7 @@ namespace TelreRex.ptz
             PTZPreset[] prepositions = null;
             await ExecutePtzCommandAsync(async proxy =>
             {
-                var prepositions2 = await AcquirePrepositions(proxy).ConfigureAwait(continueOnCapturedContext: false);
-                prepositions = prepositions2;
+                prepositions = await AcquirePrepositions(proxy).ConfigureAwait(continueOnCapturedContext: false);
             }).ConfigureAwait(continueOnCapturedContext: false);
 
             if (prepositions == null)
