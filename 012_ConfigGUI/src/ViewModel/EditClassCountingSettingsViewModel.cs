@@ -87,7 +87,7 @@ namespace ConfigGUI.ViewModel
             }
         }
 
-        private async void EditRule(AlarmConditionDescription obj)
+        private async void EditRule(AlarmConditionDescription rule)
         {
             try
             {
@@ -96,14 +96,14 @@ namespace ConfigGUI.ViewModel
                 {
                     // The rule is read fresh from the server instead of using the list item, so
                     // the dialog shows the stored state.
-                    currentClassCountingCondition = await _httpService.ClassCountingCondition.ReadAsync(obj.Id,
+                    currentClassCountingCondition = await _httpService.ClassCountingCondition.ReadAsync(rule.Id,
                         _requestParams, cancellation.Token);
                 }
 
                 // The edited rule's own name is left out, so the dialog's name check does not
-                // reject keeping the same name. The match is by reference, so obj must be the very
+                // reject keeping the same name. The match is by reference, so rule must be the very
                 // instance held in Rules.
-                string[] ruleNames = Rules.Where(r => !ReferenceEquals(r, obj)).Select(r => r.Name).ToArray();
+                string[] ruleNames = Rules.Where(r => !ReferenceEquals(r, rule)).Select(r => r.Name).ToArray();
                 var dialog = new ClassCountingConditionDialogView(currentClassCountingCondition,
                     ChannelsGroups,
                     ruleNames);
@@ -145,7 +145,7 @@ namespace ConfigGUI.ViewModel
             }
         }
 
-        private async void DeleteRule(ClassCountingCondition obj)
+        private async void DeleteRule(ClassCountingCondition rule)
         {
             try
             {
@@ -155,12 +155,12 @@ namespace ConfigGUI.ViewModel
 
                 using (var cancellation = new CancellationTokenSource(_requestParams.Timeout))
                 {
-                    var success = await _httpService.ClassCountingCondition.DeleteAsync(obj.Id, _requestParams,
+                    var success = await _httpService.ClassCountingCondition.DeleteAsync(rule.Id, _requestParams,
                         cancellation.Token);
-                    // The rule is removed by reference, so obj has to be the instance held in
+                    // The rule is removed by reference, so rule has to be the instance held in
                     // Rules.
                     if (success == true)
-                        Rules.Remove(obj);
+                        Rules.Remove(rule);
                 }
             }
             catch (Exception ex)

@@ -95,7 +95,7 @@ public class EditCodesSettingsViewModel : HttpServiceViewModel<EditCodesSettings
         }
     }
 
-    private async void EditAlarmCode(AlarmCode obj)
+    private async void EditAlarmCode(AlarmCode alarmCode)
     {
         try
         {
@@ -105,14 +105,14 @@ public class EditCodesSettingsViewModel : HttpServiceViewModel<EditCodesSettings
             // the dialog does not cancel it.
             using (var cancellation = new CancellationTokenSource(_requestParams.Timeout))
             {
-                alarmCodeDetailed = await _httpService.AlarmCodes.ReadAsync(obj.Id, _requestParams,
+                alarmCodeDetailed = await _httpService.AlarmCodes.ReadAsync(alarmCode.Id, _requestParams,
                     cancellation.Token);
 
 
                 // The edited item is left out of the taken-name and taken-value lists, so keeping
                 // its own name or value is not reported as a clash with itself.
-                var dialog = new AlarmCodeDialog(alarmCodeDetailed, AlarmCodes.Where(r => r != obj)
-                        .Select(g => g.Name).ToArray(), AlarmCodes.Where(r => r != obj).Select(g => g.CodeValue).ToArray());
+                var dialog = new AlarmCodeDialog(alarmCodeDetailed, AlarmCodes.Where(r => r != alarmCode)
+                        .Select(g => g.Name).ToArray(), AlarmCodes.Where(r => r != alarmCode).Select(g => g.CodeValue).ToArray());
 
                 bool success = await MaterialDesignDialogHelper.ShowDialog<bool>(dialog);
                 if (!success) return;
@@ -146,7 +146,7 @@ public class EditCodesSettingsViewModel : HttpServiceViewModel<EditCodesSettings
         }
     }
 
-    private async void DeleteAlarmCode(AlarmCode obj)
+    private async void DeleteAlarmCode(AlarmCode alarmCode)
     {
         try
         {
@@ -156,13 +156,13 @@ public class EditCodesSettingsViewModel : HttpServiceViewModel<EditCodesSettings
 
             using (var cancellation = new CancellationTokenSource(_requestParams.Timeout))
             {
-                bool success = await _httpService.AlarmCodes.DeleteAsync(obj.Id, _requestParams,
+                bool success = await _httpService.AlarmCodes.DeleteAsync(alarmCode.Id, _requestParams,
                     cancellation.Token);
 
                 // A false result removes nothing, so the item stays visible as it still exists on
                 // the server.
                 if (success)
-                    AlarmCodes.Remove(obj);
+                    AlarmCodes.Remove(alarmCode);
             }
         }
         catch (Exception ex)
@@ -364,19 +364,19 @@ public class EditCodesSettingsViewModel : HttpServiceViewModel<EditCodesSettings
         }
     }
 
-    private async void EditRule(AlarmConditionDescription obj)
+    private async void EditRule(AlarmConditionDescription rule)
     {
         try
         {
             CodeAlarmCondition codeAlarmCondition;
             using (var cancellation = new CancellationTokenSource(_requestParams.Timeout))
             {
-                codeAlarmCondition = await _httpService.CodeAlarmConditions.ReadAsync(obj.Id,
+                codeAlarmCondition = await _httpService.CodeAlarmConditions.ReadAsync(rule.Id,
                     _requestParams, cancellation.Token);
 
 
                 var dialog = new AlarmConditionCodeDialog(codeAlarmCondition, CodesGroup, ChannelsGroups,
-                    Rules.Where(r => r != obj).Select(r => r.Name).ToArray(), CodeRules);
+                    Rules.Where(r => r != rule).Select(r => r.Name).ToArray(), CodeRules);
 
                 bool success = await MaterialDesignDialogHelper.ShowDialog<bool>(dialog);
                 if (!success) return;
@@ -406,7 +406,7 @@ public class EditCodesSettingsViewModel : HttpServiceViewModel<EditCodesSettings
         }
     }
 
-    private async void DeleteRule(AlarmConditionDescription obj)
+    private async void DeleteRule(AlarmConditionDescription rule)
     {
         try
         {
@@ -415,11 +415,11 @@ public class EditCodesSettingsViewModel : HttpServiceViewModel<EditCodesSettings
 
             using (var cancellation = new CancellationTokenSource(_requestParams.Timeout))
             {
-                bool success = await _httpService.CodeAlarmConditions.DeleteAsync(obj.Id,
+                bool success = await _httpService.CodeAlarmConditions.DeleteAsync(rule.Id,
                     _requestParams, cancellation.Token);
 
                 if (success)
-                    Rules.Remove(obj);
+                    Rules.Remove(rule);
             }
         }
         catch (Exception ex)

@@ -101,7 +101,7 @@ internal class EditGesturesSettingsViewModel : HttpServiceViewModel<EditGestures
         }
     }
 
-    private async void EditRule(AlarmConditionDescription obj)
+    private async void EditRule(AlarmConditionDescription rule)
     {
         try
         {
@@ -109,11 +109,11 @@ internal class EditGesturesSettingsViewModel : HttpServiceViewModel<EditGestures
             // shows stored values rather than the list copy.
             using (CancellationTokenSource cancellation = new CancellationTokenSource(_requestParams.Timeout))
             {
-                var condition = await _httpService.GestureConditions.ReadAsync(obj.Id, _requestParams, cancellation.Token);
+                var condition = await _httpService.GestureConditions.ReadAsync(rule.Id, _requestParams, cancellation.Token);
 
                 // The rule being edited is left out of the name list, so keeping its current name
                 // is not reported as a duplicate.
-                var dialog = new GesturesDialogView(condition, ChannelsGroups, PersonGroups, Rules.Where(r => r != obj).Select(r => r.Name).ToArray());
+                var dialog = new GesturesDialogView(condition, ChannelsGroups, PersonGroups, Rules.Where(r => r != rule).Select(r => r.Name).ToArray());
                 var success = await MaterialDesignDialogHelper.ShowDialog<bool>(dialog);
                 if (!success)
                     return;
@@ -154,7 +154,7 @@ internal class EditGesturesSettingsViewModel : HttpServiceViewModel<EditGestures
         }
     }
 
-    private async void DeleteRule(GestureCondition obj)
+    private async void DeleteRule(GestureCondition rule)
     {
         try
         {
@@ -165,11 +165,11 @@ internal class EditGesturesSettingsViewModel : HttpServiceViewModel<EditGestures
             using (CancellationTokenSource cancellation = new CancellationTokenSource(_requestParams.Timeout))
             {
                 var success = await _httpService.GestureConditions.DeleteAsync(
-                    obj.Id,
+                    rule.Id,
                     _requestParams,
                     cancellation.Token);
                 if (success)
-                    Rules.Remove(obj);
+                    Rules.Remove(rule);
             }
         }
         catch (Exception ex)

@@ -61,15 +61,15 @@ public class VideoMessage : IVideoMessage, IChannelMessage, IIndexFrame, IFrameQ
     /// <summary>
     /// KeyFrameIdx is not set here and stays 0 until assigned; Tag keeps the whole response object.
     /// </summary>
-    public VideoMessage(FrameResponseObject obj)
+    public VideoMessage(FrameResponseObject response)
     {
-        CompressedData image = obj.Image;
+        CompressedData image = response.Image;
         IsKeyFrame = image.IsKeyFrame;
         IsInvertedColors = image.IsInvertedColors;
         Timestamp = image.Timestamp;
         Data = FrameDataFactory.FromBytes(image.Data);
-        Tag = obj;
-        Overlay = obj.Overlay;
+        Tag = response;
+        Overlay = response.Overlay;
         ImageCodecType = GetCodecType(image.ImageCodecType);
     }
 

@@ -70,36 +70,36 @@ public sealed class AnalyticsModuleDeviceControlViewModel : ObjectedAnalyticsMod
     /// This acts as a toggle. A set timer is cleared only if the activity timer is also set, so at
     /// least one of the two timers on a zone stays non-zero.
     /// </summary>
-    private void ResetInactiveTime(ZoneTimeData obj)
+    private void ResetInactiveTime(ZoneTimeData zone)
     {
-        if (obj == null)
+        if (zone == null)
             return;
         
-        if (obj.InactivityTime > 0)
+        if (zone.InactivityTime > 0)
         {
-            obj.InactivityTime = obj.ActivityTime > 0 ? 0 : obj.InactivityTime;
+            zone.InactivityTime = zone.ActivityTime > 0 ? 0 : zone.InactivityTime;
         }
         else
         {
-            obj.InactivityTime = DefaultTime;
+            zone.InactivityTime = DefaultTime;
         }
     }
 
     /// <summary>
     /// The mirror of ResetInactiveTime. Activity is cleared only while inactivity is set.
     /// </summary>
-    private void ResetActiveTime(ZoneTimeData obj)
+    private void ResetActiveTime(ZoneTimeData zone)
     {
-        if (obj == null)
+        if (zone == null)
             return;
         
-        if (obj.ActivityTime > 0)
+        if (zone.ActivityTime > 0)
         {
-            obj.ActivityTime = obj.InactivityTime > 0 ? 0 : obj.ActivityTime;
+            zone.ActivityTime = zone.InactivityTime > 0 ? 0 : zone.ActivityTime;
         }
         else
         {
-            obj.ActivityTime = DefaultTime;
+            zone.ActivityTime = DefaultTime;
         }
     }
 
