@@ -620,7 +620,7 @@ namespace ConfigGUI.ViewModel.EditChannelModules
                     UpdateVirtualTestStartMessage();
                 }
 
-                UpdateWebSocketButtonState(isEnabled: true);
+                UpdateWebSocketButtonState(afterSave: true);
             }
 
             /// <summary>
@@ -642,10 +642,10 @@ namespace ConfigGUI.ViewModel.EditChannelModules
             /// <summary>
             /// Обновляет websocket button state.
             /// </summary>
-            public void UpdateWebSocketButtonState(bool isEnabled)
+            public void UpdateWebSocketButtonState(bool afterSave)
             {
                 var sourceViewModel = _viewModel._owner.CurrentSourceViewModel;
-                (sourceViewModel as EditChannelRealtimeServerSourceViewModel)?.UpdateWebSocketButtonState(isEnabled);
+                (sourceViewModel as EditChannelRealtimeServerSourceViewModel)?.UpdateWebSocketButtonState(afterSave);
             }
 
             /// <summary>

@@ -718,7 +718,7 @@ public sealed class EditChannelArchiveServerSourceViewModel : HttpServiceViewMod
         }
     }
 
-    private void UpdateWebSocketButtonState(bool flag)
+    private void UpdateWebSocketButtonState(bool afterSave)
     {
         if(ChannelInfo == null)
             IsCanDebugMode = false;
@@ -734,7 +734,7 @@ public sealed class EditChannelArchiveServerSourceViewModel : HttpServiceViewMod
             if (string.IsNullOrEmpty(channelOriginal.Source))
                 IsCanDebugMode = false;
             else
-                IsCanDebugMode = (ChannelInfo.AnalyticsChannel.IsEnabled && (flag || (channelOriginal.Source == ChannelInfo?.AnalyticsChannel.Source)));
+                IsCanDebugMode = (ChannelInfo.AnalyticsChannel.IsEnabled && (afterSave || (channelOriginal.Source == ChannelInfo?.AnalyticsChannel.Source)));
         }
     }
 

@@ -218,11 +218,11 @@ public class EditChannelCamera3DSourceViewModel : HttpServiceViewModel<EditChann
     }
 
     /// <summary>
-    /// flag is true after a save, when debug mode is allowed even though the source differs from
+    /// afterSave is true after a save, when debug mode is allowed even though the source differs from
     /// the original; otherwise the current source must equal the original and the channel must be
     /// enabled.
     /// </summary>
-    private void UpdateWebSocketButtonState(bool flag)
+    private void UpdateWebSocketButtonState(bool afterSave)
     {
         if(ChannelInfo?.AnalyticsChannel == null)
             IsCanDebugMode = false;
@@ -233,7 +233,7 @@ public class EditChannelCamera3DSourceViewModel : HttpServiceViewModel<EditChann
         var original = ChannelInfo.AnalyticsChannel?.GetChannelOriginal();
 
         IsCanDebugMode = !string.IsNullOrEmpty(original?.Source) && ChannelInfo.AnalyticsChannel.IsEnabled &&
-                         (flag || original.Source == ChannelInfo.AnalyticsChannel.Source);
+                         (afterSave || original.Source == ChannelInfo.AnalyticsChannel.Source);
     }
 
     private void ClearVisual()

@@ -364,10 +364,10 @@ public class EditChannelFileSourceViewModel : HttpServiceViewModel<EditChannelFi
     }
 
     /// <summary>
-    /// After a save (flag true) debug mode is allowed with an edited source; otherwise the source
+    /// After a save (afterSave true) debug mode is allowed with an edited source; otherwise the source
     /// must equal the original, and the channel must be enabled.
     /// </summary>
-    private void UpdateWebSocketButtonState(bool flag)
+    private void UpdateWebSocketButtonState(bool afterSave)
     {
         if (ChannelInfo?.AnalyticsChannel == null)
             IsCanDebugMode = false;
@@ -378,7 +378,7 @@ public class EditChannelFileSourceViewModel : HttpServiceViewModel<EditChannelFi
         var original = ChannelInfo.AnalyticsChannel?.GetChannelOriginal();
 
         IsCanDebugMode = !string.IsNullOrEmpty(original?.Source) && ChannelInfo.AnalyticsChannel.IsEnabled &&
-                         (flag || original.Source == ChannelInfo.AnalyticsChannel.Source);
+                         (afterSave || original.Source == ChannelInfo.AnalyticsChannel.Source);
     }
 
     private void ClearVisual()

@@ -245,7 +245,7 @@ public class EditChannelImagesSourceViewModel : HttpServiceViewModel<EditChannel
         }
     }
 
-    public void UpdateWebSocketButtonState(bool flag)
+    public void UpdateWebSocketButtonState(bool afterSave)
     {
         if (ChannelInfo == null)
             IsCanDebugMode = false;
@@ -262,7 +262,7 @@ public class EditChannelImagesSourceViewModel : HttpServiceViewModel<EditChannel
                 IsCanDebugMode = false;
             else
                 IsCanDebugMode = ChannelInfo.AnalyticsChannel.IsEnabled && 
-                                 (flag || original.Source == ChannelInfo?.AnalyticsChannel.Source);
+                                 (afterSave || original.Source == ChannelInfo?.AnalyticsChannel.Source);
         }
     }
     

@@ -288,11 +288,11 @@ public sealed class EditChannelRealtimeServerSourceViewModel : HttpServiceViewMo
     /// <summary>
     /// Debug mode is offered on an enabled channel whose saved source is the one shown (or just saved).
     /// </summary>
-    public void UpdateWebSocketButtonState(bool flag)
+    public void UpdateWebSocketButtonState(bool afterSave)
     {
         var original = ChannelInfo?.AnalyticsChannel?.GetChannelOriginal();
         IsCanDebugMode = !string.IsNullOrEmpty(original?.Source) && ChannelInfo.AnalyticsChannel.IsEnabled
-                         && (flag || original.Source == ChannelInfo.AnalyticsChannel.Source);
+                         && (afterSave || original.Source == ChannelInfo.AnalyticsChannel.Source);
     }
 
     private void SaveSettingsProviderOnSaveSettings(object? sender, EventArgs e) => UpdateWebSocketButtonState(true);

@@ -256,16 +256,16 @@ namespace ConfigGUI.ViewModel.EditChannelModules.EditChannelModules
 			}
 		}
 
-		private void UpdateWebSocketButtonState(bool flag)
+		private void UpdateWebSocketButtonState(bool afterSave)
 		{
 			if (ChannelInfo?.AnalyticsChannel == null) IsCanDebugMode = false;
 			if (ChannelInfo?.AnalyticsChannel == null) return;
 			var originalChannel = ChannelInfo.AnalyticsChannel?.GetChannelOriginal();
-			// Debug mode needs a saved source and an enabled channel; without the flag it also
+			// Debug mode needs a saved source and an enabled channel; unless afterSave is set it also
 			// needs the current source to equal the saved one.
 			IsCanDebugMode = !string.IsNullOrEmpty(originalChannel?.Source)
 											   && ChannelInfo.AnalyticsChannel.IsEnabled
-											   && (flag || originalChannel.Source == ChannelInfo.AnalyticsChannel.Source);
+											   && (afterSave || originalChannel.Source == ChannelInfo.AnalyticsChannel.Source);
 		}
 
 		private void ClearVisual()
