@@ -381,16 +381,16 @@ namespace ConfigGUI.ViewModel
         
             // Centres the rectangle in normalized 0..1 coordinates; width 0.4 gives left edge (1 -
             // 0.4) / 2 = 0.3.
-            var start = (1 - MaxObjWidth) / 2;
-            var end = (1 - MaxObjHeight) / 2;
+            var left = (1 - MaxObjWidth) / 2;
+            var top = (1 - MaxObjHeight) / 2;
             
             // New id is one past the last shape, or 0 when the list is empty.
             var id = Shapes.Count > 0 ? Shapes.Last().ID + 1 : 0;
-            var obj = new ShapeRule(id, "Максимальный размер объекта", isPolygon: true, isRestricted: true, canBeDeleted: true, points:
-                new[] { new Point(start, end), new Point(start + MaxObjWidth, end), new Point(start + MaxObjWidth, end + MaxObjHeight), 
-                new Point(start, end + MaxObjHeight) });
+            var shapeRule = new ShapeRule(id, "Максимальный размер объекта", isPolygon: true, isRestricted: true, canBeDeleted: true, points:
+                new[] { new Point(left, top), new Point(left + MaxObjWidth, top), new Point(left + MaxObjWidth, top + MaxObjHeight), 
+                new Point(left, top + MaxObjHeight) });
             
-            Shapes.Add(obj);
+            Shapes.Add(shapeRule);
         }
         
         private void EditMinObjectSize()
@@ -405,15 +405,15 @@ namespace ConfigGUI.ViewModel
             }
             
             // Same centring as the maximum; height 0.05 gives top edge 0.475.
-            var start = (1 - MinObjWidth) / 2;
-            var end = (1 - MinObjHeight) / 2;
+            var left = (1 - MinObjWidth) / 2;
+            var top = (1 - MinObjHeight) / 2;
 
             var id = Shapes.Count > 0 ? Shapes.Last().ID + 1 : 0;
-            var obj = new ShapeRule(id, "Минимальный размер объекта", isPolygon: true, isRestricted: true, canBeDeleted: true, points:
-                new[] { new Point(start, end), new Point(start + MinObjWidth, end), new Point(start + MinObjWidth, end + MinObjHeight), 
-                new Point(start, end + MinObjHeight) });
+            var shapeRule = new ShapeRule(id, "Минимальный размер объекта", isPolygon: true, isRestricted: true, canBeDeleted: true, points:
+                new[] { new Point(left, top), new Point(left + MinObjWidth, top), new Point(left + MinObjWidth, top + MinObjHeight), 
+                new Point(left, top + MinObjHeight) });
            
-            Shapes.Add(obj);
+            Shapes.Add(shapeRule);
         }
 
         private void ApplyEditMaxObjectSize()
