@@ -422,7 +422,7 @@ public sealed class AnalyticsModuleQRVerificationViewModel : HttpServiceViewMode
         double xOffset = borderHeight + (ImageSize.Width - ImageSize.Height) / ImageSize.Width / 2;
         double yOffset = borderWidth;
 
-        System.Windows.Point[] points1 =
+        System.Windows.Point[] points =
             [
                 new(xOffset, yOffset),
                 new(xOffset + maxObjSide / ratio, yOffset),
@@ -431,7 +431,7 @@ public sealed class AnalyticsModuleQRVerificationViewModel : HttpServiceViewMode
             ];
         // The new ID is one above the last shape so it does not clash with existing IDs.
         ShapeRule shapeRule = new(Shapes.Count != 0 ? Shapes.Last().ID + 1 : 0, "Максимальный размер объекта",
-            true, true, false, points1, false, 4, 4)
+            true, true, false, points, false, 4, 4)
         {
             AspectRatio = 1
         };
@@ -454,7 +454,7 @@ public sealed class AnalyticsModuleQRVerificationViewModel : HttpServiceViewMode
         double xOffset = borderHeight + (ImageSize.Width - ImageSize.Height) / ImageSize.Width / 2;
         double yOffset = borderWidth;
 
-        System.Windows.Point[] points1 =
+        System.Windows.Point[] points =
             [
                 new(xOffset, yOffset),
                 new(xOffset + minObjSide / ratio, yOffset),
@@ -462,7 +462,7 @@ public sealed class AnalyticsModuleQRVerificationViewModel : HttpServiceViewMode
                 new(xOffset, yOffset + minObjSide),
             ];
         ShapeRule shapeRule = new(Shapes.Count != 0 ? Shapes.Last().ID + 1 : 0, "Минимальный размер объекта",
-            true, true, false, points1, false, 4, 4)
+            true, true, false, points, false, 4, 4)
         {
             AspectRatio = 1
         };

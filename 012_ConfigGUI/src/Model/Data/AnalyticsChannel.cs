@@ -195,8 +195,8 @@ public sealed class AnalyticsChannel : NotifyObject
                     }
                 };
 
-                var mtype = Analytics.Scene.SceneMotion;
-                analytics.Scene.SceneMotion = mtype switch
+                var sceneMotion = Analytics.Scene.SceneMotion;
+                analytics.Scene.SceneMotion = sceneMotion switch
                 {
                     SceneMotion.Auto => TelreRex.Analytics.SDK.SceneMotion.Auto,
                     SceneMotion.SingleObjects => TelreRex.Analytics.SDK.SceneMotion.SingleObjects,

@@ -59,9 +59,9 @@ public sealed class DataModel
         try
         {
             if (!File.Exists(fileName)) throw new Exception();
-            var str =File.ReadAllText(fileName);
-            if (string.IsNullOrWhiteSpace(str)) throw new Exception();
-            Data = ConfigGUI.Services.SerializeService.Deserialize<Data>(str);
+            var json =File.ReadAllText(fileName);
+            if (string.IsNullOrWhiteSpace(json)) throw new Exception();
+            Data = ConfigGUI.Services.SerializeService.Deserialize<Data>(json);
             if(Data==null) throw new Exception();
 
         }

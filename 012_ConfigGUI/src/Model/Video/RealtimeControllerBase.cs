@@ -201,14 +201,14 @@ public abstract class RealtimeControllerBase : ITelreRexRealtimeController, IDis
 
     private bool TryDequeue( out VideoMessage message, out DepthVideoMessage depthMessage )
     {
-        var deq = _frames.TryDequeue( out message, out depthMessage, FrameComparer.Make );
+        var dequeued = _frames.TryDequeue( out message, out depthMessage, FrameComparer.Make );
 
         // A paired depth frame takes its timestamp from the colour frame, so both play on the same
         // clock.
         if ( depthMessage != null )
             depthMessage.Timestamp = message.Timestamp;
         
-        return deq;
+        return dequeued;
     }
 
     protected virtual void ClearFrames()

@@ -379,8 +379,8 @@ namespace ConfigGUI.Model.Video
                             // This is a fixed delay per frame, not measured against the
                             // timestamps. For example, 25 fps gives 40 ms and 30 fps gives 33 ms.
                             // Above 1000 fps the delay is 0 and there is no sleep.
-                            var m = (int)(1000 / _fps);
-                            if(m>0) Thread.Sleep(m);
+                            var frameDelayMs = (int)(1000 / _fps);
+                            if(frameDelayMs>0) Thread.Sleep(frameDelayMs);
                             _uiSyncContext.Send(_ =>
                             {
                                 BitmapSource bitmap = CreateBitmapSource(frame);
@@ -502,10 +502,10 @@ namespace ConfigGUI.Model.Video
             // Forward slashes become backslashes and leading backslashes are removed, so
             // "/videos/a.mp4" becomes "videos\a.mp4", checked relative to the current directory. A
             // missing file throws FileNotFoundException.
-            string s = fileName.Replace(@"/", @"\").TrimStart('\\');
-            if (!File.Exists(s))
+            string path = fileName.Replace(@"/", @"\").TrimStart('\\');
+            if (!File.Exists(path))
                 throw new FileNotFoundException();
-            return s;
+            return path;
         }
     }
 }
