@@ -182,17 +182,17 @@ namespace ConfigGUI.ViewModel.EditChannelModules.Module
             int id = 0;
             foreach (var shape in _shapes)
             {
-                var stride = new List<Point>();
+                var points = new List<Point>();
                 foreach (var pointF in shape.Points)
                 {
                     // Each coordinate is passed through float before it becomes a WPF point.
                     float tempX = (float)pointF.X;
                     float tempY = (float)pointF.Y;
-                    stride.Add(new Point(tempX, tempY));
+                    points.Add(new Point(tempX, tempY));
                 }
 
-                var pointIAdd = new ShapeRule(id, "Линия пересечения", false, false, true, [.. stride], isCorrectSurround: true);
-                Shapes.Add(pointIAdd);
+                var shapeRule = new ShapeRule(id, "Линия пересечения", false, false, true, [.. points], isCorrectSurround: true);
+                Shapes.Add(shapeRule);
 
                 id++;
             }

@@ -135,16 +135,16 @@ public sealed class AnalyticsModuleDeviceControlViewModel : ObjectedAnalyticsMod
         int id = 1;
         foreach (var area in Areas)
         {
-            var stride = new List<System.Windows.Point>();
+            var points = new List<System.Windows.Point>();
             foreach (var pointF in area.Points)
             {
                 float tempX = (float)pointF.X;
                 float tempY = (float)pointF.Y;
-                stride.Add(new (tempX, tempY));
+                points.Add(new (tempX, tempY));
             }
 
-            var pointIAdd = new ShapeRule(id, "Зона активности", true, false, true, [.. stride], isCorrectSurround: true);
-            Shapes.Add(pointIAdd);
+            var shapeRule = new ShapeRule(id, "Зона активности", true, false, true, [.. points], isCorrectSurround: true);
+            Shapes.Add(shapeRule);
 
             id++;
         }
