@@ -215,9 +215,7 @@ namespace ConfigGUI.View
                     // inactive rectangle covers the whole column.
                     point = new Point(x, y);
 
-                    var tmpRectangle = new Rect(point, size);
-
-                    rectangle = tmpRectangle;
+                    rectangle = new Rect(point, size);
                 }
 
                 drawingContext.DrawRectangle(

@@ -272,8 +272,7 @@ namespace ConfigGUI.Model.Video
             // throws.
             if (packet.EventType == AnalyticsEventType.DepthMapOneFrame)
             {
-                var m = new DepthVideoMessage((DepthData)packet.ExtraData, packet, true);
-                Enqueue(m);
+                Enqueue(new DepthVideoMessage((DepthData)packet.ExtraData, packet, true));
             }
         }
 
