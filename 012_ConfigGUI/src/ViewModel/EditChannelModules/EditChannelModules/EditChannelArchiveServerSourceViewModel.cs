@@ -703,12 +703,12 @@ public sealed class EditChannelArchiveServerSourceViewModel : HttpServiceViewMod
             ChannelInfo.AnalyticsChannel.Source = source;
             _changeSource.Invoke();
 
-            var val = ChannelInfo?.AnalyticsChannel?.GetChannelOriginal();
-            if (!string.IsNullOrEmpty(val?.Source))
+            var original = ChannelInfo?.AnalyticsChannel?.GetChannelOriginal();
+            if (!string.IsNullOrEmpty(original?.Source))
             {
                 // This is true when the rebuilt source equals the saved original one.
-                var dataChanged = ChannelInfo.AnalyticsChannel.Source == val.Source;
-                _selectedChanelChanged.Invoke(dataChanged);
+                var isSelected = ChannelInfo.AnalyticsChannel.Source == original.Source;
+                _selectedChanelChanged.Invoke(isSelected);
             }
         }
         catch (Exception e)
