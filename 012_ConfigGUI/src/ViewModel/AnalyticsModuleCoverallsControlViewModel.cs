@@ -103,8 +103,8 @@ public class AnalyticsModuleCoverallsControlViewModel : HumanModule<AnalyticsMod
 
         // The same callbacks are wired as in AddColor so loaded pairs and new pairs behave the
         // same way.
-        var c = Detector.Colors.Select(color => new DoubleColorViewModel(color.BodyColor, color.LegsColor, StartColorPick, StopColorPick, RemoveColor, OnColorChanged));
-        Colors = new ObservableCollection<DoubleColorViewModel>(c);
+        var colorPairs = Detector.Colors.Select(color => new DoubleColorViewModel(color.BodyColor, color.LegsColor, StartColorPick, StopColorPick, RemoveColor, OnColorChanged));
+        Colors = new ObservableCollection<DoubleColorViewModel>(colorPairs);
         
         // Must run after Colors is assigned, because UpdateCanAddColor reads Colors.Count.
         UpdateCanAddColor();

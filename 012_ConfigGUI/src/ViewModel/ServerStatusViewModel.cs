@@ -712,7 +712,7 @@ namespace ConfigGUI.ViewModel
 
             ServerStartTime = serverStatus.ServerStartTime;
             MessageBusInfo = serverStatus.MessageBus;
-            List<ChannelStatus> chs = new List<ChannelStatus>();
+            List<ChannelStatus> channelStatuses = new List<ChannelStatus>();
             if (serverStatus.Channels != null)
             {
                 // Channels with no matching configured analytics channel, matched by Index to
@@ -727,7 +727,7 @@ namespace ConfigGUI.ViewModel
                     }
 
                     var channelStatus = channel.Convert(serverData);
-                    chs.Add(channelStatus);
+                    channelStatuses.Add(channelStatus);
                 }
             }
 
@@ -737,7 +737,7 @@ namespace ConfigGUI.ViewModel
             Application.Current.Dispatcher.Invoke(() =>
             {
                 ChannelStatuses.Clear();
-                foreach (var channelStatus in chs)
+                foreach (var channelStatus in channelStatuses)
                 {
                     ChannelStatuses.Add(channelStatus);
                 }

@@ -209,15 +209,15 @@ public sealed class AnalyticsChannel : NotifyObject
                 // handle the analysis enums.
                 analytics.Scene.SceneSpeed = Convert(Analytics.Scene.SceneSpeed);
                 
-                var cs = Analytics.Scene.Camera;
-                if (cs != null)
+                var camera = Analytics.Scene.Camera;
+                if (camera != null)
                 {
-                    var height = cs.InstallationHeight;
+                    var height = camera.InstallationHeight;
                     
                     analytics.Scene.Camera = new TelreRex.Analytics.SDK.CameraSettings
                     {
                         InstallationHeight = height,
-                        CameraView = cs.CameraViewAngle switch
+                        CameraView = camera.CameraViewAngle switch
                         {
                             CameraView.Angle => TelreRex.Analytics.SDK.CameraView.Angle,
                             CameraView.Horizontal => TelreRex.Analytics.SDK.CameraView.Horizontal,
@@ -226,7 +226,7 @@ public sealed class AnalyticsChannel : NotifyObject
                         }
                     };
                     
-                    analytics.Scene.Camera.FieldOfView = cs.ViewAngleRelativeToScene switch
+                    analytics.Scene.Camera.FieldOfView = camera.ViewAngleRelativeToScene switch
                     {
                         CameraFieldOfView.Normal => TelreRex.Analytics.SDK.CameraFieldOfView.Normal,
                         CameraFieldOfView.WideAngle => TelreRex.Analytics.SDK.CameraFieldOfView.WideAngle,
@@ -234,7 +234,7 @@ public sealed class AnalyticsChannel : NotifyObject
                         _ => throw new ArgumentOutOfRangeException()
                     };
 
-                    analytics.Scene.Camera.CameraMoveMode = cs.CameraMoveMode switch
+                    analytics.Scene.Camera.CameraMoveMode = camera.CameraMoveMode switch
                     {
                         CameraMoveMode.Static => TelreRex.Analytics.SDK.CameraMoveMode.Static,
                         CameraMoveMode.PTZ => TelreRex.Analytics.SDK.CameraMoveMode.PTZ,
@@ -244,15 +244,15 @@ public sealed class AnalyticsChannel : NotifyObject
                     
                     // Perspective is optional. Without it the SDK camera keeps its default
                     // perspective.
-                    if (cs.Perspective is not null)
+                    if (camera.Perspective is not null)
                         analytics.Scene.Camera.Perspective = new TelreRex.Analytics.SDK.CameraPerspective
                         {
-                            P0 = cs.Perspective.P0,
-                            P1 = cs.Perspective.P1,
-                            P2 = cs.Perspective.P2,
-                            P3 = cs.Perspective.P3,
-                            Height = cs.Perspective.Height,
-                            Width = cs.Perspective.Width
+                            P0 = camera.Perspective.P0,
+                            P1 = camera.Perspective.P1,
+                            P2 = camera.Perspective.P2,
+                            P3 = camera.Perspective.P3,
+                            Height = camera.Perspective.Height,
+                            Width = camera.Perspective.Width
                         };
                 }                
                 

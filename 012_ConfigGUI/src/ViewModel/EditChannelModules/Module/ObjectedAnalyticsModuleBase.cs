@@ -185,8 +185,8 @@ public abstract class ObjectedAnalyticsModuleBase<TView> : AnalyticsModuleBase<T
         // The cancel flag is held on during removal and cleared only after CancelSizeEdit returns.
         IsCancelObjectSizeMode = true;
         SaveSettingsProvider.IsSaveBtnEnabled = true;
-        var cs = _constructorFigure.Shapes.First(sh => sh.ID == MaxShapeID);
-        Shapes.Remove(cs);
+        var shape = _constructorFigure.Shapes.First(sh => sh.ID == MaxShapeID);
+        Shapes.Remove(shape);
         CancelSizeEdit();
 
         IsCancelObjectSizeMode = false;
@@ -201,8 +201,8 @@ public abstract class ObjectedAnalyticsModuleBase<TView> : AnalyticsModuleBase<T
     {
         IsCancelObjectSizeMode = true;
         SaveSettingsProvider.IsSaveBtnEnabled = true;
-        var cs = _constructorFigure.Shapes.First(sh => sh.ID == MinShapeID);
-        Shapes.Remove(cs);
+        var shape = _constructorFigure.Shapes.First(sh => sh.ID == MinShapeID);
+        Shapes.Remove(shape);
         CancelSizeEdit();
 
         IsCancelObjectSizeMode = false;
