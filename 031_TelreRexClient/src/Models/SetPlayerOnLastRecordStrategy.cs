@@ -37,10 +37,10 @@ public class SetPlayerOnLastRecordStrategy : IPlayerInitialPositionStrategy
             return DateTime.MinValue;
         }
         
-        var (success1, newPosition) = await GetLastRecord(lastDay, recordsSource, 
+        var (hasLastRecord, newPosition) = await GetLastRecord(lastDay, recordsSource, 
             fullToken.Token).ConfigureAwait(false);
         
-        if (!success1)
+        if (!hasLastRecord)
         {
             return DateTime.MinValue;
         }

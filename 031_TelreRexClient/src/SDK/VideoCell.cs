@@ -124,9 +124,9 @@ public class VideoCell : NotifyObject, IMarked
         RectD? view = _zoomViews.TryGetValue(zoomName, out var v) && v.Length == 4 ? new RectD(v[0], v[1], v[2], v[3]) : null;
         position = zoomName switch
         {
-            "fisheye_vptz" => view is { } r1 ? new VirtualPtzPosition(r1) : new VirtualPtzPosition(),
-            "fisheye_pano2" => view is { } r2 ? new FisheyeDoublePanoPosition(r2) : new FisheyeDoublePanoPosition(),
-            _ => view is { } r3 ? new PanZoomPosition(r3) : new PanZoomPosition(),
+            "fisheye_vptz" => view is { } viewRect ? new VirtualPtzPosition(viewRect) : new VirtualPtzPosition(),
+            "fisheye_pano2" => view is { } viewRect ? new FisheyeDoublePanoPosition(viewRect) : new FisheyeDoublePanoPosition(),
+            _ => view is { } viewRect ? new PanZoomPosition(viewRect) : new PanZoomPosition(),
         };
         position.PropertyChanged += (_, e) =>
         {

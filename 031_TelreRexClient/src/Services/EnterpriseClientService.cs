@@ -447,11 +447,11 @@ public sealed class EnterpriseClientService : IEnterpriseClientService, IBackupC
     /// Stream errors are ignored here; connection loss reaches callers only through
     /// IsConnectedChanged.
     /// </summary>
-    private void SseClientOnError(TelreRex.Enterprise.SDK.ServerSentEventsClient arg1, Exception arg2)
+    private void SseClientOnError(TelreRex.Enterprise.SDK.ServerSentEventsClient sender, Exception exception)
     {
     }
     
-    private void OnIsConnectedChanged(TelreRex.Enterprise.SDK.ServerSentEventsClient arg1, bool isConnected)
+    private void OnIsConnectedChanged(TelreRex.Enterprise.SDK.ServerSentEventsClient sender, bool isConnected)
     {
         IsConnectedChanged?.Invoke(this, isConnected);
     }

@@ -358,10 +358,10 @@ namespace TelreRex.Client.ViewModels
 		/// This is registered as the SearchingText change callback, so every text change refilters
 		/// the view.
 		/// </summary>
-		private static void OnSearchingTextCallback( ChannelsViewModel arg1, AdvancedPropertyChangedEventArgs arg2 )
+		private static void OnSearchingTextCallback( ChannelsViewModel viewModel, AdvancedPropertyChangedEventArgs e )
 		{
-			var filter = ( string ) arg2.NewValue;
-			arg1.ChangeFilter( filter );
+			var filter = ( string ) e.NewValue;
+			viewModel.ChangeFilter( filter );
 		}
 
 		private void ChangeFilter( string filter )

@@ -223,9 +223,9 @@ namespace TelreRex.Client.ViewModels
 		/// <summary>
 		/// Each change of the search text re-runs the filter over every row.
 		/// </summary>
-		private static void OnSearchingTextCallback(ConditionsViewModel arg1, AdvancedPropertyChangedEventArgs arg2)
+		private static void OnSearchingTextCallback(ConditionsViewModel viewModel, AdvancedPropertyChangedEventArgs e)
 		{
-			arg1.SourceConditions.Refresh();
+			viewModel.SourceConditions.Refresh();
 		}
 
 		/// <summary>

@@ -163,8 +163,8 @@ namespace TelreRex.Client.ViewModels {
       if (dropInfo.Data is IServerChannel dragChannel && ServerChannelHelper.CanAddChannelInUserListNoAdam(dragChannel)) {
         ArchivePlayerViewModel.SwitchTo(dragChannel.Marker);
       }
-      else if (dropInfo.Data is TelreRex.Client.SDK.Events.ChannelForSearching dragChannel2) {
-        ArchivePlayerViewModel.SwitchTo(dragChannel2.Marker);
+      else if (dropInfo.Data is TelreRex.Client.SDK.Events.ChannelForSearching channelForSearching) {
+        ArchivePlayerViewModel.SwitchTo(channelForSearching.Marker);
       }
       // This is set on every drop, even when the data matched neither type. From then on CanPlay
       // stays true until the cell is cleared.

@@ -404,8 +404,8 @@ namespace TelreRex.Client.ViewModels
                 if (e.OldValue != null && e.NewValue != null)
                     Pause();
 
-                if (SelectedDateTime is { } position1)
-                    Rewind(position1);
+                if (SelectedDateTime is { } position)
+                    Rewind(position);
             }
             else if (e.PropertyName == nameof(Speed))
             {
