@@ -81,8 +81,8 @@ public class HeatmapDetector : ActiveDetectorBase
     }
     protected virtual void DeleteOldest(DateTime date)
     {
-        var to_del = Tracks.RemoveAll(x => x.DeletedTime <= date);
-        if(to_del > 0)
+        var removedCount = Tracks.RemoveAll(x => x.DeletedTime <= date);
+        if(removedCount > 0)
         {
             HasChanges = true;
             Drawables.Clear();

@@ -18,9 +18,9 @@ namespace TelreRex.Client.ViewModels
         public override bool CanConvert(Type[] types, Type outType, Type viewModelType)
         {
             // Only the first mapped property is inspected; any further property types are ignored.
-            bool f = types[0] == typeof(IEnumerable<CalendarRange>);
-            bool g = outType == typeof(IEnumerable<System.Windows.Controls.CalendarDateRange>);
-            return f && g;
+            bool fromRanges = types[0] == typeof(IEnumerable<CalendarRange>);
+            bool toDateRanges = outType == typeof(IEnumerable<System.Windows.Controls.CalendarDateRange>);
+            return fromRanges && toDateRanges;
         }
 
         public override object? Convert(object?[] values, IViewModel viewModel)

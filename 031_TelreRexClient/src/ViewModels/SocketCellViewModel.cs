@@ -97,8 +97,8 @@ public class SocketCellViewModel : VideoCellBaseViewModel
             {
                 if (o.Trajectory?.Trajectory is {})
                 {
-                    var tv = new LifetimeDrawable(new TrajectoryDrawable(o.Trajectory?.Trajectory));
-                    _drawables.Add(tv);
+                    var trajectoryDrawable = new LifetimeDrawable(new TrajectoryDrawable(o.Trajectory?.Trajectory));
+                    _drawables.Add(trajectoryDrawable);
                 }
 
                 var objectName = ObjectTypeDefaultNames.GetName(o.ClassType);

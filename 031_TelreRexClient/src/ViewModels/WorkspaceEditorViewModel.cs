@@ -174,8 +174,8 @@ namespace TelreRex.Client.ViewModels
         {
             CloseEditor();
 
-            var wnd = new WorkspaceWithGridSplit(Workspace, Workspace.Layout.Split);
-            EditableGridVm = ViewModelFactory.CreateViewModel<EditableGridViewModel>(wnd);
+            var workspaceWithGridSplit = new WorkspaceWithGridSplit(Workspace, Workspace.Layout.Split);
+            EditableGridVm = ViewModelFactory.CreateViewModel<EditableGridViewModel>(workspaceWithGridSplit);
         }
 
         /// <summary>

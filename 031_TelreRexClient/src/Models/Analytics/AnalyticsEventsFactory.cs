@@ -594,16 +594,16 @@ public class AnalyticsEventsFactory : IAnalyticsEventsFactory, IDisposable
         // The condition comes from a shared cache. When the event carries a different value, the
         // cached object is updated in place, so later readers of the cache see the event's value
         // too.
-        var c = await ConditionsCacheService.GetConditionAsync(ev.ConditionId, ev.OriginalSource);
+        var condition = await ConditionsCacheService.GetConditionAsync(ev.ConditionId, ev.OriginalSource);
 
-        if (c != null)
+        if (condition != null)
         {
-            if (c.Value != ev.ConditionValue)
+            if (condition.Value != ev.ConditionValue)
             {
-                c.UpdateValue(ev.ConditionValue);
+                condition.UpdateValue(ev.ConditionValue);
             }
 
-            vm.UpdateConditionInfo(new ClassCountingConditionViewModel(c));
+            vm.UpdateConditionInfo(new ClassCountingConditionViewModel(condition));
         }
 
         return vm;

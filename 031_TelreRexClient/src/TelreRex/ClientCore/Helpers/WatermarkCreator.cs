@@ -94,8 +94,8 @@ public static class WatermarkCreator
         // Угол наклона линии (под этим углом будут выводиться текст в одну строчку).
         var angle = Math.Atan(wmVmOffset / wmHmOffset) * (180 / Math.PI);
 
-        var drawingVisualPgv = new DrawingVisual();
-        using (var dc = drawingVisualPgv.RenderOpen())
+        var drawingVisualImage = new DrawingVisual();
+        using (var dc = drawingVisualImage.RenderOpen())
         {
             dc.DrawImage(bitmapSource, new Rect(0, 0, bitmapSource.Width, bitmapSource.Height));
         }
@@ -149,10 +149,10 @@ public static class WatermarkCreator
 
         // Renders into a new Pbgra32 bitmap of the source's pixel size and DPI, so the input image
         // is never modified.
-        var rtbpPrView = new RenderTargetBitmap(bitmapSource.PixelWidth, bitmapSource.PixelHeight, bitmapSource.DpiX, bitmapSource.DpiY, PixelFormats.Pbgra32);
-        rtbpPrView.Render(drawingVisualPgv);
-        rtbpPrView.Render(drawingVisualWm);
+        var renderTarget = new RenderTargetBitmap(bitmapSource.PixelWidth, bitmapSource.PixelHeight, bitmapSource.DpiX, bitmapSource.DpiY, PixelFormats.Pbgra32);
+        renderTarget.Render(drawingVisualImage);
+        renderTarget.Render(drawingVisualWm);
 
-        return rtbpPrView;
+        return renderTarget;
     }
 }

@@ -115,9 +115,9 @@ public abstract class ConditionProvider<TCondition> : NotifyObject, IConditionPr
     /// </summary>
     private async void AddServers(IEnumerable<IServer> servers)
     {
-        var res = servers.Where(x => x.Analytics != null).ToList();
+        var analyticsServers = servers.Where(x => x.Analytics != null).ToList();
 
-        foreach (var server in res)
+        foreach (var server in analyticsServers)
         {
             await AddConditions(server);
         }
