@@ -240,8 +240,7 @@ namespace TelreRex.Client.Controls
         /// </summary>
         private void RecreateTicks()
         {
-            var range = ViewRange;
-            var distance = range.Item2.Subtract(ViewRange.Item1).Duration();
+            var distance = ViewRange.Item2.Subtract(ViewRange.Item1).Duration();
             if (distance < TimeSpan.FromSeconds(30))
             {
                 return;

@@ -35,8 +35,7 @@ namespace TelreRex.Client
 		/// </summary>
 		private void WriteReport(string filenameToExport, System.Collections.Generic.IReadOnlyList<TEventViewModel> events)
 		{
-			var fileMode = FileMode.Create;
-			using var stream = File.Open(filenameToExport, fileMode);
+			using var stream = File.Open(filenameToExport, FileMode.Create);
 			using var sw = new StreamWriter(stream, Encoding.UTF8);
 
 			var reportVisitor = InitializeVisitor(sw);

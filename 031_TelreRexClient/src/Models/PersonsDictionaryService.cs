@@ -132,8 +132,7 @@ namespace TelreRex.Client.Models
             var response = await faceRecognition.GetPersonAsync(personViewModel.PersonID, withPhoto: true, linkedCts.Token)
                 .ConfigureAwait(continueOnCapturedContext: true);
 
-            PersonInfo personData = response.Person;
-            BitmapSource? photoViewModelData = await DecodeImageAsync(personData)
+            BitmapSource? photoViewModelData = await DecodeImageAsync(response.Person)
                 .ConfigureAwait(continueOnCapturedContext: true);
             personViewModel.SetPhoto(photoViewModelData);
         }

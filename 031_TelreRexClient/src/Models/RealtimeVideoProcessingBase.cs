@@ -250,8 +250,7 @@ internal abstract class RealtimeVideoProcessingBase<T> : IVideoProcessingCollect
 	{
 		lock (_syncRoot)
 		{
-			var l = new List<T>(channels);
-			_rtChannels = l;
+			_rtChannels = new List<T>(channels);
 		}
 	}
 	

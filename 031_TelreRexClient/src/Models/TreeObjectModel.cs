@@ -541,8 +541,7 @@ public sealed class TreeObjectModel : NotifyObject, IChannelTree
             // Counts channels at any depth; a channel's own sub-elements are not counted.
             if (item is TreeFolderViewModel folder)
             {
-                var c = GetChannelsCount(folder.SubElements);
-                count += c;
+                count += GetChannelsCount(folder.SubElements);
             }
             else if (item is TreeChannelViewModel)
             {

@@ -53,8 +53,7 @@ public class ChangeAlternativeUserViewModel : NotifyObject
         // Disabling first makes the setup screen remove the server. Re-enabling after AddUser
         // starts it again, presumably under the newly added account.
         serverInfo!.IsEnabled = false;
-        var marker = serverInfo.Marker;
-        AlternativeUsersService.AddUser(marker, Login, Password);
+        AlternativeUsersService.AddUser(serverInfo.Marker, Login, Password);
         serverInfo.IsEnabled = true;
         // The credentials are cleared so they are not applied to the next server by mistake.
         Clear();

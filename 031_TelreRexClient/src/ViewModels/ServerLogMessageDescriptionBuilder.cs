@@ -299,8 +299,7 @@ public class ServerLogMessageDescriptionBuilder
 
 			case UserActionPlayerReportMessage userActionPlayerReportMessage:
 				{
-					PlayerReportArgs playerReport = userActionPlayerReportMessage.Args;
-					return BuildPlayerFilter(playerReport, buildCamName);
+					return BuildPlayerFilter(userActionPlayerReportMessage.Args, buildCamName);
 				}
 			
 			case UserActionRtFilterMessage filter:

@@ -223,8 +223,7 @@ namespace TelreRex.Client.ViewModels
         protected override void OnPropertyChanged(AdvancedPropertyChangedEventArgs e)
         {
             base.OnPropertyChanged(e);
-            var propertyData = e.PropertyName;
-            if (propertyData == nameof(IsSearching))
+            if (e.PropertyName == nameof(IsSearching))
             {
                 InvalidateCommands();
             }

@@ -204,9 +204,7 @@ namespace TelreRex.Client.ViewModels
         {
             for (var i = 0; i < WidgetViewModels.Count; i++)
             {
-                var val = IsSuspended || (ExpandedIndex >= 0 && ExpandedIndex != i);
-
-                WidgetViewModels[i].IsSuspended = val;
+                WidgetViewModels[i].IsSuspended = IsSuspended || (ExpandedIndex >= 0 && ExpandedIndex != i);
             }
         }
         

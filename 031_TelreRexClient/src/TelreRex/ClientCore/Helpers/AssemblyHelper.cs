@@ -25,9 +25,7 @@ namespace TelreRex.ClientCore.Helpers
 						                      return false;
 					                      }
 
-					                      var currTypes = baseType.GenericTypeArguments;
-
-					                      return currTypes.Intersect(genericsTypes).Any();
+					                      return baseType.GenericTypeArguments.Intersect(genericsTypes).Any();
 				                      })
 				                      .ToList();
 

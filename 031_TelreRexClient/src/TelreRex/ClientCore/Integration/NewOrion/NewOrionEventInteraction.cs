@@ -47,8 +47,7 @@ namespace TelreRex.ClientCore.Integration.NewOrion
 
 		public static Task<NewOrionEventInteraction> ConnectAsync(string host, int port, string login, string password, IAppEventsLog log, CancellationToken cancellationToken)
 		{
-			NewOrionEventInteraction result = new NewOrionEventInteraction(host, port, login, password, log);
-			return Task.FromResult(result);
+			return Task.FromResult(new NewOrionEventInteraction(host, port, login, password, log));
 		}
 
 
