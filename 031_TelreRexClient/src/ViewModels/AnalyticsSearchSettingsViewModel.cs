@@ -258,7 +258,7 @@ public class AnalyticsSearchSettingsViewModel
         catch
         {
             // One failing server makes the whole result fall back, because Task.WhenAll throws.
-            return (isFirst ? MinDate : MaxDate);
+            return isFirst ? MinDate : MaxDate;
         }
     }
 

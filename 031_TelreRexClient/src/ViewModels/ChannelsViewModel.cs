@@ -606,7 +606,7 @@ namespace TelreRex.Client.ViewModels
 
 			if (lenX > lenY) return -1;
 
-			return ((int)x - (int)y);
+			return (int)x - (int)y;
 		}
 	}
 }

@@ -34,7 +34,7 @@ public class PreserveAspectRatioConverter : ViewModelToModelConverterBase
     {
         // Any Stretch other than Fill, including None and UniformToFill, maps back to true, so the
         // round trip is not exact.
-        var needPreserve = ((Stretch)value) != Stretch.Fill;
+        var needPreserve = (Stretch)value != Stretch.Fill;
         return new object[] { needPreserve };
     }
 }
