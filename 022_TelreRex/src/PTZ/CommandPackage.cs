@@ -197,13 +197,11 @@ namespace TelreRex.PTZ
 
                     if (comLength != 0)
                     {
-                        byte[] tmp0 = cmd.Cmd;
-                        arr.AddRange(tmp0);
+                        arr.AddRange(cmd.Cmd);
                     }
                     if (maskLength != 0)
                     {
-                        byte[] tmp1 = cmd.Mask;
-                        arr.AddRange(tmp1);
+                        arr.AddRange(cmd.Mask);
                     }
 
                 }
