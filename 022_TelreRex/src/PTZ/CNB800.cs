@@ -146,23 +146,23 @@ namespace TelreRex.PTZ
                 return false;
             try
             {
-                int tmp1 = int.Parse(value.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
-                int tmp0 = int.Parse(value.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
+                int highNibble = int.Parse(value.Substring(2, 2), System.Globalization.NumberStyles.HexNumber);
+                int lowNibble = int.Parse(value.Substring(4, 2), System.Globalization.NumberStyles.HexNumber);
 
                 // This undoes Dec2HexStr. Each pair parses to an ASCII code, and subtracting 0x30
                 // or 0x37 gives back the nibble. For example, "33","43" gives 3*16+12 = 60.
-                if (tmp1 > 0x39) tmp1 -= 0x37; else tmp1 -= 0x30;
-                if (tmp0 > 0x39) tmp0 -= 0x37; else tmp0 -= 0x30;
+                if (highNibble > 0x39) highNibble -= 0x37; else highNibble -= 0x30;
+                if (lowNibble > 0x39) lowNibble -= 0x37; else lowNibble -= 0x30;
 
-                address = tmp1 * 16 + tmp0;
+                address = highNibble * 16 + lowNibble;
 
-                tmp1 = int.Parse(value.Substring(10, 2), System.Globalization.NumberStyles.HexNumber);
-                tmp0 = int.Parse(value.Substring(12, 2), System.Globalization.NumberStyles.HexNumber);
+                highNibble = int.Parse(value.Substring(10, 2), System.Globalization.NumberStyles.HexNumber);
+                lowNibble = int.Parse(value.Substring(12, 2), System.Globalization.NumberStyles.HexNumber);
 
-                if (tmp1 > 0x39) tmp1 -= 0x37; else tmp1 -= 0x30;
-                if (tmp0 > 0x39) tmp0 -= 0x37; else tmp0 -= 0x30;
+                if (highNibble > 0x39) highNibble -= 0x37; else highNibble -= 0x30;
+                if (lowNibble > 0x39) lowNibble -= 0x37; else lowNibble -= 0x30;
 
-                preset_no = tmp1 * 16 + tmp0;
+                preset_no = highNibble * 16 + lowNibble;
             }
             catch
             {
