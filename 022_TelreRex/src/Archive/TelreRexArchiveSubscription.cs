@@ -14,7 +14,7 @@ namespace TelreRex.Archive
 {
 	public class TelreRexArchiveSubscription : ConnectionBase
 	{
-		private static readonly TimeSpan AcquirePreviewInterval = TimeSpan.FromSeconds(10);
+		private static readonly TimeSpan AcquirePreviewInterval = TimeSpan.FromSeconds(AcquirePreviewIntervalSec);
 
 		private Tuple<DateTime, DateTime> _previewInterval;
 
