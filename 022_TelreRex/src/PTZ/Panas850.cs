@@ -139,9 +139,9 @@ namespace TelreRex.PTZ
 
 			try
 			{
-				int j = ASCIIHex2fourBits(value.Substring(0, 2));
-				int k = ASCIIHex2fourBits(value.Substring(2, 2));
-				preset_no = (j << 4) | k;
+				int highNibble = ASCIIHex2fourBits(value.Substring(0, 2));
+				int lowNibble = ASCIIHex2fourBits(value.Substring(2, 2));
+				preset_no = (highNibble << 4) | lowNibble;
 				++preset_no;
 			}
 			catch
