@@ -89,22 +89,22 @@ internal class OnvifCamerasDiscoveryService : IOnvifCamerasDiscoveryService
 		if (firstIp.AddressFamily != lastIp.AddressFamily)
 			throw new ArgumentException("firstIp and lastIp should have the same AddressFamily");
 
-		byte[] f = firstIp.GetAddressBytes();
-        byte[] l = lastIp.GetAddressBytes();
+		byte[] firstBytes = firstIp.GetAddressBytes();
+        byte[] lastBytes = lastIp.GetAddressBytes();
 
         // All bytes except the last two must match, so only the last two bytes may differ between
         // the bounds.
-        for (int i = 0; i < f.Length - 2; ++i)
+        for (int i = 0; i < firstBytes.Length - 2; ++i)
 		{
-			if (f[i] != l[i])
+			if (firstBytes[i] != lastBytes[i])
 				throw new ArgumentException("Difference between firstIp and lastIP should be lesser than 1024");
 		}
 
-		int x = f[^2] * 256 + f[^1];
-		int y = l[^2] * 256 + l[^1];
+		int firstTail = firstBytes[^2] * 256 + firstBytes[^1];
+		int lastTail = lastBytes[^2] * 256 + lastBytes[^1];
 
 		// A lastIp below firstIp gives a negative gap and is not rejected here.
-		if (y - x > 1024)
+		if (lastTail - firstTail > 1024)
 			throw new ArgumentException("Difference between firstIp and lastIP should be lesser than 1024");
 
 		return _resolveIpConflictsCommandInteraction.SendRequestAsync(new ResolveIpCamerasConflictsCommand(firstIp, lastIp, prefixLength), cancellationToken);

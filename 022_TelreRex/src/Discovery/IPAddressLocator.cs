@@ -62,10 +62,10 @@ namespace TelreRex.Discovery
             return null;
         }
 
-        private static bool Ping(IPAddress address, int n)
+        private static bool Ping(IPAddress address, int attempts)
         {
             using var pingSender = new System.Net.NetworkInformation.Ping(); 
-            for (var i = 0; i < n; i++)
+            for (var i = 0; i < attempts; i++)
             {
                 var reply = pingSender.Send(address);
                 if (reply?.Status == IPStatus.Success)

@@ -449,11 +449,11 @@ namespace TelreRex.IPCamsDesc
             // the autonym's.
             foreach (var propertyInfo in camDesc.GetType().GetProperties())
             {
-                var obj = propertyInfo.GetValue(camDesc, null);
-                if (obj != null)
+                var value = propertyInfo.GetValue(camDesc, null);
+                if (value != null)
                     continue;
-                obj = propertyInfo.GetValue(autonym, null);
-                propertyInfo.SetValue(camDesc, obj, null);
+                value = propertyInfo.GetValue(autonym, null);
+                propertyInfo.SetValue(camDesc, value, null);
             }
         }
     }
