@@ -22,7 +22,7 @@ namespace TelreRex.Messaging
 			byte[] result = new byte[16 + dataLength];
 			var writer = new BytesWriter(result);
 			writer.Write(PacketConsts.MagicBytes);
-			writer.Write(5);
+			writer.Write((int)PacketType.BinaryCommand);
 			writer.Write(dataLength);
 			writer.Write((byte)Command);
 			writer.Write(data);
