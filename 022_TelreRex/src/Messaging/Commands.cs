@@ -794,7 +794,7 @@ namespace TelreRex.Messaging
 			// later versions send it as a separate second field. Example: channel 3 gives "35" on
 			// version 0 and "3 1" otherwise.
 			if (protocolVersion == 0)
-				return (ChannelID | 0x20).ToString(NumberFormatInfo.InvariantInfo);
+				return (ChannelID | VideoClientConst.SubStreamBit).ToString(NumberFormatInfo.InvariantInfo);
 
 			return $"{ChannelID} 1";
 		}
