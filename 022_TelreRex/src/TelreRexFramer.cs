@@ -11,7 +11,7 @@ class TelreRexFramer : FixedHeaderFramer
     const int MaxPacketSize = 4194304;
 
     public TelreRexFramer()
-        : base(16, MaxPacketSize)
+        : base(PacketConsts.HeaderSize, MaxPacketSize)
     {
     }
 

@@ -19,7 +19,7 @@ namespace TelreRex.Messaging
 			byte[] data = GetData();
 			int dataLength = 1 + data.Length;
 
-			byte[] result = new byte[16 + dataLength];
+			byte[] result = new byte[PacketConsts.HeaderSize + dataLength];
 			var writer = new BytesWriter(result);
 			writer.Write(PacketConsts.MagicBytes);
 			writer.Write((int)PacketType.BinaryCommand);

@@ -105,9 +105,9 @@ namespace TelreRex.Messaging
 		/// </summary>
 		private static byte[] CreatePacket(byte[] data, PacketType pt)
 		{
-			byte[] buffer = new byte[data.Length + 16];
+			byte[] buffer = new byte[data.Length + PacketConsts.HeaderSize];
 			SetHeader(buffer, pt, data.Length);
-			data.CopyTo(buffer, 16);
+			data.CopyTo(buffer, PacketConsts.HeaderSize);
 
 			return buffer;
 		}
@@ -118,10 +118,10 @@ namespace TelreRex.Messaging
 		/// </summary>
 		private static byte[] CreatePacket(byte command, byte[] data, PacketType pt)
 		{
-			byte[] buffer = new byte[data.Length + 16 + /*Command*/1];
+			byte[] buffer = new byte[data.Length + PacketConsts.HeaderSize + /*Command*/1];
 			SetHeader(buffer, pt, data.Length + 1);
-			buffer[16] = command;
-			data.CopyTo(buffer, 16 + 1);
+			buffer[PacketConsts.HeaderSize] = command;
+			data.CopyTo(buffer, PacketConsts.HeaderSize + 1);
 
 			return buffer;
 		}

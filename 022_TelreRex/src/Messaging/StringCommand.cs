@@ -17,7 +17,7 @@ namespace TelreRex.Messaging
 			var text = GetText(protocolVersion);
 			var dataLength = 1 + TelreRexEncoding.Instance.GetByteCount(text);
 
-			var result = new byte[16 + dataLength];
+			var result = new byte[PacketConsts.HeaderSize + dataLength];
 			var writer = new BytesWriter(result);
 			writer.Write(PacketConsts.MagicBytes);
 			writer.Write((int)PacketType.StringCommand);
