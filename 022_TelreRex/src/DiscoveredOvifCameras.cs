@@ -79,8 +79,8 @@ namespace TelreRex
                 using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(json)))
                 {
                     DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(OnvifProbeMatches));
-                    var tmp = serializer.ReadObject(stream) as OnvifProbeMatches;
-                    Cameras = tmp.Matches.Select(item => new DiscoveredOnvifCamera(item.Address, item.Port, WebUtility.UrlDecode(item.Name), item.HwAddr, item.HwConflict, item.CamIndex, item.ErrorCode)).ToArray();
+                    var probeMatches = serializer.ReadObject(stream) as OnvifProbeMatches;
+                    Cameras = probeMatches.Matches.Select(item => new DiscoveredOnvifCamera(item.Address, item.Port, WebUtility.UrlDecode(item.Name), item.HwAddr, item.HwConflict, item.CamIndex, item.ErrorCode)).ToArray();
                 }
             }
             catch (Exception e)

@@ -28,12 +28,12 @@ namespace TelreRex.PTZ
             // Each nibble becomes two hex digits of its ASCII code: 0..9 map to "30".."39", and
             // 10..15 map to "41".."46". For example, 0x3C gives "3343".
             int hi = data >> 4, lo = data & 0x0F;
-            string tmp;
-            if (hi < 0x0A) tmp = $"3{hi}";
-            else tmp = $"4{hi - 9}";
-            if (lo < 0x0A) tmp += $"3{lo}";
-            else tmp += $"4{lo - 9}";
-            return tmp;
+            string hex;
+            if (hi < 0x0A) hex = $"3{hi}";
+            else hex = $"4{hi - 9}";
+            if (lo < 0x0A) hex += $"3{lo}";
+            else hex += $"4{lo - 9}";
+            return hex;
         }
 
         private static int Dec2HexSum(byte data)

@@ -208,12 +208,12 @@ namespace TelreRex.PTZ
 
                 // конвертация в массив
                 int totalCount = arr.Count;
-                byte[] tmp = new byte[totalCount];
+                byte[] data = new byte[totalCount];
                 for (int i = 0; i < totalCount; ++i)
                 {
-                    tmp[i] = arr[i];
+                    data[i] = arr[i];
                 }
-                return tmp;
+                return data;
             }
 
             private static void AddBytes(int number, ref System.Collections.Generic.List<byte> arr)
