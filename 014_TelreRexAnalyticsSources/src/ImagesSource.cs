@@ -187,8 +187,8 @@ public class ImagesSource : VideoSourceBase, IFileSource
 
     protected virtual VideoFrame CreateVideoFrame(long frameTimeStamp, string filename)
     {
-        var frame0 = ReadImage(filename, RasterImage.RasterType.Gray8);
-        return CreateVideoFrameCore(frameTimeStamp, frame0);
+        var raster = ReadImage(filename, RasterImage.RasterType.Gray8);
+        return CreateVideoFrameCore(frameTimeStamp, raster);
     }
 
     private void UpdateTimeStamp()

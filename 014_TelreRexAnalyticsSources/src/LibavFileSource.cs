@@ -139,9 +139,9 @@ public sealed class LibavFileSource : VideoSourceBase, IFileSource
         // This is the total length in milliseconds. For example, 250 frames at 25 FPS gives 10000,
         // so position 0.5 seeks to 5000 ms.
         var time = 1000d / FPS * FrameCount;
-        var Position2 = time * position;
+        var millisecond = time * position;
 
-        return SetTimePosition((long)Position2);
+        return SetTimePosition((long)millisecond);
     }
 
     private bool SetTimePosition(long millisecond)

@@ -37,13 +37,13 @@ public class NalUnitParser
 
         // The marker positions are only checked for presence; parsing still begins right after a
         // marker assumed to sit at index 0.
-        var prefixIndex1 = SearchBytes(buffer, NalLongMarker);
-        var prefixIndex2 = SearchBytes(buffer, NalShortMarker);
+        var longMarkerIndex = SearchBytes(buffer, NalLongMarker);
+        var shortMarkerIndex = SearchBytes(buffer, NalShortMarker);
 
         var offset = 0;
-        if (prefixIndex1 >= 0)
+        if (longMarkerIndex >= 0)
             offset += NalLongMarker.Length;
-        else if (prefixIndex2 >= 0)
+        else if (shortMarkerIndex >= 0)
             offset += NalShortMarker.Length;
         else
             offset = 0;

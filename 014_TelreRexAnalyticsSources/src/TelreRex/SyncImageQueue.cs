@@ -111,15 +111,15 @@ public class SyncImageQueue<TMain, TMeta> : IImageQueue
         }
    }
 
-    public bool TryDequeue([NotNullWhen(true)] out TMain? item1, out TMeta? item2, Func<TMain, TMeta, int> predicate)
+    public bool TryDequeue([NotNullWhen(true)] out TMain? mainItem, out TMeta? metaItem, Func<TMain, TMeta, int> predicate)
     {
         lock (_syncRoot)
         {
             // Nothing to hand out. Both outputs are default and false is returned.
             if (_queue.Count == 0)
             {
-                item1 = default;
-                item2 = default;
+                mainItem = default;
+                metaItem = default;
                 return false;
             }
 
@@ -127,25 +127,25 @@ public class SyncImageQueue<TMain, TMeta> : IImageQueue
             {
                 if (_metaQueue.Count == 0)
                 {
-                    item1 = default;
-                    item2 = default;
+                    mainItem = default;
+                    metaItem = default;
                     return false;
                 }
 
-                item1 = _queue.Peek();
-                item2 = _metaQueue.Peek();
+                mainItem = _queue.Peek();
+                metaItem = _metaQueue.Peek();
 
                 // The predicate's sign decides the step. Negative drops the main head, positive
                 // drops the metadata head, and zero returns both heads as a pair.
-                switch (predicate(item1, item2))
+                switch (predicate(mainItem, metaItem))
                 {
                     case < 0:
                         Dequeue();
                         break;
 
                     case 0:
-                        item1 = Dequeue();
-                        item2 = DequeueMeta();
+                        mainItem = Dequeue();
+                        metaItem = DequeueMeta();
                         return true;
 
                     case > 0:
@@ -158,11 +158,11 @@ public class SyncImageQueue<TMain, TMeta> : IImageQueue
 
                 // Each pass removes one unmatched frame, so the recursion ends once a pair matches
                 // or either queue runs empty.
-                return TryDequeue(out item1, out item2, predicate);
+                return TryDequeue(out mainItem, out metaItem, predicate);
             }
             
-            item1 = Dequeue();
-            item2 = default;
+            mainItem = Dequeue();
+            metaItem = default;
 
             // Without depth frames this is MaxRealtimeDelay itself, 3 s by default.
             var maxDelay = GetMaxDelay();
@@ -171,7 +171,7 @@ public class SyncImageQueue<TMain, TMeta> : IImageQueue
             // Drop to I-frame
             while (_countIsKeyFrame > 0 && _queue.Count > 0)
             {
-                item1 = Dequeue();
+                mainItem = Dequeue();
                 CountDeletedFrame++;
             }
 
