@@ -336,12 +336,12 @@ namespace TelreRex.Analytics.Core
 
             // VirtualTest is serialized separately and appended, so a change in it always changes
             // the image. When it is null, the image is the channel JSON alone.
-            string json2 = Newtonsoft.Json.JsonConvert.SerializeObject(virtualTest, new Newtonsoft.Json.JsonSerializerSettings
+            string virtualTestJson = Newtonsoft.Json.JsonConvert.SerializeObject(virtualTest, new Newtonsoft.Json.JsonSerializerSettings
             {
                 TypeNameHandling = Newtonsoft.Json.TypeNameHandling.Auto
             });
 
-            return json + json2;
+            return json + virtualTestJson;
         }
     }
 }

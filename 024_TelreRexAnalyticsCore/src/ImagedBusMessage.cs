@@ -32,9 +32,9 @@ public class ImagedBusMessage : ChannelBusMessage
         MemoryUsage?.AddRef();
     }
 
-    public void AddRef(int i)
+    public void AddRef(int count)
     {
-        MemoryUsage?.AddRef(i);
+        MemoryUsage?.AddRef(count);
     }
 
     /// <summary>

@@ -42,12 +42,12 @@ namespace TelreRex.Analytics.Core
 		{
 			// Bit i marks a refusal by consumer i; an int holds at most 32 consumers before the
 			// shift wraps.
-			var res = 0;
+			var refusals = 0;
 			for (var i = 0; i < _consumerBlocks.Length; ++i)
 			    if (!_consumerBlocks[i].Post(message))
-			        res |= 1 << i;
-			if (res != 0)
-				LogFailure(res);
+			        refusals |= 1 << i;
+			if (refusals != 0)
+				LogFailure(refusals);
 		}
 
 		private void LogFailure(int resultVector)

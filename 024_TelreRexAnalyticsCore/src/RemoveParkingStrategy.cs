@@ -85,11 +85,11 @@ namespace TelreRex.Analytics.Core
             {
                 if (parkingData.ExitID != null)
                 {
-                    var req1 = new EntranceRequest(User)
+                    var entranceRequest = new EntranceRequest(User)
                     {
                         ID = parkingData.ExitID.Value
                     };
-                    await Database.DeleteParkingEntranceAsync(req1, CancellationToken);
+                    await Database.DeleteParkingEntranceAsync(entranceRequest, CancellationToken);
                 }
 
                 var request = new DeleteRequest(User)
@@ -201,20 +201,20 @@ namespace TelreRex.Analytics.Core
             
                 if (parking.EnterID != null)
                 {
-                    var req1 = new EntranceRequest(User)
+                    var entranceRequest = new EntranceRequest(User)
                     {
                         ID = parking.EnterID.Value
                     };
-                    await Database.DeleteParkingEntranceAsync(req1, CancellationToken);
+                    await Database.DeleteParkingEntranceAsync(entranceRequest, CancellationToken);
                 }
 
                 if (parking.ExitID != null)
                 {
-                    var req1 = new EntranceRequest(User)
+                    var entranceRequest = new EntranceRequest(User)
                     {
                         ID = parking.ExitID.Value
                     };
-                    await Database.DeleteParkingEntranceAsync(req1, CancellationToken);
+                    await Database.DeleteParkingEntranceAsync(entranceRequest, CancellationToken);
                 }
             }
 
@@ -227,13 +227,13 @@ namespace TelreRex.Analytics.Core
                 ? new EntranceProps {TraceId = nextEvent.ID, Timestamp = nextEvent.StartTime}
                 : null;
 
-            var request1 = new UpdateParkingRequest
+            var updateRequest = new UpdateParkingRequest
             {
                 ID = parkingData.ID,
                 Enter = driveProps,
                 Exit = exitProps
             };
-            await Database.UpdateParkingAsync(request1, CancellationToken);
+            await Database.UpdateParkingAsync(updateRequest, CancellationToken);
 
             return new OldNew {New = nextEvent, Old = old};
         }

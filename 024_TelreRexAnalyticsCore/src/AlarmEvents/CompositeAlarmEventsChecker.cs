@@ -44,7 +44,7 @@ namespace TelreRex.Analytics.Core.AlarmEvents
             _channelsGroupsRepository.ItemsChanged += ChannelsGroupsRepositoryOnItemsChanged;
         }
 
-        private void ChannelsGroupsRepositoryOnItemsChanged(EntityOperation arg1, ChannelsGroup arg2)
+        private void ChannelsGroupsRepositoryOnItemsChanged(EntityOperation _, ChannelsGroup __)
         {
             UpdateChannelsGroups();
         }

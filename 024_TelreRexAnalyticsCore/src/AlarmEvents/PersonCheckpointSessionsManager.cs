@@ -268,7 +268,7 @@ public class PersonCheckpointSessionsManager : IPersonCheckpointSessionManager, 
         NewEvent?.Invoke(this, new ModifyPersonCheckpointEvent(checkpointEvent)); 
     }
 
-    private void SchedulesOnItemsChanged(EntityOperation obj)
+    private void SchedulesOnItemsChanged(EntityOperation _)
     {
         _conditionsUpdate.Invoke();
     }
@@ -392,9 +392,9 @@ public class PersonCheckpointSessionsManager : IPersonCheckpointSessionManager, 
         AddJobOnDay(pcc, DaysOfWeek.Saturday, DayOfWeek.Saturday, offset);
     }
 
-    private void AddJobOnDay(PersonCheckpointSchedule pcc, DaysOfWeek d, DayOfWeek day, TimeSpan offset)
+    private void AddJobOnDay(PersonCheckpointSchedule pcc, DaysOfWeek dayFlag, DayOfWeek day, TimeSpan offset)
     {
-        if ((pcc.DaysOfWeek & d) != 0)
+        if ((pcc.DaysOfWeek & dayFlag) != 0)
         {
             var start = pcc.Start.ConvertToSVATime(offset);
             var end = pcc.End.ConvertToSVATime(offset);

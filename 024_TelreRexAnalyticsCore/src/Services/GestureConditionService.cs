@@ -72,7 +72,7 @@ public class GestureConditionService : IGestureConditionService, IDisposable
     private void GetChannelGroups() =>
         _channels = _configManager.Channels.ToDictionary(channel => channel.Key, channel => channel.Value.ChannelsGroupsIds);
 
-    private void GestureConditionRepositoryOnItemsChanged(EntityOperation arg1, AlarmConditionDescription arg2) => 
+    private void GestureConditionRepositoryOnItemsChanged(EntityOperation _, AlarmConditionDescription __) => 
         GetGestureConditions();
 
     /// <summary>
