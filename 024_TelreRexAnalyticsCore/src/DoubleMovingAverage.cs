@@ -23,8 +23,6 @@ public class DoubleMovingAverage : MovingAverageBase<double>
         }
         
         var sumValue = valueTuples!.Sum(item => item.Value);
-        var average = sumValue / valueTuples.Count;
-        
-        return average;
+        return sumValue / valueTuples.Count;
     }
 }

@@ -23,9 +23,7 @@ namespace TelreRex.Analytics.Core
             where TPixel : unmanaged, IPixel<TPixel>
         {
             // Clone leaves the input unchanged, and the caller owns and disposes the result.
-            Image<TPixel> result = image.Clone(x => x.AutoOrient());
-
-            return result;
+            return image.Clone(x => x.AutoOrient());
         }
 
         public static Image<TPixel> Resize<TPixel>(this Image<TPixel> input, int maxDim)

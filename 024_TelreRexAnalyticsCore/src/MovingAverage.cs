@@ -113,9 +113,7 @@ namespace TelreRex.Analytics.Core
 
             // The sum starts from default(T), so the add function must treat default as zero.
             T total = values.Aggregate(default(T), (acc, item) => _add(acc, item.Value));
-            T average = _division(total, values.Count);
-
-            return average;
+            return _division(total, values.Count);
         }
     }
 

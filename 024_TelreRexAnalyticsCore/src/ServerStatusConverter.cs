@@ -388,8 +388,7 @@ namespace TelreRex.Analytics.Core
                     // Looked up by exact key, so the spelling "ProcessorStastics" must match the
                     // payload.
                     JArray analytic_analyticsProcessorStastics = (JArray)innerJsonObject["ProcessorStastics"];
-                    var res = analytic_analyticsProcessorStastics.ToObject<IReadOnlyList<ProcessorStastics>>();
-                    messageBus.ProcessorStastics = res;
+                    messageBus.ProcessorStastics = analytic_analyticsProcessorStastics.ToObject<IReadOnlyList<ProcessorStastics>>();
                 }
             }
 
@@ -466,9 +465,7 @@ namespace TelreRex.Analytics.Core
         {
             // Expects an array of objects and returns one entry per element, in order. If given an
             // object, its children are JProperty tokens, and the per-item cast would then throw.
-            var gpuInfo = allGpuToken.Children().Select(GetSingleGpuInfoStatus).ToArray();
-
-            return gpuInfo;
+            return allGpuToken.Children().Select(GetSingleGpuInfoStatus).ToArray();
         }
 
         private TelreRex.Analytics.Core.Services.GpuInfo GetSingleGpuInfoStatus(JToken singleGpuToken)

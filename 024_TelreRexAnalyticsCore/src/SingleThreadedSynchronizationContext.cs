@@ -26,8 +26,7 @@ public sealed class SingleThreadedSynchronizationContext : IDisposable {
         var tcs = new TaskCompletionSource<TResult?>();
         var value = _queue.Writer.WriteAsync(() => {
             try {
-                var res = func.Invoke(arg);
-                tcs.TrySetResult(res);
+                tcs.TrySetResult(func.Invoke(arg));
             }
             catch (Exception ex) {
                 tcs.TrySetException(ex);
@@ -43,8 +42,7 @@ public sealed class SingleThreadedSynchronizationContext : IDisposable {
         var tcs = new TaskCompletionSource<TResult?>();
         var value = _queue.Writer.WriteAsync(new QueueContext(this).Wrap(async () => {
             try {
-                var result = await func(arg);
-                tcs.TrySetResult(result);
+                tcs.TrySetResult(await func(arg));
             }
             catch (Exception ex) {
                 tcs.TrySetException(ex);

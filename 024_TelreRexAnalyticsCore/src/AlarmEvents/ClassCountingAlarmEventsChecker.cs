@@ -148,7 +148,7 @@ namespace TelreRex.Analytics.Core.AlarmEvents
             var channels = ConfigManager.Channels;
             // Only enabled channels with a class counter detector take part; classes come from
             // that detector's limits.
-            var res = channels.Where(ch=>ch.Value.Analytics.Detectors.Any(ds=>ds is ClassCounterDetectorSettings) && ch.Value.IsEnabled).Select(x=>
+            return channels.Where(ch=>ch.Value.Analytics.Detectors.Any(ds=>ds is ClassCounterDetectorSettings) && ch.Value.IsEnabled).Select(x=>
                 {
                     var channelId = x.Key;
                     var channelGroups = x.Value.ChannelsGroupsIds;
@@ -156,7 +156,6 @@ namespace TelreRex.Analytics.Core.AlarmEvents
                     var classes = ccds?.Limits.Select(y => (ObjectClassType)y.ClassType).ToArray();
                     return (channelId, (channelGroups, classes));
                 }).ToDictionary(x=>x.Item1, x=>x.Item2);
-            return res;
         }
 
         public override void Dispose()
