@@ -91,15 +91,13 @@ public abstract class CaptureSource : VideoSourceBase
     private static VideoFrame CreateFrame(
         Mat currentIplFrame, int frameID, TimeSpan timeStamp)
     {
-        var frame = new VideoFrame(
+        return new VideoFrame(
             FrameHelper.CreateRasterImageFromBGR24(
                 currentIplFrame, RasterType.Gpu), null)
         {
             ID = frameID,
             Timestamp = DateTime.MinValue.Add(timeStamp)
         };
-
-        return frame;
     }
 
     protected virtual void CalcNextFrameProperties()

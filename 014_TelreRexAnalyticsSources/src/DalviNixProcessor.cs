@@ -120,9 +120,7 @@ public class DalviNixProcessor: IAnalyticsProcessor
     [NotNull]
     private IReadOnlyList<AnalyticsObject> GetObjects(IReadOnlyList<float> results)
     {
-        IReadOnlyList<AnalyticsObject> objects = Array.Empty<AnalyticsObject>();
-
-        return objects;
+        return Array.Empty<AnalyticsObject>();
     }
 
     

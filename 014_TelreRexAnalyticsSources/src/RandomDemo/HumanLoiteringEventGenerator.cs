@@ -21,7 +21,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 
 		public AnalyticsEvent Create(DateTime timestamp)
 		{
-			var ev = new HumanLoiteringEvent
+			return new HumanLoiteringEvent
 			{
 				AreaID = _random.RandomPercent(0, _settings.Areas.Count - 1),
 				LoiteringTime = _random.RandomTimeSpan(0,5000),
@@ -32,8 +32,6 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 
 				ObjectID = _random.RandomID(),
 			};
-			
-			return ev;
 		}		
 	}
 }

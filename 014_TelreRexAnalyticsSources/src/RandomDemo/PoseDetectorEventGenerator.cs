@@ -32,7 +32,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 			if ((poses & PersonPose.Lying) > 0) variants.Add(PersonPose.Lying);
 
 			var pose = _random.RandomPercent(0, variants.Count);
-			var ev = new PoseDetectedEvent
+			return new PoseDetectedEvent
 			{
 				Pose = variants[pose],
 				PoseConfidence = _random.RandomPercent(0,101) / 100f,
@@ -45,8 +45,6 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 				ClassType = ObjectClassType.Human,
 				ObjectID = _random.RandomID(),
 			};
-			
-			return ev;
 		}		
 	}
 	

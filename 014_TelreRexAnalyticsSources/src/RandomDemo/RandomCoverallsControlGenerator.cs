@@ -38,13 +38,11 @@ internal class RandomCoverallsControlGenerator : IRandomEventGenerator
     {
         // If the upper bound is exclusive, this yields 0 or 1 with equal odds.
         var type = _random.RandomPercent(0, 2);
-        PersonalControlEvent e = type switch
+        return type switch
         {
             0 => new NoTopCoverallsEvent(),
             1 => new NoBottomCoverallsEvent(),
             _ => new NoTopCoverallsEvent()
         };
-
-        return e;
     }
 }

@@ -133,7 +133,7 @@ internal class RandomLicensePlateEventGenerator : IRandomEventGenerator
     {
         var eventType =  _random.RandomElement(PossibleEventTypes);
 
-        AnalyticsEvent e = eventType switch
+        return eventType switch
         {
             EventType.RecognizedRandom => CreateRecognizedEvent(timestamp, null),
             EventType.Known => CreateRecognizedEvent(timestamp, KnownCars),
@@ -141,7 +141,6 @@ internal class RandomLicensePlateEventGenerator : IRandomEventGenerator
             EventType.NotFound => CreateNotFoundEvent(timestamp),
             _ => throw new ArgumentOutOfRangeException()
         };
-        return e;
     }
 
     private LicensePlateRecognizedEvent CreateRecognizedEvent(DateTime timestamp,
@@ -163,7 +162,7 @@ internal class RandomLicensePlateEventGenerator : IRandomEventGenerator
             country = _random.RandomElement(Countries);
         }
 
-        var e = new LicensePlateRecognizedEvent
+        return new LicensePlateRecognizedEvent
         {
             EventTime = timestamp,
             NumberID = _random.RandomID(),
@@ -180,13 +179,11 @@ internal class RandomLicensePlateEventGenerator : IRandomEventGenerator
                 ObjectClassType.Vehicle
             })
         };
-
-        return e;
     }
 
     private LicensePlateNotRecognizedEvent CreateNotRecognizedEvent(DateTime timestamp)
     {
-        var e = new LicensePlateNotRecognizedEvent
+        return new LicensePlateNotRecognizedEvent
         {
             EventTime = timestamp,
             NumberID = _random.RandomID(),
@@ -197,8 +194,6 @@ internal class RandomLicensePlateEventGenerator : IRandomEventGenerator
             Speed = _random.RandomFloat(0,100),
             Direction = _random.RandomElement(PossibleDirections),
         };
-
-        return e;
     }
 
     /// <summary>
@@ -206,7 +201,7 @@ internal class RandomLicensePlateEventGenerator : IRandomEventGenerator
     /// </summary>
     private LicensePlateNumberNotFoundEvent CreateNotFoundEvent(DateTime timestamp)
     {
-        var e = new LicensePlateNumberNotFoundEvent()
+        return new LicensePlateNumberNotFoundEvent()
         {
             EventTime = timestamp,
             NumberID = _random.RandomID(),
@@ -216,8 +211,6 @@ internal class RandomLicensePlateEventGenerator : IRandomEventGenerator
             Speed = _random.RandomFloat(0,100),
             Direction = _random.RandomElement(PossibleDirections),
         };
-
-        return e;
     }
 
     /// <summary>

@@ -26,7 +26,7 @@ internal class RandomWagonEventGenerator : IRandomEventGenerator
     /// </summary>
     private WagonNumberRecognizedEvent CreateRecognizedEvent(DateTime timestamp)
     {
-        var e = new WagonNumberRecognizedEvent
+        return new WagonNumberRecognizedEvent
         {
             EventTime = timestamp,
             NumberID = _random.RandomID(),
@@ -36,13 +36,11 @@ internal class RandomWagonEventGenerator : IRandomEventGenerator
             Direction = _random.RandomElement(PossibleDirections),
             WagonType = WagonNumberType.Wagon
         };
-
-        return e;
     }
 
     private WagonNumberNotRecognizedEvent CreateNotRecognizedEvent(DateTime timestamp)
     {
-        var e = new WagonNumberNotRecognizedEvent
+        return new WagonNumberNotRecognizedEvent
         {
             EventTime = timestamp,
             NumberID = _random.RandomID(),
@@ -52,8 +50,6 @@ internal class RandomWagonEventGenerator : IRandomEventGenerator
             Direction = _random.RandomElement(PossibleDirections),
             WagonType = WagonNumberType.Loco
         };
-
-        return e;
     }
 
     public AnalyticsEvent Create(DateTime timestamp)

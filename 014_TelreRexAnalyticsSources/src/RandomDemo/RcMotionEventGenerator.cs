@@ -22,7 +22,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 
 		public AnalyticsEvent Create(DateTime timestamp)
 		{
-			var ev = new MotionDetectedEvent
+			return new MotionDetectedEvent
 			{
 				EventTime = timestamp,
 				Region = _random.RandomRect(),
@@ -31,8 +31,6 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 				ClassType = TryGetRandomObjectClass((ObjectClassType)_settings.Classes),
 				ClassConfidence = _random.RandomPercent(0, 101) / 100f,
 			};
-			
-			return ev;
 		}
 
 		/// <summary>
