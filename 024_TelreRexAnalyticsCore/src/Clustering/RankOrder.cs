@@ -177,10 +177,8 @@ namespace TelreRex.Analytics.Core.Clustering
             }
 
             // Empty containers are the absorbed ones and are dropped.
-            var result = containers.Where(nc => nc.Count > 0)
+            return containers.Where(nc => nc.Count > 0)
                 .Select(nc => new Cluster(nc.SelectMany(x => x))).ToList();
-
-            return result;
         }
 
         /// <summary>
