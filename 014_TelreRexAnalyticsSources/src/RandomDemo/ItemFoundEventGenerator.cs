@@ -39,30 +39,30 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 
 		private ItemFoundEvent GenerateEv(Item item)
 		{
-			var _itemVariant = new List<Item>();
+			var variants = new List<Item>();
 			// None is kept so the pick has something to choose. No branch below maps it, so the
 			// result is null.
-			if (item == Item.NoItem) _itemVariant.Add(Item.NoItem);
-			if ((item & Item.Knife) == Item.Knife) _itemVariant.Add(Item.Knife);
+			if (item == Item.NoItem) variants.Add(Item.NoItem);
+			if ((item & Item.Knife) == Item.Knife) variants.Add(Item.Knife);
 
-			if ((item & Item.Backpack) == Item.Backpack) _itemVariant.Add(Item.Backpack);
+			if ((item & Item.Backpack) == Item.Backpack) variants.Add(Item.Backpack);
 
-			if ((item & Item.Gun) == Item.Gun) _itemVariant.Add(Item.Gun);
+			if ((item & Item.Gun) == Item.Gun) variants.Add(Item.Gun);
 
-			if ((item & Item.Phone) == Item.Phone) _itemVariant.Add(Item.Phone);
+			if ((item & Item.Phone) == Item.Phone) variants.Add(Item.Phone);
 
-			if ((item & Item.Shocker) == Item.Shocker) _itemVariant.Add(Item.Shocker);
+			if ((item & Item.Shocker) == Item.Shocker) variants.Add(Item.Shocker);
 
-			if ((item & Item.Spray) == Item.Spray) _itemVariant.Add(Item.Spray);
+			if ((item & Item.Spray) == Item.Spray) variants.Add(Item.Spray);
 
-			if ((item & Item.Stick) == Item.Stick) _itemVariant.Add(Item.Stick);
+			if ((item & Item.Stick) == Item.Stick) variants.Add(Item.Stick);
 
 			// Index into the variant list, with an exclusive upper bound. With Knife and Gun set,
 			// it is 0 or 1.
-			var pose = _random.RandomPercent(0, _itemVariant.Count);
+			var variantIndex = _random.RandomPercent(0, variants.Count);
 			// Stays null unless one of the item branches below matches the picked variant.
 			ItemFoundEvent ev = null;
-			if (_itemVariant[pose] == Item.Knife)
+			if (variants[variantIndex] == Item.Knife)
 			{
 				// Every branch sets ItemConfidence to a value from 0.00 to 1.00 in steps of 0.01.
 				ev = new KnifeFoundEvent
@@ -70,42 +70,42 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 					ItemConfidence = _random.RandomPercent(0, 101) / 100f
 				};
 			}
-			if (_itemVariant[pose] == Item.Backpack)
+			if (variants[variantIndex] == Item.Backpack)
 			{
 				ev = new BackpackFoundEvent
 				{
 					ItemConfidence = _random.RandomPercent(0, 101) / 100f
 				};
 			}
-			if (_itemVariant[pose] == Item.Gun)
+			if (variants[variantIndex] == Item.Gun)
 			{
 				ev = new GunFoundEvent
 				{
 					ItemConfidence = _random.RandomPercent(0, 101) / 100f
 				};
 			}
-			if (_itemVariant[pose] == Item.Phone)
+			if (variants[variantIndex] == Item.Phone)
 			{
 				ev = new PhoneFoundEvent
 				{
 					ItemConfidence = _random.RandomPercent(0, 101) / 100f
 				};
 			}
-			if (_itemVariant[pose] == Item.Shocker)
+			if (variants[variantIndex] == Item.Shocker)
 			{
 				ev = new ShockerFoundEvent
 				{
 					ItemConfidence = _random.RandomPercent(0, 101) / 100f
 				};
 			}
-			if (_itemVariant[pose] == Item.Spray)
+			if (variants[variantIndex] == Item.Spray)
 			{
 				ev = new SprayFoundEvent
 				{
 					ItemConfidence = _random.RandomPercent(0, 101) / 100f
 				};
 			}
-			if (_itemVariant[pose] == Item.Stick)
+			if (variants[variantIndex] == Item.Stick)
 			{
 				ev = new StickFoundEvent
 				{

@@ -55,13 +55,13 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 			if ((equipment & ProtectiveEquipment.SafetyRope) == ProtectiveEquipment.SafetyRope) equipmentVariant.Add(ProtectiveEquipment.SafetyRope);
 			if ((equipment & ProtectiveEquipment.Cap) == ProtectiveEquipment.Cap) equipmentVariant.Add(ProtectiveEquipment.Cap);
 
-			// Index into the variant list, with an exclusive upper bound. The name pose is reused
-			// here from the pose generator.
-			var pose = _random.RandomPercent(0, equipmentVariant.Count);
+			// Index into the variant list, with an exclusive upper bound. The name variantIndex is reused
+			// here from the variantIndex generator.
+			var variantIndex = _random.RandomPercent(0, equipmentVariant.Count);
 			// Only one branch can match the picked variant. Any variant without a branch leaves
 			// the event null.
 			NoProtectiveEquipmentEvent ev = null;
-			if (equipmentVariant[pose] == ProtectiveEquipment.Glasses)
+			if (equipmentVariant[variantIndex] == ProtectiveEquipment.Glasses)
 			{
 				// Every branch sets the confidence to a value from 0.00 to 1.00 in steps of 0.01.
 				ev = new NoGlassesEvent
@@ -70,7 +70,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 				};
 			}
 
-			if (equipmentVariant[pose] == ProtectiveEquipment.Respirator)
+			if (equipmentVariant[variantIndex] == ProtectiveEquipment.Respirator)
 			{
 				ev = new NoRespiratorEvent
 				{
@@ -78,7 +78,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 				};
 			}
 
-			if (equipmentVariant[pose] == ProtectiveEquipment.Gloves)
+			if (equipmentVariant[variantIndex] == ProtectiveEquipment.Gloves)
 			{
 				ev = new NoGlovesEvent
 				{
@@ -86,7 +86,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 				};
 			}
 
-			if (equipmentVariant[pose] == ProtectiveEquipment.Boots)
+			if (equipmentVariant[variantIndex] == ProtectiveEquipment.Boots)
 			{
 				ev = new NoBootsEvent
 				{
@@ -94,21 +94,21 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 				};
 			}
 
-			if (equipmentVariant[pose] == ProtectiveEquipment.GasMask)
+			if (equipmentVariant[variantIndex] == ProtectiveEquipment.GasMask)
 			{
 				ev = new NoGasMaskEvent
 				{
 					NoEquipmentConfidence = _random.RandomPercent(0, 101) / 100f
 				};
 			}
-			if (equipmentVariant[pose] == ProtectiveEquipment.Babushka)
+			if (equipmentVariant[variantIndex] == ProtectiveEquipment.Babushka)
 			{
 				ev = new NoBabushkaEvent
 				{
 					NoEquipmentConfidence = _random.RandomPercent(0, 101) / 100f
 				};
 			}
-			if (equipmentVariant[pose] == ProtectiveEquipment.Headphones)
+			if (equipmentVariant[variantIndex] == ProtectiveEquipment.Headphones)
 			{
 				ev = new NoHeadphonesEvent
 				{
@@ -116,7 +116,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 				};
 			}
 
-			if (equipmentVariant[pose] == ProtectiveEquipment.Helmet)
+			if (equipmentVariant[variantIndex] == ProtectiveEquipment.Helmet)
 			{
 				ev = new NoHelmetEvent
 				{
@@ -124,7 +124,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 				};
 			}
 
-			if (equipmentVariant[pose] == ProtectiveEquipment.SafetyRope)
+			if (equipmentVariant[variantIndex] == ProtectiveEquipment.SafetyRope)
 			{
 				ev = new NoSafetyRopeEvent
 				{
@@ -132,7 +132,7 @@ namespace TelreRex.Analytics.Sources.RandomDemo
 				};
 			}
 
-			if (equipmentVariant[pose] == ProtectiveEquipment.Cap)
+			if (equipmentVariant[variantIndex] == ProtectiveEquipment.Cap)
 			{
 				ev = new NoCapEvent
 				{
