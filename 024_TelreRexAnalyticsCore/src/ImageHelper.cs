@@ -186,8 +186,8 @@ namespace TelreRex.Analytics.Core
 		{
 			// Clamped to 1, so a size larger than the canvas maps to the full canvas.
 			return new DrawingSizeF(
-				Math.Min(1f, (float)absoluteSize.Width / canvasSize.Width),
-				Math.Min(1f, (float)absoluteSize.Height / canvasSize.Height));
+				Math.Min(FrameMax, (float)absoluteSize.Width / canvasSize.Width),
+				Math.Min(FrameMax, (float)absoluteSize.Height / canvasSize.Height));
 		}
 
 		public static DrawingPoint ConvertToAbsolute(DrawingPointF relative, DrawingSize canvasSize)

@@ -129,7 +129,7 @@ namespace TelreRex.Analytics.Core.Clustering
             return false;
         }
 
-        private static double GetPhi(Cluster clA, Cluster clB, int k = 10)
+        private static double GetPhi(Cluster clA, Cluster clB, int k = K)
         {
             var sum = clA.Sum(t => t.GetAverageDist(k)) +
                       clB.Sum(t => t.GetAverageDist(k));
