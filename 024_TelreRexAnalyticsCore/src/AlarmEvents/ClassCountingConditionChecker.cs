@@ -198,14 +198,14 @@ internal class ClassCountingConditionHighChecker : ClassCountingConditionChecker
             // The intersection with the largest object count wins; on a tie the later one in the
             // list is kept.
             var intersectionInfo = intersectionInfos.Aggregate((a, b) => a.ObjNums > b.ObjNums ? a : b);
-            int res = intersectionInfo.ObjNums;
+            int objectCount = intersectionInfo.ObjNums;
             // Strictly above the threshold: a count equal to Condition.Value raises nothing.
-            if (res > Condition.Value)
+            if (objectCount > Condition.Value)
             {
                 var trackingTime = intersectionInfo.TrackingTime;
                 var guids = intersectionInfo.Guids;
                 return new ClassCountingHighAlarmEvent(Condition, intersectionInfo.Time, notifyEvent, guids, channelId,
-                    Condition.ClassType, res, trackingTime);
+                    Condition.ClassType, objectCount, trackingTime);
             }
         }
 
