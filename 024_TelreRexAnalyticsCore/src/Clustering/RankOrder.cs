@@ -129,7 +129,7 @@ namespace TelreRex.Analytics.Core.Clustering
             return false;
         }
 
-        private static double GetPhi(Cluster clA, Cluster clB, int k = 10)
+        private static double GetPhi(Cluster clA, Cluster clB, int k = K)
         {
             var sum = clA.Sum(t => t.GetAverageDist(k)) +
                       clB.Sum(t => t.GetAverageDist(k));
@@ -177,10 +177,8 @@ namespace TelreRex.Analytics.Core.Clustering
             }
 
             // Empty containers are the absorbed ones and are dropped.
-            var result = containers.Where(nc => nc.Count > 0)
+            return containers.Where(nc => nc.Count > 0)
                 .Select(nc => new Cluster(nc.SelectMany(x => x))).ToList();
-
-            return result;
         }
 
         /// <summary>
