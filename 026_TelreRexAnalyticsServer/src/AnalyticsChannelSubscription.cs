@@ -121,9 +121,9 @@ public sealed class AnalyticsChannelSubscription : IChannelInteraction, IDisposa
         return new SuccessSocketConnectReport();
     }
 
-    private void OnNewFrame(Analytics.SDK.FrameResponseObject o)
+    private void OnNewFrame(Analytics.SDK.FrameResponseObject frame)
     {
-        _imageQueue.TryAdd(GetVideoMessage(o, Channel));
+        _imageQueue.TryAdd(GetVideoMessage(frame, Channel));
     }
 
     public void Dispose()

@@ -53,7 +53,7 @@ namespace TelreRex.AnalyticsServer
 
         public override async Task<IConnectionReport> ConnectAsync(ServerConnectionInfo info, CancellationToken cancellationToken)
         {
-            var report = info.ConnectionReportFactory;
+            var reportFactory = info.ConnectionReportFactory;
             try
             {
                 var handler = new AnalyticsServerChecker.ConnectionHandler(ServerUri, LoginAction);
@@ -67,7 +67,7 @@ namespace TelreRex.AnalyticsServer
                 {
                     _connectionErrors.AddUnauthorizedAccessError();
                     Disconnect();
-                    return report.CreateAuthError();
+                    return reportFactory.CreateAuthError();
                 }
 
                 ConstructServer(status.ServerInfo);
@@ -77,43 +77,43 @@ namespace TelreRex.AnalyticsServer
 
                 ((ServerAnalytics)Analytics).Start();
                 ServerState = ServerState.ChannelsLoaded;
-                return report.CreateSuccess();
+                return reportFactory.CreateSuccess();
             }
             catch (OperationCanceledException)
             {
                 _connectionErrors.AddOperationCanceledError();
                 Disconnect();
-                return report.CreateNotResponding();
+                return reportFactory.CreateNotResponding();
             }
             catch (UnauthorizedAccessException)
             {
                 _connectionErrors.AddUnauthorizedAccessError();
                 Disconnect();
-                return report.CreateInvalidCredential();
+                return reportFactory.CreateInvalidCredential();
             }
             catch (NotAuthException exception)
             {
                 _connectionErrors.AddPermissionError(exception.Message);
                 Disconnect();
-                return report.CreateAuthError();
+                return reportFactory.CreateAuthError();
             }
             catch (ConnectFailureException)
             {
                 _connectionErrors.AddServerUnavailableError();
                 Disconnect();
-                return report.CreateNotResponding();
+                return reportFactory.CreateNotResponding();
             }
             catch (HttpTimeoutException)
             {
                 _connectionErrors.AddServerUnavailableError();
                 Disconnect();
-                return report.CreateNotResponding();
+                return reportFactory.CreateNotResponding();
             }
             catch (Exception exception)
             {
                 _connectionErrors.AddUnknownError(exception);
                 Disconnect();
-                return report.CreateUnknownError(exception);
+                return reportFactory.CreateUnknownError(exception);
             }
         }
 

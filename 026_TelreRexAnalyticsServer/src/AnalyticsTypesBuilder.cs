@@ -606,9 +606,9 @@ public static class AnalyticsTypesBuilder
                 }
 
             case AnalyticsDetectorType.Intrusion:
-                if (detectorClass.DetectorSettings is IntrusionAreasSettings intersectionDetectorSettings)
+                if (detectorClass.DetectorSettings is IntrusionAreasSettings intrusionDetectorSettings)
                 {
-                    return new IntrusionDetectorSettings(Convert(intersectionDetectorSettings.Areas));
+                    return new IntrusionDetectorSettings(Convert(intrusionDetectorSettings.Areas));
                 }
                 else
                 {
@@ -616,9 +616,9 @@ public static class AnalyticsTypesBuilder
                 }
 
             case AnalyticsDetectorType.RcIntrusion:
-                if (detectorClass.DetectorSettings is RcIntrusionAreasSettings rcIntersectionDetectorSettings)
+                if (detectorClass.DetectorSettings is RcIntrusionAreasSettings rcIntrusionDetectorSettings)
                 {
-                    return new RcIntrusionDetectorSettings(Convert(rcIntersectionDetectorSettings.Areas));
+                    return new RcIntrusionDetectorSettings(Convert(rcIntrusionDetectorSettings.Areas));
                 }
                 else
                 {

@@ -64,15 +64,15 @@ public class ClassCountingConditionsBuilder : IServerConditions
                 // timeout, so one slow condition stops after 20 seconds. The caller's token is not
                 // passed to these reads.
                 using var cancellation = new CancellationTokenSource(GetParameters().Timeout);
-                var field = await HttpService.ClassCountingCondition.ReadAsync(description.Id, GetParameters(),
+                var serverCondition = await HttpService.ClassCountingCondition.ReadAsync(description.Id, GetParameters(),
                     cancellation.Token);
                 // A condition that no longer resolves is skipped, not turned into an entry.
-                if (field == null) continue;
+                if (serverCondition == null) continue;
                 // With withDeleted false, deleted conditions are skipped. With true, every
                 // condition is kept, deleted or not.
-                if (!withDeleted && field.IsDeleted != withDeleted) continue;
+                if (!withDeleted && serverCondition.IsDeleted != withDeleted) continue;
 
-                var condition = Create(field);
+                var condition = Create(serverCondition);
 
                 rules.Add(condition);
             }
@@ -107,11 +107,11 @@ public class ClassCountingConditionsBuilder : IServerConditions
         {
             // Only the first item returned for the id is read and converted. An empty result falls
             // through to the empty-id condition below.
-            foreach (var _ in await HttpService.ClassCountingCondition.ReadAsync(new[] { id }, GetParameters(),
+            foreach (var listedCondition in await HttpService.ClassCountingCondition.ReadAsync(new[] { id }, GetParameters(),
                          cancellationToken))
             {
                 using var cancellation = new CancellationTokenSource(GetParameters().Timeout);
-                var classCountingCondition = await HttpService.ClassCountingCondition.ReadAsync(_.Id,
+                var classCountingCondition = await HttpService.ClassCountingCondition.ReadAsync(listedCondition.Id,
                     GetParameters(), cancellation.Token);
                 return Create(classCountingCondition);
             }
@@ -148,8 +148,8 @@ public class ClassCountingConditionsBuilder : IServerConditions
         // the next is requested.
         foreach (var items in eventsIds.SplitIntoPages(1))
         {
-            var findedEvents = new GetEventsRequest(items, request.WithPictures);
-            foreach (var eventItem in await GetAlarmEventsAsync(findedEvents, cancellationToken).ConfigureAwait(false))
+            var eventsRequest = new GetEventsRequest(items, request.WithPictures);
+            foreach (var eventItem in await GetAlarmEventsAsync(eventsRequest, cancellationToken).ConfigureAwait(false))
             {
                 yield return eventItem;
             }

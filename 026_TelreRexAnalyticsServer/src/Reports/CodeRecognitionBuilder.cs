@@ -70,8 +70,8 @@ public class CodeRecognitionBuilder : ICodeRecognition, ICodeSearch {
 			var findResponse = await FindEventsAsync(findRequest, cancellationToken).ConfigureAwait(false);
 			// The ids are passed on in the order the search returned them, and the second argument
 			// asks for stored images so that Scene can be filled.
-			var response     = new GetEventsRequest(findResponse.Ids, true);
-			return await GetEventsAsync(response, cancellationToken).ConfigureAwait(false);
+			var getRequest   = new GetEventsRequest(findResponse.Ids, true);
+			return await GetEventsAsync(getRequest, cancellationToken).ConfigureAwait(false);
 		}
 		catch (Exception ex) {
 			throw AnalyticsExceptionEx.WrapException(ex, false);

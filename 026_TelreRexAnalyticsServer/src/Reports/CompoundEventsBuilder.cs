@@ -91,10 +91,10 @@ public class CompoundEventsBuilder: ICompoundEvents
 
         try
         {
-            var requestEx = ConvertRequest(request);
+            var serverRequest = ConvertRequest(request);
 
             var response = await HttpService.GestureConditionEvents.GetEventsAsync(
-                requestEx, GetParameters(), cancellationToken)
+                serverRequest, GetParameters(), cancellationToken)
                 .ConfigureAwait(false);
 
             return CreateEvents(response);
@@ -216,9 +216,9 @@ public class CompoundEventsBuilder: ICompoundEvents
     /// <summary>
     /// Copies a person group into a GroupList tagged with this server as its source.
     /// </summary>
-    private GroupList? ToGroupList(PersonGroup? groupList)
+    private GroupList? ToGroupList(PersonGroup? personGroup)
     {
-        if (groupList == null)
+        if (personGroup == null)
         {
             return null;
         }
@@ -226,9 +226,9 @@ public class CompoundEventsBuilder: ICompoundEvents
         return new GroupList
         {
             SourceServer = Server.Marker,
-            Color = groupList.Color,
-            ID = groupList.ID,
-            Name = groupList.Name
+            Color = personGroup.Color,
+            ID = personGroup.ID,
+            Name = personGroup.Name
         };
     }
 

@@ -79,7 +79,7 @@ public class CovidVerificationBuilder : ICovidVerification, ICodeSearch
         {
             // No start or end time is set, so the search is bounded only by the markers, Count and
             // the descending order.
-            var workerRequest = new FindCodeEventsRequest()
+            var findRequest = new FindCodeEventsRequest()
             {
                 Markers = request.Markers,
                 Count = request.Count,
@@ -88,11 +88,11 @@ public class CovidVerificationBuilder : ICovidVerification, ICodeSearch
 
             // Two round trips: the find call yields only event ids, newest first and capped at
             // Count, and the get call then fetches those events with images.
-            var modelResponse = await FindEventsAsync(workerRequest, cancellationToken)
+            var findResponse = await FindEventsAsync(findRequest, cancellationToken)
                 .ConfigureAwait(false);
 
-            var modelRequest = new GetEventsRequest(modelResponse.Ids, true);
-            return await GetEventsAsync(modelRequest, cancellationToken)
+            var getRequest = new GetEventsRequest(findResponse.Ids, true);
+            return await GetEventsAsync(getRequest, cancellationToken)
                 .ConfigureAwait(false);
         }
         catch (Exception ex)

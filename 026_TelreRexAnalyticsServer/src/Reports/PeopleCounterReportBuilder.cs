@@ -157,13 +157,13 @@ namespace TelreRex.AnalyticsServer.Reports
         /// </summary>
         private Task<CounterReport> GetCounterReportAsync(int channelID, DateTime date, CancellationToken cancellationToken)
         {
-            var serverSaver = new RequestParameters
+            var parameters = new RequestParameters
             {
                 ServerAddress = Server.ServerUri,
                 Timeout = RequestTimeout,
                 User = Server.ServerUser
             };
-            return HttpService.Events.GetCounterReportAsync(date, channelID.ToString(), serverSaver, cancellationToken);
+            return HttpService.Events.GetCounterReportAsync(date, channelID.ToString(), parameters, cancellationToken);
         }
 
         #endregion

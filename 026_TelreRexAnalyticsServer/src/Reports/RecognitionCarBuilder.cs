@@ -500,16 +500,16 @@ namespace TelreRex.AnalyticsServer.Reports
             }
         }
 
-        private static CarAddInfo Convert(AddCarProperties addCarGroup)
+        private static CarAddInfo Convert(AddCarProperties car)
         {
             return new CarAddInfo
             {
-                AutoOwnerID = addCarGroup.OwnerId,
-                ColorId = addCarGroup.ColorId,
-                Groups = addCarGroup.GroupIds.Select(x => new TelreRex.Analytics.SDK.CarGroup { ID = x }).ToList(),
-                Number = addCarGroup.CarNumber.Number,
-                Country = addCarGroup.CarNumber.Country,
-                ModelID = addCarGroup.ModelId
+                AutoOwnerID = car.OwnerId,
+                ColorId = car.ColorId,
+                Groups = car.GroupIds.Select(x => new TelreRex.Analytics.SDK.CarGroup { ID = x }).ToList(),
+                Number = car.CarNumber.Number,
+                Country = car.CarNumber.Country,
+                ModelID = car.ModelId
             };
         }
 
