@@ -80,8 +80,7 @@ public sealed class AnalyticsChannelSubscription : IChannelInteraction, IDisposa
                 // delay between frames.
                 while (TryGetNextMessage(out var message) && message != null)
                 {
-                    ValueTask flush = channelWriter.WriteAsync(message, cancellationToken);
-                    await flush.ConfigureAwait(false);
+                    await channelWriter.WriteAsync(message, cancellationToken).ConfigureAwait(false);
                 }
                 
                 // Short pause when the queue is empty, to avoid a busy spin.

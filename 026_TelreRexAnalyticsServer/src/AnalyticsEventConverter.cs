@@ -144,8 +144,7 @@ internal class AnalyticsEventConverter
     {
         // Compound events carry no camera source of their own, so they always get the empty
         // marker.
-        var marker = Marker.Empty;
-        return AnalyticsTypesBuilder.CreateEvent(compoundEvent, marker, Server.Marker);
+        return AnalyticsTypesBuilder.CreateEvent(compoundEvent, Marker.Empty, Server.Marker);
     }
 
     /// <summary>

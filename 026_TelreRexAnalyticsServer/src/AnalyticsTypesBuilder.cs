@@ -363,9 +363,7 @@ public static class AnalyticsTypesBuilder
         }
 
         var result = converter.Convert(channel, serverMarker, ev);
-        var @event = result ?? new UnknownAnalyticsEvent(channel, serverMarker);
-
-        return @event;
+        return result ?? new UnknownAnalyticsEvent(channel, serverMarker);
     }
 
 

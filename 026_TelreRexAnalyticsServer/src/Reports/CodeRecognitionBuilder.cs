@@ -47,8 +47,7 @@ public class CodeRecognitionBuilder : ICodeRecognition, ICodeSearch {
 			var result = await HttpService.CodeRecognition.GetCodeEventsAsync(recognitionRequest,
 				GetParameters(),
 				cancellationToken).ConfigureAwait(false);
-			var generated = result.Events.Select(Convert).ToList();
-			return new CodeAppearanceResponse { Appearances = generated };
+			return new CodeAppearanceResponse { Appearances = result.Events.Select(Convert).ToList() };
 		}
 		catch (Exception ex) {
 			throw AnalyticsExceptionEx.WrapException(ex, false);
@@ -124,8 +123,7 @@ public class CodeRecognitionBuilder : ICodeRecognition, ICodeSearch {
 				GetParameters(),
 				cancellationToken).ConfigureAwait(false);
 
-			var allEvents = CreateEvents(result);
-			return new CodeAlarmAppearanceResponse(allEvents);
+			return new CodeAlarmAppearanceResponse(CreateEvents(result));
 		}
 		catch (Exception ex) {
 			throw AnalyticsExceptionEx.WrapException(ex, false);

@@ -118,8 +118,7 @@ namespace TelreRex.AnalyticsServer.Reports
                 yield break;
 	        }
 
-            var squash = SquashHours(byHourResults);
-            yield return squash;
+            yield return SquashHours(byHourResults);
         }
 
         /// <summary>
