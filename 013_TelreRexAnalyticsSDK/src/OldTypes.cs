@@ -39,7 +39,7 @@ namespace TelreRex.Analytics.SDK
     {
       ChannelStatus GetChannel(ChannelStatusOld channelStatusOld)
       {
-        var s = channelStatusOld.Source.SourceStatistics;
+        var statistics = channelStatusOld.Source.SourceStatistics;
 
         return new ChannelStatus
         {
@@ -51,14 +51,14 @@ namespace TelreRex.Analytics.SDK
             FileVideoSourceStatistics = channelStatusOld.Source.FileVideoSourceStatistics,
             SourceStatistics = new TelreRexSourceStatistics
             {
-              AverageTimeDecoding        = s.AverageTimeDecoding,
-              CountDisposedFrames        = s.CountDisposedFrames,
-              CountFrames                = s.CountFrames,
-              CountQueue                 = s.CountQueue,
-              CountReconnect             = s.CountReconnect,
-              FramesInSecondFractional   = s.FramesInSecond,
-              RealTimeLag                = s.RealTimeLag,
-              SourceFramesInSecond       = s.SourceFramesInSecond
+              AverageTimeDecoding        = statistics.AverageTimeDecoding,
+              CountDisposedFrames        = statistics.CountDisposedFrames,
+              CountFrames                = statistics.CountFrames,
+              CountQueue                 = statistics.CountQueue,
+              CountReconnect             = statistics.CountReconnect,
+              FramesInSecondFractional   = statistics.FramesInSecond,
+              RealTimeLag                = statistics.RealTimeLag,
+              SourceFramesInSecond       = statistics.SourceFramesInSecond
             }
           }
         };

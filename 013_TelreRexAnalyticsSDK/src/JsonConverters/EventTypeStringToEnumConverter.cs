@@ -19,7 +19,7 @@ namespace TelreRex.Analytics.SDK.JsonConverters
 
       string FirstString(string value) => names.FirstOrDefault(x => string.Equals(x, value, StringComparison.OrdinalIgnoreCase));
 
-      var v = reader.TokenType switch
+      var parsed = reader.TokenType switch
       {
         JsonToken.Integer =>
           Enum.GetValues(enumType).Cast<int>().Contains(Convert.ToInt32(reader.Value))
@@ -33,9 +33,9 @@ namespace TelreRex.Analytics.SDK.JsonConverters
           null
       };
 
-      if (v != null)
+      if (parsed != null)
       {
-        return v;
+        return parsed;
       }
 
       // Matches by the name of EventType.Unknown, so any enum with a member of that name, in any

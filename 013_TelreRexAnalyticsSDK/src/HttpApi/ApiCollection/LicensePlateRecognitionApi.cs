@@ -69,7 +69,7 @@ namespace TelreRex.Analytics.SDK.HttpApi.ApiCollection
         [Obsolete]
         public async Task<IReadOnlyList<GetCarProperties>> GetAllCarsAsync(string[] fields, PageRequestParameters requestParameters, RequestParameters parameters, CancellationToken cancellationToken)
         {
-            var more = string.Empty;
+            var query = string.Empty;
             if (fields != null)
             {
                 // Only the five exact, case-sensitive names are mapped to their lowercase query
@@ -91,7 +91,7 @@ namespace TelreRex.Analytics.SDK.HttpApi.ApiCollection
                 // If every entry was dropped, or the array was empty, no fields parameter is sent
                 // at all rather than an empty one.
                 if (fields.Length != 0)
-                    more = "?fields=" + string.Join(",", fields);
+                    query = "?fields=" + string.Join(",", fields);
             }
             if (requestParameters != null)
             {
@@ -107,10 +107,10 @@ namespace TelreRex.Analytics.SDK.HttpApi.ApiCollection
                 // The separator depends on whether the fields part was written: with fields the
                 // result is "?fields=model,color&offset=10&limit=50", without it
                 // "?offset=10&limit=50".
-                if (!string.IsNullOrEmpty(more)) more += "&"; else more = "?";
-                more += queryParams.ToString();
+                if (!string.IsNullOrEmpty(query)) query += "&"; else query = "?";
+                query += queryParams.ToString();
             }
-            var route = BaseRoute + "/cars" + more;
+            var route = BaseRoute + "/cars" + query;
             // The response is read as a List and then returned through the read-only interface, so
             // this method awaits instead of passing the task through.
             return await m_HttpMethods.JsonGetAsync<List<GetCarProperties>>(route, parameters, JsonSerializerSettings, cancellationToken).ConfigureAwait(false);
@@ -414,7 +414,7 @@ namespace TelreRex.Analytics.SDK.HttpApi.ApiCollection
 
         public async Task<IReadOnlyList<GetCarProperties>> GetAllCarsAsync(string[] fields, PageRequestParameters requestParameters, CancellationToken cancellationToken)
         {
-            var more = string.Empty;
+            var query = string.Empty;
             if (fields != null)
             {
                 // Only the five exact, case-sensitive names are mapped to their lowercase query
@@ -436,7 +436,7 @@ namespace TelreRex.Analytics.SDK.HttpApi.ApiCollection
                 // If every entry was dropped, or the array was empty, no fields parameter is sent
                 // at all rather than an empty one.
                 if (fields.Length != 0)
-                    more = "?fields=" + string.Join(",", fields);
+                    query = "?fields=" + string.Join(",", fields);
             }
             if (requestParameters != null)
             {
@@ -452,10 +452,10 @@ namespace TelreRex.Analytics.SDK.HttpApi.ApiCollection
                 // The separator depends on whether the fields part was written: with fields the
                 // result is "?fields=model,color&offset=10&limit=50", without it
                 // "?offset=10&limit=50".
-                if (!string.IsNullOrEmpty(more)) more += "&"; else more = "?";
-                more += queryParams.ToString();
+                if (!string.IsNullOrEmpty(query)) query += "&"; else query = "?";
+                query += queryParams.ToString();
             }
-            var route = BaseRoute + "/cars" + more;
+            var route = BaseRoute + "/cars" + query;
             // The response is read as a List and then returned through the read-only interface, so
             // this method awaits instead of passing the task through.
             return await m_HttpMethods.JsonGetAsync<List<GetCarProperties>>(route, RequestParameters, JsonSerializerSettings, cancellationToken).ConfigureAwait(false);
