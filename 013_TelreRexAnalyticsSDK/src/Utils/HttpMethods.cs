@@ -64,8 +64,7 @@ namespace TelreRex.Analytics.SDK.Utils
                 try
                 {
                     var httpResponseMessage = await httpClient.GetAsync(address, cancellationToken);
-                    var r = httpResponseMessage.Content;
-                    return await r.ReadAsStringAsync();
+                    return await httpResponseMessage.Content.ReadAsStringAsync();
                 }
                 catch (TaskCanceledException)
                 {
