@@ -47,8 +47,7 @@ public class CodeRecognitionBuilder : ICodeRecognition, ICodeSearch {
 			var result = await HttpService.CodeRecognition.GetCodeEventsAsync(recognitionRequest,
 				GetParameters(),
 				cancellationToken).ConfigureAwait(false);
-			var generated = result.Events.Select(Convert).ToList();
-			return new CodeAppearanceResponse { Appearances = generated };
+			return new CodeAppearanceResponse { Appearances = result.Events.Select(Convert).ToList() };
 		}
 		catch (Exception ex) {
 			throw AnalyticsExceptionEx.WrapException(ex, false);
@@ -70,8 +69,8 @@ public class CodeRecognitionBuilder : ICodeRecognition, ICodeSearch {
 			var findResponse = await FindEventsAsync(findRequest, cancellationToken).ConfigureAwait(false);
 			// The ids are passed on in the order the search returned them, and the second argument
 			// asks for stored images so that Scene can be filled.
-			var response     = new GetEventsRequest(findResponse.Ids, true);
-			return await GetEventsAsync(response, cancellationToken).ConfigureAwait(false);
+			var getRequest   = new GetEventsRequest(findResponse.Ids, true);
+			return await GetEventsAsync(getRequest, cancellationToken).ConfigureAwait(false);
 		}
 		catch (Exception ex) {
 			throw AnalyticsExceptionEx.WrapException(ex, false);
@@ -124,8 +123,7 @@ public class CodeRecognitionBuilder : ICodeRecognition, ICodeSearch {
 				GetParameters(),
 				cancellationToken).ConfigureAwait(false);
 
-			var allEvents = CreateEvents(result);
-			return new CodeAlarmAppearanceResponse(allEvents);
+			return new CodeAlarmAppearanceResponse(CreateEvents(result));
 		}
 		catch (Exception ex) {
 			throw AnalyticsExceptionEx.WrapException(ex, false);
