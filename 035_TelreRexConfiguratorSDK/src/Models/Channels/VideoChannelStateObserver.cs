@@ -149,9 +149,9 @@ namespace TelreRex.Configurator.SDK.Models.Channels
 
                     // PTZ errors carry their code in the same argument type as HTML response
                     // errors.
-                    if (args is IPCamHtmlResponseErrorArgs htmlErrorArgs2)
+                    if (args is IPCamHtmlResponseErrorArgs ptzErrorArgs)
                     {
-                        _reporter.ReportPtzError(htmlErrorArgs2.HtmlCode, args.Source);
+                        _reporter.ReportPtzError(ptzErrorArgs.HtmlCode, args.Source);
                         break;
                     }
 

@@ -21,12 +21,12 @@ public class EthernetAdaptersStates : NotifyObject, IDisposable
 
 	public EthernetAdaptersStates(VideoServer server, AdvancedObservableCollection<string> warnings)
 	{
-		List<EthernetAdapterStatus> tmp = new List<EthernetAdapterStatus>(EthernetAdaptersCount);
+		List<EthernetAdapterStatus> adapters = new List<EthernetAdapterStatus>(EthernetAdaptersCount);
 		for (int i = 0; i < EthernetAdaptersCount; i++)
 		{
-			tmp.Add(new(i));
+			adapters.Add(new(i));
 		}
-		EthernetAdapters = tmp;
+		EthernetAdapters = adapters;
 		_reporter = new EthernetAdaptersStatesReporter(this, warnings);
 		// The watcher is created last, so every report it delivers finds EthernetAdapters filled
 		// and the reporter built.

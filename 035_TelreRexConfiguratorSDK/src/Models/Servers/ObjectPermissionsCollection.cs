@@ -372,13 +372,13 @@ public class ObjectsPermissionsCollection : NotifyObject, IReadOnlyCollection<Ob
         var items = _list.Where(filter).ToArray();
         // The Length check keeps an empty set from reading as both on and off. With the check, an
         // empty set reads as off.
-        var canSetTrue = items.Length != 0 && items.All(predicate);
-        var canSetFalse = items.All(item => !predicate(item));
-        if (canSetTrue)
+        var allChecked = items.Length != 0 && items.All(predicate);
+        var allUnchecked = items.All(item => !predicate(item));
+        if (allChecked)
         {
             return true;
         }
-        if (canSetFalse)
+        if (allUnchecked)
         {
             return false;
         }
@@ -392,13 +392,13 @@ public class ObjectsPermissionsCollection : NotifyObject, IReadOnlyCollection<Ob
     private bool? DetectCompositeState(Func<ChannelPermissions, bool> predicate, Func<ChannelPermissions, bool> filter)
     {
         var items = _list.OfType<ChannelPermissions>().Where(filter).ToArray();
-        var canSetTrue = items.Length != 0 && items.All(predicate);
-        var canSetFalse = items.All(item => !predicate(item));
-        if (canSetTrue)
+        var allChecked = items.Length != 0 && items.All(predicate);
+        var allUnchecked = items.All(item => !predicate(item));
+        if (allChecked)
         {
             return true;
         }
-        if (canSetFalse)
+        if (allUnchecked)
         {
             return false;
         }

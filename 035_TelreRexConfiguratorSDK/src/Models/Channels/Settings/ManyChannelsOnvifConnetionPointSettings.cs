@@ -210,10 +210,10 @@ public class ManyChannelsOnvifConnetionPointSettings : NotifyObject, IOnvifConne
     private void UpdateProperty<T>(ref T variable, Func<IOnvifConnectionPointSettings, T> getValue, string propertyName,
         ref bool theSameVariable, string theSamePropertyName, IOnvifConnectionPointSettings[] settings)
     {
-        IOnvifConnectionPointSettings? s0 = settings.FirstOrDefault();
-        if (s0 != null)
+        IOnvifConnectionPointSettings? firstSettings = settings.FirstOrDefault();
+        if (firstSettings != null)
         {
-            T firstValue = getValue(s0);
+            T firstValue = getValue(firstSettings);
             bool theSame = settings.All(s => Equals(getValue(s), firstValue));
             // Uses the base SetProperty by name, not the fan-out overload, so refreshing the
             // display never writes back to the cameras.
@@ -231,10 +231,10 @@ public class ManyChannelsOnvifConnetionPointSettings : NotifyObject, IOnvifConne
         IOnvifConnectionPointSettings[] settings)
             where T : struct
     {
-        IOnvifConnectionPointSettings? s0 = settings.FirstOrDefault();
-        if (s0 != null)
+        IOnvifConnectionPointSettings? firstSettings = settings.FirstOrDefault();
+        if (firstSettings != null)
         {
-            T firstValue = getValue(s0);
+            T firstValue = getValue(firstSettings);
             bool theSame = settings.All(s => Equals(getValue(s), firstValue));
             SetProperty(ref theSameVariable, theSame, theSamePropertyName);
         }
