@@ -182,10 +182,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels.Settings
             {
                 SetProperty(ref _isSecondStreamSupported, value);
 
-                var isSecondaryStreamEnabled = IsSecondaryStreamEnabled;
-                // The value is read into a local first so the setter below applies the clamp
-                // against the new support state.
-                IsSecondaryStreamEnabled = IsSecondStreamSupported ? isSecondaryStreamEnabled : false;
+                IsSecondaryStreamEnabled = IsSecondStreamSupported ? IsSecondaryStreamEnabled : false;
             }
         }
 
