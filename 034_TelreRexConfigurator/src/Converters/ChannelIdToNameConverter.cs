@@ -18,19 +18,19 @@ namespace TelreRex.Configurator.Converters
             // Values are picked by type: the id list, the name list and the first int, the id.
             var ids = values.OfType<IReadOnlyList<int>>().FirstOrDefault();
             var names = values.OfType<IReadOnlyList<string>>().FirstOrDefault();
-            var id = values.OfType<int>().ToArray();
+            var intValues = values.OfType<int>().ToArray();
 
-            if (id.Length < 1 || ids == null || names == null)
+            if (intValues.Length < 1 || ids == null || names == null)
                 return DependencyProperty.UnsetValue;
 
             // An id that the server does not list, or one without a name, shows as "[id]".
             for (var i = 0; i < ids.Count && i < names.Count; i++)
             {
-                if (ids[i] == id[0])
-                    return names[i] ?? $"[{id[0]}]";
+                if (ids[i] == intValues[0])
+                    return names[i] ?? $"[{intValues[0]}]";
             }
 
-            return $"[{id[0]}]";
+            return $"[{intValues[0]}]";
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
