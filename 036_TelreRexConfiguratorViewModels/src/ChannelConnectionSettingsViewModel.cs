@@ -307,8 +307,8 @@ namespace TelreRex.Configurator.ViewModels
             bool accepted = false;
             // Anything other than a boolean true result, including null from a cancelled dialog,
             // counts as not accepted.
-            if (result is bool _accepted)
-                accepted = _accepted;
+            if (result is bool boolResult)
+                accepted = boolResult;
 
             if (accepted)
             {
@@ -485,8 +485,8 @@ namespace TelreRex.Configurator.ViewModels
             _dialogSession = null;
 
             bool accepted = false;
-            if (result is bool _accepted)
-                accepted = _accepted;
+            if (result is bool boolResult)
+                accepted = boolResult;
 
             if (accepted)
             {

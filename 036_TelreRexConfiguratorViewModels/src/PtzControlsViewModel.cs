@@ -351,7 +351,7 @@ namespace TelreRex.Configurator.ViewModels
                 // Chosen only when the drag is first handled: if the new offset differs from the
                 // last sent one by under 0.02 on both axes, the send waits 400 ms instead of 200
                 // ms. With a last sent 0.50 and a new 0.51 it waits 400 ms.
-                bool isNeedMoreFrequent = Math.Abs(x - _previousX) < 0.02f && Math.Abs(y - _previousY) < 0.02f;
+                bool isSmallMove = Math.Abs(x - _previousX) < 0.02f && Math.Abs(y - _previousY) < 0.02f;
                 // Only one pending send exists at a time. Further drag deltas before it fires only
                 // overwrite _positionX/_positionY, so the camera receives the latest offset, not
                 // every event.
@@ -380,7 +380,7 @@ namespace TelreRex.Configurator.ViewModels
                     // runs whether or not the send happened or failed.
                     _panTiltAction.Dispose();
                     _panTiltAction = null;
-                }, TimeSpan.FromMilliseconds(isNeedMoreFrequent ? 400 : 200));
+                }, TimeSpan.FromMilliseconds(isSmallMove ? 400 : 200));
 
                 _panTiltAction.Invoke();
             }
