@@ -175,9 +175,9 @@ namespace TelreRex.Configurator.SDK.Models
             public void CloseAssociatedServers()
             {
                 // Disconnects every server in the group, not only those having this user.
-                foreach (ServerAndUsersManagement su in _serversAndManagements)
+                foreach (ServerAndUsersManagement serverAndManagement in _serversAndManagements)
                 {
-                    su.Server.Disconnect();
+                    serverAndManagement.Server.Disconnect();
                 }
             }
 
@@ -196,13 +196,13 @@ namespace TelreRex.Configurator.SDK.Models
             private void UpdatePropertyServersWithoutThisUser()
             {
                 var resultList = new List<IVideoServer>();
-                foreach (ServerAndUsersManagement su in _serversAndManagements)
+                foreach (ServerAndUsersManagement serverAndManagement in _serversAndManagements)
                 {
                     // Checks the server's live user list, not _descriptors. The change event fires
                     // only when the resulting set or its order changes.
-                    if (su.Management.Users.All(u => u.Name != Name))
+                    if (serverAndManagement.Management.Users.All(u => u.Name != Name))
                     {
-                        resultList.Add(su.Server);
+                        resultList.Add(serverAndManagement.Server);
                     }
                 }
                 if (!resultList.SequenceEqual(ServersWithoutThisUser))
