@@ -24,8 +24,8 @@ public class GridCell
     {
         // The values are normalized to 0..1 of the whole wall. For example, column 1 of 4 with a
         // width of 2 gives x = 0.25 and w = 0.5.
-        var x = ((double)ColumnIndex) / GridWidth;
-        var y = ((double)RowIndex) / GridHeight;
+        var x = (double)ColumnIndex / GridWidth;
+        var y = (double)RowIndex / GridHeight;
         var w = (double)Width / GridWidth;
         var h = (double)Height / GridHeight;
 
