@@ -356,8 +356,7 @@ public class CellGrid : NotifyObject
     {
         // Rectangles and Cells share one order, so an index into one also indexes the other.
         var list = Cells.Select(c => c.GetRect());
-        var l = new List<RectD>(list);
-        Rectangles = l;
+        Rectangles = new List<RectD>(list);
     }
 
     // returns TopRow + LeftColumn + BottomRow + RightColumn
