@@ -180,9 +180,9 @@ public class CellGrid : NotifyObject
         {
             // One more than the largest id present, so ids stay unique but are not reused densely.
             // For example, if ids 1 and 4 exist, the next id is 5.
-            var nextGroupIndexPretender = GetNewGroupIndex();
-            RawCells[cell.RowIndex, cell.ColumnIndex] = nextGroupIndexPretender;
-            cell.Group = nextGroupIndexPretender;
+            var newGroupIndex = GetNewGroupIndex();
+            RawCells[cell.RowIndex, cell.ColumnIndex] = newGroupIndex;
+            cell.Group = newGroupIndex;
         }
     }
 

@@ -151,8 +151,8 @@ namespace TelreRex.Client.SDK
         public static async Task<IReadOnlyList<ParkingEvent>> GetRecentParkingEventsAsync(this IParkingService service, int count,
             CancellationToken cancellationToken)
         {
-            var qc = count * 5;
-            var parkingResponses = await service.GetRecentParkingAsync(qc, cancellationToken).ConfigureAwait(false);
+            var requestedCount = count * 5;
+            var parkingResponses = await service.GetRecentParkingAsync(requestedCount, cancellationToken).ConfigureAwait(false);
             var active = await service.GetAllActiveParkingAsync(cancellationToken).ConfigureAwait(false);
 
             // Active parkings can also appear among the recent ones, hence a second duplicate
