@@ -264,8 +264,7 @@ public abstract class ConditionSettingsViewModel : ViewModelBase, IDropTarget
     {
         if (Conditions.All(x => x.ID != condition.ID))
         {
-            var tempRule = CreateCondition(condition);
-            AddCondition(tempRule);
+            AddCondition(CreateCondition(condition));
         }
     }
 
@@ -281,8 +280,7 @@ public abstract class ConditionSettingsViewModel : ViewModelBase, IDropTarget
             {
                 if (!condition.IsDeleted)
                 {
-                    var tempRule = CreateCondition(condition);
-                    AddCondition(tempRule);
+                    AddCondition(CreateCondition(condition));
                 }
             }
         }
