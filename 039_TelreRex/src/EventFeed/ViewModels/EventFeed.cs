@@ -540,20 +540,20 @@ public class EventFeed : NotifyObject, IEventFeed
 			{
 				switch (ev.Event)
 				{
-					case ParkingEvent ap:
+					case ParkingEvent parkingEvent:
 					{
-						foreach (var cev in Events.OfType<CarNumberEventViewModel>())
+						foreach (var carEvent in Events.OfType<CarNumberEventViewModel>())
 						{
-							cev.OnParking(ap, AnalyticsEventsFactory);
+							carEvent.OnParking(parkingEvent, AnalyticsEventsFactory);
 						}
 
 						break;
 					}
 					case PassageExceededEvent passageExceededEvent:
 					{
-						foreach (var cev in Events.OfType<CarNumberEventViewModel>())
+						foreach (var carEvent in Events.OfType<CarNumberEventViewModel>())
 						{
-							cev.OnRepeatedPassage(passageExceededEvent);
+							carEvent.OnRepeatedPassage(passageExceededEvent);
 						}
 
 						break;
@@ -565,9 +565,9 @@ public class EventFeed : NotifyObject, IEventFeed
 							codeEvent.AddAlarmDataAsync(alarmEvent, AnalyticsEventsFactory);
 						}
 
-						foreach (var cev in Events.OfType<CarNumberEventViewModel>())
+						foreach (var carEvent in Events.OfType<CarNumberEventViewModel>())
 						{
-							cev.AddAlarmDataAsync(alarmEvent, AnalyticsEventsFactory);
+							carEvent.AddAlarmDataAsync(alarmEvent, AnalyticsEventsFactory);
 						}
 
 						break;

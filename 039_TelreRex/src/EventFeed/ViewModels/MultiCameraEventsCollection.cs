@@ -49,15 +49,15 @@ namespace TelreRex.EventFeed.ViewModels
         {
             base.RemapTypesOnAdd(ev);
 
-            var t = GetObjectType(ev);
+            var objectType = GetObjectType(ev);
 
-            if (_objectTypeMap.TryGetValue(t, out var count))
+            if (_objectTypeMap.TryGetValue(objectType, out var count))
             {
-                _objectTypeMap[t] = count + 1;
+                _objectTypeMap[objectType] = count + 1;
             }
             else
             {
-                _objectTypeMap.Add(t, 1);
+                _objectTypeMap.Add(objectType, 1);
                 RaiseObjectsChanged();
             }
         }
@@ -66,20 +66,20 @@ namespace TelreRex.EventFeed.ViewModels
         {
             base.RemapTypesOnRemove(ev);
 
-            var t = GetObjectType(ev);
+            var objectType = GetObjectType(ev);
 
             // A missing type leaves count at 0, giving newCount -1, which takes the removal branch
             // rather than storing a negative.
-            _objectTypeMap.TryGetValue(t, out var count);
+            _objectTypeMap.TryGetValue(objectType, out var count);
 
             int newCount = count - 1;
             if (newCount < 1)
             {
-                _objectTypeMap.Remove(t);
+                _objectTypeMap.Remove(objectType);
                 RaiseObjectsChanged();
             }
             else
-                _objectTypeMap[t] = newCount;
+                _objectTypeMap[objectType] = newCount;
         }
 
         public override void ClearEvents()
