@@ -80,9 +80,9 @@ public partial class EnterpriseEventsFactory : Client.Models.Analytics.IEnterpri
             toDoList = await ToDoListDictionaryService.GetToDoListAsync(enterpriseEvent.ToDoListId.Value, null);
         }
 
-        var ae = CreateAnalyticsEvent(server, enterpriseEvent);
+        var analyticsEvent = CreateAnalyticsEvent(server, enterpriseEvent);
 
-        var viewModel = CreateViewModel(ae, server, enterpriseEvent, cancellationToken);
+        var viewModel = CreateViewModel(analyticsEvent, server, enterpriseEvent, cancellationToken);
         viewModel.SetToDoList(toDoList);
 
         return viewModel;
@@ -105,11 +105,11 @@ public partial class EnterpriseEventsFactory : Client.Models.Analytics.IEnterpri
                 (int) enterpriseEvent.Source.ChannelIndex);
         }
 
-        var ae = VideoAnalyticsEventsFactory.CreateAnalyticsEvent(enterpriseEvent.EventKind, marker);
-        ae.Timestamp = enterpriseEvent.TimeStamp;
+        var analyticsEvent = VideoAnalyticsEventsFactory.CreateAnalyticsEvent(enterpriseEvent.EventKind, marker);
+        analyticsEvent.Timestamp = enterpriseEvent.TimeStamp;
         // The event id is stored as the text of its internal id.
-        ae.ID = enterpriseEvent.EventId.InternalId.ToString();
-        return ae;
+        analyticsEvent.ID = enterpriseEvent.EventId.InternalId.ToString();
+        return analyticsEvent;
     }
 
     public void Dispose() {
