@@ -46,7 +46,7 @@ internal class EnterpriseClientServiceWrapperStub : IEnterpriseClientServiceWrap
     /// <summary>
     /// Lets a derived stub simulate connection changes.
     /// </summary>
-    protected virtual void OnIsConnectedChanged(IEnterpriseConnectionWatcher arg1, bool arg2) {
-        IsConnectedChanged?.Invoke(arg1, arg2);
+    protected virtual void OnIsConnectedChanged(IEnterpriseConnectionWatcher watcher, bool isConnected) {
+        IsConnectedChanged?.Invoke(watcher, isConnected);
     }
 }
