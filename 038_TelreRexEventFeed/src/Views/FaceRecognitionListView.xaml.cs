@@ -16,7 +16,7 @@ public partial class FaceRecognitionListView : IFaceViewIdentifier
     /// Last view model taken from DataContext. OnUnloaded removes the PropertyChanged handler from
     /// whichever instance is held here.
     /// </summary>
-    private FaceRecognitionViewModel _dt = null!;
+    private FaceRecognitionViewModel _viewModel = null!;
 
     /// <summary>
     /// This is set only once the panel's Loaded handler runs, so tile sizes cannot be applied
@@ -34,14 +34,14 @@ public partial class FaceRecognitionListView : IFaceViewIdentifier
 
     private void OnLoaded(object sender, RoutedEventArgs e)
     {
-        if (_dt == null) return;
-        _dt.PropertyChanged -= DtOnPropertyChanged;
-        _dt.PropertyChanged += DtOnPropertyChanged;
+        if (_viewModel == null) return;
+        _viewModel.PropertyChanged -= ViewModelOnPropertyChanged;
+        _viewModel.PropertyChanged += ViewModelOnPropertyChanged;
     }
 
     private void OnUnloaded(object sender, RoutedEventArgs e)
     {
-        _dt.PropertyChanged -= DtOnPropertyChanged;
+        _viewModel.PropertyChanged -= ViewModelOnPropertyChanged;
         FaceVirtualizingWrapPanel = null!;
     }
 
@@ -52,17 +52,17 @@ public partial class FaceRecognitionListView : IFaceViewIdentifier
     private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
     {
         if (DataContext == null) return;
-        _dt = (FaceRecognitionViewModel)DataContext;
-        _dt.PropertyChanged += DtOnPropertyChanged;
+        _viewModel = (FaceRecognitionViewModel)DataContext;
+        _viewModel.PropertyChanged += ViewModelOnPropertyChanged;
     }
 
     /// <summary>
     /// Only the two tile-size properties resize the panel. Every other view model change is ignored
     /// here.
     /// </summary>
-    private void DtOnPropertyChanged(object? sender, PropertyChangedEventArgs e)
+    private void ViewModelOnPropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
-        if (e.PropertyName is nameof(_dt.EventImageSizeWidth) or nameof(_dt.EventImageSizeHeight))
+        if (e.PropertyName is nameof(_viewModel.EventImageSizeWidth) or nameof(_viewModel.EventImageSizeHeight))
         {
             SetWidthHeight(FaceVirtualizingWrapPanel);
         }
@@ -86,20 +86,20 @@ public partial class FaceRecognitionListView : IFaceViewIdentifier
     {
         if (DataContext == null)
         {
-            _dt.LogError("FaceRecognitionListView.DataContext is null!");
+            _viewModel.LogError("FaceRecognitionListView.DataContext is null!");
             return;
         }
 
         if (panel == null)
         {
-            _dt.LogError("FaceRecognitionListView.panel is null!");
+            _viewModel.LogError("FaceRecognitionListView.panel is null!");
             return;
         }
 
         // DataContext is read again so the size always comes from the current view model, not an
         // earlier one.
-        _dt = (FaceRecognitionViewModel)DataContext;
-        panel.ChildWidth = _dt.EventImageSizeWidth;
-        panel.ChildHeight = _dt.EventImageSizeHeight;
+        _viewModel = (FaceRecognitionViewModel)DataContext;
+        panel.ChildWidth = _viewModel.EventImageSizeWidth;
+        panel.ChildHeight = _viewModel.EventImageSizeHeight;
     }
 }
