@@ -73,9 +73,9 @@ public class CarAlarmAssistant : ICarAlarmEventAssistant
 	{
 		var eventQuery = await carRecognition.FindAlarmEventsAsync(request, cancellationToken);
 
-		var baseReq = new GetCarAlarmEventsRequest(eventQuery.Ids);
-		var baseRes = await carRecognition.GetAlarmEventsAsync(baseReq, cancellationToken);
+		var alarmsRequest = new GetCarAlarmEventsRequest(eventQuery.Ids);
+		var alarmsResponse = await carRecognition.GetAlarmEventsAsync(alarmsRequest, cancellationToken);
 
-		return baseRes.Appearances;
+		return alarmsResponse.Appearances;
 	}
 }

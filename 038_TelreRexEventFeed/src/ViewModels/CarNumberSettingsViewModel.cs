@@ -441,15 +441,15 @@ namespace TelreRex.EventFeed.ViewModels
             // Except is lazy and the loops change CarNumberRecognition.EventTypes; reading it
             // during removal or addition would alter the result. After both loops the feed holds
             // exactly the widget's event types.
-            var except1 = CarNumberRecognition.EventTypes.Except(Widget.EventTypes).ToList();
-            var except2 = Widget.EventTypes.Except(CarNumberRecognition.EventTypes).ToList();
+            var removedEventTypes = CarNumberRecognition.EventTypes.Except(Widget.EventTypes).ToList();
+            var addedEventTypes = Widget.EventTypes.Except(CarNumberRecognition.EventTypes).ToList();
 
-            foreach (var eventType in except1)
+            foreach (var eventType in removedEventTypes)
             {
                 CarNumberRecognition.RemoveEventType(eventType);
             }
 
-            foreach (var eventType in except2)
+            foreach (var eventType in addedEventTypes)
             {
                 CarNumberRecognition.AddEventType(eventType);
             }

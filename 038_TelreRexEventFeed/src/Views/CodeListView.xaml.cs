@@ -45,11 +45,11 @@ public partial class CodeListView
     {
         var all = base.FilterAll(o);
 
-        if (o is CodeEventViewModel m)
+        if (o is CodeEventViewModel codeEvent)
         {
             if (all)
             {
-                if (FilterOnlyAlarm(m))
+                if (FilterOnlyAlarm(codeEvent))
                     return true;
             }
         }
@@ -59,13 +59,13 @@ public partial class CodeListView
 
     bool FilterOnlyAlarm(object o)
     {
-        if (o is not CodeEventViewModel dt)
+        if (o is not CodeEventViewModel codeEvent)
             return true;
         
         // While the alarm-only switch is off, every code event passes this check.
         if (!OnlyAlarmCodes) return true;
 
-        return dt.AlarmData != null;
+        return codeEvent.AlarmData != null;
     }
 
     protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
