@@ -14,7 +14,7 @@ namespace TelreRex.Client.TraceSystem;
 internal class TraceLog : ITraceLog,
     IDisposable
 {
-    private static string In { get; } = Environment.NewLine;
+    private static string NewLine { get; } = Environment.NewLine;
 
     public TimeSpan TracePeriod { get; set; }
 
@@ -172,7 +172,7 @@ internal class TraceLog : ITraceLog,
         // Centers the header over the table. When the header is wider than the table, the count
         // goes negative and Repeat throws.
         string outputText = new(Enumerable.Repeat(' ', (outputWidth - header.Length) / 2).ToArray());
-        outputText += header + In;
+        outputText += header + NewLine;
         outputText += log;
         outputText += new string(Enumerable.Repeat('-', outputWidth).ToArray());
 
@@ -180,10 +180,10 @@ internal class TraceLog : ITraceLog,
 
         if (exceptions.Count > 0)
         {
-            string occurredError = $"Occurred {exceptions.Count} errors while memory tracing tick:" + In;
+            string occurredError = $"Occurred {exceptions.Count} errors while memory tracing tick:" + NewLine;
             foreach (var exception in exceptions)
             {
-                occurredError += exception + In;
+                occurredError += exception + NewLine;
             }
 
             Logger.Error(occurredError);
@@ -203,7 +203,7 @@ internal class TraceLog : ITraceLog,
         {
             string rowText = GetRowText(row.Columns, maxWidthColumns);
 
-            result += rowText + In;
+            result += rowText + NewLine;
         }
 
         return result;
