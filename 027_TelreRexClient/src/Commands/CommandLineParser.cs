@@ -9,17 +9,17 @@ namespace TelreRex.Client.Commands;
 /// </summary>
 internal static class CommandLineParser
 {
-	private const char CommaSeparator = '"';
+	private const char QuoteSeparator = '"';
 	public static IReadOnlyList<string> ParseArguments(string commandLine)
 	{
-		string[] strArrays = commandLine.Split(CommaSeparator);
-		List<string> nums = new();
-		for (int i = 0; i < strArrays.Length; i++)
+		string[] pieces = commandLine.Split(QuoteSeparator);
+		List<string> arguments = new();
+		for (int i = 0; i < pieces.Length; i++)
 		{
-			string str = strArrays[i];
+			string piece = pieces[i];
 			if (i % 2 == 0)
 			{
-				var simpleString = str.Trim();
+				var simpleString = piece.Trim();
 				if (!string.IsNullOrWhiteSpace(simpleString))
 				{
 					var split = simpleString.Split(' ');
@@ -27,7 +27,7 @@ internal static class CommandLineParser
 					{
 						var trim = s.Trim();
 						if (!string.IsNullOrWhiteSpace(trim))
-							nums.Add(trim);
+							arguments.Add(trim);
 					}
 				}
 			}
@@ -35,9 +35,9 @@ internal static class CommandLineParser
 			{
 				// A quoted piece is kept exactly, including an empty "" and any surrounding
 				// spaces.
-				nums.Add(str);
+				arguments.Add(piece);
 			}
 		}
-		return nums;
+		return arguments;
 	}
 }
