@@ -136,9 +136,9 @@ public class CommandLineArguments : ICommandLineArguments
     /// </summary>
     private static string[] ParseArguments(string commandLine, bool ignoreFirstArgument = false)
     {
-        var r = new System.Text.RegularExpressions.Regex("[ ](?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)", RegexOptions.Multiline);
+        var spaceOutsideQuotes = new System.Text.RegularExpressions.Regex("[ ](?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)", RegexOptions.Multiline);
 
-        var result = r.Split(commandLine).Select(x => x.Trim('"'));
+        var result = spaceOutsideQuotes.Split(commandLine).Select(x => x.Trim('"'));
 
         if (ignoreFirstArgument)
         {

@@ -27,9 +27,9 @@ public class JoystickDebugCommand : CommandWithArgsExecutor
         bool value = !GamePadService.GamePadDebugMode;
         GamePadService.GamePadDebugMode = value;
 
-        var res = value
+        var message = value
             ? "Joystick debug mode turn on"
             : "Joystick debug mode turn off";
-        textWriter.WriteLine(res);
+        textWriter.WriteLine(message);
     }
 }

@@ -59,18 +59,18 @@ class ConsoleCommandsListener : ICommandsListener
 
         foreach (var command in commands)
         {
-            var d = new CommandDescription(command.CommandName);
+            var description = new CommandDescription(command.CommandName);
             if (command.CommandSignature is not null)
             {
-                d.CommandSignature = command.CommandSignature;
+                description.CommandSignature = command.CommandSignature;
             }
 
             if (command.Description is not null)
             {
-                d.Description = command.Description ?? "<No Description>";
+                description.Description = command.Description ?? "<No Description>";
             }
 
-            Console.KnownCommands.Add(d);
+            Console.KnownCommands.Add(description);
         }
     }
 
@@ -79,9 +79,9 @@ class ConsoleCommandsListener : ICommandsListener
         ConsoleOnUserCommand(sender, command);
     }
 
-    private void ConsoleOnUserCommand(object? sender, string e)
+    private void ConsoleOnUserCommand(object? sender, string command)
     {
-        CommandsExecutor.Value.OnNewCommand(e, _responseWriter);
+        CommandsExecutor.Value.OnNewCommand(command, _responseWriter);
     }
 
     private class ToConsoleTextWriter : TextWriter
