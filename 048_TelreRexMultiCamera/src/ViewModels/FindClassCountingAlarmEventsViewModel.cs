@@ -63,7 +63,7 @@ namespace TelreRex.MultiCamera.ViewModels
 
         #region Методы methods
 
-        private static void PropertyChangedEventHandler(FindClassCountingAlarmEventsViewModel viewModel, AdvancedPropertyChangedEventArgs e)
+        private static void OnSortDirectionChanged(FindClassCountingAlarmEventsViewModel viewModel, AdvancedPropertyChangedEventArgs e)
         {
             // Runs on a SortDirection change. A search restarts only when none is running,
             // validation passes and the new value is not null.
@@ -121,9 +121,9 @@ namespace TelreRex.MultiCamera.ViewModels
 
         private void Events_TypesChanged(object sender, HashSet<Type> typesInCollection) => ObjectsFilterViewModel.RefreshFilters(typesInCollection);
 
-        private static void StaySelection(ClassCountingConditionViewModel obj) => obj.Selected = true;
+        private static void StaySelection(ClassCountingConditionViewModel condition) => condition.Selected = true;
 
-        private static void InverseSelection(ClassCountingConditionViewModel obj) => obj.Selected = !obj.Selected;
+        private static void InverseSelection(ClassCountingConditionViewModel condition) => condition.Selected = !condition.Selected;
 
         private void UpdateChannelsCount() => RaisePropertyChanged(nameof(SelectedConditionsCount));
 
@@ -197,9 +197,9 @@ namespace TelreRex.MultiCamera.ViewModels
             {
                 var events = new List<AnalyticsEvent>();
 
-                foreach (var (serverConditions, strings) in conditions)
+                foreach (var (serverConditions, conditionIds) in conditions)
                 {
-                    var eventIds = await FindEdgeAlarmEventAsync(serverConditions, strings, cancellationToken);
+                    var eventIds = await FindEdgeAlarmEventAsync(serverConditions, conditionIds, cancellationToken);
                     var analyticsEvents = await serverConditions.GetAlarmEventsAsync(new GetEventsRequest(eventIds, false), cancellationToken);
                     events.AddRange(analyticsEvents);
                 }
@@ -282,11 +282,11 @@ namespace TelreRex.MultiCamera.ViewModels
         {
             var traces = new List<string>();
 
-            foreach (var (serverConditions, strings) in conditions)
+            foreach (var (serverConditions, conditionIds) in conditions)
             {
-                var alarmEventsAsync = await FindAlarmEventsAsync(serverConditions, strings, cancellationToken);
+                var alarmEventIds = await FindAlarmEventsAsync(serverConditions, conditionIds, cancellationToken);
 
-                foreach (var trace in alarmEventsAsync)
+                foreach (var trace in alarmEventIds)
                 {
                     traces.Add(trace);
                 }
@@ -563,7 +563,7 @@ namespace TelreRex.MultiCamera.ViewModels
             private set => SetValue(TotalCountProperty, value);
         }
         
-        public static readonly PropertyData SortDirectionProperty = RegisterProperty<FindClassCountingAlarmEventsViewModel, ListSortDirection?>(x => x.SortDirection, ListSortDirection.Descending, PropertyChangedEventHandler);
+        public static readonly PropertyData SortDirectionProperty = RegisterProperty<FindClassCountingAlarmEventsViewModel, ListSortDirection?>(x => x.SortDirection, ListSortDirection.Descending, OnSortDirectionChanged);
         public ListSortDirection? SortDirection
         {
             get => GetValue<ListSortDirection?>(SortDirectionProperty);
