@@ -99,8 +99,7 @@ namespace TelreRex.MultiCamera.ViewModels
         void ShowEventsOnMap()
         {
             CloseEventsOnMapViewModel();
-            var vm = EventsOnMapFactory.CreateDialog(SelectedEvent.Events, CloseEventsOnMapViewModel);
-            EventsOnMapViewModel = vm;
+            EventsOnMapViewModel = EventsOnMapFactory.CreateDialog(SelectedEvent.Events, CloseEventsOnMapViewModel);
         }
 
         private void CloseEventsOnMapViewModel()

@@ -140,8 +140,7 @@ namespace TelreRex.MultiCamera.ViewModels
 
 			IsAnyAnalyticsConnected = connectedAnalytics.Any();
 
-			var conditions = ClassCountingConditionProvider.AllConditions;
-			IsAnyConditionsAvailable = conditions.Any();
+			IsAnyConditionsAvailable = ClassCountingConditionProvider.AllConditions.Any();
 		}
 
 		private void FindAnyEvents()
