@@ -95,15 +95,15 @@ public class PersonCheckpointSessionVisitor : IEventVisitor<PersonCheckpointSess
                 sb.Append($";");
             }
             
-            string str;
+            string reasonAbsenceText;
             if (ev.ReasonsAbsence == ReasonsAbsence.Disrespectful) 
-                str = Client.Localization.Global.Language.ReasonAbsence_Disrespectful;
+                reasonAbsenceText = Client.Localization.Global.Language.ReasonAbsence_Disrespectful;
             else if(ev.ReasonsAbsence == ReasonsAbsence.Respectful) 
-                str = Client.Localization.Global.Language.ReasonAbsence_Respectful;
+                reasonAbsenceText = Client.Localization.Global.Language.ReasonAbsence_Respectful;
             else
-                str = "";
+                reasonAbsenceText = "";
             
-            sb.Append($"{str};");
+            sb.Append($"{reasonAbsenceText};");
 
             sb.Append($"{ev.Description};");
             // Unprocessed rows end after the note, with no Processed cell.

@@ -205,24 +205,24 @@ namespace TelreRex.PersonCheckpoint.ViewModels
         /// <summary>
         /// Создает экземпляр класса.
         /// </summary>
-        /// <param name="findNumberParameter">Параметры поисковой модели</param>
+        /// <param name="sessionsParameter">Параметры поисковой модели</param>
         /// <param name="exportReportService">Сервис создания и сохранения отчетов.</param>
         /// <param name="serverProvider">Провайдер серверов.</param>
         /// <param name="analyticsEventsFactory">Фабрика модели представления события аналитики.</param>
         /// <param name="personsDictionary">Справочник персон.</param>
         /// <param name="viewModelFactory">Фабрика моделей представления.</param>
         public FindPersonCheckpointsSessionsViewModel(
-            FindPersonCheckpointsSessionsParameter findNumberParameter,
+            FindPersonCheckpointsSessionsParameter sessionsParameter,
             ExportReportService exportReportService,
             IServerProvider serverProvider,
             IAnalyticsEventsFactory analyticsEventsFactory,
             IPersonsDictionaryService personsDictionary,
             IViewModelFactory viewModelFactory)
         {
-            LeftLength = findNumberParameter.LeftLength;
-            RightLength = findNumberParameter.RightLength;
+            LeftLength = sessionsParameter.LeftLength;
+            RightLength = sessionsParameter.RightLength;
 
-            Channels = findNumberParameter.Channels;
+            Channels = sessionsParameter.Channels;
             ExportReportService = exportReportService ?? throw new ArgumentNullException(nameof(exportReportService));
             ServerProvider = serverProvider ?? throw new ArgumentNullException(nameof(serverProvider));
             AnalyticsEventsFactory = analyticsEventsFactory ?? throw new ArgumentNullException(nameof(analyticsEventsFactory));
@@ -350,16 +350,16 @@ namespace TelreRex.PersonCheckpoint.ViewModels
             UpdateChannelsCount();
         }
 
-        private static void InverseSelection(SelectableObject obj)
+        private static void InverseSelection(SelectableObject channel)
         {
             // Смена состояния
-            obj.IsChecked = !obj.IsChecked;
+            channel.IsChecked = !channel.IsChecked;
         }
 
-        private static void StaySelection(SelectableObject obj)
+        private static void StaySelection(SelectableObject channel)
         {
             // Смена состояния
-            obj.IsChecked = true;
+            channel.IsChecked = true;
         }
 
         private void UpdateChannelsCount()
@@ -552,7 +552,7 @@ namespace TelreRex.PersonCheckpoint.ViewModels
         {
             var events = await GetAllTracesAsync(cancellationToken).ConfigureAwait(true);
 
-            var evs = (await GetNumbersPart(events, cancellationToken))
+            var evs = (await GetSessionViewModelsAsync(events, cancellationToken))
                 .Select(x => x);
 
             var result = evs.ToList();
@@ -562,7 +562,7 @@ namespace TelreRex.PersonCheckpoint.ViewModels
             return result;
         }
 
-        private async Task<List<PersonCheckpointSessionViewModel>> GetNumbersPart(IReadOnlyList<PersonCheckpointSessionEvent> sessions, CancellationToken cancellationToken)
+        private async Task<List<PersonCheckpointSessionViewModel>> GetSessionViewModelsAsync(IReadOnlyList<PersonCheckpointSessionEvent> sessions, CancellationToken cancellationToken)
         {
             return await CreateEventsAsync(sessions, cancellationToken).ConfigureAwait(false);
         }
@@ -615,8 +615,8 @@ namespace TelreRex.PersonCheckpoint.ViewModels
             // The export runs its own query from the current filter values when the service
             // invokes this delegate. It does not reuse the displayed Events, so its results can
             // differ from what is on screen.
-            var exportAllNumbersEvents = new PersonCheckpointsEventsExport((cancellationToken) => GetAllEventsDataAsync(cancellationToken));
-            ExportReportService.SaveReport(reportProperties, exportAllNumbersEvents);
+            var sessionsExport = new PersonCheckpointsEventsExport((cancellationToken) => GetAllEventsDataAsync(cancellationToken));
+            ExportReportService.SaveReport(reportProperties, sessionsExport);
         }
 
         /// <summary>

@@ -48,10 +48,10 @@ public class PersonCheckpointConditionsViewModel : ViewModelBase
    public static readonly PropertyData SelectedItemProperty = RegisterProperty<PersonCheckpointConditionsViewModel,
       PersonCheckpointSettingViewModel?>(x => x.SelectedItem);
    
-   public PersonCheckpointConditionsViewModel(IViewModelFactory viewModelFactory, IPersonCheckpointSettingsProvider analyticsConditionsProvider, IAnalyticsLinkService analyticsLinkService)
+   public PersonCheckpointConditionsViewModel(IViewModelFactory viewModelFactory, IPersonCheckpointSettingsProvider personCheckpointSettingsProvider, IAnalyticsLinkService analyticsLinkService)
    {
       _viewModelFactory = viewModelFactory ?? throw new ArgumentNullException(nameof(viewModelFactory));
-      _personCheckpointSettingsProvider = analyticsConditionsProvider ?? throw new ArgumentNullException(nameof(analyticsConditionsProvider));
+      _personCheckpointSettingsProvider = personCheckpointSettingsProvider ?? throw new ArgumentNullException(nameof(personCheckpointSettingsProvider));
       _analyticsLinkService = analyticsLinkService ?? throw new ArgumentNullException(nameof(analyticsLinkService));
       _conditionsNotification = new ChangeNotificationWrapper(_personCheckpointSettingsProvider.PersonCheckpointConditions);
       _conditionsNotification.CollectionChanged += OnCollectionChanged;
@@ -140,11 +140,11 @@ public class PersonCheckpointConditionsViewModel : ViewModelBase
             case NotifyCollectionChangedAction.Replace:
                break;
             case NotifyCollectionChangedAction.Remove:
-               foreach (var eOldItem in e.OldItems.OfType<PersonCheckpointsSettings>())
+               foreach (var removedSettings in e.OldItems.OfType<PersonCheckpointsSettings>())
                {
                   // Matching uses condition ID, and every matching view model is destroyed. ToList
                   // lets Settings be modified while the matches are being iterated.
-                  foreach (var viewModel in Settings.Where(x => eOldItem.ID == x.PersonCheckpointCondition.ID).ToList())
+                  foreach (var viewModel in Settings.Where(x => removedSettings.ID == x.PersonCheckpointCondition.ID).ToList())
                   {
                      if (viewModel is not null)
                      {
@@ -180,17 +180,17 @@ public class PersonCheckpointConditionsViewModel : ViewModelBase
       return _viewModelFactory.CreateViewModel<PersonCheckpointSettingViewModel>(settingsModel);
    }
 
-   private void OnDelete(PersonCheckpointSettingViewModel obj)
+   private void OnDelete(PersonCheckpointSettingViewModel viewModel)
    {
-      CatelViewModelHelper.Destroy(obj);
+      CatelViewModelHelper.Destroy(viewModel);
    }
 
    public async Task AddChannel(IServerChannel channel)
    {
       // When CanAddChannel returns false, nothing is shown. When it returns true but gives no
       // server, the user is warned that no analytics server fits.
-      var result = PersonCheckpointSettingViewModel.CanAddChannel(channel, _analyticsLinkService, out var server);
-      if (!result)
+      var canAdd = PersonCheckpointSettingViewModel.CanAddChannel(channel, _analyticsLinkService, out var server);
+      if (!canAdd)
       {
          return;
       }

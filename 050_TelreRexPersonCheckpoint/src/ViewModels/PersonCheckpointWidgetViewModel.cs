@@ -31,15 +31,15 @@ namespace TelreRex.PersonCheckpoint.ViewModels
         public PersonCheckpointWidgetViewModel(PersonCheckpointWidget widget,
             [NotNull] IChannelsProvider channelsProvider,
             IViewModelFactory viewModelFactory,
-            [NotNull] IPersonCheckpointSettingsProvider analyticsConditionsProvider,
+            [NotNull] IPersonCheckpointSettingsProvider personCheckpointSettingsProvider,
             IEventFeed personCheckpointEventFeed)
             : base(widget)
         {
             ChannelsProvider = channelsProvider ?? throw new System.ArgumentNullException(nameof(channelsProvider));
             PersonCheckpointEventFeed = personCheckpointEventFeed;
             ViewModelFactory = viewModelFactory ?? throw new System.ArgumentNullException(nameof(viewModelFactory));
-            PersonCheckpointSettingsProvider = analyticsConditionsProvider ??
-                                        throw new System.ArgumentNullException(nameof(analyticsConditionsProvider));
+            PersonCheckpointSettingsProvider = personCheckpointSettingsProvider ??
+                                        throw new System.ArgumentNullException(nameof(personCheckpointSettingsProvider));
 
             PersonCheckpointSettingsProvider.SettingsUpdated += PersonCheckpointOnSettingsUpdated;
             
@@ -68,9 +68,9 @@ namespace TelreRex.PersonCheckpoint.ViewModels
             lock (_lock)
             {
                 var markers = new List<Marker>();
-                foreach (var s in PersonCheckpointSettingsProvider.PersonCheckpointConditions)
+                foreach (var condition in PersonCheckpointSettingsProvider.PersonCheckpointConditions)
                 {
-                    markers.Add(s.Marker);
+                    markers.Add(condition.Marker);
                 }
 
                 // ToList materializes the difference before the loop. A marker with no matching
