@@ -311,10 +311,10 @@ namespace TelreRex.MultiCamera.ViewModels
 			}
 		}
 
-		private static int GetEventCountPerServer( int feedCapacity, int servers )
+		private static int GetEventCountPerServer( int feedCapacity, int serverCount )
 		{
 			return Math.Min( Math.Max( Math.Min( 20, feedCapacity ),
-				feedCapacity / servers ), 50 );
+				feedCapacity / serverCount ), 50 );
 		}
 
 		private void Events_TypesChanged( object sender, HashSet<Type> typesInCollection )
