@@ -93,9 +93,7 @@ public class ServerVideAnalyticsPersonGroupsControl : NotifyObject
             await this._syncSlim.WaitAsync(cancellationToken);
             acquired = true;
 
-            IReadOnlyList<GroupList> availableElements = await GetGroupsAsync(cancellationToken).ConfigureAwait(true);
-
-            AvailableElements = availableElements;
+            AvailableElements = await GetGroupsAsync(cancellationToken).ConfigureAwait(true);
         }
         catch (Exception)
         {
@@ -116,9 +114,7 @@ public class ServerVideAnalyticsPersonGroupsControl : NotifyObject
         // Stays true across the reload and any resulting selection change.
         this.UpdatingSelf = true;
 
-        IReadOnlyList<GroupList> availableElements = await GetGroupsAsync(cancellationToken).ConfigureAwait(true);
-
-        AvailableElements = availableElements;
+        AvailableElements = await GetGroupsAsync(cancellationToken).ConfigureAwait(true);
 
         // A null id only reloads the list. An id not found in the new list leaves SelectedGroup
         // unchanged.
