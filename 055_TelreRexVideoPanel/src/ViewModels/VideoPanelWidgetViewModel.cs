@@ -315,8 +315,7 @@ namespace TelreRex.VideoPanel.ViewModels
                 // in place.
                 if (!IsInEditMode)
                 {
-                    var id = settings.VideoPanelID;
-                    SelectedTreeViewItem = FindVideoPanel(id);
+                    SelectedTreeViewItem = FindVideoPanel(settings.VideoPanelID);
                 }
 
                 _isChangingPanelOnTimer = false;
@@ -357,8 +356,7 @@ namespace TelreRex.VideoPanel.ViewModels
 
         private bool CheckEventsActiveness(VideoPanelDeviceSettings setting)
         {
-            var now = DateTime.Now;
-            return ScheduleOptions.FindSchedule(setting.ScheduleID).TimeProfiles.IsAnyOfProfilesActive(now);
+            return ScheduleOptions.FindSchedule(setting.ScheduleID).TimeProfiles.IsAnyOfProfilesActive(DateTime.Now);
         }
         
         private void OnSelectedProfileChanged()
@@ -508,9 +506,7 @@ namespace TelreRex.VideoPanel.ViewModels
 
         private void SetFavoriteVideoPanel(int index)
         {
-            var id = FavoritesViewModel.Items[index].VideoPanelID;
-            var item = FindVideoPanel(id);
-            SelectedVideoPanelItem = item;
+            SelectedVideoPanelItem = FindVideoPanel(FavoritesViewModel.Items[index].VideoPanelID);
         }
 
         protected virtual void OnHotKeyPressed(HotKeyEventArgs e)
@@ -974,8 +970,7 @@ namespace TelreRex.VideoPanel.ViewModels
         private void OpenSelectedVideoPanel()
         {
             if (SelectedVideoPanelItem is null) return;
-            var vm = ViewModelFactory.CreateViewModel<VideoPanelViewModel>(SelectedVideoPanelItem.VideoPanel);
-            OpenVideoPanel(vm);
+            OpenVideoPanel(ViewModelFactory.CreateViewModel<VideoPanelViewModel>(SelectedVideoPanelItem.VideoPanel));
         }
 
         /// <summary>
@@ -1295,8 +1290,7 @@ namespace TelreRex.VideoPanel.ViewModels
             {
                 // Pauses the first archive cell when the backup archive view model changes.
                 var archiveVideoCellViewModel = ((VideoPanelViewModel)sender).Cells.OfType<ArchiveVideoCellViewModel>().FirstOrDefault();
-                var player = archiveVideoCellViewModel?.ArchivePlayer;
-                player?.Pause();
+                archiveVideoCellViewModel?.ArchivePlayer?.Pause();
             }
         }
 
