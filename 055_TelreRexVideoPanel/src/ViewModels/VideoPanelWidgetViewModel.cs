@@ -842,9 +842,9 @@ namespace TelreRex.VideoPanel.ViewModels
             if (folder == null)
                 return false;
             
-            return Rec(folder.Items);
+            return AnyActiveChannel(folder.Items);
 
-            static bool Rec(IReadOnlyList<object> items)
+            static bool AnyActiveChannel(IReadOnlyList<object> items)
             {
                 foreach (var item in items)
                 {
@@ -852,7 +852,7 @@ namespace TelreRex.VideoPanel.ViewModels
                     {
                         case FolderStateInfo folder:
                         {
-                            if (!Rec(folder.Items))
+                            if (!AnyActiveChannel(folder.Items))
                                 continue;
                             return true;
                         }
