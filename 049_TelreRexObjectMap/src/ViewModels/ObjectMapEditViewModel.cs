@@ -258,28 +258,28 @@ namespace TelreRex.ObjectMap.ViewModels
         /// <summary>
         /// Every enum value gets a label. Values without their own case use the Default label.
         /// </summary>
-        private Dictionary<ObjectMapViewMode, string> GetViewModes(IEnumerable<ObjectMapViewMode> cast)
+        private Dictionary<ObjectMapViewMode, string> GetViewModes(IEnumerable<ObjectMapViewMode> modes)
         {
-            var res = new Dictionary<ObjectMapViewMode, string>();
-            foreach (var item in cast)
+            var labels = new Dictionary<ObjectMapViewMode, string>();
+            foreach (var item in modes)
             {
                 switch (item)
                 {
                     case ObjectMapViewMode.Old:
-                        res.Add(item, Language.Classical);
+                        labels.Add(item, Language.Classical);
                         break;
                     case ObjectMapViewMode.Default:
-                        res.Add(item, Language.Default);
+                        labels.Add(item, Language.Default);
                         break;
                     case ObjectMapViewMode.Zones:
-                        res.Add(item, Language.Zones);
+                        labels.Add(item, Language.Zones);
                         break;
                     default:
-                        res.Add(item, Language.Default);
+                        labels.Add(item, Language.Default);
                         break;
                 }    
             }
-            return res;
+            return labels;
         }
 
 
