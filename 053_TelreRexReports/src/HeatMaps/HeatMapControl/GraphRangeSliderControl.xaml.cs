@@ -236,8 +236,8 @@ public partial class GraphRangeSliderControl
             // GetIndexBelowCursor can still return -1 or Maximum when Maximum is -1, so the index
             // falls back to 0 before lookup.
             alignedIndex = alignedIndex <= Maximum && alignedIndex >= 0 ? alignedIndex : 0;
-            var x = AllIntervals.ElementAt(alignedIndex).GetStartDate();
-            CurrentToolTipText = x.ToString(@"dd/MM/yy HH:mm");
+            var startDate = AllIntervals.ElementAt(alignedIndex).GetStartDate();
+            CurrentToolTipText = startDate.ToString(@"dd/MM/yy HH:mm");
             // The tooltip is lifted 30 pixels above the cursor so it does not sit under the
             // pointer.
             var verticalOffset = -30;

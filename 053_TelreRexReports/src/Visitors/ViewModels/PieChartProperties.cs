@@ -98,14 +98,14 @@ namespace TelreRex.Reports.Visitors.ViewModels
 
             foreach (var chartData in chartDataCollection)
             {
-                var s = new LiveCharts.Wpf.PieSeries 
+                var series = new LiveCharts.Wpf.PieSeries 
                 { 
                     Title = chartData.Title,
                     Fill = chartData.Fill,
                     Values = new ChartValues<ObservableValue> { new(chartData.Value) }, 
                     StrokeThickness = 0 
                 };
-                StatisticsCollection.Add(s);
+                StatisticsCollection.Add(series);
             }
         }
 
