@@ -311,9 +311,7 @@ namespace TelreRex.ObjectMap.ViewModels
 
         protected override void OnPropertyChanged(Catel.Data.AdvancedPropertyChangedEventArgs e)
         {
-            var name = e.PropertyName;
-
-            switch (name)
+            switch (e.PropertyName)
             {
                 case nameof(SelectedMap):
                     {
