@@ -511,8 +511,8 @@ namespace TelreRex.ObjectMap.ViewModels
             // together in one dialog after the others have been added, so one large image does not
             // cancel the whole selection.
             var filesWithSizeFlags = result.FileNames.Select(path => (File: path, Large: FileMoreThan(path, MaxImportFileSize))).ToArray();
-            var theBigOnes = filesWithSizeFlags.Where(x => x.Large).ToArray();
-            var filteredFiles = result.FileNames.Except(theBigOnes.Select(x => x.File)).ToArray();
+            var largeFiles = filesWithSizeFlags.Where(x => x.Large).ToArray();
+            var filteredFiles = result.FileNames.Except(largeFiles.Select(x => x.File)).ToArray();
 
             foreach (var path in filteredFiles)
             {
@@ -544,7 +544,7 @@ namespace TelreRex.ObjectMap.ViewModels
 
             // Shown after the good files are added, so the plans from smaller images are already
             // in the tree when the warning appears.
-            if (theBigOnes.Length != 0)
+            if (largeFiles.Length != 0)
             {
                 await DialogService.ShowMessageAsync(
                     this,
