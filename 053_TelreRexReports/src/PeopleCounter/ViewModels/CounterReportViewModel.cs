@@ -383,9 +383,9 @@ public class CounterReportViewModel : BaseReportViewModel, GongSolutions.Wpf.Dra
 
     void IDropTarget.Drop(IDropInfo dropInfo)
     {
-        if (dropInfo.Data is IServerChannel vCam && ServerChannelHelper.CanAddChannelInUserListNoAdam(vCam))
+        if (dropInfo.Data is IServerChannel channel && ServerChannelHelper.CanAddChannelInUserListNoAdam(channel))
         {
-            AddChannel(vCam);
+            AddChannel(channel);
         }
         else if (dropInfo.Data is FolderStateInfo folder)
         {
