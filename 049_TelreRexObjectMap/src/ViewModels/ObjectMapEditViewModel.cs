@@ -258,28 +258,28 @@ namespace TelreRex.ObjectMap.ViewModels
         /// <summary>
         /// Every enum value gets a label. Values without their own case use the Default label.
         /// </summary>
-        private Dictionary<ObjectMapViewMode, string> GetViewModes(IEnumerable<ObjectMapViewMode> cast)
+        private Dictionary<ObjectMapViewMode, string> GetViewModes(IEnumerable<ObjectMapViewMode> modes)
         {
-            var res = new Dictionary<ObjectMapViewMode, string>();
-            foreach (var item in cast)
+            var labels = new Dictionary<ObjectMapViewMode, string>();
+            foreach (var item in modes)
             {
                 switch (item)
                 {
                     case ObjectMapViewMode.Old:
-                        res.Add(item, Language.Classical);
+                        labels.Add(item, Language.Classical);
                         break;
                     case ObjectMapViewMode.Default:
-                        res.Add(item, Language.Default);
+                        labels.Add(item, Language.Default);
                         break;
                     case ObjectMapViewMode.Zones:
-                        res.Add(item, Language.Zones);
+                        labels.Add(item, Language.Zones);
                         break;
                     default:
-                        res.Add(item, Language.Default);
+                        labels.Add(item, Language.Default);
                         break;
                 }    
             }
-            return res;
+            return labels;
         }
 
 
@@ -511,8 +511,8 @@ namespace TelreRex.ObjectMap.ViewModels
             // together in one dialog after the others have been added, so one large image does not
             // cancel the whole selection.
             var filesWithSizeFlags = result.FileNames.Select(path => (File: path, Large: FileMoreThan(path, MaxImportFileSize))).ToArray();
-            var theBigOnes = filesWithSizeFlags.Where(x => x.Large).ToArray();
-            var filteredFiles = result.FileNames.Except(theBigOnes.Select(x => x.File)).ToArray();
+            var largeFiles = filesWithSizeFlags.Where(x => x.Large).ToArray();
+            var filteredFiles = result.FileNames.Except(largeFiles.Select(x => x.File)).ToArray();
 
             foreach (var path in filteredFiles)
             {
@@ -544,7 +544,7 @@ namespace TelreRex.ObjectMap.ViewModels
 
             // Shown after the good files are added, so the plans from smaller images are already
             // in the tree when the warning appears.
-            if (theBigOnes.Length != 0)
+            if (largeFiles.Length != 0)
             {
                 await DialogService.ShowMessageAsync(
                     this,
