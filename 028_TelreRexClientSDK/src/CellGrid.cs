@@ -180,9 +180,9 @@ public class CellGrid : NotifyObject
         {
             // One more than the largest id present, so ids stay unique but are not reused densely.
             // For example, if ids 1 and 4 exist, the next id is 5.
-            var nextGroupIndexPretender = GetNewGroupIndex();
-            RawCells[cell.RowIndex, cell.ColumnIndex] = nextGroupIndexPretender;
-            cell.Group = nextGroupIndexPretender;
+            var newGroupIndex = GetNewGroupIndex();
+            RawCells[cell.RowIndex, cell.ColumnIndex] = newGroupIndex;
+            cell.Group = newGroupIndex;
         }
     }
 
@@ -356,8 +356,7 @@ public class CellGrid : NotifyObject
     {
         // Rectangles and Cells share one order, so an index into one also indexes the other.
         var list = Cells.Select(c => c.GetRect());
-        var l = new List<RectD>(list);
-        Rectangles = l;
+        Rectangles = new List<RectD>(list);
     }
 
     // returns TopRow + LeftColumn + BottomRow + RightColumn

@@ -19,10 +19,10 @@ namespace TelreRex.Messaging
 			byte[] data = GetData();
 			int dataLength = 1 + data.Length;
 
-			byte[] result = new byte[16 + dataLength];
+			byte[] result = new byte[PacketConsts.HeaderSize + dataLength];
 			var writer = new BytesWriter(result);
 			writer.Write(PacketConsts.MagicBytes);
-			writer.Write(5);
+			writer.Write((int)PacketType.BinaryCommand);
 			writer.Write(dataLength);
 			writer.Write((byte)Command);
 			writer.Write(data);

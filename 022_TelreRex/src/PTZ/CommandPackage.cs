@@ -197,25 +197,23 @@ namespace TelreRex.PTZ
 
                     if (comLength != 0)
                     {
-                        byte[] tmp0 = cmd.Cmd;
-                        arr.AddRange(tmp0);
+                        arr.AddRange(cmd.Cmd);
                     }
                     if (maskLength != 0)
                     {
-                        byte[] tmp1 = cmd.Mask;
-                        arr.AddRange(tmp1);
+                        arr.AddRange(cmd.Mask);
                     }
 
                 }
 
                 // конвертация в массив
                 int totalCount = arr.Count;
-                byte[] tmp = new byte[totalCount];
+                byte[] data = new byte[totalCount];
                 for (int i = 0; i < totalCount; ++i)
                 {
-                    tmp[i] = arr[i];
+                    data[i] = arr[i];
                 }
-                return tmp;
+                return data;
             }
 
             private static void AddBytes(int number, ref System.Collections.Generic.List<byte> arr)

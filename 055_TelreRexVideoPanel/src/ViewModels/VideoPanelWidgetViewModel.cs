@@ -315,8 +315,7 @@ namespace TelreRex.VideoPanel.ViewModels
                 // in place.
                 if (!IsInEditMode)
                 {
-                    var id = settings.VideoPanelID;
-                    SelectedTreeViewItem = FindVideoPanel(id);
+                    SelectedTreeViewItem = FindVideoPanel(settings.VideoPanelID);
                 }
 
                 _isChangingPanelOnTimer = false;
@@ -357,8 +356,7 @@ namespace TelreRex.VideoPanel.ViewModels
 
         private bool CheckEventsActiveness(VideoPanelDeviceSettings setting)
         {
-            var now = DateTime.Now;
-            return ScheduleOptions.FindSchedule(setting.ScheduleID).TimeProfiles.IsAnyOfProfilesActive(now);
+            return ScheduleOptions.FindSchedule(setting.ScheduleID).TimeProfiles.IsAnyOfProfilesActive(DateTime.Now);
         }
         
         private void OnSelectedProfileChanged()
@@ -508,9 +506,7 @@ namespace TelreRex.VideoPanel.ViewModels
 
         private void SetFavoriteVideoPanel(int index)
         {
-            var id = FavoritesViewModel.Items[index].VideoPanelID;
-            var item = FindVideoPanel(id);
-            SelectedVideoPanelItem = item;
+            SelectedVideoPanelItem = FindVideoPanel(FavoritesViewModel.Items[index].VideoPanelID);
         }
 
         protected virtual void OnHotKeyPressed(HotKeyEventArgs e)
@@ -846,9 +842,9 @@ namespace TelreRex.VideoPanel.ViewModels
             if (folder == null)
                 return false;
             
-            return Rec(folder.Items);
+            return AnyActiveChannel(folder.Items);
 
-            static bool Rec(IReadOnlyList<object> items)
+            static bool AnyActiveChannel(IReadOnlyList<object> items)
             {
                 foreach (var item in items)
                 {
@@ -856,7 +852,7 @@ namespace TelreRex.VideoPanel.ViewModels
                     {
                         case FolderStateInfo folder:
                         {
-                            if (!Rec(folder.Items))
+                            if (!AnyActiveChannel(folder.Items))
                                 continue;
                             return true;
                         }
@@ -974,8 +970,7 @@ namespace TelreRex.VideoPanel.ViewModels
         private void OpenSelectedVideoPanel()
         {
             if (SelectedVideoPanelItem is null) return;
-            var vm = ViewModelFactory.CreateViewModel<VideoPanelViewModel>(SelectedVideoPanelItem.VideoPanel);
-            OpenVideoPanel(vm);
+            OpenVideoPanel(ViewModelFactory.CreateViewModel<VideoPanelViewModel>(SelectedVideoPanelItem.VideoPanel));
         }
 
         /// <summary>
@@ -1295,8 +1290,7 @@ namespace TelreRex.VideoPanel.ViewModels
             {
                 // Pauses the first archive cell when the backup archive view model changes.
                 var archiveVideoCellViewModel = ((VideoPanelViewModel)sender).Cells.OfType<ArchiveVideoCellViewModel>().FirstOrDefault();
-                var player = archiveVideoCellViewModel?.ArchivePlayer;
-                player?.Pause();
+                archiveVideoCellViewModel?.ArchivePlayer?.Pause();
             }
         }
 
