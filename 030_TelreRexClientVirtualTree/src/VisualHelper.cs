@@ -106,8 +106,8 @@ internal static class VisualHelper
     {
         for (var parent = element; parent != null; parent = VisualTreeHelper.GetParent(parent) as UIElement)
         {
-            if (parent is T variable)
-                return variable;
+            if (parent is T typedParent)
+                return typedParent;
         }
 
         return null;
@@ -117,8 +117,8 @@ internal static class VisualHelper
     {
         for (UIElement parent = element; parent != null; parent = LogicalTreeHelper.GetParent(parent) as UIElement)
         {
-            if (parent is T variable)
-                return variable;
+            if (parent is T typedParent)
+                return typedParent;
         }
 
         return null;

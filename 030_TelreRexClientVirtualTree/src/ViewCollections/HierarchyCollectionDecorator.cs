@@ -153,9 +153,9 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
 
         // Events are raised only after the list has been fully updated, so a listener that reads
         // the list sees the final state, while each event still describes a single step.
-        foreach (var v in arguments)
+        foreach (var argument in arguments)
         {
-            OnCollectionChanged(v);
+            OnCollectionChanged(argument);
         }
     }
 
@@ -184,9 +184,9 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
             AddHandler(child);
         }
 
-        foreach (var v in arguments)
+        foreach (var argument in arguments)
         {
-            OnCollectionChanged(v);
+            OnCollectionChanged(argument);
         }
     }
 
@@ -254,17 +254,17 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
         foreach (var child in item.OrderBy(p => p.Value, _orderManager.GetComparer()))
         {
             // Requires Filter to be set; only called where Filter has been checked for null.
-            var r = Filter!(child.Value!);
-            var iChildrens = GetFilteredHierarchy(child);
+            var matches = Filter!(child.Value!);
+            var filteredDescendants = GetFilteredHierarchy(child);
 
-            var modChild = iChildrens.Any();
+            var hasMatchingDescendant = filteredDescendants.Any();
 
-            if (r || modChild)
+            if (matches || hasMatchingDescendant)
             {
                 yield return child;
             }
 
-            foreach (var wrapper in iChildrens)
+            foreach (var wrapper in filteredDescendants)
             {
                 yield return wrapper;
             }
@@ -679,14 +679,14 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
     /// <summary>
     /// Handler of change selection of one item.
     /// </summary>
-    private void ItemsSelectedChangedHandler(object sender, bool e)
+    private void ItemsSelectedChangedHandler(object sender, bool isSelected)
     {
         // Inside an open batch the change is only recorded; the mode rules below apply only to
         // changes that arrive outside a batch.
         if (_selectionChangeTracker.IsTracking == true)
         {
             _selectionChangeTracker.SelectionChanged(SelectionChangeSource.ItemHandler,
-                message: (HierarchyElementDecorator<T>)sender, selected: e);
+                wrapper: (HierarchyElementDecorator<T>)sender, selected: isSelected);
             return;
         }
 
@@ -696,24 +696,24 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
                 {
                     _selectionChangeTracker.Begin(SelectionChangeSource.ItemHandler);
                     _selectionChangeTracker.SelectionChanged(SelectionChangeSource.ItemHandler,
-                        message: (HierarchyElementDecorator<T>)sender, selected: e);
+                        wrapper: (HierarchyElementDecorator<T>)sender, selected: isSelected);
 
                     // Selecting a new row clears the previous one first; that nested deselect
                     // comes back into this handler while the tracker is active and is only
                     // recorded.
-                    if (e && _selectedWrapper is not null)
+                    if (isSelected && _selectedWrapper is not null)
                     {
                         _selectedWrapper.IsSelected = false;
                         _selectedWrapper = null;
                     }
 
-                    if (!e && _selectedWrapper != null && _selectedWrapper == sender)
+                    if (!isSelected && _selectedWrapper != null && _selectedWrapper == sender)
                     {
                         _selectedWrapper.IsSelected = false;
                         _selectedWrapper = null;
                     }
 
-                    if (e)
+                    if (isSelected)
                     {
                         _selectedWrapper = (HierarchyElementDecorator<T>)sender;
                     }
@@ -729,16 +729,16 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
                     {
                         _selectionChangeTracker.Begin(SelectionChangeSource.ItemHandler);
                         _selectionChangeTracker.SelectionChanged(SelectionChangeSource.ItemHandler,
-                            message: (HierarchyElementDecorator<T>)sender, selected: e);
-                        if (e && _selectedWrappers.Count > 0)
+                            wrapper: (HierarchyElementDecorator<T>)sender, selected: isSelected);
+                        if (isSelected && _selectedWrappers.Count > 0)
                         {
-                            foreach (var _ in _selectedWrappers.ToArray())
+                            foreach (var selectedWrapper in _selectedWrappers.ToArray())
                             {
-                                _.IsSelected = false;
+                                selectedWrapper.IsSelected = false;
                             }
                         }
 
-                        if (e)
+                        if (isSelected)
                         {
                             _selectedWrapper = (HierarchyElementDecorator<T>)sender;
                         }
@@ -752,8 +752,8 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
                         _selectionChangeTracker.Begin(SelectionChangeSource.ItemHandler);
                         var item = (HierarchyElementDecorator<T>)sender;
                         _selectionChangeTracker.SelectionChanged(SelectionChangeSource.ItemHandler,
-                            message: item, selected: e);
-                        if (e)
+                            wrapper: item, selected: isSelected);
+                        if (isSelected)
                         {
                             _selectedWrapper = item;
                         }
@@ -772,8 +772,8 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
                     _selectionChangeTracker.Begin(SelectionChangeSource.ItemHandler);
                     var item = (HierarchyElementDecorator<T>)sender;
                     _selectionChangeTracker.SelectionChanged(SelectionChangeSource.ItemHandler,
-                        message: item, selected: e);
-                    if (e)
+                        wrapper: item, selected: isSelected);
+                    if (isSelected)
                     {
                         _selectedWrapper = item;
                     }
@@ -939,9 +939,9 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
     /// </summary>
     public void ExpandItem(IExpandable item)
     {
-        for (var q = item.Parent; q != null; q = q.Parent)
+        for (var ancestor = item.Parent; ancestor != null; ancestor = ancestor.Parent)
         {
-            if (q is IExpandable parent && !parent.IsExpanded && parent.CanExpanded)
+            if (ancestor is IExpandable parent && !parent.IsExpanded && parent.CanExpanded)
             {
                 parent.IsExpanded = true;
             }

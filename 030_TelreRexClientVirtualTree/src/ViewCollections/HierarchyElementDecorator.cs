@@ -220,21 +220,21 @@ namespace TelreRex.Client.VirtualTree.ViewCollections
         /// Child events are forwarded upward with the original sender. Because of this, every
         /// ancestor receives the event for every descendant.
         /// </summary>
-        private void ChildrenIsSelectedChanged(object? sender, bool e)
+        private void ChildrenIsSelectedChanged(object? sender, bool isSelected)
         {
             var wrapper = (HierarchyElementDecorator<T>)sender!;
             // SelectedCountWithIn changes for a selection anywhere below this node.
-            _selectedCountWithIn = e ? _selectedCountWithIn + 1 : _selectedCountWithIn - 1;
+            _selectedCountWithIn = isSelected ? _selectedCountWithIn + 1 : _selectedCountWithIn - 1;
             OnPropertyChanged(nameof(SelectedCountWithIn));
             OnPropertyChanged(nameof(IsSelectedWithIn));
             // SelectedCount changes only when the sender is a direct child.
             if (Contains(wrapper))
             {
-                _selectedCount = e ? _selectedCount + 1 : _selectedCount - 1;
+                _selectedCount = isSelected ? _selectedCount + 1 : _selectedCount - 1;
                 OnPropertyChanged(nameof(SelectedCount));
             }
 
-            OnIsSelectedChanged(sender, e);
+            OnIsSelectedChanged(sender, isSelected);
         }
 
         public int Depth => _depth;

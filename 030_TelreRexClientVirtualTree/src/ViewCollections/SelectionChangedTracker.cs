@@ -30,11 +30,11 @@ public class SelectionChangedTracker<T>
     /// <summary>
     /// Outside a batch there is nothing to collect into, and the change is not recorded.
     /// </summary>
-    public void SelectionChanged(SelectionChangeSource source, ISelectableDecorator<T> message, bool selected)
+    public void SelectionChanged(SelectionChangeSource source, ISelectableDecorator<T> wrapper, bool selected)
     {
         if (IsTracking)
         {
-            _changes.Add(new SelectionChange<T>(message, selected ? SelectionState.Selected : SelectionState.Deselected));
+            _changes.Add(new SelectionChange<T>(wrapper, selected ? SelectionState.Selected : SelectionState.Deselected));
         }
     }
 
