@@ -15,6 +15,6 @@ public class CustomSort<T> : IComparer<HierarchyElementDecorator<T>> where T : I
     }
     public int Compare(HierarchyElementDecorator<T> x, HierarchyElementDecorator<T> y)
     {
-        return (_comparer.Compare(x, y));
+        return _comparer.Compare(x, y);
     }
 }

@@ -546,9 +546,7 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
 
     public bool Remove(HierarchyElementDecorator<T> item)
     {
-        var anwser = item;
-
-        return anwser.Parent!.Remove(anwser);
+        return item.Parent!.Remove(item);
     }
 
     #region IList
@@ -590,17 +588,17 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
     private void OnPropertyChanged(string propertyName) =>
         PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
-    private void SyncronizeSelection(IList<SelectionChange<T>> selectedItems)
+    private void SyncronizeSelection(IList<SelectionChange<T>> changes)
     {
-        foreach (var item in selectedItems)
+        foreach (var change in changes)
         {
-            if (item.State == SelectionState.Selected)
+            if (change.State == SelectionState.Selected)
             {
-                _selectedWrappers.Add(item.Value);
+                _selectedWrappers.Add(change.Value);
             }
             else
             {
-                _selectedWrappers.Remove(item.Value);
+                _selectedWrappers.Remove(change.Value);
             }
         }
     }
@@ -611,8 +609,7 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
     /// </summary>
     private void _selectionChangeTracker_SelectionChangeEnded(object sender, IList<SelectionChange<T>> e)
     {
-        var selectedItems = _selectionChangeTracker.Changes;
-        SyncronizeSelection(selectedItems);
+        SyncronizeSelection(_selectionChangeTracker.Changes);
         OnSelectedChanged(SelectedWrappers);
         OnPropertyChanged(nameof(SelectedItem));
         OnPropertyChanged(nameof(SelectedWrapper));
