@@ -128,7 +128,7 @@ public class PanZoomBorder : Decorator
         PreviewMouseWheel += Border_PreviewMouseWheel;
         // Bubbling MouseDown, unlike the other preview handlers, so children that handle the press
         // stop it from starting a drag or toggling.
-        MouseDown += Border_PreviewMouseDown;
+        MouseDown += Border_MouseDown;
         PreviewMouseUp += Border_PreviewMouseUp;
         PreviewMouseMove += Border_PreviewMouseMove;
         // Leaving the border ends any drag, releasing capture and running StopPan as a left-button
@@ -215,7 +215,7 @@ public class PanZoomBorder : Decorator
         }
     }
 
-    private void Border_PreviewMouseDown(object? sender, MouseButtonEventArgs e)
+    private void Border_MouseDown(object? sender, MouseButtonEventArgs e)
     {
         if (TurnOn && e.ChangedButton == MouseButton.Left)
         {

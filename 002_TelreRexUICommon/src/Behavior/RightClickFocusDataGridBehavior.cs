@@ -16,14 +16,14 @@ namespace TelreRex.UICommon.Behavior
         {
             base.OnAttached();
             if (AssociatedObject != null)
-                AssociatedObject.PreviewMouseRightButtonUp += AssociatedObject_PreviewMouseRightButtonDown;
+                AssociatedObject.PreviewMouseRightButtonUp += AssociatedObject_PreviewMouseRightButtonUp;
         }
 
         protected override void OnDetaching()
         {
             base.OnDetaching();
             if (AssociatedObject != null)
-                AssociatedObject.PreviewMouseRightButtonUp -= AssociatedObject_PreviewMouseRightButtonDown;
+                AssociatedObject.PreviewMouseRightButtonUp -= AssociatedObject_PreviewMouseRightButtonUp;
         }
 
         private static TreeViewItem VisualUpwardSearch(DependencyObject source)
@@ -35,7 +35,7 @@ namespace TelreRex.UICommon.Behavior
         }
 
 
-        private static void AssociatedObject_PreviewMouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        private static void AssociatedObject_PreviewMouseRightButtonUp(object sender, MouseButtonEventArgs e)
         {
             DependencyObject dep = (DependencyObject)e.OriginalSource;
 

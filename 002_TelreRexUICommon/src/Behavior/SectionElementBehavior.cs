@@ -74,8 +74,8 @@ public class SectionElementBehavior : BehaviorBase<FrameworkElement>
         {
             // This is hooked to MouseMove rather than MouseEnter, so the index follows the pointer
             // while it moves inside the element.
-            AssociatedObject.MouseMove += Grid_OnMouseEnter;
-            AssociatedObject.MouseLeave += Grid_OnMouseLeave;
+            AssociatedObject.MouseMove += AssociatedObject_OnMouseMove;
+            AssociatedObject.MouseLeave += AssociatedObject_OnMouseLeave;
         }
     }
 
@@ -83,15 +83,15 @@ public class SectionElementBehavior : BehaviorBase<FrameworkElement>
     {
         if (AssociatedObject != null)
         {
-            AssociatedObject.MouseMove -= Grid_OnMouseEnter;
-            AssociatedObject.MouseLeave -= Grid_OnMouseLeave;
+            AssociatedObject.MouseMove -= AssociatedObject_OnMouseMove;
+            AssociatedObject.MouseLeave -= AssociatedObject_OnMouseLeave;
         }
 
         base.Uninitialize();
     }
 
 
-    private void Grid_OnMouseLeave(object sender, MouseEventArgs e)
+    private void AssociatedObject_OnMouseLeave(object sender, MouseEventArgs e)
     {
         if (!IsActivated)
         {
@@ -101,7 +101,7 @@ public class SectionElementBehavior : BehaviorBase<FrameworkElement>
         SetSelectedSection(AssociatedObject, 0);
     }
 
-    private void Grid_OnMouseEnter(object sender, MouseEventArgs e)
+    private void AssociatedObject_OnMouseMove(object sender, MouseEventArgs e)
     {
         if (!IsActivated)
         {

@@ -12,7 +12,7 @@ public static class TreeViewBringIntoViewPreventer
     public static readonly DependencyProperty ShouldPreventBringingIntoViewProperty =
         DependencyProperty.RegisterAttached(
             "ShouldPreventBringingIntoView", typeof(bool),
-            typeof(TreeViewBringIntoViewPreventer), new PropertyMetadata(false, HandleBringerThisItemIntoView));
+            typeof(TreeViewBringIntoViewPreventer), new PropertyMetadata(false, OnShouldPreventBringingIntoViewChanged));
 
     /// <summary>
     /// One flag is shared by every opted-in item in every tree; it is not kept per item.
@@ -30,7 +30,7 @@ public static class TreeViewBringIntoViewPreventer
         return (bool) element.GetValue(ShouldPreventBringingIntoViewProperty);
     }
 
-    private static void HandleBringerThisItemIntoView(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    private static void OnShouldPreventBringingIntoViewChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         // Only TreeViewItem is wired. On other elements the value is stored with no effect.
         if (d is TreeViewItem element)

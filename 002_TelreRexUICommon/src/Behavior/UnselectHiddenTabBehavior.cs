@@ -40,7 +40,7 @@ public class UnselectHiddenTabBehavior : Behavior<TabControl>
         {
             if (item is TabItem tabItem)
             {
-                tabItem.IsVisibleChanged -= AssociatedObject_IsVisibleChanged;
+                tabItem.IsVisibleChanged -= TabItem_IsVisibleChanged;
             }
         }
     }
@@ -52,7 +52,7 @@ public class UnselectHiddenTabBehavior : Behavior<TabControl>
             // Items that are data objects rather than TabItem are skipped.
             if (item is TabItem tabItem)
             {
-                tabItem.IsVisibleChanged += AssociatedObject_IsVisibleChanged;
+                tabItem.IsVisibleChanged += TabItem_IsVisibleChanged;
 
                 // Only the tab named ConnectionsTab gets this toggle, and only when it starts
                 // collapsed.
@@ -65,7 +65,7 @@ public class UnselectHiddenTabBehavior : Behavior<TabControl>
         }
     }
 
-    private void AssociatedObject_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+    private void TabItem_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
     {
         var itemCollection = AssociatedObject.Items;
         // Checks the selected tab, whichever tab raised the event.
