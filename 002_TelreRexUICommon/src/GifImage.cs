@@ -90,8 +90,8 @@ namespace TelreRex.UICommon
             // 0,1,2,0, so each frame is held for one interval.
             if (_currentIndex >= Frames.Count)
                 _currentIndex = 0;
-            var i = Math.Min(_currentIndex, Frames.Count - 1);
-            Source = Frames[i];
+            var frameIndex = Math.Min(_currentIndex, Frames.Count - 1);
+            Source = Frames[frameIndex];
             _currentIndex++;
         }
 

@@ -182,14 +182,14 @@ namespace TelreRex.UICommon
             // Swaps in the source; this list follows through the Move notifications. Example:
             // swapping 1 and 3 in a,b,c,d. Move(1,3) gives a,c,d,b, then Move(2,1) gives a,d,c,b.
             // Adjacent indices need only the first move, and equal indices change nothing.
-            if (_source is ObservableCollection<TSource> s)
+            if (_source is ObservableCollection<TSource> observableSource)
             {
-                s.Move(index1, index2);
+                observableSource.Move(index1, index2);
                 if (index1 == index2 + 1 || index1 == index2 - 1) return;
                 if (index1 > index2)
-                    s.Move(index2 + 1, index1);
+                    observableSource.Move(index2 + 1, index1);
                 else if (index1 < index2)
-                    s.Move(index2 - 1, index1);
+                    observableSource.Move(index2 - 1, index1);
             }
             else throw new NotImplementedException();
         }
@@ -198,8 +198,8 @@ namespace TelreRex.UICommon
         /// </summary>
         public void MoveSourceItem(int oldIndex, int newIndex)
         {
-            if (_source is ObservableCollection<TSource> s)
-                s.Move(oldIndex, newIndex);
+            if (_source is ObservableCollection<TSource> observableSource)
+                observableSource.Move(oldIndex, newIndex);
             else throw new NotImplementedException();
         }
 

@@ -374,8 +374,8 @@ public class PanZoomBorder : Decorator
     /// </summary>
     private void TurnOnValueChanged()
     {
-        var defaultCursor = ZoomCursor ?? Cursors.Arrow;
-        Cursor                   = TurnOn ? defaultCursor : Cursors.Arrow;
+        var zoomCursor = ZoomCursor ?? Cursors.Arrow;
+        Cursor                   = TurnOn ? zoomCursor : Cursors.Arrow;
         IsManipulationEnabled = TurnOn;
     }
 

@@ -105,11 +105,11 @@ public class ShrinkFileLogger : IDisposable
         }
         else
         {
-            var closed = false;
+            var opened = false;
 
             // Retries until the file can be opened or replaced, so a file held open elsewhere
             // blocks the constructor in a loop.
-            while (!closed)
+            while (!opened)
             {
                 try
                 {
@@ -124,7 +124,7 @@ public class ShrinkFileLogger : IDisposable
                         _stream = File.CreateText(logFilePath);
                     }
 
-                    closed = true;
+                    opened = true;
                 }
                 catch (Exception)
                 {

@@ -30,14 +30,14 @@ namespace TelreRex.UICommon.Behavior
 
             // Unsubscribes from the old collection first so a replaced collection no longer
             // scrolls the viewer.
-            if (e.OldValue is INotifyCollectionChanged incc)
+            if (e.OldValue is INotifyCollectionChanged oldCollection)
             {
-                incc.CollectionChanged -= behavior.ObservableCollection_CollectionChanged;
+                oldCollection.CollectionChanged -= behavior.ObservableCollection_CollectionChanged;
             }
 
-            if (e.NewValue is INotifyCollectionChanged collectionView)
+            if (e.NewValue is INotifyCollectionChanged newCollection)
             {
-                collectionView.CollectionChanged += behavior.ObservableCollection_CollectionChanged;
+                newCollection.CollectionChanged += behavior.ObservableCollection_CollectionChanged;
             }
         }
 

@@ -15,10 +15,10 @@ public abstract class SelectTextBehavior : Behavior<Control>
         if (sender is ComboBox combo)
         {
             // If the template has no text box under this name, nothing is selected.
-            if (combo.Template.FindName("PART_EditableTextBox", combo) is TextBox dd)
+            if (combo.Template.FindName("PART_EditableTextBox", combo) is TextBox editableTextBox)
             {
-                dd.CaretIndex = 0;
-                dd.SelectAll();
+                editableTextBox.CaretIndex = 0;
+                editableTextBox.SelectAll();
             }
         }
         else if (sender is TextBox tb)

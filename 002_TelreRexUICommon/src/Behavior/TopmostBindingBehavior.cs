@@ -43,15 +43,15 @@ public class TopmostBindingBehavior : Behavior<Window>
 
     private static void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-        var author = (TopmostBindingBehavior) d;
+        var behavior = (TopmostBindingBehavior) d;
         // OnAttached does not apply the flag. A value set before attaching reaches the window only
         // on its next change or the next deactivation.
-        if (author.AssociatedObject == null)
+        if (behavior.AssociatedObject == null)
         {
             return;
         }
 
-        author.AssociatedObject.Topmost = (bool) e.NewValue;
+        behavior.AssociatedObject.Topmost = (bool) e.NewValue;
     }
 
     private void AssociatedObject_Deactivated(object sender, EventArgs e)

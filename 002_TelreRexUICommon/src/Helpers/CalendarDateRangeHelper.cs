@@ -68,22 +68,22 @@ public static class CalendarDateRangeHelper
                 .OrderBy(x => x)
                 .ToList();
 
-            var start = days.First();
-            var prev = days.First();
+            var previousDay = days.First();
+            var runStart = days.First();
 
             foreach (var day in days)
             {
-                // Here start holds the previous day and prev the first day of the current run. For
-                // days 1, 2, 3 and 7 this yields 1–3, then 7–7.
-                if (day - start > TimeSpan.FromDays(1))
+                // A gap of more than one day ends the current run. For days 1, 2, 3 and 7 this
+                // yields 1–3, then 7–7.
+                if (day - previousDay > TimeSpan.FromDays(1))
                 {
-                    yield return new CalendarDateRange(prev, start);
-                    prev = day;
+                    yield return new CalendarDateRange(runStart, previousDay);
+                    runStart = day;
                 }
-                start = day;
+                previousDay = day;
             }
             var end = days.Last();
-            yield return new CalendarDateRange(prev, end);
+            yield return new CalendarDateRange(runStart, end);
         }
     }
 }

@@ -18,7 +18,7 @@ public class GridView : ListView
     public GridView()
     {
         var fef = new FrameworkElementFactory(typeof(VirtualizingWrapPanel));
-        var itemTemplate = new ItemsPanelTemplate(fef);
+        var itemsPanelTemplate = new ItemsPanelTemplate(fef);
 
         // The panel's Orientation follows this control's Orientation one way, so changing the
         // property after construction re-lays the grid.
@@ -30,7 +30,7 @@ public class GridView : ListView
                 Mode = BindingMode.OneWay
             });
 
-        ItemsPanel = itemTemplate;
+        ItemsPanel = itemsPanelTemplate;
 
         // The virtualizing panel keeps one page of items realized on each side of the viewport.
         VirtualizingPanel.SetCacheLengthUnit(this, VirtualizationCacheLengthUnit.Page);
