@@ -120,7 +120,6 @@ namespace TelreRex.UICommon.Behavior
 
         private static void SetMinImageHeight(FrameworkElement associatedObject)
         {
-            var isMin = GetImageSizeIsMinimum(associatedObject);
             var imageHeight = GetImageActualHeight(associatedObject);
             var imageWidth = GetImageActualWidth(associatedObject);
             if (imageHeight != 0 && imageWidth != 0)
