@@ -5,7 +5,7 @@ namespace TelreRex.UICommon
     public static class ObjectExtensions
     {
         /// <summary>
-        /// Calls the action with the value (055's widget: <c>x?.Let(CatelViewModelHelper.Destroy)</c>).
+        /// Calls the action with the value, e.g. <c>x?.Let(CatelViewModelHelper.Destroy)</c>.
         /// </summary>
         public static void Let<T>(this T value, Action<T> action) => action(value);
     }
