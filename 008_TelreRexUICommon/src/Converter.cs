@@ -281,9 +281,9 @@ namespace TelreRex.UICommon
                         return "";
 
                     // If the container is not found here the index is -1, which shows as "0".
-                    var x = listBox.ItemContainerGenerator.IndexFromContainer(lbi);
+                    var index = listBox.ItemContainerGenerator.IndexFromContainer(lbi);
 
-                    return (x + 1).ToString();
+                    return (index + 1).ToString();
                 });
         
         [PublicAPI] public static readonly IValueConverter BooleanToWarningSymbol = ValueConverter.Create<bool, string>(e => e.Value ? "!" : string.Empty);

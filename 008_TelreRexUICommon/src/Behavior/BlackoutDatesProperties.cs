@@ -216,19 +216,19 @@ public class BlackoutDatesProperties
         // after its end is returned instead; otherwise now itself is returned.
         var nowRange = blackoutRange.FirstOrDefault(x =>
             CalendarDateRangeHelper.ContainsInDays(x, DateTime.Now));
-        var nowIndex = nowRange?.Start ?? DateTime.Now;
+        var closestDate = nowRange?.Start ?? DateTime.Now;
 
-        if (nowIndex != DateTime.MinValue)
+        if (closestDate != DateTime.MinValue)
         {
             // To prevent entering blackout cycle
-            nowIndex = nowIndex.AddSeconds(-1);
+            closestDate = closestDate.AddSeconds(-1);
         }
         else if (nowRange is not null && nowRange.End.Date != DateTime.MaxValue.Date)
         {
-            nowIndex = nowRange.End.Date.AddDays(1);
+            closestDate = nowRange.End.Date.AddDays(1);
         }
         
-        return nowIndex;
+        return closestDate;
     }
 
     /// <summary>

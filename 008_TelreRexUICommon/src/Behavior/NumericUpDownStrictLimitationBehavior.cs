@@ -27,8 +27,8 @@ namespace TelreRex.UICommon.Behavior
                 AssociatedObject.Loaded -= AssociatedObjectOnLoaded;
 
                 var child = AssociatedObject.FindChild<TextBox>("PART_TextBox");
-                child.TextChanged -= TextBlock_TextChanged;
-                child.LostFocus -= TextBlock_LostFocus;
+                child.TextChanged -= TextBox_TextChanged;
+                child.LostFocus -= TextBox_LostFocus;
             }
 
             base.OnDetaching();
@@ -39,11 +39,11 @@ namespace TelreRex.UICommon.Behavior
             // The inner text box exists only after the template is applied, so handlers are hooked
             // on Loaded rather than in OnAttached.
             var child = AssociatedObject.FindChild<TextBox>("PART_TextBox");
-            child.TextChanged += TextBlock_TextChanged;
-            child.LostFocus += TextBlock_LostFocus;
+            child.TextChanged += TextBox_TextChanged;
+            child.LostFocus += TextBox_LostFocus;
         }
 
-        private static void TextBlock_LostFocus(object sender, RoutedEventArgs routedEventArgs)
+        private static void TextBox_LostFocus(object sender, RoutedEventArgs routedEventArgs)
         {
             var control = (TextBox)sender;
 
@@ -52,7 +52,7 @@ namespace TelreRex.UICommon.Behavior
                 control.Text = "0";
         }
 
-        private void TextBlock_TextChanged(object sender, TextChangedEventArgs textChangedEventArgs)
+        private void TextBox_TextChanged(object sender, TextChangedEventArgs textChangedEventArgs)
         {
             var control = (TextBox)sender;
 

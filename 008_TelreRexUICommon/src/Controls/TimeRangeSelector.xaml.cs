@@ -87,8 +87,8 @@ public partial class TimeRangeSelector : UserControl
     {
         // Converts a slider position back to a time: with a 30-minute Step, value 5 gives 1800 * 5
         // = 9000 s, shown as "02:30".
-        var ticks = TimeSpan.FromSeconds(Step.TotalSeconds * value);
-        return ticks.ToString(LabelFormat);
+        var time = TimeSpan.FromSeconds(Step.TotalSeconds * value);
+        return time.ToString(LabelFormat);
     }
 
     /// <summary>
@@ -170,8 +170,8 @@ public partial class TimeRangeSelector : UserControl
         // to "23:00".
         for (int index = 0; index < stepsCount; index++)
         {
-            var secondsInStep = TimeSpan.FromSeconds(index * stepSeconds);
-            _labels.Add(secondsInStep.ToString(LabelFormat));
+            var labelTime = TimeSpan.FromSeconds(index * stepSeconds);
+            _labels.Add(labelTime.ToString(LabelFormat));
         }
         
         // The closing label is added by hand because the loop stops before 24 hours; "hh" on a
