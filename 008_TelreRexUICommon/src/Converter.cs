@@ -173,9 +173,7 @@ namespace TelreRex.UICommon
             switch (x.Value)
             {
                 case SolidColorBrush brush:
-                    var c = brush.Color;
-
-                    return ColorHelper.GetIdealBrush(c.GetBrightness());
+                    return ColorHelper.GetIdealBrush(brush.Color.GetBrightness());
             }
 
             return Brushes.Magenta;
@@ -183,9 +181,7 @@ namespace TelreRex.UICommon
 
         [PublicAPI] public static readonly IValueConverter IdealForegroundColor = ValueConverter.Create<Color, Color>(x =>
         {
-            var c = x.Value;
-
-            return ColorHelper.GetIdealBrush(c.GetBrightness()).Color;
+            return ColorHelper.GetIdealBrush(x.Value.GetBrightness()).Color;
         }, errorStrategy: ConverterErrorStrategy.UseFallbackOrDefaultValue);
 
         [PublicAPI] public static readonly IValueConverter ColorToBrush = ValueConverter.Create<uint?, SolidColorBrush>(e => e.Value.SolidColorBrush());

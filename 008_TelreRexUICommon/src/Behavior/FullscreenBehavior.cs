@@ -154,7 +154,7 @@ public class FullscreenBehavior : Behavior<MetroWindow>
         {
             // The low four bits of the command are used by the system, so they are masked off
             // before matching.
-            var command = ((SC)wParam.ToInt32() & (SC)0xFFF0);
+            var command = (SC)wParam.ToInt32() & (SC)0xFFF0;
             switch (command)
             {
                 // ICON and MINIMIZE share a value; this case blocks minimizing.
