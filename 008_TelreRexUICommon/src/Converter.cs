@@ -198,10 +198,9 @@ namespace TelreRex.UICommon
                 // Works on a clone, so the brush that was bound in is never changed.
                 var @new = e.Value.Clone();
 
-                var f = float.Parse(e.Parameter, NumberStyles.Any, CultureInfo.InvariantCulture);
-                var c = Color.FromScRgb(1, f, f, f);
+                var increase = float.Parse(e.Parameter, NumberStyles.Any, CultureInfo.InvariantCulture);
 
-                @new.Color += c;
+                @new.Color += Color.FromScRgb(1, increase, increase, increase);
 
                 return @new;
             });
