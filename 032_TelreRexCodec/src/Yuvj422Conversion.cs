@@ -15,14 +15,14 @@ namespace TelreRex.Codec
 		{
 			var width = frame.Width;
 			var height = frame.Height;
-			var i420UTempWidth = RoundUp(width, 16);
+			var i444Stride = RoundUp(width, 16);
 
 			// All three planes are full width and height at a 16-aligned pitch, so the block size
 			// is pitch times height times 3.
-			var i420Temp = Marshal.AllocHGlobal(i420UTempWidth * height * 3);
-			var i420YTemp = i420Temp;
-			var i420VTemp = i420YTemp + i420UTempWidth * height;
-			var i420UTemp = i420VTemp + i420UTempWidth * height;
+			var i444Temp = Marshal.AllocHGlobal(i444Stride * height * 3);
+			var i444YTemp = i444Temp;
+			var i444UTemp = i444YTemp + i444Stride * height;
+			var i444VTemp = i444UTemp + i444Stride * height;
 
 			var filterMode = (options & GrabOptions.PerformanceHint) != 0 
 				? FilterMode.None : FilterMode.Bilinear;
@@ -34,27 +34,27 @@ namespace TelreRex.Codec
 					(nint) currentFrame.data[1], currentFrame.linesize[1],
 					(nint) currentFrame.data[2], currentFrame.linesize[2],
 					currentFrame.width, currentFrame.height,
-					i420YTemp, i420UTempWidth,
-					i420VTemp, i420UTempWidth,
-					i420UTemp, i420UTempWidth,
+					i444YTemp, i444Stride,
+					i444UTemp, i444Stride,
+					i444VTemp, i444Stride,
 					width, height,
 					filterMode);
 
 				// A failed scale returns false before any pixel is written to the destination.
 				if (retValue != 0)
 				{
-					Marshal.FreeHGlobal(i420Temp);
+					Marshal.FreeHGlobal(i444Temp);
 					return false;
 				}
 
 				retValue = LibYuv.J422ToARGB(
-					i420YTemp, i420UTempWidth,
-					i420VTemp, i420UTempWidth,
-					i420UTemp, i420UTempWidth,
+					i444YTemp, i444Stride,
+					i444UTemp, i444Stride,
+					i444VTemp, i444Stride,
 					frame.Data0, frame.Stride0,
 					frame.Width, frame.Height);
 
-				Marshal.FreeHGlobal(i420Temp);
+				Marshal.FreeHGlobal(i444Temp);
 
 				return retValue == 0;
 			}

@@ -17,14 +17,14 @@ namespace TelreRex.Codec
 			var height = frame.Height;
 			// Every plane shares one row pitch rounded up to 16 bytes, so width 100 gives a pitch
 			// of 112.
-			var i444UTempWidth = RoundUp(width, 16);
+			var i444Stride = RoundUp(width, 16);
 
 			// Three full-size planes in one block. The buffer is freed on both return paths, so an
 			// early exit must free it too.
-			var i444Temp = Marshal.AllocHGlobal(i444UTempWidth * height * 3);
+			var i444Temp = Marshal.AllocHGlobal(i444Stride * height * 3);
 			var i444YTemp = i444Temp;
-			var i444VTemp = i444YTemp + i444UTempWidth * height;
-			var i444UTemp = i444VTemp + i444UTempWidth * height;
+			var i444UTemp = i444YTemp + i444Stride * height;
+			var i444VTemp = i444UTemp + i444Stride * height;
 
 			// PerformanceHint trades the bilinear filter for nearest-sample scaling.
 			var filterMode = (options & GrabOptions.PerformanceHint) != 0
@@ -37,9 +37,9 @@ namespace TelreRex.Codec
 					(nint) currentFrame.data[1], currentFrame.linesize[1],
 					(nint) currentFrame.data[2], currentFrame.linesize[2],
 					currentFrame.width, currentFrame.height,
-					i444YTemp, i444UTempWidth,
-					i444VTemp, i444UTempWidth,
-					i444UTemp, i444UTempWidth,
+					i444YTemp, i444Stride,
+					i444UTemp, i444Stride,
+					i444VTemp, i444Stride,
 					width, height,
 					filterMode);
 
@@ -50,9 +50,9 @@ namespace TelreRex.Codec
 				}
 
 				retValue = LibYuv.J444ToARGB(
-					i444YTemp, i444UTempWidth,
-					i444VTemp, i444UTempWidth,
-					i444UTemp, i444UTempWidth,
+					i444YTemp, i444Stride,
+					i444UTemp, i444Stride,
+					i444VTemp, i444Stride,
 					frame.Data0, frame.Stride0,
 					frame.Width, frame.Height);
 
