@@ -101,7 +101,7 @@ public class StreamDecoder2 : IVideoDecoder
         int offset = 0;
         foreach (var packet in data)
         {
-            Marshal.Copy(packet, 0, (IntPtr)_buffer + offset, packet.Length);
+            Marshal.Copy(packet, 0, _buffer + offset, packet.Length);
             offset += packet.Length;
         }
     }
