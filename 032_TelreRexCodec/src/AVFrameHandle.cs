@@ -11,8 +11,7 @@ namespace TelreRex.Codec
 	{
 		public AVFrameHandle() : base(true)
 		{
-			var ptr = NativeMethods.AVFrame_Create();
-			SetHandle(ptr);
+			SetHandle(NativeMethods.AVFrame_Create());
 		}
 
 		internal NativeMethods.AVFrame GetFrame()

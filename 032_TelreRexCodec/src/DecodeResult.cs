@@ -18,16 +18,14 @@ namespace TelreRex.Codec
         {
             CodecType = codecType;
             HwAccelType = hWAccelType;
-            IntPtr h = NativeMethods.CreateDecoder();
-            SetHandle(h);
+            SetHandle(NativeMethods.CreateDecoder());
         }
         public DecoderContextHandle(int avCodecId, HWAccelType hWAccelType) :
             base(true)
         {
             CodecType = NativeMethods.FindDecoderType(avCodecId);
             HwAccelType = hWAccelType;
-            IntPtr h = NativeMethods.CreateDecoder();
-            SetHandle(h);
+            SetHandle(NativeMethods.CreateDecoder());
         }
 
         public CodecType CodecType { get; }

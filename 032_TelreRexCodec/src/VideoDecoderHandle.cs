@@ -18,8 +18,7 @@ namespace TelreRex.Codec
 			: base(true)
 		{
 			CodecType = codecType;
-			var ptr = NativeMethods.VideoDecoder_Create();
-			SetHandle(ptr);
+			SetHandle(NativeMethods.VideoDecoder_Create());
 		}
 
 		public void Initialize(IntPtr parameters)

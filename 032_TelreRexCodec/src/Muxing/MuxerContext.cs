@@ -49,8 +49,7 @@ namespace TelreRex.Codec.Muxing
         public MuxerContext(MuxerType muxerType) : base(true)
         {
             MuxerType = muxerType;
-            var handle = NativeMethods.CreateMuxerContext();
-            SetHandle(handle);
+            SetHandle(NativeMethods.CreateMuxerContext());
         }
 
         /// <summary>

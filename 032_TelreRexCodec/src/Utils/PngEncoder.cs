@@ -18,8 +18,7 @@ public sealed class PngEncoder : SafeHandleZeroOrMinusOneIsInvalid
 
     public PngEncoder() : base(true)
     {
-        var val = NativeMethods.CreatePngEncoder();
-        this.SetHandle(val);
+        this.SetHandle(NativeMethods.CreatePngEncoder());
     }
 
     protected override bool ReleaseHandle()
