@@ -148,14 +148,14 @@ namespace TelreRex.Codec
         /// <returns></returns>
         public bool ProperDecode(IntPtr data, int dataLength)
         {
-            int readed = NativeMethods.Push(handle, data, dataLength);
-            if (readed < 0) return false;
+            int result = NativeMethods.Push(handle, data, dataLength);
+            if (result < 0) return false;
 
             while (true)
             {
-                readed = NativeMethods.Pop(handle);
-                if (readed == EAgain || readed == EndOfFile) break;
-                if (readed < 0) return false;
+                result = NativeMethods.Pop(handle);
+                if (result == EAgain || result == EndOfFile) break;
+                if (result < 0) return false;
             }
 
             return true;
@@ -173,8 +173,8 @@ namespace TelreRex.Codec
 
         public bool Decode(IntPtr data, int dataLength)
         {
-            var dutation = NativeMethods.DecodeBytes(handle, data, dataLength);
-            if (dutation == 0) return true;
+            var result = NativeMethods.DecodeBytes(handle, data, dataLength);
+            if (result == 0) return true;
             return false;
         }
 
