@@ -50,12 +50,12 @@ public class SoundCalculator : ISoundCalculator
         var next = 0;
         while (next < data.Length)
         {
-            var w = _window.Write(data, next, data.Length - next);
-            next += w;
+            var written = _window.Write(data, next, data.Length - next);
+            next += written;
             if (_window.IsFull)
             {
-                var v = _window.GetLoudness();
-                result.Add(v);
+                var loudness = _window.GetLoudness();
+                result.Add(loudness);
                 _window.Gate();
             }
         }

@@ -26,12 +26,12 @@ public static class SoundHelper
 
     public static float MeanAbs(float[] data)
     {
-        double sqr = 0;
+        double sum = 0;
 
         for (var i = 0; i < data.Length; ++i)
-            sqr += Math.Abs(data[i]);
+            sum += Math.Abs(data[i]);
 
-        return (float)(sqr / data.Length);
+        return (float)(sum / data.Length);
     }
 
     /// <summary>
