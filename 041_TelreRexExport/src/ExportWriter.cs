@@ -44,7 +44,7 @@ namespace TelreRex.Export
         /// Each entry records a video gap (last frame time, next frame time); the flag marks that
         /// the audio for that gap has already been padded or trimmed, so it is handled once.
         /// </summary>
-        private readonly List<(DateTime t1, DateTime t2, bool written)>  _holes = [];
+        private readonly List<(DateTime start, DateTime end, bool written)>  _holes = [];
         private readonly TimeSpan _maxTimestampDiff = TimeSpan.FromSeconds(1.5);
         private readonly TimeSpan _gapDiff = TimeSpan.FromSeconds(1.0);
 
@@ -126,18 +126,18 @@ namespace TelreRex.Export
                     break;
 
                 _audioMessagesQueue.TryDequeue(out var dequeueAudio);
-                var written = true;
+                var writePacket = true;
 
                 for (var i = 0; i < _holes.Count; i++)
                 {
                     var hole = _holes[i];
-                    if (hole.t1 <= dequeueAudio.Timestamp && hole.t2 >= dequeueAudio.Timestamp &&!hole.written)
+                    if (hole.start <= dequeueAudio.Timestamp && hole.end >= dequeueAudio.Timestamp &&!hole.written)
                     {
-                        var currentDiff = hole.t2 - dequeueAudio.Timestamp;
+                        var currentDiff = hole.end - dequeueAudio.Timestamp;
                         if (_lastAudioTimestamp == default)
                             _lastAudioTimestamp = dequeueAudio.Timestamp;
 
-                        var lastDiff = _lastAudioTimestamp + _lastAudioLength - hole.t1;
+                        var lastDiff = _lastAudioTimestamp + _lastAudioLength - hole.start;
                         // Audio inside a gap must fill exactly the 1 s the gap occupies on the
                         // export timeline. Example: gap 10:00:00 to 10:00:05, last audio ended
                         // 10:00:00.2, packet at 10:00:04.5: need = 1 - 0.5 - 0.2 = 0.3 s of
@@ -154,7 +154,7 @@ namespace TelreRex.Export
                             {
                                 if (byteLengthNeed >= deferredBytes.Length)
                                 {
-                                    written = false;
+                                    writePacket = false;
                                     break;
                                 }
 
@@ -164,7 +164,7 @@ namespace TelreRex.Export
                             }
                             // The trimmed packet has already been written, so the normal write
                             // below is skipped.
-                            written = false;
+                            writePacket = false;
                         }
                         else if (need == TimeSpan.Zero)
                         {
@@ -176,11 +176,11 @@ namespace TelreRex.Export
                             PushAudioBytes(emptyBytes);
                         }
 
-                        _holes[i] = (hole.t1, hole.t2, true);
+                        _holes[i] = (hole.start, hole.end, true);
                     }
                 }
 
-                if (written)
+                if (writePacket)
                 {
                     var audioBytes = ExportHelper.DecodeAudio(_smartAudioDecoder, dequeueAudio);
                     if (audioBytes != null)
