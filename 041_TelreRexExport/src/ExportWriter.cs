@@ -362,8 +362,8 @@ namespace TelreRex.Export
                 // The timestamp image is scaled to 4% of the frame height, keeping the 270:30
                 // aspect; at 1080 rows it is 43 high and 387 wide.
                 var height = (int)(frameHeight * percent);
-                var nHeight = (float) height / headerHeight;
-                var width = (int)(headerWidth * nHeight);
+                var scale = (float) height / headerHeight;
+                var width = (int)(headerWidth * scale);
             
                 using var scaledBitmap = new Bitmap(width, height);
                 using (var graphics = Graphics.FromImage(scaledBitmap))
