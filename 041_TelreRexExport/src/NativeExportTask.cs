@@ -160,8 +160,7 @@ namespace TelreRex.Export
                         {
                             // Out-of-order frames are moved 10 ms after the previous one so the
                             // export timeline never goes backwards.
-                            var newTimestamp = lastFrameTimestamp.AddMilliseconds(10);
-                            video.Timestamp = newTimestamp;
+                            video.Timestamp = lastFrameTimestamp.AddMilliseconds(10);
                         }
 
                         // Export must start on a key frame; earlier delta frames cannot be decoded
@@ -175,8 +174,7 @@ namespace TelreRex.Export
                         if (firstFrameTimestamp == DateTime.MinValue && video.IsKeyFrame)
                             firstFrameTimestamp = video.Timestamp;
                             
-                        var p = (video.Timestamp - StartTime).TotalSeconds / totalTimeSec * 100.0;
-                        progress.Report(p);
+                        progress.Report((video.Timestamp - StartTime).TotalSeconds / totalTimeSec * 100.0);
 
                         lastFrameTimestamp = video.Timestamp;
                         exportWriter.PushVideo(video);
@@ -185,8 +183,7 @@ namespace TelreRex.Export
                     {
                         if (lastAudioFrameTimestamp > audio.Timestamp)
                         {
-                            var newTimestamp = lastAudioFrameTimestamp.AddMilliseconds(10);
-                            message.Timestamp = newTimestamp;
+                            message.Timestamp = lastAudioFrameTimestamp.AddMilliseconds(10);
                         }
                         lastAudioFrameTimestamp = audio.Timestamp;
                         exportWriter.PushAudio(audio);

@@ -241,9 +241,7 @@ internal class PngExportWriter : IDisposable
             var currentIndex = analytics.DeltaFrameIndex;
             foreach (var frame in frames)
             {
-                var result = _depthDecoder.Decode(frame, 0, frame.Length);
-
-                if (result)
+                if (_depthDecoder.Decode(frame, 0, frame.Length))
                 {
                     DecodedImageRgb24 currentFrame = null;
                     StreamDecoderEx.GrabSource(_depthDecoder, (width, height) =>
