@@ -108,7 +108,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
     /// </summary>
     private readonly List<(DateTime StartPos, DateTime EndPos, bool IsFound)> _holes = new();
     private readonly ConcurrentQueue<AudioMessage> _audioMessagesQueue = new();
-    private readonly ImageArchiveQueue<ChannelMessage> _video;
+    private readonly ImageArchiveQueue<ChannelMessage> _messages;
     private readonly TelreRexServer _server;
     private readonly TelreRexArchiveSubscription _archiveSub;
     private readonly PlaybackSettings _playbackSettings;
@@ -133,7 +133,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         _endPosition = endPosition;
         _startPosition = startPosition;
         // Pause and Continue let the queue throttle the server when the consumer falls behind.
-        _video = new ImageArchiveQueue<ChannelMessage>(item => item.Timestamp, Pause, Continue);
+        _messages = new ImageArchiveQueue<ChannelMessage>(item => item.Timestamp, Pause, Continue);
 
         _archiveSub.Disconnected += OnDisconnected;
         _archiveSub.ConnectionsLimit += OnConnectionsLimit;
@@ -161,7 +161,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         _archiveSub.EndOfRecording -= OnEndOfRecording;
         _archiveSub.NewMedia -= OnNewMedia;
         _archiveSub.Close();
-        _video.Clear();
+        _messages.Clear();
         _videoChannelBuffer.Clear();
         _audioMessagesQueue.Clear();
         _holes.Clear();
@@ -328,7 +328,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
 
             // Also reached through EndOfRecording, once the messages already queued are handed on.
             // Stopping before any message was dequeued counts as an empty period.
-            if (_hasStopBeenSent && _video.IsEmpty)
+            if (_hasStopBeenSent && _messages.IsEmpty)
             {
                 if (!hasFrames)
                 {
@@ -679,7 +679,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
 
     private bool TryDequeue([NotNullWhen(true)] out ChannelMessage? message)
     {
-        return _video.TryDequeue(out message);
+        return _messages.TryDequeue(out message);
     }
 
     private void EnqueueAudio(TelreRexAudio audio)
@@ -702,7 +702,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
             // Stores the original packet timestamp, not the adjusted one, so AAC segments are
             // compared with the container start time.
             _lastAudioFrameTimestamp = audio.Timestamp;
-            _video.Enqueue(message);
+            _messages.Enqueue(message);
         }
 
         // One AAC container can hold several frames. Each one gets a timestamp equal to the
@@ -809,7 +809,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
             _firstVideoPacketTask.TrySetResult(video);
         }
 
-        _video.Enqueue(video);
+        _messages.Enqueue(video);
         _lastFrameTimestamp = video.Timestamp;
     }
 
