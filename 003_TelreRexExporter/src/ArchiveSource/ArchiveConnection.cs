@@ -359,7 +359,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
                     await PushVideo(video, cancellationToken);
                     // The subtitle uses the source timestamp but the export time that PushVideo
                     // has just advanced.
-                    await PushSubtitle2(video.Timestamp, VideoExportTime, cancellationToken);
+                    await PushSubtitle(video.Timestamp, VideoExportTime, cancellationToken);
                 }
 
                 if (message is AudioMessage audio)
@@ -583,7 +583,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
     /// Emits the subtitle for a source second when the first frame of a new second arrives, lasting
     /// from its start to that frame's export time.
     /// </summary>
-    private async Task PushSubtitle2(DateTime videoTimestamp, TimeSpan videoExportTime, CancellationToken cancellationToken)
+    private async Task PushSubtitle(DateTime videoTimestamp, TimeSpan videoExportTime, CancellationToken cancellationToken)
     {
         var currentSecond = FloorToSecond(videoTimestamp);
 
