@@ -496,7 +496,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
                 // one-second gap once the tail of the previous audio is counted. Example: gap 1 s,
                 // distance 0.3 s, previous audio ending 0.2 s past the hole start gives 0.5 s of
                 // silence. A negative result drops this message instead.
-                var distance = (hole.EndPos - message.Timestamp);
+                var distance = hole.EndPos - message.Timestamp;
 
                 if (_lastAudioTimestamp == default)
                 {
@@ -690,8 +690,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         {
             if (_lastAudioFrameTimestamp > message.Timestamp)
             {
-                var previousTime = _lastAudioFrameTimestamp.AddMilliseconds(10);
-                message.Timestamp = previousTime;
+                message.Timestamp = _lastAudioFrameTimestamp.AddMilliseconds(10);
             }
 
             if (_lastAudioFrameTimestamp == DateTime.MinValue)
@@ -793,8 +792,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         // Same 10 ms nudge as for audio, so video timestamps never go backwards.
         if (_lastFrameTimestamp > video.Timestamp)
         {
-            var previousTime = _lastFrameTimestamp.AddMilliseconds(10);
-            video.Timestamp = previousTime;
+            video.Timestamp = _lastFrameTimestamp.AddMilliseconds(10);
         }
 
         _videoImageIndex++;
