@@ -50,9 +50,9 @@ internal class PipelineJob : BaseJob
     }
 
     private async Task<Pipeline> CreatePipeline(CreateJobRequest request, ILoggerFactory loggerFactory,
-        CancellationToken cts
+        CancellationToken cancellationToken
     ) {
-        var (demuxer, sourceConfig) = await CreateArchiveConnectionParameters(request, cts)
+        var (demuxer, sourceConfig) = await CreateArchiveConnectionParameters(request, cancellationToken)
             .ConfigureAwait(false);
 
         JsonElement? meta = null;
@@ -82,7 +82,7 @@ internal class PipelineJob : BaseJob
                 new ExportSessionProvider(_uploadService, new UploadRequest(request.Output?.Url, fileName, uploadSessionParameters));
             // The session is opened before the pipeline is built, so any later failure must abort it
             // via AbortSessionAsync.
-            await sessionProvider.OpenNextAsync(cts);
+            await sessionProvider.OpenNextAsync(cancellationToken);
             _sessionProvider = sessionProvider;
 
             // A range of 10:00 to 10:05 gives a duration of 5 minutes, which the muxer receives.
@@ -111,13 +111,13 @@ internal class PipelineJob : BaseJob
         AudioTranscode? audioTranscoder = null;
         try
         {
-            var wm = request.Watermark ?? new WatermarkConfig();
+            var watermark = request.Watermark ?? new WatermarkConfig();
 
             videoTranscoder = new VideoTranscode(
                 loggerFactory,
                 sourceConfig,
                 Convert(request.Output?.Codec ?? default),
-                wm.Text ?? "Я ВОДЯНОЙ ЗНАК", Math.Max(0.2f, wm.Opacity)
+                watermark.Text ?? "Я ВОДЯНОЙ ЗНАК", Math.Max(0.2f, watermark.Opacity)
             );
 
             audioTranscoder = CreateAudioTranscoder(sourceConfig, loggerFactory);
