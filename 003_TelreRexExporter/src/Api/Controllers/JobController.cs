@@ -227,13 +227,11 @@ internal static class JobController
             // result, which disposes it after writing.
             var fileStream = File.OpenRead(filePath);
 
-            var result = Results.File(
+            return Results.File(
                 fileStream: fileStream,
                 contentType: contentType,
                 fileDownloadName: Path.GetFileName(filePath),
                 enableRangeProcessing: false);
-
-            return result;
         }
         catch (Exception e)
         {
