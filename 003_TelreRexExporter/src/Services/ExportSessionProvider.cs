@@ -36,17 +36,17 @@ public sealed class ExportSessionProvider(IUploadService uploadService, UploadRe
     {
         // Part numbers start at 1; only the first part keeps the requested name unchanged.
         _partNumber++;
-        UploadRequest reqs = _partNumber == 1 ? request : WithPartSuffix(request, _partNumber);
+        UploadRequest partRequest = _partNumber == 1 ? request : WithPartSuffix(request, _partNumber);
 
-        var sess = await uploadService.OpenUploadAsync(reqs, "application/octet-stream", ct);
+        var session = await uploadService.OpenUploadAsync(partRequest, "application/octet-stream", ct);
         using (_sync.EnterScope())
         {
-            _current = sess;
+            _current = session;
             // Appends by copying into a new array, keeping the published array immutable.
-            _locations = [.. _locations, sess.Location];
+            _locations = [.. _locations, session.Location];
         }
 
-        return sess;
+        return session;
     }
 
     /// <summary>Aborts the current session and drops its location from <see cref="Locations"/>.</summary>
