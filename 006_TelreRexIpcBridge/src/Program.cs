@@ -146,9 +146,9 @@ internal static class Program
             Console.WriteLine(te);
             return ErrorCode.Timeout;
         }
-        catch (ApplicationException axe)
+        catch (ApplicationException ae)
         {
-            Console.WriteLine(axe);
+            Console.WriteLine(ae);
             return ErrorCode.ErrorInResponse;
         }
         catch (Exception e)
