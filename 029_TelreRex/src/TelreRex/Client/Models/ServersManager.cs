@@ -14,7 +14,7 @@ public class ServersManager : NotifyObject, IServersManager
 	private IServerProvider ServerProvider { get; }
 	private IServerConnectorFactory ServerConnectorFactory { get; }
 
-	private readonly List<IServerConnector> _servers = new();
+	private readonly List<IServerConnector> _connectors = new();
 
 	public ServersManager(IServerProvider serverProvider, IServerConnectorFactory serverConnectorFactory)
 	{
@@ -71,7 +71,7 @@ public class ServersManager : NotifyObject, IServersManager
 
 		// Connectors are stored before any starts, so a reentrant change already finds them in the
 		// list.
-		_servers.AddRange(connectors);
+		_connectors.AddRange(connectors);
 
 		foreach (var connector in connectors)
 		{
@@ -81,9 +81,9 @@ public class ServersManager : NotifyObject, IServersManager
 
 	private void RemoveServers(IEnumerable<IServer> oldServers)
 	{
-		var hashSet = new HashSet<IServer>(oldServers);
+		var oldServerSet = new HashSet<IServer>(oldServers);
 		// Matches connectors to removed servers by reference or equality of the server objects.
-		var connectorsToRemove = _servers.Where(s => hashSet.Contains(s.Server)).ToArray();
+		var connectorsToRemove = _connectors.Where(connector => oldServerSet.Contains(connector.Server)).ToArray();
 		foreach (var connector in connectorsToRemove)
 		{
 			RemoveConnector(connector);
@@ -92,7 +92,7 @@ public class ServersManager : NotifyObject, IServersManager
 
 	private void RemoveConnector(IServerConnector connector)
 	{
-		_servers.Remove(connector);
+		_connectors.Remove(connector);
 
 		connector.Dispose();
 	}
@@ -100,7 +100,7 @@ public class ServersManager : NotifyObject, IServersManager
 	private void ClearConnectors()
 	{
 		// Iterate over a copy because RemoveConnector changes the list.
-		foreach (var connector in _servers.ToArray())
+		foreach (var connector in _connectors.ToArray())
 		{
 			RemoveConnector(connector);
 		}
