@@ -27,8 +27,8 @@ public static class ContentThrowHelper
     {
         // Takes as many bytes as the message has characters, which matches only while the message
         // is pure ASCII.
-        byte[]? messageBytes = buffer.Take(message.Length).ToArray();
-        var outString = Encoding.UTF8.GetString(messageBytes);
-        return message == outString;
+        byte[]? bufferStart = buffer.Take(message.Length).ToArray();
+        var bufferStartText = Encoding.UTF8.GetString(bufferStart);
+        return message == bufferStartText;
     }
 }
