@@ -34,9 +34,9 @@ public abstract class EnumAliasConverter<TType>: JsonConverter<TType> where TTyp
         // Null or unknown text becomes the enum's default value, which is Working for
         // CameraStatus, instead of failing.
         if (rawStr is null) return default(TType);
-        if (Mapping.TryGetValue(rawStr, out var cameraStatus))
+        if (Mapping.TryGetValue(rawStr, out var enumValue))
         {
-            return cameraStatus;
+            return enumValue;
         }
         return default(TType);
     }
