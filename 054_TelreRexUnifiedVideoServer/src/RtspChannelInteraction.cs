@@ -62,7 +62,7 @@ public class RtspChannelInteraction : IChannelInteraction
 	/// Per instance, so key-frame numbering belongs to this channel and is reset to zero by each
 	/// successful connect.
 	/// </summary>
-	private int _frameID;
+	private int _keyFrameIndex;
 
 	public UnifiedChannel Channel { get; }
 	public bool UseSubstream { get; set; }
@@ -101,7 +101,7 @@ public class RtspChannelInteraction : IChannelInteraction
 			// Dispose cancels the lifetime token.
 			_ = Task.Run(() => PushMessagesAsync(_lifetime.Token), _lifetime.Token).GetAwaiter();
 			await _rtspClient.ConnectAsync(requestParams);
-			_frameID = 0;
+			_keyFrameIndex = 0;
 			// The handler is attached only after ConnectAsync returns and before receiving starts,
 			// so no frame arrives unhandled.
 			_rtspClient.FrameReceived += FrameReceived;
@@ -209,7 +209,7 @@ public class RtspChannelInteraction : IChannelInteraction
 		// Counts before building the message, so a key frame and the frames after it share its
 		// index; e.g. after two key frames, the delta frames carry 2.
 		if (isKeyFrame)
-			_frameID++;
+			_keyFrameIndex++;
 		var preparedFrame = FramePreparer.Make(frame);
 		VideoMessage videoMessage = new()
 		{
@@ -217,7 +217,7 @@ public class RtspChannelInteraction : IChannelInteraction
 			Server = channel.Server.Marker,
 
 			IsKeyFrame = isKeyFrame,
-			KeyFrameIdx = _frameID,
+			KeyFrameIdx = _keyFrameIndex,
 
 			IsInvertedColors = false,
 
