@@ -51,7 +51,7 @@ namespace TelreRex.UnifiedVideoServer
             if (Client is not null)
                 throw new InvalidOperationException("Server is already connected!");
 
-            var connectionReports = info.ConnectionReportFactory;
+            var connectionReportFactory = info.ConnectionReportFactory;
 
             try
             {
@@ -76,7 +76,7 @@ namespace TelreRex.UnifiedVideoServer
                 if (status == null)
                 {
                     Disconnect();
-                    return connectionReports.CreateUnavailable();
+                    return connectionReportFactory.CreateUnavailable();
                 }
 
                 // Name, Uuid and UniqueMarker must be set before the channels are built, because
@@ -94,25 +94,25 @@ namespace TelreRex.UnifiedVideoServer
                 _checker.Start(status, () => Reporter.OnSettingsChanged(this), Disconnect);
                 ServerState = ServerState.Connected;
 
-                return connectionReports.CreateSuccess();
+                return connectionReportFactory.CreateSuccess();
             }
             catch (OperationCanceledException)
             {
                 _connectionErrors.AddOperationCanceledError();
                 Disconnect();
-                return connectionReports.CreateNotResponding();
+                return connectionReportFactory.CreateNotResponding();
             }
             catch (System.Net.Http.HttpRequestException e) when (e.StatusCode == System.Net.HttpStatusCode.Unauthorized)
             {
                 _connectionErrors.AddUnauthorizedAccessError();
                 Disconnect();
-                return connectionReports.CreateInvalidCredential();
+                return connectionReportFactory.CreateInvalidCredential();
             }
             catch (Exception ex)
             {
                 _connectionErrors.AddUnknownError(ex);
                 Disconnect();
-                return connectionReports.CreateUnknownError(ex);
+                return connectionReportFactory.CreateUnknownError(ex);
             }
         }
 
@@ -150,17 +150,17 @@ namespace TelreRex.UnifiedVideoServer
             var servers = otherServers.OfType<UnifiedVideoServer>()
                 .Where(server => server.Uuid == Uuid).ToArray();
 
-            bool result = servers.Any();
-            if (result)
+            bool hasDuplicates = servers.Any();
+            if (hasDuplicates)
                 _connectionErrors.AddDuplicateConnectionError(servers);
 
-            return result;
+            return hasDuplicates;
         }
 
         private IReadOnlyList<IServerChannel> ConstructChannels(Cameras cameras)
         {
             return cameras.List
-                .Select(x => new UnifiedChannel(x, this))
+                .Select(camera => new UnifiedChannel(camera, this))
                 .ToList();
         }
 
