@@ -211,7 +211,7 @@ public class RtspChannelInteraction : IChannelInteraction
 		if (isKeyFrame)
 			_keyFrameIndex++;
 		var preparedFrame = FramePreparer.Make(frame);
-		VideoMessage videoMessage = new()
+		return new VideoMessage
 		{
 			ChannelID = channel.ChannelID,
 			Server = channel.Server.Marker,
@@ -225,7 +225,6 @@ public class RtspChannelInteraction : IChannelInteraction
 			Data = FrameDataFactory.FromBytes(preparedFrame),
 			ImageCodecType = GetCodecType(frame),
 		};
-		return videoMessage;
 	}
 
 
