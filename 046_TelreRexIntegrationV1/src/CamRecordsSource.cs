@@ -34,24 +34,24 @@ public class CamRecordsSource : V1RecordsSourceBase, IChannelRecordsSource
 	protected override bool TryGetRecordsSnapshot(TimeRange range, bool detailed, out IReadOnlyList<RecordInterval> records)
 	{
 		// Starts empty so a throwing snapshot call leaves nothing to convert.
-		IReadOnlyList<RecordingInterval> row = [];
+		IReadOnlyList<RecordingInterval> intervals = [];
 #pragma warning disable CA1031 // Do not catch general exception types
-		bool result = false;
+		bool success = false;
         try
 		{
-            result = Records.TryGetRecordsSnapshot(_channelID, range, ToDetalization(detailed), out row);
+            success = Records.TryGetRecordsSnapshot(_channelID, range, ToDetalization(detailed), out intervals);
         }
         catch (Exception exception)
         {
             Errors.AddGetRecordsSnapshotError(ExceptionsTranslator.Translate(exception));
         }
 #pragma warning restore CA1031 // Do not catch general exception types
-		if (result)
+		if (success)
         {
 			// A successful snapshot clears any earlier snapshot error, so the error reflects only
 			// the latest attempt.
 			Errors.ClearGetRecordsSnapshotError();
-			records = row.Select(CreateRecordInterval).ToArray();
+			records = intervals.Select(CreateRecordInterval).ToArray();
             return true;
         }
 		// Only a missed detailed snapshot queues a deferred request; a coarse miss just returns
@@ -67,10 +67,10 @@ public class CamRecordsSource : V1RecordsSourceBase, IChannelRecordsSource
 	protected override async Task<IReadOnlyList<RecordInterval>> GetRecordsAsync(TimeRange range, bool detailed, CancellationToken cancellationToken)
 	{
 #pragma warning disable CA1031  // Do not catch general exception types
-		IReadOnlyList<RecordingInterval> row;
+		IReadOnlyList<RecordingInterval> intervals;
         try
 		{
-            row = await Records.GetRecordsAsync(_channelID, range, ToDetalization(detailed), cancellationToken).ConfigureAwait(false);
+            intervals = await Records.GetRecordsAsync(_channelID, range, ToDetalization(detailed), cancellationToken).ConfigureAwait(false);
         }
         catch (Exception exception)
         {
@@ -80,6 +80,6 @@ public class CamRecordsSource : V1RecordsSourceBase, IChannelRecordsSource
         }
 #pragma warning restore CA1031  // Do not catch general exception types
         Errors.ClearGetRecordsAsyncError();
-		return row.Select(CreateRecordInterval).ToList();
+		return intervals.Select(CreateRecordInterval).ToList();
 	}
 }
