@@ -785,11 +785,12 @@ namespace TelreRex.IntegrationV1
         }
 
         /// <summary>
-        /// The parameter named min holds max when playing backward.
+        /// nearestFrameTime is the earliest backup frame time when playing forward and the latest
+        /// when playing backward.
         /// </summary>
-        private static bool Contains(Segment segment, DateTime nextFrameTime, DateTime min)
+        private static bool Contains(Segment segment, DateTime nextFrameTime, DateTime nearestFrameTime)
         {
-            return segment.Contains(min) || nextFrameTime == min;
+            return segment.Contains(nearestFrameTime) || nextFrameTime == nearestFrameTime;
         }
 
         private static bool TryGetBackupNextFrames(
