@@ -30,11 +30,11 @@ namespace TelreRex.MobileApp.Shared
         {
             try
             {
-                (int, int) p = ParseSps(codecPrivateData, codecPrivateData.Length);
-                if (p.Item1 != 0 && p.Item2 != 0)
+                (int, int) size = ParseSps(codecPrivateData, codecPrivateData.Length);
+                if (size.Item1 != 0 && size.Item2 != 0)
                 {
-                    w      = p.Item1;
-                    h      = p.Item2;
+                    w      = size.Item1;
+                    h      = size.Item2;
                     parsed = true;
                 }
             }
@@ -67,9 +67,9 @@ namespace TelreRex.MobileApp.Shared
         private static (int, int) ParseSps(byte[] sps, int len)
         {
             int i;
-            int i_height_y = 0;
-            int i_width_x  = 0;
-            int i_height_v = 0;
+            int i_pic_order_cnt_type = 0;
+            int i_log2_max_frame_num  = 0;
+            int i_log2_max_poc_lsb = 0;
             int width      = 0;
             int height     = 0;
             // When nothing is left after the five-byte prefix, the 480x480 default is returned
@@ -167,24 +167,24 @@ namespace TelreRex.MobileApp.Shared
 
             // The values read here and below are only used to move the reader forward; the clamps
             // to 12 and 256 limit how far a corrupt header can push it.
-            i_width_x = h264_bitstream.bs_read_ue();
-            if (i_width_x > 12)
+            i_log2_max_frame_num = h264_bitstream.bs_read_ue();
+            if (i_log2_max_frame_num > 12)
             {
-                i_width_x = 12;
+                i_log2_max_frame_num = 12;
             }
 
-            width = i_width_x;
+            width = i_log2_max_frame_num;
 
-            i_height_y = h264_bitstream.bs_read_ue();
-            if (i_height_y == 0)
+            i_pic_order_cnt_type = h264_bitstream.bs_read_ue();
+            if (i_pic_order_cnt_type == 0)
             {
-                i_height_v = h264_bitstream.bs_read_ue();
-                if (i_height_v > 12)
+                i_log2_max_poc_lsb = h264_bitstream.bs_read_ue();
+                if (i_log2_max_poc_lsb > 12)
                 {
-                    i_height_v = 12;
+                    i_log2_max_poc_lsb = 12;
                 }
             }
-            else if (i_height_y == 1)
+            else if (i_pic_order_cnt_type == 1)
             {
                 h264_bitstream.bs_read(1); // delta_pic_order_always_zero_flag
                 h264_bitstream.bs_read_se(); // offset_for_non_ref_pic
