@@ -107,9 +107,9 @@ namespace TelreRex.MobileApp.Shared
         /// </summary>
         public void PushFrame(ChannelMessage channelMessage)
         {
-            var version = _frames.Writer.TryWrite(channelMessage);
+            var written = _frames.Writer.TryWrite(channelMessage);
 
-            if (version)
+            if (written)
             {
                 LastMessage = channelMessage;
             }
