@@ -262,14 +262,14 @@ namespace TelreRex.MobileApp.Shared
             {
                 var isValid = false;
                 uint numZeros = 0;
-                uint ui;
+                uint nextByte;
 
                 while (_bitReader.AvailableData)
                 {
-                    ui = _bitReader.GetBits(8);
-                    if (ui == 0)
+                    nextByte = _bitReader.GetBits(8);
+                    if (nextByte == 0)
                         numZeros++;
-                    else if (ui == 1 && numZeros >= 2)
+                    else if (nextByte == 1 && numZeros >= 2)
                     {
                         break;
                     }
@@ -294,12 +294,12 @@ namespace TelreRex.MobileApp.Shared
                 uint numZeros = 0;
                 while (_bitReader.AvailableData)
                 {
-                    var ui = _bitReader.GetBits(8);
-                    if (ui == 1 && numZeros >= 2)
+                    var nextByte = _bitReader.GetBits(8);
+                    if (nextByte == 1 && numZeros >= 2)
                     {
                         return true;
                     }
-                    numZeros = ui == 0 ? numZeros + 1 : 0;
+                    numZeros = nextByte == 0 ? numZeros + 1 : 0;
                 }
                 return false;
             }
@@ -311,15 +311,15 @@ namespace TelreRex.MobileApp.Shared
             bool FilterNal(byte[] rbspBytes)
             {
                 uint i;
-                uint ui;
+                uint nextByte;
                 uint numZero = 0;
                 uint dstIndex = 0;
                 // Reads as many bytes as the array holds, so the array must be no longer than the
                 // data left in the reader.
                 for (i = 0; i < rbspBytes.Length; i++)
                 {
-                    ui = _bitReader.GetBits(8);
-                    if (numZero >= 2 && ui == 3)
+                    nextByte = _bitReader.GetBits(8);
+                    if (numZero >= 2 && nextByte == 3)
                     {
                         numZero = 0;
                     }
@@ -327,8 +327,8 @@ namespace TelreRex.MobileApp.Shared
                     {
                         // The zero run restarts after any nonzero byte, so only a 0x03 directly
                         // after two zeros is dropped.
-                        numZero = ui == 0 ? (numZero + 1) : 0;
-                        rbspBytes[dstIndex] = (byte)ui;
+                        numZero = nextByte == 0 ? (numZero + 1) : 0;
+                        rbspBytes[dstIndex] = (byte)nextByte;
                         dstIndex++;
                     }
                 }
