@@ -512,21 +512,21 @@ public class EventsHandlingHub : IAsyncDisposable
         // Two failure paths end up in the same result type. A thrown transport or hub exception
         // becomes a failure holding its message. An error result returned by the server is passed
         // on with its own error list.
-        WebRequiredResult<IReadOnlyList<HandlingEventDTO>> request;
+        WebRequiredResult<IReadOnlyList<HandlingEventDTO>> response;
         try
         {
-            request = await _hub.InvokeAsync<WebRequiredResult<IReadOnlyList<HandlingEventDTO>>>(
+            response = await _hub.InvokeAsync<WebRequiredResult<IReadOnlyList<HandlingEventDTO>>>(
                 nameof(GetUnhandledEvents), startTime, count,
                 cancellationToken);
         }
-        catch (Exception doh)
+        catch (Exception exception)
         {
-            return WebRequiredResult<IReadOnlyList<EventFullDescription>>.OnFailure([doh.Message]);
+            return WebRequiredResult<IReadOnlyList<EventFullDescription>>.OnFailure([exception.Message]);
         }
 
         // On success the DTO list is converted. Conversion itself never fails the call; records
         // that cannot be converted are only skipped.
-        if (!request.TryGetResult(out var dtos, out var errors))
+        if (!response.TryGetResult(out var dtos, out var errors))
         {
             return WebRequiredResult<IReadOnlyList<EventFullDescription>>.OnFailure(errors);
         }
@@ -681,9 +681,9 @@ public class EventsHandlingHub : IAsyncDisposable
         {
             return await action();
         }
-        catch (Exception doh)
+        catch (Exception exception)
         {
-            return WebOperationResult.OnFailure([doh.Message]);
+            return WebOperationResult.OnFailure([exception.Message]);
         }
     }
 
