@@ -145,19 +145,19 @@ public class NotificationsHub: IAsyncDisposable
         ];
     }
 
-    private Task OnReconnected(string? arg)
+    private Task OnReconnected(string? connectionId)
     {
-        return Reconnected?.Invoke(arg, _uri) ?? Task.CompletedTask;
+        return Reconnected?.Invoke(connectionId, _uri) ?? Task.CompletedTask;
     }
 
-    private Task OnReconnecting(Exception? arg)
+    private Task OnReconnecting(Exception? error)
     {
-        return Reconnecting?.Invoke(arg, _uri) ?? Task.CompletedTask;
+        return Reconnecting?.Invoke(error, _uri) ?? Task.CompletedTask;
     }
 
-    private Task OnClosed(Exception? arg)
+    private Task OnClosed(Exception? error)
     {
-        return Closed?.Invoke(arg, _uri) ?? Task.CompletedTask;
+        return Closed?.Invoke(error, _uri) ?? Task.CompletedTask;
     }
 
     public async ValueTask DisposeAsync()
