@@ -474,8 +474,7 @@ internal sealed class HttpClientInternal : IDisposable
             if (response.StatusCode is HttpStatusCode.Forbidden)
             {
                 // Fills the Forbidden template with the method and the URI.
-                var forbidden = string.Format(Resource.Forbidden, httpMethod, uri);
-                return new[] { forbidden };
+                return new[] { string.Format(Resource.Forbidden, httpMethod, uri) };
             }
 
             return new[] { errorRequestForUser };
