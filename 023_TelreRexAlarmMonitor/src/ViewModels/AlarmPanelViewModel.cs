@@ -188,13 +188,13 @@ namespace TelreRex.AlarmMonitor.ViewModels
 		{
 			// Cells with a null marker hold no channel and never match. If no cell shows the
 			// channel, the result is an empty list.
-			var channels = new List<int>(Cells.Count);
+			var indexes = new List<int>(Cells.Count);
 			for (int i = 0; i < Cells.Count; i++)
 			{
 				VideoCellBaseViewModel videoCell = Cells[i];
-				if ((videoCell.Marker != null) && (videoCell.Marker == channel.Marker)) channels.Add(i);
+				if ((videoCell.Marker != null) && (videoCell.Marker == channel.Marker)) indexes.Add(i);
 			}
-			return channels;
+			return indexes;
 		} //FindIndexesWithChannel
 
 
@@ -274,18 +274,18 @@ namespace TelreRex.AlarmMonitor.ViewModels
 
 			// Only AlarmChannelTimer entries carry a timer, so other alarm channels are left as
 			// they are.
-			var video = AlarmMonitor.AlarmChannels.FirstOrDefault(c => c.Channel.Marker == marker) as AlarmChannelTimer;
+			var alarmChannelTimer = AlarmMonitor.AlarmChannels.FirstOrDefault(c => c.Channel.Marker == marker) as AlarmChannelTimer;
 
-			if (video == null) return;
+			if (alarmChannelTimer == null) return;
 
 			// While the cell is frozen or its PTZ popup is open, the timer is relaunched for one
 			// day, so the channel stays while the operator works with it.
 			if (videoCellViewModel.PtzPopupOpened || videoCellViewModel.IsFreezed)
-				video.LaunchTimer(TimeSpan.FromDays(1));
+				alarmChannelTimer.LaunchTimer(TimeSpan.FromDays(1));
 			else
 			{
-				if (!videoCellViewModel.PtzPopupOpened) video.LaunchTimer(TimeSpan.FromSeconds(10));
-				if (!videoCellViewModel.IsFreezed) video.LaunchTimer(TimeSpan.FromSeconds(3));
+				if (!videoCellViewModel.PtzPopupOpened) alarmChannelTimer.LaunchTimer(TimeSpan.FromSeconds(10));
+				if (!videoCellViewModel.IsFreezed) alarmChannelTimer.LaunchTimer(TimeSpan.FromSeconds(3));
 			}
 		} //VideoCellViewModel_PropertyChanged
 		#endregion
