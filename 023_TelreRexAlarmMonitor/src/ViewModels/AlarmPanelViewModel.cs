@@ -269,7 +269,7 @@ namespace TelreRex.AlarmMonitor.ViewModels
 				(e.PropertyName != nameof(VideoCellViewModel.IsFreezed))) return;
 			if (AlarmMonitorEventsSubscriber.SelectedProfile == null) return;
 
-			var marker = (videoCellViewModel.Channel as IMarked)?.Marker;
+			var marker = videoCellViewModel.Channel?.Marker;
 			if (marker == null) return;
 
 			// Only AlarmChannelTimer entries carry a timer, so other alarm channels are left as
