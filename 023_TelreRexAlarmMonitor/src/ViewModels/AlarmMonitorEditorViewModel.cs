@@ -36,13 +36,13 @@ namespace TelreRex.AlarmMonitor.ViewModels
             private set => SetValue(IsProfilesListOpenedProperty, value, true);
         }
 
-        public static readonly PropertyData AlarmMonitorProfileEditorViewModelProperty = RegisterProperty<AlarmMonitorEditorViewModel, AlarmMonitorProfileEditorViewModel>
+        public static readonly PropertyData SelectedProfileProperty = RegisterProperty<AlarmMonitorEditorViewModel, AlarmMonitorProfileEditorViewModel>
             (x => x.SelectedProfile);
 
         public AlarmMonitorProfileEditorViewModel SelectedProfile
         {
-            get => GetValue<AlarmMonitorProfileEditorViewModel>(AlarmMonitorProfileEditorViewModelProperty);
-            set => SetValue(AlarmMonitorProfileEditorViewModelProperty, value, true);
+            get => GetValue<AlarmMonitorProfileEditorViewModel>(SelectedProfileProperty);
+            set => SetValue(SelectedProfileProperty, value, true);
         }
 
         public static readonly PropertyData SelectedProfileNameProperty = RegisterProperty<AlarmMonitorEditorViewModel, string>
@@ -152,10 +152,10 @@ namespace TelreRex.AlarmMonitor.ViewModels
         /// Called once the synchronized list drops a profile, so the removed view model is
         /// destroyed.
         /// </summary>
-        private void Deleted(AlarmMonitorProfileEditorViewModel obj) => CatelViewModelHelper.Destroy(obj);
+        private void Deleted(AlarmMonitorProfileEditorViewModel viewModel) => CatelViewModelHelper.Destroy(viewModel);
 
-        private AlarmMonitorProfileEditorViewModel Factory(AlarmMonitorProfile arg) 
-            => ViewModelFactory.CreateViewModel<AlarmMonitorProfileEditorViewModel>(arg);
+        private AlarmMonitorProfileEditorViewModel Factory(AlarmMonitorProfile profile) 
+            => ViewModelFactory.CreateViewModel<AlarmMonitorProfileEditorViewModel>(profile);
 
         #endregion
 
@@ -234,8 +234,7 @@ namespace TelreRex.AlarmMonitor.ViewModels
 
             // The synchronized list has already created the view model during Add, so it can be
             // found by the new profile's ID.
-            var newSelectedVm = ProfilesList.FirstOrDefault(x => x.Profile.ProfileID == newProfile.ProfileID);
-            SelectedProfile = newSelectedVm;
+            SelectedProfile = ProfilesList.FirstOrDefault(x => x.Profile.ProfileID == newProfile.ProfileID);
         }
 
         protected override async Task InitializeAsync()
