@@ -194,9 +194,7 @@ namespace TelreRex.AlarmMonitor.ViewModels
 
             _alarmMonitor.Alarm(setting.OutputChannelMarker, ev, TimeSpan.FromSeconds(retention));
 
-            var soundName = setting.SoundName;
-
-            var soundFile = SoundDescriptionManager.FindSoundDescription(soundName)?.Sound;
+            var soundFile = SoundDescriptionManager.FindSoundDescription(setting.SoundName)?.Sound;
 
             // A missing sound description or file only skips the sound; the alarm has already been
             // routed to the cells above.
