@@ -93,7 +93,7 @@ namespace TelreRex.Enterprise.Domain.Shared
         /// </summary>
         public override object ConvertFrom(ITypeDescriptorContext? context, System.Globalization.CultureInfo? culture, object value)
         {
-            if (value is string address && Guid.TryParse(address, out Guid identity))
+            if (value is string serialized && Guid.TryParse(serialized, out Guid identity))
                 return new UserId(identity);
 
             // Unparsable strings and other types reach the base, which throws
