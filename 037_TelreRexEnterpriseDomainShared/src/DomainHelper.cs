@@ -21,10 +21,10 @@ public static class DomainHelper
         {
             userNameWithoutDomain = userName[..index];
 
-            int userNameIndex = userName.LastIndexOf('.');
-            if (userNameIndex > index)
+            int dotIndex = userName.LastIndexOf('.');
+            if (dotIndex > index)
             {
-                domain = userName[(index + 1)..userNameIndex];
+                domain = userName[(index + 1)..dotIndex];
                 return true;
             }
 
