@@ -14,12 +14,12 @@ public sealed record class ChannelPermissions(
 
     IPermissions IChannelPermissions.AudioPermissions { get => AudioPermissions; }
 
-    public static ChannelPermissions CreateFrom(IChannelPermissions p) => new(
-        p.CanConnect,
-        p.CanSetup,
-        p.CanPlayArchive,
-        p.CanControl,
-        Permissions.CreateFrom(p.AudioPermissions)
+    public static ChannelPermissions CreateFrom(IChannelPermissions permissions) => new(
+        permissions.CanConnect,
+        permissions.CanSetup,
+        permissions.CanPlayArchive,
+        permissions.CanControl,
+        Permissions.CreateFrom(permissions.AudioPermissions)
     );
 
     /// <summary>
