@@ -25,11 +25,8 @@ namespace MahApps.Metro.IconPacks.TelreRex
 
         public override object ProvideValue(IServiceProvider serviceProvider)
         {
-            var kind = this.Kind;
-            // Pass along properties to the return value
-            var b = this.Brush;
             // Black is used only when no Brush was set.
-            return this.CreateImageSource(kind, b ?? System.Windows.Media.Brushes.Black);
+            return this.CreateImageSource(this.Kind, this.Brush ?? System.Windows.Media.Brushes.Black);
         }
 
         protected override string GetPathData(object iconKind)
