@@ -237,8 +237,8 @@ internal class JoystickWrapper : IJoystick, IDisposable
     private async Task ListenAsync(CancellationToken cancellationToken)
     {
         var previousIterationTime = TimeSpan.Zero;
-        // Despite the name, false means no read has succeeded yet; the first read sets the centre.
-        var isFirstRead = false;
+        // False until a read has succeeded; the first read sets the centre.
+        var isCenterSet = false;
         var stopwatch = Stopwatch.StartNew();
         
         while (true)
@@ -269,10 +269,10 @@ internal class JoystickWrapper : IJoystick, IDisposable
                     continue;
                 }
 
-                if (!isFirstRead)
+                if (!isCenterSet)
                 {
                     _centerState = _currentState;
-                    isFirstRead = true;
+                    isCenterSet = true;
                 }
 
                 _maxPosition = _maxPosition.MaxBetween(Position);
