@@ -5,8 +5,8 @@ namespace TelreRex.FileServer;
 public class ServerFactory : IServerFactory
 {
 	public string AddServerDescription => Properties.Resources.FileServerDescription;
-	public string Scheme { get; } = "file";
-	public string UniqueScheme { get; } = "file";
+	public string Scheme { get; } = FileServerPlugin.SchemeName;
+	public string UniqueScheme { get; } = FileServerPlugin.UniqueSchemeName;
 	/// <summary>
 	/// The default host and port are not used by FileServer, which reads only the marker's host as
 	/// a file path.
