@@ -144,7 +144,7 @@ public class ConfigurationEditorService : IConfigurationEditorService, IDisposab
         => await SaveConfigurationAsync(c =>
         {
             return c with { PercoWebServer = new PercoWebServer() { Credentials = percoWebServerDetails.Credentials, Uri = percoWebServerDetails.Uri } };
-        }, (c, d) => Task.FromResult(true), saveConfigurationReporter, cancellationToken) ? percoWebServerDetails.Uri : null;
+        }, (c, _) => Task.FromResult(true), saveConfigurationReporter, cancellationToken) ? percoWebServerDetails.Uri : null;
 
 
     public async Task<Uri?> AddAnalyticsServerAsync(AnalyticsServerDetails analyticsServerDetails, IAddAnalyticsServerConfigurationReporter addAnalyticsServerConfigurationReporter, CancellationToken cancellationToken)
@@ -223,8 +223,8 @@ public class ConfigurationEditorService : IConfigurationEditorService, IDisposab
             case true:
                 var result = await SaveConfigurationAsync(c =>
                 {
-                    var pairs = c.AnalyticsServers.ToList();
-                    var analyticsServer = pairs.FirstOrDefault(r => r.Uri.Host == host);
+                    var servers = c.AnalyticsServers.ToList();
+                    var analyticsServer = servers.FirstOrDefault(r => r.Uri.Host == host);
                     if (analyticsServer is null)
                     {
                         addPairConfigurationReporter.AnalyticsServerNotFound(host);
@@ -232,13 +232,13 @@ public class ConfigurationEditorService : IConfigurationEditorService, IDisposab
                     }
                     // The server is removed and re-added at the end, so each edited server moves
                     // to the last position in the saved list.
-                    pairs.Remove(analyticsServer);
+                    servers.Remove(analyticsServer);
                     var newPairs = analyticsServer.Pairs.ToList();
                     // No duplicate check: the same channel and checkpoint can be bound twice.
                     newPairs.Add(pair);
                     analyticsServer = analyticsServer with { Pairs = newPairs };
-                    pairs.Add(analyticsServer);
-                    return c with { AnalyticsServers = pairs };
+                    servers.Add(analyticsServer);
+                    return c with { AnalyticsServers = servers };
                 }, (c, _) => Task.FromResult(true), addPairConfigurationReporter, cancellationToken);
                 return result ? pair.ToDescription() : null;
             case false:
@@ -256,14 +256,14 @@ public class ConfigurationEditorService : IConfigurationEditorService, IDisposab
             case true:
                 var result = await SaveConfigurationAsync(c =>
                 {
-                    var pairs = c.AnalyticsServers.ToList();
-                    var analyticsServer = pairs.FirstOrDefault(r => r.Uri.Host == host);
+                    var servers = c.AnalyticsServers.ToList();
+                    var analyticsServer = servers.FirstOrDefault(r => r.Uri.Host == host);
                     if (analyticsServer is null)
                     {
                         updatePairConfigurationReporter.AnalyticsServerNotFound(host);
                         return null;
                     }
-                    pairs.Remove(analyticsServer);
+                    servers.Remove(analyticsServer);
                     var newPairs = analyticsServer.Pairs.ToList();
                     // Pairs are matched by record equality, so every field of the old pair must
                     // match; exactly one match is required.
@@ -274,8 +274,8 @@ public class ConfigurationEditorService : IConfigurationEditorService, IDisposab
                     }
                     newPairs.Add(updatePairDetails.NewPair);
                     analyticsServer = analyticsServer with { Pairs = newPairs };
-                    pairs.Add(analyticsServer);
-                    return c with { AnalyticsServers = pairs };
+                    servers.Add(analyticsServer);
+                    return c with { AnalyticsServers = servers };
                 }, (c, _) => Task.FromResult(true), updatePairConfigurationReporter, cancellationToken);
                 return result ? updatePairDetails.NewPair.ToDescription() : null;
             case false:
@@ -290,14 +290,14 @@ public class ConfigurationEditorService : IConfigurationEditorService, IDisposab
     public async Task<bool> DeleteBindingAsync(string host, uint pointId, IRemovePairConfigurationReporter removePairConfigurationReporter, CancellationToken cancellationToken)
         => await SaveConfigurationAsync(c =>
         {
-            var pairs = c.AnalyticsServers.ToList();
-            var analyticsServer = pairs.FirstOrDefault(r => r.Uri.Host == host);
+            var servers = c.AnalyticsServers.ToList();
+            var analyticsServer = servers.FirstOrDefault(r => r.Uri.Host == host);
             if (analyticsServer is null)
             {
                 removePairConfigurationReporter.AnalyticsServerNotFound(host);
                 return null;
             }
-            pairs.Remove(analyticsServer);
+            servers.Remove(analyticsServer);
             var newPairs = analyticsServer.Pairs.ToList();
             // Matches by checkpoint id only, so pairs that share a checkpoint are removed together.
             if (newPairs.RemoveAll(r => r.VerifyPointId == pointId) == 0)
@@ -306,8 +306,8 @@ public class ConfigurationEditorService : IConfigurationEditorService, IDisposab
                 return null;
             }
             analyticsServer = analyticsServer with { Pairs = newPairs };
-            pairs.Add(analyticsServer);
-            return c with { AnalyticsServers = pairs };
+            servers.Add(analyticsServer);
+            return c with { AnalyticsServers = servers };
         }, (c, _) => Task.FromResult(true), removePairConfigurationReporter, cancellationToken);
 
     /// <summary>
