@@ -59,14 +59,14 @@ namespace TelreRex.Integrations.PercoWeb.Services
             uint total = 1;
             for (uint page = 1; page <= total; page++)
             {
-                var staff = await GetFromJsonAsync<Table>($"{endPoint}&rows=50&page={page}", percoWebServerConnectionReporter, cancellationToken);
+                var table = await GetFromJsonAsync<Table>($"{endPoint}&rows=50&page={page}", percoWebServerConnectionReporter, cancellationToken);
 
                 // A null body ends the whole sequence, so later pages are not requested.
-                if (staff == null) yield break;
+                if (table == null) yield break;
 
-                total = staff.Total;
+                total = table.Total;
 
-                foreach (var person in staff.Rows)
+                foreach (var person in table.Rows)
                 {
                     string photoPerco = person.Photo;
                     if (string.IsNullOrWhiteSpace(photoPerco))
@@ -75,12 +75,12 @@ namespace TelreRex.Integrations.PercoWeb.Services
                         continue;
                     }
 
-                    var photoFieldId = photoPerco.Split('/');
+                    var photoPathSegments = photoPerco.Split('/');
                     // The sixth '/'-separated segment is used as field_id, so "/a/b/c/d/7" gives
                     // "7"; with fewer than six segments "0" is sent.
-                    string photoFieldIdString = photoFieldId.Length >= 6 ? photoFieldId[5] : "0";
+                    string photoFieldId = photoPathSegments.Length >= 6 ? photoPathSegments[5] : "0";
 
-                    var photoResponse = await _httpClient.GetAsync($"api/users/{person.Id}/image?field_id={photoFieldIdString}", cancellationToken);
+                    var photoResponse = await _httpClient.GetAsync($"api/users/{person.Id}/image?field_id={photoFieldId}", cancellationToken);
                     if (photoResponse.IsSuccessStatusCode)
                     {
                         var jsonImage = await photoResponse.Content.ReadFromJsonAsync<PhotoBase64>(cancellationToken);
@@ -123,17 +123,17 @@ namespace TelreRex.Integrations.PercoWeb.Services
                 yield return person;
         }
 
-        public async Task<IReadOnlyList<VerifyPoint>?> GetVerifyPointsAsync(IPercoWebServerConnectionReporter percoWebServerConnectionErrors, CancellationToken cancellationToken)
+        public async Task<IReadOnlyList<VerifyPoint>?> GetVerifyPointsAsync(IPercoWebServerConnectionReporter percoWebServerConnectionReporter, CancellationToken cancellationToken)
         {
             // Non-success statuses throw from GetFromJsonAsync, so they are reported as exceptions
             // and null means failure.
             try
             {
-                return await GetFromJsonAsync<IReadOnlyList<VerifyPoint>>("api/verify/points/list", percoWebServerConnectionErrors, cancellationToken);
+                return await GetFromJsonAsync<IReadOnlyList<VerifyPoint>>("api/verify/points/list", percoWebServerConnectionReporter, cancellationToken);
             }
             catch (Exception ex)
             {
-                Report(ex, percoWebServerConnectionErrors);
+                Report(ex, percoWebServerConnectionReporter);
                 return null;
             }
         }
@@ -154,15 +154,15 @@ namespace TelreRex.Integrations.PercoWeb.Services
             }
         }
 
-        public async Task<IReadOnlyList<Car>?> GetCarsAsync(uint userId, IPercoWebServerConnectionReporter percoWebServerConnectionErrors, CancellationToken cancellationToken)
+        public async Task<IReadOnlyList<Car>?> GetCarsAsync(uint userId, IPercoWebServerConnectionReporter percoWebServerConnectionReporter, CancellationToken cancellationToken)
         {
             try
             {
-                return await GetFromJsonAsync<IReadOnlyList<Car>>($"api/users/car/{userId}", percoWebServerConnectionErrors, cancellationToken);
+                return await GetFromJsonAsync<IReadOnlyList<Car>>($"api/users/car/{userId}", percoWebServerConnectionReporter, cancellationToken);
             }
             catch (Exception ex)
             {
-                Report(ex, percoWebServerConnectionErrors);
+                Report(ex, percoWebServerConnectionReporter);
                 return null;
             }
         }
@@ -180,7 +180,7 @@ namespace TelreRex.Integrations.PercoWeb.Services
             }
         }
 
-        public async Task<bool> AuthAsync(IPercoWebServerConnectionReporter percoWebServerConnectionErrors, CancellationToken cancellationToken)
+        public async Task<bool> AuthAsync(IPercoWebServerConnectionReporter percoWebServerConnectionReporter, CancellationToken cancellationToken)
         {
             try
             {
@@ -204,12 +204,12 @@ namespace TelreRex.Integrations.PercoWeb.Services
                 else
                 {
                     var resultError = await response.Content.ReadFromJsonAsync<RequestError>(cancellationToken);
-                    percoWebServerConnectionErrors.PercoWebServerRequestError(resultError?.Error ?? string.Empty);
+                    percoWebServerConnectionReporter.PercoWebServerRequestError(resultError?.Error ?? string.Empty);
                 }
             }
             catch (Exception ex)
             {
-                Report(ex, percoWebServerConnectionErrors);
+                Report(ex, percoWebServerConnectionReporter);
             }
 
             return false;
