@@ -32,8 +32,8 @@ public class PercoWebVerificationService(
             return new VerificationResult(Result.Deny);
         }
 
-        var perconAuthResult = await _percoWebSdkService.WaitForAuthenticationAsync(cancellationToken);
-        if (string.IsNullOrEmpty(perconAuthResult))
+        var token = await _percoWebSdkService.WaitForAuthenticationAsync(cancellationToken);
+        if (string.IsNullOrEmpty(token))
         {
             return new VerificationResult(Result.Deny);
         }
@@ -45,7 +45,7 @@ public class PercoWebVerificationService(
             return new VerificationResult(Result.Deny);
         }
 
-        var successVerificationCode = await _analyticsServersManager.WaitUntilPersonAppearsAsync(
+        var appeared = await _analyticsServersManager.WaitUntilPersonAppearsAsync(
             verificationEvent.User_id,
             pair.ChannelIndex,
             analyticsServer.Uri,
@@ -56,7 +56,7 @@ public class PercoWebVerificationService(
             cancellationToken);
 
         // Anything other than exactly true, including null, denies passage.
-        return new VerificationResult(successVerificationCode == true ? Result.Ok : Result.Deny);
+        return new VerificationResult(appeared == true ? Result.Ok : Result.Deny);
     }
 
     public async Task<VerificationResult> VerifyCarAsync(
@@ -70,8 +70,8 @@ public class PercoWebVerificationService(
             return new VerificationResult(Result.Deny);
         }
 
-        var perconAuthResult = await _percoWebSdkService.WaitForAuthenticationAsync(cancellationToken);
-        if (string.IsNullOrEmpty(perconAuthResult))
+        var token = await _percoWebSdkService.WaitForAuthenticationAsync(cancellationToken);
+        if (string.IsNullOrEmpty(token))
         {
             return new VerificationResult(Result.Deny);
         }
@@ -92,7 +92,7 @@ public class PercoWebVerificationService(
 
         // All of the person's registered plate numbers are sent, so any one of them appearing in
         // time permits passage.
-        var successVerificationCode = await _analyticsServersManager.WaitUntilCarAppearsAsync(
+        var appeared = await _analyticsServersManager.WaitUntilCarAppearsAsync(
             carsResult.Select(r => r.Number).ToArray(),
             pair.ChannelIndex,
             analyticsServer.Uri,
@@ -102,7 +102,7 @@ public class PercoWebVerificationService(
             verifyCarReporter,
             cancellationToken);
 
-        return new VerificationResult(successVerificationCode == true ? Result.Ok : Result.Deny);
+        return new VerificationResult(appeared == true ? Result.Ok : Result.Deny);
     }
 
     /// <summary>
@@ -127,7 +127,7 @@ public class PercoWebVerificationService(
             return new VerificationResult(Result.Deny);
         }
 
-        var successVerificationCode = await _analyticsServersManager.WaitUntilPersonOrCarAppearsAsync(
+        var appeared = await _analyticsServersManager.WaitUntilPersonOrCarAppearsAsync(
             verificationEvent.User_id,
             carsResult!.Select(r => r.Number).ToArray(),
             pair.ChannelIndex,
@@ -138,7 +138,7 @@ public class PercoWebVerificationService(
             verifyMixReporter,
             cancellationToken);
 
-        return new VerificationResult(successVerificationCode == true ? Result.Ok : Result.Deny);
+        return new VerificationResult(appeared == true ? Result.Ok : Result.Deny);
     }
 
     /// <summary>
