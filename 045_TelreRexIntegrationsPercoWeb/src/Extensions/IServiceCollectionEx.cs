@@ -21,8 +21,8 @@ namespace TelreRex.Integrations.PercoWeb.Extensions
             serviceCollection.AddSwaggerGen(c =>
             {
                 var assemblyName = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name;
-                var filePath = $"{assemblyName}.xml";
-                var xmlCommentsFile = Path.Combine(AppContext.BaseDirectory, filePath);
+                var fileName = $"{assemblyName}.xml";
+                var xmlCommentsFile = Path.Combine(AppContext.BaseDirectory, fileName);
 
                 c.IncludeXmlComments(xmlCommentsFile, true);
                 c.UseOneOfForPolymorphism();
