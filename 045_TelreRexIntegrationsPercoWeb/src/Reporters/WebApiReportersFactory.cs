@@ -67,9 +67,9 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
         /// </summary>
         private static TWebApiReporter CreateReporter<TWebApiReporter>(ILogger logger, IErrorsCollector errorsCollector, IDisposable? logScope) where TWebApiReporter : class
         {
-            var reporterTypeName = typeof(TWebApiReporter);
+            var reporterType = typeof(TWebApiReporter);
 
-            if (ReporterFactories.TryGetValue(reporterTypeName, out var factoryDelegate))
+            if (ReporterFactories.TryGetValue(reporterType, out var factoryDelegate))
             {
                 // Func is covariant in its result. A delegate registered with a concrete result
                 // type therefore still matches when the interface it implements is requested, as
@@ -80,7 +80,7 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
                 }
             }
 
-            throw new NotSupportedException($"Репортер типа {reporterTypeName.Name} не зарегистрирован.");
+            throw new NotSupportedException($"Репортер типа {reporterType.Name} не зарегистрирован.");
         }
         
         /// <summary>
