@@ -157,13 +157,13 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             {
                 // The login is inserted into the message, so it appears in both the log and the
                 // error returned to the caller.
-                Add(string.Format(Resources.InvalidPassword, login), 401, LogLevel.Error);
+                Add(string.Format(Resources.InvalidPassword, login), StatusCodes.Status401Unauthorized, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void Unauthorized()
             {
-                Add(Resources.Unauthorized, 401, LogLevel.Error);
+                Add(Resources.Unauthorized, StatusCodes.Status401Unauthorized, LogLevel.Error);
             }
         }
 
@@ -174,13 +174,13 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             /// <inheritdoc/>
             public void AnalyticsServerNotFound(string host)
             {
-                Add(string.Format(Resources.AnalyticsServerNotFound, host), 404, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerNotFound, host), StatusCodes.Status404NotFound, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void UnknowException(Exception exception)
             {
-                Add(Resources.UnknowErrorUserFriendlyDescription, exception, 500, LogLevel.Error);
+                Add(Resources.UnknowErrorUserFriendlyDescription, exception, StatusCodes.Status500InternalServerError, LogLevel.Error);
             }
 
             /// <inheritdoc/>
@@ -188,13 +188,13 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             {
                 // Failures to authenticate against the analytics server are reported with status
                 // 400, not 401. The resource receives the login first and the URI second.
-                Add(string.Format(Resources.AnalyticsServerUserUnauthorized, login, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerUserUnauthorized, login, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerConnectionError(Uri uri)
             {
-                Add(string.Format(Resources.AnalyticsServerConnectionError, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerConnectionError, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
@@ -203,7 +203,7 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
                 // In this reporter, and in the analytics server configuration reporter, request
                 // errors give status 400. The pair reporters give 500 for the same message, so the
                 // status depends on which reporter is used.
-                Add(Resources.AnalyticsServerSendRequestError, 400, LogLevel.Error);
+                Add(Resources.AnalyticsServerSendRequestError, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
@@ -212,7 +212,7 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
                 // This overload also passes the exception to Add, which lets it be logged along
                 // with the message. The status is the same as for the overload without an
                 // exception.
-                Add(Resources.AnalyticsServerSendRequestError, exception, 400, LogLevel.Error);
+                Add(Resources.AnalyticsServerSendRequestError, exception, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
@@ -220,7 +220,7 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             {
                 // A forbidden response from the analytics server also maps to 400. The arguments
                 // are passed login first, then the URI.
-                Add(string.Format(Resources.AnalyticsServerUserForbidden, login, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerUserForbidden, login, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
         }
 
@@ -231,7 +231,7 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             /// <inheritdoc/>
             public void UnknowException(Exception exception)
             {
-                Add(Resources.UnknowErrorUserFriendlyDescription, exception, 500, LogLevel.Error);
+                Add(Resources.UnknowErrorUserFriendlyDescription, exception, StatusCodes.Status500InternalServerError, LogLevel.Error);
             }
 
             /// <inheritdoc/>
@@ -239,7 +239,7 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             {
                 // The validation text is used verbatim as the message, with no resource formatting
                 // applied.
-                Add(error, 400, LogLevel.Error);
+                Add(error, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
@@ -247,7 +247,7 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             {
                 // Unauthorized access in the configuration reporters gives 400. Only the users
                 // authentication reporter uses 401.
-                Add(Resources.UnauthorizedAccess, 400, LogLevel.Error);
+                Add(Resources.UnauthorizedAccess, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
         }
         
@@ -258,25 +258,25 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             /// <inheritdoc/>
             public void UnknowException(Exception exception)
             {
-                Add(Resources.UnknowErrorUserFriendlyDescription, exception, 500, LogLevel.Error);
+                Add(Resources.UnknowErrorUserFriendlyDescription, exception, StatusCodes.Status500InternalServerError, LogLevel.Error);
             }
             
             /// <inheritdoc/>
             public void ValidationError(string error)
             {
-                Add(error, 400, LogLevel.Error);
+                Add(error, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerNotFound(string host)
             {
-                Add(string.Format(Resources.AnalyticsServerNotFound, host), 404, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerNotFound, host), StatusCodes.Status404NotFound, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void UnauthorizedAccess()
             {
-                Add(Resources.UnauthorizedAccess, 400, LogLevel.Error);
+                Add(Resources.UnauthorizedAccess, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
         }
         
@@ -287,13 +287,13 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             /// <inheritdoc/>
             public void UnknowException(Exception exception)
             {
-                Add(Resources.UnknowErrorUserFriendlyDescription, exception, 500, LogLevel.Error);
+                Add(Resources.UnknowErrorUserFriendlyDescription, exception, StatusCodes.Status500InternalServerError, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void PercoWebServerConnectionError(Uri uri)
             {
-                Add(string.Format(Resources.PercoWebServerConnectionError, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.PercoWebServerConnectionError, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
@@ -301,61 +301,61 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             {
                 // The upstream error text is passed through unchanged with status 500. The
                 // connection reporter uses 400 for the same method.
-                Add(error, 500, LogLevel.Error);
+                Add(error, StatusCodes.Status500InternalServerError, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void PercoWebServerUnauthorized(Uri uri)
             {
-                Add(string.Format(Resources.PercoWebServerUnauthorized, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.PercoWebServerUnauthorized, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void ValidationError(string error)
             {
-                Add(error, 400, LogLevel.Error);
+                Add(error, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerNotFound(string host)
             {
-                Add(string.Format(Resources.AnalyticsServerNotFound, host), 404, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerNotFound, host), StatusCodes.Status404NotFound, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void UnauthorizedAccess()
             {
-                Add(Resources.UnauthorizedAccess, 400, LogLevel.Error);
+                Add(Resources.UnauthorizedAccess, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerUserUnauthorized(Uri uri, string login)
             {
-                Add(string.Format(Resources.AnalyticsServerUserUnauthorized, login, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerUserUnauthorized, login, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerConnectionError(Uri uri)
             {
-                Add(string.Format(Resources.AnalyticsServerConnectionError, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerConnectionError, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerRequestError()
             {
-                Add(Resources.AnalyticsServerSendRequestError, 500, LogLevel.Error);
+                Add(Resources.AnalyticsServerSendRequestError, StatusCodes.Status500InternalServerError, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerRequestError(Exception exception)
             {
-                Add(Resources.AnalyticsServerSendRequestError, exception, 500, LogLevel.Error);
+                Add(Resources.AnalyticsServerSendRequestError, exception, StatusCodes.Status500InternalServerError, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void Forbidden(Uri uri, string login)
             {
-                Add(string.Format(Resources.AnalyticsServerUserForbidden, login, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerUserForbidden, login, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
@@ -363,19 +363,19 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             {
                 // The channel index is unsigned, so the formatted message never shows a negative
                 // value.
-                Add(string.Format(Resources.ChannelNotFound, channelIndex), 404, LogLevel.Error);
+                Add(string.Format(Resources.ChannelNotFound, channelIndex), StatusCodes.Status404NotFound, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsChannelNotVerified(uint channelIndex)
             {
-                Add(string.Format(Resources.AnalyticsChannelNotVerified, channelIndex), 400, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsChannelNotVerified, channelIndex), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void VerifyPointNotFound(uint pointId)
             {
-                Add(string.Format(Resources.VerifyPointNotFound, pointId), 404, LogLevel.Error);
+                Add(string.Format(Resources.VerifyPointNotFound, pointId), StatusCodes.Status404NotFound, LogLevel.Error);
             }
         }
 
@@ -386,37 +386,37 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             /// <inheritdoc/>
             public void UnknowException(Exception exception)
             {
-                Add(Resources.UnknowErrorUserFriendlyDescription, exception, 500, LogLevel.Error);
+                Add(Resources.UnknowErrorUserFriendlyDescription, exception, StatusCodes.Status500InternalServerError, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void PercoWebServerConnectionError(Uri uri)
             {
-                Add(string.Format(Resources.PercoWebServerConnectionError, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.PercoWebServerConnectionError, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void PercoWebServerRequestError(string error)
             {
-                Add(error, 500, LogLevel.Error);
+                Add(error, StatusCodes.Status500InternalServerError, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void PercoWebServerUnauthorized(Uri uri)
             {
-                Add(string.Format(Resources.PercoWebServerUnauthorized, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.PercoWebServerUnauthorized, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void ValidationError(string error)
             {
-                Add(error, 400, LogLevel.Error);
+                Add(error, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerNotFound(string host)
             {
-                Add(string.Format(Resources.AnalyticsServerNotFound, host), 404, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerNotFound, host), StatusCodes.Status404NotFound, LogLevel.Error);
             }
 
             /// <inheritdoc/>
@@ -425,61 +425,61 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
                 // The resource placeholders are filled in the order verify point id, channel
                 // index, host. Reordering these arguments changes which value appears where in the
                 // message.
-                Add(string.Format(Resources.PairNotFound_1, pair.VerifyPointId, pair.ChannelIndex, host), 404, LogLevel.Error);
+                Add(string.Format(Resources.PairNotFound_1, pair.VerifyPointId, pair.ChannelIndex, host), StatusCodes.Status404NotFound, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void UnauthorizedAccess()
             {
-                Add(Resources.UnauthorizedAccess, 400, LogLevel.Error);
+                Add(Resources.UnauthorizedAccess, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerUserUnauthorized(Uri uri, string login)
             {
-                Add(string.Format(Resources.AnalyticsServerUserUnauthorized, login, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerUserUnauthorized, login, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerConnectionError(Uri uri)
             {
-                Add(string.Format(Resources.AnalyticsServerConnectionError, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerConnectionError, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerRequestError()
             {
-                Add(Resources.AnalyticsServerSendRequestError, 500, LogLevel.Error);
+                Add(Resources.AnalyticsServerSendRequestError, StatusCodes.Status500InternalServerError, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerRequestError(Exception exception)
             {
-                Add(Resources.AnalyticsServerSendRequestError, exception, 500, LogLevel.Error);
+                Add(Resources.AnalyticsServerSendRequestError, exception, StatusCodes.Status500InternalServerError, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void Forbidden(Uri uri, string login)
             {
-                Add(string.Format(Resources.AnalyticsServerUserForbidden, login, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerUserForbidden, login, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void ChannelNotFound(uint channelIndex)
             {
-                Add(string.Format(Resources.ChannelNotFound, channelIndex), 404, LogLevel.Error);
+                Add(string.Format(Resources.ChannelNotFound, channelIndex), StatusCodes.Status404NotFound, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsChannelNotVerified(uint channelIndex)
             {
-                Add(string.Format(Resources.AnalyticsChannelNotVerified, channelIndex), 400, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsChannelNotVerified, channelIndex), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void VerifyPointNotFound(uint pointId)
             {
-                Add(string.Format(Resources.VerifyPointNotFound, pointId), 404, LogLevel.Error);
+                Add(string.Format(Resources.VerifyPointNotFound, pointId), StatusCodes.Status404NotFound, LogLevel.Error);
             }
         }
 
@@ -490,19 +490,19 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             /// <inheritdoc/>
             public void UnknowException(Exception exception)
             {
-                Add(Resources.UnknowErrorUserFriendlyDescription, exception, 500, LogLevel.Error);
+                Add(Resources.UnknowErrorUserFriendlyDescription, exception, StatusCodes.Status500InternalServerError, LogLevel.Error);
             }
             
             /// <inheritdoc/>
             public void ValidationError(string error)
             {
-                Add(error, 400, LogLevel.Error);
+                Add(error, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerNotFound(string host)
             {
-                Add(string.Format(Resources.AnalyticsServerNotFound, host), 404, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerNotFound, host), StatusCodes.Status404NotFound, LogLevel.Error);
             }
 
             /// <inheritdoc/>
@@ -511,13 +511,13 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
                 // This uses a different resource from the update reporter, because only the point
                 // id and host are known here. The placeholders are filled with the point id first,
                 // then the host.
-                Add(string.Format(Resources.PairNotFound_2, pointId, host), 404, LogLevel.Error);
+                Add(string.Format(Resources.PairNotFound_2, pointId, host), StatusCodes.Status404NotFound, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void UnauthorizedAccess()
             {
-                Add(Resources.UnauthorizedAccess, 400, LogLevel.Error);
+                Add(Resources.UnauthorizedAccess, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
         }
 
@@ -529,7 +529,7 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             public void SynchronizationAlreadyStarted()
             {
                 // Both synchronization reporters expose a single state conflict, reported as 400.
-                Add(Resources.SynchronizationAlreadyStarted, 400, LogLevel.Error);
+                Add(Resources.SynchronizationAlreadyStarted, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
         }
         
@@ -540,7 +540,7 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             /// <inheritdoc/>
             public void SynchronizationNotYetStarted()
             {
-                Add(Resources.SynchronizationNotYetStarted, 400, LogLevel.Error);
+                Add(Resources.SynchronizationNotYetStarted, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
         }
 
@@ -551,13 +551,13 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             /// <inheritdoc/>
             public void UnknowException(Exception exception)
             {
-                Add(Resources.UnknowErrorUserFriendlyDescription, exception, 500, LogLevel.Error);
+                Add(Resources.UnknowErrorUserFriendlyDescription, exception, StatusCodes.Status500InternalServerError, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void PercoWebServerConnectionError(Uri uri)
             {
-                Add(string.Format(Resources.PercoWebServerConnectionError, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.PercoWebServerConnectionError, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
@@ -565,13 +565,13 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             {
                 // Unlike the pair reporters, this reporter returns 400 for upstream request
                 // errors.
-                Add(error, 400, LogLevel.Error);
+                Add(error, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void PercoWebServerUnauthorized(Uri uri)
             {
-                Add(string.Format(Resources.PercoWebServerUnauthorized, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.PercoWebServerUnauthorized, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
         }
 
@@ -582,25 +582,25 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             /// <inheritdoc/>
             public void AnalyticsServerAlreadyExist(string serverId)
             {
-                Add(string.Format(Resources.AnalyticsServerWithServerIdAlreadyExist, serverId), 400, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerWithServerIdAlreadyExist, serverId), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerRequestError()
             {
-                Add(Resources.AnalyticsServerSendRequestError, 400, LogLevel.Error);
+                Add(Resources.AnalyticsServerSendRequestError, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerRequestError(Exception exception)
             {
-                Add(Resources.AnalyticsServerSendRequestError, exception, 400, LogLevel.Error);
+                Add(Resources.AnalyticsServerSendRequestError, exception, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerConnectionError(Uri uri)
             {
-                Add(string.Format(Resources.AnalyticsServerConnectionError, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerConnectionError, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
@@ -608,43 +608,43 @@ namespace TelreRex.Integrations.PercoWeb.Reporters
             {
                 // The invalid host fills the first placeholder and the URI fills the second, which
                 // is the reverse of the parameter order.
-                Add(string.Format(Resources.DatabaseHostInvalid, invalidHost, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.DatabaseHostInvalid, invalidHost, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void DatabaseHostsIsNotTheSame()
             {
-                Add(Resources.DatabaseHostsIsNotTheSame, 400, LogLevel.Error);
+                Add(Resources.DatabaseHostsIsNotTheSame, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void Forbidden(Uri uri, string login)
             {
-                Add(string.Format(Resources.AnalyticsServerUserForbidden, login, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerUserForbidden, login, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void AnalyticsServerUserUnauthorized(Uri uri, string login)
             {
-                Add(string.Format(Resources.AnalyticsServerUserUnauthorized, login, uri), 400, LogLevel.Error);
+                Add(string.Format(Resources.AnalyticsServerUserUnauthorized, login, uri), StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void UnauthorizedAccess()
             {
-                Add(Resources.UnauthorizedAccess, 400, LogLevel.Error);
+                Add(Resources.UnauthorizedAccess, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void UnknowException(Exception exception)
             {
-                Add(Resources.UnknowErrorUserFriendlyDescription, exception, 500, LogLevel.Error);
+                Add(Resources.UnknowErrorUserFriendlyDescription, exception, StatusCodes.Status500InternalServerError, LogLevel.Error);
             }
 
             /// <inheritdoc/>
             public void ValidationError(string error)
             {
-                Add(error, 400, LogLevel.Error);
+                Add(error, StatusCodes.Status400BadRequest, LogLevel.Error);
             }
         }
     }
