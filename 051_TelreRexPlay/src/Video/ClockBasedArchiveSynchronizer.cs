@@ -72,12 +72,12 @@ public class ClockBasedArchiveSynchronizer<T> : IArchiveSynchronizer<T>
                 return TimeSpan.Zero;
             }
 
-            var streamTimeDelta = now - _clockTime;
+            var clockTimeDelta = now - _clockTime;
             var frameTimeDelta = frameTimestamp - _lastFrameTime;
             // Example: frames 40 ms apart at Speed 2 give 20 ms of stream time; if 5 ms passed
             // since the clock point, the wait is 15 ms. A negative Speed flips the sign, so
             // backward playback needs decreasing timestamps.
-            var waitTimeWithoutMaxLimit = frameTimeDelta.Scale(1.0f / Speed) - streamTimeDelta;
+            var waitTimeWithoutMaxLimit = frameTimeDelta.Scale(1.0f / Speed) - clockTimeDelta;
 
             var waitTime = waitTimeWithoutMaxLimit;
                 
