@@ -77,10 +77,8 @@ public class ClockBasedArchiveSynchronizer<T> : IArchiveSynchronizer<T>
             // Example: frames 40 ms apart at Speed 2 give 20 ms of stream time; if 5 ms passed
             // since the clock point, the wait is 15 ms. A negative Speed flips the sign, so
             // backward playback needs decreasing timestamps.
-            var waitTimeWithoutMaxLimit = frameTimeDelta.Scale(1.0f / Speed) - clockTimeDelta;
+            var waitTime = frameTimeDelta.Scale(1.0f / Speed) - clockTimeDelta;
 
-            var waitTime = waitTimeWithoutMaxLimit;
-                
             // The clamp stops a timestamp jump or long stall from freezing playback or skipping
             // far ahead; with the default 3 s, a 10 s gap waits only 3 s.
             if (waitTime > MaxWaitTime)
