@@ -111,12 +111,12 @@ public class AudioStreamsDispatcher : IDisposable
             {
                 // This is also true when there is no primary, in which case a secondary may start
                 // at its own rate.
-                bool primaryStreamExistsAndCompatible = _primaryStream == null || _primaryStream.WaveFormat.SampleRate == sampleRate;
+                bool primaryStreamAbsentOrCompatible = _primaryStream == null || _primaryStream.WaveFormat.SampleRate == sampleRate;
 
                 if (_secondaryStreams.TryGetValue(subChannelId, out var secondaryStream))
                 {
                     // A primary at another rate drops this secondary, and the caller gets null.
-                    if (!primaryStreamExistsAndCompatible)
+                    if (!primaryStreamAbsentOrCompatible)
                     {
                         secondaryStream.ClearBuffer();
                         _secondaryStreams.Remove(subChannelId);
@@ -136,7 +136,7 @@ public class AudioStreamsDispatcher : IDisposable
                     _secondaryStreams.Remove(subChannelId);
                 }
 
-                if (primaryStreamExistsAndCompatible)
+                if (primaryStreamAbsentOrCompatible)
                 {
                     secondaryStream = _createAudioStream(sampleRate);
                     _secondaryStreams.Add(subChannelId, secondaryStream);
