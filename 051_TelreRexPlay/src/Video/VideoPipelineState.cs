@@ -33,7 +33,7 @@ public IVideoMessage LastRenderedFrame { get; private set; }
 /// Number of decoded frames waiting to render: increased on decode, decreased when the render loop
 /// takes one.
 /// </summary>
-private int _currentDecodedFramesBufferCapacity;
+private int _decodedFramesBufferCount;
 
 private readonly ConcurrentQueue<IVideoMessage> _decodedFrames = new ();
 
@@ -64,7 +64,7 @@ public void NextFreeBlockReceived (DecodingStatistic frameStatistic)
 {
     frameStatistic.FreeBlockReceivedTime = TimeProvider.Now;
     // The queue depth at the moment a buffer is taken, which shows how far rendering lags.
-    frameStatistic.DecodedFramesBuffer = _currentDecodedFramesBufferCapacity;
+    frameStatistic.DecodedFramesBuffer = _decodedFramesBufferCount;
 }
 
 public void ReceivedFrameFromSource (IVideoMessage frame, DecodingStatistic frameStatistic)
@@ -80,7 +80,7 @@ public void FrameDecoded (DecodingStatistic frameStatistic)
     _decodedFrames.Enqueue (msg);
     DecodingFrame = null;
     frameStatistic.FrameDecodedTime = TimeProvider.Now;
-    Interlocked.Increment (ref _currentDecodedFramesBufferCapacity);
+    Interlocked.Increment (ref _decodedFramesBufferCount);
 }
 
 public void DecodedFrameReceived (IVideoMessage frame, RenderingStatistic frameStatistic)
@@ -89,7 +89,7 @@ public void DecodedFrameReceived (IVideoMessage frame, RenderingStatistic frameS
     // FirstDecodedFrame is the oldest frame still waiting.
     _decodedFrames.TryDequeue (out _);
     BeforeRenderFrame = frame;
-    Interlocked.Decrement (ref _currentDecodedFramesBufferCapacity);
+    Interlocked.Decrement (ref _decodedFramesBufferCount);
     frameStatistic.ReceivedDecodedFrameTime = TimeProvider.Now;
 }
 
