@@ -12,7 +12,7 @@ public class MyBufferedWaveProvider : IWaveProvider
     /// On underrun, output becomes silence until a prefill target is buffered again.
     /// </summary>
     private State _state;
-    private int _bufferSize;
+    private int _prefillTarget;
     private readonly MyCircularBuffer _circularBuffer;
 
     private enum State
@@ -56,11 +56,11 @@ public class MyBufferedWaveProvider : IWaveProvider
                     // The first underrun sets the target to the requested count, and each later
                     // one grows it by half. For example, 3200, 4800, 7200, capped at half the
                     // buffer. The target is never reset, not even by ClearBuffer.
-                    _bufferSize = _bufferSize == 0 ? count : _bufferSize + _bufferSize / 2;
+                    _prefillTarget = _prefillTarget == 0 ? count : _prefillTarget + _prefillTarget / 2;
 
-                    if (_bufferSize > BufferLength / 2)
+                    if (_prefillTarget > BufferLength / 2)
                     {
-                        _bufferSize = BufferLength / 2;
+                        _prefillTarget = BufferLength / 2;
                     }
 
                     _state = State.Buffering;
@@ -72,7 +72,7 @@ public class MyBufferedWaveProvider : IWaveProvider
 
             case State.Buffering:
                 // Playback resumes only once the target amount is buffered.
-                if (_circularBuffer.Count >= _bufferSize)
+                if (_circularBuffer.Count >= _prefillTarget)
                 {
                     _state = State.Normal;
                     goto case State.Normal;
