@@ -173,9 +173,9 @@ private void ClearQueues ()
         wrapper.DecodedFrame.Dispose ();
     }
 
-    while ( _freeBlocksChannel.Reader.TryRead (out TDec wrapper) )
+    while ( _freeBlocksChannel.Reader.TryRead (out TDec freeBlock) )
     {
-        wrapper.Dispose ();
+        freeBlock.Dispose ();
     }
 
     ThreadSafeContainer<StreamedDecodedFrameWrapper<TDec>> lockedData = GetRenderedDecodedData ();
