@@ -106,9 +106,9 @@ namespace TelreRex.Play.Rendering
     {
       lock (SyncRoot)
       {
-        var p = new PendingOperation(timeSpan, action, cancellationToken);
-        Actions.Add(p);
-        return p.Task;
+        var operation = new PendingOperation(timeSpan, action, cancellationToken);
+        Actions.Add(operation);
+        return operation.Task;
       }
     }
 

@@ -23,13 +23,13 @@ namespace TelreRex.Play.Decoding.HeatMap
       if (colorsCount == 1)
         throw new ArgumentException($"Value should contain more than 1 color.", nameof(colors));
 
-      float prop = 1f / (colorsCount - 1);
+      float step = 1f / (colorsCount - 1);
       float current = 0;
       _function.Clear();
       foreach (var color in colors)
       {
         _function.Add(new ColorLinePoint(current, color));
-        current += prop;
+        current += step;
       }
     }
 
