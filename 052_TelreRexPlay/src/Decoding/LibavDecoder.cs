@@ -42,7 +42,7 @@ namespace TelreRex.Play.Decoding
       }
       finally
       {
-        if(decodedData != null!)
+        if(decodedData != null)
           Marshal.FreeHGlobal(decodedData.Data0);
       }
     }
@@ -73,7 +73,7 @@ namespace TelreRex.Play.Decoding
       }
       finally
       {
-        if(decodedData != null!)
+        if(decodedData != null)
           Marshal.FreeHGlobal(decodedData.Data0);
       }
     }
