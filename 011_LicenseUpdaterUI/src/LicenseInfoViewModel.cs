@@ -25,11 +25,11 @@ namespace LicenseUpdater.UI
 
 		private void Copy(object parameter)
 		{
-			var d = ServerDescription;
+			var description = ServerDescription;
 			try
 			{
 				Clipboard.SetText(string.Format("Сервер: {0}\r\nВерсия: {1}\r\nИНН: {2}\r\nНаклейка: {3}\r\nКлюч: {4}\r\nHPro: {5}\r\nВидеовходов: {6}",
-					d.Name, d.Version, d.Inn, d.Sticker, d.RKey, d.HPro, d.VideoInputs));
+					description.Name, description.Version, description.Inn, description.Sticker, description.RKey, description.HPro, description.VideoInputs));
 				_showMessage("Сведения о лицензии скопированы в буфер обмена.");
 			}
 			catch (Exception ex)

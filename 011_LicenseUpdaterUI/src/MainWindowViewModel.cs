@@ -120,7 +120,7 @@ namespace LicenseUpdater.UI
 			_lifetime.Dispose();
 		}
 
-		private void ShowFirstView(object d)
+		private void ShowFirstView(object parameter)
 		{
 			CurrentView = _choiceServerViewModel;
 			_choiceServerViewModel.StartServersDiscovery(_discovery, _lifetime.Token);
