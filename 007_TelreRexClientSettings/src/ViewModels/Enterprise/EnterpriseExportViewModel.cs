@@ -329,7 +329,7 @@ namespace TelreRex.ClientSettings.ViewModels.Enterprise
         private static async Task<bool> ShowConfirmDialogAsync(object viewModel, string title, string message)
         {
             // Focus starts on the affirmative button, so pressing Enter confirms.
-            var solution = await Coordinator.ShowMessageAsync(viewModel, title, message, MessageDialogStyle.AffirmativeAndNegative,
+            var result = await Coordinator.ShowMessageAsync(viewModel, title, message, MessageDialogStyle.AffirmativeAndNegative,
                 new MetroDialogSettings()
                 {
                     AnimateShow = true,
@@ -340,7 +340,7 @@ namespace TelreRex.ClientSettings.ViewModels.Enterprise
                     NegativeButtonText = Language.No
                 }).ConfigureAwait(true);
 
-            return solution == MessageDialogResult.Affirmative;
+            return result == MessageDialogResult.Affirmative;
         }
         #endregion
         #region Пользовательский профиль
