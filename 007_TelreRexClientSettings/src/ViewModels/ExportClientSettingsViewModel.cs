@@ -161,15 +161,12 @@ internal class ExportClientSettingsViewModel : ViewModelBase
         // values are read from the parameter held here.
         EnterpriseViewModel = ViewModelFactory.CreateViewModel<EnterpriseAuthLoadingViewModel>();
 
-        IEnterpriseClientSettingsService? service = null;
-        NullLogger logger = NullLogger.Instance;
-
-        service = await EnterpriseServiceFactory.TryCreateEnterpriseServiceForSettings(
+        IEnterpriseClientSettingsService? service = await EnterpriseServiceFactory.TryCreateEnterpriseServiceForSettings(
             new Uri(enterpriseAuthViewModel.EnteredServerAddress),
             enterpriseAuthViewModel.EnteredLogin,
             enterpriseAuthViewModel.EnteredPassword,
             reporter,
-            logger,
+            NullLogger.Instance,
             cts.Token);
 
         if (service is null)

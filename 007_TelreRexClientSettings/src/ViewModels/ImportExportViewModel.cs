@@ -85,13 +85,9 @@ internal class ImportExportViewModel:ViewModelBase
         CopyProfileCommand    = new Command(() => TaskWatcher.Watch(CopyProfileAsync(), "Copy profile failed!"), CanCopyProfile);
         LoadProfileCommand    = new Command(() => TaskWatcher.Watch(LoadProfileAsync(), "Load profile failed!"), CanLoadProfile);
 
-        AppInformation info = new();
+        CurrentDirectory = new AppInformation().UserSettingsDirectory;
 
-        CurrentDirectory = info.UserSettingsDirectory;
-
-        var availableProfiles = UserSettingsStorage.FindAvailableProfiles(CurrentDirectory);
-
-        AvailableProfiles = [.. availableProfiles];
+        AvailableProfiles = [.. UserSettingsStorage.FindAvailableProfiles(CurrentDirectory)];
     }
 
     /// <summary>
@@ -336,11 +332,9 @@ internal class ImportExportViewModel:ViewModelBase
     {
         IOpenFileService service = this.GetDependencyResolver().Resolve<IOpenFileService>();
 
-        var extension = UserSettingsStorage.Extension;
-
         var context = new DetermineOpenFileContext
         {
-            Filter = "Profile File|*" + extension
+            Filter = "Profile File|*" + UserSettingsStorage.Extension
         };
 
         var result = await service.DetermineFileAsync(context).ConfigureAwait(false);
