@@ -27,8 +27,8 @@ public class WorkspaceHotKeysTests
         locator.RegisterInstance<IViewModelFactory>(new ViewModelFactory(locator.ResolveType<ITypeFactory>()));
         locator.RegisterInstance<IWidgetFactory>(new WorkspaceEditorTests.Plugins());
         locator.RegisterInstance<IHotKeysCommandsProvider>(hotKeys);
-        var test = new TestWidgetPlugin().Descriptor;
-        var workspace = new Workspace("Main", new WorkspaceLayout(GridSplit.CreateUnsplit()), [test.CreateWidget()]);
+        var descriptor = new TestWidgetPlugin().Descriptor;
+        var workspace = new Workspace("Main", new WorkspaceLayout(GridSplit.CreateUnsplit()), [descriptor.CreateWidget()]);
         var workspaceViewModel = locator.ResolveType<IViewModelFactory>().CreateViewModel<WorkspaceViewModel>(workspace);
         var next = new HotKeyBinding { CommandName = HotKeys.NextWidget };
 
@@ -37,7 +37,7 @@ public class WorkspaceHotKeysTests
 
         workspaceViewModel.IsWindowActive = true;
         // a widget added while the window is active takes its activation too
-        workspace.AddToRight(test, workspace.Layout.Split.GetLeaves().Single());
+        workspace.AddToRight(descriptor, workspace.Layout.Split.GetLeaves().Single());
         hotKeys.RaiseHotKeyPressed(next);
         Assert.Equal([false, true], workspaceViewModel.WidgetViewModels.Select(w => w.IsFocused));
         Assert.All(workspaceViewModel.WidgetViewModels, w => Assert.True(w.IsWindowActive));
