@@ -87,13 +87,13 @@ public sealed class CameraServer : IDisposable
     async Task<(string, string)> ReadRequestAndAnswer(NetworkStream stream)
     {
         var buffer = new List<byte>();
-        var one = new byte[4096];
+        var chunk = new byte[4096];
         int headerEnd = -1, length = 0;
         while (true)
         {
-            int n = await stream.ReadAsync(one);
-            if (n == 0) break;
-            buffer.AddRange(one.AsSpan(0, n).ToArray());
+            int read = await stream.ReadAsync(chunk);
+            if (read == 0) break;
+            buffer.AddRange(chunk.AsSpan(0, read).ToArray());
             if (headerEnd < 0)
             {
                 var text = Encoding.ASCII.GetString(buffer.ToArray());
