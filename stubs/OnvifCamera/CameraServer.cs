@@ -147,7 +147,7 @@ public sealed class CameraServer : IDisposable
     /// <summary>The answer element of one operation, or null for an operation the camera lacks.</summary>
     XElement? Answer(XElement op)
     {
-        string V(XNamespace ns, string name) => (string?)op.Element(ns + name) ?? "";
+        string ChildValue(XNamespace ns, string name) => (string?)op.Element(ns + name) ?? "";
         switch (op.Name.LocalName)
         {
             case "GetSystemDateAndTime":
@@ -215,7 +215,7 @@ public sealed class CameraServer : IDisposable
                     new XElement(Tt + "Framerate", 25), new XElement(Tt + "Resolution", new XElement(Tt + "Width", 1920), new XElement(Tt + "Height", 1080))));
             case "GetStreamUri":
                 return new XElement(Trt + "GetStreamUriResponse", new XElement(Trt + "MediaUri",
-                    new XElement(Tt + "Uri", $"rtsp://127.0.0.1:554/{V(Trt, "ProfileToken")}/stream"), new XElement(Tt + "InvalidAfterConnect", false),
+                    new XElement(Tt + "Uri", $"rtsp://127.0.0.1:554/{ChildValue(Trt, "ProfileToken")}/stream"), new XElement(Tt + "InvalidAfterConnect", false),
                     new XElement(Tt + "InvalidAfterReboot", false), new XElement(Tt + "Timeout", "PT0S")));
             case "GetVideoEncoderConfigurations":
                 return new XElement(Trt + "GetVideoEncoderConfigurationsResponse", _state.Encoders.Select(e => Rename(e, Trt + "Configurations")));
@@ -243,15 +243,15 @@ public sealed class CameraServer : IDisposable
                 return new XElement(Tptz + "GetPresetsResponse", _state.Presets.Select(p =>
                     new XElement(Tptz + "Preset", new XAttribute("token", p.Key), new XElement(Tt + "Name", p.Value))));
             case "SetPreset":
-                var token = V(Tptz, "PresetToken");
+                var token = ChildValue(Tptz, "PresetToken");
                 if (token.Length == 0) token = $"Preset_{++_state.LastPreset}";
-                _state.Presets[token] = V(Tptz, "PresetName");
+                _state.Presets[token] = ChildValue(Tptz, "PresetName");
                 return new XElement(Tptz + "SetPresetResponse", new XElement(Tptz + "PresetToken", token));
             case "RemovePreset":
-                return _state.Presets.Remove(V(Tptz, "PresetToken")) ? new XElement(Tptz + "RemovePresetResponse") : null;
+                return _state.Presets.Remove(ChildValue(Tptz, "PresetToken")) ? new XElement(Tptz + "RemovePresetResponse") : null;
             case "GotoPreset":
-                if (!_state.Presets.ContainsKey(V(Tptz, "PresetToken"))) return null;
-                _state.Position = V(Tptz, "PresetToken");
+                if (!_state.Presets.ContainsKey(ChildValue(Tptz, "PresetToken"))) return null;
+                _state.Position = ChildValue(Tptz, "PresetToken");
                 return new XElement(Tptz + "GotoPresetResponse");
             case "ContinuousMove":
                 _state.Position = "moving";
@@ -261,7 +261,7 @@ public sealed class CameraServer : IDisposable
             case "GetPresetTours":
                 return new XElement(Tptz + "GetPresetToursResponse", _state.Tours.Values.Select(t => Rename(t, Tptz + "PresetTour")));
             case "GetPresetTour":
-                return _state.Tours.TryGetValue(V(Tptz, "PresetTourToken"), out var tour)
+                return _state.Tours.TryGetValue(ChildValue(Tptz, "PresetTourToken"), out var tour)
                     ? new XElement(Tptz + "GetPresetTourResponse", Rename(tour, Tptz + "PresetTour")) : null;
             case "CreatePresetTour":
                 var tourToken = $"Tour_{++_state.LastTour}";
@@ -278,11 +278,11 @@ public sealed class CameraServer : IDisposable
                     new XElement(Tt + "TourSpot", new XElement(Tt + "PresetDetail", _state.Presets.Keys.Select(k => new XElement(Tt + "PresetToken", k))),
                         new XElement(Tt + "StayTime", new XElement(Tt + "Min", "PT1S"), new XElement(Tt + "Max", "PT1H")))));
             case "OperatePresetTour":
-                if (!_state.Tours.TryGetValue(V(Tptz, "PresetTourToken"), out var operated)) return null;
-                operated.Element(Tt + "Status")!.Element(Tt + "State")!.Value = V(Tptz, "Operation") == "Start" ? "Touring" : "Idle";
+                if (!_state.Tours.TryGetValue(ChildValue(Tptz, "PresetTourToken"), out var operated)) return null;
+                operated.Element(Tt + "Status")!.Element(Tt + "State")!.Value = ChildValue(Tptz, "Operation") == "Start" ? "Touring" : "Idle";
                 return new XElement(Tptz + "OperatePresetTourResponse");
             case "RemovePresetTour":
-                return _state.Tours.Remove(V(Tptz, "PresetTourToken")) ? new XElement(Tptz + "RemovePresetTourResponse") : null;
+                return _state.Tours.Remove(ChildValue(Tptz, "PresetTourToken")) ? new XElement(Tptz + "RemovePresetTourResponse") : null;
             case "GetImagingSettings":
                 return new XElement(Timg + "GetImagingSettingsResponse", Rename(_state.Imaging, Timg + "ImagingSettings"));
             case "GetOptions":
