@@ -237,7 +237,7 @@ public class RtspClient : IDisposable
             _firstRtpTimestamp = _unitTimestamp;
         var time = _requestParams.IsSetTimestampInClock
             ? DateTime.Now
-            : _requestParams.InitialTimestamp.AddSeconds((uint)(_unitTimestamp - (uint)_firstRtpTimestamp) / 90000.0);
+            : _requestParams.InitialTimestamp.AddSeconds((_unitTimestamp - (uint)_firstRtpTimestamp) / 90000.0);
         var frameSegment = new ArraySegment<byte>(slices.ToArray());
         var seiSegment = sei.Length > 0 ? new ArraySegment<byte>(sei.ToArray()) : default;
         RawFrame frame = isKey
