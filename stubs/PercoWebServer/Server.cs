@@ -119,7 +119,7 @@ public sealed class Server(string login, string password) : IAsyncDisposable
             return;
         }
         await SendAsync(socket, new JsonObject { ["from"] = "auth", ["code"] = 200 });
-        var entry = (socket, new HashSet<uint>());
+        var entry = (Socket: socket, Templates: new HashSet<uint>());
         lock (_sockets)
             _sockets.Add(entry);
         // Ends with the server too, so that stopping it does not wait for its clients to close.
@@ -131,7 +131,7 @@ public sealed class Server(string login, string password) : IAsyncDisposable
                 var command = message["message"]?["Cmd"]?.GetValue<string>();
                 if (command == "verify_open")
                     lock (_sockets)
-                        entry.Item2.Add(message["message"]!["TemplateID"]!.GetValue<uint>());
+                        entry.Templates.Add(message["message"]!["TemplateID"]!.GetValue<uint>());
                 else if (command == "verify_confirm" && _confirms.TryRemove(message["message"]!["QueryID"]!.GetValue<uint>(), out var confirm))
                     confirm.TrySetResult((JsonObject)message["message"]!);
             }
