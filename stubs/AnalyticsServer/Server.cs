@@ -1162,12 +1162,12 @@ public sealed class Server : IAsyncDisposable
             var request = socket == null ? null : await ReceiveAuthorizedAsync(socket, context.RequestAborted);
             if (request == null)
                 return;
-            var test = (request["ChannelID"]?.Value<int>() ?? -1, Channel.CreateUnbounded<(string Json, byte[] Image)>());
+            var test = (Channel: request["ChannelID"]?.Value<int>() ?? -1, Frames: Channel.CreateUnbounded<(string Json, byte[] Image)>());
             lock (_sync)
                 _detectorTests.Add(test);
             try
             {
-                await foreach (var (json, image) in test.Item2.Reader.ReadAllAsync(context.RequestAborted))
+                await foreach (var (json, image) in test.Frames.Reader.ReadAllAsync(context.RequestAborted))
                 {
                     await socket!.SendAsync(Encoding.UTF8.GetBytes(json), WebSocketMessageType.Text, true, context.RequestAborted);
                     await socket.SendAsync(image, WebSocketMessageType.Binary, true, context.RequestAborted);
