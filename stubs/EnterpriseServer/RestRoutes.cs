@@ -153,8 +153,8 @@ public static class RestRoutes
             var found = store.FindUser(new UserId(id));
             if (found is null || !VideoServerId.TryCreate(serverId, out var server))
                 return NotFound($"User {id}");
-            var p = store.GetPermissions(found, server);
-            return Results.Json(new VideoServerPermissions(p.Server, p.Log, p.AccessLevelForEvents, p.TxLimit));
+            var permissions = store.GetPermissions(found, server);
+            return Results.Json(new VideoServerPermissions(permissions.Server, permissions.Log, permissions.AccessLevelForEvents, permissions.TxLimit));
         });
         admin.MapPost("/UserGroups", (UserGroupsApi.AddUserGroupRequest request) =>
         {
@@ -235,12 +235,12 @@ public static class RestRoutes
             var found = store.FindUser(new UserId(userId));
             if (found is null || !VideoServerId.TryCreate(serverId, out var server))
                 return NotFound($"User {userId}");
-            var p = store.GetPermissions(found, server);
-            var channels = channelIndex is { } i ? p.Channels.Skip(i).Take(1) : p.Channels;
+            var permissions = store.GetPermissions(found, server);
+            var channels = channelIndex is { } i ? permissions.Channels.Skip(i).Take(1) : permissions.Channels;
             IEnumerable<Permissions> parts = permissionObjectType switch
             {
-                PermissionObjectType.Server => [p.Server],
-                PermissionObjectType.Log => [p.Log],
+                PermissionObjectType.Server => [permissions.Server],
+                PermissionObjectType.Log => [permissions.Log],
                 PermissionObjectType.Channel => channels.Select(Permissions.CreateFrom),
                 _ => channels.Select(c => c.AudioPermissions)
             };
