@@ -173,9 +173,7 @@ namespace TelreRex.UICommon
             switch (x.Value)
             {
                 case SolidColorBrush brush:
-                    var c = brush.Color;
-
-                    return ColorHelper.GetIdealBrush(c.GetBrightness());
+                    return ColorHelper.GetIdealBrush(brush.Color.GetBrightness());
             }
 
             return Brushes.Magenta;
@@ -183,9 +181,7 @@ namespace TelreRex.UICommon
 
         [PublicAPI] public static readonly IValueConverter IdealForegroundColor = ValueConverter.Create<Color, Color>(x =>
         {
-            var c = x.Value;
-
-            return ColorHelper.GetIdealBrush(c.GetBrightness()).Color;
+            return ColorHelper.GetIdealBrush(x.Value.GetBrightness()).Color;
         }, errorStrategy: ConverterErrorStrategy.UseFallbackOrDefaultValue);
 
         [PublicAPI] public static readonly IValueConverter ColorToBrush = ValueConverter.Create<uint?, SolidColorBrush>(e => e.Value.SolidColorBrush());
@@ -202,10 +198,9 @@ namespace TelreRex.UICommon
                 // Works on a clone, so the brush that was bound in is never changed.
                 var @new = e.Value.Clone();
 
-                var f = float.Parse(e.Parameter, NumberStyles.Any, CultureInfo.InvariantCulture);
-                var c = Color.FromScRgb(1, f, f, f);
+                var increase = float.Parse(e.Parameter, NumberStyles.Any, CultureInfo.InvariantCulture);
 
-                @new.Color += c;
+                @new.Color += Color.FromScRgb(1, increase, increase, increase);
 
                 return @new;
             });
@@ -281,9 +276,9 @@ namespace TelreRex.UICommon
                         return "";
 
                     // If the container is not found here the index is -1, which shows as "0".
-                    var x = listBox.ItemContainerGenerator.IndexFromContainer(lbi);
+                    var index = listBox.ItemContainerGenerator.IndexFromContainer(lbi);
 
-                    return (x + 1).ToString();
+                    return (index + 1).ToString();
                 });
         
         [PublicAPI] public static readonly IValueConverter BooleanToWarningSymbol = ValueConverter.Create<bool, string>(e => e.Value ? "!" : string.Empty);

@@ -108,7 +108,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
     /// </summary>
     private readonly List<(DateTime StartPos, DateTime EndPos, bool IsFound)> _holes = new();
     private readonly ConcurrentQueue<AudioMessage> _audioMessagesQueue = new();
-    private readonly ImageArchiveQueue<ChannelMessage> _video;
+    private readonly ImageArchiveQueue<ChannelMessage> _messages;
     private readonly TelreRexServer _server;
     private readonly TelreRexArchiveSubscription _archiveSub;
     private readonly PlaybackSettings _playbackSettings;
@@ -133,7 +133,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         _endPosition = endPosition;
         _startPosition = startPosition;
         // Pause and Continue let the queue throttle the server when the consumer falls behind.
-        _video = new ImageArchiveQueue<ChannelMessage>(item => item.Timestamp, Pause, Continue);
+        _messages = new ImageArchiveQueue<ChannelMessage>(item => item.Timestamp, Pause, Continue);
 
         _archiveSub.Disconnected += OnDisconnected;
         _archiveSub.ConnectionsLimit += OnConnectionsLimit;
@@ -161,7 +161,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         _archiveSub.EndOfRecording -= OnEndOfRecording;
         _archiveSub.NewMedia -= OnNewMedia;
         _archiveSub.Close();
-        _video.Clear();
+        _messages.Clear();
         _videoChannelBuffer.Clear();
         _audioMessagesQueue.Clear();
         _holes.Clear();
@@ -328,7 +328,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
 
             // Also reached through EndOfRecording, once the messages already queued are handed on.
             // Stopping before any message was dequeued counts as an empty period.
-            if (_hasStopBeenSent && _video.IsEmpty)
+            if (_hasStopBeenSent && _messages.IsEmpty)
             {
                 if (!hasFrames)
                 {
@@ -359,7 +359,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
                     await PushVideo(video, cancellationToken);
                     // The subtitle uses the source timestamp but the export time that PushVideo
                     // has just advanced.
-                    await PushSubtitle2(video.Timestamp, VideoExportTime, cancellationToken);
+                    await PushSubtitle(video.Timestamp, VideoExportTime, cancellationToken);
                 }
 
                 if (message is AudioMessage audio)
@@ -496,7 +496,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
                 // one-second gap once the tail of the previous audio is counted. Example: gap 1 s,
                 // distance 0.3 s, previous audio ending 0.2 s past the hole start gives 0.5 s of
                 // silence. A negative result drops this message instead.
-                var distance = (hole.EndPos - message.Timestamp);
+                var distance = hole.EndPos - message.Timestamp;
 
                 if (_lastAudioTimestamp == default)
                 {
@@ -583,7 +583,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
     /// Emits the subtitle for a source second when the first frame of a new second arrives, lasting
     /// from its start to that frame's export time.
     /// </summary>
-    private async Task PushSubtitle2(DateTime videoTimestamp, TimeSpan videoExportTime, CancellationToken cancellationToken)
+    private async Task PushSubtitle(DateTime videoTimestamp, TimeSpan videoExportTime, CancellationToken cancellationToken)
     {
         var currentSecond = FloorToSecond(videoTimestamp);
 
@@ -679,7 +679,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
 
     private bool TryDequeue([NotNullWhen(true)] out ChannelMessage? message)
     {
-        return _video.TryDequeue(out message);
+        return _messages.TryDequeue(out message);
     }
 
     private void EnqueueAudio(TelreRexAudio audio)
@@ -690,8 +690,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         {
             if (_lastAudioFrameTimestamp > message.Timestamp)
             {
-                var previousTime = _lastAudioFrameTimestamp.AddMilliseconds(10);
-                message.Timestamp = previousTime;
+                message.Timestamp = _lastAudioFrameTimestamp.AddMilliseconds(10);
             }
 
             if (_lastAudioFrameTimestamp == DateTime.MinValue)
@@ -702,7 +701,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
             // Stores the original packet timestamp, not the adjusted one, so AAC segments are
             // compared with the container start time.
             _lastAudioFrameTimestamp = audio.Timestamp;
-            _video.Enqueue(message);
+            _messages.Enqueue(message);
         }
 
         // One AAC container can hold several frames. Each one gets a timestamp equal to the
@@ -793,8 +792,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         // Same 10 ms nudge as for audio, so video timestamps never go backwards.
         if (_lastFrameTimestamp > video.Timestamp)
         {
-            var previousTime = _lastFrameTimestamp.AddMilliseconds(10);
-            video.Timestamp = previousTime;
+            video.Timestamp = _lastFrameTimestamp.AddMilliseconds(10);
         }
 
         _videoImageIndex++;
@@ -809,7 +807,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
             _firstVideoPacketTask.TrySetResult(video);
         }
 
-        _video.Enqueue(video);
+        _messages.Enqueue(video);
         _lastFrameTimestamp = video.Timestamp;
     }
 
