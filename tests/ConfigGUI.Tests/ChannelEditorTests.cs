@@ -88,6 +88,16 @@ public class ChannelEditorTests
     }
 
     /// <summary>
+    /// A rule on the weapon detector's trigger is rebuilt from the event type that it was saved with.
+    /// </summary>
+    [Fact]
+    public void AWeaponRuleIsRebuiltFromItsEventType()
+    {
+        var weapon = AnalyticsEventTrigger.GetAnalyticsEventTrigger(Sdk.AnalyticsDetectorType.Weapon).Single();
+        Assert.True(AnalyticsEventTrigger.GetAnalyticsEventTrigger(weapon.EventType).IsTheSame(weapon));
+    }
+
+    /// <summary>
     /// A zone-active rule whose zone is not chosen yet is left out of the save, as the other
     /// zone rules are, and the channel's other rules are still saved.
     /// </summary>

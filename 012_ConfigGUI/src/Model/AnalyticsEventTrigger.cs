@@ -129,6 +129,8 @@ namespace ConfigGUI.Model
                     return new MaxTotalMassTrigger();
                 case EventTriggerType.MaxObjectsAmount:
                     return new MaxObjectsAmountTrigger();
+                case EventTriggerType.WeaponDetected:
+                    return new WeaponDetectedTrigger();
                 case EventTriggerType.DeviceActive:
                     return new DeviceActivatedTrigger();
                 case EventTriggerType.DeviceInactive:
@@ -396,8 +398,6 @@ namespace ConfigGUI.Model
                         new MaxTotalMassTrigger(),
                         new MaxObjectsAmountTrigger(),
                     };
-                // This trigger type has no case in the EventTriggerType factory above, so it
-                // cannot be rebuilt from a saved event type through that method.
                 case AnalyticsDetectorType.Weapon:
                 case AnalyticsDetectorType.RcWeapon:
                     return new List<AnalyticsEventTrigger>()
