@@ -46,8 +46,8 @@ public partial class ConstructorFigure
 
     public ConstructorFigure()
     {
-        // The sort places MyShape items before PointD items and polygons before other shapes. The
-        // comparer never returns 0.
+        // The sort places MyShape items before PointD items and polygons before other shapes. Items
+        // of the same rank compare equal.
         AllObjectsView = CollectionViewSource.GetDefaultView(AllObjects);
         ((ListCollectionView)AllObjectsView).CustomSort = new MyComparer();
 
@@ -358,7 +358,10 @@ public partial class ConstructorFigure
         public int Compare(object x, object y)
         {
             if (y is PointD)
-                return -1;
+                return x is PointD ? 0 : -1;
+
+            if (x is PointD)
+                return 1;
 
             if (x is MyShape x1 && y is MyShape y1)
             {
@@ -369,7 +372,7 @@ public partial class ConstructorFigure
                     return 1;
             }
 
-            return 1;
+            return 0;
         }
     }
 }
