@@ -89,9 +89,10 @@ public sealed class AnalyticsModuleRcSabotageViewModel : HttpServiceViewModel<An
   {
     (ChannelInfo, _saveSettingsProvider, _) = ((ChannelInfo, ISaveSettingsProvider, ImageSize))Parameter;
 
-    IsUnfocusDetecting = Detector.Kind.HasFlag(SabotageKind.Unfocus);
-    IsFlashDetecting = Detector.Kind.HasFlag(SabotageKind.Flash);
-    IsDarkDetecting = Detector.Kind.HasFlag(SabotageKind.Dark);
+    var kind = Detector.Kind;
+    IsUnfocusDetecting = kind.HasFlag(SabotageKind.Unfocus);
+    IsFlashDetecting = kind.HasFlag(SabotageKind.Flash);
+    IsDarkDetecting = kind.HasFlag(SabotageKind.Dark);
     Sensitivity = Detector.Sensitivity;
     IsEventRepeat = Detector.IsEventRepeat;
     EventRepeatSec = Detector.EventRepeatSec;
