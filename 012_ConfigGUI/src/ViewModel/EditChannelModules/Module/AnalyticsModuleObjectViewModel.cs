@@ -179,9 +179,13 @@ public sealed class AnalyticsModuleObjectViewModel
             shape.Weight,
             StartColorPick, StopColorPick, RemoveColor, OnColorChanged)));
 
-      // A detector with no shapes gets one default entry. Because the collection handler is
-      // attached later, this entry does not reach Detector.Shapes until the next change.
-      if (Detector.Shapes.Count == 0) AddObject();
+      // A detector with no shapes gets one default entry. The collection handler is attached
+      // later, so the entry is written to Detector.Shapes here.
+      if (Detector.Shapes.Count == 0)
+      {
+         AddObject();
+         UpdateDetectorColors();
+      }
 
       UpdateCanAddColor();
       UpdateCanRemoveColor();
