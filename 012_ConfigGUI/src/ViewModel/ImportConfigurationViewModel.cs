@@ -269,7 +269,7 @@ public class ImportConfigurationViewModel : ImportExportConfigurationViewModelBa
 				await ImportStorageSettings(_serverConfig.Storage, messages.Add);
 			if (IsServerNameSelected && !string.IsNullOrEmpty(_serverConfig.Name))			
 				await ImportServerNameSettings(_serverConfig.Name, messages.Add);
-			if (IsIntegrationSettingsAccessible)
+			if (IsIntegrationSettingsSelected)
 				await ImportIntegrationSettings(_serverConfig.AlprCoreLicenseServerConfiguration, _serverConfig.KafkaConfiguration, _serverConfig.LicenseServerConfiguration, _serverConfig.ParsecSettings, messages.Add);
 
 			// The import steps only report failures, so any message means an error. The success
