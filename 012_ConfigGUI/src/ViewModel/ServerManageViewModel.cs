@@ -34,18 +34,18 @@ public sealed class ServerManageViewModel : HttpServiceViewModel<ServerManage, D
     }
 
     /// <summary>
-    /// Async void because it is bound to a command; the finally block always clears the busy flags,
-    /// even on early return or exception.
+    /// Async void because it is bound to a command; once an attempt starts, the finally block
+    /// always clears the busy flags, even on early return or exception.
     /// </summary>
     private async void Reboot()
     {
+        // Ignores repeated clicks while a reboot is already in progress, including while the
+        // confirmation dialog is open; they return before the try, so the busy flags stay set.
+        if (_isAction)
+            return;
+
         try
         {
-            // Ignores repeated clicks while a reboot is already in progress, including while the
-            // confirmation dialog is open.
-            if (_isAction)
-                return;
-
             _isAction = true;
 
             // Clears earlier status messages so only the outcome of this attempt is shown.
