@@ -68,6 +68,24 @@ public class SettingsTests
     }
 
     [Fact]
+    public async Task Applying_channel_rights_keeps_the_audio_setup_deny()
+    {
+        using var standIn = new StandIn();
+        standIn.Server.Data.Set("security.user.[1].deny.sound.[0].write", "1");
+        var server = await standIn.ConnectAsync();
+
+        var security = new SecurityPermissionsSettings(server);
+        security.UserPermissions.Single(u => u.UserName == "guest").ChannelsPermissions.First(c => c.ChannelId == 0).CanConnect = false;
+        await server.ApplySettingsAsync(security, null, false, StandIn.Timeout);
+        await server.ApplySettingsAsync(new CommonSettings(server.Settings, server.Channels, server.Version) { ServerName = "Gate house" }, null, false, StandIn.Timeout);
+
+        await StandIn.WaitFor(() => server.Settings.Caption == "Gate house");
+        Assert.Equal("1", standIn.Server.Data.Get("security.user.[1].deny.camera.[0].read"));
+        Assert.Equal("1", standIn.Server.Data.Get("security.user.[1].deny.sound.[0].write"));
+        server.Close();
+    }
+
+    [Fact]
     public async Task Stores_automation_events_and_macros_and_exports_the_settings()
     {
         using var standIn = new StandIn();

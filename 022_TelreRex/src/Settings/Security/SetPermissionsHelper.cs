@@ -155,7 +155,9 @@ namespace TelreRex.Settings.Security
             GetAudioMasks(out BitArray readDeny, out BitArray setupDeny, out BitArray playDeny);
             var oldReadDeny = new BitArray(readDeny);
 
-            // There is no old copy for setup because audio setup rights are not edited here.
+            // Audio setup rights are not edited here: the setup mask stays equal to its old copy, so
+            // nothing is sent for it.
+            var oldSetupDeny = new BitArray(setupDeny);
             var oldPlayDeny = new BitArray(playDeny);
 
             // обновить битовые маски с описанием прав на камеры
@@ -173,9 +175,7 @@ namespace TelreRex.Settings.Security
 
             SetDenyMask(DenyAudioReadKeyFormat, DenyAudioReadChunkKeyFormat, readDeny, oldReadDeny);
             SetDenyMask(DenyAudioPlayKeyFormat, DenyAudioPlayChunkKeyFormat, playDeny, oldPlayDeny);
-            // The arguments are reversed and passed an empty mask: the current setup mask acts as
-            // the "old" value and an all-zero mask as the new one.
-            SetDenyMask(DenyAudioWriteKeyFormat, DenyAudioWriteChunkKeyFormat, new BitArray(0), setupDeny);
+            SetDenyMask(DenyAudioWriteKeyFormat, DenyAudioWriteChunkKeyFormat, setupDeny, oldSetupDeny);
         }
 
         private void SetAudioAccessLevels(int channel, TelreRexAccess actualLevels, ITelreRexAccessSettings accessLevels)
