@@ -1,3 +1,4 @@
+using System.Reflection;
 using TelreRex.Archive;
 using Xunit;
 
@@ -100,5 +101,34 @@ public class ArchiveTests
 
         await kept.WaitAsync(TimeSpan.FromSeconds(5));
         Assert.Equal(2, sends);
+    }
+
+    private static RecordsMap Map() => new((_, _, _) => Task.CompletedTask, (_, _) => Task.CompletedTask, () => default, _ => true, () => true);
+
+    [Fact]
+    public async Task A_days_list_that_comes_while_the_caller_cancels_does_not_hang()
+    {
+        var map = Map();
+        using var cancel = new CancellationTokenSource();
+        var day = new DateTime(2025, 3, 4);
+        var summary = map.GetSummaryAsync(new TimeRange(day, day.AddHours(1)), RecordsDetalization.DaysList, cancel.Token);
+
+        // The days list holds the request lock when the cancellation's callback starts.
+        var requestLock = typeof(RecordsMap).GetField("_daysListTaskSyncRoot", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(map)!;
+        var canceller = new Thread(cancel.Cancel) { IsBackground = true };
+        var daysList = new Thread(() =>
+        {
+            lock (requestLock)
+            {
+                canceller.Start();
+                while ((canceller.ThreadState & ThreadState.WaitSleepJoin) == 0)
+                    Thread.Yield();
+                map.UpdateDaysList([], default);
+            }
+        }) { IsBackground = true };
+        daysList.Start();
+
+        Assert.True(daysList.Join(TimeSpan.FromSeconds(5)));
+        Assert.Empty(await summary.WaitAsync(TimeSpan.FromSeconds(5)));
     }
 }

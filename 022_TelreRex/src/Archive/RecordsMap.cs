@@ -276,14 +276,15 @@ internal class RecordsMap : IArchiveRecords
         TaskCompletionSource<int>? task = null;
         lock (_daysListTaskSyncRoot)
         {
-            // The pending request is detached and its cancellation registration disposed before
+            // The pending request is detached and its cancellation registration removed before
             // the map is touched, so a late cancellation cannot cancel a task that is about to
-            // complete.
+            // complete. Unregister does not wait for a callback already running, which waits for
+            // this lock and then finds no pending request.
             if (_daysListTask != null)
             {
                 task = _daysListTask;
                 _daysListTask = null;
-                _daysListCancellationRegistration.Dispose();
+                _daysListCancellationRegistration.Unregister();
             }
         }
         var anythingChanged = false;
