@@ -131,4 +131,14 @@ public class ArchiveTests
         Assert.True(daysList.Join(TimeSpan.FromSeconds(5)));
         Assert.Empty(await summary.WaitAsync(TimeSpan.FromSeconds(5)));
     }
+
+    [Fact]
+    public async Task A_days_request_with_a_cancelled_token_is_cancelled()
+    {
+        using var cancel = new CancellationTokenSource();
+        cancel.Cancel();
+        var day = new DateTime(2025, 3, 4);
+
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => Map().GetSummaryAsync(new TimeRange(day, day.AddHours(1)), RecordsDetalization.DaysList, cancel.Token));
+    }
 }

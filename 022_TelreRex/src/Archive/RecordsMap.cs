@@ -224,7 +224,8 @@ internal class RecordsMap : IArchiveRecords
                     });
 #pragma warning restore IDE0031
             }
-            task = _daysListTask.Task;
+            // A token cancelled already runs the callback inside Register, which drops the new task.
+            task = _daysListTask?.Task ?? Task.FromCanceled(cancellationToken);
         }
         await _acquireDays(channelID, cancellationToken).ConfigureAwait(false);
         // The subscription sends nothing when the days held already answer its filter: no answer
