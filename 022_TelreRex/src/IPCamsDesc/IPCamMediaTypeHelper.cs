@@ -50,7 +50,6 @@ namespace TelreRex.IPCamsDesc
                 value == IPCamMediaType.MJpeg ||
                 value == IPCamMediaType.RTSP_H264 ||
                 value == IPCamMediaType.SAMSUNG_MJPEG ||
-                value == IPCamMediaType.SAMSUNG_RTSP_ANALITICS ||
                 value == IPCamMediaType.AXIS_AUDIO || value.IsAdam())
             {
                 return false;
