@@ -559,9 +559,6 @@ namespace TelreRex.PTZ
 				pan = this.pan;
 				tilt = this.tilt;
 
-				if (hasPanRecieved && hasTiltRecieved)
-					return true;
-
 				if(ExtractValue(message, "GC7:2023C", "GC7:2023D", ref this.tilt))
 				{
 					hasTiltRecieved = true;
