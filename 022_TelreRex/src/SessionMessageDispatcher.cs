@@ -196,9 +196,9 @@ namespace TelreRex
         }
 
         /// <summary>
-        /// A channel of 0 or more drops that channel's entry for every session, not just this one.
-        /// A negative channel removes this session from every channel and drops channels it leaves
-        /// empty. The timer is re-armed only if something changed.
+        /// A channel of 0 or more removes this session from that channel only; a negative channel
+        /// removes it from every channel. Channels it leaves empty are dropped. The timer is
+        /// re-armed only if something changed.
         /// </summary>
         private void UnsubscribeMedia<T>(ConsumerCollection<T> consumers, TelreRexFakeSession session, int channel)
             where T : ConsumerBase
@@ -208,7 +208,14 @@ namespace TelreRex
                 bool anyChange = false;
                 if (channel >= 0)
                 {
-                    anyChange = consumers.Remove(channel);
+                    if (consumers.TryGetValue(channel, out var current) && current.Any(x => x.Session == session))
+                    {
+                        anyChange = true;
+                        if (current.Count == 1)
+                            consumers.Remove(channel);
+                        else
+                            consumers[channel] = new List<T>(current.Where(x => x.Session != session));
+                    }
                 }
                 else
                 {
