@@ -17,12 +17,12 @@ namespace TelreRex.Settings
         private readonly int _channelId;
         /// <summary>
         /// IconIndex -1 means no icon, and Deserialize falls back to -1 for empty or unreadable
-        /// text.
+        /// text. Setting false clears the icon; setting true keeps the current IconIndex.
         /// </summary>
         public bool IsExist
         {
             get { return IconIndex != -1; }
-            set { IconIndex = -1; }
+            set { if (!value) IconIndex = -1; }
         }
         public int IconIndex { get; set; }
         public System.Drawing.Color Color { get; set; }
