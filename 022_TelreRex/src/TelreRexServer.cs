@@ -636,8 +636,8 @@ public class TelreRexServerAdministrativeMethods
 
 	public void RestartServer()
 	{
-		// A false value restarts more than the server process; RebootServer passes true to restart
-		// only the server.
+		// A false value sends empty HALT text, a normal halt; RebootServer passes true, which sends
+		// "1" to force a reboot.
 		_server.SendRequest(new RebootCommand(forceReboot: false));
 	}
 
