@@ -364,7 +364,7 @@ namespace TelreRex
 		/// Предыдущая метка основного процессора реального времени. Хрантися пока по ней еще время. 3682567433
 		/// </summary>
 		[ServerSetting("rtcprevstamp")]
-		public int RtcPrevStamp { get => _rtcPrevStamp; private set => SetProperty(ref _rtcPrevStamp, value); }
+		public uint RtcPrevStamp { get => _rtcPrevStamp; private set => SetProperty(ref _rtcPrevStamp, value); }
 
 		/// <summary>
 		/// Время сохранения видеосервера.
@@ -388,7 +388,7 @@ namespace TelreRex
 		/// 3041949315
 		/// </summary>
 		[ServerSetting("sysprevstamp")]
-		public int SysPrevStamp { get => _sysPrevStamp; private set => SetProperty(ref _sysPrevStamp, value); }
+		public uint SysPrevStamp { get => _sysPrevStamp; private set => SetProperty(ref _sysPrevStamp, value); }
 
 		/// <summary>
 		/// Время оффсет в секундах с начала эпохи. Например для Irkutsk TimeOffset = 28800 ну или "8:00:00". Относится к <see cref="CurrentTimeZone"/>.
@@ -773,10 +773,10 @@ namespace TelreRex
 		private int _port;
 		private int _rtcDays;
 		private int _rtcPrevDay;
-		private int _rtcPrevStamp;
+		private uint _rtcPrevStamp;
 		private DateTime _saveTime;
 		private string _sticker;
-		private int _sysPrevStamp;
+		private uint _sysPrevStamp;
 		private TimeSpan _timeOffset;
 		private TimeSpan _timeOffset2;
 		/// <summary>
