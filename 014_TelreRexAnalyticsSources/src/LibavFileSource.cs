@@ -149,8 +149,9 @@ public sealed class LibavFileSource : VideoSourceBase, IFileSource
         IsEnded = false;
         var second =  millisecond / 1000d;
         
-        // A seek exactly to the end is pulled back by 1000/FPS.
-        if (Math.Abs(second - Duration.TotalSeconds) < double.Epsilon) second -= 1000d / FPS;
+        // A seek exactly to the end is pulled back by one frame, 1/FPS seconds.
+        if (Math.Abs(second - Duration.TotalSeconds) < double.Epsilon) second -= 1d / FPS;
+        FrameID = (int)Math.Round(second * FPS);
 
         return _videoFilePlayer.Seek(second);
     }

@@ -83,6 +83,35 @@ public class VideoSourceTests
     }
 
     [Fact]
+    public void A_clip_numbers_its_frames_from_where_it_was_moved_to()
+    {
+        // Every frame a key frame, so that each seek lands on the frame asked for.
+        var clip = Media.Make(Media.Pattern(10) + " -c:v libx264 -g 1 -pix_fmt yuv420p", Path.Combine(Media.NewFolder(), "clip.mp4"));
+        using var source = Open($"filecv://{clip}");
+        var file = (IFileSource)source;
+        var ended = 0;
+        file.StreamEnded += _ => ended++;
+        Plugins.Read(source, 10);
+
+        Assert.True(file.TrySetPreviousFrame());
+        Assert.Equal(8, source.QueryFrame()!.ID);
+        Assert.True(file.TrySetPreviousFrame());
+        Assert.Equal(7, source.QueryFrame()!.ID);
+
+        file.ChangePosition(file.Start.AddMilliseconds(200));
+        var frames = Plugins.Read(source, 5);
+
+        Assert.Equal(new[] { 5, 6, 7, 8, 9 }, frames.Select(f => f.ID));
+        Assert.Equal(TimeSpan.FromMilliseconds(200), frames[0].Timestamp - file.Start);
+        Assert.Equal(2, ended);
+
+        file.ChangePosition(file.Start + file.Duration);
+        var last = source.QueryFrame()!;
+
+        Assert.Equal((9, TimeSpan.FromMilliseconds(360)), (last.ID, last.Timestamp - file.Start));
+    }
+
+    [Fact]
     public void A_missing_clip_is_refused()
     {
         var missing = Path.Combine(Media.NewFolder(), "none.mp4");
