@@ -58,6 +58,31 @@ public class ArchiveSourceTests : IDisposable
     }
 
     [Fact]
+    public void An_archive_moved_back_whenever_it_ends_plays_again()
+    {
+        using var source = Open("root:root", 3);
+        var ended = false;
+        ((IFileSource)source).StreamEnded += file =>
+        {
+            ended = true;
+            file.ChangePosition(file.Start);
+        };
+
+        // Frames that the server sent before it took the move may still end it again first.
+        VideoFrame again = null;
+        var until = DateTime.UtcNow.AddSeconds(20);
+        while (again is null && DateTime.UtcNow < until)
+        {
+            if (source.QueryFrame() is { } frame)
+                again = ended && frame.Timestamp.ToUniversalTime() < RecordStart.AddSeconds(1) ? frame : null;
+            else
+                Thread.Sleep(10);
+        }
+
+        Assert.NotNull(again);
+    }
+
+    [Fact]
     public void A_wrong_login_leaves_the_source_closed()
     {
         using var source = Open("root:wrong", 5);

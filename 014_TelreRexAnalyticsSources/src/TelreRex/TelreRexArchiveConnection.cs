@@ -86,6 +86,7 @@ public sealed class TelreRexArchiveConnection : IDisposable
         _packets.Clear();
         IsStopped = false;
         _playbackSettings.Position = position;
+        _playbackSettings.ForceRewind = true;
         _playbackSettings.Direction = ArchivePlayDirection.Forward;
         return _subscription.ApplyPlaybackSettingsAsync(_playbackSettings, cancellationToken);
     }

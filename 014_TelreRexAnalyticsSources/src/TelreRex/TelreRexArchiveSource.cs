@@ -232,8 +232,8 @@ public class TelreRexArchiveSource : VideoSourceBase, IFileSource
                         if (frame.Timestamp > End)
                         {
                             Stop(conn);
-                            StreamEnded?.Invoke(this);
                             State = StateArchiveSource.EndOfArchive;
+                            StreamEnded?.Invoke(this);
                         }
                         return frame;
                     }
@@ -241,8 +241,8 @@ public class TelreRexArchiveSource : VideoSourceBase, IFileSource
                     //Пакет не получили - если подключение остановлено, архив закончился
                     if (conn.IsStopped)
                     {
-                        StreamEnded?.Invoke(this);
                         State = StateArchiveSource.EndOfArchive;
+                        StreamEnded?.Invoke(this);
                     }
 
                     break;
