@@ -258,11 +258,20 @@ namespace TelreRex.Client.VirtualTree.ViewCollections
 
         /// <summary>
         /// This rebuilds all children from the source. Clear raises a Reset without OldItems, so
-        /// ThisCollectionChanged leaves the selection counters as they were.
+        /// ThisCollectionChanged leaves the selection counters as they were; once the Reset has
+        /// been handled, the old children are unhooked here and the counters start again from zero.
         /// </summary>
         private void InternalReset()
         {
+            var oldItems = this.ToList();
             Clear();
+            foreach (var item in oldItems)
+                RemoveHandler(item);
+            _selectedCount = 0;
+            _selectedCountWithIn = 0;
+            OnPropertyChanged(nameof(SelectedCount));
+            OnPropertyChanged(nameof(SelectedCountWithIn));
+            OnPropertyChanged(nameof(IsSelectedWithIn));
 
             IList<T>? children = _getChildren(_value!);
             if (children == null)

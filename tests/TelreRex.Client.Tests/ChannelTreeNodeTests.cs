@@ -1,0 +1,38 @@
+using System.Collections.ObjectModel;
+using TelreRex.Client.VirtualTree.ViewCollections;
+using Xunit;
+
+namespace TelreRex.Client.Tests;
+
+/// <summary>
+/// The channel tree wraps each folder in a HierarchyElementDecorator that follows the folder's
+/// sub-elements and counts the selected nodes below it.
+/// </summary>
+public class ChannelTreeNodeTests
+{
+    [Fact]
+    public void A_reset_of_the_sub_elements_drops_the_selection_of_the_old_nodes()
+    {
+        var folder = new Folder("root", new Folder("a"), new Folder("b"));
+        var node = new HierarchyElementDecorator<Folder>(folder, null!, 0, f => f.SubElements);
+        var oldChild = node[0];
+        oldChild.IsSelected = true;
+        Assert.Equal(1, node.SelectedCount);
+
+        folder.SubElements.Clear();
+        folder.SubElements.Add(new Folder("c"));
+        oldChild.IsSelected = false;
+        oldChild.IsSelected = true;
+
+        Assert.Equal(0, node.SelectedCount);
+        Assert.Equal(0, node.SelectedCountWithIn);
+        Assert.False(node.IsSelectedWithIn);
+    }
+
+    public sealed class Folder(string name, params Folder[] subElements)
+    {
+        public string Name { get; } = name;
+        public ObservableCollection<Folder> SubElements { get; } = new(subElements);
+        public override string ToString() => Name;
+    }
+}
