@@ -55,8 +55,9 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
         _selectionChangeTracker.SelectionChangeEnded += _selectionChangeTracker_SelectionChangeEnded!;
 
         // Hidden root with depth -1 so that top-level items get depth 0; it never appears in the
-        // flat list itself.
-        _sourceRoot = new HierarchyRootElementDecorator<T>(default!, null, -1, _getChildren);
+        // flat list itself. Its own children are read from source.
+        _sourceRoot = new HierarchyRootElementDecorator<T>(default!, null, -1,
+            p => object.Equals(p, default(T)) ? source : _getChildren(p));
         // Only the root's selection event is subscribed, so item selection changes are expected to
         // reach this class through the root.
         _sourceRoot.IsSelectedChanged += ItemsSelectedChangedHandler;
@@ -75,8 +76,8 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
             _sourceRoot.Add(new HierarchyElementDecorator<T>(item, _sourceRoot, 0, _getChildren));
         }
 
-        // The root is expanded only when it reports it can expand; with an empty source it stays
-        // collapsed and the flat list is empty.
+        // The root always reports itself expanded and ignores this write, so items added later to
+        // an empty source still reach the flat list.
         if (_sourceRoot.CanExpanded)
         {
             _sourceRoot.IsExpanded = true;
@@ -87,6 +88,12 @@ internal class HierarchyCollectionDecorator<T> : IList<HierarchyElementDecorator
         // Subscribed after Refresh so that adding the initial items does not raise incremental
         // notifications against a list that does not exist yet.
         _sourceRoot.CollectionChanged += ItemCollectionChanged;
+
+        // Items added to or removed from source later reach the root as a node's own children do.
+        if (source is INotifyCollectionChanged observableSource)
+        {
+            observableSource.CollectionChanged += _sourceRoot.OnSourceCollectionChanged;
+        }
     }
 
     private void OnSortDescriptionsChanged(object? sender, NotifyCollectionChangedEventArgs e) =>

@@ -348,7 +348,7 @@ namespace TelreRex.Client.VirtualTree.ViewCollections
         /// Only the first item of NewItems or OldItems is used, so each event is treated as a
         /// change to a single item.
         /// </summary>
-        private void OnSourceCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
+        internal void OnSourceCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
         {
             switch (e.Action)
             {
