@@ -57,6 +57,20 @@ public class AnalyticsServerTests
     }
 
     [Fact]
+    public async Task A_car_added_with_its_country_is_found_with_that_country()
+    {
+        await using var standIn = new global::AnalyticsServer.Server("admin", "secret");
+        var server = await AnalyticsStandIn.ConnectWithChannelsAsync(standIn, "Въезд");
+        var cars = server.Analytics.CarRecognition;
+
+        var added = await cars.AddCarAsync(new AddCarProperties(new CarNumber("123ABC02", "KZ"), null!, null!, null!, string.Empty, []), CancellationToken.None);
+        var found = await cars.FindCarAsync(new FindCarRequest(new CarNumber("123ABC02", "KZ")), CancellationToken.None);
+
+        Assert.Equal(("KZ", "KZ"), (added.CarNumber.Country, found.CarNumber.Country));
+        server.Disconnect();
+    }
+
+    [Fact]
     public void A_car_alarm_names_its_plate_by_the_trace_id_that_the_car_feed_knows_it_by()
     {
         var plate = new Sdk.LicensePlateRecognizedEvent { ID = "event-1", NumberID = "trace-1", Number = "A123BC77" };

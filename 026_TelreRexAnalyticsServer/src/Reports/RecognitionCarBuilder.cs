@@ -319,9 +319,8 @@ namespace TelreRex.AnalyticsServer.Reports
         /// </summary>
         public static CarProperties Convert(GetCarProperties car)
         {
-            // The CarNumber is always built with country "RU"; any country the server stored for
-            // the car is not read here.
-            var number = new CarNumber(car.Number, "RU");
+            // The CarNumber carries the country the server stored for the car.
+            var number = new CarNumber(car.Number, car.Country);
             CarModel model = car.Model == null ? null : ConvertModel(car.Model);
             CarOwner owner = car.Owner is null ? null : ConvertOwner(car.Owner);
             CarColor color = car.Color is null ? null : ConvertColor(car.Color);
