@@ -86,6 +86,20 @@ public class SettingsTests
     }
 
     [Fact]
+    public async Task Setting_IsExist_true_keeps_the_icon_and_false_clears_it()
+    {
+        using var standIn = new StandIn();
+        var server = await standIn.ConnectAsync();
+        var icon = new UserIconSettings(server.Channels[0]) { IconIndex = 3 };
+
+        icon.IsExist = true;
+        Assert.Equal(3, icon.IconIndex);
+        icon.IsExist = false;
+        Assert.Equal(-1, icon.IconIndex);
+        server.Close();
+    }
+
+    [Fact]
     public async Task Stores_automation_events_and_macros_and_exports_the_settings()
     {
         using var standIn = new StandIn();
