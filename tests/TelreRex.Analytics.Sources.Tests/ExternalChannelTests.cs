@@ -56,10 +56,7 @@ public sealed class ExternalChannelTests : IDisposable
     /// </summary>
     private async Task RunAsync(IFrameResultProcessor consumer, Func<bool> until)
     {
-        var services = new ServiceCollection().AddHttpClient().BuildServiceProvider();
-        var eventSources = new DominationEventsSourceFactory(NullLoggerFactory.Instance, new AnalyticsEventFactory(),
-            new CameraSourceService(services.GetRequiredService<IHttpClientFactory>()), new VideoSourceService(new ChannelMarkerService()),
-            _events, new HardwareCapabilityService(), new EventToDetectorMappingService(), new DominationEventsTypeDictionary());
+        var eventSources = EventSources(new VideoSourceService(new ChannelMarkerService()));
         var factory = Plugins.Factory(type => type == typeof(IExternalEventService) ? _events
             : type == typeof(IConfigurationProvider) ? _configuration
             : type == typeof(IDominationEventsSourceFactory) ? eventSources : null);
@@ -76,6 +73,29 @@ public sealed class ExternalChannelTests : IDisposable
                 await Task.Delay(100);
             pipeline.Shutdown();
         }
+    }
+
+    private DominationEventsSourceFactory EventSources(IVideoSourceService videoSources)
+    {
+        var services = new ServiceCollection().AddHttpClient().BuildServiceProvider();
+        return new DominationEventsSourceFactory(NullLoggerFactory.Instance, new AnalyticsEventFactory(),
+            new CameraSourceService(services.GetRequiredService<IHttpClientFactory>()), videoSources,
+            _events, new HardwareCapabilityService(), new EventToDetectorMappingService(), new DominationEventsTypeDictionary());
+    }
+
+    [Fact]
+    public void A_disposed_events_source_gives_its_channels_video_source_up_to_the_next_one()
+    {
+        var videoSources = new VideoSourceService(new ChannelMarkerService());
+        var eventSources = EventSources(videoSources);
+        var first = eventSources.Create(ChannelId, _configuration.Channels[ChannelId]);
+        var firstVideo = videoSources.Find(ChannelId);
+        first.Dispose();
+        using var second = eventSources.Create(ChannelId, _configuration.Channels[ChannelId]);
+
+        Assert.NotNull(firstVideo);
+        Assert.NotNull(videoSources.Find(ChannelId));
+        Assert.NotSame(firstVideo, videoSources.Find(ChannelId));
     }
 
     [Fact]

@@ -23,6 +23,7 @@ public class DominationEventsSource : IDominationEventsSource, IDisposable
     private readonly ICameraSourceService _cameraSourceService;
     private readonly IDominationEventParser _parser = new DominationEventParser();
     private readonly IExternalEventService _externalEventService;
+    private readonly IVideoSourceService _videoSourceService;
     private readonly IEventToDetectorMappingService _eventToDetectorMappingService;
     private readonly IDominationEventsTypeDictionary _dominationEventsTypeDictionary;
     private readonly TelreRexSource _source;
@@ -45,6 +46,7 @@ public class DominationEventsSource : IDominationEventsSource, IDisposable
         _analyticsEventFactory = analyticsEventFactory;
         _cameraSourceService = cameraSourceService;
         _externalEventService = externalEventService;
+        _videoSourceService = videoSourceService;
         _eventToDetectorMappingService = eventToDetectorMappingService;
         _dominationEventsTypeDictionary = dominationEventsTypeDictionary;
         _source = new TelreRexSource(Channel.Source, hardwareCapabilityService);
@@ -120,6 +122,7 @@ public class DominationEventsSource : IDominationEventsSource, IDisposable
     public void Dispose()
     {
         _cameraSourceService.Remove(AnalyticsChannelId);
+        _videoSourceService.Remove(AnalyticsChannelId);
         // Cancelling stops a connect still in progress before the source is released.
         _connectTokenSource.Cancel();
         _connectTokenSource.Dispose();
