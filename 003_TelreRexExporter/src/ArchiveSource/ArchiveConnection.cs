@@ -714,7 +714,7 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
             var startTimestamp = audio.Timestamp;
             var segmentOffset = TimeSpan.Zero;
 
-            while (offset < size)
+            while (offset < audio.Data.Offset + size)
             {
                 var subAudio = new AudioMessage
                 {
