@@ -24,8 +24,8 @@ namespace TelreRex.UnifiedVideoServer
 
         /// <summary>
         /// Returns null rather than throwing when either request fails, after recording the error;
-        /// callers must treat null as "server unavailable". A refused login (401) is thrown, for
-        /// ConnectAsync to report the credentials.
+        /// callers must treat null as "server unavailable". A refused login (401) and a cancellation
+        /// of the token are thrown, for ConnectAsync to report the credentials or no response.
         /// </summary>
         public override async Task<ServerStatus> GetStatusAsync(CancellationToken cancellationToken)
         {
@@ -37,9 +37,10 @@ namespace TelreRex.UnifiedVideoServer
 
                 return new ServerStatus(serverInfo, cameras);
             }
-            catch (Exception ex) when (ex is not System.Net.Http.HttpRequestException { StatusCode: System.Net.HttpStatusCode.Unauthorized })
+            catch (Exception ex) when (ex is not System.Net.Http.HttpRequestException { StatusCode: System.Net.HttpStatusCode.Unauthorized }
+                && (ex is not OperationCanceledException || !cancellationToken.IsCancellationRequested))
             {
-                // Every other failure, cancellation included, is logged as an unknown error here.
+                // Every other failure is logged as an unknown error here.
                 _connectionErrors.AddUnknownError(ex);
             }
 

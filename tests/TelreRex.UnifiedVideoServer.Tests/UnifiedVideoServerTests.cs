@@ -45,6 +45,20 @@ public class UnifiedVideoServerTests
     }
 
     [Fact]
+    public async Task A_cancelled_connect_is_reported_as_not_responding()
+    {
+        await using var device = new Device("admin", "secret");
+        Uri address = await device.StartAsync();
+
+        IServerFactory factory = new UnifiedServerPlugin().CreateFactory(null!);
+        var server = await factory.TryCreateServerAsync(Marker.ForServer(factory.Scheme, address.Host, address.Port), new ServerReporter(), CancellationToken.None);
+        var report = await server.ConnectAsync(new ServerConnectionInfo("admin", "secret", ConnectionReportFactory.Instance), new CancellationToken(true));
+
+        Assert.Equal(ConnectionReportFactory.Instance.CreateNotResponding().GetType(), report.GetType());
+        Assert.Equal(ServerState.Disconnected, server.ServerState);
+    }
+
+    [Fact]
     public async Task Two_live_channels_get_each_of_their_frames_and_end_when_the_camera_closes()
     {
         byte[][] parameterSets = [[0x67, 0x42, 0x00, 0x1E], [0x68, 0xCE, 0x3C, 0x80]];
