@@ -106,8 +106,10 @@ public class BackupChannelRecordsSource : BackupRecordsSource, IChannelRecordsSo
 	public override void Dispose()
 	{
 		// The owner is notified before base disposal, while the source is still subscribed and
-		// usable.
+		// usable; a source that another caller still holds stays so.
 		_onDispose?.Invoke( this );
+		if( IsInUse )
+			return;
 		base.Dispose();
 	}
 }
@@ -150,6 +152,7 @@ sealed class ChannelsRecordsSources : IDisposable
 			if( marker.TryGetCameraIndex( out var cameraIndex ) )
 			{
 				recordsSource = _createRecordSource( cameraIndex, marker, errorsContainer, OnRecordsSourceDispose );
+				recordsSource.Capture();
 				_recordsSources.Add( marker, recordsSource );
 				return recordsSource;
 			}

@@ -26,8 +26,11 @@ public class CamRecordsSource : V1RecordsSourceBase, IChannelRecordsSource
 
 	public override void Dispose()
 	{
-		// Notifies the owner before base cleanup runs.
+		// Notifies the owner before base cleanup runs, which waits for the last caller that holds
+		// the source.
 		_onDispose(this);
+		if (IsInUse)
+			return;
 		base.Dispose();
 	}
 

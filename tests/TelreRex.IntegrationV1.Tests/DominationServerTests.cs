@@ -1,6 +1,7 @@
 using System.Drawing;
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
+using TelreRex.Enterprise.Domain.Shared;
 using TelreRex.ServerPlugins.Tests;
 using VideoServer;
 using Xunit;
@@ -51,11 +52,41 @@ public sealed class DominationServerTests : IDisposable
         server.Disconnect();
     }
 
+    [Fact]
+    public async Task A_channel_records_source_shared_by_two_cells_keeps_its_days_until_both_close()
+    {
+        var server = await ConnectAsync();
+        using var archive = server.Archive.CreateSubscription(new NoBackups(), null!, false);
+        await archive.ConnectAsync(new ArchiveConnectionInfo(ConnectionReportFactory.Instance), Timeout);
+        var marker = server.Channels[0].Marker;
+        var first = archive.GetRecordsSourceFor(marker, new ErrorsContainer());
+        var second = archive.GetRecordsSourceFor(marker, new ErrorsContainer());
+        var daysChanged = new TaskCompletionSource();
+        second.Days.CollectionChanged += (_, _) => daysChanged.TrySetResult();
+
+        first.Dispose();
+        await second.GetRecordsSnapshotAsync(TimeRange.AllDay(new DateTime(2025, 3, 4)), Timeout);
+
+        await daysChanged.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Contains(new DateTime(2025, 3, 4), second.Days);
+        second.Dispose();
+        Assert.NotSame(second, archive.GetRecordsSourceFor(marker, new ErrorsContainer()));
+        server.Disconnect();
+    }
+
     private sealed class Services : IServiceProvider, ICurrentUser
     {
         public string LoginName => "root";
         public string Password => "root";
         public TelreRex.Enterprise.Domain.Shared.UserId? UserId => null;
         public object? GetService(Type serviceType) => serviceType == typeof(ICurrentUser) ? this : null;
+    }
+
+    private sealed class NoBackups : IBackupChannelService
+    {
+        public bool IsActive => false;
+        public Task<SortedSet<ChannelReservingRecord>> TryGetBackupHistoryAsync(VideoServerId serverId, IReadOnlyList<uint> channelsIndices, TimeRange range, IBackupChannelServiceReporter reporter, CancellationToken cancellationToken) => throw new NotSupportedException();
+        public Task<SortedSet<ChannelReservingRecord>> TryGetBackupHistoryAsync(VideoServerId serverId, IReadOnlyList<uint> channelsIndices, DateTime time, IBackupChannelServiceReporter reporter, CancellationToken cancellationToken) => throw new NotSupportedException();
+        public Task<IReadOnlyList<DaysOfChannelHistory>> GetBackupHistoryDaysAsync(VideoServerId serverId, IReadOnlyList<uint> channelsIndices, IBackupChannelServiceReporter reporter, CancellationToken cancellationToken) => throw new NotSupportedException();
     }
 }

@@ -1,7 +1,8 @@
 namespace TelreRex.Client.SDK.Archive
 {
     /// <summary>
-    /// Owns its sources: Dispose disposes each one, then reports itself through the callback.
+    /// Owns its sources: Dispose reports itself through the callback, then, once no caller holds it
+    /// any more, disposes each one.
     /// </summary>
     public class ChannelSummarizedRecordSource : SummarizedRecordsSource, IChannelRecordsSource
     {
@@ -15,6 +16,9 @@ namespace TelreRex.Client.SDK.Archive
 
         public override void Dispose()
         {
+            _onDispose.Invoke(this);
+            if (IsInUse)
+                return;
             lock (_sources.SyncRoot)
             {
                 foreach (var source in _sources)
@@ -27,7 +31,6 @@ namespace TelreRex.Client.SDK.Archive
                 _sources.Clear();
             }
 
-            _onDispose.Invoke(this);
             base.Dispose();
         }
     }

@@ -52,6 +52,11 @@ public abstract class RecordsSourceBase<TErrors> : IChannelRecordsSource
 
     public int Release() => Interlocked.Decrement(ref _users);
 
+    /// <summary>
+    /// True while a caller that captured this source has not released it yet.
+    /// </summary>
+    protected bool IsInUse => Volatile.Read(ref _users) > 0;
+
     public virtual void Dispose()
     {
     }
