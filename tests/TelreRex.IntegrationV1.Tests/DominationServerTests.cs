@@ -53,6 +53,30 @@ public sealed class DominationServerTests : IDisposable
     }
 
     [Fact]
+    public async Task A_channel_icon_that_the_server_cannot_store_is_logged_and_thrown_nowhere()
+    {
+        var server = await ConnectAsync();
+        var logged = new List<string>();
+        using var manager = server.Channels[1].CreateChannelAppearanceManager(logged.Add);
+        server.Disconnect();
+        var previous = SynchronizationContext.Current;
+        var context = new ThrowRecordingContext();
+        SynchronizationContext.SetSynchronizationContext(context);
+
+        try
+        {
+            manager.SetAppearance(new ChannelAppearance(Color.FromArgb(255, 10, 20, 30), 3));
+        }
+        finally
+        {
+            SynchronizationContext.SetSynchronizationContext(previous);
+        }
+
+        Assert.Null(context.Thrown);
+        Assert.Single(logged);
+    }
+
+    [Fact]
     public async Task A_channel_records_source_shared_by_two_cells_keeps_its_days_until_both_close()
     {
         var server = await ConnectAsync();
@@ -88,5 +112,25 @@ public sealed class DominationServerTests : IDisposable
         public Task<SortedSet<ChannelReservingRecord>> TryGetBackupHistoryAsync(VideoServerId serverId, IReadOnlyList<uint> channelsIndices, TimeRange range, IBackupChannelServiceReporter reporter, CancellationToken cancellationToken) => throw new NotSupportedException();
         public Task<SortedSet<ChannelReservingRecord>> TryGetBackupHistoryAsync(VideoServerId serverId, IReadOnlyList<uint> channelsIndices, DateTime time, IBackupChannelServiceReporter reporter, CancellationToken cancellationToken) => throw new NotSupportedException();
         public Task<IReadOnlyList<DaysOfChannelHistory>> GetBackupHistoryDaysAsync(VideoServerId serverId, IReadOnlyList<uint> channelsIndices, IBackupChannelServiceReporter reporter, CancellationToken cancellationToken) => throw new NotSupportedException();
+    }
+
+    /// <summary>
+    /// Runs what an async void method posts at once, and keeps what it throws.
+    /// </summary>
+    private sealed class ThrowRecordingContext : SynchronizationContext
+    {
+        public Exception? Thrown { get; private set; }
+
+        public override void Post(SendOrPostCallback d, object? state)
+        {
+            try
+            {
+                d(state);
+            }
+            catch (Exception e)
+            {
+                Thrown = e;
+            }
+        }
     }
 }
