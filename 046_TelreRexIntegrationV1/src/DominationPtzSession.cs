@@ -53,11 +53,11 @@ public sealed partial class DominationPtzSession :
         _session.Dispose();
     }
 
-    public bool IsHorizontalPanSupported { get; }
+    public bool IsHorizontalPanSupported => _session.IsHorizontalPanSupported;
 
-    public bool IsVerticalPanSupported { get; }
+    public bool IsVerticalPanSupported => _session.IsVerticalPanSupported;
 
-    public bool IsZoomSupported { get; }
+    public bool IsZoomSupported => _session.IsZoomSupported;
 
     public async Task PanTiltAsync(float x, float y)
     {

@@ -77,6 +77,18 @@ public sealed class DominationServerTests : IDisposable
     }
 
     [Fact]
+    public async Task The_ptz_session_of_an_ip_ptz_camera_offers_pan_tilt_and_zoom()
+    {
+        _standIn.Data.Set("video.input.[1].ptz.ipptz", "2");
+        var server = await ConnectAsync();
+
+        using var ptz = server.Channels[1].StartPtzSession(_ => { });
+
+        Assert.Equal((true, true, true), (((IPtzPanTilt)ptz).IsHorizontalPanSupported, ((IPtzPanTilt)ptz).IsVerticalPanSupported, ((IPtzZoom)ptz).IsZoomSupported));
+        server.Disconnect();
+    }
+
+    [Fact]
     public async Task A_channel_records_source_shared_by_two_cells_keeps_its_days_until_both_close()
     {
         var server = await ConnectAsync();
