@@ -37,6 +37,34 @@ public class ChannelConnectionTests
         Assert.False(manual.HasUnsavedChanges);
     }
 
+    /// <summary>
+    /// The page of several channels: the detector and audio ports typed there reach each channel
+    /// and are saved on the server.
+    /// </summary>
+    [Fact]
+    public async Task Ports_set_on_several_channels_are_saved_on_each()
+    {
+        using var standIn = new StandIn();
+        var channels = (await RecordingModeTests.ConnectAsync(standIn)).Take(2).ToArray();
+        var descriptor = new ManyChannelsCommonSettingsDescriptor(channels);
+        using var connectionPoint = descriptor.CreateOnvifConnectionSettings();
+        using var manual = descriptor.CreateManualSettings(new CameraModelDescriptionsService(), connectionPoint, new Reporter());
+
+        manual.PortForDetector = 8091;
+        manual.PortForAudio = 8092;
+        await manual.SaveAsync(null, StandIn.Timeout);
+
+        Assert.Equal(8091, manual.PortForDetector);
+        Assert.Equal(8092, manual.PortForAudio);
+        foreach (var channel in channels)
+        {
+            var connection = new ChannelConnectionSettingsDescriptor(channel);
+            using var point = connection.CreateOnvifConnectionSettings();
+            using var readBack = connection.CreateManualSettings(new CameraModelDescriptionsService(), point, new Reporter());
+            Assert.Equal(8091, readBack.PortForDetector);
+        }
+    }
+
     private sealed class Reporter : IChannelManualSettingsReporter
     {
         public void OnGetOnvifPtzSettingsError(Exception ex) => throw ex;

@@ -195,14 +195,10 @@ namespace TelreRex.Configurator.SDK.Models.Channels.Settings
             private set => _arePortOnvifTheSame = value;
         }
 
-        /// <summary>
-        /// Unlike most editable properties, this setter uses the overload with no per-camera
-        /// action.
-        /// </summary>
         public int? PortForDetector
         {
             get => _portForDetector; 
-            set => SetProperty(ref _portForDetector, value);
+            set => SetProperty(ref _portForDetector, value, (s, newValue) => s.PortForDetector = newValue);
 
         }
 
@@ -221,7 +217,7 @@ namespace TelreRex.Configurator.SDK.Models.Channels.Settings
         public int? PortForAudio
         {
             get => _portForAudio;
-            set => SetProperty(ref _portForAudio, value);
+            set => SetProperty(ref _portForAudio, value, (s, newValue) => s.PortForAudio = newValue);
         }
 
         public bool ArePortForAudioTheSame
