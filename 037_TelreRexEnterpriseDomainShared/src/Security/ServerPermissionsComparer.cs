@@ -37,7 +37,7 @@ public static class ServerPermissionsComparer
 
     static bool DetectDowngrade(this IReadOnlyList<IChannelPermissions> current, IReadOnlyList<IChannelPermissions> @new)
     {
-        if (current.Count < @new.Count)
+        if (current.Count > @new.Count)
         {
             return true;
         }
@@ -51,7 +51,7 @@ public static class ServerPermissionsComparer
 
     static bool DetectUpgrade(this IReadOnlyList<IChannelPermissions> current, IReadOnlyList<IChannelPermissions> @new)
     {
-        if (current.Count > @new.Count)
+        if (current.Count < @new.Count)
         {
             return true;
         }
