@@ -443,8 +443,7 @@ public sealed class AnalyticsModuleQRCodesViewModel : HttpServiceViewModel<Analy
         if (Math.Abs(_imageSize.Width) < double.Epsilon || Math.Abs(_imageSize.Height) < double.Epsilon)
             return;
 
-        SetRatioMinSize();
-        SetRatioMaxSize();
+        InitSizes();
 
         if (_constructorFigure is not null)
         {

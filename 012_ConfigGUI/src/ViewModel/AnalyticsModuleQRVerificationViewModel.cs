@@ -298,8 +298,7 @@ public sealed class AnalyticsModuleQRVerificationViewModel : HttpServiceViewMode
     {
         // Zero-sized frame updates are ignored because the ratio would be meaningless.
         if (Math.Abs(_imageSize.Width) < double.Epsilon || Math.Abs(_imageSize.Height) < double.Epsilon) return;
-        SetRatioMinSize();
-        SetRatioMaxSize();
+        InitSizes();
         if (_constructorFigure != null)
         {
             _constructorFigure.Width = ImageSize.Width;
