@@ -195,4 +195,16 @@ public class ServerPagesTests
         Assert.Equal((MigrationStatus.Cancelled, true), (server.Data.ServiceMigrations!.Single().Status, server.Data.ServiceMigrations!.Single().IsAvailable));
         Assert.False((await http.Server.GetServerInfoAsync(CancellationToken.None)).IsServiceMode);
     }
+
+    /// <summary>
+    /// The server list's settings file: a save that cannot write it says so.
+    /// </summary>
+    [Fact]
+    public void ASaveThatCannotWriteTheServerListSaysSo()
+    {
+        var model = new ServerModel.DataModel();
+        using (File.Open(ServerModel.AppPaths.Settings, FileMode.Open, FileAccess.Read, FileShare.None))
+            Assert.False(model.Save());
+        Assert.True(model.Save());
+    }
 }

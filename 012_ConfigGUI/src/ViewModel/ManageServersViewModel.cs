@@ -96,7 +96,8 @@ public sealed class ManageServersViewModel : NavigationViewModel<ManageServers, 
             return;
 
         Servers.Remove(server);
-        Model.Save();
+        if (!Model.Save())
+            ConnectError = "Не удалось сохранить список серверов";
     }
 
     private async void Connect(AnalyticsServer server)

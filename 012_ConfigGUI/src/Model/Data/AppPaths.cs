@@ -31,10 +31,10 @@ public sealed class DataModel
    }
 
     /// <summary>
-    /// Write failures are swallowed, so a save can fail silently and the in-memory Data remains the
-    /// only copy.
+    /// Returns false when the file cannot be written; the in-memory Data then remains the only
+    /// copy.
     /// </summary>
-    public void Save()
+    public bool Save()
     {
         var fileName = AppPaths.Settings;
         var serializeObject = ConfigGUI.Services.SerializeService.Serialize(Data);
@@ -42,9 +42,11 @@ public sealed class DataModel
         try
         {
             File.WriteAllText(fileName, serializeObject);
+            return true;
         }
         catch(Exception)
         {
+            return false;
         }
     }
 
