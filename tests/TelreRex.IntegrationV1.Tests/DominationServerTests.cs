@@ -53,30 +53,6 @@ public sealed class DominationServerTests : IDisposable
     }
 
     [Fact]
-    public async Task A_channel_icon_that_the_server_cannot_store_is_logged_and_thrown_nowhere()
-    {
-        var server = await ConnectAsync();
-        var logged = new List<string>();
-        using var manager = server.Channels[1].CreateChannelAppearanceManager(logged.Add);
-        server.Disconnect();
-        var previous = SynchronizationContext.Current;
-        var context = new ThrowRecordingContext();
-        SynchronizationContext.SetSynchronizationContext(context);
-
-        try
-        {
-            manager.SetAppearance(new ChannelAppearance(Color.FromArgb(255, 10, 20, 30), 3));
-        }
-        finally
-        {
-            SynchronizationContext.SetSynchronizationContext(previous);
-        }
-
-        Assert.Null(context.Thrown);
-        Assert.Single(logged);
-    }
-
-    [Fact]
     public async Task The_ptz_session_of_an_ip_ptz_camera_offers_pan_tilt_and_zoom()
     {
         _standIn.Data.Set("video.input.[1].ptz.ipptz", "2");
@@ -124,25 +100,5 @@ public sealed class DominationServerTests : IDisposable
         public Task<SortedSet<ChannelReservingRecord>> TryGetBackupHistoryAsync(VideoServerId serverId, IReadOnlyList<uint> channelsIndices, TimeRange range, IBackupChannelServiceReporter reporter, CancellationToken cancellationToken) => throw new NotSupportedException();
         public Task<SortedSet<ChannelReservingRecord>> TryGetBackupHistoryAsync(VideoServerId serverId, IReadOnlyList<uint> channelsIndices, DateTime time, IBackupChannelServiceReporter reporter, CancellationToken cancellationToken) => throw new NotSupportedException();
         public Task<IReadOnlyList<DaysOfChannelHistory>> GetBackupHistoryDaysAsync(VideoServerId serverId, IReadOnlyList<uint> channelsIndices, IBackupChannelServiceReporter reporter, CancellationToken cancellationToken) => throw new NotSupportedException();
-    }
-
-    /// <summary>
-    /// Runs what an async void method posts at once, and keeps what it throws.
-    /// </summary>
-    private sealed class ThrowRecordingContext : SynchronizationContext
-    {
-        public Exception? Thrown { get; private set; }
-
-        public override void Post(SendOrPostCallback d, object? state)
-        {
-            try
-            {
-                d(state);
-            }
-            catch (Exception e)
-            {
-                Thrown = e;
-            }
-        }
     }
 }

@@ -74,8 +74,9 @@ public class ChannelAppearanceManager : IChannelAppearanceManager, IDisposable
 		}
 		catch (Exception e)
 		{
-			// Logged only: nothing awaits this async void method, so a rethrow would end the process.
 			_log?.Invoke(e.Message);
+			// The exception is logged and then rethrown, so it escapes this async void method.
+			throw;
 		}
 	}
 
