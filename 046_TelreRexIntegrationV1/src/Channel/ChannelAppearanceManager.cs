@@ -75,7 +75,8 @@ public class ChannelAppearanceManager : IChannelAppearanceManager, IDisposable
 		catch (Exception e)
 		{
 			_log?.Invoke(e.Message);
-			// The exception is logged and then rethrown, so it escapes this async void method.
+			// The exception is logged and then rethrown to the caller's context: the client calls this
+			// from the UI thread, whose exception handler logs it too and goes on.
 			throw;
 		}
 	}
