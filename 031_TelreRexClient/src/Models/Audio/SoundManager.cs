@@ -111,8 +111,8 @@ namespace TelreRex.Client.Models.Audio
                 }
 
                 // On a decoder or device error the provider stops requesting audio and the
-                // pipeline is released.
-                await CloseProviderAsync(audioProvider).ConfigureAwait(false);
+                // pipeline is released; the returned task may be this one, so it is not awaited here.
+                CloseProviderAsync(audioProvider);
             }
 #pragma warning disable 168
             catch (Exception exception)
