@@ -51,7 +51,11 @@ public class ServersManager : NotifyObject, IServersManager
 			RemoveServers(removedServers);
 			break;
 		case NotifyCollectionChangedAction.Replace:
-		// Replace and Move keep the same servers, so connectors are left unchanged.
+			// The replaced servers' connectors are dropped and the new servers get their own.
+			RemoveServers(e.OldItems!.Cast<IServer>());
+			AddServers(e.NewItems!.Cast<IServer>());
+			break;
+		// Move keeps the same servers, so connectors are left unchanged.
 		case NotifyCollectionChangedAction.Move:
 			break;
 		case NotifyCollectionChangedAction.Reset:

@@ -50,6 +50,9 @@ public class ServersManager : NotifyObject, IServersManager
 				RemoveServers(oldServers);
 				break;
 			case NotifyCollectionChangedAction.Replace:
+				// The replaced servers' connectors are dropped and the new servers get their own.
+				RemoveServers(e.OldItems!.Cast<IServer>());
+				AddServers(e.NewItems!.Cast<IServer>());
 				break;
 			case NotifyCollectionChangedAction.Move:
 				break;
