@@ -256,7 +256,8 @@ public abstract class ConditionProvider<TCondition> : NotifyObject, IConditionPr
             lock (_syncRoot)
             {
                 _allConditions.AddItems(conditions);
-                _allConditions.DistinctBy(x => x.ID);
+                // Of the conditions with one ID, the one added last stays.
+                _allConditions.RemoveItems(_allConditions.Except(_allConditions.Reverse().DistinctBy(x => x.ID)));
             }
         });
     }

@@ -1,0 +1,50 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using Catel.Services;
+using TelreRex.Client.SDK;
+using TelreRex.ClientCore.Models;
+using TelreRex.EventFeed.Tests;
+using Xunit;
+
+namespace TelreRex.Client.Tests;
+
+/// <summary>
+/// What the servers report, as the client lists it: the analytics conditions of every server.
+/// </summary>
+public class ServerReportsTests
+{
+    [Fact]
+    public void The_conditions_of_a_server_that_restarts_while_its_first_listing_waits_on_the_dispatcher_are_listed_once()
+    {
+        var posted = new Queue<Action>();
+        var dispatcher = Fake<IDispatcherService>.Of(new Dictionary<string, Func<object?[], object?>> { ["BeginInvoke"] = a => { posted.Enqueue((Action)a[0]!); return null; } });
+        PropertyChangedEventHandler? stateChanged = null;
+        IServer server = null!;
+        var conditions = Fake<IServerConditions>.Of(new Dictionary<string, Func<object?[], object?>>
+        {
+            ["GetConditionsAsync"] = _ => Task.FromResult(new ServerConditionsResponse([new ClassCountingCondition("people") { Server = server }]))
+        });
+        var analytics = Fake<IServerAnalytics>.Of(new Dictionary<string, Func<object?[], object?>> { ["get_ServerConditions"] = _ => conditions });
+        server = Fake<IServer>.Of(new Dictionary<string, Func<object?[], object?>>
+        {
+            ["get_Analytics"] = _ => analytics,
+            ["get_ServerState"] = _ => ServerState.Running,
+            ["get_Marker"] = _ => Marker.ForServer("telrerex", "10.0.0.5", 7000),
+            ["get_UniqueMarker"] = _ => Marker.ForServer("telrerex", "10.0.0.5", 7000),
+            ["add_PropertyChanged"] = a => stateChanged += (PropertyChangedEventHandler)a[0]!,
+            ["remove_PropertyChanged"] = a => stateChanged -= (PropertyChangedEventHandler)a[0]!,
+        });
+        var servers = Fake<IServerProvider>.Of(new Dictionary<string, Func<object?[], object?>>
+        {
+            ["get_Servers"] = _ => new ReadOnlyObservableCollection<IServer>(new ObservableCollection<IServer>([server]))
+        });
+        var provider = new ClassCountingConditionProvider(servers, dispatcher);
+
+        // The server is running again before the dispatcher has listed what it read at the start.
+        stateChanged!(server, new PropertyChangedEventArgs(nameof(IServer.ServerState)));
+        while (posted.TryDequeue(out var action))
+            action();
+
+        Assert.Equal("people", Assert.Single(provider.AllConditions).ID);
+    }
+}
