@@ -1,7 +1,10 @@
+using System.Collections;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Catel.Services;
+using TelreRex.Client.Localization;
 using TelreRex.Client.SDK;
+using TelreRex.Client.ViewModels;
 using TelreRex.ClientCore.Models;
 using TelreRex.EventFeed.Tests;
 using Xunit;
@@ -9,7 +12,8 @@ using Xunit;
 namespace TelreRex.Client.Tests;
 
 /// <summary>
-/// What the servers report, as the client lists it: the analytics conditions of every server.
+/// What the servers report, as the client lists it: the analytics conditions of every server and
+/// the texts of their log messages.
 /// </summary>
 public class ServerReportsTests
 {
@@ -46,5 +50,21 @@ public class ServerReportsTests
             action();
 
         Assert.Equal("people", Assert.Single(provider.AllConditions).ID);
+    }
+
+    [Fact]
+    public void A_disk_warning_without_disk_models_counts_the_disks_from_one_as_mount_messages_do()
+    {
+        // Texts that show only their argument; every other text stays its key, as before any language is set.
+        Global.Language.Initialize(Fake<ILanguageService>.Of(new Dictionary<string, Func<object?[], object?>>
+        {
+            ["GetString"] = a => a[0] is "Event_HddSataLogMessage" or "Event_HddSmartLogMessage" or "Event_MountDiskLogMessage" ? "{0}" : null
+        }));
+        var builder = new ServerLogMessageDescriptionBuilder(_ => null, _ => null);
+        var firstAndThird = new BitArray([true, false, true]);
+
+        Assert.Equal("1", builder.BuildDescription(new MountDiskLogMessage { DiskIndex = 0 }, m => m.ToString()!));
+        Assert.Equal("SATA1, SATA3", builder.BuildDescription(new HddSataLogMessage { Mask = firstAndThird }, m => m.ToString()!));
+        Assert.Equal("SATA1, SATA3", builder.BuildDescription(new HddSmartLogMessage { Mask = firstAndThird }, m => m.ToString()!));
     }
 }

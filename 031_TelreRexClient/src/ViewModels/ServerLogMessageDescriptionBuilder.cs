@@ -190,19 +190,19 @@ public class ServerLogMessageDescriptionBuilder
 	{
 		var sb = new StringBuilder();
 		
-		// An index outside the models list falls back to "SATAn" with the zero-based index, so a
-		// short or null list still names every disk.
+		// An index outside the models list falls back to "SATAn" with disks counted from 1, as mount
+		// and unmount messages count them, so a short or null list still names every disk.
 		string GetModelName(int i)
 		{
 			// Модели получаются с сервера.
 			// Однако сервер в старых версиях моделей не отправляет и там всегда SATAn.
 			if (i < 0 || models == null || i >= models.Count)
-				return $"SATA{i}";
+				return $"SATA{i + 1}";
 			return models[i];
 		}
 		
 		// Bits are appended in index order, each followed by ", ", and the trailing separator is
-		// trimmed. A mask with bits 0 and 2 set and no models gives "SATA0, SATA2"; an empty mask
+		// trimmed. A mask with bits 0 and 2 set and no models gives "SATA1, SATA3"; an empty mask
 		// gives "".
 		for (int diskIndex = 0; diskIndex < disksMask.Length; diskIndex++)
 			if (disksMask[diskIndex])
