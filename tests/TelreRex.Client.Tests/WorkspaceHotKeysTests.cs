@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using Catel.IoC;
 using Catel.MVVM;
 using Catel.Services;
@@ -45,5 +46,37 @@ public class WorkspaceHotKeysTests
         workspaceViewModel.IsWindowActive = false;
         hotKeys.RaiseHotKeyPressed(next);
         Assert.Equal([false, true], workspaceViewModel.WidgetViewModels.Select(w => w.IsFocused));
+    }
+
+    /// <summary>
+    /// The user-event key's editor, over a server whose events cannot be read (its request fails
+    /// or times out): the saved event is reported as not found, and picking the server again is
+    /// still taken and announced.
+    /// </summary>
+    [Fact]
+    public async Task A_user_event_server_whose_events_cannot_be_read_is_still_picked()
+    {
+        var automation = Fake<IServerAutomation>.Of(new Dictionary<string, Func<object?[], object?>>
+        {
+            ["GetAllUserEventsAsync"] = _ => Task.FromException<IReadOnlyList<IAutomationUserEvent>>(new OperationCanceledException())
+        });
+        var server = Fake<IServer>.Of(new Dictionary<string, Func<object?[], object?>>
+        {
+            ["get_Uuid"] = _ => "vs-1", ["get_Name"] = _ => "Gate", ["get_ServerState"] = _ => ServerState.Online,
+            ["get_Archive"] = _ => Fake<IServerArchive>.Of(new Dictionary<string, Func<object?[], object?>>()), ["get_Automation"] = _ => automation
+        });
+        var servers = Fake<IServerProvider>.Of(new Dictionary<string, Func<object?[], object?>> { ["get_Servers"] = _ => new ReadOnlyObservableCollection<IServer>([server]) });
+        var binding = new UserEventHotKeyBinding { CommandName = HotKeys.UserEventRun, TargetServerUuid = "vs-1", UserEventId = 3 };
+        var viewModel = new UserEventHotKeyBindingViewModel(binding, servers, Fake<IHotKeysMapService>.Of(new Dictionary<string, Func<object?[], object?>>()));
+
+        await viewModel.InitializeViewModelAsync();
+        Assert.Same(server, viewModel.TargetServer);
+        Assert.True(viewModel.IsUserEventNotFound);
+
+        viewModel.TargetServer = null;
+        var announced = new List<string?>();
+        viewModel.PropertyChanged += (_, e) => announced.Add(e.PropertyName);
+        viewModel.TargetServer = server;
+        Assert.Contains(nameof(viewModel.TargetServer), announced);
     }
 }

@@ -112,10 +112,16 @@ public class UserEventHotKeyBindingViewModel: ViewModelBase
       IsTargetServerNotFound = TargetServer == null;
       
       // ConfigureAwait(false) means the lines after this may run off the UI thread.
-      await UpdateUserEventsAsync().ConfigureAwait(false);
+      try
+      {
+        await UpdateUserEventsAsync().ConfigureAwait(false);
+      }
+      catch (Exception)
+      {
+      }
 
-      // If the server was not found, UserEvents stays empty, so the event is reported as not found
-      // too.
+      // If the server was not found or its events could not be read, UserEvents stays empty, so
+      // the event is reported as not found too.
       UserEvent = UserEvents.FirstOrDefault(x => x.Id == Model.UserEventId);
       IsUserEventNotFound = UserEvent == null;
     }
@@ -124,8 +130,8 @@ public class UserEventHotKeyBindingViewModel: ViewModelBase
   }
 
   /// <summary>
-  /// async void because this is an event-style override; an exception from UpdateUserEventsAsync
-  /// here is not observed by any caller.
+  /// async void because this is an event-style override, so a failed or timed-out event request is
+  /// caught here: the event list stays as it is and the change is still announced.
   /// </summary>
   protected override async void OnPropertyChanged(AdvancedPropertyChangedEventArgs e)
   {
@@ -142,7 +148,13 @@ public class UserEventHotKeyBindingViewModel: ViewModelBase
         {
           UserEvent = null;
           IsUserEventNotFound = false;
-          await UpdateUserEventsAsync().ConfigureAwait(false);
+          try
+          {
+            await UpdateUserEventsAsync().ConfigureAwait(false);
+          }
+          catch (Exception)
+          {
+          }
         }
         break;
 
