@@ -4,12 +4,14 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using TelreRex.Client.Localization;
 using TelreRex.Client.Models;
+using TelreRex.Client.Models.Security;
 using TelreRex.Client.SDK;
 using TelreRex.Client.Services;
 using TelreRex.Enterprise.Domain.Shared;
 using TelreRex.Enterprise.Domain.Shared.EventsHandling;
 using TelreRex.Enterprise.Domain.Shared.Security;
 using TelreRex.Enterprise.SDK.API;
+using TelreRex.EventFeed.Tests;
 using Xunit;
 using Server = EnterpriseServer.EnterpriseServer;
 
@@ -94,6 +96,40 @@ public class StartTests
             Assert.Equal("Faces", Assert.Single(await enterprise.GetAnalyticsServersListAsync(default)).Name);
             Assert.Equal(AnalyticsServerPermissions.Operator, (await enterprise.TryAcquireApproveAsync(analytics, _ => { }, default))?.Permissions);
             Assert.Equal(["Call 01"], await enterprise.TryGetToDoList(toDo.Id, _ => { }, default));
+        }
+    }
+
+    /// <summary>
+    /// The security service that App registers for an enterprise sign-in follows the model's user:
+    /// a permission the server changes announces the commands' tags again, also when the service is
+    /// made before the user has signed in.
+    /// </summary>
+    [Fact]
+    public async Task The_enterprise_security_service_follows_the_permissions_of_the_models_user()
+    {
+        var user = SecurityUser.CreateAllPermissions("operator");
+        var model = new SecurityModel { SecurityUsers = { user } };
+        var enterprise = Fake<IEnterpriseClientService>.Of(new Dictionary<string, Func<object?[], object?>> { ["get_SecurityModel"] = _ => model });
+        var authentication = Fake<IAuthenticationService>.Of(new Dictionary<string, Func<object?[], object?>>
+        {
+            ["get_IsLoggedIn"] = _ => false, ["add_LoggedIn"] = _ => null, ["remove_LoggedIn"] = _ => null
+        });
+        var announced = new SemaphoreSlim(0);
+        EventHandler onAnnounced = (_, _) => announced.Release();
+        SecurityCommandsTags.ExportVideoCommandTag.CanExecuteChanged += onAnnounced;
+        try
+        {
+            using var security = new EnterpriseSecurityService(authentication, enterprise);
+            // the first load of the settings
+            Assert.True(await announced.WaitAsync(TimeSpan.FromSeconds(5)));
+
+            user.ExportVideo = false;
+
+            Assert.True(await announced.WaitAsync(TimeSpan.FromSeconds(5)));
+        }
+        finally
+        {
+            SecurityCommandsTags.ExportVideoCommandTag.CanExecuteChanged -= onAnnounced;
         }
     }
 

@@ -18,9 +18,11 @@ public class EnterpriseSecurityService : SecurityService
         SecurityModel = enterpriseClientService.SecurityModel;
         _settingsSource.TrySetResult(SecurityModel);
         // Three sources are watched; Dispose must unsubscribe from the same three to release this
-        // service.
+        // service. The model's own users are watched: CurrentUser is built anew on each read, and
+        // before login or for a user missing from the model it is a stand-in that never changes.
         SecurityModel.PropertyChanged += PropertyChanged;
-        CurrentUser.PropertyChanged += PropertyChanged;
+        foreach (var user in SecurityModel.SecurityUsers)
+            user.PropertyChanged += PropertyChanged;
         SecurityModel.CommonSecuritySettings.PropertyChanged += PropertyChanged;
     }
 
@@ -33,7 +35,8 @@ public class EnterpriseSecurityService : SecurityService
 
     public override void Dispose()
     {
-        CurrentUser.PropertyChanged -= PropertyChanged;
+        foreach (var user in SecurityModel.SecurityUsers)
+            user.PropertyChanged -= PropertyChanged;
         SecurityModel.CommonSecuritySettings.PropertyChanged -= PropertyChanged;
         SecurityModel.PropertyChanged -= PropertyChanged;
         base.Dispose();
