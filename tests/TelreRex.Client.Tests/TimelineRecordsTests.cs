@@ -6,6 +6,11 @@ using TelreRex.Client.Models.Security;
 using TelreRex.Client.SDK;
 using TelreRex.Client.SDK.Archive;
 using TelreRex.Client.ViewModels;
+using TelreRex.Codec;
+using TelreRex.EventFeed.Tests;
+using TelreRex.Export;
+using TelreRex.Play;
+using TelreRex.Play.Video;
 using TelreRex.UICommon.Collections;
 using Xunit;
 using TimeRange = TelreRex.Enterprise.Domain.Shared.TimeRange;
@@ -33,6 +38,34 @@ public class TimelineRecordsTests
         source.Add(new ChannelRecords(record));
 
         Assert.Equal([record], timeline);
+    }
+
+    /// <summary>
+    /// The export of an archive channel with its sound: the export adapter hands each PCM sound
+    /// packet to the exporter as PCM.
+    /// </summary>
+    [Fact]
+    public async Task The_export_of_an_archive_channel_takes_its_pcm_sound()
+    {
+        var packet = new AudioMessage { ChannelID = 1, Timestamp = DateTime.Now, SampleRate = 8000, Data = new SafeNativeMemoryHandle(320),
+            AudioCodecType = TelreRex.Play.Decoding.AudioCodecType.PCM };
+        var sent = 0;
+        var archive = Fake<IArchiveInteraction>.Of(new Dictionary<string, Func<object?[], object?>>
+        {
+            ["add_EndOfRecording"] = _ => null, ["remove_EndOfRecording"] = _ => null, ["add_Disconnected"] = _ => null, ["remove_Disconnected"] = _ => null,
+            ["ConnectAsync"] = _ => Task.FromResult(Fake<IConnectionReport>.Of(new Dictionary<string, Func<object?[], object?>> { ["get_IsSuccess"] = _ => true })),
+            ["EnableChannelAsync"] = _ => Task.FromResult(true), ["SetAudioModeAsync"] = _ => Task.CompletedTask,
+            ["SetAnalyticsPlayModeAsync"] = _ => Task.CompletedTask, ["PlayFromPositionAsync"] = _ => Task.CompletedTask,
+            ["TryPeekFrameAsync"] = a => Interlocked.Increment(ref sent) == 1 ? Task.FromResult<ChannelMessage?>(packet)
+                : Task.Delay(-1, (CancellationToken)a[2]!).ContinueWith(_ => (ChannelMessage?)null),
+            ["TryTakeFrameAsync"] = _ => Task.FromResult<ChannelMessage?>(packet), ["Dispose"] = _ => null
+        });
+        using var source = new ArchiveSourceExportAdapter(archive, 1, "Entrance", "Gate");
+
+        await source.Start(packet.Timestamp, true, false, CancellationToken.None);
+
+        var message = await source.VideoStream.ReadAsync().AsTask().WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Equal(CodecType.PCM, Assert.IsAssignableFrom<IExportAudioMessage>(message).AudioCodecType);
     }
 
     private sealed class ChannelRecords(RecordInterval record) : IRecordsSource

@@ -255,6 +255,7 @@ namespace TelreRex.Client.Models
 				AudioCodecType.Unknown      => CodecType.G711,
 				AudioCodecType.G711_MODIFED => CodecType.G711Modified,
 				AudioCodecType.AAC          => CodecType.AAC,
+				AudioCodecType.PCM          => CodecType.PCM,
 				AudioCodecType.Empty	    => CodecType.Empty,
 				_                           => throw new ArgumentOutOfRangeException(nameof(codec), codec, null)
 			};
