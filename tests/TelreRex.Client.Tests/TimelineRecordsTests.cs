@@ -42,7 +42,7 @@ public class TimelineRecordsTests
 
     /// <summary>
     /// The export of an archive channel with its sound: the export adapter hands each PCM sound
-    /// packet to the exporter as PCM.
+    /// packet to the exporter once, as PCM.
     /// </summary>
     [Fact]
     public async Task The_export_of_an_archive_channel_takes_its_pcm_sound()
@@ -66,6 +66,8 @@ public class TimelineRecordsTests
 
         var message = await source.VideoStream.ReadAsync().AsTask().WaitAsync(TimeSpan.FromSeconds(5));
         Assert.Equal(CodecType.PCM, Assert.IsAssignableFrom<IExportAudioMessage>(message).AudioCodecType);
+        await Task.Delay(200);
+        Assert.False(source.VideoStream.TryRead(out _));
     }
 
     private sealed class ChannelRecords(RecordInterval record) : IRecordsSource

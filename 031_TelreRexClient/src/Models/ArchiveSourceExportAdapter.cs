@@ -130,10 +130,12 @@ namespace TelreRex.Client.Models
 					// The channel's next message, waited for up to a second at a time.
 					var message = await _archiveVideoSource.TryPeekFrameAsync(_channelId, TimeSpan.FromSeconds(1), cancellationToken).ConfigureAwait(false) is null
 						? null : await _archiveVideoSource.TryTakeFrameAsync(_channelId, cancellationToken).ConfigureAwait(false);
-					// Audio is written here and then again below, because ConvertMessage also
-					// converts audio, so each audio frame is written twice.
+					// Audio is written here, once; the other messages are converted and corrected below.
 					if (message is IAudioMessage audioMessage)
+					{
 						await MessagesWriter.WriteAsync(ConvertMessage(audioMessage), cancellationToken).ConfigureAwait(false);
+						continue;
+					}
 
 					var exportMessage = ConvertMessage(message);
 					if (exportMessage == null)
