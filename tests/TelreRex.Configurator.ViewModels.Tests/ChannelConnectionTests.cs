@@ -56,13 +56,7 @@ public class ChannelConnectionTests
 
         Assert.Equal(8091, manual.PortForDetector);
         Assert.Equal(8092, manual.PortForAudio);
-        foreach (var channel in channels)
-        {
-            var connection = new ChannelConnectionSettingsDescriptor(channel);
-            using var point = connection.CreateOnvifConnectionSettings();
-            using var readBack = connection.CreateManualSettings(new CameraModelDescriptionsService(), point, new Reporter());
-            Assert.Equal(8091, readBack.PortForDetector);
-        }
+        await StandIn.WaitFor(() => new[] { 0, 1 }.All(i => standIn.Server.Data.Get($"video.input.[{i}].port2") == "8091"));
     }
 
     private sealed class Reporter : IChannelManualSettingsReporter
