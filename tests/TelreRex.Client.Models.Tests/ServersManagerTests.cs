@@ -51,7 +51,7 @@ public class ServersManagerTests
     }
 
     [Fact]
-    public async Task ServersAddedAfterStart_AreConnected_AndRemovedOnes_Disconnected()
+    public async Task ServersAddedAfterStart_AreConnected_AndRemovedOrReplacedOnes_Disconnected()
     {
         var first = new TestServer("first");
         var provider = new TestServerProvider(first);
@@ -68,23 +68,12 @@ public class ServersManagerTests
         Assert.Equal(ServerState.Disconnected, first.ServerState);
         Assert.Contains("disconnected by user first", reporter.Events);
         Assert.Equal(ServerState.Connected, added.ServerState);
-    }
-
-    [Fact]
-    public async Task AServerReplacedByAnother_IsDisconnected_AndTheNewOneConnected()
-    {
-        var old = new TestServer("old");
-        var provider = new TestServerProvider(old);
-        var reporter = new TestReporter();
-        using var manager = Create(provider, reporter);
-        manager.Start();
-        await Wait.UntilAsync(() => old.ServerState == ServerState.Connected);
 
         var replacement = new TestServer("replacement");
         provider.List[0] = replacement;
 
         await Wait.UntilAsync(() => replacement.ServerState == ServerState.Connected);
-        Assert.Equal(ServerState.Disconnected, old.ServerState);
-        Assert.Contains("disconnected by user old", reporter.Events);
+        Assert.Equal(ServerState.Disconnected, added.ServerState);
+        Assert.Contains("disconnected by user added", reporter.Events);
     }
 }

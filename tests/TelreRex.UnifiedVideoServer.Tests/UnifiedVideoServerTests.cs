@@ -31,31 +31,22 @@ public class UnifiedVideoServerTests
     }
 
     [Fact]
-    public async Task A_wrong_password_is_reported_as_invalid_credentials()
+    public async Task A_wrong_password_or_a_cancelled_connect_is_reported_as_such()
     {
         await using var device = new Device("admin", "secret");
         Uri address = await device.StartAsync();
-
         IServerFactory factory = new UnifiedServerPlugin().CreateFactory(null!);
-        var server = await factory.TryCreateServerAsync(Marker.ForServer(factory.Scheme, address.Host, address.Port), new ServerReporter(), CancellationToken.None);
-        var report = await server.ConnectAsync(new ServerConnectionInfo("admin", "wrong", ConnectionReportFactory.Instance), CancellationToken.None);
 
-        Assert.Equal(ConnectionReportFactory.Instance.CreateInvalidCredential().GetType(), report.GetType());
-        Assert.Equal(ServerState.Disconnected, server.ServerState);
-    }
+        async Task<IConnectionReport> ConnectAsync(string password, CancellationToken cancellationToken)
+        {
+            var server = await factory.TryCreateServerAsync(Marker.ForServer(factory.Scheme, address.Host, address.Port), new ServerReporter(), CancellationToken.None);
+            var report = await server.ConnectAsync(new ServerConnectionInfo("admin", password, ConnectionReportFactory.Instance), cancellationToken);
+            Assert.Equal(ServerState.Disconnected, server.ServerState);
+            return report;
+        }
 
-    [Fact]
-    public async Task A_cancelled_connect_is_reported_as_not_responding()
-    {
-        await using var device = new Device("admin", "secret");
-        Uri address = await device.StartAsync();
-
-        IServerFactory factory = new UnifiedServerPlugin().CreateFactory(null!);
-        var server = await factory.TryCreateServerAsync(Marker.ForServer(factory.Scheme, address.Host, address.Port), new ServerReporter(), CancellationToken.None);
-        var report = await server.ConnectAsync(new ServerConnectionInfo("admin", "secret", ConnectionReportFactory.Instance), new CancellationToken(true));
-
-        Assert.Equal(ConnectionReportFactory.Instance.CreateNotResponding().GetType(), report.GetType());
-        Assert.Equal(ServerState.Disconnected, server.ServerState);
+        Assert.Equal(ConnectionReportFactory.Instance.CreateInvalidCredential().GetType(), (await ConnectAsync("wrong", CancellationToken.None)).GetType());
+        Assert.Equal(ConnectionReportFactory.Instance.CreateNotResponding().GetType(), (await ConnectAsync("secret", new CancellationToken(true))).GetType());
     }
 
     [Fact]
