@@ -110,14 +110,16 @@ internal class EditModelViewModel: ViewModelBase, IEditable
 		{
 			if (!_alreadyExistsInBase)
 			{
-				LastSavedModel = await _modelUploader.UploadAsync(CachedModel.GetAddCarModel(), cancellationToken: CancellationToken.None).ConfigureAwait(true);
+				// A failed request returns null, which is not stored, so LastSavedModel is never null.
+				CarBrandModel uploaded = await _modelUploader.UploadAsync(CachedModel.GetAddCarModel(), cancellationToken: CancellationToken.None).ConfigureAwait(true);
 
-				if (LastSavedModel == null)
+				if (uploaded == null)
 				{
 					_isAction = false;
 					return;
 				}
 
+				LastSavedModel = uploaded;
 				_carModel = new CarModelVM(LastSavedModel);
 
 				CachedModel.SetID(LastSavedModel.ID);
@@ -128,9 +130,16 @@ internal class EditModelViewModel: ViewModelBase, IEditable
 			}
 			else
 			{
-				// Update result replaces LastSavedModel; a null here would make IsDataValid throw
-				// on its next call.
-				LastSavedModel = await _modelUploader.UpdateAsync(CachedModel.GetModifyCarBrandModel(), cancellationToken: CancellationToken.None).ConfigureAwait(true);
+				// A failed update keeps LastSavedModel and leaves the original model unchanged.
+				CarBrandModel updated = await _modelUploader.UpdateAsync(CachedModel.GetModifyCarBrandModel(), cancellationToken: CancellationToken.None).ConfigureAwait(true);
+
+				if (updated == null)
+				{
+					_isAction = false;
+					return;
+				}
+
+				LastSavedModel = updated;
 			}
 		}
 		
