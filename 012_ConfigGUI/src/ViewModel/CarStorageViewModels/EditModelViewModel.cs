@@ -102,8 +102,8 @@ internal class EditModelViewModel: ViewModelBase, IEditable
 	{
 		_isAction = true;
 
-		// If the pair already exists in the list, no request is sent, but the original is still
-		// overwritten below.
+		// If the pair already exists in the list, no request is sent and the original is left as
+		// it was.
 		bool exists = AvailableModels != null && AvailableModels.Any(x => x.Brand == CachedModel.Brand && x.Model == CachedModel.Model);
 
 		if (!exists)
@@ -141,6 +141,11 @@ internal class EditModelViewModel: ViewModelBase, IEditable
 
 				LastSavedModel = updated;
 			}
+		}
+		else
+		{
+			_isAction = false;
+			return;
 		}
 		
 
