@@ -291,7 +291,10 @@ public sealed class AnalyticsModuleQRCodesViewModel : HttpServiceViewModel<Analy
         _saveSettingsProvider.SaveSettings += SaveSettingsProviderOnSaveSettings;
 
         ImageSize = imageSize;
-        InitSizes();
+        // While the frame size is still zero the stored sizes are kept until the size change
+        // handler runs InitSizes.
+        if (ImageSize.Width > 0 && ImageSize.Height > 0)
+            InitSizes();
 
         ImageSize.SizeChanged += ImageSizeOnSizeChanged;
         // A zero image size would give the figure no area, so 256 is used until the size change

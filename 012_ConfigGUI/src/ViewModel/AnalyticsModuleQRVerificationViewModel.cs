@@ -156,9 +156,10 @@ public sealed class AnalyticsModuleQRVerificationViewModel : HttpServiceViewMode
         _saveSettingsProvider.SaveSettings += SaveSettingsProviderOnSaveSettings;
 
         // ImageSize must be set before InitSizes, since the size ratios are derived from the
-        // frame's width and height.
+        // frame's width and height; while the frame size is still zero the stored sizes are kept
+        // until the size change handler runs InitSizes.
         ImageSize = data.size;
-        InitSizes();
+        if (ImageSize.Width > 0 && ImageSize.Height > 0) InitSizes();
 
         ImageSize.SizeChanged += ImageSizeOnSizeChanged;
 
