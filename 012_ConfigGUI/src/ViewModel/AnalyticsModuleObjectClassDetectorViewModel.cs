@@ -386,7 +386,7 @@ namespace ConfigGUI.ViewModel
             
             // New id is one past the last shape, or 0 when the list is empty.
             var id = Shapes.Count > 0 ? Shapes.Last().ID + 1 : 0;
-            var shapeRule = new ShapeRule(id, "Максимальный размер объекта", isPolygon: true, isRestricted: true, canBeDeleted: true, points:
+            var shapeRule = new ShapeRule(id, "Максимальный размер объекта", isPolygon: true, isRestricted: true, canBeDeleted: false, points:
                 new[] { new Point(left, top), new Point(left + MaxObjWidth, top), new Point(left + MaxObjWidth, top + MaxObjHeight), 
                 new Point(left, top + MaxObjHeight) });
             
@@ -409,7 +409,7 @@ namespace ConfigGUI.ViewModel
             var top = (1 - MinObjHeight) / 2;
 
             var id = Shapes.Count > 0 ? Shapes.Last().ID + 1 : 0;
-            var shapeRule = new ShapeRule(id, "Минимальный размер объекта", isPolygon: true, isRestricted: true, canBeDeleted: true, points:
+            var shapeRule = new ShapeRule(id, "Минимальный размер объекта", isPolygon: true, isRestricted: true, canBeDeleted: false, points:
                 new[] { new Point(left, top), new Point(left + MinObjWidth, top), new Point(left + MinObjWidth, top + MinObjHeight), 
                 new Point(left, top + MinObjHeight) });
            
