@@ -63,9 +63,11 @@ public class Camera3DSource : VideoSourceBase, I3DSource
         // 554, the default RTSP port.
         var url = $"rtsp://{builder.Host}:{(builder.Port > 0 ? builder.Port : 554)}{builder.Path}{builder.Query}";
         // Credentials are sent only when both the user name and the password are non-empty.
+        // The user info keeps its escapes (a slash in a password is stored as %2F), so both parts
+        // are unescaped before they are sent.
         var useCreds = !string.IsNullOrEmpty(builder.UserName) && !string.IsNullOrEmpty(builder.Password);
         _connectionParameters = useCreds
-            ? new ConnectionParameters(new Uri(url), new NetworkCredential(builder.UserName, builder.Password))
+            ? new ConnectionParameters(new Uri(url), new NetworkCredential(Uri.UnescapeDataString(builder.UserName), Uri.UnescapeDataString(builder.Password)))
             : new ConnectionParameters(new Uri(url));
 
         _connectionParameters.ReceiveTimeout = TimeSpan.FromSeconds(7);

@@ -251,7 +251,7 @@ public class EditChannelCamera3DSourceViewModel : HttpServiceViewModel<EditChann
 
         if (!string.IsNullOrEmpty(login) ||
             !string.IsNullOrEmpty(password))
-            builder = $"camera3d://{login}:{password}@{address}/ch0/live";
+            builder = $"camera3d://{Uri.EscapeDataString(login ?? string.Empty)}:{Uri.EscapeDataString(password ?? string.Empty)}@{address}/ch0/live";
 
         if (Uri.TryCreate(builder, UriKind.RelativeOrAbsolute, out var uri))
         {
