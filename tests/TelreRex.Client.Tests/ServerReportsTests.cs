@@ -7,6 +7,7 @@ using TelreRex.Client.SDK;
 using TelreRex.Client.ViewModels;
 using TelreRex.ClientCore.Models;
 using TelreRex.EventFeed.Tests;
+using TelreRex.UICommon.Collections;
 using Xunit;
 
 namespace TelreRex.Client.Tests;
@@ -50,6 +51,31 @@ public class ServerReportsTests
             action();
 
         Assert.Equal("people", Assert.Single(provider.AllConditions).ID);
+    }
+
+    [Fact]
+    public void A_server_list_that_is_reset_lists_the_conditions_of_every_server_in_it()
+    {
+        var dispatcher = Fake<IDispatcherService>.Of(new Dictionary<string, Func<object?[], object?>> { ["BeginInvoke"] = a => { ((Action)a[0]!)(); return null; } });
+        IServer Server(string condition)
+        {
+            var conditions = Fake<IServerConditions>.Of(new Dictionary<string, Func<object?[], object?>>
+            {
+                ["GetConditionsAsync"] = _ => Task.FromResult(new ServerConditionsResponse([new ClassCountingCondition(condition)]))
+            });
+            var analytics = Fake<IServerAnalytics>.Of(new Dictionary<string, Func<object?[], object?>> { ["get_ServerConditions"] = _ => conditions });
+            return Fake<IServer>.Of(new Dictionary<string, Func<object?[], object?>>
+            {
+                ["get_Analytics"] = _ => analytics, ["add_PropertyChanged"] = _ => null, ["remove_PropertyChanged"] = _ => null
+            });
+        }
+        var list = new AdvancedObservableCollection<IServer>();
+        var servers = new ReadOnlyObservableCollection<IServer>(list);
+        var provider = new ClassCountingConditionProvider(Fake<IServerProvider>.Of(new Dictionary<string, Func<object?[], object?>> { ["get_Servers"] = _ => servers }), dispatcher);
+
+        list.SetItems([Server("people"), Server("cars")]);
+
+        Assert.Equal(["people", "cars"], provider.AllConditions.Select(x => x.ID));
     }
 
     [Fact]

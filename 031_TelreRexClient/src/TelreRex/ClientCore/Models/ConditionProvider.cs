@@ -210,13 +210,16 @@ public abstract class ConditionProvider<TCondition> : NotifyObject, IConditionPr
 
     private async Task ResetAsync(IReadOnlyCollection<IServer> servers)
     {
+        List<TCondition> conditions = [];
+
         foreach (var server in servers)
         {
-            var conditions = await GetConditionsAsync(server);
-            // Each server's SetItems replaces the whole list, so only the last server with
-            // conditions remains; servers returning none leave it unchanged.
-            Reset(conditions);
+            conditions.AddRange(await GetConditionsAsync(server));
         }
+
+        // One SetItems replaces the whole list with the conditions of all servers; when none of
+        // them returns any, the list stays unchanged.
+        Reset(conditions);
     }
 
     private void Reset(IReadOnlyCollection<TCondition> conditions)
