@@ -42,12 +42,15 @@ public class TimelineRecordsTests
 
     /// <summary>
     /// The export of an archive channel with its sound: the export adapter hands each PCM sound
-    /// packet to the exporter once, as PCM.
+    /// packet to the exporter once, as PCM, and ends the stream with the error of a packet it
+    /// cannot take.
     /// </summary>
     [Fact]
     public async Task The_export_of_an_archive_channel_takes_its_pcm_sound()
     {
         var packet = new AudioMessage { ChannelID = 1, Timestamp = DateTime.Now, SampleRate = 8000, Data = new SafeNativeMemoryHandle(320),
+            AudioCodecType = TelreRex.Play.Decoding.AudioCodecType.PCM };
+        var managed = new AudioMessage { ChannelID = 1, Timestamp = DateTime.Now, SampleRate = 8000, Data = new SoHArray(new byte[320]),
             AudioCodecType = TelreRex.Play.Decoding.AudioCodecType.PCM };
         var sent = 0;
         var archive = Fake<IArchiveInteraction>.Of(new Dictionary<string, Func<object?[], object?>>
@@ -56,9 +59,9 @@ public class TimelineRecordsTests
             ["ConnectAsync"] = _ => Task.FromResult(Fake<IConnectionReport>.Of(new Dictionary<string, Func<object?[], object?>> { ["get_IsSuccess"] = _ => true })),
             ["EnableChannelAsync"] = _ => Task.FromResult(true), ["SetAudioModeAsync"] = _ => Task.CompletedTask,
             ["SetAnalyticsPlayModeAsync"] = _ => Task.CompletedTask, ["PlayFromPositionAsync"] = _ => Task.CompletedTask,
-            ["TryPeekFrameAsync"] = a => Interlocked.Increment(ref sent) == 1 ? Task.FromResult<ChannelMessage?>(packet)
+            ["TryPeekFrameAsync"] = a => Interlocked.Increment(ref sent) <= 2 ? Task.FromResult<ChannelMessage?>(packet)
                 : Task.Delay(-1, (CancellationToken)a[2]!).ContinueWith(_ => (ChannelMessage?)null),
-            ["TryTakeFrameAsync"] = _ => Task.FromResult<ChannelMessage?>(packet), ["Dispose"] = _ => null
+            ["TryTakeFrameAsync"] = _ => Task.FromResult<ChannelMessage?>(sent == 1 ? packet : managed), ["Dispose"] = _ => null
         });
         using var source = new ArchiveSourceExportAdapter(archive, 1, "Entrance", "Gate");
 
@@ -66,7 +69,7 @@ public class TimelineRecordsTests
 
         var message = await source.VideoStream.ReadAsync().AsTask().WaitAsync(TimeSpan.FromSeconds(5));
         Assert.Equal(CodecType.PCM, Assert.IsAssignableFrom<IExportAudioMessage>(message).AudioCodecType);
-        await Task.Delay(200);
+        await Assert.ThrowsAsync<ArgumentNullException>(() => source.VideoStream.Completion.WaitAsync(TimeSpan.FromSeconds(5)));
         Assert.False(source.VideoStream.TryRead(out _));
     }
 

@@ -147,8 +147,10 @@ namespace TelreRex.Client.Models
 				catch (OperationCanceledException)
 				{
 				}
-				catch (Exception)
+				catch (Exception exception)
 				{
+					// The reader learns of the failure instead of waiting for messages that never come.
+					MessagesWriter.TryComplete(exception);
 					_lifetimeToken.Cancel();
 				}
 			}
