@@ -31,6 +31,27 @@ public class PlayerSoundTests
         Assert.True(next.IsRequestingAudio);
     }
 
+    [Fact]
+    public async Task A_provider_replaced_while_the_one_before_it_closes_is_not_played()
+    {
+        var manager = new SoundManager();
+        var first = new Provider();
+        var replaced = new Provider();
+        var changes = 0;
+        var changed = new TaskCompletionSource();
+        manager.DecoderChanged += (_, _) => { if (Interlocked.Increment(ref changes) == 3) changed.TrySetResult(); };
+
+        manager.Decoder = first;
+        await first.Created.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        first.Pipeline.Held = true;
+        manager.Decoder = replaced;
+        manager.Decoder = null;
+        first.Pipeline.End();
+        await changed.Task.WaitAsync(TimeSpan.FromSeconds(10));
+
+        Assert.False(replaced.IsRequestingAudio);
+    }
+
     private sealed class Provider : IAudioProvider
     {
         public event EventHandler<IAudioMessage>? NewAudioPacket { add { } remove { } }
@@ -55,7 +76,8 @@ public class PlayerSoundTests
     }
 
     /// <summary>
-    /// Plays until it is disposed, or until Fail ends it with a decoder error.
+    /// Plays until it is disposed (or, when held, until End), or until Fail ends it with a decoder
+    /// error.
     /// </summary>
     private sealed class Pipeline : AudioPipelineBase
     {
@@ -65,6 +87,14 @@ public class PlayerSoundTests
 
         public override Task ExecuteSoundHandleAsync(AudioDecodedDelegate audioDecoded) => _end.Task;
 
-        public override void Dispose() => _end.TrySetResult();
+        public bool Held { get; set; }
+
+        public void End() => _end.TrySetResult();
+
+        public override void Dispose()
+        {
+            if (!Held)
+                End();
+        }
     }
 }

@@ -58,10 +58,12 @@ namespace TelreRex.Client.Models.Audio
         {
             if (beforeAudioProvider != null)
             {
-                // Waits for the old provider's work so two pipelines never run at once.
-                await CloseProviderAsync(beforeAudioProvider).ConfigureAwait(false);
+                // Waits for the old provider's work so two pipelines never run at once, and goes on
+                // in the setter's context, so changes made meanwhile take turns with this one.
+                await CloseProviderAsync(beforeAudioProvider);
             }
-            if (newAudioProvider != null)
+            // A provider replaced while the old one was closing is not started.
+            if (newAudioProvider != null && newAudioProvider == _decoder)
             {
                 // Not awaited; the task is kept so a later close can wait for it to finish.
                 _providerWork = StartProviderAsync(newAudioProvider);
