@@ -6,8 +6,8 @@ using TelreRex.Codec.Interop;
 namespace TelreRex.Codec
 {
 	/// <summary>
-	/// Scales the source with the 4:4:4 scaler into three full-size planes, then converts them with
-	/// the 4:2:2 full-range routine.
+	/// Scales the source with the 4:2:2 scaler into a full-size luma plane and two half-width chroma
+	/// planes, then converts them with the 4:2:2 full-range routine.
 	/// </summary>
 	internal class Yuvj422Conversion : YuvConversion
 	{
@@ -17,8 +17,8 @@ namespace TelreRex.Codec
 			var height = frame.Height;
 			var i444Stride = RoundUp(width, 16);
 
-			// All three planes are full width and height at a 16-aligned pitch, so the block size
-			// is pitch times height times 3.
+			// All three planes take a full 16-aligned pitch and height (the chroma planes fill half of
+			// each row), so the block size is pitch times height times 3.
 			var i444Temp = Marshal.AllocHGlobal(i444Stride * height * 3);
 			var i444YTemp = i444Temp;
 			var i444UTemp = i444YTemp + i444Stride * height;
@@ -29,7 +29,7 @@ namespace TelreRex.Codec
 
 			unsafe
 			{
-				var retValue = LibYuv.I444Scale(
+				var retValue = LibYuv.I422Scale(
 					(nint) currentFrame.data[0], currentFrame.linesize[0],
 					(nint) currentFrame.data[1], currentFrame.linesize[1],
 					(nint) currentFrame.data[2], currentFrame.linesize[2],

@@ -53,8 +53,8 @@ public class DecodingTests
     }
 
     /// <summary>
-    /// Each full-range layout goes through its own conversion, scaled down to the size the caller
-    /// asks for.
+    /// Each full-range layout goes through its own conversion, scaled down or up to the size the
+    /// caller asks for, up to the right edge.
     /// </summary>
     [Theory]
     [InlineData("yuvj420p")]
@@ -62,17 +62,21 @@ public class DecodingTests
     [InlineData("yuvj444p")]
     public void JpegLayoutsConvertToScaledBgra(string layout)
     {
-        var jpeg = Media.Make($"-f lavfi -i color=c=blue:size=160x120 -frames:v 1 -pix_fmt {layout} -c:v mjpeg",
-            Path.Combine(_folder, layout + ".jpg"));
+        var jpeg = Media.Make($"-f lavfi -i color=c=blue:size=160x120 -vf drawbox=x=120:w=40:h=120:color=red:t=fill " +
+                              $"-frames:v 1 -pix_fmt {layout} -c:v mjpeg", Path.Combine(_folder, layout + ".jpg"));
         using var decoder = new StreamDecoder2(CodecType.MJPEG, IntPtr.Zero);
         Assert.True(decoder.Decode(new[] { jpeg }));
         using var frame = new AVFrameHandle();
         Assert.True(decoder.GetData(frame));
 
-        Assert.True(frame.GrabSource((w, h, f) => CreatePicture(w / 2, h / 2, PixelFormat.BGRA), GrabOptions.None, out var picture));
-        Assert.Equal((80, 60), (picture.Width, picture.Height));
-        AssertColor(new byte[] { 255, 0, 0 }, Pixel(picture, 40, 30));
-        Marshal.FreeHGlobal(picture.Data0);
+        foreach (var (width, height) in new[] { (80, 60), (320, 240) })
+        {
+            Assert.True(frame.GrabSource((w, h, f) => CreatePicture(width, height, PixelFormat.BGRA), GrabOptions.None, out var picture));
+            Assert.Equal((width, height), (picture.Width, picture.Height));
+            AssertColor(new byte[] { 255, 0, 0 }, Pixel(picture, width / 2, height / 2));
+            AssertColor(new byte[] { 0, 0, 255 }, Pixel(picture, width - 1, height / 2));
+            Marshal.FreeHGlobal(picture.Data0);
+        }
     }
 
     [Fact]

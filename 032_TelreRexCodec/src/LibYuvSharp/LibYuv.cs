@@ -16,6 +16,11 @@ public static class LibYuv
         int dstWidth, int dstHeight, FilterMode filtering);
 
     [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
+    public static extern int I422Scale(nint srcY, int srcStrideY, nint srcU, int srcStrideU, nint srcV, int srcStrideV,
+        int srcWidth, int srcHeight, nint dstY, int dstStrideY, nint dstU, int dstStrideU, nint dstV, int dstStrideV,
+        int dstWidth, int dstHeight, FilterMode filtering);
+
+    [DllImport(Library, CallingConvention = CallingConvention.Cdecl)]
     public static extern int I444Scale(nint srcY, int srcStrideY, nint srcU, int srcStrideU, nint srcV, int srcStrideV,
         int srcWidth, int srcHeight, nint dstY, int dstStrideY, nint dstU, int dstStrideU, nint dstV, int dstStrideV,
         int dstWidth, int dstHeight, FilterMode filtering);
