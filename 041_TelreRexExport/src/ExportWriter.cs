@@ -390,8 +390,6 @@ namespace TelreRex.Export
         {
             var bufferDuration = GetBufferDuration(buffer);
 
-            // Throws when the buffer holds no video message, because First and Last require a
-            // match.
             if (bufferDuration < _timeForParamsDetect)
                 return false;
 
@@ -453,8 +451,11 @@ namespace TelreRex.Export
 
         private static TimeSpan GetBufferDuration(List<IExportMessage> buffer)
         {
-            var firstMessage = buffer.First(x => x is IExportVideoMessage);
-            var lastMessage = buffer.Last(x => x is IExportVideoMessage);
+            var firstMessage = buffer.FirstOrDefault(x => x is IExportVideoMessage);
+            var lastMessage = buffer.LastOrDefault(x => x is IExportVideoMessage);
+            // Audio buffered ahead of the first frame covers no video time yet.
+            if (firstMessage == null)
+                return TimeSpan.Zero;
             return TimeSpan.FromMilliseconds((lastMessage.Timestamp - firstMessage.Timestamp).TotalMilliseconds);
         }
         

@@ -32,16 +32,17 @@ public class ExportTests
     {
         // Three seconds recorded, two asked for: the frames from 0 to 2 s, each written once.
         var video = ExportSource.Video(3);
-        // A second of 16-bit big-endian samples at 8 kHz in tenths, from the first frame on.
+        // A second of 16-bit big-endian samples at 8 kHz in tenths, from the first frame on; the
+        // first packet reaches the writer ahead of the first frame.
         var audio = Enumerable.Range(0, 10).Select(i => new ExportAudioMessage
         {
             Data = ExportSource.Data(new byte[1600]),
-            Timestamp = ExportSource.Start.AddMilliseconds(100 * i + 10),
+            Timestamp = ExportSource.Start.AddMilliseconds(100 * i),
             AudioCodecType = CodecType.PCM,
             SampleRate = 8000,
         });
 
-        var result = await ExportAsync(Info(2), video.Concat<IExportMessage>(audio).OrderBy(m => m.Timestamp));
+        var result = await ExportAsync(Info(2), audio.Concat<IExportMessage>(video).OrderBy(m => m.Timestamp));
 
         var file = Assert.IsType<SuccessExportTaskResult>(result).File.FullName;
         Assert.Equal(".mkv", Path.GetExtension(file));
