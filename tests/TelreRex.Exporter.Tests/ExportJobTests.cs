@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Http.Json;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text.Json;
 using Xunit;
@@ -63,6 +64,17 @@ public sealed class ExportJobTests : IDisposable
         var job = await ExporterHost.WaitForAsync(_client, id, "completed", "failed");
         Assert.Equal("failed", job.GetProperty("status").GetString());
         Assert.Equal("No frames for the selected period", job.GetProperty("errors")[0].GetProperty("message").GetString());
+    }
+
+    [Fact]
+    public async Task JobForAChannelTheServerLacksFailsAndLeavesNoConnectionOpen()
+    {
+        var created = await _client.PostAsJsonAsync("/api/jobs", ExporterHost.Request(_server, 10, Path.Combine(_folder, "lacking.mp4"), channel: 1000));
+        var id = (await created.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("job_id").GetString()!;
+
+        Assert.Equal("failed", (await ExporterHost.WaitForAsync(_client, id, "completed", "failed")).GetProperty("status").GetString());
+        Assert.DoesNotContain(IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections(),
+            c => c.RemoteEndPoint.Port == _server.Port && c.State == TcpState.Established);
     }
 
     [Fact]

@@ -18,14 +18,14 @@ internal sealed class ExporterHost(string? objectStoreUrl = null) : WebApplicati
     }
 
     /// <summary>
-    /// A "direct" export request for the stand-in video server's channel 0, from 10:00:00 on.
+    /// A "direct" export request for the stand-in video server's channel (0 by default), from 10:00:00 on.
     /// </summary>
     public static object Request(VideoServerHost server, int seconds, string? outputPath = null, object? watermark = null,
-        string password = VideoServerHost.Password, string codec = "H264", object? meta = null) => new
+        string password = VideoServerHost.Password, string codec = "H264", object? meta = null, int channel = 0) => new
     {
         source = new
         {
-            type_connection = "direct", host = "127.0.0.1", port = server.Port, channel = 0, username = VideoServerHost.User,
+            type_connection = "direct", host = "127.0.0.1", port = server.Port, channel, username = VideoServerHost.User,
             password, start_position = VideoServerHost.RecordStart,
             end_position = VideoServerHost.RecordStart.AddSeconds(seconds)
         },

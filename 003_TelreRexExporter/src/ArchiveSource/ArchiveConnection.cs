@@ -256,37 +256,58 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         CancellationToken cancellationToken)
     {
         var archiveSub = server.Archive.Subscribe(true);
-        await archiveSub.ConnectAsync(cancellationToken);
-
-        var playbackSettings = archiveSub.CreatePlaybackSettings();
-        playbackSettings.Speed = PlaybackSettings.StreamSpeed.AllChannelsAllFrames;
-        playbackSettings.Direction = ArchivePlayDirection.Forward;
-        playbackSettings.Channels[channelId].IsPlayRecord = true;
-        playbackSettings.Channels[channelId].IsPlayAudio = withAudio;
-        playbackSettings.Position = startPosition;
-
-        // A flush is requested only when the range ends later than five minutes before current
-        // server time. For example, with server time 12:00 and end 11:58, diff is +3 min and a
-        // flush runs. If the flush fails, it is logged and playback continues.
-        var currentServerTime = server.Time + server.TimeOffset;
-        var diff = endPosition - currentServerTime.AddMinutes(-5);
-        if (isForceFlush && double.IsPositive(diff.TotalMinutes))
+        ArchiveConnection? result = null;
+        try
         {
-            try
-            {
-                await server.FlushStorageAsync(cancellationToken);
-            }
-            catch (Exception e)
-            {
-                logger.LogError(e, "Failed on flush command");
-            }
-        }
+            await archiveSub.ConnectAsync(cancellationToken);
 
-        // The instance has to subscribe to NewMedia before the settings start playback. Otherwise
-        // the first packets could arrive with no handler attached.
-        var result = new ArchiveConnection(logger, server, archiveSub, playbackSettings, startPosition, endPosition);
-        await archiveSub.ApplyPlaybackSettingsAsync(playbackSettings, cancellationToken);
-        return result;
+            var playbackSettings = archiveSub.CreatePlaybackSettings();
+            playbackSettings.Speed = PlaybackSettings.StreamSpeed.AllChannelsAllFrames;
+            playbackSettings.Direction = ArchivePlayDirection.Forward;
+            playbackSettings.Channels[channelId].IsPlayRecord = true;
+            playbackSettings.Channels[channelId].IsPlayAudio = withAudio;
+            playbackSettings.Position = startPosition;
+
+            // A flush is requested only when the range ends later than five minutes before
+            // current server time. For example, with server time 12:00 and end 11:58, diff is +3
+            // min and a flush runs. If the flush fails, it is logged and playback continues.
+            var currentServerTime = server.Time + server.TimeOffset;
+            var diff = endPosition - currentServerTime.AddMinutes(-5);
+            if (isForceFlush && double.IsPositive(diff.TotalMinutes))
+            {
+                try
+                {
+                    await server.FlushStorageAsync(cancellationToken);
+                }
+                catch (Exception e)
+                {
+                    logger.LogError(e, "Failed on flush command");
+                }
+            }
+
+            // The instance has to subscribe to NewMedia before the settings start playback.
+            // Otherwise the first packets could arrive with no handler attached.
+            result = new ArchiveConnection(logger, server, archiveSub, playbackSettings, startPosition, endPosition);
+            await archiveSub.ApplyPlaybackSettingsAsync(playbackSettings, cancellationToken);
+            return result;
+        }
+        catch
+        {
+            // A failed start leaves nothing open: Dispose unhooks the instance's handlers and
+            // closes the subscription and the server; before the instance exists, they are closed
+            // here.
+            if (result != null)
+            {
+                result.Dispose();
+            }
+            else
+            {
+                archiveSub.Close();
+                server.Close();
+            }
+
+            throw;
+        }
     }
 
     public Task<VideoMessage> WaiFirstVideoPacket(CancellationToken cancellationToken)
