@@ -908,8 +908,8 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
     }
 
     /// <summary>
-    /// Estimates duration from the payload size and a per-codec sample count. Example: 320 bytes of
-    /// PCM_ALAW at 8000 Hz gives 160 samples, which is 20 ms. QCELP is always taken as 1024
+    /// Estimates duration from the payload size and a per-codec sample count. Example: 160 bytes of
+    /// PCM_ALAW at 8000 Hz give 160 samples, which is 20 ms. QCELP is always taken as 1024
     /// samples.
     /// </summary>
     private static TimeSpan GetAudioDuration(int byteLength, int sampleRate, CodecType codecType)
@@ -923,9 +923,9 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         {
             CodecType.CodecName_QCELP => 1024,
             CodecType.CodecName_MP3 or CodecType.CodecName_AAC_ => byteLength,
-            CodecType.CodecName_PCM_ALAW => byteLength / 2,
-            CodecType.CodecName_ADPCM_IMA_WAV_ => byteLength * 8 / 2,
-            CodecType.CodecName_ADPCM_MS => byteLength * 8 / 3,
+            CodecType.CodecName_PCM_ALAW or CodecType.CodecIdPcmMulaw => byteLength,
+            CodecType.CodecName_ADPCM_IMA_WAV_ or CodecType.CodecIdAdpcmG726_16 => byteLength * 8 / 2,
+            CodecType.CodecName_ADPCM_MS or CodecType.CodecIdAdpcmG726_24 => byteLength * 8 / 3,
             CodecType.CodecName_ADPCM_G721 => byteLength * 8 / 4,
             CodecType.CodecName_ADPCM_G726_ => byteLength * 8 / 5,
             CodecType.CodecName_GSM6_10_ => byteLength / 33 * 160,
