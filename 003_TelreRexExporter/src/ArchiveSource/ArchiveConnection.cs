@@ -256,37 +256,58 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         CancellationToken cancellationToken)
     {
         var archiveSub = server.Archive.Subscribe(true);
-        await archiveSub.ConnectAsync(cancellationToken);
-
-        var playbackSettings = archiveSub.CreatePlaybackSettings();
-        playbackSettings.Speed = PlaybackSettings.StreamSpeed.AllChannelsAllFrames;
-        playbackSettings.Direction = ArchivePlayDirection.Forward;
-        playbackSettings.Channels[channelId].IsPlayRecord = true;
-        playbackSettings.Channels[channelId].IsPlayAudio = withAudio;
-        playbackSettings.Position = startPosition;
-
-        // A flush is requested only when the range ends later than five minutes before current
-        // server time. For example, with server time 12:00 and end 11:58, diff is +3 min and a
-        // flush runs. If the flush fails, it is logged and playback continues.
-        var currentServerTime = server.Time + server.TimeOffset;
-        var diff = endPosition - currentServerTime.AddMinutes(-5);
-        if (isForceFlush && double.IsPositive(diff.TotalMinutes))
+        ArchiveConnection? result = null;
+        try
         {
-            try
-            {
-                await server.FlushStorageAsync(cancellationToken);
-            }
-            catch (Exception e)
-            {
-                logger.LogError(e, "Failed on flush command");
-            }
-        }
+            await archiveSub.ConnectAsync(cancellationToken);
 
-        // The instance has to subscribe to NewMedia before the settings start playback. Otherwise
-        // the first packets could arrive with no handler attached.
-        var result = new ArchiveConnection(logger, server, archiveSub, playbackSettings, startPosition, endPosition);
-        await archiveSub.ApplyPlaybackSettingsAsync(playbackSettings, cancellationToken);
-        return result;
+            var playbackSettings = archiveSub.CreatePlaybackSettings();
+            playbackSettings.Speed = PlaybackSettings.StreamSpeed.AllChannelsAllFrames;
+            playbackSettings.Direction = ArchivePlayDirection.Forward;
+            playbackSettings.Channels[channelId].IsPlayRecord = true;
+            playbackSettings.Channels[channelId].IsPlayAudio = withAudio;
+            playbackSettings.Position = startPosition;
+
+            // A flush is requested only when the range ends later than five minutes before
+            // current server time. For example, with server time 12:00 and end 11:58, diff is +3
+            // min and a flush runs. If the flush fails, it is logged and playback continues.
+            var currentServerTime = server.Time + server.TimeOffset;
+            var diff = endPosition - currentServerTime.AddMinutes(-5);
+            if (isForceFlush && double.IsPositive(diff.TotalMinutes))
+            {
+                try
+                {
+                    await server.FlushStorageAsync(cancellationToken);
+                }
+                catch (Exception e)
+                {
+                    logger.LogError(e, "Failed on flush command");
+                }
+            }
+
+            // The instance has to subscribe to NewMedia before the settings start playback.
+            // Otherwise the first packets could arrive with no handler attached.
+            result = new ArchiveConnection(logger, server, archiveSub, playbackSettings, startPosition, endPosition);
+            await archiveSub.ApplyPlaybackSettingsAsync(playbackSettings, cancellationToken);
+            return result;
+        }
+        catch
+        {
+            // A failed start leaves nothing open: Dispose unhooks the instance's handlers and
+            // closes the subscription and the server; before the instance exists, they are closed
+            // here.
+            if (result != null)
+            {
+                result.Dispose();
+            }
+            else
+            {
+                archiveSub.Close();
+                server.Close();
+            }
+
+            throw;
+        }
     }
 
     public Task<VideoMessage> WaiFirstVideoPacket(CancellationToken cancellationToken)
@@ -887,8 +908,8 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
     }
 
     /// <summary>
-    /// Estimates duration from the payload size and a per-codec sample count. Example: 320 bytes of
-    /// PCM_ALAW at 8000 Hz gives 160 samples, which is 20 ms. QCELP is always taken as 1024
+    /// Estimates duration from the payload size and a per-codec sample count. Example: 160 bytes of
+    /// PCM_ALAW at 8000 Hz give 160 samples, which is 20 ms. QCELP is always taken as 1024
     /// samples.
     /// </summary>
     private static TimeSpan GetAudioDuration(int byteLength, int sampleRate, CodecType codecType)
@@ -902,9 +923,9 @@ internal sealed class ArchiveConnection : SourceBlockBase<MediaPacket>
         {
             CodecType.CodecName_QCELP => 1024,
             CodecType.CodecName_MP3 or CodecType.CodecName_AAC_ => byteLength,
-            CodecType.CodecName_PCM_ALAW => byteLength / 2,
-            CodecType.CodecName_ADPCM_IMA_WAV_ => byteLength * 8 / 2,
-            CodecType.CodecName_ADPCM_MS => byteLength * 8 / 3,
+            CodecType.CodecName_PCM_ALAW or CodecType.CodecIdPcmMulaw => byteLength,
+            CodecType.CodecName_ADPCM_IMA_WAV_ or CodecType.CodecIdAdpcmG726_16 => byteLength * 8 / 2,
+            CodecType.CodecName_ADPCM_MS or CodecType.CodecIdAdpcmG726_24 => byteLength * 8 / 3,
             CodecType.CodecName_ADPCM_G721 => byteLength * 8 / 4,
             CodecType.CodecName_ADPCM_G726_ => byteLength * 8 / 5,
             CodecType.CodecName_GSM6_10_ => byteLength / 33 * 160,
