@@ -7,8 +7,8 @@ public class ServerPermissionsComparerTests
 {
     private static readonly Permissions All = new(true, true, true, true);
 
-    private static ServerPermissions WithChannels(int count) =>
-        new(All, All, Enumerable.Repeat(new ChannelPermissions(true, true, true, true, All), count).ToList(), default, 0);
+    private static ServerPermissions WithChannels(int count, uint txLimit = 0) =>
+        new(All, All, Enumerable.Repeat(new ChannelPermissions(true, true, true, true, All), count).ToList(), default, txLimit);
 
     [Fact]
     public void ChannelsGainedAreAnUpgradeAndChannelsLostADowngrade()
@@ -20,5 +20,17 @@ public class ServerPermissionsComparerTests
         Assert.False(one.DetectDowngrade(two));
         Assert.True(two.DetectDowngrade(one));
         Assert.False(two.DetectUpgrade(one));
+    }
+
+    [Fact]
+    public void ALimitLiftedToZeroIsAnUpgradeAsZeroIsNoLimit()
+    {
+        var limited = WithChannels(1, 100);
+        var unlimited = WithChannels(1);
+
+        Assert.True(limited.DetectUpgrade(unlimited));
+        Assert.False(limited.DetectDowngrade(unlimited));
+        Assert.True(unlimited.DetectDowngrade(limited));
+        Assert.True(WithChannels(1, 50).DetectUpgrade(limited));
     }
 }

@@ -16,7 +16,7 @@ public static class ServerPermissionsComparer
             current.Log.DetectDowngrade(@new.Log) ||
             current.Channels.DetectDowngrade(@new.Channels) ||
             current.AccessLevelForEvents.DetectDowngrade(@new.AccessLevelForEvents) ||
-            current.TxLimit.DetectDowngrade(@new.TxLimit);
+            unchecked(current.TxLimit - 1).DetectDowngrade(unchecked(@new.TxLimit - 1));
     }
 
     public static bool DetectUpgrade(this IServerPermissions current, IServerPermissions @new)
@@ -25,12 +25,13 @@ public static class ServerPermissionsComparer
             current.Log.DetectUpgrade(@new.Log) ||
             current.Channels.DetectUpgrade(@new.Channels) ||
             current.AccessLevelForEvents.DetectUpgrade(@new.AccessLevelForEvents) ||
-            current.TxLimit.DetectUpgrade(@new.TxLimit);
+            unchecked(current.TxLimit - 1).DetectUpgrade(unchecked(@new.TxLimit - 1));
     }
 
     /// <summary>
     /// Values compare by CompareTo, so a larger TxLimit counts as an upgrade and a smaller one as a
-    /// downgrade.
+    /// downgrade. A TxLimit of 0 is no limit, as in PermissionsExtensions.Compose, so the callers
+    /// subtract 1 first: 0 wraps to the largest value.
     /// </summary>
     static bool DetectDowngrade<T>(this T current, T @new) where T : IComparable<T> => current.CompareTo(@new) > 0;
     static bool DetectUpgrade<T>(this T current, T @new) where T : IComparable<T> => current.CompareTo(@new) < 0;
