@@ -70,6 +70,6 @@ public class VideoServerUsersListViewModel : ViewModelBase
     {
         var dialog = _viewModelFactory.CreateViewModel<YesNoDialogViewModel>($"{user.Name}: {Localization.RemoveUserQuestion}");
         if (await _dialogService.ShowDialogAsync(dialog, DialogHostId, _lifetime.Token) is true)
-            user.RemoveUserAsync(_lifetime.Token);
+            await user.RemoveUserAsync(_lifetime.Token);
     }
 }

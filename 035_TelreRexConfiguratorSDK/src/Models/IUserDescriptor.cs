@@ -10,10 +10,7 @@ public interface IUserDescriptor
     bool IsRoot { get; }
 
     IUserSettings GetUserSettings();
-    /// <summary>
-    /// Returns void despite its Async name, so the caller cannot await it or see errors.
-    /// </summary>
-    void RemoveUserAsync(CancellationToken cancellationToken);
+    Task RemoveUserAsync(CancellationToken cancellationToken);
 
     /// <summary>
     /// Closes the servers that were opened for this user.

@@ -149,17 +149,17 @@ namespace TelreRex.Configurator.SDK.Models
             }
 
             /// <summary>
-            /// Starts the removal on every server even if some fail. Only exceptions thrown
-            /// synchronously are collected, and they are rethrown together.
+            /// Removes the user on every server in turn, even if some fail; the failures are
+            /// rethrown together. A copy is walked, as a removal done drops its descriptor.
             /// </summary>
-            public void RemoveUserAsync(CancellationToken cancellationToken)
+            public async Task RemoveUserAsync(CancellationToken cancellationToken)
             {
                 var exceptions = new List<Exception>();
-                foreach (IUserDescriptor desc in Descriptors)
+                foreach (IUserDescriptor desc in Descriptors.ToList())
                 {
                     try
                     {
-                        desc.RemoveUserAsync(cancellationToken);
+                        await desc.RemoveUserAsync(cancellationToken).ConfigureAwait(false);
                     }
                     catch (Exception e)
                     {

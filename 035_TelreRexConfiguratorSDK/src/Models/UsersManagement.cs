@@ -295,9 +295,9 @@ namespace TelreRex.Configurator.SDK.Models
                 return new UserSettings(Id, _server);
             }
 
-            public void RemoveUserAsync(CancellationToken cancellationToken)
+            public Task RemoveUserAsync(CancellationToken cancellationToken)
             {
-                _server.AdministrativeMethods.RemoveExistingUserAsync(Id, cancellationToken);
+                return _server.AdministrativeMethods.RemoveExistingUserAsync(Id, cancellationToken);
             }
 
             public void CloseAssociatedServers()
