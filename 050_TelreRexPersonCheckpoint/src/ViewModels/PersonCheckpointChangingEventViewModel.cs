@@ -12,6 +12,7 @@ using TelreRex.Client.SDK.Reports;
 using TelreRex.UICommon;
 using Catel.MVVM;
 using Catel.Windows.Threading;
+using MahApps.Metro.Controls.Dialogs;
 using EventContext = TelreRex.Client.Models.Analytics.EventContext;
 
 namespace TelreRex.PersonCheckpoint.ViewModels;
@@ -191,7 +192,7 @@ public class PersonCheckpointChangingEventViewModel : HeaderedDialogViewModel
 
    /// <summary>
    /// Sends the edited description and reason to the server and applies them to the local event
-   /// only when the update succeeds.
+   /// only when the update succeeds; otherwise the user is told that nothing was saved.
    /// </summary>
    private async void SelectedEventOnSave(object? sender, EventArgs e)
    {
@@ -216,10 +217,19 @@ public class PersonCheckpointChangingEventViewModel : HeaderedDialogViewModel
                eventToEdit.ProcessManual(request.Description, request.ReasonsAbsence, request.LastDateChange);
                _delayedAction.Invoke();
             }
+            else
+            {
+               throw new Exception();
+            }
          }
       }
       catch (Exception ex)
       {
+         // A save cut short by closing the dialog is not reported.
+         if (!_lifeTime.Token.IsCancellationRequested)
+         {
+            await DialogCoordinator.Instance.ShowMessageAsync(this, "Внимание!", "Не удалось сохранить изменения события");
+         }
       }
    }
 
