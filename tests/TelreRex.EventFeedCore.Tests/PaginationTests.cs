@@ -52,8 +52,10 @@ public class PaginationTests
         Assert.Equal(Enumerable.Range(10, 10), batches[1]);
     }
 
-    [Fact]
-    public async Task AQueuedRequestIsServedEvenWhenTheLoadFails()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public async Task AQueuedRequestIsServedAfterAFailedLoadAndLaterOnesAfterACancelledPause(bool cancel)
     {
         var release = new TaskCompletionSource();
         var batches = new List<IReadOnlyList<int>>();
@@ -66,12 +68,17 @@ public class PaginationTests
                 throw new InvalidOperationException();
             }
         }, 1, 10, Items);
+        using var cts = new CancellationTokenSource();
 
-        var first = pagination.GetFirstEventsAsync(CancellationToken.None);
-        _ = pagination.GetNextEventsAsync(CancellationToken.None);
+        var first = pagination.GetFirstEventsAsync(cts.Token);
+        _ = pagination.GetNextEventsAsync(cts.Token);
+        if (cancel)
+            cts.Cancel();
         release.SetResult();
 
-        await Assert.ThrowsAsync<InvalidOperationException>(() => first);
+        await Assert.ThrowsAsync(cancel ? typeof(TaskCanceledException) : typeof(InvalidOperationException), () => first);
+        if (cancel)
+            await pagination.GetNextEventsAsync(CancellationToken.None);
         Assert.Equal(2, batches.Count);
     }
 

@@ -91,8 +91,17 @@ public class Pagination<T>: IPagination
             if (oldState == NextRequested)
             {
                 // This short pause comes before each queued page. The next page's own finally
-                // starts the next check.
-                await Task.Delay(100, cancellationToken).ConfigureAwait(true);
+                // starts the next check. A cancelled pause ends the state at NoNeed, as a
+                // cancelled load does, so later requests still load.
+                try
+                {
+                    await Task.Delay(100, cancellationToken).ConfigureAwait(true);
+                }
+                catch (OperationCanceledException)
+                {
+                    Interlocked.Exchange(ref _needNextPageState, NoNeed);
+                    throw;
+                }
                 await AddNextEventsAsync(cancellationToken).ConfigureAwait(true);
                 break;
             }
