@@ -232,12 +232,13 @@ namespace TelreRex.IntegrationV1
                         }
 
                         // A CheckOutdatedFrames marker at the head stops the scan of this queue.
-                        // The candidate becomes the first real frame behind it without checking
-                        // its sequence, and it replaces whatever earlier channels produced instead
-                        // of being compared by timestamp.
+                        // The channel's candidate becomes the first real frame behind it, without
+                        // checking its sequence, and is compared by timestamp with what earlier
+                        // channels produced. With no frame behind it the channel has no candidate.
                         if (firstMessage.MessageType == ChannelMessageType.OutdateStateChecking)
                         {
-                            message = channelQueue.FirstOrDefault(p => p.MessageType != ChannelMessageType.OutdateStateChecking);
+                            firstMessage = channelQueue.FirstOrDefault(p => p.MessageType != ChannelMessageType.OutdateStateChecking);
+                            hasCandidate = firstMessage != null;
                             break;
                         }
 

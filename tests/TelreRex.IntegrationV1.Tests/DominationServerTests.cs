@@ -2,6 +2,7 @@ using System.Drawing;
 using TelreRex.Client.Models;
 using TelreRex.Client.SDK;
 using TelreRex.Enterprise.Domain.Shared;
+using TelreRex.Play.Video;
 using TelreRex.ServerPlugins.Tests;
 using VideoServer;
 using Xunit;
@@ -83,6 +84,29 @@ public sealed class DominationServerTests : IDisposable
         Assert.Contains(new DateTime(2025, 3, 4), second.Days);
         second.Dispose();
         Assert.NotSame(second, archive.GetRecordsSourceFor(marker, new ErrorsContainer()));
+        server.Disconnect();
+    }
+
+    [Fact]
+    public async Task A_channel_whose_previews_are_taken_leaves_the_next_frame_time_to_the_other_channel()
+    {
+        var seek = new DateTime(2025, 3, 6, 9, 0, 0);
+        _standIn.Data.Records.Add((0, seek, seek.AddSeconds(3)));
+        _standIn.Data.Records.Add((1, seek, seek.AddSeconds(3)));
+        var server = await ConnectAsync();
+        using var archive = (DominationArchiveInteraction)server.Archive.CreateSubscription(new NoBackups(), null!, false);
+        await archive.ConnectAsync(new ArchiveConnectionInfo(ConnectionReportFactory.Instance), Timeout);
+        await archive.SetEnabledChannelsListAsync([0, 1], Timeout);
+        archive.ReceivePreviews = true;
+        archive.Pause();
+
+        await archive.SetPositionAsync(seek, Timeout);
+        while (archive.TryPeekFrame(1)?.MessageType == ChannelMessageType.Preview)
+            await archive.TryTakeFrameAsync(1, Timeout);
+
+        Assert.Equal(ChannelMessageType.OutdateStateChecking, archive.TryPeekFrame(1)?.MessageType);
+        Assert.True(archive.TryGetNextFrameTime([0, 1], true, out var next));
+        Assert.Equal(archive.TryPeekFrame(0)!.Timestamp, next);
         server.Disconnect();
     }
 
