@@ -29,6 +29,20 @@ public class ChannelTreeNodeTests
         Assert.False(node.IsSelectedWithIn);
     }
 
+    [Fact]
+    public void A_selected_node_added_below_a_folder_counts_in_every_ancestor()
+    {
+        var folder = new Folder("root", new Folder("a", new Folder("b")));
+        var node = new HierarchyElementDecorator<Folder>(folder, null!, 0, f => f.SubElements);
+        var b = node[0][0];
+        var added = new HierarchyElementDecorator<Folder>(new Folder("c"), b, 2, f => f.SubElements) { IsSelected = true };
+
+        b.Add(added);
+        Assert.Equal([1, 1, 1], [b.SelectedCountWithIn, node[0].SelectedCountWithIn, node.SelectedCountWithIn]);
+        added.IsSelected = false;
+        Assert.Equal([0, 0, 0], [b.SelectedCountWithIn, node[0].SelectedCountWithIn, node.SelectedCountWithIn]);
+    }
+
     public sealed class Folder(string name, params Folder[] subElements)
     {
         public string Name { get; } = name;

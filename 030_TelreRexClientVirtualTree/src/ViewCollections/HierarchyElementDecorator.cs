@@ -165,22 +165,24 @@ namespace TelreRex.Client.VirtualTree.ViewCollections
 
         /// <summary>
         /// This keeps the counts in step with the child list. Adding a selected child that has 3
-        /// selected nodes below it raises SelectedCount by 1 and SelectedCountWithIn by 3.
+        /// selected nodes below it raises SelectedCount by 1 and SelectedCountWithIn by 4, here and
+        /// in every ancestor, as selecting those nodes one by one would.
         /// </summary>
         private void ThisCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
         {
+            var change = 0;
             if (e.NewItems != null)
             {
                 foreach (HierarchyElementDecorator<T> item in e.NewItems)
                 {
                     AddHandler(item);
+                    // A child brings the selected nodes below it whether or not it is selected itself.
+                    change += item._selectedCountWithIn;
                     if (!item.IsSelected)
                         continue;
 
                     _selectedCount++;
-                    // Only selected children bring their inner count, so selected nodes under an
-                    // unselected child are not counted here.
-                    _selectedCountWithIn += item._selectedCountWithIn;
+                    change++;
                 }
             }
 
@@ -197,9 +199,28 @@ namespace TelreRex.Client.VirtualTree.ViewCollections
                 }
             }
 
+            _selectedCountWithIn += change;
+            ForwardSelectedCountWithIn(change);
             OnPropertyChanged(nameof(SelectedCount));
             OnPropertyChanged(nameof(SelectedCountWithIn));
             OnPropertyChanged(nameof(IsSelectedWithIn));
+        }
+
+        /// <summary>
+        /// Adding or removing a child raises no IsSelectedChanged, so the change in selected nodes
+        /// below this node is passed to each ancestor that holds it. A node still being built is not
+        /// yet held by its parent, which counts it when the node is added.
+        /// </summary>
+        private void ForwardSelectedCountWithIn(int change)
+        {
+            var node = this;
+            while (change != 0 && node._parent != null && node._parent.Any(p => ReferenceEquals(p, node)))
+            {
+                node = node._parent;
+                node._selectedCountWithIn += change;
+                node.OnPropertyChanged(nameof(SelectedCountWithIn));
+                node.OnPropertyChanged(nameof(IsSelectedWithIn));
+            }
         }
 
         private void AddHandler(HierarchyElementDecorator<T> item)
@@ -259,7 +280,8 @@ namespace TelreRex.Client.VirtualTree.ViewCollections
         /// <summary>
         /// This rebuilds all children from the source. Clear raises a Reset without OldItems, so
         /// ThisCollectionChanged leaves the selection counters as they were; once the Reset has
-        /// been handled, the old children are unhooked here and the counters start again from zero.
+        /// been handled, the old children are unhooked here, their selected nodes are taken from the
+        /// ancestors and the counters start again from zero.
         /// </summary>
         private void InternalReset()
         {
@@ -267,6 +289,7 @@ namespace TelreRex.Client.VirtualTree.ViewCollections
             Clear();
             foreach (var item in oldItems)
                 RemoveHandler(item);
+            ForwardSelectedCountWithIn(-_selectedCountWithIn);
             _selectedCount = 0;
             _selectedCountWithIn = 0;
             OnPropertyChanged(nameof(SelectedCount));
