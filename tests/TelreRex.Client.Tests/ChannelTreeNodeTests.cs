@@ -30,7 +30,7 @@ public class ChannelTreeNodeTests
     }
 
     [Fact]
-    public void A_selected_node_added_below_a_folder_counts_in_every_ancestor()
+    public void A_selected_node_added_or_removed_below_a_folder_counts_in_every_ancestor()
     {
         var folder = new Folder("root", new Folder("a", new Folder("b")));
         var node = new HierarchyElementDecorator<Folder>(folder, null!, 0, f => f.SubElements);
@@ -41,6 +41,10 @@ public class ChannelTreeNodeTests
         Assert.Equal([1, 1, 1], [b.SelectedCountWithIn, node[0].SelectedCountWithIn, node.SelectedCountWithIn]);
         added.IsSelected = false;
         Assert.Equal([0, 0, 0], [b.SelectedCountWithIn, node[0].SelectedCountWithIn, node.SelectedCountWithIn]);
+
+        added.IsSelected = true;
+        folder.SubElements[0].SubElements.Remove(b.Value!);
+        Assert.Equal([0, 0], [node[0].SelectedCountWithIn, node.SelectedCountWithIn]);
     }
 
     public sealed class Folder(string name, params Folder[] subElements)

@@ -166,7 +166,8 @@ namespace TelreRex.Client.VirtualTree.ViewCollections
         /// <summary>
         /// This keeps the counts in step with the child list. Adding a selected child that has 3
         /// selected nodes below it raises SelectedCount by 1 and SelectedCountWithIn by 4, here and
-        /// in every ancestor, as selecting those nodes one by one would.
+        /// in every ancestor, as selecting those nodes one by one would; removing it lowers them
+        /// by as much.
         /// </summary>
         private void ThisCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
         {
@@ -176,7 +177,8 @@ namespace TelreRex.Client.VirtualTree.ViewCollections
                 foreach (HierarchyElementDecorator<T> item in e.NewItems)
                 {
                     AddHandler(item);
-                    // A child brings the selected nodes below it whether or not it is selected itself.
+                    // A child brings the selected nodes below it whether or not it is selected
+                    // itself, and takes them away again when removed.
                     change += item._selectedCountWithIn;
                     if (!item.IsSelected)
                         continue;
@@ -191,11 +193,12 @@ namespace TelreRex.Client.VirtualTree.ViewCollections
                 foreach (HierarchyElementDecorator<T> item in e.OldItems)
                 {
                     RemoveHandler(item);
+                    change -= item._selectedCountWithIn;
                     if (!item.IsSelected)
                         continue;
 
                     _selectedCount--;
-                    _selectedCountWithIn -= item._selectedCountWithIn;
+                    change--;
                 }
             }
 
