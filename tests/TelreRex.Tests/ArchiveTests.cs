@@ -106,6 +106,21 @@ public class ArchiveTests
     private static RecordsMap Map() => new((_, _, _) => Task.CompletedTask, (_, _) => Task.CompletedTask, () => default, _ => true, () => true);
 
     [Fact]
+    public void An_empty_list_for_a_cached_day_reports_the_whole_day_changed()
+    {
+        var map = Map();
+        var day = new DateTime(2025, 3, 4);
+        var mask = TelreRexMask.Create((ushort)1);
+        var filter = new StorageFilter { CameraMask = mask };
+        map.UpdateRecordsForADay(day, [new StorageItemRecord(day.AddHours(10), day.AddHours(11), mask, mask, mask, mask, MiscMask.None, 0)], filter);
+        var changes = new List<TimeRange>();
+        map.RecordsChanged += (_, range) => changes.Add(range);
+
+        Assert.True(map.UpdateRecordsForADay(day, [], filter));
+        Assert.Equal(new TimeRange(day, day.AddDays(1).AddSeconds(-1)), Assert.Single(changes));
+    }
+
+    [Fact]
     public async Task A_days_list_that_comes_while_the_caller_cancels_does_not_hang()
     {
         var map = Map();

@@ -457,8 +457,11 @@ internal class RecordsMap : IArchiveRecords
         if (anythingChanged)
         {
             // The reported range spans from the first item's begin to the last item's end, so
-            // items are assumed to be in time order.
-            RecordsChanged?.Invoke(this, new TimeRange(items.First().BeginTime, items.Last().EndTime));
+            // items are assumed to be in time order. An empty list cleared the day, so the whole
+            // day is reported, as for a changed day of the days list.
+            RecordsChanged?.Invoke(this, items.Count > 0
+                ? new TimeRange(items.First().BeginTime, items.Last().EndTime)
+                : new TimeRange(day, day.AddDays(1).Subtract(TimeSpan.FromSeconds(1))));
             return true;
         }
         return false;
