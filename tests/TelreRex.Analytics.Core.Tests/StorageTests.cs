@@ -38,6 +38,21 @@ public sealed class StorageTests : IDisposable
     }
 
     [Fact]
+    public async Task The_memory_store_frees_the_frame_of_a_scene_saved_again()
+    {
+        var released = 0;
+        var scene = Scene(DateTime.Now, () => Interlocked.Increment(ref released));
+        var images = new InMemoryImagesService();
+
+        images.SaveImage(scene);
+        images.SaveImage(scene);
+
+        Assert.True(await Channels.WaitAsync(() => Volatile.Read(ref released) == 1, TimeSpan.FromSeconds(10)));
+        var stored = await images.GetImageAsync(scene.Image.Id, CancellationToken.None);
+        Assert.Equal(scene.Image.Image.Value.GetJpeg(), stored.Image);
+    }
+
+    [Fact]
     public async Task Retention_removes_the_images_older_than_the_depth()
     {
         var old = Scene(DateTime.Now.AddDays(-3), () => { });

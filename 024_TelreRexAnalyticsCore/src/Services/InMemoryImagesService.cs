@@ -63,8 +63,7 @@ public class InMemoryImagesService : IImagesService
         MemoryCacheEntryOptions options = new()
             { AbsoluteExpirationRelativeToNow = TimeSpan.FromMinutes(60) };
         options.RegisterPostEvictionCallback(Callback);
-        // Saving an existing ID replaces the entry; the replaced image is not released by the
-        // callback.
+        // Saving an existing ID replaces the entry; the callback releases the replaced image.
         _globalCache.Set(imageData.Image.Id, imageData, options);
     }
 
@@ -77,11 +76,12 @@ public class InMemoryImagesService : IImagesService
     {
         switch (reason)
         {
-            // Only expiry and capacity evictions release the image; explicit removal and
-            // replacement leave release to the caller.
+            // Expiry, capacity and replacement release the image; explicit removal leaves release
+            // to the caller.
             case EvictionReason.Expired:
             case EvictionReason.TokenExpired:
             case EvictionReason.Capacity:
+            case EvictionReason.Replaced:
                 {
                     if (key is Guid guid && value is AnalyticsImageData analyticsImageData)
                     {
@@ -91,7 +91,6 @@ public class InMemoryImagesService : IImagesService
                 }
             
             case EvictionReason.Removed:
-            case EvictionReason.Replaced:
                 break;
             
             case EvictionReason.None:
