@@ -75,6 +75,7 @@ public class NalUnitParser
             payloadSize += sizeByte;
         } while (sizeByte == 0xff);
 
+        var userDataSize = payloadSize;
         if (buffer.Length < payloadSize + offset)
             payloadSize = buffer.Length - offset;
         else if (buffer.Length - 1 > payloadSize + offset)
@@ -95,8 +96,9 @@ public class NalUnitParser
             return false;
         }
 
-        // The result is copied to a new array, so it does not depend on the caller's buffer.
-        userData = new ReadOnlySpan<byte>(decodedBuffer.ToArray(), offset, decodedBuffer.Length - offset);
+        // The result is copied to a new array, so it does not depend on the caller's buffer, and
+        // ends with the payload, before the stop bit and any following unit.
+        userData = new ReadOnlySpan<byte>(decodedBuffer.ToArray(), offset, Math.Min(userDataSize, decodedBuffer.Length - offset));
         return true;
     }
     

@@ -2,6 +2,7 @@ using System.Buffers.Binary;
 using System.IO.Compression;
 using System.Runtime.InteropServices;
 using TelreRex.Analytics.Core;
+using TelreRex.Analytics.Core.Helpers;
 using TelreRex.Codec;
 
 namespace TelreRex.Analytics.Sources.Tests;
@@ -105,6 +106,15 @@ public class RtspSourceTests
         // 1.5 m on the colour ramp: 150 steps of green, blue falling from 255.
         Assert.Equal(new byte[] { 105, 150, 0 }, new[] { Marshal.ReadByte(frame.Depth.Plane0), Marshal.ReadByte(frame.Depth.Plane0, 1), Marshal.ReadByte(frame.Depth.Plane0, 2) });
         Assert.Equal(Core.ImageCodecType.H264, frame.SourceImage!.ImageCodecType);
+    }
+
+    [Fact]
+    public void The_depth_SEI_gives_its_payload_without_the_stop_bit()
+    {
+        var sei = DepthSei();
+
+        Assert.True(NalUnitParser.ReadSeiData(new byte[] { 0, 0, 0, 1 }.Concat(sei).ToArray(), out var userData));
+        Assert.Equal(RbspConversion.Decode(sei[3..^1]), userData.ToArray());
     }
 
     [Fact]
