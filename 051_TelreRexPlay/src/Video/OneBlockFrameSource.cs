@@ -28,6 +28,12 @@ internal class OneBlockFrameSource : IRawFrameSource
     private volatile int _framesCount;
     private volatile int _keyFramesCount;
 
+    /// <summary>
+    /// Set when a key frame is queued and reset by Clear, so the P frames that follow a key frame
+    /// are kept even once that key frame has been dequeued for decoding.
+    /// </summary>
+    private volatile bool _keyFrameReceived;
+
 
     private IRawFrameSource FrameSource { get; }
 
@@ -65,6 +71,7 @@ internal class OneBlockFrameSource : IRawFrameSource
     public void Clear()
     {
         ClearQueueByKeyFrameCount();
+        _keyFrameReceived = false;
     }
 
 
@@ -73,7 +80,7 @@ internal class OneBlockFrameSource : IRawFrameSource
         var isKeyFrame = frame.IsKeyFrame;
 
         // P frames that arrive before any key frame cannot be decoded, so they are dropped.
-        if (isKeyFrame == false && KeyFrameExists == false)
+        if (isKeyFrame == false && _keyFrameReceived == false)
         {
             // No P Frames while no key frames
             return;
@@ -120,6 +127,7 @@ internal class OneBlockFrameSource : IRawFrameSource
 
         _keyFramesCount++;
         _framesCount++;
+        _keyFrameReceived = true;
     }
 
     private void AddPFrame(IVideoMessage pFrame)
