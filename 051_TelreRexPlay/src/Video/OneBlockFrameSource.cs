@@ -37,6 +37,11 @@ internal class OneBlockFrameSource : IRawFrameSource
 
     private IRawFrameSource FrameSource { get; }
 
+    public OneBlockFrameSource(IRawFrameSource frameSource)
+    {
+        FrameSource = frameSource;
+    }
+
 
     public async Task RequestNextFrame(CancellationToken cancellationToken)
     {
