@@ -51,6 +51,7 @@ public class ImagesSource : VideoSourceBase, IFileSource
     private ChannelWriter<VideoFrame> ChannelWriter => _queueVideoFrame.Writer;
 
     private CancellationTokenSource _closeCancellationToken = new();
+    private Task _decodeTask = Task.CompletedTask;
     private int _lastReadFrameId = -1;
     
     
@@ -163,6 +164,8 @@ public class ImagesSource : VideoSourceBase, IFileSource
 
         if (!ChannelReader.TryRead(out var frame))
         {
+            // A picture that could not be read ends the decoding: its error reaches the reader.
+            if (_decodeTask.IsFaulted) _decodeTask.GetAwaiter().GetResult();
             Task.Delay(TimeSpan.FromMilliseconds(15)).Wait();
             return null;
         }
@@ -210,7 +213,7 @@ public class ImagesSource : VideoSourceBase, IFileSource
     private void StartDecode()
     {
         _closeCancellationToken = new CancellationTokenSource();
-        Task.Run(() => ReadFramesAsync(_closeCancellationToken.Token));
+        _decodeTask = Task.Run(() => ReadFramesAsync(_closeCancellationToken.Token));
     }
 
     private void SetTimePosition(long millisecond)

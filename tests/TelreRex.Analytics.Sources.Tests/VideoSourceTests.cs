@@ -63,6 +63,16 @@ public class VideoSourceTests
         Assert.All(frames, f => Assert.Equal((160, 120), (f.Depth!.Width, f.Depth.Height)));
     }
 
+    [Fact]
+    public void A_picture_that_cannot_be_read_fails_the_reading()
+    {
+        var folder = Media.NewFolder();
+        Media.Make(Media.Pattern(1), Path.Combine(folder, "0.png"));
+        using var source = Open("images3d://" + folder);
+
+        Assert.Contains("Depth image not exists", Assert.Throws<ArgumentException>(() => Plugins.Read(source, 1)).Message);
+    }
+
     [Theory]
     [InlineData("file")]
     [InlineData("filecv")]
