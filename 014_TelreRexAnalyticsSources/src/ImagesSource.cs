@@ -201,7 +201,7 @@ public class ImagesSource : VideoSourceBase, IFileSource
 
     protected static RasterImage.RasterImage ReadImage(string img, RasterImage.RasterType rasterType)
     {
-        using var imgMat = Cv2.ImRead(img, ImreadModes.Unchanged);
+        using var imgMat = Cv2.ImRead(img, ImreadModes.Color);
         return imgMat.CreateRasterImageFromBGR24(rasterType);
     }
 
@@ -267,7 +267,7 @@ public class ImagesSource : VideoSourceBase, IFileSource
 
     public static RasterImage.RasterImage CreateVirtualSample(byte[] virtualData3D, RasterImage.RasterType rasterType)
     {
-        using var mat = Cv2.ImDecode(virtualData3D, ImreadModes.Unchanged);
+        using var mat = Cv2.ImDecode(virtualData3D, ImreadModes.Color);
         return mat.CreateRasterImageFromBGR24(rasterType);
     }
 

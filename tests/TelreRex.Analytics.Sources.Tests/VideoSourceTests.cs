@@ -64,6 +64,32 @@ public class VideoSourceTests
     }
 
     [Fact]
+    public void Grey_pictures_and_pictures_with_alpha_read_as_colour()
+    {
+        var folder = Media.NewFolder();
+        Media.Make("-f lavfi -i color=c=gray:size=160x120 -frames:v 1 -pix_fmt gray", Path.Combine(folder, "0.png"));
+        var depth = Media.Make("-f lavfi -i color=c=red:size=160x120 -frames:v 1 -pix_fmt rgba", Path.Combine(folder, "0d.png"));
+        using var source = Open("images3d://" + folder);
+        using var sample = ImagesSource.CreateVirtualSample(File.ReadAllBytes(depth), RasterType.Bgr24);
+
+        var frame = Assert.Single(Plugins.Read(source, 1));
+
+        Assert.Equal((160, 120), (frame.Raster.Width, frame.Raster.Height));
+        // Red in each pixel's three bytes, blue green red.
+        var red = Enumerable.Repeat(Bytes(frame.Depth!)[..3], 160 * 120).SelectMany(x => x).ToArray();
+        Assert.True(red[2] > 200 && red[0] + red[1] < 20);
+        Assert.Equal(red, Bytes(frame.Depth!));
+        Assert.Equal(red, Bytes(sample));
+    }
+
+    private static byte[] Bytes(RasterImage image)
+    {
+        var bytes = new byte[image.Data.Size];
+        System.Runtime.InteropServices.Marshal.Copy(image.DataPtr, bytes, 0, bytes.Length);
+        return bytes;
+    }
+
+    [Fact]
     public void A_picture_that_cannot_be_read_fails_the_reading()
     {
         var folder = Media.NewFolder();
