@@ -160,7 +160,6 @@ public class ImagesSource : VideoSourceBase, IFileSource
 
         UpdateStatistics();
         UpdateSourceFps();
-        UpdateTimeStamp();
 
         if (!ChannelReader.TryRead(out var frame))
         {
@@ -173,6 +172,7 @@ public class ImagesSource : VideoSourceBase, IFileSource
         FrameWidth = frame.Raster.Width;
         FrameHeight = frame.Raster.Height;
         _lastReadFrameId = frame.ID;
+        UpdateTimeStamp();
         
         var formatConverter = new LibavImageConverter();
         frame.SourceImage = new CompressedData
@@ -196,7 +196,8 @@ public class ImagesSource : VideoSourceBase, IFileSource
 
     private void UpdateTimeStamp()
     {
-        Timestamp = (long)Math.Round(FrameID * 1000 / FPS);
+        // The frame last handed out: the decoder's FrameID runs up to the queue's length ahead.
+        Timestamp = (long)Math.Round(_lastReadFrameId * 1000 / FPS);
     }
 
     protected static RasterImage.RasterImage ReadImage(string img, RasterImage.RasterType rasterType)

@@ -28,6 +28,23 @@ public class VideoSourceTests
     }
 
     [Fact]
+    public void A_folder_of_pictures_steps_back_from_the_frame_last_read()
+    {
+        var folder = Media.NewFolder();
+        Media.Make(Media.Pattern(4), Path.Combine(folder, "%d.png"));
+        using var source = Open("images://" + folder);
+        var file = (IFileSource)source;
+
+        Plugins.Read(source, 1);
+        Thread.Sleep(200); // the decoder reads ahead to the last picture
+        Assert.Equal(1, Plugins.Read(source, 1).Single().ID);
+        Assert.Equal(25, file.Timestamp);
+
+        file.TrySetPreviousFrame();
+        Assert.Equal(0, Plugins.Read(source, 1).Single().ID);
+    }
+
+    [Fact]
     public void A_folder_of_one_picture_gives_its_frame()
     {
         var folder = Media.NewFolder();
