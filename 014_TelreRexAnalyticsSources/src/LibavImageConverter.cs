@@ -35,7 +35,8 @@ public class LibavImageConverter : IImageConverter
             return false;
         }
         
-        if (srcImage.Width % 16 == 0) 
+        // OpenCV's path keeps the size and colours, so a resize or inversion takes libav's.
+        if (srcImage.Width % 16 == 0 || width != srcImage.Width || height != srcImage.Height || isInvertedColors) 
             return TryConvertAlignedTo16Byte(srcImage, width, height, out destImage, destType, isInvertedColors);
             
         return TryConvertUnAligned(srcImage, out destImage, destType);

@@ -5,7 +5,7 @@ namespace TelreRex.Analytics.Sources.Tests;
 
 /// <summary>
 /// The converter of the configuration GUI's players: pictures whose width is no multiple of 16 go
-/// through OpenCV, in the YUV 4:2:0 layouts.
+/// through OpenCV, in the YUV 4:2:0 layouts, unless resized or inverted.
 /// </summary>
 public class ImageConverterTests
 {
@@ -55,5 +55,20 @@ public class ImageConverterTests
         using var bgrToNv21 = converter.Convert(bgr, Width, Height, RasterType.Nv21);
         using var i420ToNv21 = converter.Convert(bgrToI420, Width, Height, RasterType.Nv21);
         Assert.Equal(Bytes(i420ToNv21), Bytes(bgrToNv21));
+    }
+
+    [Fact]
+    public void Pictures_of_any_width_take_the_size_and_inversion_asked()
+    {
+        var converter = new LibavImageConverter();
+        using var nv12 = Image(RasterType.NV12, Nv12);
+
+        using var half = converter.Convert(nv12, Width / 2, Height / 2, RasterType.Bgr24);
+        using var inverted = converter.Convert(nv12, Width, Height, RasterType.Bgr24, true);
+
+        Assert.Equal((Width / 2, Height / 2), (half.Width, half.Height));
+        Assert.True(Bytes(half)[2] > Bytes(half)[0]);
+        // Inverted chroma turns the reddish picture bluish.
+        Assert.True(Bytes(inverted)[0] > Bytes(inverted)[2]);
     }
 }
