@@ -47,6 +47,16 @@ public class ChannelTreeNodeTests
         Assert.Equal([0, 0], [node[0].SelectedCountWithIn, node.SelectedCountWithIn]);
     }
 
+    [Fact]
+    public void A_node_of_a_null_item_compares_with_its_siblings()
+    {
+        var folder = new Folder("root", null!, new Folder("a"));
+        var node = new HierarchyElementDecorator<Folder>(folder, null!, 0, f => f.SubElements);
+
+        Assert.Equal(1, node.IndexOf(node[1]));
+        Assert.False(node.Contains(new HierarchyElementDecorator<Folder>(new Folder("b"), node, 1, f => f.SubElements)));
+    }
+
     public sealed class Folder(string name, params Folder[] subElements)
     {
         public string Name { get; } = name;

@@ -514,7 +514,7 @@ namespace TelreRex.Client.VirtualTree.ViewCollections
         {
             if (other is null) return false;
             if (ReferenceEquals(this, other)) return true;
-            return _value!.Equals(other._value);
+            return object.Equals(_value, other._value);
         }
 
         public override int GetHashCode() => base.GetHashCode();
