@@ -283,7 +283,7 @@ namespace TelreRex.Configurator.ViewModels
                     CurrentPtzViewModel = CreateControlsVm();
                 },
                 Localization.OnvifCameraError,
-                () => { }).ConfigureAwait(false);
+                () => { });
 
             await DoAsyncOperation(
                 async cancellationToken =>
@@ -292,17 +292,17 @@ namespace TelreRex.Configurator.ViewModels
 
                     using var onvifConnectionSettings = Channel.CreateOnvifConnectionSettings();
                     var positions = 
-                        await Channel.AcquirePresetsAsync(onvifConnectionSettings, _traceSystem.Trace, cancellationToken).ConfigureAwait(false);
+                        await Channel.AcquirePresetsAsync(onvifConnectionSettings, _traceSystem.Trace, cancellationToken);
                     Positions = new ObservableCollection<PTZPreset>(positions);
 
-                    var ptzConfigOnCamera = await Channel.AcquirePtzConfigOnCameraAsync(onvifConnectionSettings, _traceSystem.Trace, cancellationToken).ConfigureAwait(false);
+                    var ptzConfigOnCamera = await Channel.AcquirePtzConfigOnCameraAsync(onvifConnectionSettings, _traceSystem.Trace, cancellationToken);
                     // NewPositionCommand compares Positions.Count against this limit, so its
                     // can-execute state has to be raised again once the limit is known.
                     MaxPositions = ptzConfigOnCamera.MaximumNumberOfPresets;
                     NewPositionCommand.RaiseCanExecuteChanged();
 
                     var tours = await Channel.AcquirePTZToursSettingsAsync(
-                        onvifConnectionSettings, _traceSystem.Trace, cancellationToken).ConfigureAwait(false);
+                        onvifConnectionSettings, _traceSystem.Trace, cancellationToken);
                     Tours = new ObservableCollection<OnvifCameraPresetTourSettings>(tours);
                     // Selecting the first tour opens its editor through OnPropertyChanged; with no
                     // tours this is null and no editor is open.
@@ -318,7 +318,7 @@ namespace TelreRex.Configurator.ViewModels
                 },
                 Localization.GetSettingError,
                 () => { IsLoadInProgress = false; }
-            ).ConfigureAwait(false);
+            );
 
             // After the first load, validation runs immediately and no longer waits for a save
             // call.
