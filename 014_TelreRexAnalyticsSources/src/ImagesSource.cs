@@ -51,6 +51,7 @@ public class ImagesSource : VideoSourceBase, IFileSource
     private ChannelWriter<VideoFrame> ChannelWriter => _queueVideoFrame.Writer;
 
     private CancellationTokenSource _closeCancellationToken = new();
+    private Task _decodeTask = Task.CompletedTask;
     private int _lastReadFrameId = -1;
     
     
@@ -159,10 +160,11 @@ public class ImagesSource : VideoSourceBase, IFileSource
 
         UpdateStatistics();
         UpdateSourceFps();
-        UpdateTimeStamp();
 
         if (!ChannelReader.TryRead(out var frame))
         {
+            // A picture that could not be read ends the decoding: its error reaches the reader.
+            if (_decodeTask.IsFaulted) _decodeTask.GetAwaiter().GetResult();
             Task.Delay(TimeSpan.FromMilliseconds(15)).Wait();
             return null;
         }
@@ -170,6 +172,7 @@ public class ImagesSource : VideoSourceBase, IFileSource
         FrameWidth = frame.Raster.Width;
         FrameHeight = frame.Raster.Height;
         _lastReadFrameId = frame.ID;
+        UpdateTimeStamp();
         
         var formatConverter = new LibavImageConverter();
         frame.SourceImage = new CompressedData
@@ -193,12 +196,13 @@ public class ImagesSource : VideoSourceBase, IFileSource
 
     private void UpdateTimeStamp()
     {
-        Timestamp = (long)Math.Round(FrameID * 1000 / FPS);
+        // The frame last handed out: the decoder's FrameID runs up to the queue's length ahead.
+        Timestamp = (long)Math.Round(_lastReadFrameId * 1000 / FPS);
     }
 
     protected static RasterImage.RasterImage ReadImage(string img, RasterImage.RasterType rasterType)
     {
-        using var imgMat = Cv2.ImRead(img, ImreadModes.Unchanged);
+        using var imgMat = Cv2.ImRead(img, ImreadModes.Color);
         return imgMat.CreateRasterImageFromBGR24(rasterType);
     }
 
@@ -210,7 +214,7 @@ public class ImagesSource : VideoSourceBase, IFileSource
     private void StartDecode()
     {
         _closeCancellationToken = new CancellationTokenSource();
-        Task.Run(() => ReadFramesAsync(_closeCancellationToken.Token));
+        _decodeTask = Task.Run(() => ReadFramesAsync(_closeCancellationToken.Token));
     }
 
     private void SetTimePosition(long millisecond)
@@ -264,7 +268,7 @@ public class ImagesSource : VideoSourceBase, IFileSource
 
     public static RasterImage.RasterImage CreateVirtualSample(byte[] virtualData3D, RasterImage.RasterType rasterType)
     {
-        using var mat = Cv2.ImDecode(virtualData3D, ImreadModes.Unchanged);
+        using var mat = Cv2.ImDecode(virtualData3D, ImreadModes.Color);
         return mat.CreateRasterImageFromBGR24(rasterType);
     }
 

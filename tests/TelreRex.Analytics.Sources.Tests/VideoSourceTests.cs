@@ -28,6 +28,23 @@ public class VideoSourceTests
     }
 
     [Fact]
+    public void A_folder_of_pictures_steps_back_from_the_frame_last_read()
+    {
+        var folder = Media.NewFolder();
+        Media.Make(Media.Pattern(4), Path.Combine(folder, "%d.png"));
+        using var source = Open("images://" + folder);
+        var file = (IFileSource)source;
+
+        Plugins.Read(source, 1);
+        Thread.Sleep(200); // the decoder reads ahead to the last picture
+        Assert.Equal(1, Plugins.Read(source, 1).Single().ID);
+        Assert.Equal(25, file.Timestamp);
+
+        file.TrySetPreviousFrame();
+        Assert.Equal(0, Plugins.Read(source, 1).Single().ID);
+    }
+
+    [Fact]
     public void A_folder_of_one_picture_gives_its_frame()
     {
         var folder = Media.NewFolder();
@@ -61,6 +78,42 @@ public class VideoSourceTests
         Assert.IsAssignableFrom<I3DSource>(source);
         Assert.Equal(2, frames.Count);
         Assert.All(frames, f => Assert.Equal((160, 120), (f.Depth!.Width, f.Depth.Height)));
+    }
+
+    [Fact]
+    public void Grey_pictures_and_pictures_with_alpha_read_as_colour()
+    {
+        var folder = Media.NewFolder();
+        Media.Make("-f lavfi -i color=c=gray:size=160x120 -frames:v 1 -pix_fmt gray", Path.Combine(folder, "0.png"));
+        var depth = Media.Make("-f lavfi -i color=c=red:size=160x120 -frames:v 1 -pix_fmt rgba", Path.Combine(folder, "0d.png"));
+        using var source = Open("images3d://" + folder);
+        using var sample = ImagesSource.CreateVirtualSample(File.ReadAllBytes(depth), RasterType.Bgr24);
+
+        var frame = Assert.Single(Plugins.Read(source, 1));
+
+        Assert.Equal((160, 120), (frame.Raster.Width, frame.Raster.Height));
+        // Red in each pixel's three bytes, blue green red.
+        var red = Enumerable.Repeat(Bytes(frame.Depth!)[..3], 160 * 120).SelectMany(x => x).ToArray();
+        Assert.True(red[2] > 200 && red[0] + red[1] < 20);
+        Assert.Equal(red, Bytes(frame.Depth!));
+        Assert.Equal(red, Bytes(sample));
+    }
+
+    private static byte[] Bytes(RasterImage image)
+    {
+        var bytes = new byte[image.Data.Size];
+        System.Runtime.InteropServices.Marshal.Copy(image.DataPtr, bytes, 0, bytes.Length);
+        return bytes;
+    }
+
+    [Fact]
+    public void A_picture_that_cannot_be_read_fails_the_reading()
+    {
+        var folder = Media.NewFolder();
+        Media.Make(Media.Pattern(1), Path.Combine(folder, "0.png"));
+        using var source = Open("images3d://" + folder);
+
+        Assert.Contains("Depth image not exists", Assert.Throws<ArgumentException>(() => Plugins.Read(source, 1)).Message);
     }
 
     [Theory]
