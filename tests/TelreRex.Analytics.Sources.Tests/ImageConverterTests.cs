@@ -24,7 +24,7 @@ public class ImageConverterTests
         return image;
     }
 
-    private static byte[] Bytes(RasterImage image)
+    internal static byte[] Bytes(RasterImage image)
     {
         var bytes = new byte[image.Data.Size];
         Marshal.Copy(image.DataPtr, bytes, 0, bytes.Length);

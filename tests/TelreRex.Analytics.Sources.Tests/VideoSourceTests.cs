@@ -93,17 +93,10 @@ public class VideoSourceTests
 
         Assert.Equal((160, 120), (frame.Raster.Width, frame.Raster.Height));
         // Red in each pixel's three bytes, blue green red.
-        var red = Enumerable.Repeat(Bytes(frame.Depth!)[..3], 160 * 120).SelectMany(x => x).ToArray();
+        var red = Enumerable.Repeat(ImageConverterTests.Bytes(frame.Depth!)[..3], 160 * 120).SelectMany(x => x).ToArray();
         Assert.True(red[2] > 200 && red[0] + red[1] < 20);
-        Assert.Equal(red, Bytes(frame.Depth!));
-        Assert.Equal(red, Bytes(sample));
-    }
-
-    private static byte[] Bytes(RasterImage image)
-    {
-        var bytes = new byte[image.Data.Size];
-        System.Runtime.InteropServices.Marshal.Copy(image.DataPtr, bytes, 0, bytes.Length);
-        return bytes;
+        Assert.Equal(red, ImageConverterTests.Bytes(frame.Depth!));
+        Assert.Equal(red, ImageConverterTests.Bytes(sample));
     }
 
     [Fact]
